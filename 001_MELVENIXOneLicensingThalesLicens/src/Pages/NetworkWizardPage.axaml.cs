@@ -1,0 +1,58 @@
+#pragma warning disable 105
+#pragma warning disable 414
+#pragma warning disable 649
+#pragma warning disable 1591
+#pragma warning disable 1998
+#pragma warning disable 8632
+#pragma warning disable 8669
+#pragma warning disable 8767
+#pragma warning disable 8618
+using System.Diagnostics.CodeAnalysis;
+using global::Avalonia;
+using global::Avalonia.Controls;
+using global::Avalonia.Controls.Primitives;
+using global::Avalonia.Data.Core;
+using global::Avalonia.Markup.Xaml;
+using global::Avalonia.Markup.Xaml.Styling;
+using global::Avalonia.Media;
+namespace MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
+
+public class NetworkWizardPage : WizardPageBase
+{
+    #pragma warning disable 414
+    /// <summary>
+    /// Passing false skips loading the markup, which leaves the page without its buttons, server
+    /// name and licence lists.
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.3.11.0")]
+    [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
+    public void InitializeComponent(bool loadXaml = true)
+    {
+        if (loadXaml)
+            AvaloniaXamlLoader.Load(this);
+    }
+
+    public NetworkWizardPage()
+    {
+        // This must run first; without it nothing declared in the markup exists.
+        this.InitializeComponent();
+    }
+
+    /// <summary>
+    /// Each page picks its own sizing; this one keeps the window at a fixed size.
+    /// </summary>
+    protected override void SetWindowSize()
+    {
+        this.SetWindowToFixedSize();
+    }
+}
+
+#pragma warning restore 105
+#pragma warning restore 414
+#pragma warning restore 649
+#pragma warning restore 1591
+#pragma warning restore 1998
+#pragma warning restore 8632
+#pragma warning restore 8669
+#pragma warning restore 8767
+#pragma warning restore 8618

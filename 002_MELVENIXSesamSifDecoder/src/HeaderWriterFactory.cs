@@ -1,0 +1,8 @@
+using MELVENIX.Sesam.SifApi.Core;
+
+namespace MELVENIX.Sesam.Sif.Decoder;
+
+public static class HeaderWriterFactory
+{
+	public static IHeaderWriter Create() => new HeaderWriter();
+}

@@ -1,0 +1,8 @@
+namespace GALDALOR.Sesam.Commons.ApplicationCore {
+    public interface IExtension {
+        /// <summary>
+        /// Each extension provides its own container.
+        /// </summary>
+        IExtensionContainer GetExtensionContainer();
+    }
+}

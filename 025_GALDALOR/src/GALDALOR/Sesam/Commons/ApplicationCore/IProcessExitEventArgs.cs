@@ -1,0 +1,5 @@
+namespace GALDALOR.Sesam.Commons.ApplicationCore {
+    public interface IProcessExitEventArgs {
+        int ExitCode { get; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace GALDALOR.Commons.ModelCore
+{
+    /// <summary>
+    /// Defines an IUndoableObject, an object that is capable of being undone, redone..
+    /// </summary>
+    public interface IUndoableObject
+    {
+        /// <summary>
+        /// Gets the undo redo service.
+        /// </summary>
+        /// <returns>The undo redo service.</returns>
+        IUndoRedoService GetUndoRedoService();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace MELVENIX.Sesam.Sif.Decoder
+{
+    public class DataTypeAddress
+    {
+        public List<long> AddressList;
+    }
+}

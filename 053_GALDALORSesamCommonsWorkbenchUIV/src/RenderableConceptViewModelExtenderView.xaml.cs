@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+
+using GALDALOR.Sesam.Commons.Presentation.Controls;
+
+namespace GALDALOR.Sesam.Commons.Workbench.UI.Views;
+
+public partial class RenderableConceptViewModelExtenderView : UserControl
+{
+    /// <summary>
+    /// The view holds only a ToggleButtonEx. Its bindings are set up outside this class.
+    /// </summary>
+    public RenderableConceptViewModelExtenderView()
+    {
+        InitializeComponent();
+    }
+}

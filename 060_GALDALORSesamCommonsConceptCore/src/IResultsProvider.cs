@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace GALDALOR.Sesam.Commons.ConceptCore;
+
+/// <summary>
+/// Result set interface.
+/// </summary>
+public interface IResultsProvider
+{
+    /// <summary>
+    /// Get result sets.
+    /// </summary>
+    IEnumerable<ResultSet> GetResults();
+}

@@ -1,0 +1,6 @@
+namespace MELVENIX.Sesam.Core.API.Extensions;
+
+public interface IProxy<in T>
+{
+    void Bind(T innerObject);
+}

@@ -1,0 +1,86 @@
+using System.Runtime.Serialization;
+using OBBEBEX.One.TaskExecution.ExecutionModel;
+using OBBEBEX.Sesam.Commons.ExecutionModel.Tasks;
+using GALDALOR.Sesam.Commons.ExecutionModel;
+using MELVENIX.Sesam.Commons.SesamCommands;
+
+namespace MELVENIX.Sesam.Commons.HydroCommands.Wasim
+{
+    /// <summary>
+    /// Command for wasim_setup.
+    /// </summary>
+    public class WasimSetupCommand : SesamWorkerCommand<SesamExecutableContext>
+    {
+        /// <summary>
+        /// Name of the wasim input file.
+        /// </summary>
+        [DataMember]
+        public string InputFileName
+        {
+            get => base.InputFileName;
+            set
+            {
+                base.InputFileName = value;
+                // Null or empty falls back to "wasim_setup.inp" after the assignment, so the
+                // property never reads back empty.
+                if (string.IsNullOrEmpty(InputFileName))
+                {
+                    base.InputFileName = "wasim_setup.inp";
+                }
+            }
+        }
+
+        /// <summary>
+        /// Wasim arguments.
+        /// </summary>
+        [DataMember]
+        public string Arguments
+        {
+            get => base.Arguments;
+            set
+            {
+                base.Arguments = value;
+                // Null or empty arguments become "/input=wasim_setup" rather than an empty command
+                // line.
+                if (string.IsNullOrEmpty(value))
+                {
+                    base.Arguments = "/input=wasim_setup";
+                }
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="WasimSetupCommand"/> class.
+        /// </summary>
+        public WasimSetupCommand()
+        {
+            // Going through the setters gives a new command the default input file and arguments.
+            InputFileName = string.Empty;
+            Arguments = string.Empty;
+        }
+
+        /// <summary>
+        /// Create an executable task based on the command.
+        /// </summary>
+        /// <returns></returns>
+        public override IExecutableTask GetExecutableTask()
+        {
+            // Setting an executable folder bypasses the application lookup and runs
+            // "wasim_setup.exe" from there; output file moving and filters come from the base
+            // command.
+            var executable = new GenericSesamTask
+            {
+                DefaultExecutableName = "wasim_setup.exe",
+                Application = "Wasim",
+                SkipApplicationFind = !string.IsNullOrEmpty(ExecutableFolder),
+                ExecutableFolder = ExecutableFolder,
+                UseShellExecute = false,
+                RedirectStandardStreamsToConsole = true,
+                ShouldMoveOutputFiles = ShouldMoveOutputFiles,
+                OutputFilesToInclude = OutputFilesToInclude,
+                OutputFilesToExclude = OutputFilesToExclude
+            };
+            return executable;
+        }
+    }
+}

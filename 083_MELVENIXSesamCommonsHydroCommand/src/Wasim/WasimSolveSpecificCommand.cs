@@ -1,0 +1,90 @@
+using System;
+using System.Runtime.Serialization;
+using OBBEBEX.One.TaskExecution.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel.Contexts;
+using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts;
+using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Tasks;
+using MELVENIX.Sesam.Commons.SesamCommands;
+using MELVENIX.One.Workflow.CommandModel;
+using MELVENIX.One.Workflow.CommandModel.ParameterModel;
+using Newtonsoft.Json;
+
+namespace MELVENIX.Sesam.Commons.HydroCommands.Wasim
+{
+    /// <summary>
+    /// Command for wasim_solve.
+    /// </summary>
+    public class WasimSolveSpecificCommand : SesamWorkerCommand<WasimSolveContext>
+    {
+        /// <summary>
+        /// Context name.
+        /// </summary>
+        [DataMember]
+        public WasimSolveContext Context { get; set; }
+
+        /// <summary>
+        /// Message that is printed if the execution failed.
+        /// </summary>
+        [DataMember]
+        public string ExecutionFailedMessage { get; set; }
+
+        /// <summary>
+        /// Function to modify context based on parameter context.
+        /// </summary>
+        [IgnoreDataMember]
+        [JsonIgnore]
+        public Func<IParameterContext, WasimSolveContext> ContextModifier { get; set; }
+
+        /// <summary>
+        /// Completed handler that will be triggered after successful task execution. Takes the task context as parameter.
+        /// </summary>
+        [IgnoreDataMember]
+        [JsonIgnore]
+        public Action<WasimSolveContext> CompletedHandler { get; set; }
+
+        /// <summary>
+        /// Create an executable task based on the command.
+        /// </summary>
+        /// <returns></returns>
+        public override IExecutableTask GetExecutableTask()
+        {
+            var executable = new WasimSolveTask
+            {
+                ExecutionFailedMessage = ExecutionFailedMessage,
+            };
+
+            // The handler is attached to each task this method creates, so each returned task
+            // reports its own completion.
+            executable.TaskStatusChanged += e =>
+            {
+                // Only the Completed event triggers the handler; failures and progress events pass
+                // through without a call.
+                if (e.EventType == TaskProgressEventType.Completed)
+                {
+                    // A context of another type reaches the handler as null, and nothing runs when
+                    // no handler is set.
+                    CompletedHandler?.Invoke(e.Context as WasimSolveContext);
+                }
+            };
+            return executable;
+        }
+
+        /// <inheritdoc />
+        public override object GetTaskInput(object parentInput = null)
+        {
+            // The parent input is ignored and the command's own context is returned.
+            return Context;
+        }
+        
+        /// <inheritdoc />
+        public override void AssignParameterValues(IParameterContext parameterContext)
+        {
+            // The modifier, which is not serialized, replaces the context from the parameter
+            // values; without it the serialized context stays.
+            if (ContextModifier != null)
+            {
+                Context = ContextModifier(parameterContext);
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using MELVENIX.Sesam.SifApi.CapacityModel;
+
+namespace MELVENIX.Sesam.Sif.CapacityModel
+{
+    public class Brace : IBrace
+    {
+        public Brace()
+        {
+        }
+    }
+}

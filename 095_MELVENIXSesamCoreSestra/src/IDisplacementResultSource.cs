@@ -1,0 +1,23 @@
+using MELVENIX.Sesam.SifApi.DataTypes;
+using System.Collections.Generic;
+
+namespace MELVENIX.Sesam.Core.Sestra
+{
+    /// <summary>
+    /// Supplies element displacements from a finished run, by time window or by result case.
+    /// </summary>
+    public interface IDisplacementResultSource
+    {
+        int GetNumberOfTimeSteps();
+        IEnumerable<int> GetResultCases(double timeStart, double timeEnd);
+        IEnumerable<(Rdresref caseInfo, List<INodeDisplacement> displacements)> GetElementDisplacementHistory(int internalElementId, double timeStart, double timeEnd);
+        (Rdresref caseInfo, IEnumerable<(int elementId, List<INodeDisplacement> displacements)> data) GetElementDisplacements(int resultCase, IEnumerable<int> elementsInternal);
+
+        long GetTemporaryFileSizeBytes();
+
+        /// <summary>
+        /// Deletes temporary files; GetTemporaryFileSizeBytes reports their size beforehand.
+        /// </summary>
+        void CleanUpFiles();
+    }
+}

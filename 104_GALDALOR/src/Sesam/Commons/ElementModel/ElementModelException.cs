@@ -1,0 +1,9 @@
+using System;
+
+namespace GALDALOR.Sesam.Commons.ElementModel
+{
+    /// <summary>
+    /// Represents an exception thrown by the ElementModel.
+    /// </summary>
+    public class ElementModelException : Exception { }
+}

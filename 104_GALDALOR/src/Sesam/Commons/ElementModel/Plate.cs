@@ -1,0 +1,377 @@
+namespace GALDALOR.Sesam.Commons.ElementModel {
+    using System;
+    using System.Collections.Generic;
+    using OBBEBEX.One.Geometry;
+    using GALDALOR.Sesam.Commons.Geometry.Evaluation;
+    using OBBEBEX.Commons.Mathematics.QuantitiesTypes;
+    using System.Runtime.CompilerServices;
+
+    /// <summary>
+    /// This class represents panels with mass and pressure fields of various types.
+    /// </summary>
+    public class Plate : Panel {
+        #region Constructors
+
+        /// <exclude />
+        public Plate() {
+
+        }
+        /// <exclude />
+        private static readonly int[,] AxisymmetricQuadShellFaces = { { 0, 4, 1, 5, 2, 6, 3, 7 } };
+
+        /// <exclude />
+        private static readonly int[,] AxisymmetricQuadShellLines = {
+            { 1, 5, 2 },
+            { 4, 6, -2 },
+            { 0, 7, 3 },
+            { 0, 4, 1 },
+            { 7, 5, -2 },
+            { 3, 6, 2 },
+        };
+
+        /// <exclude />
+        private static readonly int[] AxisymmetricQuadShellTriangles = {
+            0, 4, 7, 4, 1, 5, 5, 2, 6, 6, 3, 7, 4, 5, 6, 4, 6, 7
+        };
+
+        /// <exclude />
+        private static readonly int[,] CurvedQuadShellFaces = { { 0, 1, 2, 3, 4, 5, 6, 7 } };
+
+        /// <exclude />
+        private static readonly int[,] CurvedQuadShellLines = {
+            { 2, 3, 4 },
+            { 1, 5, -2 },
+            { 0, 7, 6 },
+            { 6, 5, 4 },
+            { 7, 3, -2 },
+            { 0, 1, 2 },
+        };
+
+        /// <exclude />
+        private static readonly int[] CurvedQuadShellTriangles = {
+            0, 1, 7, 1, 2, 3, 3, 4, 5, 5, 6, 7, 1, 3, 5, 1, 5, 7
+        };
+
+        /// <exclude />
+        private static readonly int[,] CurvedTriangularShellFaces = { { 0, 3, 1, 4, 2, 5 } };
+
+        /// <exclude />
+        private static readonly int[,] CurvedTriangularShellLines = {
+            { 1, 4, 2 },
+            { 0, 5, 2 },
+            { 0, 3, 1 },
+        };
+
+        /// <exclude />
+        private static readonly int[] CurvedTriangularShellTriangles = {
+            0, 3, 5, 3, 1, 4, 3, 4, 5, 5, 4, 2
+        };
+
+        /// <exclude />
+        private static readonly int[,] NineNodedShellFaces = { { 0, 1, 2, 3, 4, 5, 6, 7 } };
+
+        /// <exclude />
+        private static readonly int[,] NineNodedShellLines = {
+            { 2, 3, 4 },
+            { 1, 8, 5 },
+            { 0, 7, 6 },
+            { 6, 5, 4 },
+            { 7, 8, 3 },
+            { 0, 1, 2 },
+        };
+
+        /// <exclude />
+        private static readonly int[] NineNodedShellTriangles = {
+            0, 1, 7, 1, 8, 7, 1, 2, 8, 2, 3, 8, 7, 8, 6, 8, 5, 6, 8, 3, 5, 3, 4, 5
+        };
+
+        /// <exclude />
+        private static readonly int[,] QuadShellFaces = { { 0, 1, 2, 3 } };
+
+        /// <exclude />
+        private static readonly int[,] QuadShellLines = {
+            { 0, 1 },
+            { 1, 2 },
+            { 2, 3 },
+            { 3, 0 },
+        };
+
+        /// <exclude />
+        private static readonly int[] QuadShellTriangles = {
+            0, 1, 3, 3, 1, 2,
+        };
+
+        /// <exclude />
+        private static readonly int[,] TriangleShellFaces = { { 0, 1, 2 } };
+
+        /// <exclude />
+        private static readonly int[,] TriangleShellLines = {
+            { 1, 2 },
+            { 0, 2 },
+            { 0, 1 },
+        };
+        /// <exclude />
+        private static readonly int[] TriangleShellTriangles = { 0, 1, 2 };
+        #endregion Constructors
+
+        #region Members
+        /// <summary>
+        /// This field is never read or written inside this class; the PositiveHydroPressure
+        /// property keeps its own storage.
+        /// </summary>
+        private Dictionary<int, bool> posHydroPres;
+        #endregion Members
+        /// <summary>
+        /// Keyed by int with a bool per key. It is assignable only here and null until then.
+        /// </summary>
+        public Dictionary<int, bool> PositiveHydroPressure {
+            // The getter returns the stored dictionary itself, so callers that change it change
+            // what the plate holds.
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get; [MethodImpl(MethodImplOptions.NoInlining)]
+            private set;
+        }
+        /// <summary>
+        /// Gets or sets the node thicknesses of the element.
+        /// </summary>
+        /// <value>
+        /// The thickness values are given in Hiamod/WADAM side conventions.
+        /// [0] = T1: Corresponds to soft side (-).
+        /// [1] = T2: Corresponds to hard side (+).
+        /// </value>
+        public Thickness[] Thicknesses {
+            // Always returns null, so the T1 soft-side and T2 hard-side values are not available
+            // through this getter.
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return null; }
+            // The setter discards the array, so a later read still returns null.
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set { }
+        }
+        #region Info
+
+        /// <summary>
+        /// Gets the number of nodes given an element type.
+        /// </summary>
+        /// <param name="elementType">The element type.</param>
+        /// <returns>Number of nodes.</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static int GetNumberOfNodes(int elementType) {
+            // Returns 0 for every element type, unlike the node counts that the static face and
+            // line tables imply, such as 8 for the curved quad.
+            return 0;
+        }
+
+        /// <summary>
+        /// Adds dummy hydro pressure to the plate element, given a loadcase number, side and load value
+        /// </summary>
+        /// <param name="llc">Loadcase number</param>
+        /// <param name="side">Side</param>
+        /// <param name="load">Hydro load value</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void AddDummyHydroPressure(int llc, int side, double load) { }
+
+        /// <summary>
+        /// Returns the center points of the elements.
+        /// </summary>
+        /// <param name="parent">The parent SuperElement</param>
+        /// <param name="llc">Loadcase number</param>
+        /// <returns>The center points</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override Point3D[] GetCenterPoints(SuperElement parent, int llc) {
+            // Returns null for any parent and load case, so center points cannot be indexed
+            // without a null check.
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the faces of the element, given a load case number.
+        /// </summary>
+        /// <param name="llc">The load case number</param>
+        /// <param name="faces">The faces list</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void GetFaces(int llc, IList<int[]> faces) { }
+
+        /// <summary>
+        /// Gets the hyrdo pressure arrows for the Plate element.
+        /// </summary>
+        /// <param name="parent">The parent SuperElement</param>
+        /// <param name="lc">The load case id</param>
+        /// <returns>A list of hydro pressure Ray3D's</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override IList<Ray3D> GetHydroPressureArrows(SuperElement parent, int lc) {
+            // Returns null rather than an empty list when there are no arrows, so callers must
+            // check for null before counting or iterating.
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the hydro pressure side normals for the element, if applicable.
+        /// </summary>
+        /// <param name="parent">The parent SuperElement</param>
+        /// <param name="loadCaseNo">The load case no</param>
+        /// <param name="centers">The centers</param>
+        /// <param name="normals">The normals</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void GetHydroPressureSideNormals(SuperElement parent, int loadCaseNo, out Point3D[] centers, out Vector3D[] normals) {
+            // Both out parameters must be assigned before returning. They come back null here.
+            centers = default;
+            // Callers get null normals as well, so centers and normals stay paired, both null.
+            normals = default;
+        }
+
+        /// <summary>
+        /// Gets the thicknesses pr node.
+        /// </summary>
+        /// <returns>A list of thicknesses</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public double[] GetNodeThicknesses() {
+            // Returns null, so no per-node thickness array is produced.
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the mass matrix of the element in terms of a 6x6 matrix containing both mass and inertia.
+        /// </summary>
+        /// <param name="parent">The owning super element.</param>
+        /// <param name="crossSection">The cross section.</param>
+        /// <param name="inputDensity">The input density.</param>
+        /// <returns>The mass matrix of the element.</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override MassMatrix GetMassMatrix(SuperElement parent, Plane? crossSection, double? inputDensity = null) {
+            // Returns null for any plane or density, so callers summing mass must skip null
+            // results.
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the mass matrix of the element in terms of a 6x6 matrix containing both mass and inertia.
+        /// </summary>
+        /// <param name="parent">The owning super element.</param>
+        /// <param name="crossSections">The cross sections.</param>
+        /// <param name="inputDensity">The input density.</param>
+        /// <returns>The mass matrix of the element.</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override MassMatrix GetMassMatrix(SuperElement parent, IList<Plane> crossSections, double? inputDensity = null) {
+            // The multi-plane overload behaves the same: null for any list of planes.
+            return null;
+        }
+
+        /// <summary>
+        /// Builds a triangulated mesh.
+        /// </summary>
+        /// <param name="parent">The parent super element.</param>
+        /// <returns>The mesh.</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private TriangularMesh3D BuildMesh(SuperElement parent) {
+            // Returns null, so any clipping or area step that starts from this mesh receives null.
+            return null;
+        }
+
+        /// <summary>
+        /// Clips a mesh with a plane.
+        /// </summary>
+        /// <param name="mesh">The mesh.</param>
+        /// <param name="plane">The plane.</param>
+        /// <param name="density">The density.</param>
+        /// <returns>The new mesh.</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static TriangularMesh3D ClipMesh(TriangularMesh3D mesh, Plane plane, ref double density) {
+            // Returns null and leaves density unchanged, so the caller's value survives the call
+            // as passed.
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the triangles.
+        /// </summary>
+        /// <param name="llc">Load case number.</param>
+        /// <returns>Index Array.</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override int[] GetTriangles(int llc) {
+            // Returns null for every load case. Drawing code must not assume an index array.
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the node thickness of the triangles.
+        /// </summary>
+        /// <param name="llc">The loadcase number.</param>
+        /// <returns> Node thickness.</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public double[] GetTrianglesNodeThickness(int llc) {
+            // Returns null, so it can never be matched one-to-one against triangle indices.
+            return null;
+        }
+
+        /// <exclude />
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override bool IsContainedInLoadCase(int llc) {
+            // Always true: the plate belongs to every load case number.
+            return true;
+        }
+        #endregion Info
+
+        /// <summary>
+        /// Gets the element normals.
+        /// </summary>
+        /// <param name="parent">The super element that owns this panel.</param>
+        /// <param name="triangleIndices">The array of triangle indices.</param>
+        /// <value>The normals.</value>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Vector3D[] GetNormals(SuperElement parent, int[] triangleIndices) {
+            // Returns null whatever indices are passed, including an empty or null array.
+            return null;
+        }
+
+        /// <summary>
+        /// Gets the area of the surface.
+        /// </summary>
+        /// <param name="parent">The super element that the element is placed on.</param>
+        /// <returns>The area.</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public double GetArea(SuperElement parent) {
+            // Returns 0 for any parent, so a mass or pressure derived from this area is 0 as well.
+            return 0;
+        }
+
+        /// <exclude />
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal override void SetReferences(ElementDataReference elref, SuperElementLoader temporaryData) { }
+
+        /// <exclude />
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override int[,] GetFaceArray() {
+            // Returns null instead of one of the static face tables.
+            return null;
+        }
+
+        /// <exclude />
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override int[,] GetLineArray() {
+            // Returns null instead of one of the static line tables.
+            return null;
+        }
+
+        /// <summary>
+        /// Always true, so every plate counts as higher order regardless of its node count.
+        /// </summary>
+        internal bool IsHigherOrder => true;
+
+        /// <summary>
+        /// Internal entry point for mesh creation from a given super element.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal TriangularMesh3D CreateTriangulatedMesh(SuperElement source) {
+            // Returns null for any source.
+            return null;
+        }
+
+        /// <exclude />
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override int[] GetTriangleArray() {
+            // Returns null instead of one of the static triangle tables.
+            return null;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using GALDALOR.Sesam.Commons.ConceptCore.Model.Shed;
+
+namespace GALDALOR.Sesam.Commons.ConceptCore;
+
+/// <summary>
+/// Carries the plot to be rendered to whoever handles the request.
+/// </summary>
+public record PlotRenderRequestMessage(IPlottable Plot);

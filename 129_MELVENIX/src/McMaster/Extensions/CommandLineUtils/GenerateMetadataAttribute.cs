@@ -1,0 +1,4 @@
+namespace McMaster.Extensions.CommandLineUtils;
+
+[AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
+internal sealed class GenerateMetadataAttribute : Attribute { }

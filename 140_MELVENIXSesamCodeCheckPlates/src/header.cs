@@ -1,0 +1,11 @@
+global using global::MELVENIX.Sesam.Sif.Json;
+global using global::MELVENIX.Sesam.SifApi.Core;
+global using global::MELVENIX.Sesam.SifApi.DataTypes;
+global using global::MELVENIX.Sesam.Sections;
+global using System;
+global using System.Collections.Generic;
+global using System.Globalization;
+global using System.IO;
+global using System.Linq;
+global using System.Text;
+global using System.Threading.Tasks;

@@ -1,0 +1,32 @@
+using MELVENIX.Sesam.SifApi.AnalysisModel;
+using MELVENIX.Sesam.SifApi.DataTypes;
+
+namespace MELVENIX.Sesam.SifApi.CapacityModel
+{
+    /// <summary>
+    /// Fatigue check result adapter interface.
+    /// </summary>
+    public interface IFatigueCheckResultAdapter
+    {
+        /// <summary>
+        /// Sets the result adapter.
+        /// </summary>
+        /// <param name="finiteElementResultSpecification">Finite element result specification.</param>
+        void SetResultAdapter(
+            IElementStressResultSpecification finiteElementResultSpecification);
+
+        /// <summary>
+        /// The standard result points are passed as two lists of layers, named first and second.
+        /// </summary>
+        void SetResultAdapter(
+            ISesamCoreElementStressComputer sesamCoreElementStressComputer,
+            (System.Collections.Generic.List<IResultPointLayer> first, System.Collections.Generic.List<IResultPointLayer> second) standardResultPoints);
+
+        /// <summary>
+        /// IsResultAdapterAssigned should be true before results are read through the adapter.
+        /// </summary>
+        bool IsResultAdapterAssigned { get; set; }
+
+        IElementStressResultSpecification FiniteElementResultSpecification();
+    }
+}

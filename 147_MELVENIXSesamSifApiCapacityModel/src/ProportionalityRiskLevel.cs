@@ -1,0 +1,11 @@
+namespace MELVENIX.Sesam.SifApi.CapacityModel;
+
+/// <summary>
+/// Traffic-light grading; the comments give the meaning of each level.
+/// </summary>
+public enum ProportionalityRiskLevel
+{
+    Green, // Valid
+    Yellow, // Proxy
+    Red // Poor
+}

@@ -1,0 +1,15 @@
+using MELVENIX.Sesam.SifApi.Core;
+
+namespace MELVENIX.Sesam.SifApi.DataTypes
+{
+    [System.Serializable()]
+    public class Beuvlo : ElementWithLoadBase
+    {
+        /// <summary>
+        /// The name is padded to eight characters, and all fields come from ElementWithLoadBase.
+        /// </summary>
+        public Beuvlo() : base("BEUVLO  ")
+        {
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+
+namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
+{
+    /// <summary>
+    /// Defines a variable that can be computed in a criterion evaluation
+    /// </summary>
+    public class VariableDefinition
+    {
+        internal VariableDefinition(string variableName, string description, Type? variableType = null)
+        {
+            this.VariableName = variableName;
+            this.Description = description;
+            this.VariableType = variableType ?? typeof(double);
+        }
+
+        /// <summary>
+        /// Without a name, the variable is called "T", so two such variables collide in the result
+        /// dictionaries.
+        /// </summary>
+        public static VariableDefinition DefineTypedVariable<T>(string? variableName = null, string? description = null)
+        {
+            return new VariableDefinition(variableName ?? "T", description ?? string.Empty, typeof(T));
+        }
+
+
+        /// <summary>
+        /// The name of the variable
+        /// </summary>
+        public string VariableName { get; }
+
+        /// <summary>
+        /// Description of the variable
+        /// </summary>
+        public string Description { get; }
+
+        /// <summary>
+        /// The variable data type
+        /// </summary>
+        public Type VariableType { get; }
+    }
+}
