@@ -1,5 +1,5 @@
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using System.IO;
 
 namespace MELVENIX.Sesam.Sif.Decoder

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Reflection;
 using MELVENIX.Sesam.Sif.Decoder;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.Wind.Helpers.Math;
 using MELVENIX.Sesam.Wind.Logger;

@@ -1,7 +1,7 @@
 namespace MELVENIX.Sesam.Sif.Json; 
 
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using NJsonSchema.NewtonsoftJson.Generation;
 using NJsonSchema.Validation;

@@ -1,7 +1,7 @@
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using System.Collections.Concurrent;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra

@@ -18,7 +18,7 @@ using MELVENIX.Sesam.Sif.FiniteElement.Model;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra;

@@ -6,7 +6,7 @@ using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.Sif.FiniteElement.Data;
 using MELVENIX.Sesam.Sif.FiniteElement.Helper;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 namespace MELVENIX.Sesam.Sif.FiniteElement;

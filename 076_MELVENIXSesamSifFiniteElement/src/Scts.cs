@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.Sif.Ellib.Cpp;
 using static MELVENIX.Sesam.Sif.Ellib.Cpp.EllibCpp;

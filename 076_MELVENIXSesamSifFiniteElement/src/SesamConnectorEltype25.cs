@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using MELVENIX.Sesam.Sif.FiniteElement.Data;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Sif.FiniteElement
 {

@@ -1,7 +1,7 @@
 using System;
 using MELVENIX.Sesam.Sif.FiniteElement.Data;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Sif.FiniteElement
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.Sif.FiniteElement.Base;

@@ -6,7 +6,7 @@ using System.Linq;
 using MELVENIX.Sesam.Core.Sestra.Utilities;
 using MELVENIX.Sesam.Sif.FiniteElement;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 namespace MELVENIX.Sesam.Core.Sestra.API;

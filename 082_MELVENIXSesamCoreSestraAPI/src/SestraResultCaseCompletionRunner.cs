@@ -9,7 +9,7 @@ using OBBEBEX.Sestra.API.PostProcessing.Resolve.Pipeline;
 using OBBEBEX.Sestra.API.PostProcessing.Resolve.Utilities;
 using OBBEBEX.Sestra.API.SifApi;
 using OBBEBEX.Sestra.API.SifApiOnJson;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Core.Sestra.API;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.Contracts;
 using MELVENIX.Sesam.Core.Workflow.Network;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using OBBEBEX.Sestra.API;
 
 namespace MELVENIX.Sesam.Core.Sestra.API;

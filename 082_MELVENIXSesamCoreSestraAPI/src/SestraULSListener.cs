@@ -6,7 +6,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using OBBEBEX.Sestra.API.PostProcessing;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 namespace MELVENIX.Sesam.Core.Sestra.API;

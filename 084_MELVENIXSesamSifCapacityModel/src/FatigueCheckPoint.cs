@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.DataTypes;
 

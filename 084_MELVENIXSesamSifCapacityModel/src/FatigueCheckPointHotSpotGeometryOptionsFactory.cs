@@ -1,4 +1,4 @@
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel

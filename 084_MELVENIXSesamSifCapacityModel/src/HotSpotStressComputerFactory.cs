@@ -1,5 +1,5 @@
 using MELVENIX.Sesam.SifApi.CapacityModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel
 {

@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using MELVENIX.Sesam.SifApi.CapacityModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel
 {

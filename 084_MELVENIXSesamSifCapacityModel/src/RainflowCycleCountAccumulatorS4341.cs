@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
 using MELVENIX.Sesam.SifApi.CapacityModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 /// <summary>

@@ -1,7 +1,7 @@
 #nullable enable
 using System.Globalization;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 using ElementNoToUlsElementUnitDomainResultData           = Dictionary<int, Dictionary<ISifIndex, SortedDictionary<ISifIndex, List<UlsElementUnitDomainResultData>>>>;

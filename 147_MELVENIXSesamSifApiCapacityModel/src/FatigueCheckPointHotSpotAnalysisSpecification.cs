@@ -1,6 +1,6 @@
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
-    using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+    using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
     using System.Collections.Generic;
 
     /// <summary>

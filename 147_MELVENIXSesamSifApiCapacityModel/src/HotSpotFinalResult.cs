@@ -1,5 +1,5 @@
 using MELVENIX.Sesam.SifApi.AnalysisModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

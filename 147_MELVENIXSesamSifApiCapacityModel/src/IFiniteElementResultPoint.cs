@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {

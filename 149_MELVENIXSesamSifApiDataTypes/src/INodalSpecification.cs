@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.SifApi.DataTypes
 {

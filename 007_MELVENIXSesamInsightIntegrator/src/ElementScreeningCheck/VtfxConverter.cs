@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Collections.Generic;
 
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.IO;
 using MELVENIX.Sesam.Vtfx;
 using MELVENIX.Sesam.Vtfx.Core;

@@ -18,7 +18,7 @@ using MELVENIX.Sesam.Sif.CapacityModel;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.Sif.Json.Models;
 using MELVENIX.Sesam.SifApi.CapacityModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using Newtonsoft.Json;
 using NJsonSchema;
 using Sesam.Connector.Interfaces;

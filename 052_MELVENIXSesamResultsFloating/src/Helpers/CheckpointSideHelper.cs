@@ -1,7 +1,7 @@
 #region Using directives
 
 using System;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 #endregion
 

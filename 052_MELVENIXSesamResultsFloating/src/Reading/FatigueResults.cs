@@ -9,7 +9,7 @@ using MELVENIX.Sesam.Results.Floating.Core;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.Sif.ResultInterpreter;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.SifApi.ResultInterpreter;
 

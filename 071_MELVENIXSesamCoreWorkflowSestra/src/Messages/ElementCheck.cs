@@ -6,7 +6,7 @@ using MELVENIX.Sesam.Sif.CapacityModel;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.CapacityModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using ISnCurveLibrary = MELVENIX.Sesam.SifApi.CapacityModel.ISnCurveLibrary;
 

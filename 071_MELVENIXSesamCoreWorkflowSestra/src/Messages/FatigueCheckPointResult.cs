@@ -1,7 +1,7 @@
 using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Run;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.Messages
 {

@@ -8,7 +8,7 @@ using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using MELVENIX.Sesam.Sif.FiniteElement;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.DataTypes;
 

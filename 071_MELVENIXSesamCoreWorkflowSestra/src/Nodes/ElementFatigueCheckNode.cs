@@ -12,7 +12,7 @@ using MELVENIX.Sesam.FatigueAnalysisResults.Adaptation.Utilities;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using System.Linq;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes.SestraDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.Sif.Json.FatigueAnalysisResults;

@@ -1,5 +1,5 @@
 using System;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes

@@ -6,7 +6,7 @@ using MELVENIX.Sesam.Core.Workflow.Sestra.ElementMapping;
 using MELVENIX.Sesam.Core.Workflow.Sestra.ElementNodeMappingCommon;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Fatigue;
 using MELVENIX.Sesam.SifApi.CapacityModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
 {

@@ -8,7 +8,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
     using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Run;
     using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
     using MELVENIX.Sesam.SifApi.CapacityModel;
-    using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+    using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
     using MELVENIX.Sesam.Sif.CapacityModel;
     using MELVENIX.Sesam.Core.Workflow.Network;
 

@@ -3,7 +3,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
     using System;
     using System.Linq;
     using MELVENIX.Sesam.Core.Workflow.Sestra.Fatigue;
-    using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+    using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
     using MELVENIX.Sesam.Sif.CapacityModel;
 
     /// <summary>

@@ -4,7 +4,7 @@ using MELVENIX.Sesam.Core.Messages;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.Obsolete;
 

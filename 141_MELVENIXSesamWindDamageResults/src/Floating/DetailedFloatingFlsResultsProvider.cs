@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using MELVENIX.Sesam.Results.Floating.Core;
 using MELVENIX.Sesam.Results.Floating.Helpers;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.Wind.DamageResults.Floating;
 
 namespace MELVENIX.Sesam.Wind.DamageResults.Floating

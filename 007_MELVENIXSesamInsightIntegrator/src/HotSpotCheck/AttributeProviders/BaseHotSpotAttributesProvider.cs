@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using MELVENIX.Sesam.Sif.Json;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.Wind.Helpers.Extensions;
 using Table = MELVENIX.Sesam.Insight.Integrator.Export.Table;
 

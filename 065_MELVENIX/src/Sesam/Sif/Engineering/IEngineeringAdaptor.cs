@@ -1,7 +1,7 @@
 namespace MELVENIX.Sesam.Sif.Engineering;
 
 using MELVENIX.Sesam.SifApi.AnalysisModel;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 public interface IEngineeringAdaptor : IFiniteElementResultBase
 {

@@ -8,7 +8,7 @@ using MELVENIX.Sesam.Core.Actions;
 using MELVENIX.Sesam.Core.Directives;
 using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Assign;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Assign;
-using MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands
 {
