@@ -66,7 +66,7 @@ namespace GALDALOR.Sesam.Commons.Quantities
 	        // Provider order is: the explicit unitProvider, then provider if it is itself a unit
 	        // provider, then UnitProvider.Default.
 	        unitProvider = unitProvider ?? (provider as IUnitProvider) ?? UnitProvider.Default;
-            if (!unitProvider.TryParse(input, provider, out var parsedValue))
+            if (!unitProvider.TryParse(input, provider, out ForceTimeSquaredLength parsedValue))
             {
                 throw new FormatException("Invalid format.");
             }

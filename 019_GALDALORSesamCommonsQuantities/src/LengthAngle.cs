@@ -67,7 +67,7 @@ namespace GALDALOR.Sesam.Commons.Quantities
 	        // An explicit unit provider wins, then provider if it implements IUnitProvider, then
 	        // the default.
 	        unitProvider = unitProvider ?? (provider as IUnitProvider) ?? UnitProvider.Default;
-            if (!unitProvider.TryParse(input, provider, out var parsedValue))
+            if (!unitProvider.TryParse(input, provider, out LengthAngle parsedValue))
             {
                 throw new FormatException("Invalid format.");
             }

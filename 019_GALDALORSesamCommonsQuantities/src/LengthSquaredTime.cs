@@ -65,7 +65,7 @@ namespace GALDALOR.Sesam.Commons.Quantities
 	        // Fallback order: the given unit provider, then provider cast to IUnitProvider, then
 	        // the default.
 	        unitProvider = unitProvider ?? (provider as IUnitProvider) ?? UnitProvider.Default;
-            if (!unitProvider.TryParse(input, provider, out var parsedValue))
+            if (!unitProvider.TryParse(input, provider, out LengthSquaredTime parsedValue))
             {
                 throw new FormatException("Invalid format.");
             }

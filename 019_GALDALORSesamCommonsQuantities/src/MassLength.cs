@@ -63,7 +63,7 @@ namespace GALDALOR.Sesam.Commons.Quantities
 	        // Resolution order: unitProvider, then provider as IUnitProvider, then
 	        // UnitProvider.Default.
 	        unitProvider = unitProvider ?? (provider as IUnitProvider) ?? UnitProvider.Default;
-            if (!unitProvider.TryParse(input, provider, out var parsedValue))
+            if (!unitProvider.TryParse(input, provider, out MassLength parsedValue))
             {
                 throw new FormatException("Invalid format.");
             }

@@ -1,0 +1,43 @@
+// Stand-in for the outside QuantityTypes library (no registry serves it), written from its callers:
+// the parse/format/XML steps that every quantity struct shares, and the products between quantity
+// types that callers use.
+using System.Xml;
+
+namespace QuantityTypes;
+
+internal static class Quantity
+{
+    /// <summary>An explicit unit provider, else a format provider that is one, else the default.</summary>
+    public static IUnitProvider Provider(IFormatProvider provider, IUnitProvider unitProvider) =>
+        unitProvider ?? provider as IUnitProvider ?? UnitProvider.Default;
+
+    public static T Parse<T>(string input, IFormatProvider provider, IUnitProvider unitProvider) where T : IQuantity<T>
+    {
+        if (input == null)
+        {
+            throw new ArgumentNullException(nameof(input));
+        }
+
+        if (!Provider(provider, unitProvider).TryParse(input, provider, out T result))
+        {
+            throw new FormatException("Invalid format.");
+        }
+
+        return result;
+    }
+
+    /// <summary>A bare invariant number is the SI value; other text is parsed with its unit.</summary>
+    public static double ReadXml<T>(XmlReader reader) where T : IQuantity<T>
+    {
+        var text = reader.ReadElementContentAsString();
+        return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var d)
+            ? d
+            : Parse<T>(text, CultureInfo.InvariantCulture, null).Value;
+    }
+}
+
+public partial struct Length
+{
+    /// <summary>The number of dots over this length.</summary>
+    public static double operator *(Length x, TypographicResolution y) => x.value * y.Value;
+}
