@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MELVENIX.Sesam.Commons.IO.Hydro.WamitFiles;
+using OBBEBEX.One.Geometry;
 
 namespace GALDALOR.Sesam.Commons.IO;
 

@@ -1,3 +1,4 @@
+using System.Numerics;
 namespace GALDALOR.Sesam.Commons.IO.Hydro
 {
     internal class MotionCard
