@@ -44,5 +44,16 @@ public enum WorkStatus
     /// <summary>
     /// Work has been aborted by caller.
     /// </summary>
-    Aborted = 8
+    Aborted = 8,
+    /// <summary>
+    /// States of the analysis network and the runs that report its progress.
+    /// </summary>
+    Undefined = 9,
+    Unknown = 10,
+    NotInitialized = 11,
+    WaitingToStart = 12,
+    Starting = 13,
+    Running = 14,
+    Cancelled = 15,
+    Failed = 16
 }

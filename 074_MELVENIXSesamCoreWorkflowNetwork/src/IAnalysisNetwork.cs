@@ -17,9 +17,9 @@ public interface IAnalysisNetwork
     /// Defines a network by forming a workflow, setting validator, brokers and messages.
     /// </summary>
     /// <param name="nodes">The network nodes.</param>
-    /// <param name="autoComplete">Set to true if the network should be completed by the EventPublisher.</param>
+    /// <param name="autoTerminate">Set to true if the network should be completed by the EventPublisher.</param>
     /// <returns></returns>
-    Task Define(IEnumerable<IAnalysisNetworkNode> nodes, bool autoComplete = false);
+    Task Define(IEnumerable<IAnalysisNetworkNode> nodes, bool autoTerminate = false);
 
     /// <summary>
     /// Submits an object to a network. 

@@ -41,9 +41,9 @@ namespace OBBEBEX.ApplicationVersionManager.AzureBatch
         /// A package registered without a version in its variable name marks the versioned entry
         /// with the same install folder as the default.
         /// </summary>
-        public static List<Core.Application> GetApplications()
+        public static List<Application> GetApplications()
         {
-            List<Core.Application> applications = new List<Core.Application>();
+            List<Application> applications = new List<Application>();
             var relevantEnvirnomentVariables = new Dictionary<string, string>();
             var variablesWithoutVersion = new List<string>();
             GetRelevantEnvironmentVariables(Environment.GetEnvironmentVariables(), relevantEnvirnomentVariables, variablesWithoutVersion);
@@ -84,12 +84,12 @@ namespace OBBEBEX.ApplicationVersionManager.AzureBatch
             }
         }
 
-        private static List<Core.Application> InterpretEnvironmentVariable(string environmentVariable, string installDir, bool isDefault)
+        private static List<Application> InterpretEnvironmentVariable(string environmentVariable, string installDir, bool isDefault)
         {
             // "AZ_BATCH_APP_PACKAGE_SESTRA#10.1" becomes ["SESTRA", "10.1"]; a name with more than
             // one '#' yields no application.
             var variableArray = environmentVariable.Replace(_variablePrefix, "").Split(_versionSeparator);
-            var applications = new List<Core.Application>();
+            var applications = new List<Application>();
             if (variableArray.Length != 2)
             {
                 return applications;
@@ -122,9 +122,9 @@ namespace OBBEBEX.ApplicationVersionManager.AzureBatch
         /// Components are told apart from main tools only by the "Component" category; main tools
         /// get an empty category.
         /// </summary>
-        private static Core.Application NewApplication(string name, string installDir, string exePath, string version, bool isDefault, bool isComponent = false)
+        private static Application NewApplication(string name, string installDir, string exePath, string version, bool isDefault, bool isComponent = false)
         {
-            return new Core.Application
+            return new Application
             {
                 Name = name,
                 InstallDir = installDir,

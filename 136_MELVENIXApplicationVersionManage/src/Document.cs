@@ -6,6 +6,7 @@ namespace MELVENIX.ApplicationVersionManager.Core
   using System.Linq;
 
   using JetBrains.Annotations;
+  using NotNull = JetBrains.Annotations.NotNullAttribute;
 
   /// <summary>
   /// Implementation of <see cref="IDocument" /> interface.

@@ -19,8 +19,8 @@ internal class PrepostLocator
         Console.SetError(errorStream);
         Console.SetOut(errorStream);
 
-        // Application versions are loaded here, before the searcher is taken from the locator.
-        AppVersionServiceLocator.Default.Reload(alsoLoadAppVersions: true);
+        // Application versions are loaded (from the version file) here, before the searcher is taken from the locator.
+        AppVersionServiceLocator.Default.Reload();
         var appVersionSearcher = AppVersionServiceLocator.Default.AppVersionSearcher;
 
         var applicationNameToSearchFor = "prepost";
