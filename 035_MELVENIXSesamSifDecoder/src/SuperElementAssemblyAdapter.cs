@@ -94,7 +94,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         }
 
         /// <inheritdoc />
-        public IReadOnlyList<(int Nid, double X, double Y, double Z)> GetTransformedNodes(int ihref)
+        public IReadOnlyList<(int, double, double, double)> GetTransformedNodes(int ihref)
         {
             ObjectDisposedException.ThrowIf(_disposed, this);
 

@@ -5,7 +5,7 @@ namespace MELVENIX.Sesam.SifApi.Core;
 /// <summary>
 /// Adds, stores and looks up card data through buckets keyed by record index.
 /// </summary>
-public interface ISifBucketFileAdministrator
+public interface ISifBucketFileAdministrator : ISifBucketFileAdm<ISifData>
 {
     bool AllDataInMemory { get; }
     void FlushBuffer();

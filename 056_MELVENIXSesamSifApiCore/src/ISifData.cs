@@ -24,7 +24,7 @@ public interface ISifDataBase
 /// <summary>
 /// Card whose values can be read and written by field index.
 /// </summary>
-public interface ISifData : ISifDataBase
+public interface ISifData : ISifDataBase, ISifTextData
 {
     /// <summary>
     /// Is the same as SifFieldIndex

@@ -1,0 +1,8 @@
+namespace MELVENIX.Sesam.SifApi.Core;
+
+/// <summary>
+/// EXTEND header of a SIN file.
+/// </summary>
+public interface IExtendHeader : IBaseHeader
+{
+}
