@@ -1,6 +1,4 @@
 using System;
-using MELVENIX.Sesam.SifApi.Utils;
-using static MELVENIX.Sesam.SifApi.Utils.SesamNamesUtils;
 
 namespace MELVENIX.Sesam.SifApi.Core
 {

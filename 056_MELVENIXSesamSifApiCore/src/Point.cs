@@ -1,0 +1,42 @@
+namespace MELVENIX.Sesam.SifApi.Core;
+
+/// <summary>
+/// A point (or vector) in 3-D space with an id and a type telling what it stands for.
+/// </summary>
+public class Point
+{
+    /// <summary>What a point stands for.</summary>
+    public enum PointType
+    {
+        None,
+        Any, AreaUnit, BeamOrientation, Coordinate, Created, Delta, Eccentricity, ElementCorner, 
+        ElementEdge, FiniteElement, Independent, LocalAxis, NoPointType, NodalEccentricity, Node, 
+        NodeDelta, OffSet, OrientationPoint, Position, Regular, 
+        SecondOrderElementChordMidIntForQuadrilateral, SecondOrderElementChordMidIntForTriangle, 
+        UnitDomainAreaCoordinates, UnitDomainCartesianCoordinates, Unknown, VN, Vector, ZeroEccentricity
+    }
+
+    public Point() : this(0, 0.0, 0.0, 0.0) { }
+
+    public Point(double x, double y, double z) : this(0, x, y, z) { }
+
+    public Point(int idIn, double xIn, double yIn, double zIn, PointType typeIn = PointType.None)
+    {
+        Id = idIn;
+        X = xIn;
+        Y = yIn;
+        Z = zIn;
+        Type = typeIn;
+    }
+
+    public int Id { get; set; }
+    public double X { get; set; }
+    public double Y { get; set; }
+    public double Z { get; set; }
+    public PointType Type { get; set; }
+
+    public static string ToString(Point point) =>
+        point == null ? "null" : string.Create(CultureInfo.InvariantCulture, $"Id = {point.Id}, X = {point.X}, Y = {point.Y}, Z = {point.Z}, Type = {point.Type}");
+
+    public override string ToString() => ToString(this);
+}
