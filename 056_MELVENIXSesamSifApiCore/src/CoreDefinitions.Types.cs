@@ -948,3 +948,21 @@ public partial class CoreDefinitions
     }
 
 }
+
+public partial class CoreDefinitions
+{
+    /// <summary>
+    /// True when stresses are extracted along the element line: any element edge, and also an
+    /// element internal line unless <paramref name="edgesOnly"/> is set. Undefined and detached
+    /// lines are never used.
+    /// </summary>
+    public static bool ElementLineForStressExtraction(ElementLine elementLine, bool edgesOnly) =>
+        elementLine switch
+        {
+            ElementLine.Across1 or ElementLine.Across2 or ElementLine.Across3 or ElementLine.Across4 or ElementLine.Across5
+                or ElementLine.Across6 or ElementLine.Line1 or ElementLine.Line2 or ElementLine.Line3 or ElementLine.Line4
+                or ElementLine.Line5 or ElementLine.Line6 => true,
+            ElementLine.ElementInternal => !edgesOnly,
+            _ => false,
+        };
+}
