@@ -65,7 +65,7 @@ namespace MELVENIX.Sesam.Telemetry.Logger
         /// This ensures backward compatibility and avoids storing duplicate data in both fields and properties.
         /// If a field is null or empty, it is not added to the properties dictionary.
         /// </summary>
-        internal void MapFieldsToProperties()
+        public void MapFieldsToProperties()
         {
             // Add values to the Properties dictionary if the corresponding field is not null or empty
 

@@ -50,7 +50,7 @@ namespace MELVENIX.Sesam.Telemetry.Logger
                 .Enrich.WithProperty("SessionId", sessionId)
                 .WriteTo
                 .File(new MinimalJsonFormatter(),
-                    $"{logDirectory ?? TelemetryLogDirectory}\\{applicationName}-{sessionId}-.json",
+                    Path.Combine(logDirectory ?? TelemetryLogDirectory, $"{applicationName}-{sessionId}-.json"),
                     rollingInterval: rollingInterval,
                     fileSizeLimitBytes: 1L << 30, // 1 GB per file
                     rollOnFileSizeLimit: false,

@@ -10,8 +10,8 @@ namespace MELVENIX.Sesam.TelemetryService
     using Microsoft.AspNetCore.Routing;
     using Microsoft.Extensions.Logging;
     using Newtonsoft.Json;
-    using Newtonsoft.Json.Schema;
-    using Newtonsoft.Json.Schema.Generation;
+    using NJsonSchema;
+    using NJsonSchema.NewtonsoftJson.Generation;
 
     /// <summary>
     /// Provides extension methods for mapping telemetry-related endpoints in ASP.NET Core.
@@ -49,21 +49,16 @@ namespace MELVENIX.Sesam.TelemetryService
             });
 
             // Retrieve Log Schema for External PowerShell Script to Use
-            var generator = new JSchemaGenerator
-            {
-                DefaultRequired = Required.Default
-            };
-
             // Generated once when the routes are mapped, not per request; a change to EventData
             // needs a restart to show up here.
-            JSchema schema = generator.Generate(typeof(EventData));
+            JsonSchema schema = JsonSchema.FromType<EventData>(new NewtonsoftJsonSchemaGeneratorSettings());
 
             // Served for an external PowerShell script that writes logs, so its output must keep
             // matching what LogProcessor deserializes.
             group.MapGet("/GetLogSchema", () =>
             {
                 return Results.Content(
-                    JsonConvert.SerializeObject(schema, Formatting.Indented),
+                    schema.ToJson(),
                     "application/json");
             });
 

@@ -193,7 +193,7 @@ namespace MELVENIX.Sesam.TelemetryService
             }
 
             // A null state is treated as offline.
-            return telemetrySenderState.State == TelemetrySender.States.Online;
+            return telemetrySenderState.State == TelemetrySender.States.Ready;
         }
 
         /// <summary>

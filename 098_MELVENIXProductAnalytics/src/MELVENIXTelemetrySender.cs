@@ -26,6 +26,7 @@ namespace MELVENIX.ProductAnalytics
         private TelemetryClient client;
 
         readonly string functionKey;
+        readonly string functionBaseUrl;
         readonly string user;
 
         /// <summary>
@@ -54,9 +55,10 @@ namespace MELVENIX.ProductAnalytics
         /// The constructor blocks on network calls: it checks the heartbeat and, if reachable,
         /// fetches the connection string before returning.
         /// </summary>
-        public TelemetrySender(string accessKey, string username = null, bool userOpt = false, bool encodeUserDomain = true, Guid sessionId = default(Guid))
+        public TelemetrySender(string accessKey, string username = null, bool userOpt = false, bool encodeUserDomain = true, Guid sessionId = default(Guid), string baseUrl = null)
         {
             functionKey = accessKey == null ? "empty" : accessKey;
+            functionBaseUrl = baseUrl ?? "https://analytics-gateway.example/api";
             sid = sessionId != Guid.Empty ? sessionId.ToString() : Guid.NewGuid().ToString();
             // A null username falls back to the hashed machine login name, so AccountId holds a
             // hash whenever a name is available.
@@ -92,7 +94,7 @@ namespace MELVENIX.ProductAnalytics
         /// </summary>
         private void InitializeTelemetryConnection () {
             // Initialize configuration with Function App base URI
-            var functionUrl = string.Format("{0}/{1}?code={2}", "https://analytics-gateway.example/api", "getAppConnectionString", functionKey);
+            var functionUrl = string.Format("{0}/{1}?code={2}", functionBaseUrl, "getAppConnectionString", functionKey);
             
             var appConnectionString = string.Empty;
             try {
@@ -163,7 +165,7 @@ namespace MELVENIX.ProductAnalytics
         /// Calls the Function heartbeat and sets the state to Ready or Offline, initializing the connection when needed
         /// </summary>
         private void SetFunctionState() {
-            var functionUrl = string.Format("{0}/{1}?code={2}", "https://analytics-gateway.example/api", "heartbeat", functionKey);
+            var functionUrl = string.Format("{0}/{1}?code={2}", functionBaseUrl, "heartbeat", functionKey);
         
             // A new HttpClient is created on every call, which includes every GetState call and
             // every SendData call made while not Ready.

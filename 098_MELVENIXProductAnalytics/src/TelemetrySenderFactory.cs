@@ -13,12 +13,13 @@ public class TelemetrySenderFactory {
     /// Initialize the service provider's singleton instance of the telemetry sender
     /// </summary>
     /// <param name="accessKey">The function access key</param>
-    public static void InitializeDefaultServices(string accessKey) {
+    /// <param name="baseUrl">The function app base URL</param>
+    public static void InitializeDefaultServices(string accessKey, string baseUrl = null) {
         var services = new ServiceCollection();
         // The factory lambda runs on the first resolve, so the network calls in the constructor
         // happen inside the first CreateInstance call and not during this method.
         services.AddSingleton<ITelemetrySender>(provider => {
-            return new TelemetrySender(accessKey);
+            return new TelemetrySender(accessKey, baseUrl: baseUrl);
         });
         // Calling this again replaces the provider, so instances returned earlier are not shared
         // with later calls.

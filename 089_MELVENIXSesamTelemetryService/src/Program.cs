@@ -1,0 +1,44 @@
+namespace MELVENIX.Sesam.TelemetryService
+{
+    using MELVENIX.ProductAnalytics;
+    using MELVENIX.Sesam.Telemetry.Logger;
+    using MELVENIX.Sesam.Telemetry.PreferenceClient;
+    using MELVENIX.Sesam.Telemetry.PreferenceClient.Interfaces;
+    using MELVENIX.Sesam.TelemetryService.ConsentMigrations;
+    using MELVENIX.Sesam.TelemetryService.PolicyVersionProviders;
+    using Microsoft.AspNetCore.Builder;
+    using Microsoft.Extensions.DependencyInjection;
+    using Microsoft.Extensions.Options;
+
+    /// <summary>
+    /// Starts the telemetry service: the consent pages and endpoints, and the worker that sends or deletes the
+    /// telemetry files.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            // The settings ship beside the program, wherever it is started from.
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+
+            builder.Services.AddOptions<TelemetrySettings>().BindConfiguration(nameof(TelemetrySettings)).ValidateDataAnnotations().ValidateOnStart();
+            builder.Services.AddSingleton(provider =>
+            {
+                var settings = provider.GetRequiredService<IOptions<TelemetrySettings>>().Value;
+                TelemetrySenderFactory.InitializeDefaultServices(settings.SenderKey, settings.TelemetryEndpointBaseUrl);
+                return TelemetrySenderFactory.CreateInstance();
+            });
+            builder.Services.AddSingleton<ITelemetryPolicyVersionProvider, StaticTelemetryPolicyVersionProvider>();
+            builder.Services.AddSingleton<IConsentMigration, MajorPolicyVersionResetMigration>();
+            builder.Services.AddSingleton<IPreferenceHandler, PreferenceHandler>();
+            builder.Services.AddSingleton<LogProcessor>();
+            builder.Services.AddHostedService<Worker>();
+            builder.Services.AddRazorPages();
+
+            var app = builder.Build();
+            app.MapRazorPages();
+            app.MapGroup("/").MapTelemetryEndpoints();
+            app.Run();
+        }
+    }
+}
