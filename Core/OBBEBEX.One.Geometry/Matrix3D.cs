@@ -44,6 +44,24 @@ namespace OBBEBEX.One.Geometry
 
         public static Matrix3D Identity => new Matrix3D();
 
+        public double M11 => X00;
+
+        public double M12 => X01;
+
+        public double M13 => X02;
+
+        public double M21 => X10;
+
+        public double M22 => X11;
+
+        public double M23 => X12;
+
+        public double M31 => X20;
+
+        public double M32 => X21;
+
+        public double M33 => X22;
+
         /// <summary>The translation part.</summary>
         public Vector3D TranslationPart => new Vector3D(X03, X13, X23);
 

@@ -1,42 +1,70 @@
 // Missing own code of namespace OBBEBEX.One.Geometry (no part holds it), written from its callers.
 namespace OBBEBEX.One.Geometry
 {
-    /// <summary>The plane n·p + d = 0 with a unit normal n.</summary>
-    public class Plane
+    /// <summary>The plane through Position with the unit normal Normal: n·(p - Position) = 0.</summary>
+    public struct Plane
     {
-        public Plane(Vector3D normal, double d)
+        public Plane(Point3D position, Vector3D normal)
         {
-            var length = normal.Magnitude;
-            Normal = normal / length;
-            D = d / length;
+            Position = position;
+            Normal = normal.Normalized();
         }
+
+        public Point3D Position { get; }
+
+        public Point3D Origin => Position;
 
         public Vector3D Normal { get; }
 
-        public double D { get; }
-
         /// <summary>The signed distance of the point (positive on the side the normal points to).</summary>
-        public double Evaluate(Point3D p) => Vector3D.DotProduct(Normal, p.ToVector3D()) + D;
+        public double Evaluate(Point3D p) => Vector3D.DotProduct(Normal, p - Position);
 
         public double GetSignedDistanceToPoint(Point3D p) => Evaluate(p);
 
         public double CalculateDistanceToPoint(Point3D p) => Math.Abs(Evaluate(p));
 
-        /// <summary>The d of n·p + d = 0: minus the signed distance of the plane from the origin.</summary>
-        public double CalculateDistanceToOrigin() => D;
+        /// <summary>The d of n·p + d = 0, that is minus the signed distance of the plane from the origin.</summary>
+        public double CalculateDistanceToOrigin() => -Vector3D.DotProduct(Normal, Position.ToVector3D());
 
         public Point3D ClosestPointTo(Point3D p) => p - Normal * Evaluate(p);
+
+        /// <summary>
+        /// Maps points into the plane's frame (origin Position, Z along Normal, so Z is the signed
+        /// distance), or with <paramref name="toGlobal"/> from that frame back.
+        /// </summary>
+        public void TransformPoints(Point3D[] points, bool toGlobal, out Point3D[] result)
+        {
+            var m = ToGlobal();
+            if (!toGlobal)
+            {
+                m = m.GetInverse();
+            }
+
+            result = points.Select(m.Transform).ToArray();
+        }
+
+        private Matrix3D ToGlobal()
+        {
+            var z = Normal;
+            var x = Vector3D.CrossProduct(Math.Abs(z.X) < 0.9 ? Vector3D.UnitX : Vector3D.UnitY, z).Normalized();
+            var y = Vector3D.CrossProduct(z, x);
+            return new Matrix3D(x.X, y.X, z.X, x.Y, y.Y, z.Y, x.Z, y.Z, z.Z, Position.X, Position.Y, Position.Z);
+        }
     }
 
-    /// <summary>A plane through an origin point.</summary>
-    public class OrientedPlane : Plane
+    /// <summary>A plane given by an origin point and a normal.</summary>
+    public struct OrientedPlane
     {
         public OrientedPlane(Point3D origin, Vector3D normal)
-            : base(normal, -Vector3D.DotProduct(normal, origin.ToVector3D()))
         {
             Origin = origin;
+            Normal = normal;
         }
 
         public Point3D Origin { get; }
+
+        public Vector3D Normal { get; }
+
+        public static implicit operator Plane(OrientedPlane p) => new Plane(p.Origin, p.Normal);
     }
 }
