@@ -1,4 +1,3 @@
-using GALDALOR.Commons.ModelCore.Analytics;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 
 namespace GALDALOR.Commons.ModelCore;

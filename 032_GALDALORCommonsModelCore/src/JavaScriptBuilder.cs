@@ -1050,7 +1050,7 @@ namespace GALDALOR.Commons.ModelCore
 
             // The operation expression supplies only the method name; the column index is the
             // single argument.
-            return BuildMethodCallStatement(variables, parent, propertyName, operation.GetName(), index);
+            return BuildMethodCallStatement(variables, parent, propertyName, ExpressionUtilities.GetName(operation), index);
         }
 
         public string ChangeObservableTableElement<T>(ObservableTable<T> observableTable, NotifyTableChangedEventArgs e, Dictionary<string, object> variables) where T : new()

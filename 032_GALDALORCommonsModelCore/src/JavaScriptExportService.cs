@@ -123,7 +123,7 @@ namespace GALDALOR.Commons.ModelCore
                     sb.AppendLine(scriptBuilder.CommentPrefix);
                 }
 
-                var statement = scriptBuilder.InvokeMethod(null, instance, scripted.Name);
+                var statement = scriptBuilder.InvokeMethod(null, instance, scripted.Name, null);
                 sb.AppendLine(statement);
             }
 

@@ -45,7 +45,7 @@ namespace GALDALOR.Commons.ModelCore
         /// </summary>
         public override int GetHashCode()
         {
-            return HashCodeBuilder.GetHashCode(PropertyName, NewValue, OldValue, Flags);
+            return HashCodeBuilder.GetHashCode(new object[] { PropertyName, NewValue, OldValue, Flags });
         }
 
         public override bool Equals(object other)

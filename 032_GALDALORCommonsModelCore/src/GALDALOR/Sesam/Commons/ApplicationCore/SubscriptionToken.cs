@@ -1,0 +1,5 @@
+// Missing own class of this namespace, written from its callers (IEventAggregator, EventAggregator).
+namespace GALDALOR.Sesam.Commons.ApplicationCore;
+
+/// <summary>Identifies one subscription of an event aggregator to a message type.</summary>
+public record SubscriptionToken(Guid Id, Type MessageType);

@@ -1,0 +1,10 @@
+// Missing own class of this namespace, written from its callers (ErrorsContainer, the status and
+// property grid views).
+namespace OBBEBEX.Sigma.ModelCore
+{
+    /// <summary>One validation message with its severity.</summary>
+    public record ErrorEntry(Severity Severity, string ErrorMessage)
+    {
+        public override string ToString() => ErrorMessage;
+    }
+}
