@@ -15,7 +15,13 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public void Execute(TData data)
         {
+            Execute(null, data);
         }
+
+        /// <summary>
+        /// The context of the latest run (see DataAdapterTask).
+        /// </summary>
+        public new TData EffectiveContext => base.EffectiveContext is TData data ? data : default;
 
         #endregion
 
@@ -28,31 +34,32 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         sealed protected override void ExecuteTask(IScope scope, object context)
         {
-
+            ExecuteTask(scope, context is TData data ? data : (TData)context);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Execute(IScope scope, TData context)
         {
+            base.Execute(scope, (object)context);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Task ExecuteAsync(IScope scope, TData context)
         {
-            return null;
+            return base.ExecuteAsync(scope, context);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Task ExecuteAsync(TData context)
         {
-            return null;
+            return ExecuteAsync(null, context);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [Obsolete("Use ExecuteAsync instead", true)]
         public Task Start(TData context)
         {
-            return null;
+            return ExecuteAsync(context);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

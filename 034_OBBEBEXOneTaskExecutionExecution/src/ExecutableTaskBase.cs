@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using Allegro.TaskExecution;
+using OBBEBEX.One.TaskExecution.ExecutionModel.Core;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 
@@ -35,9 +38,9 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected ExecutableTaskBase() { }
+        protected ExecutableTaskBase() { _oid = Guid.NewGuid(); Name = GetType().Name; }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected ExecutableTaskBase(string name) { }
+        protected ExecutableTaskBase(string name) : this() { Name = name; }
 
         public double EstimatedDuration { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
 
@@ -59,8 +62,14 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         public IExecutableTask RootExecutableTask
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get;
+            get => (ParentExecutableTask as ExecutableTaskBase)?.RootExecutableTask ?? ParentExecutableTask ?? this;
         }
+
+        /// <summary>
+        /// The context of the latest run (see DataAdapterTask).
+        /// </summary>
+        [XmlIgnore]
+        public object EffectiveContext { get; private set; }
 
         [XmlIgnore]
         public IExecutableTask ParentExecutableTask { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] internal set; }
@@ -75,7 +84,7 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual bool MatchCapabilitiesWithRequirements(IEnumerable<ITaskProcessingCapability> capabilities) { return true; }
+        public virtual bool MatchCapabilitiesWithRequirements(IEnumerable<ITaskProcessingCapability> capabilities) { return RequiredCapability == null || capabilities.Any(RequiredCapability.Matches); }
 
         #endregion
 
@@ -85,12 +94,33 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         public void PostEvent(object context, TaskProgressEventType eventType, double progress,
             string message, object attachment)
         {
+            if (EventsAreSuppressed())
+                return;
+
+            List<TaskProgressNotification> callbacks;
+            lock (this)
+            {
+                callbacks = new List<TaskProgressNotification>(_callbacks ?? new List<TaskProgressNotification>());
+                if (context != null && _contextCallbackTable != null && _contextCallbackTable.TryGetValue(context, out var forContext))
+                    callbacks.AddRange(forContext);
+            }
+
+            foreach (var callback in callbacks)
+                callback(this, context, eventType, progress, message, attachment);
+
+            _taskStatusChanges?.Invoke(new TaskStatusEvent { Task = this, Context = context, EventType = eventType, Progress = progress, Message = message, Attachment = attachment });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DependsOn(IExecutableTask task)
         {
+            (_dependsOn ??= new List<IExecutableTask>()).Add(task);
         }
+
+        /// <summary>
+        /// The tasks DependsOn named, which a composite runs first.
+        /// </summary>
+        internal IEnumerable<IExecutableTask> Dependencies => _dependsOn ?? Enumerable.Empty<IExecutableTask>();
 
         #endregion
 
@@ -99,21 +129,42 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void NotifyProgress(TaskProgressNotification callback)
         {
+            NotifyProgress(callback, true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void NotifyProgress(TaskProgressNotification callback, bool synchronous)
         {
+            lock (this)
+                (_callbacks ??= new List<TaskProgressNotification>()).Add(Deliver(callback, synchronous));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void NotifyProgress(TaskProgressNotification callback, object context)
         {
+            NotifyProgress(callback, context, true);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void NotifyProgress(TaskProgressNotification callback, object context, bool synchronous)
         {
+            lock (this)
+            {
+                _contextCallbackTable ??= new Dictionary<object, List<TaskProgressNotification>>();
+                if (!_contextCallbackTable.TryGetValue(context, out var list))
+                    _contextCallbackTable[context] = list = new List<TaskProgressNotification>();
+                list.Add(Deliver(callback, synchronous));
+            }
+        }
+
+        /// <summary>
+        /// An asynchronous callback is handed each event on the thread pool.
+        /// </summary>
+        private static TaskProgressNotification Deliver(TaskProgressNotification callback, bool synchronous)
+        {
+            if (synchronous)
+                return callback;
+            return (t, c, e, p, m, a) => ThreadPool.QueueUserWorkItem(_ => callback(t, c, e, p, m, a));
         }
 
         public event Action<TaskStatusEvent> TaskStatusChanged { [MethodImpl(MethodImplOptions.NoInlining)] add { _taskStatusChanges += value; } [MethodImpl(MethodImplOptions.NoInlining)] remove { _taskStatusChanges -= value; } }
@@ -140,6 +191,7 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void CheckIfSuspendOrAbort(IScope context)
         {
+            context?.CheckIfSuspendOrAbort();
         }
 
         #endregion
@@ -189,8 +241,13 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         public void Execute(IScope scope, object context)
         {
             // Runs the subclass work directly on the calling thread; PreExecute and PostExecute
-            // are not called from here.
-            ExecuteTask(scope, context);
+            // are not called from here. The licences the task class requires are held meanwhile.
+            EffectiveContext = context;
+            using (var licenses = new TaskLicenseChecker(this))
+            {
+                licenses.CheckOutLicenses();
+                ExecuteTask(scope, context);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -204,6 +261,13 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual bool Inspect(Predicate<IExecutableTask> inspector)
         {
+            if (!inspector(this))
+                return false;
+            foreach (var subTask in (this as ICompositeExecutableTask)?.SubTasks ?? Enumerable.Empty<IExecutableTask>())
+            {
+                if (!(subTask is IInspectable<IExecutableTask> inspectable ? inspectable.Inspect(inspector) : inspector(subTask)))
+                    return false;
+            }
             return true;
         }
 
@@ -238,18 +302,25 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void FindSubTasks(List<IExecutableTask> foundTasks, Predicate<IExecutableTask> condition)
         {
+            foreach (var subTask in (this as ICompositeExecutableTask)?.SubTasks ?? Enumerable.Empty<IExecutableTask>())
+            {
+                if (condition(subTask))
+                    foundTasks.Add(subTask);
+                (subTask as ExecutableTaskBase)?.FindSubTasks(foundTasks, condition);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected bool EventsAreSuppressed()
         {
-            return true;
+            // Nobody listens.
+            return _callbacks == null && _contextCallbackTable == null && _taskStatusChanges == null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal ITaskLicenseService GetLicenseService()
         {
-            return null;
+            return TaskLicenseService;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -15,11 +15,20 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         sealed protected override void ExecuteTask(IScope scope, object context)
         {
+            // The task is built once, from the data of the first run, and reused after.
+            lock (_lock)
+            {
+                if (_task == null)
+                    _task = BuildTask(context);
+            }
+
+            _task.Execute(scope, context);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected ExecutableTaskBuilder()
         {
+            _lock = new object();
         }
     }
 }

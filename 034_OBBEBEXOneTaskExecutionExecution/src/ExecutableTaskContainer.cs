@@ -99,14 +99,54 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
             return null;
         }
 
+        /// <summary>
+        /// Reads what WriteXml wrote; each task is rebuilt as the type its element names.
+        /// </summary>
         public void ReadXml(XmlReader reader)
         {
+            MaxDegreeOfParallelism = XmlConvert.ToInt32(reader.GetAttribute(nameof(MaxDegreeOfParallelism)) ?? "0");
+            ContinueOnError = XmlConvert.ToBoolean(reader.GetAttribute(nameof(ContinueOnError)) ?? "false");
+            Tasks = new List<IExecutableTask>();
 
+            bool isEmpty = reader.IsEmptyElement;
+            reader.ReadStartElement();
+            if (isEmpty)
+                return;
+
+            reader.MoveToContent();
+            while (reader.NodeType == XmlNodeType.Element)
+            {
+                string typeName = reader.GetAttribute("Type");
+                Type taskType = CommonTypes.TryResolve(typeName)
+                    ?? throw new XmlException("Unknown task type " + typeName + ".");
+                bool taskIsEmpty = reader.IsEmptyElement;
+                reader.ReadStartElement("Task");
+                if (!taskIsEmpty)
+                {
+                    reader.MoveToContent();
+                    Tasks.Add((IExecutableTask)new XmlSerializer(taskType).Deserialize(reader));
+                    reader.MoveToContent();
+                    reader.ReadEndElement();
+                }
+                reader.MoveToContent();
+            }
+            reader.ReadEndElement();
         }
 
+        /// <summary>
+        /// Writes the settings as attributes and each task as a Task element naming its type.
+        /// </summary>
         public void WriteXml(XmlWriter writer)
         {
-
+            writer.WriteAttributeString(nameof(MaxDegreeOfParallelism), XmlConvert.ToString(MaxDegreeOfParallelism));
+            writer.WriteAttributeString(nameof(ContinueOnError), XmlConvert.ToString(ContinueOnError));
+            foreach (IExecutableTask task in Tasks ?? new List<IExecutableTask>())
+            {
+                writer.WriteStartElement("Task");
+                writer.WriteAttributeString("Type", task.GetType().AssemblyQualifiedName);
+                new XmlSerializer(task.GetType()).Serialize(writer, task);
+                writer.WriteEndElement();
+            }
         }
     }
 }

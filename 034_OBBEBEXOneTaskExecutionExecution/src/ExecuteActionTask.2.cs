@@ -45,19 +45,27 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ExecuteActionTask(Action<TData> exec)
+            : this(exec, false)
         {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ExecuteActionTask(Action<IScope, TData> exec)
+            : this(exec, false)
         {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ExecuteActionTask(Action<TData> exec, bool invokeActionOnCurrentThread)
         {
+            _actionToExecute = exec;
+            _invokeOnCurrentThread = invokeActionOnCurrentThread;
+            _syncContext = SynchronizationContext.Current;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ExecuteActionTask(Action<IScope, TData> exec, bool invokeActionOnCurrentThread)
         {
+            _scopedActionToExecute = exec;
+            _invokeOnCurrentThread = invokeActionOnCurrentThread;
+            _syncContext = SynchronizationContext.Current;
         }
 
         /// <summary>
@@ -75,6 +83,18 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void ExecuteTask(IScope scope, TData context)
         {
+            CheckIfSuspendOrAbort(scope);
+            Action run = () =>
+            {
+                if (_scopedActionToExecute != null)
+                    _scopedActionToExecute(scope, context);
+                else
+                    _actionToExecute?.Invoke(context);
+            };
+            if (InvokeActionOnCurrentThread && _syncContext != null)
+                _syncContext.Send(_ => run(), null);
+            else
+                run();
         }
     }
 }

@@ -37,12 +37,17 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ExecuteActionTask(Action exec)
+            : this(exec, false)
         {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ExecuteActionTask(Action exec, bool invokeActionOnCurrentThread)
         {
+            _actionToExecute = exec;
+            _invokeOnCurrentThread = invokeActionOnCurrentThread;
+            // The thread that creates the task is the one the action is sent back to.
+            _syncContext = SynchronizationContext.Current;
         }
 
         /// <summary>
@@ -61,11 +66,17 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         override protected void ExecuteTask(IScope scope, object context)
         {
+            CheckIfSuspendOrAbort(scope);
+            if (InvokeActionOnCurrentThread && _syncContext != null)
+                _syncContext.Send(ExecuteActionUsingCapability, context);
+            else
+                ExecuteActionUsingCapability(context);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExecuteActionUsingCapability(object o)
         {
+            ActionToExecute?.Invoke();
         }
     }
 }

@@ -12,6 +12,7 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         private bool runSequentially;
 
         public bool RunSequentially { get { return runSequentially; } set { runSequentially = value; } }
+        public int MaxDegreeOfParallelism { get; set; }
         public Func<TData, IEnumerable<TIteration>> In { get; set; }
         public Action<TData, IEnumerable<TIteration>> Finally { get; set; }
         public IExecutableTask<TIteration> Do { get; set; }

@@ -15,5 +15,10 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         /// <param name="scope">The task scope</param>
         /// <param name="context">Execution content</param>
         void Execute(IScope scope, TData context);
+
+        /// <summary>
+        /// Gets the context of the latest execution
+        /// </summary>
+        TData EffectiveContext { get; }
     }
 }

@@ -11,5 +11,10 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         /// <param name="scope">The task scope</param>
         /// <param name="context">Execution context</param>
         void Execute(IScope scope, object context);
+
+        /// <summary>
+        /// Gets the context of the latest execution
+        /// </summary>
+        object EffectiveContext => null;
     }
 }

@@ -52,8 +52,8 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         public override bool Matches(ITaskProcessingCapability capability)
         {
             return base.Matches(capability)
-                && (MinVersion == null || capability.Version >= MinVersion)
-                && (MaxVersion == null || capability.Version <= MaxVersion);
+                && (MinVersion == null || capability.SupportedVersion >= MinVersion)
+                && (MaxVersion == null || capability.SupportedVersion <= MaxVersion);
         }
     }
 }

@@ -43,6 +43,16 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         /// <summary>
         /// Task was faulted
         /// </summary>
-        TaskFaulted
+        TaskFaulted,
+
+        /// <summary>
+        /// Task was canceled
+        /// </summary>
+        TaskCanceled,
+
+        /// <summary>
+        /// Task reported an error
+        /// </summary>
+        Error
     }
 }

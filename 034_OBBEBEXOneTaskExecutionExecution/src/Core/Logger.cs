@@ -17,7 +17,7 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel.Core
 
         public static void LogError(string message)
         {
-            logger?.Error(message);
+            logger?.LogError(message);
         }
     }
 }
