@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using Allegro.TaskExecution;
 using OBBEBEX.One.TaskExecution.ExecutionModel.Core;
 using System.Threading.Tasks;
 using System.Xml.Serialization;

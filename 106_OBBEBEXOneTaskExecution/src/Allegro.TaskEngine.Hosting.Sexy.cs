@@ -9,6 +9,7 @@ using Allegro.TaskExecution;
 using Allegro.TaskExecution.Executors;
 using System.Threading;
 using OBBEBEX.One.TaskExecution;
+using ExecutionModel = OBBEBEX.One.TaskExecution.ExecutionModel;
 
 namespace OBBEBEX.One.TaskExecution
 {
@@ -33,6 +34,8 @@ namespace OBBEBEX.One.TaskExecution
 
         protected void EnsureInitialized()
         {
+            if (Context == null)
+                Context = new TContext();
         }
 
         #region IExecutionContext interface implementation
@@ -46,10 +49,13 @@ namespace OBBEBEX.One.TaskExecution
         {
             get
             {
-                return default(object);
+                EnsureInitialized();
+                return Context[varName];
             }
             set
             {
+                EnsureInitialized();
+                Context[varName] = value;
             }
         }
 
@@ -58,13 +64,15 @@ namespace OBBEBEX.One.TaskExecution
         {
             get
             {
-                return default(IList<IContextVariable>);
+                EnsureInitialized();
+                return Context.Variables;
             }
         }
 
         public bool HasVariable(string varName)
         {
-            return true;
+            EnsureInitialized();
+            return Context.HasVariable(varName);
         }
 
         [XmlIgnore]
@@ -72,38 +80,60 @@ namespace OBBEBEX.One.TaskExecution
         {
             get
             {
-                return default(IExecutionProgressAggregator);
+                EnsureInitialized();
+                return Context.ProgressAggregator;
             }
             set
             {
+                EnsureInitialized();
+                Context.ProgressAggregator = value;
             }
         }
 
         [XmlIgnore]
         public object This
         {
-            get { return null; }
+            get { EnsureInitialized(); return Context.This; }
+        }
+
+        [XmlIgnore]
+        public object Data
+        {
+            get { EnsureInitialized(); return Context.Data; }
+            set { EnsureInitialized(); Context.Data = value; }
+        }
+
+        [XmlIgnore]
+        public ExecutionEvent Event
+        {
+            get { EnsureInitialized(); return Context.Event; }
         }
 
         public void SetProgressAndCompute(ITask task, double progress, string msg)
         {
+            EnsureInitialized();
+            Context.SetProgressAndCompute(task, progress, msg);
         }
 
         public void CheckIfSuspendOrAbort()
         {
+            EnsureInitialized();
+            Context.CheckIfSuspendOrAbort();
         }
 
         [XmlIgnore]
-        public IExecutionContext OuterContext { get { return default(IExecutionContext); } }
+        public IExecutionContext OuterContext { get { EnsureInitialized(); return Context.OuterContext; } }
 
         [XmlIgnore]
-        public IExecutionContext RootContext { get { return default(IExecutionContext); } }
+        public IExecutionContext RootContext { get { EnsureInitialized(); return Context.RootContext; } }
 
         [XmlIgnore]
-        public bool IsExecuting { get { return true; } }
+        public bool IsExecuting { get { EnsureInitialized(); return Context.IsExecuting; } }
 
         public void Clear()
         {
+            EnsureInitialized();
+            Context.Clear();
         }
 
         #endregion
@@ -113,10 +143,14 @@ namespace OBBEBEX.One.TaskExecution
         {
             get
             {
-                return default(TaskExecutionJob);
+                EnsureInitialized();
+                return (Context as ExecutionContextBase)?.Job;
             }
             set
             {
+                EnsureInitialized();
+                if (Context is ExecutionContextBase c)
+                    c.Job = value;
             }
         }
 
@@ -125,7 +159,7 @@ namespace OBBEBEX.One.TaskExecution
         {
             get
             {
-                return default(ITaskExecutionMonitorAndControl);
+                return Job?.Connection;
             }
         }
     }
@@ -159,14 +193,15 @@ namespace OBBEBEX.One.TaskExecution
         private ITaskExecutionMonitorAndControl _connection;
 
         [XmlIgnore]
-        public TaskExecutionJob Job
+        public new TaskExecutionJob Job
         {
             get
             {
-                return default(TaskExecutionJob);
+                return base.Job;
             }
             set
             {
+                base.Job = value;
             }
         }
 
@@ -174,7 +209,7 @@ namespace OBBEBEX.One.TaskExecution
         {
             get
             {
-                return default(ITaskExecutionMonitorAndControl);
+                return _connection ?? Job?.Connection;
             }
         }
     }
@@ -186,13 +221,18 @@ namespace OBBEBEX.One.TaskExecution
     [DataContract]
     internal class ContextMessage
     {
-        internal ContextMessage(IExecutionContext context, TaskExecutionJob job)
+        internal ContextMessage(IExecutionContext context, TaskExecutionJob job = null)
+            : this((object)context, job)
         {
         }
 
-        internal ContextMessage(object context, TaskExecutionJob job)
+        internal ContextMessage(object context, TaskExecutionJob job = null)
         {
+            _context = context;
+            Job = job;
         }
+
+        private TaskExecutionJob _job;
 
         private object _context;
 
@@ -206,16 +246,17 @@ namespace OBBEBEX.One.TaskExecution
         [DataMember]
         private string TypeId;
 
-        public object Content { get { return default(object); } set { } }
+        public object Content { get { return _context; } set { _context = value; } }
 
         public IExecutionContext Context
         {
             get
             {
-                return default(IExecutionContext);
+                return _context as IExecutionContext;
             }
             internal set
             {
+                _context = value;
             }
         }
 
@@ -223,10 +264,11 @@ namespace OBBEBEX.One.TaskExecution
         {
             get
             {
-                return default(TaskExecutionJob);
+                return _job;
             }
             internal set
             {
+                _job = value;
             }
         }
 
@@ -237,6 +279,8 @@ namespace OBBEBEX.One.TaskExecution
         [OnSerializing]
         private void OnSerializing(StreamingContext streamingContext)
         {
+            TypeId = _context?.GetType().AssemblyQualifiedName;
+            ContextElement = _context?.ToXmlElement();
         }
 
         /// <summary>
@@ -246,15 +290,19 @@ namespace OBBEBEX.One.TaskExecution
         [OnDeserialized]
         private void OnDeserialized(StreamingContext streamingContext)
         {
+            _DeserializeContext();
         }
 
         private void _DeserializeContext()
         {
+            Type type = _GetContextType();
+            if (type != null && ContextElement != null)
+                _context = type.FromXmlElement(ContextElement);
         }
 
         private Type _GetContextType()
         {
-            return default(Type);
+            return CommonTypes.TryResolve(TypeId) ?? ExecutionModel.CommonTypes.TryResolve(TypeId);
         }
 
     }
@@ -278,6 +326,8 @@ namespace OBBEBEX.One.TaskExecution
 
         public TaskExecutionBreakpoint(ITask t, string id)
         {
+            TaskId = (t as ExecutionModel.IGloballyIdentifiable)?.Oid ?? Guid.Empty;
+            Id = id;
         }
     }
     #endregion
@@ -290,14 +340,35 @@ namespace OBBEBEX.One.TaskExecution
     /// </summary>
     internal class JobEventDispatcher : ITaskExecutionEvent
     {
-        internal List<ITaskExecutionEvent> Callbacks;
+        internal List<ITaskExecutionEvent> Callbacks = new List<ITaskExecutionEvent>();
 
         internal void AddCallback(ITaskExecutionEvent callback)
         {
+            if (callback == null)
+                return;
+            lock (Callbacks)
+                Callbacks.Add(callback);
+        }
+
+        /// <summary>
+        /// Removes the callback; with none left there is no dispatcher (null).
+        /// </summary>
+        internal JobEventDispatcher Remove(ITaskExecutionEvent callback)
+        {
+            lock (Callbacks)
+            {
+                Callbacks.Remove(callback);
+                return Callbacks.Count == 0 ? null : this;
+            }
         }
 
         public void NotifyEvent(TaskExecutionEvent e)
         {
+            ITaskExecutionEvent[] callbacks;
+            lock (Callbacks)
+                callbacks = Callbacks.ToArray();
+            foreach (var callback in callbacks)
+                callback.NotifyEvent(e);
         }
     }
 
@@ -316,19 +387,40 @@ namespace OBBEBEX.One.TaskExecution
 
         internal EventDispatcher(Action<TaskExecutionEvent> callback)
         {
+            _callback = callback;
+            _syncContext = SynchronizationContext.Current;
         }
 
         internal EventDispatcher(ITaskExecutionEvent eventHandler)
         {
+            _eventHandler = eventHandler;
+            _syncContext = SynchronizationContext.Current;
         }
 
         public void NotifyEvent(TaskExecutionEvent e)
         {
+            Action deliver = () =>
+            {
+                _callback?.Invoke(e);
+                _eventHandler?.NotifyEvent(e);
+            };
+            if (_syncContext != null)
+                _syncContext.Post(_ => deliver(), null);
+            else
+                deliver();
         }
 
+        /// <summary>
+        /// Two dispatchers are equal when they deliver to the same delegate or handler.
+        /// </summary>
         public override bool Equals(object obj)
         {
-            return true;
+            return obj is EventDispatcher d && Equals(d._callback, _callback) && Equals(d._eventHandler, _eventHandler);
+        }
+
+        public override int GetHashCode()
+        {
+            return (_callback?.GetHashCode() ?? 0) ^ (_eventHandler?.GetHashCode() ?? 0);
         }
     }
     #endregion

@@ -5,7 +5,7 @@ using Allegro.TaskExecution;
 
 namespace OBBEBEX.One.TaskExecution
 {
-  public class ExecuteProgram : Task
+  public class ExecuteProgram : Allegro.TaskExecution.Executors.Task
   {
     private string _Program;
     private string _Directory;

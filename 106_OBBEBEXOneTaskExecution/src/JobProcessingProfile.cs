@@ -71,6 +71,42 @@ namespace OBBEBEX.One.TaskExecution
         }
 
         /// <summary>
+        /// Priorities a job can be queued with; the queue runs higher values first.
+        /// </summary>
+        public static bool IsSupported(int priority)
+        {
+            return priority >= TaskExecutionJob.LowPriority;
+        }
+
+        /// <summary>
+        /// The profile of a job that is processed here and now: any service, with the capability
+        /// its task requires.
+        /// </summary>
+        public static JobProcessingProfile CreateForNow(TaskExecutionJob job)
+        {
+            return Create(null, job);
+        }
+
+        /// <summary>
+        /// A profile for the job, taking the binding of the given profile.
+        /// </summary>
+        public static JobProcessingProfile Create(JobProcessingProfile profile, TaskExecutionJob job)
+        {
+            var requirement = (job.ExecutableTask as ExecutableTaskBase)?.RequiredCapability;
+            if (job.ExecutableTask != null && !new JobProcessingProfile().IsExecutableTask(job.ExecutableTask))
+                throw new TaskExecutionException();
+            return new JobProcessingProfile
+            {
+                Job = job,
+                ServiceBindingMethod = profile?.ServiceBindingMethod ?? ServiceBindingMethod.Any,
+                ServiceName = profile?.ServiceName,
+                _capabilityRequirements = requirement == null
+                    ? new List<ITaskProcessingCapabilityRequirement>()
+                    : new List<ITaskProcessingCapabilityRequirement> { requirement },
+            };
+        }
+
+        /// <summary>
         /// A task that does not implement IExecutableTaskCapability always counts as executable.
         /// One that does must declare at least one capability; an empty set makes it
         /// non-executable.

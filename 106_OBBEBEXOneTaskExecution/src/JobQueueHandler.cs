@@ -176,7 +176,7 @@ namespace OBBEBEX.One.TaskExecution
         _executingJobs.TryGetValue(jobId, out job);
         if (job != null)
         {
-          job.Completed = DateTime.Now;
+          job.FinalizedTime = DateTime.Now;
           _completedJobs.Add(job);
           _executingJobs.Remove(jobId);
 
@@ -215,7 +215,7 @@ namespace OBBEBEX.One.TaskExecution
         {
           _abortedJobs.Add(job);
           _executingJobs.Remove(jobId);
-          job.Completed = DateTime.Now;
+          job.FinalizedTime = DateTime.Now;
         }
       }
     }
@@ -245,7 +245,7 @@ namespace OBBEBEX.One.TaskExecution
         {
           _faultedJobs.Add(job);
           _executingJobs.Remove(jobId);
-          job.Completed = DateTime.Now;
+          job.FinalizedTime = DateTime.Now;
         }
       }
     }

@@ -71,6 +71,16 @@ namespace OBBEBEX.One.TaskExecution
             Message = message;
         }
 
+        /// <summary>
+        /// A message of the given type, as a running task raises it.
+        /// </summary>
+        public TaskExecutionEvent(string messageType, string message)
+        {
+            EventType = TaskExecutionEventType.Message;
+            MessageType = messageType;
+            Message = message;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static TaskExecutionEvent New(Guid jobId, TaskExecutionEventType type, TaskExecutionJobState state, string message)
         {

@@ -73,7 +73,7 @@ namespace OBBEBEX.One.TaskExecution
             : this()
         {
             EventCallback = new JobEventDispatcher();
-            EventCallback.Add( callback );
+            EventCallback.AddCallback( callback );
             TaskMessageWrapper = new TaskMessage();
             TaskMessageWrapper.Task = task;
             TaskMessageWrapper.ExecutableTask = task as ExecutionModel.IExecutableTask;
@@ -96,8 +96,9 @@ namespace OBBEBEX.One.TaskExecution
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TaskExecutionJob(ITaskExecutionEvent callback, ExecutionModel.IExecutableTask task, object context )
-            : this(callback, task, new ContextMessage(context))
+            : this(callback, (ITask)task, (IExecutionContext)null)
         {
+            ExecutionContext = context;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -195,7 +196,7 @@ namespace OBBEBEX.One.TaskExecution
         [DataMember]
         public JobProcessingProfile ProcessingProfile { [MethodImpl(MethodImplOptions.NoInlining)] get { return _processingProfile; } [MethodImpl(MethodImplOptions.NoInlining)] private set { } }
 
-        public object ExecutionContext { [MethodImpl(MethodImplOptions.NoInlining)] get { return ExecutionContextWrapper.JobContext; } [MethodImpl(MethodImplOptions.NoInlining)] set { ExecutionContextWrapper = new ContextMessage(value); } }
+        public object ExecutionContext { [MethodImpl(MethodImplOptions.NoInlining)] get { return ExecutionContextWrapper.Content; } [MethodImpl(MethodImplOptions.NoInlining)] set { ExecutionContextWrapper = new ContextMessage(value); } }
 
         public IExecutionContext JobContext { [MethodImpl(MethodImplOptions.NoInlining)] get { return ExecutionContext as IExecutionContext; } [MethodImpl(MethodImplOptions.NoInlining)] set { ExecutionContextWrapper = new ContextMessage(value); } }
 
@@ -251,7 +252,7 @@ namespace OBBEBEX.One.TaskExecution
             // Lazily created because deserialized jobs arrive without a dispatcher.
             if (EventCallback == null)
                 EventCallback = new JobEventDispatcher();
-            EventCallback.Add(callback);
+            EventCallback.AddCallback(callback);
             return callback;
         }
 
@@ -259,10 +260,10 @@ namespace OBBEBEX.One.TaskExecution
         public ITaskExecutionEvent AddCallback(Action<TaskExecutionEvent> callbackAction)
         {
             // The wrapper is returned so the caller can later pass it to RemoveCallback.
-            LambdaCallback lc = new LambdaCallback(callbackAction);
+            EventDispatcher lc = new EventDispatcher(callbackAction);
             if (EventCallback == null)
                 EventCallback = new JobEventDispatcher();
-            EventCallback.Add(lc);
+            EventCallback.AddCallback(lc);
             return lc;
         }
 
@@ -300,6 +301,7 @@ namespace OBBEBEX.One.TaskExecution
         public void Start()
         {
             _processingProfile = JobProcessingProfile.CreateForNow(this);
+            _scope ??= ExecutableTask == null ? null : new ExecutionModel.Scope(ExecutionContext, ExecutableTask, JobId);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -406,7 +408,7 @@ namespace OBBEBEX.One.TaskExecution
         {
             // The scope is rebuilt after transfer because it is not serialized; it stays null
             // without an executable task and a context.
-            IExecutionContext ctx = ExecutionContextWrapper == null ? null : ExecutionContextWrapper.JobContext as IExecutionContext;
+            IExecutionContext ctx = ExecutionContextWrapper == null ? null : ExecutionContextWrapper.Content as IExecutionContext;
             if (ctx != null && JobTask is ExecutionModel.IExecutableTask)
             {
                 ExecutionModel.IExecutableTask t = (ExecutionModel.IExecutableTask) JobTask;
@@ -420,7 +422,7 @@ namespace OBBEBEX.One.TaskExecution
             if (EventCallback == null)
                 return;
             if (EventFilterCriteria == null || EventFilterCriteria.Accepts(e))
-                EventCallback.Notify(e);
+                EventCallback.NotifyEvent(e);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

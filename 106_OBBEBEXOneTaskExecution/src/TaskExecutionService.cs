@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using System.Linq;
 
 namespace OBBEBEX.One.TaskExecution
 {
@@ -43,6 +44,7 @@ namespace OBBEBEX.One.TaskExecution
         #region Constructor(s)
 
         public TaskExecutionService()
+            : this(false)
         {
         }
 
@@ -52,6 +54,7 @@ namespace OBBEBEX.One.TaskExecution
         /// </summary>
         public TaskExecutionService(bool runWithCallback)
         {
+            _withCallback = runWithCallback;
         }
 
         #endregion // Constructor(s)
@@ -69,106 +72,189 @@ namespace OBBEBEX.One.TaskExecution
         /// </summary>
         public Guid QueueJob(TaskExecutionJob job, int priority, bool logEvents)
         {
-            return default(Guid);
+            if (!JobProcessingProfile.IsSupported(priority))
+                throw new ArgumentOutOfRangeException(nameof(priority));
+            job.Priority = priority;
+            job.LogEvents = logEvents;
+            job.UserId ??= _GetRequester();
+            job.AddCallback(_GetCallback());
+            JobQueueHandler.ScheduleJob(job);
+            if (logEvents)
+                Trace.WriteLine("Queued job " + job.JobId + ".", TaskExecutionTraceCategory);
+            return job.JobId;
         }
 
         public void UnqueueTask(Guid jobId)
         {
+            JobQueueHandler.RemoveJob(jobId);
         }
 
         public TaskExecutionJob TakeJobFromQueue()
         {
-            return null;
+            return JobQueueHandler.ExecuteJob();
         }
 
+        /// <summary>
+        /// A processor hands a job back in the state it reached.
+        /// </summary>
         public void Checkin(TaskExecutionJob inputJob, TaskExecutionJobState nextState,
             string message)
         {
+            switch (nextState)
+            {
+                case TaskExecutionJobState.Completed:
+                    inputJob.GotoCompleted();
+                    JobQueueHandler.CompleteJob(inputJob.JobId);
+                    break;
+                case TaskExecutionJobState.Failed:
+                    inputJob.GotoFaulted(message);
+                    JobQueueHandler.FaultJob(inputJob.JobId);
+                    break;
+                case TaskExecutionJobState.Aborted:
+                    inputJob.GotoAborted();
+                    JobQueueHandler.AbortJob(inputJob.JobId);
+                    break;
+                case TaskExecutionJobState.Suspended:
+                    inputJob.GotoSuspended();
+                    JobQueueHandler.SuspendJob(inputJob.JobId);
+                    break;
+                default:
+                    inputJob.GotoExecuting();
+                    break;
+            }
         }
 
         public void PostMessage(TaskExecutionEvent e)
         {
+            GetJob(e.JobId)?.PostEvent(e);
         }
 
+        /// <summary>
+        /// A queued job leaves the queue until resumed; a running one waits at its next check.
+        /// </summary>
         public void Suspend(Guid jobId)
         {
+            var job = GetJob(jobId);
+            if (job == null)
+                return;
+            if (JobQueueHandler.JobIsPending(jobId))
+                JobQueueHandler.SuspendJob(jobId);
+            else
+                job.JobScope?.Suspend();
+            job.GotoSuspended();
         }
 
         public void Resume(Guid jobId)
         {
+            var job = GetJob(jobId);
+            if (job == null || !job.IsSuspended)
+                return;
+            if (JobQueueHandler.SuspendedJobs.Contains(job))
+            {
+                JobQueueHandler.ResumeJob(jobId);
+                job.PostEvent(TaskExecutionEvent.New(jobId, TaskExecutionEventType.TaskResumed, TaskExecutionJobState.NotStarted, string.Empty));
+            }
+            else
+            {
+                job.JobScope?.Resume();
+                job.GotoExecuting();
+            }
         }
 
+        /// <summary>
+        /// A queued job is aborted at once; a running one is asked to stop and is aborted when its
+        /// task sees the request.
+        /// </summary>
         public void Abort(Guid jobId)
         {
+            var job = GetJob(jobId);
+            if (job == null || job.IsAborted)
+                return;
+            if (JobQueueHandler.JobIsExecuting(jobId))
+            {
+                job.GotoAborting();
+                job.JobScope?.Abort();
+            }
+            else
+            {
+                JobQueueHandler.AbortJob(jobId);
+                job.GotoAborted();
+            }
         }
 
         public void Complete(Guid jobId)
         {
+            JobQueueHandler.CompleteJob(jobId);
         }
 
         public TaskExecutionJob[] GetPendingJobs()
         {
-            return null;
+            return JobQueueHandler.PendingJobs;
         }
 
         public TaskExecutionJob[] GetExecutingJobs()
         {
-            return null;
+            return JobQueueHandler.ExecutingJobs;
         }
 
         public TaskExecutionJob[] GetSuspendedJobs()
         {
-            return null;
+            return JobQueueHandler.AllJobs.Where(j => j.IsSuspended).Distinct().ToArray();
         }
 
         public TaskExecutionJob[] GetAbortedJobs()
         {
-            return null;
+            return JobQueueHandler.AbortedJobs;
         }
 
         public TaskExecutionJob[] GetCompletedJobs()
         {
-            return null;
+            return JobQueueHandler.CompletedJobs;
         }
 
         public TaskExecutionJob[] GetFaultedJobs()
         {
-            return null;
+            return JobQueueHandler.FaultedJobs;
         }
 
         public TaskExecutionJob[] GetAllJobs()
         {
-            return null;
+            return JobQueueHandler.AllJobs;
         }
 
         public TaskExecutionJob GetJob(Guid jobId)
         {
-            return null;
+            return JobQueueHandler.GetJob(jobId) ?? JobQueueHandler.AllJobs.FirstOrDefault(j => j.JobId == jobId);
         }
 
         public TaskExecutionJobState GetJobState(Guid jobId)
         {
-            return default(TaskExecutionJobState);
+            return GetJob(jobId)?.State ?? TaskExecutionJobState.NotStarted;
         }
 
+        /// <summary>
+        /// Stops the task processors once the queue is empty and signals CompletionEvent.
+        /// </summary>
         public void Terminate()
         {
+            TaskProcessor.TerminateAsync(true).ContinueWith(t => _completionEvent.Set());
         }
 
         public void Flush()
         {
+            JobQueueHandler.Flush();
         }
 
         #endregion // ITaskExecutionDuplexService
 
         ITaskExecutionEvent _GetCallback()
         {
-            return null;
+            return _withCallback ? TaskExecutionEventCallback : null;
         }
         
         string _GetRequester()
         {
-            return null;
+            return Environment.UserName;
         }
 
         #region Public classes

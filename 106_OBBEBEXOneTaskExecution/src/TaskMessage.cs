@@ -101,7 +101,7 @@ namespace OBBEBEX.One.TaskExecution
             {
                 Type taskType = _GetTaskType();
                 if (taskType != null)
-                    _task = taskType.FromXmlElement(TaskElement);
+                    _task = (ITask)taskType.FromXmlElement(TaskElement);
                 else
                 {
                     if (_task is ExecutionContextBase)

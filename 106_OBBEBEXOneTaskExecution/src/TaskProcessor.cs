@@ -155,6 +155,9 @@ namespace OBBEBEX.One.TaskExecution
       if (Tracing.TraceLevel > TraceLevel.Off)
         Tracer.TraceEvent(TraceLevel.Info, LogSource.Local, "Starting processor.");
 
+      // A start after a termination starts afresh.
+      if (_processors.Count == 0)
+        _terminationFlag = _terminateWhenQueueIsEmpty = false;
       while (_processors.Count < Count)
       {
         var proc = new TaskProcessor(_processors.Count);
@@ -312,6 +315,7 @@ namespace OBBEBEX.One.TaskExecution
                   if (Tracing.TraceLevel > TraceLevel.Off)
                     Tracer.TraceEvent(TraceLevel.Info, LogSource.Local, "Processor {0} has finished shut-down procedure.", _id);
                   _exitFlag = true;
+                  _terminationFlag = true; // the other processors shut down the same way
                   break;
                 }
               }
@@ -325,6 +329,7 @@ namespace OBBEBEX.One.TaskExecution
       } while (!_exitFlag);
       _state = ProcessorState.Stopped;
       Message = "Processor is stopped.";
+      StopProcessing();
       // Notify processor of this transition
       if (Tracing.TraceLevel > TraceLevel.Off)
         Tracer.TraceEvent(TraceLevel.Info, LogSource.Local, "Processor {0} is now {1}.", _id, _state);
