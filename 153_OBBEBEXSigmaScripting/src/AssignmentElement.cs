@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using OBBEBEX.Sigma.Scripting.JavaScript.MemberExpression;
+using static OBBEBEX.Sigma.Scripting.JavaScript.MemberExpression;
 using OBBEBEX.Sigma.Scripting.Core;
 
 using com.calitha.goldparser;
@@ -83,7 +83,12 @@ namespace OBBEBEX.Sigma.Scripting
                     // value's type is preferred, e.g. adding two values of a type that defines
                     // op_Addition.
                     var addMethod = sumType.GetMethod("op_Addition", new[] { sumType, objType });
-                    if (addMethod != null)
+                    // Numbers and strings have no op_Addition method: they add as "+" does.
+                    if (_IsNumeric(sum) && _IsNumeric(obj))
+                        obj = sum is int && obj is int ? (object)((int)sum + (int)obj) : Convert.ToDouble(sum) + Convert.ToDouble(obj);
+                    else if (sum is string || obj is string)
+                        obj = string.Concat(sum, obj);
+                    else if (addMethod != null)
                     {
                         // Invoke the op_Addition method
                         obj = addMethod.Invoke(null, new[] { sum, obj });

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Reflection;
 using OBBEBEX.Sigma.Scripting.Core;
 using OBBEBEX.Sigma.Scripting.JavaScript;
-using OBBEBEX.Sigma.Scripting.JavaScript.MemberExpression;
+using static OBBEBEX.Sigma.Scripting.JavaScript.MemberExpression;
 
 namespace OBBEBEX.Sigma.Scripting
 {

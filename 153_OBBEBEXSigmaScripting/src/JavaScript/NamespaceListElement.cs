@@ -1,6 +1,5 @@
 using com.calitha.goldparser;
 using OBBEBEX.Sigma.Scripting.Core;
-using JavaScriptExpression;
 using System.Collections.Generic;
 
 namespace OBBEBEX.Sigma.Scripting.JavaScript

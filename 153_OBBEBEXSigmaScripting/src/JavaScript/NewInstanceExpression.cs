@@ -1,6 +1,5 @@
 using com.calitha.goldparser;
 using OBBEBEX.Sigma.Scripting.Core;
-using JavaScriptExpression;
 using System;
 using System.Collections.Generic;
 using System.Linq;

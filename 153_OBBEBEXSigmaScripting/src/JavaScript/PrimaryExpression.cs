@@ -1,7 +1,6 @@
 using com.calitha.goldparser;
 using OBBEBEX.Sigma.Scripting.Core;
 using OBBEBEX.One.Scripting.JavaScript.ExpressionParsing.JavaScriptParser.Elements;
-using JavaScriptExpression;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

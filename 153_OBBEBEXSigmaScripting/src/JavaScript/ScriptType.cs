@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using OBBEBEX.Sigma.Scripting.JavaScript.MemberExpression;
+using static OBBEBEX.Sigma.Scripting.JavaScript.MemberExpression;
 
 namespace OBBEBEX.Sigma.Scripting.JavaScript
 {

@@ -1,6 +1,5 @@
 using com.calitha.goldparser;
 using OBBEBEX.Sigma.Scripting.Core;
-using JavaScriptExpression;
 
 
 namespace OBBEBEX.Sigma.Scripting.JavaScript

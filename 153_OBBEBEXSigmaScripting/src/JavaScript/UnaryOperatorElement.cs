@@ -1,4 +1,3 @@
-using com.calitha.commons;
 using com.calitha.goldparser;
 using OBBEBEX.Sigma.Scripting.Core;
 using System;
@@ -36,7 +35,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
             {
                 // Logical not accepts only a real bool, so a number or null is rejected rather
                 // than converted by truthiness.
-                case UnaryOperator.Bang:
+                case UnaryOperator.Not:
                 {
                     if (value is bool)
                     {
