@@ -180,6 +180,13 @@ namespace OBBEBEX.Sigma.Scripting
         object InvokeMethod(string name, object[] arguments);
     }
 
+    /// <summary>Marks a type as one scripts use; IsVisibleToAutocompletion lets name completion offer it.</summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Struct, Inherited = true)]
+    public class ScriptableTypeAttribute : Attribute
+    {
+        public bool IsVisibleToAutocompletion { get; set; }
+    }
+
     /// <summary>A host that provides dynamic types to scripts.</summary>
     public interface ITypeSystem
     {

@@ -50,19 +50,20 @@ namespace OBBEBEX.Sigma.Scripting
             Token is NonterminalToken nt && index < nt.Tokens.Length ? nt.Tokens[index].UserObject as ScriptElement : null;
 
         /// <summary>
-        /// Adds this element and its descendants that match, in script order. Below a match the
-        /// search goes on only when recursive; includeNested also searches below a match's
-        /// last level (kept for callers that ask for every nested match).
+        /// Adds this element and its descendants that match, in script order: a match before its
+        /// sub-elements, or after them with childrenFirst (so that the last match found is the
+        /// outermost). Below a match the search goes on only when recursive.
         /// </summary>
-        public void FindElements(IList<ScriptElement> elements, Func<ScriptElement, bool> predicate, bool recursive = false, bool includeNested = false)
+        public void FindElements(IList<ScriptElement> elements, Func<ScriptElement, bool> predicate, bool recursive = false, bool childrenFirst = false)
         {
             bool match = predicate(this);
-            if (match)
+            if (match && !childrenFirst)
                 elements.Add(this);
-            if (match && !recursive && !includeNested)
-                return;
-            foreach (var e in SubElements)
-                e.FindElements(elements, predicate, recursive, includeNested);
+            if (!match || recursive)
+                foreach (var e in SubElements)
+                    e.FindElements(elements, predicate, recursive, childrenFirst);
+            if (match && childrenFirst)
+                elements.Add(this);
         }
 
         public virtual object Evaluate(IContext context, object input)

@@ -38,8 +38,8 @@ namespace Tests.Scripting
         [Fact]
         public void CreatesClrObjectsAndCallsTheirMethods()
         {
-            var result = Run("var sb = new StringBuilder('a'); sb.Append(Math.Max(2, 7)); sb.Append('!').ToString().Length + System.Math.Abs(-1)");
-            Assert.Equal(4, result);
+            var result = Run("var sb = new StringBuilder('a') => { Append('b'); }; sb.Append(Math.Max(2, 7)); sb.Append('!').ToString().Length + System.Math.Abs(-1)");
+            Assert.Equal(5, result);
         }
     }
 

@@ -58,9 +58,11 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
         {
             if (namespaces != null)
                 _scope.UsingNamespaces.AddRange(namespaces);
-            foreach (var t in (globalTypes ?? Enumerable.Empty<Type>()).Concat(knownTypes ?? Enumerable.Empty<Type>()))
+            GlobalCommandTypes = (globalTypes ?? Enumerable.Empty<Type>()).ToList();
+            KnownTypes = (knownTypes ?? Enumerable.Empty<Type>()).ToList();
+            foreach (var t in GlobalCommandTypes.Concat(KnownTypes))
                 _scope.GlobalTypes.Add(t);
-            _globalObjects = globalObjects;
+            _globalObjects = (globalObjects ?? Enumerable.Empty<object>()).ToList();
             Options = new ScriptOptions();
         }
 
@@ -73,6 +75,17 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
         }
 
         public IScope Scope => _scope;
+
+        public IList<string> UsingNamespaces => _scope.UsingNamespaces;
+
+        /// <summary>Types whose static members a script calls by name.</summary>
+        public IEnumerable<Type> GlobalCommandTypes { get; private set; }
+
+        /// <summary>Objects whose members are offered to a script as commands.</summary>
+        public IEnumerable<object> GlobalCommandObjects => _globalObjects;
+
+        /// <summary>Types a script may construct by their short name.</summary>
+        public IEnumerable<Type> KnownTypes { get; private set; }
 
         /// <summary>The element of the whole script (null before a successful parse).</summary>
         public JavaScriptElement ExpressionTree { get; private set; }
@@ -155,9 +168,6 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 callback.OnStatementExecuted = (s, l, x) => _onStatementExecuted(s, l, x);
                 callback.CallbacksActivated = true;
             }
-            if (_globalObjects != null)
-                foreach (var o in _globalObjects.Where(o => o != null && !context.HasVariable(o.GetType().Name)))
-                    context.BindVariable(o.GetType().Name, o);
             try
             {
                 return ExpressionTree.Evaluate(context, null);
@@ -317,6 +327,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 case 46:
                 case 48:
                 case 50: return new MemberExpression(token, Options, _scope, _globalObjects);
+                case 49: return new ObjectBlockExpression(token);
                 case 51: return new PrimaryExpression(token, Options, _scope);
                 case (int)JavaScriptProductionRules.UnitConstantExpression:
                 case (int)JavaScriptProductionRules.UnitConstant2: return new UnitConstantElement(token, _scope);
