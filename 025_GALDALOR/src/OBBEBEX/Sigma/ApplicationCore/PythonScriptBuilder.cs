@@ -1106,7 +1106,7 @@ namespace OBBEBEX.Sigma.ApplicationCore
 
             // The script method name is taken from the operation expression, and the column index
             // is its only argument.
-            var script = BuildMethodCallStatement(variables, parent, variablePath, operation.GetName(), index);
+            var script = BuildMethodCallStatement(variables, parent, variablePath, ExpressionUtilities.GetName(operation), index);
 
             return script;
         }

@@ -125,6 +125,20 @@ namespace OBBEBEX.Sigma.ApplicationCore
 
         public IList<string> UsingNamespaces { get; set; }
 
+        public IDictionary<string, object> Variables => VariableNames.ToDictionary(n => n, GetValue);
+
+        public void AddNamespace(string ns)
+        {
+            UsingNamespaces ??= new List<string>();
+            if (!UsingNamespaces.Contains(ns))
+            {
+                UsingNamespaces.Add(ns);
+            }
+        }
+
+        /// <summary>The JavaScript binding scope; a Python context has none.</summary>
+        public IScope Scope => null;
+
         public void Dispose()
         {
             using (Py.GIL())

@@ -6,6 +6,8 @@ using Python.Runtime;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Process = System.Diagnostics.Process;
+using Trace = System.Diagnostics.Trace;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
@@ -180,7 +182,7 @@ namespace OBBEBEX.Sigma.ApplicationCore
                 var paths = new List<string>();
                 // One path is printed per line; every python.exe found on PATH is searched for
                 // DLLs.
-                var lines = result.Split(['\r', '\n',], StringSplitOptions.RemoveEmptyEntries);
+                var lines = result.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var line in lines)
                 {
                     var d = Path.GetDirectoryName(line);
@@ -219,7 +221,7 @@ namespace OBBEBEX.Sigma.ApplicationCore
                 var result = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 // Only the first match from PATH is used, which is the one a shell would run.
-                var path = result.Split(['\r', '\n'], StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
+                var path = result.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
                 return string.IsNullOrEmpty(path) ? string.Empty : Path.GetDirectoryName(path);
             }
             catch

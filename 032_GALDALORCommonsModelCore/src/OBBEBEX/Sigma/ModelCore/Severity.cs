@@ -10,6 +10,7 @@ namespace OBBEBEX.Sigma.ModelCore
         /// prefix.
         /// </summary>
         Error,
-        Warning
+        Warning,
+        Information
     }
 }

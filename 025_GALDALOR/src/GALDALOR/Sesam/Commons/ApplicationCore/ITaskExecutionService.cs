@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MELVENIX.One.Workflow.CommandModel.ExecutableCommands;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using OBBEBEX.One.TaskExecution.TaskProcessing;
+using OBBEBEX.One.TaskExecution;
 
 namespace GALDALOR.Sesam.Commons.ApplicationCore {
     public interface ITaskExecutionService {

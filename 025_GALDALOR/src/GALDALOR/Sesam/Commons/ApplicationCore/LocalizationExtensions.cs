@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
+using Trace = System.Diagnostics.Trace;
 using System.Linq.Expressions;
 using System.Reflection;
 using OBBEBEX.Commons.CrashReporting.Wpf;

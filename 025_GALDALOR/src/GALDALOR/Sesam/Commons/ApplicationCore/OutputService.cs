@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using OBBEBEX.Sigma.Scripting.Core;
-using GALDALOR.Sesam.Commons.ApplicationCore.Scripting.LanguageServices;
 
 namespace GALDALOR.Sesam.Commons.ApplicationCore
 {

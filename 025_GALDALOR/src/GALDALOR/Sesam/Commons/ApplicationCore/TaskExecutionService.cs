@@ -2,7 +2,6 @@ using Autofac;
 using MELVENIX.One.Workflow.CommandModel.ExecutableCommands;
 using OBBEBEX.One.TaskExecution;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using OBBEBEX.One.TaskExecution.TaskProcessing;
 using OBBEBEX.Sigma.ApplicationCore;
 using System;
 using System.Collections.Generic;
