@@ -42,7 +42,8 @@ namespace GALDALOR.Commons.ModelCore
         /// The default value of this enum.
         /// </summary>
         OptOut,
-        OptIn
+        OptIn,
+        ReadProperties
     }
 
     public enum DimensionType

@@ -2,13 +2,16 @@
 // lists, the concepts of 060): an object that knows its parent, its children and who refers to it.
 namespace GALDALOR.Commons.ModelCore
 {
-    public abstract class RelationalObject : UndoableObject, IRelationalObject
+    public abstract class RelationalObject : UndoableObject, IRelationalObject, IReferencable<Guid>
     {
         private readonly List<IRelationalObject> children = new();
         private readonly List<IRelationalObject> referrers = new();
         private Relation parentRelation;
 
         public Guid Id { get; set; } = Guid.NewGuid();
+
+        /// <summary>The id that references to this object keep.</summary>
+        public Guid GetReference() => Id;
 
         public void AddChild(IRelationalObject child)
         {

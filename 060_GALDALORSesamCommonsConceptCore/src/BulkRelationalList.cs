@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using OBBEBEX.Sigma.ModelCore;
-using OBBEBEX.Sigma.ModelCore.UndoRedo;
 using GALDALOR.Commons.ModelCore;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore

@@ -15,7 +15,6 @@ using OBBEBEX.One.Graphics;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using QuantityTypes.Csv;
-using GALDALOR.Sesam.Commons.ConceptCore.Event;
 using static OBBEBEX.Sigma.ModelCore.ScriptingExtensions;
 using ChangeNotificationScope = GALDALOR.Commons.ModelCore.ChangeNotificationScope;
 using ScriptingExtensions = OBBEBEX.Sigma.ModelCore.ScriptingExtensions;

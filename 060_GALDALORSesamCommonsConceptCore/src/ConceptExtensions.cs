@@ -1,7 +1,6 @@
 using System.IO;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
-using GALDALOR.Sesam.Commons.ApplicationCore.BlobStorage;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore;
 

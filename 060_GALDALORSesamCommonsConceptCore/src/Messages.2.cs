@@ -61,16 +61,4 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 	/// is not sent in cases when a workspace was newly created.
 	/// </summary>
 	public record WorkspaceLoadedMessage;
-
-	/// <summary>
-	/// Determines whether a workspace is Added to the collection of open Workspaces or Removed from the collection
-	/// </summary>
-	public enum WorkspaceChangeAction
-	{
-		/// <summary>
-		/// The workspace was added to the set of open workspaces.
-		/// </summary>
-		Added,
-		Removed
-	}
 }

@@ -1,5 +1,4 @@
 using OBBEBEX.One.Geometry;
-using OBBEBEX.Sigma.Quantities;
 using System;
 using System.IO;
 using System.Reflection;
@@ -26,7 +25,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         public const Culture CsvCultureLocal = Culture.Local;
         #endregion
         // Defaults for copying concept to/from clipboard
-        public const GALDALOR.Commons.ModelCore.SerializationFormat ClipboardSerializationFormat = GALDALOR.Commons.ModelCore.SerializationFormat.XML;
+        public const SerializationFormat ClipboardSerializationFormat = SerializationFormat.XML;
         public const double ShellWindowScale = 1;
         public const string ShellWindowState = "Normal";
         public const bool ShowAddFilteringFolder = false;

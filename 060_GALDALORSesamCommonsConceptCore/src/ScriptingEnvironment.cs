@@ -48,6 +48,12 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             workspaceService.Close();
         }
 
+        /// <summary>Runs the executable concept (its own checks, the licence included, apply).</summary>
+        public void Execute(IExecutable concept)
+        {
+            concept.Execute();
+        }
+
         public void Copy(IConcept concept)
         {
             workspaceService.CopyToClipboard(new List<IConcept> { concept });

@@ -18,14 +18,11 @@ using OBBEBEX.Sigma.ApplicationCore;
 using OBBEBEX.Sigma.ApplicationCore.Logging;
 using OBBEBEX.Sigma.ApplicationCore.Logging.Telemetry;
 using OBBEBEX.Sigma.ConceptCore.ViewSettings;
-using OBBEBEX.Sigma.Quantities;
 using GALDALOR.Commons.ModelCore;
-using GALDALOR.Commons.ModelCore.ObjectModel;
-using GALDALOR.Commons.Properties;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.Quantities;
 using QuantityTypes;
-using Color = OBBEBEX.Sigma.Quantities.Color;
+using Color = GALDALOR.Sesam.Commons.ConceptCore.Color;
 using Point3D = OBBEBEX.One.Geometry.Point3D;
 using Vector3D = OBBEBEX.One.Geometry.Vector3D;
 

@@ -5,13 +5,11 @@ using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using OBBEBEX.One.Geometry;
 using OBBEBEX.One.Graphics;
-using OBBEBEX.Sigma.Quantities;
 using GALDALOR.Commons.ModelCore;
-using GALDALOR.Commons.ModelCore.ObjectModel;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.Quantities;
 using QuantityTypes;
-using Color = OBBEBEX.Sigma.Quantities.Color;
+using Color = GALDALOR.Sesam.Commons.ConceptCore.Color;
 using Point3D = OBBEBEX.One.Geometry.Point3D;
 using Vector3D = OBBEBEX.One.Geometry.Vector3D;
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using GALDALOR.Sesam.Commons.ApplicationCore;
-using GALDALOR.Sesam.Commons.Misc;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore
 {

@@ -13,7 +13,6 @@ using OBBEBEX.Sigma.ConceptCore.ViewSettings.Messages;
 using OBBEBEX.Sigma.ModelCore;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
-using QuantityTypes.Modeling;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore;
 
@@ -224,12 +223,12 @@ public class WorkspaceService : IWorkspaceService, ILocalizable
     }
 
 
-    public List<(int ConceptId, int BuildingPlanPartId, int PropertyId)> GetSelectedParts()
+    public List<(int CpwId, int MemberId, int BrowserId)> GetSelectedParts()
     {
         return selectedParts;
     }
 
-    public void SetSelectedParts(List<(int ConceptId, int BuildingPlanPartId, int PropertyId)> selectedPartsToBeSet)
+    public void SetSelectedParts(List<(int, int, int)> selectedPartsToBeSet)
     {
         selectedParts = selectedPartsToBeSet;
     }

@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sigma.ConceptCore.ConceptModel;
 
 namespace OBBEBEX.Sigma.ConceptCore.ConceptModel {
     public static class RelationalObjectExtensions {

@@ -1,0 +1,26 @@
+// Missing own types of this namespace, written from their callers in this part.
+using System.ComponentModel;
+using GALDALOR.Commons.ModelCore;
+
+namespace GALDALOR.Sesam.Commons.ConceptCore
+{
+    /// <summary>A concept that other concepts can hold a <see cref="Reference{T}"/> to (by its id).</summary>
+    public interface IReferencableConcept : IReferencable<Guid>
+    {
+    }
+
+    /// <summary>Marks a concept that activities may be created in.</summary>
+    public interface IActivityContainer
+    {
+    }
+
+    /// <summary>The settings of a 3D view (implemented by <see cref="ViewSetting"/>).</summary>
+    public interface IVisualizationSettings
+    {
+    }
+
+    /// <summary>Converts the data source names of a referencer's items source (plain strings).</summary>
+    public class DataSourceReferenceConverter : StringConverter
+    {
+    }
+}

@@ -1,0 +1,31 @@
+// Missing own code of namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands (no part holds
+// it), written from its subclasses (060 ExecutableConceptCommand, 014, 026, 045 and 083 commands).
+using MELVENIX.One.Workflow.CommandModel.ParameterModel;
+using OBBEBEX.One.TaskExecution.ExecutionModel;
+
+namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands
+{
+    /// <summary>
+    /// The base of the commands: a command names the task that does the work and builds its input;
+    /// by default the input is the parent's input, there is no result, no parameter and nothing to
+    /// validate.
+    /// </summary>
+    public abstract class WorkerCommand : IExecutableCommand, IParameterizedObject
+    {
+        public virtual string CommandId => GetType().Name;
+
+        public abstract IExecutableTask GetExecutableTask();
+
+        public virtual object GetTaskInput(object parentInput = null) => parentInput;
+
+        public virtual object GetTaskResult(object executionContext = null) => null;
+
+        public virtual Task Validate() => Task.CompletedTask;
+
+        public virtual IEnumerable<ParameterDefinition> GetParameters() => Enumerable.Empty<ParameterDefinition>();
+
+        public virtual void AssignParameterValues(IParameterContext parameterContext)
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Missing own code of namespace OBBEBEX.One.Graphics (no part holds it), written from its callers:
+// the scene graph that concepts render into. The renderer itself is not part of this tree; these
+// types only carry what the concepts create.
+namespace OBBEBEX.One.Graphics
+{
+    /// <summary>A node of a 3D scene.</summary>
+    public abstract class Model
+    {
+    }
+
+    /// <summary>Creates the scene models that renderable concepts add to a render context.</summary>
+    public interface IGraphicsFactory
+    {
+    }
+}
