@@ -7,7 +7,7 @@ namespace GALDALOR.Commons.ModelCore
 {
     public class CompositeUndoRedoAction : UndoRedoActionBase, IEnumerable<UndoRedoActionBase>
     {
-        public CompositeUndoRedoAction(string command, Dictionary<string, object> oldVariableBindings) : base(command, oldVariableBindings)
+        public CompositeUndoRedoAction(string command, Dictionary<string, object> oldVariableBindings = null) : base(command, oldVariableBindings)
         {
             // A non-empty command stands for the whole group in GetCommands instead of the
             // children's commands.

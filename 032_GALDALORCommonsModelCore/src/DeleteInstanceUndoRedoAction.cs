@@ -6,7 +6,7 @@ namespace GALDALOR.Commons.ModelCore
 {
     public class DeleteInstanceUndoRedoAction : UndoRedoActionBase
     {
-        public DeleteInstanceUndoRedoAction(IScriptableObject parent, IList children, object target, int index, string instanceName, string command, Dictionary<string, object> oldVariableBindings)
+        public DeleteInstanceUndoRedoAction(IScriptableObject parent, IList children, object target, int index, string instanceName, string command, Dictionary<string, object> oldVariableBindings = null)
             : base(command, oldVariableBindings)
         {
             this.Parent = parent;

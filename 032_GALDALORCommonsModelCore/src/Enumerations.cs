@@ -33,7 +33,15 @@ namespace GALDALOR.Commons.ModelCore
         /// <summary>
         /// By default validation is enabled for all properties.
         /// </summary>
-        NoValidation = 8
+        NoValidation = 8,
+
+        AffectsConceptVisualization = 16,
+
+        AffectsGeometry = 32,
+
+        Refresh = 64,
+
+        ResultInvalidChange = 128
     }
 
     public enum ScriptableMode

@@ -10,5 +10,8 @@ namespace GALDALOR.Commons.ModelCore
         /// </summary>
         /// <returns>The undo redo service.</returns>
         IUndoRedoService GetUndoRedoService();
+
+        /// <summary>Whether changes of the property (or collection property) are recorded for undo.</summary>
+        bool IsPropertyUndoable(string propertyName);
     }
 }

@@ -1,5 +1,5 @@
 // Missing own classes of this namespace, written from their callers (the script builders, the
-// JavaScript export, the serializers and the concepts that carry them).
+// JavaScript export and the concepts that carry them).
 namespace GALDALOR.Commons.ModelCore
 {
     /// <summary>Whether a property is recorded in scripts and written by the script export.</summary>
@@ -33,18 +33,6 @@ namespace GALDALOR.Commons.ModelCore
         }
 
         public string[] Properties { get; }
-    }
-
-    /// <summary>The type whose name a class is serialized and scripted under.</summary>
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class SerializeAsTypeAttribute : Attribute
-    {
-        public SerializeAsTypeAttribute(Type targetType)
-        {
-            TargetType = targetType;
-        }
-
-        public Type TargetType { get; }
     }
 
     /// <summary>A parameterless method whose call the script export writes after the object's properties.</summary>

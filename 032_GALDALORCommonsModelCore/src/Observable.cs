@@ -21,6 +21,12 @@ namespace GALDALOR.Commons.ModelCore
             RaisePropertyChanged((PropertyChangedEventArgs)e);
         }
 
+        /// <summary>Raises PropertyChanged with the old and new value of the property.</summary>
+        protected void RaisePropertyChanged(object oldValue, object newValue, string propertyName)
+        {
+            RaisePropertyChanged(new PropertyChangedEventArgsEx(propertyName, oldValue, newValue, PropertyChangedFlags.None));
+        }
+
         protected virtual void RaisePropertyChanged(PropertyChangedEventArgs e)
         {
             PropertyChanged?.Invoke(this, e);
@@ -30,6 +36,12 @@ namespace GALDALOR.Commons.ModelCore
         protected virtual void OnPropertyChanged(PropertyChangedEventArgsEx e)
         {
             RaisePropertyChanged(e);
+        }
+
+        /// <summary>Stores the value and notifies the change, as <see cref="SetValue{T}(ref T, T, string)"/>.</summary>
+        protected bool SetPropertyWithAutomaticChangeNotification<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            return SetValue(ref field, value, propertyName);
         }
 
         protected bool SetValue<T>(ref T field, T value, [CallerMemberName] string propertyName = null)

@@ -13,6 +13,9 @@ namespace GALDALOR.Commons.ModelCore
         {
         }
 
+        /// <summary>Moves the item at <paramref name="oldIndex"/> to <paramref name="newIndex"/>.</summary>
+        public void ChangeIndex(int oldIndex, int newIndex) => Move(oldIndex, newIndex);
+
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
@@ -56,8 +59,11 @@ namespace GALDALOR.Commons.ModelCore
         }
     }
 
-    /// <summary>A list of references to objects held elsewhere: each item knows the owner as a referrer.</summary>
-    public class ReferentialList<T> : ScriptableList<T>
+    /// <summary>
+    /// A list of references to objects held elsewhere: each referenced object knows the owner as a
+    /// referrer.
+    /// </summary>
+    public class ReferentialList<T> : ScriptableList<Reference<T>>
         where T : ScriptableObject
     {
         public ReferentialList(IRelationalObject parent, string propertyName)
@@ -65,31 +71,31 @@ namespace GALDALOR.Commons.ModelCore
         {
         }
 
-        protected override void InsertItem(int index, T item)
+        protected override void InsertItem(int index, Reference<T> item)
         {
             base.InsertItem(index, item);
-            item?.AddReferrer(Parent);
+            item.Value?.AddReferrer(Parent);
         }
 
-        protected override void SetItem(int index, T item)
+        protected override void SetItem(int index, Reference<T> item)
         {
-            this[index]?.RemoveReferrer(Parent);
+            this[index].Value?.RemoveReferrer(Parent);
             base.SetItem(index, item);
-            item?.AddReferrer(Parent);
+            item.Value?.AddReferrer(Parent);
         }
 
         protected override void RemoveItem(int index)
         {
             var item = this[index];
             base.RemoveItem(index);
-            item?.RemoveReferrer(Parent);
+            item.Value?.RemoveReferrer(Parent);
         }
 
         protected override void ClearItems()
         {
             var items = this.ToList();
             base.ClearItems();
-            items.ForEach(i => i?.RemoveReferrer(Parent));
+            items.ForEach(i => i.Value?.RemoveReferrer(Parent));
         }
 
         public override string BuildCollectionChangeScript(IScriptBuilder scriptBuilder, NotifyCollectionChangedAction action, IList newItems, IList oldItems, int newStartingIndex, int oldStartingIndex, Dictionary<string, object> variables)

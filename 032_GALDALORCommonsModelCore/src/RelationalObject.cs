@@ -56,6 +56,9 @@ namespace GALDALOR.Commons.ModelCore
 
         public IRelationalObject GetParent() => parentRelation?.Target;
 
+        /// <summary>Points this object at a parent without adding it to the parent's children (null clears it).</summary>
+        public void SetParent(IRelationalObject parent) => parentRelation = parent == null ? null : new PropertyRelation(parent, null);
+
         public IRelationalObject GetRoot()
         {
             IRelationalObject current = this;

@@ -10,7 +10,7 @@ namespace GALDALOR.Commons.ModelCore
     /// </summary>
     public sealed class UndoTransactionScope : IDisposable
     {
-        public UndoTransactionScope(IUndoRedoService undoRedoService, string command, Dictionary<string, object> oldVariableBindings)
+        public UndoTransactionScope(IUndoRedoService undoRedoService, string command = null, Dictionary<string, object> oldVariableBindings = null)
         {
             this.undoRedoService = undoRedoService;
             this.InitializeScope(command, oldVariableBindings);

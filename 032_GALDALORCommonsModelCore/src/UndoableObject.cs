@@ -43,6 +43,12 @@ namespace GALDALOR.Commons.ModelCore
             return null;
         }
 
+        /// <summary>Every property is recorded, unless a derived class says otherwise.</summary>
+        public virtual bool IsPropertyUndoable(string propertyName)
+        {
+            return true;
+        }
+
         protected bool SetValueWithDependencies<T>(
             ref T field, 
             T value, 

@@ -76,6 +76,12 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 		/// or, when throwException is true, throws a ConceptException with a localized message.
 		/// includeMultiplicityCheck turns off the instance count checks only.
 		/// </summary>
+		/// <summary>Adds the concept to the children.</summary>
+		public void Add(Concept concept)
+		{
+			Children.Add(concept);
+		}
+
 		public virtual bool CanAdd(Type childType, bool throwException = false, bool includeMultiplicityCheck = true)
 		{
 			// Never allow embedding a workspace (e.g. defining a Location) base within a concept
@@ -311,7 +317,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 			// descendants.
 			foreach (var concept in Children)
 			{
-				concept.OnDeserialized();
+				((IRelationalObject)concept).OnDeserialized();
 			}
 		}
 

@@ -130,7 +130,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 return false;
             }
 
-            return TaskExecutionService.GetActivities().ToList().Exists(x => x.Owner == this && (x.Status == ActivityStatus.Pending || x.Status == ActivityStatus.Queued || x.Status == ActivityStatus.InProgress));
+            return TaskExecutionService.GetActivities().ToList().Exists(x => x.Owner == this && (x.Status == ActivityStatus.NotStarted || x.Status == ActivityStatus.Executing));
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using Trace = System.Diagnostics.Trace;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -651,7 +652,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             var serializer = JsonSerializer;
             try
             {
-                serializer.Serialize(stream, data, JsonSerializationMode.None);
+                serializer.Serialize(stream, data, JsonSerializationMode.Basic);
                 return true;
             }
             catch (Exception exception)

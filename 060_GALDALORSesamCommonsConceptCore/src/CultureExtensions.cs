@@ -12,7 +12,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 		{
 			return c switch
 			{
-				Culture.Current => CultureInfo.CurrentCulture,
+				Culture.Local => CultureInfo.CurrentCulture,
 				_ => CultureInfo.InvariantCulture,
 			};
 		}

@@ -125,8 +125,8 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             }
 
             // ToList takes a snapshot so the scan works on a fixed copy of the activity list.
-            // MarkedForStop counts as active because the activity has not finished yet.
-            return TaskExecutionService.GetActivities().ToList().Exists(x => x.Owner == this && (x.Status == ActivityStatus.Running || x.Status == ActivityStatus.Pending || x.Status == ActivityStatus.MarkedForStop));
+            // Suspended counts as active because the activity has not finished yet.
+            return TaskExecutionService.GetActivities().ToList().Exists(x => x.Owner == this && (x.Status == ActivityStatus.Executing || x.Status == ActivityStatus.NotStarted || x.Status == ActivityStatus.Suspended));
         }
 
         /// <summary>
@@ -243,10 +243,9 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                     // hash is only updated on success.
                     return TaskExecutionService.ExecuteCommand(this,
                         executableCommand,
-                        disposeOnCompletion: true, 
-                        completionAction: HandleExecutionCompleted,
+                        completedAction: HandleExecutionCompleted,
                         faultedAction: HandleExecutionFaulted,
-                        abortAction: HandleExecutionAborted);
+                        abortedAction: HandleExecutionAborted);
                 }
 
 
@@ -256,10 +255,9 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 return TaskExecutionService.ExecuteTask(this,
                     task,
                     context: context,    
-                    disposeOnCompletion: true,
-                    completionAction: HandleExecutionCompleted,
+                    completedAction: HandleExecutionCompleted,
                     faultedAction: HandleExecutionFaulted,
-                    abortAction: HandleExecutionAborted);
+                    abortedAction: HandleExecutionAborted);
             } catch (Exception exception) {
                 TraceException(exception);
                 return null;
@@ -327,7 +325,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         }
 
         protected virtual void ExecutionCompleted(object context) {
-            LogExecutionTime(TelemetryExecutionResult.Success);
+            LogExecutionTime(TelemetryExecutionResult.Completed);
             this.TraceLocalizedLine(typeof(ExecutableConcept), LocalizationKeys.ExecutionCompletedFormatString, Name);
         }
 
@@ -336,7 +334,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             // Prefers the inner exception message, since the outer exception may only wrap the
             // real cause.
             string errorDetail = (args.Exception.InnerException ?? args.Exception).Message;
-            LogExecutionTime(TelemetryExecutionResult.Fail, errorDetail);
+            LogExecutionTime(TelemetryExecutionResult.Failed, errorDetail);
             
             this.TraceLocalizedLine(typeof(ExecutableConcept), LocalizationKeys.ExecutionFaultedFormatString, Name, errorDetail);
         }
@@ -348,9 +346,9 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 
         protected void LogExecutionTime(TelemetryExecutionResult executionResult, string errorMessage = null) {
             // If the stopwatch was never started or is already stopped, the result is logged
-            // without a duration. Stopping it here means a second call logs no time.
+            // with a zero duration. Stopping it here means a second call logs no time.
             if (executionTimeStopwatch is not { IsRunning: true }) {
-                TelemetryLogger?.LogConceptExecuted(GetType().Name, executionResult);
+                TelemetryLogger?.LogConceptExecuted(GetType().Name, executionResult, 0);
                 return;
             }
             executionTimeStopwatch.Stop();

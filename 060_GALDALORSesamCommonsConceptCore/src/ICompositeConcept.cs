@@ -13,7 +13,7 @@ public interface ICompositeConcept : IConcept
     /// <summary>
     /// throwException chooses between getting false back and having an exception raised.
     /// </summary>
-    bool CanAdd(Type childConceptType, bool throwException, bool includeMultiplicityCheck);
+    bool CanAdd(Type childConceptType, bool throwException = false, bool includeMultiplicityCheck = true);
 
     string SuggestConceptName(string newName);
 }

@@ -15,6 +15,12 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
       /// <param name="programName"></param>
       /// <param name="defaultFolder"></param>
       /// <returns></returns>
+      /// <summary>Reads the preference stored under the key's name.</summary>
+      public static T Get<T>(this IPreferencesService preferencesService, PreferenceKeys preferenceKey, T defaultValue = default)
+      {
+         return preferencesService.Get(preferenceKey.ToString(), defaultValue);
+      }
+
       public static string GetUserFolder(this IPreferencesService preferencesService,
                                          PreferenceKeys preferenceKey,
                                          string programName,

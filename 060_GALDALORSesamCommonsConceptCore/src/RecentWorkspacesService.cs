@@ -3,6 +3,7 @@ using GALDALOR.Sesam.Commons.ApplicationCore;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Trace = System.Diagnostics.Trace;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;

@@ -199,7 +199,7 @@ public abstract class SerializationServiceBase : ISerializationService
          case SerializationFormat.JSON:
             JsonSerializer.Serialize(stream,
                                      instance,
-                                     JsonSerializationMode.IndentedPlaintext);
+                                     JsonSerializationMode.Basic);
             break;
 
          default:
@@ -235,7 +235,7 @@ public abstract class SerializationServiceBase : ISerializationService
          case SerializationFormat.JSON:
             JsonSerializer.Serialize(stream,
                                      list,
-                                     JsonSerializationMode.IndentedPlaintext);
+                                     JsonSerializationMode.Basic);
             break;
 
          default:

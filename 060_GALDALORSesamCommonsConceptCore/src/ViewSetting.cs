@@ -1073,9 +1073,9 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 
         private void HandleWorkspaceChanged(WorkspaceChangedMessage message)
         {
-            // Opens the view automatically only when a workspace is added and OpenWhenLoaded is
+            // Opens the view automatically only when a workspace is opened and OpenWhenLoaded is
             // set.
-            if (message.Action == ItemsChangedAction.Added && this.OpenWhenLoaded)
+            if (message.Action == WorkspaceChangeAction.Opened && this.OpenWhenLoaded)
             {
                 this.OpenVisualizationView();
             }

@@ -119,7 +119,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 
 		Concept[] GetDefaultFolders(Type childType)
 		{
-			return GetDescendants()
+			return this.GetDescendants()
 				.OfType<Concept>()
 				.Where(c => c is CompositeConcept compositeConcept && compositeConcept.CanAdd(childType))
 				.ToArray();

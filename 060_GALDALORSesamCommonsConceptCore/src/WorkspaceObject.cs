@@ -202,6 +202,31 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 this.GetDescendants<T>(false).Select(c => new Reference<T>(c));
         }
 
+        /// <summary>Resolves the reference against this object's tree (by id or path).</summary>
+        protected void ResolveReference<T>(ref Reference<T> field) where T : class, IReferencable<Guid>
+        {
+            field.Resolve(this);
+        }
+
+        /// <summary>
+        /// Stores a reference (resolved against this object's tree) with change notification, and
+        /// moves this object from the old referenced object's referrers to the new one's.
+        /// </summary>
+        protected bool SetReference<T>(ref Reference<T> field, Reference<T> value, PropertyChangedFlags flags = PropertyChangedFlags.None, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+            where T : class, IReferencable<Guid>
+        {
+            value.Resolve(this);
+            var oldValue = field;
+            if (!this.SetValue(ref field, value, propertyName, flags))
+            {
+                return false;
+            }
+
+            (oldValue.Value as IRelationalObject)?.RemoveReferrer(this);
+            (value.Value as IRelationalObject)?.AddReferrer(this);
+            return true;
+        }
+
         public virtual WorkspaceBase GetWorkspace()
         {
             // Null whenever the root is not a WorkspaceBase, that is while the object is detached;

@@ -60,14 +60,14 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             // has already cut the tie to the workspace.
             var changeNotificationService = GetChangeNotificationService();
             if (changeNotificationService == null) return;
-            changeNotificationService.WorkspaceObjectDetached(this, slimMessage: true);
+            changeNotificationService.WorkspaceObjectDetached(this, true);
         }
 
         void IWorkspaceObject.OnAttached()
         {
             var cns = GetChangeNotificationService();
             if (cns == null) return;
-            cns.WorkspaceObjectAttached(this, slimMessage: true);
+            cns.WorkspaceObjectAttached(this, true);
         }
         #endregion //IWorkspaceObject
     }

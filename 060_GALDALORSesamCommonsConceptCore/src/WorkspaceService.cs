@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using Trace = System.Diagnostics.Trace;
 using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
@@ -275,7 +276,7 @@ public void SaveAndRestart()
 
         if (restartWorkspace is null)
         {
-            applicationService.Restart();
+            applicationService.Restart(null);
             return;
         }
 
@@ -407,7 +408,7 @@ public void SaveAndRestart()
 
         // First check: Can the target accept these concept types semantically?
         var allTypesCanBeAdded = clipboardResult.Concepts.All(c => 
-            parentTarget.CanAdd(c.GetType(), addHiddenConcepts: false, includeNeedsPrerequisites: true));
+            parentTarget.CanAdd(c.GetType()));
         
         if (!allTypesCanBeAdded)
         {
@@ -484,7 +485,7 @@ public void SaveAndRestart()
         // transaction adds nothing to the journal.
         if (!journalService.IsSuspended)
         {
-            deleteScript = automaticReferenceRemoval + scriptBuilder.BuildDeleteInstanceStatement(concept, parent, deletedConcepts);
+            deleteScript = automaticReferenceRemoval + scriptBuilder.BuildDeleteInstanceStatement((IScriptableObject)concept, parent, deletedConcepts);
             deleteContext = scriptingService.BindVariables(deletedReferencesContext);
         }
 
@@ -1479,7 +1480,7 @@ public void SaveAndRestart()
 
         // Data source links point at objects in the source workspace, so they are cleared. Only
         // the type information survives a template round trip.
-        referencer.Source = (IDataSourceProvider?) null;
+        referencer.Source = new Reference<IDataSourceProvider>();
         referencer.ItemsSource = null;
         referencer.SubItemsSource = null;
     }
@@ -1498,7 +1499,7 @@ public void SaveAndRestart()
             dataSourceInfo.SubItemsSourceType = conceptTemplate.PlottableDataSourceReferencer.SubItemsSourceType;
         }
 
-        plottableDataSourceReferencer.Source = (IPlottableDataSourceProvider?) null;
+        plottableDataSourceReferencer.Source = new Reference<IPlottableDataSourceProvider>();
         plottableDataSourceReferencer.ItemsSource = null;
         plottableDataSourceReferencer.SubItemsSource = null;
     }
@@ -1698,7 +1699,7 @@ public void SaveAndRestart()
         // Builds a new Reference<T> through its static Parse(Guid) method instead of mutating the
         // old one. If no such method exists, the property is left unchanged.
         var newReferenceObject = typeof(Reference<>).MakeGenericType(referenceType)
-                                                    .GetMethod(nameof(Reference<IConcept>.Parse), [typeof(Guid)])
+                                                    .GetMethod(nameof(Reference<Concept>.Parse), [typeof(Guid)])
                                                     ?.Invoke(null, [newId]);
         if (newReferenceObject is not null)
             propertyInfo.SetValue(child, newReferenceObject);
@@ -1823,8 +1824,9 @@ public void SaveAndRestart()
     }
 
     /// <summary>
-    /// Result concepts are refreshed after load. With a WPF application running, this is done on a
-    /// worker thread so the UI thread is not blocked while waiting on updates.
+    /// Result concepts are refreshed after load. On a UI thread (one with a synchronization
+    /// context), this is done on a worker thread so the UI thread is not blocked while waiting on
+    /// updates.
     /// </summary>
     private void HandleWorkspaceLoaded(WorkspaceLoadedMessage message)
     {
@@ -1834,7 +1836,7 @@ public void SaveAndRestart()
             return;
         }
 
-        if (System.Windows.Application.Current == null)
+        if (SynchronizationContext.Current == null)
         {
             RequestExtraResultConceptUpdate(resultConcepts);
         }

@@ -26,6 +26,11 @@ namespace OBBEBEX.One.Geometry
             return new Vector(double.Parse(parts[0], NumberStyles.Float, provider), double.Parse(parts[1], NumberStyles.Float, provider));
         }
 
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1}", X, Y);
+        public override string ToString() => ToString(null, CultureInfo.InvariantCulture);
+
+        public string ToString(IFormatProvider provider) => ToString(null, provider);
+
+        public string ToString(string format, IFormatProvider provider) =>
+            string.Format(provider, "{0},{1}", X.ToString(format, provider), Y.ToString(format, provider));
     }
 }

@@ -36,6 +36,13 @@ internal static class Quantity
     }
 }
 
+public static class QuantityExtensions
+{
+    /// <summary>The value in the given unit, or the default value when there is no quantity.</summary>
+    public static double ConvertOrDefault<T>(this T? quantity, T unit, double defaultValue = 0) where T : struct, IQuantity<T> =>
+        quantity.HasValue ? quantity.Value.ConvertTo(unit) : defaultValue;
+}
+
 public partial struct Length
 {
     /// <summary>The number of dots over this length.</summary>

@@ -21,7 +21,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore {
         /// <param name="key">The key.</param>
         /// <param name="defaultValue">Default value.</param>
         /// <returns>The value.</returns>
-        T Get<T> (string key, T defaultValue);
+        T Get<T> (string key, T defaultValue = default);
 
         /// <summary>
         /// Sets the values.

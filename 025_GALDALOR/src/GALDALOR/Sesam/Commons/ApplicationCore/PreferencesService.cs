@@ -84,7 +84,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
 			return new PreferencesService(applicationName, scope);
 		}
 
-		public T Get<T>(string key, T defaultValue)
+		public T Get<T>(string key, T defaultValue = default)
 		{
 			return Get(preferencesScope, key, defaultValue);
 		}

@@ -258,7 +258,7 @@ namespace OBBEBEX.Sigma.ApplicationCore.Logging.Telemetry
         /// File paths are reduced to their file names before logging. A zero commandFileLength
         /// marks the workspace as not created from a script.
         /// </summary>
-        public static void AttachCreateWorkspaceTelemetryData(TimedTelemetryEvent createWorkspaceEvent, string templateFile, string inputUnitFile, long commandFileLength, ScriptingLanguage scriptingLanguage)
+        public static void AttachCreateWorkspaceTelemetryData(this TimedTelemetryEvent createWorkspaceEvent, string templateFile, string inputUnitFile, long commandFileLength, ScriptingLanguage scriptingLanguage)
         {
             createWorkspaceEvent.AddProperties(
                 (TelemetryProperties.ScriptingLanguage, scriptingLanguage.ToString()),

@@ -11,6 +11,12 @@ namespace OBBEBEX.Sigma.ConceptCore.ViewSettings.Messages {
         private object sender;
         private bool shouldRequeue;
 
+        public ConceptVisibilityMessage(Concept concept, Visibility visibility, object sender) {
+            this.Concept = concept;
+            this.Visibility = visibility;
+            this.sender = sender;
+        }
+
         public Concept Concept { get; }
 
         public Visibility Visibility { get; private set; }
