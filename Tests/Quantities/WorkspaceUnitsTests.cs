@@ -1,0 +1,37 @@
+using GALDALOR.Sesam.Commons.ConceptCore;
+using QuantityTypes;
+using Xunit;
+
+namespace Tests.Quantities;
+
+// The workspace installs its unit provider as the process-wide default, so the tests that read that
+// default run one after another.
+[Collection("UnitProvider.Default")]
+public class WorkspaceUnitsTests
+{
+    [Fact]
+    public void WorkspaceLengthUnitDrivesParsingAndFormattingOfLengths()
+    {
+        var workspace = new Workspace();
+        var units = workspace.GetUnitProvider();
+
+        workspace.LengthUnit = "mm";
+
+        Assert.Equal("mm", workspace.GetDisplayUnit(typeof(Length)));
+        Assert.Equal(2.5, Length.Parse("2500 mm", units).Value, 12);
+        Assert.Equal(0.3048, Length.Parse("1 ft", units).Value, 12);
+        Assert.Equal("1500 mm", new Length(1.5).ToString(null, units));
+        Assert.Equal(1e6, Torque.Parse("1000 kN*m", units).Value, 6);
+    }
+
+    [Fact]
+    public void UnknownUnitSymbolIsRefusedAndKeepsTheDisplayUnit()
+    {
+        var workspace = new Workspace();
+
+        workspace.LengthUnit = "furlong";
+
+        Assert.Equal("m", workspace.GetDisplayUnit(typeof(Length)));
+        Assert.Throws<FormatException>(() => Length.Parse("3 furlong", workspace.GetUnitProvider()));
+    }
+}
