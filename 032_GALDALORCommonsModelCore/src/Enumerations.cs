@@ -41,7 +41,13 @@ namespace GALDALOR.Commons.ModelCore
 
         Refresh = 64,
 
-        ResultInvalidChange = 128
+        ResultInvalidChange = 128,
+
+        NoAutoUpdate = 256,
+
+        SkipHistoryChanges = 512,
+
+        NotifyAfterValueChanged = 1024
     }
 
     public enum ScriptableMode

@@ -8,9 +8,31 @@ namespace GALDALOR.Commons.ModelCore
     public class RelationalList<T> : ScriptableList<T>
         where T : class, IRelationalObject
     {
+        private readonly bool scoped;
+
         public RelationalList(IRelationalObject parent, string propertyName)
             : base(parent, propertyName)
         {
+        }
+
+        /// <summary>With <paramref name="scoped"/>, each change of the list is one undo step, as in <see cref="ScopedScriptableList{T}"/>.</summary>
+        public RelationalList(IRelationalObject parent, string propertyName, bool scoped)
+            : this(parent, propertyName)
+        {
+            this.scoped = scoped;
+        }
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            if (!scoped || Parent is not UndoableObject undoable)
+            {
+                base.OnCollectionChanged(e);
+                return;
+            }
+
+            using var scope = undoable.BeginUndoScope();
+            base.OnCollectionChanged(e);
+            scope.Complete();
         }
 
         /// <summary>Moves the item at <paramref name="oldIndex"/> to <paramref name="newIndex"/>.</summary>

@@ -858,6 +858,12 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         }
 
         #endregion
+        /// <summary>An undo scope that records a call of the calling method on this concept.</summary>
+        protected UndoTransactionScope BeginInvokeMethodUndoScope(object[] parameters = null, [System.Runtime.CompilerServices.CallerMemberName] string callerMethodName = null)
+        {
+            return BeginInvokeMethodUndoScope(null, this, callerMethodName, parameters ?? Array.Empty<object>());
+        }
+
         protected UndoTransactionScope BeginInvokeMethodUndoScope(string assignTo, IScriptableObject instance,
             string methodName, params object[] arguments)
         {

@@ -7,6 +7,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
     /// <summary>A concept that other concepts can hold a <see cref="Reference{T}"/> to (by its id).</summary>
     public interface IReferencableConcept : IReferencable<Guid>
     {
+        Guid Id { get; }
     }
 
     /// <summary>Marks a concept that activities may be created in.</summary>

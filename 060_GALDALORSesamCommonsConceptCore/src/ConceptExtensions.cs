@@ -7,7 +7,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore;
 /// <summary>
 /// Additional methods for <see cref="IConcept"/>.
 /// </summary>
-public static class ConceptExtensions
+public static partial class ConceptExtensions
 {
     /// <summary>
     /// Get a reference to a resource (external file).

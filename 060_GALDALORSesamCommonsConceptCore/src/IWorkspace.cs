@@ -83,5 +83,6 @@ public interface IWorkspace : IConcept, IModifiableObject
     /// Returns the display unit used for the given quantity type.
     /// </summary>
     string GetDisplayUnit(System.Type type);
+    CompositeConcept FirstValidParent(System.Type type);
     IContainerFacade GetContainerFacade();
 }

@@ -71,5 +71,6 @@ public enum PreferenceKeys
     Default3DView,
     ShowOutputViewWhenUpdated,
     DataCollectionPreference,
-    DataCollectionPreferenceTimestamp
+    DataCollectionPreferenceTimestamp,
+    ReportTemplateFileName
 }

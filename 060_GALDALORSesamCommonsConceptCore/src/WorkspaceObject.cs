@@ -203,9 +203,10 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         }
 
         /// <summary>Resolves the reference against this object's tree (by id or path).</summary>
-        protected void ResolveReference<T>(ref Reference<T> field) where T : class, IReferencable<Guid>
+        protected Reference<T> ResolveReference<T>(ref Reference<T> field) where T : class, IReferencable<Guid>
         {
             field.Resolve(this);
+            return field;
         }
 
         /// <summary>
@@ -224,6 +225,20 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 
             (oldValue.Value as IRelationalObject)?.RemoveReferrer(this);
             (value.Value as IRelationalObject)?.AddReferrer(this);
+            return true;
+        }
+
+        /// <summary>As <see cref="SetReference{T}"/>, then calls <paramref name="onValueChanged"/> with the old and new reference.</summary>
+        protected bool SetReferenceWithDependencies<T>(ref Reference<T> field, Reference<T> value, string propertyName, PropertyChangedFlags flags, Action<Reference<T>, Reference<T>> onValueChanged)
+            where T : class, IReferencable<Guid>
+        {
+            var oldValue = field;
+            if (!SetReference(ref field, value, flags, propertyName))
+            {
+                return false;
+            }
+
+            onValueChanged?.Invoke(oldValue, field);
             return true;
         }
 

@@ -1,7 +1,7 @@
 using System.Linq;
 namespace GALDALOR.Sesam.Commons.ConceptCore;
 
-public static class ConceptExtensions
+public static partial class ConceptExtensions
 {
     /// <summary>
     /// Creates a link to this concept under target at index. The link type is the first concrete

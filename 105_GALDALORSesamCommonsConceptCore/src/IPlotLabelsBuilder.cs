@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore.Localization;
-using GALDALOR.Sesam.Commons.ConceptCore.Services;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore;
 

@@ -1,7 +1,6 @@
 namespace GALDALOR.Sesam.Commons.ConceptCore;
 
 using GALDALOR.Sesam.Commons.ApplicationCore;
-using GALDALOR.Sesam.Commons.ConceptCore.Macro;
 using OBBEBEX.One.Graphics;
 using OBBEBEX.Sigma.ModelCore;
 using GALDALOR.Commons.ModelCore;
@@ -17,8 +16,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Xml.Serialization;
-using Sigma.Foundation;
-using Color = OBBEBEX.One.Graphics.Color;
 using System.Diagnostics.CodeAnalysis;
 
 [RequiredParent([typeof(Plot)])]

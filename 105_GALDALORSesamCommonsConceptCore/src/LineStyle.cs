@@ -10,5 +10,6 @@ public enum LineStyle
     Dash,
     DashDot,
     DashDotDot,
-    DashDashDot
+    DashDashDot,
+    None
 }

@@ -9,5 +9,6 @@ public enum NumericalFormat
 {
     Automatic,
     Scientific,
-    Decimal
+    Decimal,
+    PowersOfTen
 }

@@ -10,9 +10,6 @@ using QuantityTypes;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sesam.Commons.ConceptCore.Services;
-using GALDALOR.Sesam.Commons.ConceptCore.Validators;
-using GALDALOR.Sesam.Commons.ModelCore;
 using OBBEBEX.One.Graphics;
 using OxyPlot;
 using OxyPlot.Axes;
@@ -604,7 +601,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                     {
                         Title = this.XAxisTitle,
                         Unit = xAxisUnits.Count == 1 ? xAxisUnits[0] : null,
-                        MajorGridlineStyle = LineStyle.Solid,
+                        MajorGridlineStyle = OxyPlot.LineStyle.Solid,
                         MajorGridlineColor = OxyColors.LightGray,
                         Position = AxisPosition.Bottom,
                         Minimum = this.XAxisMinimum ?? double.NaN,
@@ -639,7 +636,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                             Title = this.YAxisTitle,
                             Unit = yAxisUnits.Count is 1 or 2 ? yAxisUnits[0] : null,
                             Position = AxisPosition.Left,
-                            MajorGridlineStyle = LineStyle.Solid,
+                            MajorGridlineStyle = OxyPlot.LineStyle.Solid,
                             MajorGridlineColor = OxyColors.LightGray,
                             Minimum = this.YAxisMinimum ?? double.NaN,
                             Maximum = this.YAxisMaximum ?? double.NaN,

@@ -1,9 +1,6 @@
 using OBBEBEX.One.Graphics;
 
 using GALDALOR.Commons.ModelCore;
-using GALDALOR.Sesam.Commons.ConceptCore.Extensions;
-using GALDALOR.Sesam.Commons.ConceptCore.Interfaces.References;
-using GALDALOR.Sesam.Commons.ConceptCore.Model.Shed;
 
 using OxyPlot;
 
@@ -202,7 +199,7 @@ public static class PlotConceptCreator
                                             AxisInfo xAxis, string yField, string yAxisUnit,
                                             MarkerType resolvedMarker, LineStyle resolvedLineStyle, PlotSeriesOptions options)
     {
-        lineSeries.Color = new Color(oxyColor.A, oxyColor.R, oxyColor.G, oxyColor.B);
+        lineSeries.Color = Color.FromArgb(oxyColor.A, oxyColor.R, oxyColor.G, oxyColor.B);
         lineSeries.Title = seriesLabel;
         lineSeries.Source = new Reference<IPlottableDataSourceProvider>(source);
         lineSeries.ItemsSource = itemsSourceName;

@@ -16,7 +16,7 @@ public class PlotReference:ReferentialConcept<Plot>,IOpenable
 
     static PlotReference()
     {
-        ConceptAction.Register<PlotReference>( LocalizationKeys.OpenPlotView,x=>x.Open(),x=>x.CanOpen(),true,null,useFriendlyNameAsText:true );
+        ConceptAction.Register<PlotReference>( LocalizationKeys.OpenPlotView,x=>x.Open(),x=>x.CanOpen(),true,null );
     }
 
 

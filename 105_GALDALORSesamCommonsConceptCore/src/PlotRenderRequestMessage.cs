@@ -1,4 +1,3 @@
-using GALDALOR.Sesam.Commons.ConceptCore.Model.Shed;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore;
 

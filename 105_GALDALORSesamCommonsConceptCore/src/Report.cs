@@ -147,7 +147,7 @@ public class Report:CompositeConcept
         using(var scope=this.BeginInvokeMethodUndoScope( callerMethodName:"GenerateReport" ))
         {
             GetReportGenerator()
-                .GenerateReport( this );
+                .GenerateReport( this, null );
             scope.Complete();
         }
     }
@@ -156,7 +156,7 @@ public class Report:CompositeConcept
     /// The generator is resolved from the workspace container on each call, so this needs the
     /// report to be in a workspace.
     /// </summary>
-    internal IReportGenerator GetReportGenerator()=>this.GetWorkspace().GetContainerFacade().Resolve<IReportGenerator>();
+    internal IReportGenerator GetReportGenerator()=>((IWorkspace)this.GetWorkspace()).GetContainerFacade().Resolve<IReportGenerator>();
 
     
     /// <summary>

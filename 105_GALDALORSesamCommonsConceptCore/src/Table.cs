@@ -10,7 +10,6 @@ using System.Xml.Serialization;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore.ConceptModel;
-using GALDALOR.Sesam.Commons.ConceptCore.Default;
 using QuantityTypes;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore

@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
-using GALDALOR.Sesam.Commons.ConceptCore.Default;
 using QuantityTypes;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore
