@@ -5,11 +5,15 @@ using System.Linq;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.ConceptCore.Reporting;
+using Concepts = GALDALOR.Sesam.Commons.ConceptCore;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
 {
+    using Table = DocumentFormat.OpenXml.Wordprocessing.Table;
+    using Text = DocumentFormat.OpenXml.Wordprocessing.Text;
+
     public class FlippedTableCreator : TableCreator
     {
         /// <summary>

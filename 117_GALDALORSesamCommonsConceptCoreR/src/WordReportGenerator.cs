@@ -12,7 +12,7 @@ using System.Reflection;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Drawing.Wordprocessing;
 using DocumentFormat.OpenXml.Packaging;
-using OBBEBEX.Sigma.Quantities;
+using QuantityTypes;
 using QuantityTypes;
 using AdjustValueList = DocumentFormat.OpenXml.Drawing.AdjustValueList;
 using ApplicationUtilities = GALDALOR.Sesam.Commons.ApplicationCore.ApplicationUtilities;
@@ -377,7 +377,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
         var height = root.OutputHeight * root.OutputResolution > 0 ? root.OutputHeight * root.OutputResolution : 500;
         var dpi = root.OutputResolution.Value > 0 ? root.OutputResolution.ConvertTo(TypographicResolution.DotsPerInch) : 96;
         var model = ((IPlottable)root).GetPlotModel();
-        var exporter = new OxyPlotCore.Wpf.PngExporter { Width = (int)width, Height = (int)height, Resolution = (int)dpi };
+        var exporter = new OxyPlotCore.SkiaSharp.PngExporter { Width = (int)width, Height = (int)height, Dpi = (float)dpi };
         using var outputStream = new MemoryStream();
         exporter.Export(model, outputStream);
         outputStream.Seek(0, SeekOrigin.Begin);
@@ -411,7 +411,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
         var height = root.Height * resolution;
 
         var imagePart = mainPart.AddImagePart(ImagePartType.Png);
-        if (root.PictureSource == PictureSource.ViewSettings)
+        if (root.PictureSource == PictureSource.FromViewSetting)
         {
             using var outputStream = new MemoryStream();
             var dpi = (int)resolution.ConvertTo(TypographicResolution.DotsPerInch);
@@ -420,7 +420,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
             outputStream.Seek(0, SeekOrigin.Begin);
             imagePart.FeedData(outputStream);
         }
-        else if (root.PictureSource == PictureSource.File)
+        else if (root.PictureSource == PictureSource.UserSpecified)
         {
 
             if (!string.IsNullOrWhiteSpace(root.FileName))

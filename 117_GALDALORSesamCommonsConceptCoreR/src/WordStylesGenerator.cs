@@ -3,6 +3,8 @@ using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
 {
+    using Color = DocumentFormat.OpenXml.Wordprocessing.Color;
+
     /// <summary>
     /// Each method returns a complete paragraph style whose id, name and linked character style
     /// share the heading's level number.

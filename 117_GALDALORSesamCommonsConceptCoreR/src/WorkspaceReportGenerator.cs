@@ -15,6 +15,8 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
     using System.Collections;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using Process = System.Diagnostics.Process;
+    using Table = GALDALOR.Sesam.Commons.ConceptCore.Table;
     using System.Globalization;
     using System.IO;
     using System.Linq;
