@@ -233,7 +233,7 @@ public sealed class EntitlementService : IEntitlementService, ILocalizable, IDis
         // DateTime.UtcNow.
         DateTime expirationDateInUtc = LicenceInfo.NormaliseExpirationDateToUtc(expirationDate);
         var (licenceWarningLevel, licenceWarningMessage) = warningGenerator.GetWarningLevelAndMessage(licenceKey, expirationDateInUtc, licenseCheckResult);
-        return new LicenceInfo(licenceKey, licenseCheckResult == LicenseCheckResult.LicenseAvailable, expirationDateInUtc, licenceWarningMessage, licenceWarningLevel, entitlementId, customerName);
+        return new LicenceInfo(licenceKey, licenseCheckResult == LicenseCheckResult.Available, expirationDateInUtc, licenceWarningMessage, licenceWarningLevel, entitlementId, customerName);
     }
 
     private string GenerateErrorMessage(LicensingException ex)

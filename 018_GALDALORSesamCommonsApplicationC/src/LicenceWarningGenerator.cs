@@ -24,7 +24,7 @@ public class LicenceWarningGenerator
 
     public (LicenceWarningLevel warningLevel, string? warningMessage) GetWarningLevelAndMessage(string licenceKey, DateTime expirationDate, LicenseCheckResult licenseCheckResult)
     {
-        if (licenseCheckResult == LicenseCheckResult.LicensePoolForFeatureNotFound)
+        if (licenseCheckResult == LicenseCheckResult.NotAvailable)
         {
             string message = GetFormatedLocalisedMessage(
                 EntitlementService.LocalizationKeys.LicenceNotAvailableMessage,
@@ -45,7 +45,7 @@ public class LicenceWarningGenerator
             return (LicenceWarningLevel.Error, message);
         }
 
-        if (licenseCheckResult == LicenseCheckResult.LicenseAvailable)
+        if (licenseCheckResult == LicenseCheckResult.Available)
         {
             string? message = GenerateExpirationWarningMessage(licenceKey, expirationDate);
             if (message != null)

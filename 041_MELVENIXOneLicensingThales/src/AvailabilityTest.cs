@@ -1,5 +1,3 @@
-using MELVENIX.One.Licensing.Thales.Logging;
-using MELVENIX.One.Licensing.Thales.UtilitiesScp;
 
 namespace MELVENIX.One.Licensing.Thales
 {

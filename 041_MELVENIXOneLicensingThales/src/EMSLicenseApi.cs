@@ -11,7 +11,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using System.Xml;
 using MELVENIX.One.Licensing.Thales.DTO;
-using LicenseLogger;
+using static MELVENIX.One.Licensing.Thales.LicenseLogger;
 
 namespace MELVENIX.One.Licensing.Thales;
 

@@ -1,4 +1,3 @@
-using SentinelLicensing;
 
 #pragma warning disable CA1716 // Method parameter must not be named the same as a keyword
 

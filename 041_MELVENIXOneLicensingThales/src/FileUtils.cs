@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using LicenseLogger;
+using static MELVENIX.One.Licensing.Thales.LicenseLogger;
 
 namespace MELVENIX.One.Licensing.Thales;
 

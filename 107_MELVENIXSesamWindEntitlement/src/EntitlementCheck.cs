@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using com.sntl.licensing;
 using MELVENIX.One.Licensing.Thales;
 using MELVENIX.One.Licensing.Thales.Enums;
+using LicensingException = MELVENIX.One.Licensing.Thales.LicensingException;
 
 namespace MELVENIX.Sesam.Wind.Entitlement
 {
@@ -150,7 +151,7 @@ namespace MELVENIX.Sesam.Wind.Entitlement
                         message += "| Licence released immediately | " + FormatElapsedTime(stopwatch) + " ";
                     }
 
-                    var success = result == LicenseCheckResult.Granted;
+                    var success = result == LicenseCheckResult.Available;
                     // The session is cached only when it is kept open, so later releases log out
                     // just sessions that are still held.
                     LicenseCache[featureName] =

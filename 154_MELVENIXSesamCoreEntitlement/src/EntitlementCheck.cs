@@ -103,7 +103,7 @@ namespace MELVENIX.Sesam.Core.Entitlement
 
                 (LicenseCheckResult licenseCheckResult, FeatureInfo info) = licenseService.CheckForLicenseAvailability(featureName, sesamCoreDllDate);
 
-                if (licenseCheckResult == LicenseCheckResult.FeatureFound)
+                if (licenseCheckResult == LicenseCheckResult.Available)
                 {
                     _loginSessions.Add(licenseService.LogIn(featureName, sesamCoreDllDate));
                     // The info text is appended to this success text, so a success message carries
@@ -118,7 +118,7 @@ namespace MELVENIX.Sesam.Core.Entitlement
 
                 message += $"License info: '{featureName}' | Type: '{licenseMode}' | Result: '{licenseCheckResult}' | Code: '{errCode}' | Message: '{errMessage}' | Days Left: '{daysLeft}'";
 
-                return licenseCheckResult == LicenseCheckResult.FeatureFound;
+                return licenseCheckResult == LicenseCheckResult.Available;
             }
             catch (LicensingException licEx)
             {

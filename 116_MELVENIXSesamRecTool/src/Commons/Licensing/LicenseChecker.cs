@@ -6,6 +6,7 @@ using System.Reflection;
 using com.sntl.licensing;
 using MELVENIX.One.Licensing.Thales;
 using MELVENIX.One.Licensing.Thales.Enums;
+using LicensingException = MELVENIX.One.Licensing.Thales.LicensingException;
 using Microsoft.Extensions.Logging;
 
 namespace MELVENIX.Sesam.RecTool.Commons.Licensing;
@@ -70,7 +71,7 @@ public class LicenseChecker : IDisposable
 
                 // Any result other than full success is turned into an exception that the general
                 // handler below wraps once more.
-                if (result != LicenseCheckResult.BaseFeatureLicenseCheckedAndSuccessful)
+                if (result != LicenseCheckResult.Available)
                 {
                     // license not available
                     throw new Exception($"Licence check failed for feature '{featureName}'.\n{message}");
