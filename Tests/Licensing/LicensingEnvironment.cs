@@ -19,7 +19,7 @@ public sealed class LicensingEnvironment : IDisposable
 
     public string TenantHostAddress { get; }
 
-    /// <summary>Answers of the EMS stand-in by "METHOD path?query"; unknown requests get 404.</summary>
+    /// <summary>Answers of the EMS stand-in by "METHOD path" (query left out); unknown requests get 404.</summary>
     public ConcurrentDictionary<string, (HttpStatusCode Status, string Body)> EmsResponses { get; } = new();
 
     /// <summary>"METHOD path?query body" of every request the EMS stand-in received.</summary>
@@ -55,11 +55,11 @@ public sealed class LicensingEnvironment : IDisposable
             try { context = await ems.GetContextAsync(); }
             catch (Exception) { return; }
 
-            var request = $"{context.Request.HttpMethod} {context.Request.RawUrl}";
             var body = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
-            EmsRequests.Enqueue(request + " " + body);
+            EmsRequests.Enqueue($"{context.Request.HttpMethod} {context.Request.RawUrl} {body}");
 
-            var (status, text) = EmsResponses.TryGetValue(request, out var response) ? response : (HttpStatusCode.NotFound, "");
+            var key = $"{context.Request.HttpMethod} {context.Request.Url!.AbsolutePath}";
+            var (status, text) = EmsResponses.TryGetValue(key, out var response) ? response : (HttpStatusCode.NotFound, "");
             context.Response.StatusCode = (int)status;
             context.Response.ContentType = "application/json";
             var bytes = Encoding.UTF8.GetBytes(text);
