@@ -80,4 +80,13 @@ public class LeaseHandlerTests(LicensingEnvironment environment)
         environment.EmsResponses["GET /ems/availability"] = (HttpStatusCode.ServiceUnavailable, "");
         Assert.False(await AvailabilityTest.IsEMSAvailable());
     }
+
+    [Fact]
+    public async Task CustomerOfAnEntitlementIsResolvedAtTheService()
+    {
+        ServeEntitlement();
+
+        Assert.Equal(("Yard", CustomerId), await new LicenseService().ResolveCustomerDataAsync(EntitlementId));
+        Assert.Equal(("not-a-guid", ""), await new LicenseService().ResolveCustomerDataAsync("not-a-guid"));
+    }
 }

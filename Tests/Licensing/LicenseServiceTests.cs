@@ -88,4 +88,29 @@ public class LicenseServiceTests(LicensingEnvironment environment)
         Assert.Equal(LicensingErrorCode.NetworkServerUnreachable, unreachable.ErrorCode);
         Assert.Equal($"Network server 'localhost' is not reachable on port {port}", unreachable.Message);
     }
+
+    [Fact]
+    public void NetworkLicenceInstallIsRefused()
+    {
+        var service = Configure("Install", "<LicenceMode>Network</LicenceMode>");
+
+        Assert.Throws<LicenseInstallFailureInvalidLockingCodeException>(() => service.InstallNetworkLicense("FEATURE SCORE 1.0 ..."));
+        Assert.Equal(LicensingErrorCode.FeatureNotAvailable, Assert.Throws<LicensingException>(() => service.UninstallNetworkLicense("SCORE")).ErrorCode);
+    }
+
+    [Fact]
+    public void ComponentLogIsWrittenToTheConfiguredFolder()
+    {
+        var logFolder = Directory.CreateDirectory(Path.Combine(environment.Folder, "logs")).FullName;
+        var service = Configure("Logged", $"<LicenceMode>Standalone</LicenceMode><LoggingEnabled>true</LoggingEnabled><LicenseLogPath>{logFolder}/licence.log</LicenseLogPath><LicenseLogLevel>Information</LicenseLogLevel>");
+
+        Assert.Throws<LoginFailedException>(() => service.LogIn("SCORE"));
+
+        var log = service.GetComponentLogFilePath();
+        Assert.Equal(Path.Combine(logFolder, $"LicenceComponentLogs-{DateTime.Now:yyyyMMdd}.log"), log);
+        using var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+        var text = reader.ReadToEnd();
+        Assert.Contains("[INF] Creating login session and logging in to feature SCORE via \"Standalone\" mode", text);
+        Assert.DoesNotContain("[DBG]", text);
+    }
 }
