@@ -49,11 +49,19 @@ public sealed class TelemetryServiceHost : IDisposable
         service.BeginErrorReadLine();
 
         Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri($"http://127.0.0.1:{port}") };
-        WaitFor(() =>
+        try
         {
-            try { return Client.GetAsync("/GetLogSchema").Result.IsSuccessStatusCode; }
-            catch (AggregateException) { return false; }
-        }, "the service to start");
+            WaitFor(() =>
+            {
+                try { return Client.GetAsync("/GetLogSchema").Result.IsSuccessStatusCode; }
+                catch (AggregateException) { return false; }
+            }, "the service to start");
+        }
+        catch (TimeoutException)
+        {
+            Dispose();
+            throw;
+        }
     }
 
     public static void WaitFor(Func<bool> condition, string what)
