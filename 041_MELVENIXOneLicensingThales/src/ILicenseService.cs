@@ -9,12 +9,8 @@ namespace MELVENIX.One.Licensing.Thales;
 /// </summary>
 public interface ILicenseService
 {
-    LicenseConfiguration LicenseConfiguration { get; }
-    List<LicenseMode> LicenseModes { get; set; }
-
     void ConfigureLicenseModeFromConfigurationFile(string product, bool localDirectoriesOnly = false);
     LoginSession LogIn(string featureName, DateTime productReleaseDate);
-    LoginSession LogIn(string featureName, string productReleaseDate = "", int unitsToReserve = 1);
     void LogOut(LoginSession session);
     (LicenseCheckResult, FeatureInfo) CheckForLicenseAvailability(string featureName, DateTime productReleaseDate);
     (LicenseCheckResult, FeatureInfo) CheckForLicenseAvailability(string featureName, string productReleaseDate = "");
