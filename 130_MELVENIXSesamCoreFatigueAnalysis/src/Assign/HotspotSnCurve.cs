@@ -57,7 +57,7 @@ public class HotspotSnCurve : ExecutionDirective<IAssignable>, IAssignable
         // Every algorithm is written as HOTSPOT-MULTIAXIAL.
         var algo = Algorithm switch 
         {
-            HotspotSnCurveAlgorithm.NotchStress  => "HOTSPOT-MULTIAXIAL",
+            HotspotSnCurveAlgorithm.HotspotMultiaxial  => "HOTSPOT-MULTIAXIAL",
             _ => "HOTSPOT-MULTIAXIAL"
         };
 

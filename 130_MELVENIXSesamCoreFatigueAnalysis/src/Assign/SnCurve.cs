@@ -6,7 +6,7 @@ using MELVENIX.Sesam.Core.Directives;
 /// Assign an SN curve to elements.
 /// <p/> See SESAM RAMS and FLS manual, ASSIGN SN CURVE
 /// </summary>
-public class SnCurve : ExecutionDirective<IAssignable>
+public class SnCurve : ExecutionDirective<IAssignable>, IAssignable
 {
     private string? elementName;
     public SnCurve()

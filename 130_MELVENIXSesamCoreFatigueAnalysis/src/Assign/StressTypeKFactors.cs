@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Supports *ASSIGN STRESS-TYPE-K-FACTORS
 /// </summary>
-public class StressTypeKFactors : ExecutionDirective<IAssignable>
+public class StressTypeKFactors : ExecutionDirective<IAssignable>, IAssignable
 {
     private string? elementName;
     public StressTypeKFactors()

@@ -5,7 +5,7 @@ using MELVENIX.Sesam.Core.Directives;
 /// <summary>
 /// Assigns *SCREENING* welding normal lines to a given checkpoint set
 /// </summary>
-public class WeldNormalLineToCheckpointSetDirective : ExecutionDirective<IAssignable>
+public class WeldNormalLineToCheckpointSetDirective : ExecutionDirective<IAssignable>, IAssignable
 {
     private string? checkpointSetName;
 

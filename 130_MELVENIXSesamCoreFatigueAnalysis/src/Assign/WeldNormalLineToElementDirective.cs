@@ -5,7 +5,7 @@ using MELVENIX.Sesam.Core.Directives;
 /// <summary>
 /// This keyword assigns welding normal lines to elements.
 /// </summary>
-public class WeldNormalLineToElementDirective : ExecutionDirective<IAssignable>
+public class WeldNormalLineToElementDirective : ExecutionDirective<IAssignable>, IAssignable
 {
     private string? elementName;
 

@@ -1,5 +1,4 @@
 using MELVENIX.Sesam.Core.Directives;
-using MELVENIX.Utilities.OneUtilities.Resources;
 using System;
 using System.Linq;
 using System.Text;

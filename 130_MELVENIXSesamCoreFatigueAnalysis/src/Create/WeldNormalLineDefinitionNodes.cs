@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using MELVENIX.Sesam.Core.Directives;
-using MELVENIX.Sesam.Core.Diagnostics;
 
 namespace MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Create
 {

@@ -8,7 +8,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Assign;
 /// <summary>
 /// An Assign Buckling Load Factors Directive
 /// </summary>
-public class BucklingLoadFactorsDirective : ExecutionDirective<IAssignable>
+public class BucklingLoadFactorsDirective : ExecutionDirective<IAssignable>, IAssignable
 {
     /// <summary>
     /// Factors

@@ -7,7 +7,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Assign;
 /// <summary>
 /// A Assign Effective Width Method directive.
 /// </summary>
-public class EffectiveWidthMethodDirective : ExecutionDirective<IAssignable>
+public class EffectiveWidthMethodDirective : ExecutionDirective<IAssignable>, IAssignable
 {
     /// <summary>
     /// Stays 0 until set, so an unset directive prints 0 even though the setter only accepts 1 or

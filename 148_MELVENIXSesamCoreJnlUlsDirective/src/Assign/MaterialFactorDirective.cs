@@ -7,7 +7,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Assign;
 /// <summary>
 /// A Assign Material Factor directive.
 /// </summary>
-public class MaterialFactorDirective : ExecutionDirective<IAssignable>
+public class MaterialFactorDirective : ExecutionDirective<IAssignable>, IAssignable
 {
     /// <summary>
     /// No range check; the value prints in invariant format, e.g. 1.15.

@@ -22,7 +22,7 @@ public enum YieldStressFactorSelection
 /// <summary>
 /// A Assign Yield Stress Factor directive.
 /// </summary>
-public class YieldStressFactorDirective : ExecutionDirective<IAssignable>
+public class YieldStressFactorDirective : ExecutionDirective<IAssignable>, IAssignable
 {
     /// <summary>
     /// Only this scaling value is printed; the selection and target are left out of the text.

@@ -21,7 +21,7 @@ public enum BeamSplitStructureOptions
 /// <summary>
 /// A Define Beam Split directive.
 /// </summary>
-public class BeamSplitDirective : ExecutionDirective<IDefinable>
+public class BeamSplitDirective : ExecutionDirective<IDefinable>, IDefinable
 {
     public BeamSplitStructureOptions BeamSplitStructureOption { get; set; }
 

@@ -19,7 +19,7 @@ public enum BucklingSupportTypeOptions
 /// <summary>
 /// A Define Buckling support type directive.
 /// </summary>
-public class BucklingSupportTypeDirective : ExecutionDirective<IDefinable>
+public class BucklingSupportTypeDirective : ExecutionDirective<IDefinable>, IDefinable
 {
     public BucklingSupportTypeOptions BucklingSupportTypeOption { get; set; }
 

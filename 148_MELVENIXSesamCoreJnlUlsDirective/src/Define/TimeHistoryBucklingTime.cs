@@ -30,7 +30,7 @@ public interface ITimeHistoryDirective
 /// <summary>
 /// A Define Time History Buckling Time directive.
 /// </summary>
-public class TimeHistoryBucklingTimeDirective : ExecutionDirective<IDefinable>, ITimeHistoryDirective
+public class TimeHistoryBucklingTimeDirective : ExecutionDirective<IDefinable>, IDefinable, ITimeHistoryDirective
 {
     /// <summary>
     /// The default window from double.MinValue to double.MaxValue covers every time, with a step

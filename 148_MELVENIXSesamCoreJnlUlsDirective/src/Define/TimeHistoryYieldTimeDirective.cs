@@ -7,7 +7,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Define;
 /// <summary>
 /// A Define Time History Yield Time directive.
 /// </summary>
-public class TimeHistoryYieldTimeDirective : ExecutionDirective<IDefinable>, ITimeHistoryDirective
+public class TimeHistoryYieldTimeDirective : ExecutionDirective<IDefinable>, IDefinable, ITimeHistoryDirective
 {
     /// <summary>
     /// Same defaults as the buckling-time directive: an unbounded time window and a step interval

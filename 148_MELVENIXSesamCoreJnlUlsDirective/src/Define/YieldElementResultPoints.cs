@@ -23,7 +23,7 @@ public enum YieldElementResultPointsOptions
 /// <summary>
 /// A Define Yield Element Result Points directive.
 /// </summary>
-public class YieldElementResultPointsDirective : ExecutionDirective<IDefinable>
+public class YieldElementResultPointsDirective : ExecutionDirective<IDefinable>, IDefinable
 {
     public YieldElementResultPointsOptions YieldElementResultPointsOptions { get; set; }
     public override string GetMoniker()

@@ -45,7 +45,7 @@ public enum RunLoadCaseSelection
 /// <summary>
 /// A Run Buckling Check directive.
 /// </summary>
-public class BucklingCheck : ExecutionDirective<IRunnable>
+public class BucklingCheck : ExecutionDirective<IRunnable>, IRunnable
 {
     /// <summary>
     /// RunName, RunDescription, HasSelCon and LoadCaseSelection are not included in the printed

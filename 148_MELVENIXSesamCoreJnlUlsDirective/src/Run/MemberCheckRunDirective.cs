@@ -8,7 +8,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Run;
 /// <summary>
 /// A Run Member check.
 /// </summary>
-public class MemberCheckRunDirective : ExecutionDirective<IRunnable>
+public class MemberCheckRunDirective : ExecutionDirective<IRunnable>, IRunnable
 {
     /// <summary>
     /// Adds only a moniker; run name, description and SIN file path are not printed.

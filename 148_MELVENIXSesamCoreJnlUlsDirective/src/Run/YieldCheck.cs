@@ -7,7 +7,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Run;
 /// <summary>
 /// A Yield Check run directive
 /// </summary>
-public class  YieldCheck : ExecutionDirective<IRunnable>
+public class  YieldCheck : ExecutionDirective<IRunnable>, IRunnable
 {
     /// <summary>
     /// No moniker or ToString override; printing relies entirely on ExecutionDirective.

@@ -6,7 +6,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Select;
 /// <summary>
 /// An Code of Practice directive.
 /// </summary>
-public class CodeOfPracticeDirective : ExecutionDirective<ISelectable>
+public class CodeOfPracticeDirective : ExecutionDirective<ISelectable>, ISelectable
 {
     #region Public Properties
 

@@ -6,7 +6,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Select;
 /// <summary>
 /// A load case selection
 /// </summary>
-public class LoadCase : ExecutionDirective<ISelectable>
+public class LoadCase : ExecutionDirective<ISelectable>, ISelectable
 {
     /// <summary>
     /// The load case selection criteria

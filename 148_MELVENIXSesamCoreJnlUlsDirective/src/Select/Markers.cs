@@ -16,6 +16,10 @@ public enum LoadCaseFilterType
     /// </summary>
     Only,
     /// <summary>
+    /// Exclude
+    /// </summary>
+    Exclude,
+    /// <summary>
     /// Unknown
     /// </summary>
     Unknown

@@ -5,7 +5,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Set
     /// <summary>
     /// Set directive naming the checkpoint set used by element screening.
     /// </summary>
-    public class ActiveCheckpointSetDirective : ExecutionDirective<ISettable>
+    public class ActiveCheckpointSetDirective : ExecutionDirective<ISettable>, ISettable
     {
         public string SetName { get; set; }
         public override string GetMoniker()

@@ -9,7 +9,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Set;
 /// <summary>
 /// A Set Csv Separator directive.
 /// </summary>
-public class CsvSeparatorDirective : ExecutionDirective<ISettable>
+public class CsvSeparatorDirective : ExecutionDirective<ISettable>, ISettable
 {
     /// <summary>
     /// Single character written back as-is; a default char value would print as a NUL character.

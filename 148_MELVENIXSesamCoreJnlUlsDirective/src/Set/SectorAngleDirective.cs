@@ -7,7 +7,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Set;
 /// <summary>
 /// A Set Sector angle directive.
 /// </summary>
-public class SectorAngleDirective : ExecutionDirective<ISettable>
+public class SectorAngleDirective : ExecutionDirective<ISettable>, ISettable
 {
     /// <summary>
     /// Angle in degrees, stored as given with no range check.

@@ -7,7 +7,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Set;
 /// <summary>
 /// A Set Use Weld Normal Line directive.
 /// </summary>
-public class UseWeldNormalLineDirective : ExecutionDirective<ISettable>
+public class UseWeldNormalLineDirective : ExecutionDirective<ISettable>, ISettable
 {
     /// <summary>
     /// Printed as ON or OFF; false, the default, prints OFF.

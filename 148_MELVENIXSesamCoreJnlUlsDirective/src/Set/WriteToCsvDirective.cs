@@ -7,7 +7,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Set;
 /// <summary>
 /// A Set Write to Csv directive.
 /// </summary>
-public class WriteToCsvDirective : ExecutionDirective<ISettable>
+public class WriteToCsvDirective : ExecutionDirective<ISettable>, ISettable
 {
     /// <summary>
     /// Free-text option printed verbatim; no allowed values are enforced here.

@@ -15,14 +15,17 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser
     public class JnlParserErrorListener : BaseErrorListener
     {
         /// <inheritdoc cref="ParserErrors"/>
-        public IEnumerable<JnlParserError> ParserErrors { get; }
+        public IEnumerable<JnlParserError> ParserErrors => parserErrors;
+
+        private readonly List<JnlParserError> parserErrors = new List<JnlParserError>();
 
         /// <inheritdoc cref="HasErrors"/>
-        public bool HasErrors => true;
+        public bool HasErrors => parserErrors.Count > 0;
 
         /// <inheritdoc cref="BaseErrorListener.SyntaxError(TextWriter, IRecognizer, IToken, int, int, string, RecognitionException)"/>
         public override void SyntaxError(TextWriter output, IRecognizer recognizer, IToken offendingSymbol, int line, int charPositionInLine, string msg, RecognitionException e)
         {
+            parserErrors.Add(new JnlParserError { Message = msg, Token = offendingSymbol, Line = line, Position = charPositionInLine });
         }
 
         /// <inheritdoc cref="BaseErrorListener.ReportAmbiguity(Parser, DFA, int, int, bool, BitSet, ATNConfigSet)"/>

@@ -190,7 +190,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands
                 return new HotspotSnCurve
                 {
                     Level = level,
-                    Algorithm = HotspotSnCurveAlgorithm.MaxPrincipal,
+                    Algorithm = HotspotSnCurveAlgorithm.HotspotMultiaxial,
                     SnName = snName
                 };
             });

@@ -1,11 +1,9 @@
 using MELVENIX.Sesam.Core;
 using MELVENIX.Sesam.Core.Actions;
-using MELVENIX.Sesam.Core.Exceptions;
 using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Create;
 using Antlr4.Runtime.Misc;
 using JnlCreateStatement = JnlParser.JnlParser.CreateStatementContext;
 using JnlCreateFatigueCheckPoints = JnlParser.JnlParser.CreateFatigueCheckPointsContext;
-using JnlCheckPointType = JnlParser.JnlParser.CheckPointTypeContext;
 using JnlElementCheck = JnlParser.JnlParser.ElementCheckContext;
 using JnlCoordinateSystem = JnlParser.JnlParser.CoordinateSystemContext;
 using JnlCheckPointsType = JnlParser.JnlParser.CheckPointsSelectionTypeContext;
@@ -113,7 +111,7 @@ public class CreateCommand
 
         if(context.elementStressPoints() is not null)
         {
-            result.ElementCheckType = ElementCheckType.ElementStress;
+            result.ElementCheckType = ElementCheckType.ElementStressPoints;
             result.CoordinateSystemType = CoordinateSystem(context.elementStressPoints()?.coordinateSystem());
             result.CheckPointsSelectionType = CheckPointsType(context.elementStressPoints()?.checkPointsSelectionType());
         }
@@ -125,45 +123,45 @@ public class CreateCommand
         }
         else if(context.elementCorners() is not null)
         {
-            result.ElementCheckType = ElementCheckType.ElementCorner;
+            result.ElementCheckType = ElementCheckType.ElementCorners;
             result.CoordinateSystemType = CoordinateSystem(context.elementCorners()?.coordinateSystem());
             result.CheckPointsSelectionType = CheckPointsType(context.elementCorners()?.checkPointsSelectionType());
         }
         else if(context.centreStressPoints() is not null)
         {
-            result.ElementCheckType = ElementCheckType.CentreStressPoint;
+            result.ElementCheckType = ElementCheckType.CentreStressPoints;
             result.CoordinateSystemType = CoordinateSystem(context.centreStressPoints()?.coordinateSystem());
             result.CheckPointsSelectionType = CheckPointsType(context.centreStressPoints()?.checkPointsSelectionType());
         }
         else if(context.centreSurfacePoints() is not null)
         {
-            result.ElementCheckType = ElementCheckType.CentreSurface;
+            result.ElementCheckType = ElementCheckType.CentreSurfacePoints;
             result.CoordinateSystemType = CoordinateSystem(context.centreSurfacePoints()?.coordinateSystem());
             result.CheckPointsSelectionType = CheckPointsType(context.centreSurfacePoints()?.checkPointsSelectionType());
         }
         else if(context.elementMiddlePlane() is not null)
         {
-            result.ElementCheckType = ElementCheckType.ElementMiddlePlaneMembraneSurface;
+            result.ElementCheckType = ElementCheckType.ElementMiddlePlane;
             result.CoordinateSystemType = CoordinateSystem(context.elementMiddlePlane()?.coordinateSystem());
-            result.CheckPointsSelectionType = CheckPointsSelectionType.NotDefinedForThisCheck;
+            result.CheckPointsSelectionType = CheckPointsSelectionType.Unknown;
         }
         else if(context.elementMembrane() is not null)
         {
-            result.ElementCheckType = ElementCheckType.ElementMembraneSurface;
+            result.ElementCheckType = ElementCheckType.ElementMembrane;
             result.CoordinateSystemType = CoordinateSystem(context.elementMembrane()?.coordinateSystem());
-            result.CheckPointsSelectionType = CheckPointsSelectionType.NotDefinedForThisCheck;
+            result.CheckPointsSelectionType = CheckPointsSelectionType.Unknown;
         }
         else if(context.centroidElement() is not null)
         {
-            result.ElementCheckType = ElementCheckType.CentroidElementSurface;
+            result.ElementCheckType = ElementCheckType.CentroidElement;
             result.CoordinateSystemType = CoordinateSystem(context.centroidElement()?.coordinateSystem());
-            result.CheckPointsSelectionType = CheckPointsSelectionType.NotDefinedForThisCheck;
+            result.CheckPointsSelectionType = CheckPointsSelectionType.Unknown;
         }
         else if(context.centroidMembrane() is not null)
         {
-            result.ElementCheckType = ElementCheckType.CentroidMembraneSurface;
+            result.ElementCheckType = ElementCheckType.CentroidMembrane;
             result.CoordinateSystemType = CoordinateSystem(context.centroidMembrane()?.coordinateSystem());
-            result.CheckPointsSelectionType = CheckPointsSelectionType.NotDefinedForThisCheck;
+            result.CheckPointsSelectionType = CheckPointsSelectionType.Unknown;
         }
         else return null!;
 
@@ -216,10 +214,10 @@ public class CreateCommand
         // or EXCLUDE, falls through to wildcard matching over all hotspots.
         return context?.GetText().ToUpper() switch
         {
-            "ONLY" => HotspotSelectionType.OnlyThisHotspot,
-            "INCLUDE" => HotspotSelectionType.IncludeThisHotspot,
-            "EXCLUDE" => HotspotSelectionType.ExcludeThisHotspot,
-            _ => HotspotSelectionType.IncludeAllHotspotsUsingWildcardsMatching
+            "ONLY" => HotspotSelectionType.Only,
+            "INCLUDE" => HotspotSelectionType.Include,
+            "EXCLUDE" => HotspotSelectionType.Exclude,
+            _ => HotspotSelectionType.Unknown
         };
     }
 
@@ -339,7 +337,7 @@ public class CreateCommand
             return CoordinateSystemType.TopLevelSuperElement;
         }
 
-        return CoordinateSystemType.GlobalCoordinateSystem;
+        return CoordinateSystemType.Unknown;
     }
 
     /// <summary>
@@ -349,18 +347,18 @@ public class CreateCommand
     {
         if (context?.bothSides() is not null)
         {
-            return CheckPointsSelectionType.BothSidesOfElementSurface;
+            return CheckPointsSelectionType.BothSide;
         }
         else if (context?.negativeZSide() is not null)
         {
-            return CheckPointsSelectionType.NegativeZSideOfElementSurface;
+            return CheckPointsSelectionType.NegativeZSide;
         }
         else if (context?.positiveZSide() is not null)
         {
-            return CheckPointsSelectionType.PositiveZSideOfElementSurface;
+            return CheckPointsSelectionType.PositiveZSide;
         }
 
-        return CheckPointsSelectionType.NotDefinedForThisCheck;
+        return CheckPointsSelectionType.Unknown;
     }
 
     private static IExecutionAction CreateWeldNormalLineCommand(JnlCreateWeldNormalLine context)

@@ -4,7 +4,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands;
 using static MELVENIX.Sesam.Core.Commands;
 using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Select;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Select;
-using MELVENIX.Sesam.Core.Jnl.Parser.JnlParser;
+using JnlParser;
 
 /// <summary>
 /// Maps parsed select statements onto select directives wrapped in execution actions; each
@@ -48,7 +48,7 @@ public class SelectCommand
         // different letter case, falls back to NDP.
         Jnl.Uls.Directives.Select.CodeOfPractice  codeOfPractice = codeOfPracticeName == "NORSOK"
             ? Jnl.Uls.Directives.Select.CodeOfPractice.Norsok
-            : Jnl.Uls.Directives.Select.CodeOfPractice.Ndp;
+            : Jnl.Uls.Directives.Select.CodeOfPractice.Unknown;
         
         Jnl.Uls.Directives.Select.CodeOfPracticeDirective directive = new()
         {
@@ -174,7 +174,7 @@ public class SelectCommand
     /// </summary>
     private static ElementsFilterType VisitElementSelectionType([NotNull] JnlParser.ElementSelectionTypeContext context)
     {
-        var elementFilterType = ElementsFilterType.None;
+        var elementFilterType = ElementsFilterType.Unknown;
         if (context.include() != null)
         {
             elementFilterType = ElementsFilterType.Include;

@@ -3,8 +3,8 @@ using Antlr4.Runtime.Misc;
 namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands;
 using MELVENIX.Sesam.Core.Actions;
 using MELVENIX.Sesam.Core.Directives;
-using MELVENIX.Sesam.Core.Jnl.Parser.JnlParser;
-using static MELVENIX.Sesam.Core.Jnl.Parser.JnlParser.JnlParser;
+using JnlParser;
+using static JnlParser.JnlParser;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Set;
 
 /// <summary>

@@ -67,9 +67,9 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
                 // The match is on exact, case-sensitive token text. A missing option or any other
                 // text falls back to OptionOne, the same result as ELEMENT-CENTROID.
                 yieldElementResultPointsDirective.YieldElementResultPointsOptions = parserRuleContext?.yieldElementResultPointsOption()?.GetText() switch {
-                    "ELEMENT-CENTROID" => YieldElementResultPointsOptions.OptionOne,
-                    "ELEMENT-STRESS-POINTS" => YieldElementResultPointsOptions.OptionTwo,
-                    _ => YieldElementResultPointsOptions.OptionOne
+                    "ELEMENT-CENTROID" => YieldElementResultPointsOptions.ElementCentroid,
+                    "ELEMENT-STRESS-POINTS" => YieldElementResultPointsOptions.ElementStressPoints,
+                    _ => YieldElementResultPointsOptions.ElementCentroid
                 };
                 return yieldElementResultPointsDirective;
             });
@@ -110,9 +110,9 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
             return MELVENIX.Sesam.Core.Commands.Define<BucklingSupportTypeDirective>(_ => {
                 var defineCommand = new BucklingSupportTypeDirective();
                 defineCommand.BucklingSupportTypeOption = parserRuleContext?.bucklingSupportTypeOption()?.GetText() switch {
-                    "SHEARED" => BucklingSupportTypeOptions.Sheared,
+                    "SHEARED" => BucklingSupportTypeOptions.Continuous,
                     "SNIPED" => BucklingSupportTypeOptions.Sniped,
-                    _ => BucklingSupportTypeOptions.Sheared,
+                    _ => BucklingSupportTypeOptions.Continuous,
                 };
                 return defineCommand;
             });
@@ -132,7 +132,7 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
             // Selection is set only when a unit-time clause is present; otherwise it keeps the
             // directive's default value.
             if (timeHistoryDirectiveContext.unitTime() != null) {
-                timeHistoryDirective.Selection = TimeHistoryBucklingTimeSelection.SelectionOne;
+                timeHistoryDirective.Selection = TimeHistoryBucklingTimeSelection.UnitTime;
             }
             return MELVENIX.Sesam.Core.Commands.Define(_ => {
                 return timeHistoryDirective;
@@ -150,7 +150,7 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
                 TimeStepInterval = (int)visitor.VisitTimeStepInterval(timeHistoryDirectiveContext.timeStepInterval()),
             };
             if (timeHistoryDirectiveContext.unitTime() != null) {
-                timeHistoryDirective.Selection = TimeHistoryBucklingTimeSelection.SelectionOne;
+                timeHistoryDirective.Selection = TimeHistoryBucklingTimeSelection.UnitTime;
             }
             return MELVENIX.Sesam.Core.Commands.Define(_ => {
                 return timeHistoryDirective;
@@ -193,42 +193,42 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
             FatigueResultsDump fatigueDamage = new FatigueResultsDump();
 
             if (fatigueResultsDumpContext.fileNameParam() != null) {
-                fatigueDamage.Selection = FatigueResultsDumpSelection.SelectionOne;
+                fatigueDamage.Selection = FatigueResultsDumpSelection.FileName;
                 fatigueDamage.FileName = fatigueResultsDumpContext.fileNameParam()?.fileName()?.GetText();
             } else if (fatigueResultsDumpContext.fileStatus() != null) {
-                fatigueDamage.Selection = FatigueResultsDumpSelection.SelectionTwo;
+                fatigueDamage.Selection = FatigueResultsDumpSelection.FileStatus;
                 // The status is NEW only when a "new" token is found. An absent or partial status
                 // value counts as OLD.
                 var newContext = fatigueResultsDumpContext.fileStatus()?.fileStatusValue()?.newOrOld()?.@new();
-                fatigueDamage.FileStatus = newContext == null ? FileStatus.OldOption : FileStatus.NewOption;
+                fatigueDamage.FileStatus = newContext == null ? FileStatus.Old : FileStatus.New;
             } else if (fatigueResultsDumpContext.timeFatigueDamage() != null) {
-                fatigueDamage.Selection = FatigueResultsDumpSelection.SelectionThree;
+                fatigueDamage.Selection = FatigueResultsDumpSelection.TimeFatigueDamage;
                 // Likewise, anything other than an explicit "on" token gives OffOption.
                 var onContext = fatigueResultsDumpContext.timeFatigueDamage()?.timeStatusValue()?.onOrOff()?.on();
-                fatigueDamage.TimeFatigueDamage = onContext == null ? TimeFatigueDamage.OffOption : TimeFatigueDamage.OnOption;
+                fatigueDamage.TimeFatigueDamage = onContext == null ? TimeFatigueDamage.Off : TimeFatigueDamage.On;
             } else if (fatigueResultsDumpContext.fatigueStressTimeSeries() != null) {
-                fatigueDamage.Selection = FatigueResultsDumpSelection.SelectionFour;
+                fatigueDamage.Selection = FatigueResultsDumpSelection.FatigueStressTimeSeries;
                 var fatigueStressTimeSeriesValueContext = fatigueResultsDumpContext.fatigueStressTimeSeries()?.fatigueStressTimeSeriesValue();
                 // If none of the three alternatives is present, Selection is still SelectionFour
                 // but FatigueStressTimeSeries keeps its default value.
                 if (fatigueStressTimeSeriesValueContext?.off() != null)
-                    fatigueDamage.FatigueStressTimeSeries = FatigueStressTimeSeries.AtHotspotSURFS;
+                    fatigueDamage.FatigueStressTimeSeries = FatigueStressTimeSeries.Off;
                 else if (fatigueStressTimeSeriesValueContext?.allHotspots() != null)
-                    fatigueDamage.FatigueStressTimeSeries = FatigueStressTimeSeries.AtAllHotsPotSM12;
+                    fatigueDamage.FatigueStressTimeSeries = FatigueStressTimeSeries.AllHotspots;
                 else if (fatigueStressTimeSeriesValueContext?.worstHotspot() != null)
-                    fatigueDamage.FatigueStressTimeSeries = FatigueStressTimeSeries.AtWorstHotspotSM4;
+                    fatigueDamage.FatigueStressTimeSeries = FatigueStressTimeSeries.WorstHotspot;
 
             } else if (fatigueResultsDumpContext.timeSeriesStressRanges() != null) {
-                fatigueDamage.Selection = FatigueResultsDumpSelection.SelectionFive;
+                fatigueDamage.Selection = FatigueResultsDumpSelection.TimeSeriesStressRanges;
                 var timeSeriesStressRangesValueContext = fatigueResultsDumpContext.timeSeriesStressRanges()?.timeSeriesStressRangesValue();
                 // As above, an unmatched value leaves TimeSeriesStressRange at its default while
                 // Selection is already SelectionFive.
                 if (timeSeriesStressRangesValueContext?.off() != null)
-                    fatigueDamage.TimeSeriesStressRange = TimeSeriesStressRange.OffOption;
+                    fatigueDamage.TimeSeriesStressRange = TimeSeriesStressRange.Off;
                 else if (timeSeriesStressRangesValueContext?.sorted() != null)
-                    fatigueDamage.TimeSeriesStressRange = TimeSeriesStressRange.SortedOption;
+                    fatigueDamage.TimeSeriesStressRange = TimeSeriesStressRange.Sorted;
                 else if (timeSeriesStressRangesValueContext?.unsorted() != null)
-                    fatigueDamage.TimeSeriesStressRange = TimeSeriesStressRange.UnsortedOption;
+                    fatigueDamage.TimeSeriesStressRange = TimeSeriesStressRange.UnSorted;
             }
 
 
@@ -246,15 +246,15 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
             // The first clause present decides the time-history type. With none present, Selection
             // stays at its default, and the start, end and step values read above still apply.
             if (timeHistoryFatigueTimeContext.unitTime() != null) {
-                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.FrequencyBasedTimeHistoryType;
+                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.UnitTime;
             } else if (timeHistoryFatigueTimeContext.timeSeriesDuration() != null) {
-                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.TimeBasedTimeHistoryTypeWithTimeSeriesDuration;
+                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.TimeSeriesDuration;
             } else if (timeHistoryFatigueTimeContext.unitYear() != null) {
-                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.TimeBasedTimeHistoryTypeWithUnitYears;
+                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.UnitYear;
             } else if (timeHistoryFatigueTimeContext.targetFatigueLife() != null) {
-                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.TimeBasedTimeHistoryTypeWithTargetFatigueLife;
+                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.TargetFatigueLife;
             } else if (timeHistoryFatigueTimeContext.userTime() != null) {
-                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.TimeBasedTimeHistoryTypeWithUseSpecify;
+                timeHistoryFatigueTime.Selection = TimeHistoryFatigueTimeSelection.UserTime;
                 // ExposureInYears is set only for a user-specified time. In every other branch it
                 // keeps its default. The visitor must return a boxed double for the years.
                 timeHistoryFatigueTime.ExposureInYears = (double)visitor.VisitYears(timeHistoryFatigueTimeContext.userTime().years());
@@ -271,9 +271,9 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
                 // Every text, including a missing option, currently resolves to AllJoint, so ALL
                 // and ALL-JOINTS give the same directive.
                 beamSplitDirective.BeamSplitStructureOption = parserRuleContext?.beamSplitStructureOption()?.GetText() switch {
-                    "ALL-JOINTS" => BeamSplitStructureOptions.AllJoint,
-                    "ALL" => BeamSplitStructureOptions.AllJoint,
-                    _ => BeamSplitStructureOptions.AllJoint,
+                    "ALL-JOINTS" => BeamSplitStructureOptions.AllJoints,
+                    "ALL" => BeamSplitStructureOptions.AllJoints,
+                    _ => BeamSplitStructureOptions.AllJoints,
                 };
                 return beamSplitDirective;
             });

@@ -38,13 +38,13 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
             var fileName = openFileContext.fileName()?.GetText();
             var fileType = openFileContext.fileType()?.GetText() switch
             {
-                "SIN-DIRECT-ACCESS" => FileType.SIN_DIRECT_ACCESS,
-                "CAPACITY-MODEL" => FileType.CAPACITY_MODEL,
-                _ => FileType.UNKNOWN
+                "SIN-DIRECT-ACCESS" => FileType.SinDirectAccess,
+                "CAPACITY-MODEL" => FileType.CapacityModel,
+                _ => FileType.UnKnown
             };
             filePrefix = filePrefix?.Trim('\'') ?? string.Empty;
             fileName = fileName?.Trim('\'') ?? string.Empty;
-            if(fileType == FileType.SIN_DIRECT_ACCESS && string.IsNullOrEmpty(fileName))
+            if(fileType == FileType.SinDirectAccess && string.IsNullOrEmpty(fileName))
             {
                 fileName = filePrefix;
                 filePrefix = string.Empty;// fileName is provided without prefix

@@ -19,14 +19,14 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
                     var runFatigueCheckC = context.runFatigueCheck();
                     var runCalculationType = context.runFatigueCheck()?.runCalculationType()?.GetText() switch
                     {
-                        "HOTSPOT-FATIGUE-CHECK" => RunCalculationType.HOTSPOT_PLATE,
-                        "HOTSPOT-PLATE" => RunCalculationType.HOTSPOT_PLATE,
-                        "HOTSPOT-MULTIAXIAL" => RunCalculationType.HOTSPOT_MULTIAXIAL,
-                        "HOTSPOT-PLATE-MULTIDIR" => RunCalculationType.HOTSPOT_PLATE_MULTIDIR,
-                        "ELEMENT-FATIGUE-CHECK" => RunCalculationType.ELEMENT,
-                        "SCREENING" => RunCalculationType.ELEMENT,
-                        "ELEMENT-SCREENING" => RunCalculationType.ELEMENT,
-                        _ => RunCalculationType.NONE
+                        "HOTSPOT-FATIGUE-CHECK" => RunCalculationType.HotspotFatigueCheckPlate,
+                        "HOTSPOT-PLATE" => RunCalculationType.HotspotFatigueCheckPlate,
+                        "HOTSPOT-MULTIAXIAL" => RunCalculationType.HotspotMultiaxial,
+                        "HOTSPOT-PLATE-MULTIDIR" => RunCalculationType.HotspotFatigueCheckPlateMultiDir,
+                        "ELEMENT-FATIGUE-CHECK" => RunCalculationType.ElementFatigueCheck,
+                        "SCREENING" => RunCalculationType.ElementFatigueCheck,
+                        "ELEMENT-SCREENING" => RunCalculationType.ElementFatigueCheck,
+                        _ => RunCalculationType.Unknown
                     };
                     var saveResults = runFatigueCheckC.runSaveResult()?.GetText() == "YES" ? true : false;
                     var descriptionText = runFatigueCheckC.runDescription()?.GetText();
@@ -66,9 +66,9 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
                         HasSelCon = runYieldCheckC.selCon() != null,//true/false
                         LoadCaseSelection = runYieldCheckC.selLcs()?.GetText() switch
                         {
-                            "CURRENT" => RunLoadCaseSelection.CURRENT,
-                            "ALL" => RunLoadCaseSelection.ALL,
-                            _ => RunLoadCaseSelection.ALL
+                            "CURRENT" => RunLoadCaseSelection.Current,
+                            "ALL" => RunLoadCaseSelection.All,
+                            _ => RunLoadCaseSelection.All
                         }
                     };
                     return MELVENIX.Sesam.Core.Commands.Run<YieldCheck>(o => runYieldCheck);
@@ -106,12 +106,12 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
 
                     var runBucklingCheckLoadCaseSelectionPER = runBucklingCheckC.selLcs()?.defaultPlaceholder();
                     var runBucklingCheckLoadCaseSelection = runBucklingCheckLoadCaseSelectionPER != null ? 
-                        RunLoadCaseSelection.ALL :
+                        RunLoadCaseSelection.All :
                         runBucklingCheckC.selLcs()?.GetText() switch
                     {
-                        "CURRENT" => RunLoadCaseSelection.CURRENT,
-                        "ALL" => RunLoadCaseSelection.ALL,
-                        _ => RunLoadCaseSelection.ALL,
+                        "CURRENT" => RunLoadCaseSelection.Current,
+                        "ALL" => RunLoadCaseSelection.All,
+                        _ => RunLoadCaseSelection.All,
                     };
                     var runBucklingCheck = new BucklingCheck()
                     {
