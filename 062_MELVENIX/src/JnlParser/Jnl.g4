@@ -89,7 +89,7 @@ beamSplitStructureOption : 'ALL-JOINTS' | 'ALL' ;
 // ---------------------------------------------------------------- SELECT
 selectStatement : 'SELECT' (selectSetElements | selectElements | selectLoadCase | selectCodeOfPractice) ;
 
-selectSetElements : 'SET-ELEMENTS' setSelectionName elementsSelectionParam ;
+selectSetElements : ('SET-ELEMENTS' | 'SET-ELEMENT') setSelectionName elementsSelectionParam ;
 selectElements : 'ELEMENTS' elementsSelectionParam ;
 elementsSelectionParam : elementSelectionType elementSelectionCriteria ;
 elementSelectionType : only | include | exclude ;
@@ -155,7 +155,7 @@ runStatement : 'RUN' (runFatigueCheck | runBucklingCheck | runYieldCheck | runMe
 
 runFatigueCheck : 'FATIGUE-CHECK' runName runDescription runCalculationType runSaveResult? ;
 runBucklingCheck
-    : 'BUCKLING-CHECK' runName runDescription runBucklingCheckOption? runBucklingType? selCon? selLcs?
+    : 'BUCKLING-CHECK' runName runDescription runBucklingCheckOption runBucklingType selCon? selLcs?
     ;
 runYieldCheck : 'YIELD-CHECK' runName runDescription selCon? selLcs? ;
 runMemberCheck : 'MEMBER-CHECK' (runName runDescription?)? memberCheckScope? ;

@@ -56,9 +56,9 @@ public partial class JnlParser : Parser {
 		T__125=126, T__126=127, T__127=128, T__128=129, T__129=130, T__130=131, 
 		T__131=132, T__132=133, T__133=134, T__134=135, T__135=136, T__136=137, 
 		T__137=138, T__138=139, T__139=140, T__140=141, T__141=142, T__142=143, 
-		ElementScreeningMethodType=144, ElementScreeningSectorMethodType=145, 
-		NumberRange=146, Number=147, Identifier=148, QuotedString=149, Comment=150, 
-		WhiteSpace=151, ErrorCharacter=152;
+		T__143=144, ElementScreeningMethodType=145, ElementScreeningSectorMethodType=146, 
+		NumberRange=147, Number=148, Identifier=149, QuotedString=150, Comment=151, 
+		WhiteSpace=152, ErrorCharacter=153;
 	public const int
 		RULE_command = 0, RULE_statement = 1, RULE_defineStatement = 2, RULE_defineParams = 3, 
 		RULE_fatigueDamageToFile = 4, RULE_fatigueDamageToFileParam = 5, RULE_timeSeriesOnFile = 6, 
@@ -211,20 +211,21 @@ public partial class JnlParser : Parser {
 		"'ELEMENT-STRESS-POINTS'", "'ELEMENT-SCREENING-INTERMEDIATE-OUTPUT'", 
 		"'NONE'", "'ALL'", "'STRESS-RANGES-ONLY'", "'STRESS-HISTORIES-ONLY'", 
 		"'TURNING-POINT-HISTORIES-ONLY'", "'CSV'", "'DAT'", "'BEAM-SPLIT'", "'STRUCTURE'", 
-		"'ALL-JOINTS'", "'SELECT'", "'SET-ELEMENTS'", "'ELEMENTS'", "'LOAD-CASE'", 
-		"'CURRENT'", "'SET'", "'GROUP'", "'PLANE'", "'VOLUME'", "'CONNECTED-TO-NODE'", 
-		"'ELEMENT-TYPE'", "'WITH-MATERIAL'", "'WITH-THICKNESS'", "'WITH-SN-CURVE'", 
-		"'ONLY'", "'INCLUDE'", "'EXCLUDE'", "'CODE-OF-PRACTICE'", "'NORSOK'", 
-		"'RUN'", "'FATIGUE-CHECK'", "'BUCKLING-CHECK'", "'YIELD-CHECK'", "'MEMBER-CHECK'", 
-		"'DEFAULT'", "'*'", "'SEL-CON'", "'REGULAR'", "'SIMPLIFIED'", "'PLATE'", 
-		"'COLUMN'", "'MEMBERS'", "'LOAD-CASES'", "'HOTSPOT-FATIGUE-CHECK'", "'HOTSPOT-PLATE'", 
-		"'HOTSPOT-MULTIAXIAL'", "'HOTSPOT-PLATE-MULTIDIR'", "'ELEMENT-FATIGUE-CHECK'", 
-		"'SCREENING'", "'ELEMENT-SCREENING'", "'YES'", "'NO'", "'CREATE'", "'FATIGUE-CHECK-POINTS'", 
-		"'ELEMENT-CHECK'", "'HOTSPOT-CHECK'", "'NODE'", "'COORDINATES'", "'ELEMENT-COORDINATES'", 
-		"'SKIP'", "'ENTER'", "'ELEMENT-SURFACES'", "'ELEMENT-CORNERS'", "'CENTRE-STRESS-POINTS'", 
-		"'CENTRE-SURFACE-POINTS'", "'ELEMENT-MIDDLE-PLANE'", "'ELEMENT-MEMBRANE'", 
-		"'CENTROID-ELEMENT'", "'CENTROID-MEMBRANE'", "'BOTH-SIDES'", "'NEGATIVE-Z-SIDE'", 
-		"'POSITIVE-Z-SIDE'", "'THIS-LEVEL'", "'TOP-LEVEL'", "'SN-CURVE'", "'WAVE-SPREADING-FUNCTION'", 
+		"'ALL-JOINTS'", "'SELECT'", "'SET-ELEMENTS'", "'SET-ELEMENT'", "'ELEMENTS'", 
+		"'LOAD-CASE'", "'CURRENT'", "'SET'", "'GROUP'", "'PLANE'", "'VOLUME'", 
+		"'CONNECTED-TO-NODE'", "'ELEMENT-TYPE'", "'WITH-MATERIAL'", "'WITH-THICKNESS'", 
+		"'WITH-SN-CURVE'", "'ONLY'", "'INCLUDE'", "'EXCLUDE'", "'CODE-OF-PRACTICE'", 
+		"'NORSOK'", "'RUN'", "'FATIGUE-CHECK'", "'BUCKLING-CHECK'", "'YIELD-CHECK'", 
+		"'MEMBER-CHECK'", "'DEFAULT'", "'*'", "'SEL-CON'", "'REGULAR'", "'SIMPLIFIED'", 
+		"'PLATE'", "'COLUMN'", "'MEMBERS'", "'LOAD-CASES'", "'HOTSPOT-FATIGUE-CHECK'", 
+		"'HOTSPOT-PLATE'", "'HOTSPOT-MULTIAXIAL'", "'HOTSPOT-PLATE-MULTIDIR'", 
+		"'ELEMENT-FATIGUE-CHECK'", "'SCREENING'", "'ELEMENT-SCREENING'", "'YES'", 
+		"'NO'", "'CREATE'", "'FATIGUE-CHECK-POINTS'", "'ELEMENT-CHECK'", "'HOTSPOT-CHECK'", 
+		"'NODE'", "'COORDINATES'", "'ELEMENT-COORDINATES'", "'SKIP'", "'ENTER'", 
+		"'ELEMENT-SURFACES'", "'ELEMENT-CORNERS'", "'CENTRE-STRESS-POINTS'", "'CENTRE-SURFACE-POINTS'", 
+		"'ELEMENT-MIDDLE-PLANE'", "'ELEMENT-MEMBRANE'", "'CENTROID-ELEMENT'", 
+		"'CENTROID-MEMBRANE'", "'BOTH-SIDES'", "'NEGATIVE-Z-SIDE'", "'POSITIVE-Z-SIDE'", 
+		"'THIS-LEVEL'", "'TOP-LEVEL'", "'SN-CURVE'", "'WAVE-SPREADING-FUNCTION'", 
 		"'WAVE-STATISTICS'", "'WELD-NORMAL-LINE'", "'ELEMENT-SCREENING-CHECKPOINT-SET'", 
 		"'ASSIGN'", "'ELEMENT-SCREENING-METHOD'", "'ELEMENT-SCREENING-SECTOR-METHOD'", 
 		"'SN-CURVE-SORTED'", "'HOTSPOT-SN-CURVE'", "'HIGH'", "'LOW'", "'STRESS-TYPE-K-FACTOR'", 
@@ -249,8 +250,9 @@ public partial class JnlParser : Parser {
 		null, null, null, null, null, null, null, null, null, null, null, null, 
 		null, null, null, null, null, null, null, null, null, null, null, null, 
 		null, null, null, null, null, null, null, null, null, null, null, null, 
-		"ElementScreeningMethodType", "ElementScreeningSectorMethodType", "NumberRange", 
-		"Number", "Identifier", "QuotedString", "Comment", "WhiteSpace", "ErrorCharacter"
+		null, "ElementScreeningMethodType", "ElementScreeningSectorMethodType", 
+		"NumberRange", "Number", "Identifier", "QuotedString", "Comment", "WhiteSpace", 
+		"ErrorCharacter"
 	};
 	public static readonly IVocabulary DefaultVocabulary = new Vocabulary(_LiteralNames, _SymbolicNames);
 
@@ -326,7 +328,7 @@ public partial class JnlParser : Parser {
 			State = 467;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & 144124259046785026L) != 0) || ((((_la - 80)) & ~0x3f) == 0 && ((1L << (_la - 80)) & 2251799947902977L) != 0)) {
+			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & 288248243215663106L) != 0) || ((((_la - 81)) & ~0x3f) == 0 && ((1L << (_la - 81)) & 2251799947902977L) != 0)) {
 				{
 				{
 				State = 464;
@@ -412,14 +414,14 @@ public partial class JnlParser : Parser {
 				defineStatement();
 				}
 				break;
-			case T__106:
+			case T__107:
 				EnterOuterAlt(_localctx, 2);
 				{
 				State = 473;
 				assignStatement();
 				}
 				break;
-			case T__79:
+			case T__80:
 				EnterOuterAlt(_localctx, 3);
 				{
 				State = 474;
@@ -433,21 +435,21 @@ public partial class JnlParser : Parser {
 				selectStatement();
 				}
 				break;
-			case T__42:
+			case T__43:
 				EnterOuterAlt(_localctx, 5);
 				{
 				State = 476;
 				setStatement();
 				}
 				break;
-			case T__130:
+			case T__131:
 				EnterOuterAlt(_localctx, 6);
 				{
 				State = 477;
 				fileStatement();
 				}
 				break;
-			case T__56:
+			case T__57:
 				EnterOuterAlt(_localctx, 7);
 				{
 				State = 478;
@@ -915,11 +917,11 @@ public partial class JnlParser : Parser {
 			case Eof:
 			case T__0:
 			case T__37:
-			case T__42:
-			case T__56:
-			case T__79:
-			case T__106:
-			case T__130:
+			case T__43:
+			case T__57:
+			case T__80:
+			case T__107:
+			case T__131:
 				break;
 			default:
 				break;
@@ -1233,7 +1235,7 @@ public partial class JnlParser : Parser {
 			State = 532;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__125:
+			case T__126:
 				EnterOuterAlt(_localctx, 1);
 				{
 				State = 529;
@@ -1310,21 +1312,21 @@ public partial class JnlParser : Parser {
 			State = 537;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__125:
+			case T__126:
 				EnterOuterAlt(_localctx, 1);
 				{
 				State = 534;
 				off();
 				}
 				break;
-			case T__128:
+			case T__129:
 				EnterOuterAlt(_localctx, 2);
 				{
 				State = 535;
 				sorted();
 				}
 				break;
-			case T__129:
+			case T__130:
 				EnterOuterAlt(_localctx, 3);
 				{
 				State = 536;
@@ -2819,24 +2821,25 @@ public partial class JnlParser : Parser {
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case T__38:
+			case T__39:
 				{
 				State = 625;
 				selectSetElements();
 				}
 				break;
-			case T__39:
+			case T__40:
 				{
 				State = 626;
 				selectElements();
 				}
 				break;
-			case T__40:
+			case T__41:
 				{
 				State = 627;
 				selectLoadCase();
 				}
 				break;
-			case T__54:
+			case T__55:
 				{
 				State = 628;
 				selectCodeOfPractice();
@@ -2892,11 +2895,19 @@ public partial class JnlParser : Parser {
 	public SelectSetElementsContext selectSetElements() {
 		SelectSetElementsContext _localctx = new SelectSetElementsContext(Context, State);
 		EnterRule(_localctx, 84, RULE_selectSetElements);
+		int _la;
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 631;
-			Match(T__38);
+			_la = TokenStream.LA(1);
+			if ( !(_la==T__38 || _la==T__39) ) {
+			ErrorHandler.RecoverInline(this);
+			}
+			else {
+				ErrorHandler.ReportMatch(this);
+			    Consume();
+			}
 			State = 632;
 			setSelectionName();
 			State = 633;
@@ -2949,7 +2960,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 635;
-			Match(T__39);
+			Match(T__40);
 			State = 636;
 			elementsSelectionParam();
 			}
@@ -3060,21 +3071,21 @@ public partial class JnlParser : Parser {
 			State = 644;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__51:
+			case T__52:
 				EnterOuterAlt(_localctx, 1);
 				{
 				State = 641;
 				only();
 				}
 				break;
-			case T__52:
+			case T__53:
 				EnterOuterAlt(_localctx, 2);
 				{
 				State = 642;
 				include();
 				}
 				break;
-			case T__53:
+			case T__54:
 				EnterOuterAlt(_localctx, 3);
 				{
 				State = 643;
@@ -3164,7 +3175,7 @@ public partial class JnlParser : Parser {
 			State = 658;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__61:
+			case T__62:
 			case Number:
 			case Identifier:
 				EnterOuterAlt(_localctx, 1);
@@ -3173,7 +3184,7 @@ public partial class JnlParser : Parser {
 				elementName();
 				}
 				break;
-			case T__41:
+			case T__42:
 				EnterOuterAlt(_localctx, 2);
 				{
 				State = 647;
@@ -3187,63 +3198,63 @@ public partial class JnlParser : Parser {
 				allElements();
 				}
 				break;
-			case T__42:
+			case T__43:
 				EnterOuterAlt(_localctx, 4);
 				{
 				State = 649;
 				elementSetName();
 				}
 				break;
-			case T__43:
+			case T__44:
 				EnterOuterAlt(_localctx, 5);
 				{
 				State = 650;
 				elementGroup();
 				}
 				break;
-			case T__44:
+			case T__45:
 				EnterOuterAlt(_localctx, 6);
 				{
 				State = 651;
 				elementsContainedInPlane();
 				}
 				break;
-			case T__45:
+			case T__46:
 				EnterOuterAlt(_localctx, 7);
 				{
 				State = 652;
 				elementsContainedInVolume();
 				}
 				break;
-			case T__46:
+			case T__47:
 				EnterOuterAlt(_localctx, 8);
 				{
 				State = 653;
 				elementsConnectedToNode();
 				}
 				break;
-			case T__47:
+			case T__48:
 				EnterOuterAlt(_localctx, 9);
 				{
 				State = 654;
 				elementsOfElementType();
 				}
 				break;
-			case T__48:
+			case T__49:
 				EnterOuterAlt(_localctx, 10);
 				{
 				State = 655;
 				elementsMatchingToMaterial();
 				}
 				break;
-			case T__49:
+			case T__50:
 				EnterOuterAlt(_localctx, 11);
 				{
 				State = 656;
 				elementsMatchingToThickness();
 				}
 				break;
-			case T__50:
+			case T__51:
 				EnterOuterAlt(_localctx, 12);
 				{
 				State = 657;
@@ -3303,7 +3314,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 660;
-			Match(T__40);
+			Match(T__41);
 			State = 661;
 			loadCaseSelectionType();
 			State = 662;
@@ -3362,21 +3373,21 @@ public partial class JnlParser : Parser {
 			State = 667;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__51:
+			case T__52:
 				EnterOuterAlt(_localctx, 1);
 				{
 				State = 664;
 				only();
 				}
 				break;
-			case T__52:
+			case T__53:
 				EnterOuterAlt(_localctx, 2);
 				{
 				State = 665;
 				include();
 				}
 				break;
-			case T__53:
+			case T__54:
 				EnterOuterAlt(_localctx, 3);
 				{
 				State = 666;
@@ -3436,7 +3447,7 @@ public partial class JnlParser : Parser {
 			State = 671;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__41:
+			case T__42:
 				EnterOuterAlt(_localctx, 1);
 				{
 				State = 669;
@@ -3504,7 +3515,7 @@ public partial class JnlParser : Parser {
 			{
 			State = 673;
 			_la = TokenStream.LA(1);
-			if ( !(((((_la - 147)) & ~0x3f) == 0 && ((1L << (_la - 147)) & 7L) != 0)) ) {
+			if ( !(((((_la - 148)) & ~0x3f) == 0 && ((1L << (_la - 148)) & 7L) != 0)) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -3556,7 +3567,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 675;
-			Match(T__41);
+			Match(T__42);
 			}
 		}
 		catch (RecognitionException re) {
@@ -3605,7 +3616,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 677;
-			Match(T__42);
+			Match(T__43);
 			State = 678;
 			setName();
 			}
@@ -3663,7 +3674,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 680;
-			Match(T__43);
+			Match(T__44);
 			State = 681;
 			groupFirstElement();
 			State = 682;
@@ -3730,7 +3741,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 686;
-			Match(T__44);
+			Match(T__45);
 			State = 687;
 			nodes();
 			State = 689;
@@ -3797,7 +3808,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 691;
-			Match(T__45);
+			Match(T__46);
 			State = 692;
 			xLowHighPair();
 			State = 693;
@@ -3852,7 +3863,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 696;
-			Match(T__46);
+			Match(T__47);
 			State = 697;
 			nodeId();
 			}
@@ -3903,7 +3914,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 699;
-			Match(T__47);
+			Match(T__48);
 			State = 700;
 			elementTypeName();
 			}
@@ -3954,7 +3965,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 702;
-			Match(T__48);
+			Match(T__49);
 			State = 703;
 			materialName();
 			}
@@ -4005,7 +4016,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 705;
-			Match(T__49);
+			Match(T__50);
 			State = 706;
 			elementThickness();
 			}
@@ -4056,7 +4067,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 708;
-			Match(T__50);
+			Match(T__51);
 			State = 709;
 			snCurveName();
 			}
@@ -4905,7 +4916,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 744;
-			Match(T__51);
+			Match(T__52);
 			}
 		}
 		catch (RecognitionException re) {
@@ -4951,7 +4962,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 746;
-			Match(T__52);
+			Match(T__53);
 			}
 		}
 		catch (RecognitionException re) {
@@ -4997,7 +5008,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 748;
-			Match(T__53);
+			Match(T__54);
 			}
 		}
 		catch (RecognitionException re) {
@@ -5043,7 +5054,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 750;
-			Match(T__41);
+			Match(T__42);
 			}
 		}
 		catch (RecognitionException re) {
@@ -5239,7 +5250,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 760;
-			Match(T__54);
+			Match(T__55);
 			State = 761;
 			codeOfPracticeName();
 			}
@@ -5290,7 +5301,7 @@ public partial class JnlParser : Parser {
 			{
 			State = 763;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__55 || _la==Identifier) ) {
+			if ( !(_la==T__56 || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -5354,29 +5365,29 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 765;
-			Match(T__56);
+			Match(T__57);
 			State = 770;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__57:
+			case T__58:
 				{
 				State = 766;
 				runFatigueCheck();
 				}
 				break;
-			case T__58:
+			case T__59:
 				{
 				State = 767;
 				runBucklingCheck();
 				}
 				break;
-			case T__59:
+			case T__60:
 				{
 				State = 768;
 				runYieldCheck();
 				}
 				break;
-			case T__60:
+			case T__61:
 				{
 				State = 769;
 				runMemberCheck();
@@ -5443,7 +5454,7 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 772;
-			Match(T__57);
+			Match(T__58);
 			State = 773;
 			runName();
 			State = 774;
@@ -5453,7 +5464,7 @@ public partial class JnlParser : Parser {
 			State = 777;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__77 || _la==T__78) {
+			if (_la==T__78 || _la==T__79) {
 				{
 				State = 776;
 				runSaveResult();
@@ -5524,47 +5535,31 @@ public partial class JnlParser : Parser {
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 779;
-			Match(T__58);
+			Match(T__59);
 			State = 780;
 			runName();
 			State = 781;
 			runDescription();
+			State = 782;
+			runBucklingCheckOption();
 			State = 783;
-			ErrorHandler.Sync(this);
-			switch ( Interpreter.AdaptivePredict(TokenStream,20,Context) ) {
-			case 1:
-				{
-				State = 782;
-				runBucklingCheckOption();
-				}
-				break;
-			}
-			State = 786;
-			ErrorHandler.Sync(this);
-			switch ( Interpreter.AdaptivePredict(TokenStream,21,Context) ) {
-			case 1:
-				{
-				State = 785;
-				runBucklingType();
-				}
-				break;
-			}
-			State = 789;
+			runBucklingType();
+			State = 785;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__63) {
+			if (_la==T__64) {
 				{
-				State = 788;
+				State = 784;
 				selCon();
 				}
 			}
 
-			State = 792;
+			State = 788;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if ((((_la) & ~0x3f) == 0 && ((1L << _la) & -4611681619844005888L) != 0)) {
+			if (((((_la - 29)) & ~0x3f) == 0 && ((1L << (_la - 29)) & 51539623937L) != 0)) {
 				{
-				State = 791;
+				State = 787;
 				selLcs();
 				}
 			}
@@ -5626,28 +5621,28 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 794;
-			Match(T__59);
-			State = 795;
+			State = 790;
+			Match(T__60);
+			State = 791;
 			runName();
-			State = 796;
+			State = 792;
 			runDescription();
-			State = 798;
+			State = 794;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__63) {
+			if (_la==T__64) {
 				{
-				State = 797;
+				State = 793;
 				selCon();
 				}
 			}
 
-			State = 801;
+			State = 797;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if ((((_la) & ~0x3f) == 0 && ((1L << _la) & -4611681619844005888L) != 0)) {
+			if (((((_la - 29)) & ~0x3f) == 0 && ((1L << (_la - 29)) & 51539623937L) != 0)) {
 				{
-				State = 800;
+				State = 796;
 				selLcs();
 				}
 			}
@@ -5706,21 +5701,21 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 803;
-			Match(T__60);
-			State = 808;
+			State = 799;
+			Match(T__61);
+			State = 804;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			if (_la==Number || _la==Identifier) {
 				{
-				State = 804;
+				State = 800;
 				runName();
-				State = 806;
+				State = 802;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 				if (_la==T__27 || _la==Identifier || _la==QuotedString) {
 					{
-					State = 805;
+					State = 801;
 					runDescription();
 					}
 				}
@@ -5728,12 +5723,12 @@ public partial class JnlParser : Parser {
 				}
 			}
 
-			State = 811;
+			State = 807;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__68) {
+			if (_la==T__69) {
 				{
-				State = 810;
+				State = 806;
 				memberCheckScope();
 				}
 			}
@@ -5783,9 +5778,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 813;
+			State = 809;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__61 || _la==T__62) ) {
+			if ( !(_la==T__62 || _la==T__63) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -5836,8 +5831,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 815;
-			Match(T__63);
+			State = 811;
+			Match(T__64);
 			}
 		}
 		catch (RecognitionException re) {
@@ -5883,28 +5878,28 @@ public partial class JnlParser : Parser {
 		SelLcsContext _localctx = new SelLcsContext(Context, State);
 		EnterRule(_localctx, 186, RULE_selLcs);
 		try {
-			State = 820;
+			State = 816;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__61:
 			case T__62:
+			case T__63:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 817;
+				State = 813;
 				defaultPlaceholder();
 				}
 				break;
-			case T__41:
+			case T__42:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 818;
-				Match(T__41);
+				State = 814;
+				Match(T__42);
 				}
 				break;
 			case T__28:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 819;
+				State = 815;
 				Match(T__28);
 				}
 				break;
@@ -5955,29 +5950,29 @@ public partial class JnlParser : Parser {
 		RunBucklingCheckOptionContext _localctx = new RunBucklingCheckOptionContext(Context, State);
 		EnterRule(_localctx, 188, RULE_runBucklingCheckOption);
 		try {
-			State = 825;
+			State = 821;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__61:
 			case T__62:
+			case T__63:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 822;
+				State = 818;
 				defaultPlaceholder();
 				}
 				break;
-			case T__64:
+			case T__65:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 823;
-				Match(T__64);
+				State = 819;
+				Match(T__65);
 				}
 				break;
-			case T__65:
+			case T__66:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 824;
-				Match(T__65);
+				State = 820;
+				Match(T__66);
 				}
 				break;
 			default:
@@ -6027,29 +6022,29 @@ public partial class JnlParser : Parser {
 		RunBucklingTypeContext _localctx = new RunBucklingTypeContext(Context, State);
 		EnterRule(_localctx, 190, RULE_runBucklingType);
 		try {
-			State = 830;
+			State = 826;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__61:
 			case T__62:
+			case T__63:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 827;
+				State = 823;
 				defaultPlaceholder();
 				}
 				break;
-			case T__66:
+			case T__67:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 828;
-				Match(T__66);
+				State = 824;
+				Match(T__67);
 				}
 				break;
-			case T__67:
+			case T__68:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 829;
-				Match(T__67);
+				State = 825;
+				Match(T__68);
 				}
 				break;
 			default:
@@ -6101,7 +6096,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 832;
+			State = 828;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -6157,7 +6152,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 834;
+			State = 830;
 			_la = TokenStream.LA(1);
 			if ( !(_la==T__27 || _la==Identifier || _la==QuotedString) ) {
 			ErrorHandler.RecoverInline(this);
@@ -6216,11 +6211,11 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 836;
-			Match(T__68);
-			State = 837;
+			State = 832;
+			Match(T__69);
+			State = 833;
 			memberCheckSelectionType();
-			State = 838;
+			State = 834;
 			memberCheckSetName();
 			}
 		}
@@ -6272,11 +6267,11 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 840;
-			Match(T__69);
-			State = 841;
+			State = 836;
+			Match(T__70);
+			State = 837;
 			memberCheckSelectionType();
-			State = 842;
+			State = 838;
 			memberCheckSetName();
 			}
 		}
@@ -6329,27 +6324,27 @@ public partial class JnlParser : Parser {
 		MemberCheckSelectionTypeContext _localctx = new MemberCheckSelectionTypeContext(Context, State);
 		EnterRule(_localctx, 200, RULE_memberCheckSelectionType);
 		try {
-			State = 847;
+			State = 843;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__51:
+			case T__52:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 844;
+				State = 840;
 				only();
 				}
 				break;
-			case T__52:
+			case T__53:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 845;
+				State = 841;
 				include();
 				}
 				break;
-			case T__53:
+			case T__54:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 846;
+				State = 842;
 				exclude();
 				}
 				break;
@@ -6402,7 +6397,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 849;
+			State = 845;
 			_la = TokenStream.LA(1);
 			if ( !(_la==T__28 || _la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -6462,14 +6457,14 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 851;
+			State = 847;
 			memberCheckElementSelection();
-			State = 853;
+			State = 849;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__69) {
+			if (_la==T__70) {
 				{
-				State = 852;
+				State = 848;
 				memberCheckLoadCaseSelection();
 				}
 			}
@@ -6519,9 +6514,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 855;
+			State = 851;
 			_la = TokenStream.LA(1);
-			if ( !(((((_la - 71)) & ~0x3f) == 0 && ((1L << (_la - 71)) & 127L) != 0)) ) {
+			if ( !(((((_la - 72)) & ~0x3f) == 0 && ((1L << (_la - 72)) & 127L) != 0)) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -6573,9 +6568,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 857;
+			State = 853;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__77 || _la==T__78) ) {
+			if ( !(_la==T__78 || _la==T__79) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -6644,44 +6639,44 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 859;
-			Match(T__79);
-			State = 866;
+			State = 855;
+			Match(T__80);
+			State = 862;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__80:
+			case T__81:
 				{
-				State = 860;
+				State = 856;
 				createFatigueCheckPoints();
-				}
-				break;
-			case T__101:
-				{
-				State = 861;
-				createSnCurve();
 				}
 				break;
 			case T__102:
 				{
-				State = 862;
-				createWaveSpreadingFunction();
+				State = 857;
+				createSnCurve();
 				}
 				break;
 			case T__103:
 				{
-				State = 863;
-				createWaveStatistics();
+				State = 858;
+				createWaveSpreadingFunction();
 				}
 				break;
 			case T__104:
 				{
-				State = 864;
-				createWeldNormalLine();
+				State = 859;
+				createWaveStatistics();
 				}
 				break;
 			case T__105:
 				{
-				State = 865;
+				State = 860;
+				createWeldNormalLine();
+				}
+				break;
+			case T__106:
+				{
+				State = 861;
 				createElementScreeningCheckpointSet();
 				}
 				break;
@@ -6738,20 +6733,20 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 868;
-			Match(T__80);
-			State = 871;
+			State = 864;
+			Match(T__81);
+			State = 867;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__81:
+			case T__82:
 				{
-				State = 869;
+				State = 865;
 				elementCheck();
 				}
 				break;
-			case T__82:
+			case T__83:
 				{
-				State = 870;
+				State = 866;
 				hotspotCheck();
 				}
 				break;
@@ -6829,62 +6824,62 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 873;
-			Match(T__81);
-			State = 883;
+			State = 869;
+			Match(T__82);
+			State = 879;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case T__25:
 				{
-				State = 874;
+				State = 870;
 				elementStressPoints();
-				}
-				break;
-			case T__88:
-				{
-				State = 875;
-				elementSurfaces();
 				}
 				break;
 			case T__89:
 				{
-				State = 876;
-				elementCorners();
+				State = 871;
+				elementSurfaces();
 				}
 				break;
 			case T__90:
 				{
-				State = 877;
-				centreStressPoints();
+				State = 872;
+				elementCorners();
 				}
 				break;
 			case T__91:
 				{
-				State = 878;
-				centreSurfacePoints();
+				State = 873;
+				centreStressPoints();
 				}
 				break;
 			case T__92:
 				{
-				State = 879;
-				elementMiddlePlane();
+				State = 874;
+				centreSurfacePoints();
 				}
 				break;
 			case T__93:
 				{
-				State = 880;
-				elementMembrane();
+				State = 875;
+				elementMiddlePlane();
 				}
 				break;
 			case T__94:
 				{
-				State = 881;
-				centroidElement();
+				State = 876;
+				elementMembrane();
 				}
 				break;
 			case T__95:
 				{
-				State = 882;
+				State = 877;
+				centroidElement();
+				}
+				break;
+			case T__96:
+				{
+				State = 878;
 				centroidMembrane();
 				}
 				break;
@@ -6954,32 +6949,32 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 885;
-			Match(T__82);
-			State = 886;
+			State = 881;
+			Match(T__83);
+			State = 882;
 			hotspotSelectionType();
-			State = 887;
+			State = 883;
 			hotspotName();
-			State = 888;
+			State = 884;
 			hotspotDescription();
-			State = 889;
+			State = 885;
 			hotspotPointIdentification();
-			State = 891;
+			State = 887;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__86 || _la==T__87) {
+			if (_la==T__87 || _la==T__88) {
 				{
-				State = 890;
+				State = 886;
 				hotspotAuxiliaryPoint();
 				}
 			}
 
-			State = 894;
+			State = 890;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 893;
+				State = 889;
 				coordinateSystem();
 				}
 			}
@@ -7035,27 +7030,27 @@ public partial class JnlParser : Parser {
 		HotspotSelectionTypeContext _localctx = new HotspotSelectionTypeContext(Context, State);
 		EnterRule(_localctx, 218, RULE_hotspotSelectionType);
 		try {
-			State = 899;
+			State = 895;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__51:
+			case T__52:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 896;
+				State = 892;
 				only();
 				}
 				break;
-			case T__52:
+			case T__53:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 897;
+				State = 893;
 				include();
 				}
 				break;
-			case T__53:
+			case T__54:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 898;
+				State = 894;
 				exclude();
 				}
 				break;
@@ -7108,9 +7103,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 901;
+			State = 897;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__62 || _la==Number || _la==Identifier) ) {
+			if ( !(_la==T__63 || _la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -7163,7 +7158,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 903;
+			State = 899;
 			_la = TokenStream.LA(1);
 			if ( !(_la==T__27 || _la==QuotedString) ) {
 			ErrorHandler.RecoverInline(this);
@@ -7223,21 +7218,21 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 905;
+			State = 901;
 			pointIdentification();
-			State = 910;
+			State = 906;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (((((_la - 84)) & ~0x3f) == 0 && ((1L << (_la - 84)) & 7L) != 0)) {
+			if (((((_la - 85)) & ~0x3f) == 0 && ((1L << (_la - 85)) & 7L) != 0)) {
 				{
-				State = 906;
+				State = 902;
 				pointIdentification();
-				State = 908;
+				State = 904;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
-				if (((((_la - 84)) & ~0x3f) == 0 && ((1L << (_la - 84)) & 7L) != 0)) {
+				if (((((_la - 85)) & ~0x3f) == 0 && ((1L << (_la - 85)) & 7L) != 0)) {
 					{
-					State = 907;
+					State = 903;
 					pointIdentification();
 					}
 				}
@@ -7296,27 +7291,27 @@ public partial class JnlParser : Parser {
 		PointIdentificationContext _localctx = new PointIdentificationContext(Context, State);
 		EnterRule(_localctx, 226, RULE_pointIdentification);
 		try {
-			State = 915;
+			State = 911;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__83:
+			case T__84:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 912;
+				State = 908;
 				identificationTypeNode();
 				}
 				break;
-			case T__84:
+			case T__85:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 913;
+				State = 909;
 				identificationTypeCoordinates();
 				}
 				break;
-			case T__85:
+			case T__86:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 914;
+				State = 910;
 				identificationTypeElementCoordinates();
 				}
 				break;
@@ -7372,11 +7367,11 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 917;
-			Match(T__83);
-			State = 918;
+			State = 913;
+			Match(T__84);
+			State = 914;
 			externalElementNumber();
-			State = 919;
+			State = 915;
 			externalNodeNumber();
 			}
 		}
@@ -7434,15 +7429,15 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 921;
-			Match(T__84);
-			State = 922;
+			State = 917;
+			Match(T__85);
+			State = 918;
 			externalElementNumber();
-			State = 923;
+			State = 919;
 			hotspotXCoordinate();
-			State = 924;
+			State = 920;
 			hotspotYCoordinate();
-			State = 925;
+			State = 921;
 			hotspotZCoordinate();
 			}
 		}
@@ -7500,15 +7495,15 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 927;
-			Match(T__85);
-			State = 928;
+			State = 923;
+			Match(T__86);
+			State = 924;
 			externalElementNumber();
-			State = 929;
+			State = 925;
 			xiCoordinate();
-			State = 930;
+			State = 926;
 			yiCoordinate();
-			State = 931;
+			State = 927;
 			ziCoordinate();
 			}
 		}
@@ -7557,7 +7552,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 933;
+			State = 929;
 			hotspotAuxiliaryPointType();
 			}
 		}
@@ -7607,20 +7602,20 @@ public partial class JnlParser : Parser {
 		HotspotAuxiliaryPointTypeContext _localctx = new HotspotAuxiliaryPointTypeContext(Context, State);
 		EnterRule(_localctx, 236, RULE_hotspotAuxiliaryPointType);
 		try {
-			State = 937;
+			State = 933;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__86:
+			case T__87:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 935;
+				State = 931;
 				skipAuxiliaryPoint();
 				}
 				break;
-			case T__87:
+			case T__88:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 936;
+				State = 932;
 				enterAuxiliaryPoint();
 				}
 				break;
@@ -7670,8 +7665,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 939;
-			Match(T__86);
+			State = 935;
+			Match(T__87);
 			}
 		}
 		catch (RecognitionException re) {
@@ -7719,9 +7714,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 941;
-			Match(T__87);
-			State = 942;
+			State = 937;
+			Match(T__88);
+			State = 938;
 			enterAuxiliaryPointType();
 			}
 		}
@@ -7771,20 +7766,20 @@ public partial class JnlParser : Parser {
 		EnterAuxiliaryPointTypeContext _localctx = new EnterAuxiliaryPointTypeContext(Context, State);
 		EnterRule(_localctx, 242, RULE_enterAuxiliaryPointType);
 		try {
-			State = 946;
+			State = 942;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__83:
+			case T__84:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 944;
+				State = 940;
 				externalNodeAuxiliaryPoint();
 				}
 				break;
-			case T__84:
+			case T__85:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 945;
+				State = 941;
 				coordinatesAuxiliaryPoint();
 				}
 				break;
@@ -7837,9 +7832,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 948;
-			Match(T__83);
-			State = 949;
+			State = 944;
+			Match(T__84);
+			State = 945;
 			externalNodeNumber();
 			}
 		}
@@ -7894,13 +7889,13 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 951;
-			Match(T__84);
-			State = 952;
+			State = 947;
+			Match(T__85);
+			State = 948;
 			xCoordinate();
-			State = 953;
+			State = 949;
 			yCoordinate();
-			State = 954;
+			State = 950;
 			zCoordinate();
 			}
 		}
@@ -7947,7 +7942,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 956;
+			State = 952;
 			Match(Number);
 			}
 		}
@@ -7994,7 +7989,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 958;
+			State = 954;
 			Match(Number);
 			}
 		}
@@ -8041,7 +8036,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 960;
+			State = 956;
 			Match(Number);
 			}
 		}
@@ -8088,7 +8083,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 962;
+			State = 958;
 			Match(Number);
 			}
 		}
@@ -8135,7 +8130,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 964;
+			State = 960;
 			Match(Number);
 			}
 		}
@@ -8182,7 +8177,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 966;
+			State = 962;
 			Match(Number);
 			}
 		}
@@ -8229,7 +8224,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 968;
+			State = 964;
 			Match(Number);
 			}
 		}
@@ -8276,7 +8271,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 970;
+			State = 966;
 			Match(Number);
 			}
 		}
@@ -8323,7 +8318,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 972;
+			State = 968;
 			Match(Number);
 			}
 		}
@@ -8370,7 +8365,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 974;
+			State = 970;
 			Match(Number);
 			}
 		}
@@ -8417,7 +8412,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 976;
+			State = 972;
 			Match(Number);
 			}
 		}
@@ -8470,24 +8465,24 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 978;
+			State = 974;
 			Match(T__25);
-			State = 980;
+			State = 976;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (((((_la - 97)) & ~0x3f) == 0 && ((1L << (_la - 97)) & 7L) != 0)) {
+			if (((((_la - 98)) & ~0x3f) == 0 && ((1L << (_la - 98)) & 7L) != 0)) {
 				{
-				State = 979;
+				State = 975;
 				checkPointsSelectionType();
 				}
 			}
 
-			State = 983;
+			State = 979;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 982;
+				State = 978;
 				coordinateSystem();
 				}
 			}
@@ -8543,24 +8538,24 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 985;
-			Match(T__88);
-			State = 987;
+			State = 981;
+			Match(T__89);
+			State = 983;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (((((_la - 97)) & ~0x3f) == 0 && ((1L << (_la - 97)) & 7L) != 0)) {
+			if (((((_la - 98)) & ~0x3f) == 0 && ((1L << (_la - 98)) & 7L) != 0)) {
 				{
-				State = 986;
+				State = 982;
 				checkPointsSelectionType();
 				}
 			}
 
-			State = 990;
+			State = 986;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 989;
+				State = 985;
 				coordinateSystem();
 				}
 			}
@@ -8616,24 +8611,24 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 992;
-			Match(T__89);
-			State = 994;
+			State = 988;
+			Match(T__90);
+			State = 990;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (((((_la - 97)) & ~0x3f) == 0 && ((1L << (_la - 97)) & 7L) != 0)) {
+			if (((((_la - 98)) & ~0x3f) == 0 && ((1L << (_la - 98)) & 7L) != 0)) {
 				{
-				State = 993;
+				State = 989;
 				checkPointsSelectionType();
 				}
 			}
 
-			State = 997;
+			State = 993;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 996;
+				State = 992;
 				coordinateSystem();
 				}
 			}
@@ -8689,24 +8684,24 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 999;
-			Match(T__90);
-			State = 1001;
+			State = 995;
+			Match(T__91);
+			State = 997;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (((((_la - 97)) & ~0x3f) == 0 && ((1L << (_la - 97)) & 7L) != 0)) {
+			if (((((_la - 98)) & ~0x3f) == 0 && ((1L << (_la - 98)) & 7L) != 0)) {
 				{
-				State = 1000;
+				State = 996;
 				checkPointsSelectionType();
 				}
 			}
 
-			State = 1004;
+			State = 1000;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 1003;
+				State = 999;
 				coordinateSystem();
 				}
 			}
@@ -8762,24 +8757,24 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1006;
-			Match(T__91);
-			State = 1008;
+			State = 1002;
+			Match(T__92);
+			State = 1004;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (((((_la - 97)) & ~0x3f) == 0 && ((1L << (_la - 97)) & 7L) != 0)) {
+			if (((((_la - 98)) & ~0x3f) == 0 && ((1L << (_la - 98)) & 7L) != 0)) {
 				{
-				State = 1007;
+				State = 1003;
 				checkPointsSelectionType();
 				}
 			}
 
-			State = 1011;
+			State = 1007;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 1010;
+				State = 1006;
 				coordinateSystem();
 				}
 			}
@@ -8832,14 +8827,14 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1013;
-			Match(T__92);
-			State = 1015;
+			State = 1009;
+			Match(T__93);
+			State = 1011;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 1014;
+				State = 1010;
 				coordinateSystem();
 				}
 			}
@@ -8892,14 +8887,14 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1017;
-			Match(T__93);
-			State = 1019;
+			State = 1013;
+			Match(T__94);
+			State = 1015;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 1018;
+				State = 1014;
 				coordinateSystem();
 				}
 			}
@@ -8952,14 +8947,14 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1021;
-			Match(T__94);
-			State = 1023;
+			State = 1017;
+			Match(T__95);
+			State = 1019;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 1022;
+				State = 1018;
 				coordinateSystem();
 				}
 			}
@@ -9012,14 +9007,14 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1025;
-			Match(T__95);
-			State = 1027;
+			State = 1021;
+			Match(T__96);
+			State = 1023;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__99 || _la==T__100) {
+			if (_la==T__100 || _la==T__101) {
 				{
-				State = 1026;
+				State = 1022;
 				coordinateSystem();
 				}
 			}
@@ -9075,27 +9070,27 @@ public partial class JnlParser : Parser {
 		CheckPointsSelectionTypeContext _localctx = new CheckPointsSelectionTypeContext(Context, State);
 		EnterRule(_localctx, 288, RULE_checkPointsSelectionType);
 		try {
-			State = 1032;
+			State = 1028;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__96:
+			case T__97:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 1029;
+				State = 1025;
 				bothSides();
 				}
 				break;
-			case T__97:
+			case T__98:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 1030;
+				State = 1026;
 				negativeZSide();
 				}
 				break;
-			case T__98:
+			case T__99:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 1031;
+				State = 1027;
 				positiveZSide();
 				}
 				break;
@@ -9149,20 +9144,20 @@ public partial class JnlParser : Parser {
 		CoordinateSystemContext _localctx = new CoordinateSystemContext(Context, State);
 		EnterRule(_localctx, 290, RULE_coordinateSystem);
 		try {
-			State = 1036;
+			State = 1032;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__99:
+			case T__100:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 1034;
+				State = 1030;
 				currentSuperElement();
 				}
 				break;
-			case T__100:
+			case T__101:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 1035;
+				State = 1031;
 				topLevelSuperElement();
 				}
 				break;
@@ -9212,8 +9207,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1038;
-			Match(T__96);
+			State = 1034;
+			Match(T__97);
 			}
 		}
 		catch (RecognitionException re) {
@@ -9258,8 +9253,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1040;
-			Match(T__97);
+			State = 1036;
+			Match(T__98);
 			}
 		}
 		catch (RecognitionException re) {
@@ -9304,8 +9299,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1042;
-			Match(T__98);
+			State = 1038;
+			Match(T__99);
 			}
 		}
 		catch (RecognitionException re) {
@@ -9350,8 +9345,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1044;
-			Match(T__99);
+			State = 1040;
+			Match(T__100);
 			}
 		}
 		catch (RecognitionException re) {
@@ -9396,8 +9391,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1046;
-			Match(T__100);
+			State = 1042;
+			Match(T__101);
 			}
 		}
 		catch (RecognitionException re) {
@@ -9450,21 +9445,21 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1048;
-			Match(T__101);
-			State = 1049;
+			State = 1044;
+			Match(T__102);
+			State = 1045;
 			snName();
-			State = 1053;
+			State = 1049;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			while (_la==Number) {
 				{
 				{
-				State = 1050;
+				State = 1046;
 				Match(Number);
 				}
 				}
-				State = 1055;
+				State = 1051;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -9518,21 +9513,21 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1056;
-			Match(T__102);
-			State = 1057;
+			State = 1052;
+			Match(T__103);
+			State = 1053;
 			Match(Identifier);
-			State = 1061;
+			State = 1057;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			while (_la==Number) {
 				{
 				{
-				State = 1058;
+				State = 1054;
 				Match(Number);
 				}
 				}
-				State = 1063;
+				State = 1059;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -9586,21 +9581,21 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1064;
-			Match(T__103);
-			State = 1065;
+			State = 1060;
+			Match(T__104);
+			State = 1061;
 			Match(Identifier);
-			State = 1069;
+			State = 1065;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			while (_la==Number) {
 				{
 				{
-				State = 1066;
+				State = 1062;
 				Match(Number);
 				}
 				}
-				State = 1071;
+				State = 1067;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -9655,16 +9650,16 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1072;
-			Match(T__104);
-			State = 1073;
+			State = 1068;
+			Match(T__105);
+			State = 1069;
 			weldNormalLineName();
-			State = 1075;
+			State = 1071;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (_la==T__84) {
+			if (_la==T__85) {
 				{
-				State = 1074;
+				State = 1070;
 				weldNormalLineCoordinates();
 				}
 			}
@@ -9731,19 +9726,19 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1077;
-			Match(T__84);
-			State = 1078;
+			State = 1073;
+			Match(T__85);
+			State = 1074;
 			x1();
-			State = 1079;
+			State = 1075;
 			y1();
-			State = 1080;
+			State = 1076;
 			z1();
-			State = 1081;
+			State = 1077;
 			x2();
-			State = 1082;
+			State = 1078;
 			y2();
-			State = 1083;
+			State = 1079;
 			z2();
 			}
 		}
@@ -9792,7 +9787,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1085;
+			State = 1081;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -9846,7 +9841,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1087;
+			State = 1083;
 			Match(Number);
 			}
 		}
@@ -9893,7 +9888,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1089;
+			State = 1085;
 			Match(Number);
 			}
 		}
@@ -9940,7 +9935,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1091;
+			State = 1087;
 			Match(Number);
 			}
 		}
@@ -9987,7 +9982,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1093;
+			State = 1089;
 			Match(Number);
 			}
 		}
@@ -10034,7 +10029,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1095;
+			State = 1091;
 			Match(Number);
 			}
 		}
@@ -10081,7 +10076,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1097;
+			State = 1093;
 			Match(Number);
 			}
 		}
@@ -10137,21 +10132,21 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1099;
-			Match(T__105);
-			State = 1100;
+			State = 1095;
+			Match(T__106);
+			State = 1096;
 			checkpointSetName();
-			State = 1104;
+			State = 1100;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			while (_la==T__28 || _la==NumberRange || _la==Number) {
 				{
 				{
-				State = 1101;
+				State = 1097;
 				checkpointIdToken();
 				}
 				}
-				State = 1106;
+				State = 1102;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -10202,7 +10197,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1107;
+			State = 1103;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -10258,7 +10253,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1109;
+			State = 1105;
 			_la = TokenStream.LA(1);
 			if ( !(_la==T__28 || _la==NumberRange || _la==Number) ) {
 			ErrorHandler.RecoverInline(this);
@@ -10350,88 +10345,88 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1111;
-			Match(T__106);
-			State = 1125;
+			State = 1107;
+			Match(T__107);
+			State = 1121;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__101:
+			case T__102:
 				{
-				State = 1112;
+				State = 1108;
 				snCurve();
-				}
-				break;
-			case T__109:
-				{
-				State = 1113;
-				snCurveSorted();
 				}
 				break;
 			case T__110:
 				{
-				State = 1114;
+				State = 1109;
+				snCurveSorted();
+				}
+				break;
+			case T__111:
+				{
+				State = 1110;
 				hotspotSnCurve();
 				}
 				break;
-			case T__113:
 			case T__114:
+			case T__115:
 				{
-				State = 1115;
+				State = 1111;
 				stressTypeKFactors();
 				}
 				break;
-			case T__115:
 			case T__116:
+			case T__117:
 				{
-				State = 1116;
+				State = 1112;
 				hotspotStressTypeKFactors();
-				}
-				break;
-			case T__120:
-				{
-				State = 1117;
-				materialFactorDirective();
 				}
 				break;
 			case T__121:
 				{
-				State = 1118;
-				bucklingLoadFactorsDirective();
+				State = 1113;
+				materialFactorDirective();
 				}
 				break;
 			case T__122:
 				{
-				State = 1119;
-				yieldStressFactorDirective();
+				State = 1114;
+				bucklingLoadFactorsDirective();
 				}
 				break;
 			case T__123:
 				{
-				State = 1120;
-				effectiveWidthMethodDirective();
+				State = 1115;
+				yieldStressFactorDirective();
 				}
 				break;
-			case T__107:
+			case T__124:
 				{
-				State = 1121;
-				elementScreeningMethodDirective();
+				State = 1116;
+				effectiveWidthMethodDirective();
 				}
 				break;
 			case T__108:
 				{
-				State = 1122;
-				elementScreeningSectorMethodDirective();
+				State = 1117;
+				elementScreeningMethodDirective();
 				}
 				break;
-			case T__118:
+			case T__109:
 				{
-				State = 1123;
-				weldNormalLineToElement();
+				State = 1118;
+				elementScreeningSectorMethodDirective();
 				}
 				break;
 			case T__119:
 				{
-				State = 1124;
+				State = 1119;
+				weldNormalLineToElement();
+				}
+				break;
+			case T__120:
+				{
+				State = 1120;
 				weldNormalLineToCheckpointSet();
 				}
 				break;
@@ -10483,9 +10478,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1127;
-			Match(T__107);
-			State = 1128;
+			State = 1123;
+			Match(T__108);
+			State = 1124;
 			Match(ElementScreeningMethodType);
 			}
 		}
@@ -10532,9 +10527,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1130;
-			Match(T__108);
-			State = 1131;
+			State = 1126;
+			Match(T__109);
+			State = 1127;
 			Match(ElementScreeningSectorMethodType);
 			}
 		}
@@ -10586,11 +10581,11 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1133;
-			Match(T__101);
-			State = 1134;
+			State = 1129;
+			Match(T__102);
+			State = 1130;
 			elementName();
-			State = 1135;
+			State = 1131;
 			snName();
 			}
 		}
@@ -10645,13 +10640,13 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1137;
-			Match(T__109);
-			State = 1138;
+			State = 1133;
+			Match(T__110);
+			State = 1134;
 			elementName();
-			State = 1139;
+			State = 1135;
 			snName();
-			State = 1140;
+			State = 1136;
 			snCurveSelectionType();
 			}
 		}
@@ -10706,13 +10701,13 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1142;
-			Match(T__110);
-			State = 1143;
+			State = 1138;
+			Match(T__111);
+			State = 1139;
 			hotspotSnCurveLevel();
-			State = 1144;
+			State = 1140;
 			hotspotSnCurveAlgorithm();
-			State = 1145;
+			State = 1141;
 			snName();
 			}
 		}
@@ -10759,9 +10754,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1147;
+			State = 1143;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__111 || _la==T__112) ) {
+			if ( !(_la==T__112 || _la==T__113) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -10812,8 +10807,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1149;
-			Match(T__72);
+			State = 1145;
+			Match(T__73);
 			}
 		}
 		catch (RecognitionException re) {
@@ -10865,18 +10860,18 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1151;
+			State = 1147;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__113 || _la==T__114) ) {
+			if ( !(_la==T__114 || _la==T__115) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
 				ErrorHandler.ReportMatch(this);
 			    Consume();
 			}
-			State = 1152;
+			State = 1148;
 			elementName();
-			State = 1153;
+			State = 1149;
 			stressConcentrationFactors();
 			}
 		}
@@ -10929,18 +10924,18 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1155;
+			State = 1151;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__115 || _la==T__116) ) {
+			if ( !(_la==T__116 || _la==T__117) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
 				ErrorHandler.ReportMatch(this);
 			    Consume();
 			}
-			State = 1156;
+			State = 1152;
 			nodeName();
-			State = 1157;
+			State = 1153;
 			stressConcentrationFactors();
 			}
 		}
@@ -10990,20 +10985,20 @@ public partial class JnlParser : Parser {
 		SnCurveSelectionTypeContext _localctx = new SnCurveSelectionTypeContext(Context, State);
 		EnterRule(_localctx, 352, RULE_snCurveSelectionType);
 		try {
-			State = 1161;
+			State = 1157;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case Identifier:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 1159;
+				State = 1155;
 				selectionType();
 				}
 				break;
-			case T__117:
+			case T__118:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 1160;
+				State = 1156;
 				melvenixSelectionType();
 				}
 				break;
@@ -11056,9 +11051,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1163;
-			Match(T__117);
-			State = 1164;
+			State = 1159;
+			Match(T__118);
+			State = 1160;
 			classification();
 			}
 		}
@@ -11109,17 +11104,17 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1167;
+			State = 1163;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			do {
 				{
 				{
-				State = 1166;
+				State = 1162;
 				Match(Number);
 				}
 				}
-				State = 1169;
+				State = 1165;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			} while ( _la==Number );
@@ -11170,7 +11165,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1171;
+			State = 1167;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -11224,7 +11219,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1173;
+			State = 1169;
 			Match(Identifier);
 			}
 		}
@@ -11271,7 +11266,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1175;
+			State = 1171;
 			Match(Identifier);
 			}
 		}
@@ -11323,11 +11318,11 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1177;
-			Match(T__118);
-			State = 1178;
+			State = 1173;
+			Match(T__119);
+			State = 1174;
 			elementName();
-			State = 1179;
+			State = 1175;
 			weldNormalLineName();
 			}
 		}
@@ -11379,11 +11374,11 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1181;
-			Match(T__119);
-			State = 1182;
+			State = 1177;
+			Match(T__120);
+			State = 1178;
 			checkpointSetTarget();
-			State = 1183;
+			State = 1179;
 			weldNormalLineName();
 			}
 		}
@@ -11432,9 +11427,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1185;
+			State = 1181;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__61 || _la==Number || _la==Identifier) ) {
+			if ( !(_la==T__62 || _la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -11488,9 +11483,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1187;
-			Match(T__120);
-			State = 1188;
+			State = 1183;
+			Match(T__121);
+			State = 1184;
 			materialFactorValue();
 			}
 		}
@@ -11537,7 +11532,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1190;
+			State = 1186;
 			Match(Number);
 			}
 		}
@@ -11598,17 +11593,17 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1192;
-			Match(T__121);
-			State = 1193;
+			State = 1188;
+			Match(T__122);
+			State = 1189;
 			factorG();
-			State = 1194;
+			State = 1190;
 			factorQ();
-			State = 1195;
+			State = 1191;
 			factorE();
-			State = 1196;
+			State = 1192;
 			factorD();
-			State = 1197;
+			State = 1193;
 			factorP();
 			}
 		}
@@ -11655,7 +11650,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1199;
+			State = 1195;
 			Match(Number);
 			}
 		}
@@ -11702,7 +11697,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1201;
+			State = 1197;
 			Match(Number);
 			}
 		}
@@ -11749,7 +11744,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1203;
+			State = 1199;
 			Match(Number);
 			}
 		}
@@ -11796,7 +11791,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1205;
+			State = 1201;
 			Match(Number);
 			}
 		}
@@ -11843,7 +11838,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1207;
+			State = 1203;
 			Match(Number);
 			}
 		}
@@ -11895,19 +11890,19 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1209;
-			Match(T__122);
-			State = 1211;
+			State = 1205;
+			Match(T__123);
+			State = 1207;
 			ErrorHandler.Sync(this);
-			switch ( Interpreter.AdaptivePredict(TokenStream,69,Context) ) {
+			switch ( Interpreter.AdaptivePredict(TokenStream,67,Context) ) {
 			case 1:
 				{
-				State = 1210;
+				State = 1206;
 				elementName();
 				}
 				break;
 			}
-			State = 1213;
+			State = 1209;
 			yieldStressFactorValue();
 			}
 		}
@@ -11954,7 +11949,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1215;
+			State = 1211;
 			Match(Number);
 			}
 		}
@@ -12003,9 +11998,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1217;
-			Match(T__123);
-			State = 1218;
+			State = 1213;
+			Match(T__124);
+			State = 1214;
 			effectiveWidthMethodValue();
 			}
 		}
@@ -12052,7 +12047,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1220;
+			State = 1216;
 			Match(Number);
 			}
 		}
@@ -12101,7 +12096,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1222;
+			State = 1218;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Identifier || _la==QuotedString) ) {
 			ErrorHandler.RecoverInline(this);
@@ -12157,7 +12152,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1224;
+			State = 1220;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Identifier || _la==QuotedString) ) {
 			ErrorHandler.RecoverInline(this);
@@ -12212,7 +12207,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1226;
+			State = 1222;
 			_la = TokenStream.LA(1);
 			if ( !(_la==T__32 || _la==T__33 || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -12268,9 +12263,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1228;
+			State = 1224;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__61 || _la==Number || _la==Identifier) ) {
+			if ( !(_la==T__62 || _la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -12324,9 +12319,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1230;
+			State = 1226;
 			_la = TokenStream.LA(1);
-			if ( !(_la==T__61 || _la==Number || _la==Identifier) ) {
+			if ( !(_la==T__62 || _la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -12381,20 +12376,20 @@ public partial class JnlParser : Parser {
 		OnOrOffContext _localctx = new OnOrOffContext(Context, State);
 		EnterRule(_localctx, 404, RULE_onOrOff);
 		try {
-			State = 1234;
+			State = 1230;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__124:
+			case T__125:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 1232;
+				State = 1228;
 				on();
 				}
 				break;
-			case T__125:
+			case T__126:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 1233;
+				State = 1229;
 				off();
 				}
 				break;
@@ -12448,20 +12443,20 @@ public partial class JnlParser : Parser {
 		NewOrOldContext _localctx = new NewOrOldContext(Context, State);
 		EnterRule(_localctx, 406, RULE_newOrOld);
 		try {
-			State = 1238;
+			State = 1234;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__126:
+			case T__127:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 1236;
+				State = 1232;
 				@new();
 				}
 				break;
-			case T__127:
+			case T__128:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 1237;
+				State = 1233;
 				old();
 				}
 				break;
@@ -12511,8 +12506,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1240;
-			Match(T__124);
+			State = 1236;
+			Match(T__125);
 			}
 		}
 		catch (RecognitionException re) {
@@ -12557,8 +12552,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1242;
-			Match(T__125);
+			State = 1238;
+			Match(T__126);
 			}
 		}
 		catch (RecognitionException re) {
@@ -12603,8 +12598,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1244;
-			Match(T__126);
+			State = 1240;
+			Match(T__127);
 			}
 		}
 		catch (RecognitionException re) {
@@ -12649,8 +12644,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1246;
-			Match(T__127);
+			State = 1242;
+			Match(T__128);
 			}
 		}
 		catch (RecognitionException re) {
@@ -12695,8 +12690,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1248;
-			Match(T__128);
+			State = 1244;
+			Match(T__129);
 			}
 		}
 		catch (RecognitionException re) {
@@ -12741,8 +12736,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1250;
-			Match(T__129);
+			State = 1246;
+			Match(T__130);
 			}
 		}
 		catch (RecognitionException re) {
@@ -12796,26 +12791,26 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
+			State = 1248;
+			Match(T__131);
 			State = 1252;
-			Match(T__130);
-			State = 1256;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__131:
-				{
-				State = 1253;
-				exitModule();
-				}
-				break;
 			case T__132:
 				{
-				State = 1254;
-				openFile();
+				State = 1249;
+				exitModule();
 				}
 				break;
 			case T__133:
 				{
-				State = 1255;
+				State = 1250;
+				openFile();
+				}
+				break;
+			case T__134:
+				{
+				State = 1251;
 				transferSuperElement();
 				}
 				break;
@@ -12866,8 +12861,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1258;
-			Match(T__131);
+			State = 1254;
+			Match(T__132);
 			}
 		}
 		catch (RecognitionException re) {
@@ -12922,23 +12917,23 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1260;
-			Match(T__132);
-			State = 1261;
+			State = 1256;
+			Match(T__133);
+			State = 1257;
 			fileType();
-			State = 1266;
+			State = 1262;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			if (_la==Identifier || _la==QuotedString) {
 				{
-				State = 1262;
+				State = 1258;
 				filePrefix();
-				State = 1264;
+				State = 1260;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 				if (_la==Identifier || _la==QuotedString) {
 					{
-					State = 1263;
+					State = 1259;
 					fileName();
 					}
 				}
@@ -13002,15 +12997,15 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1268;
-			Match(T__133);
-			State = 1269;
+			State = 1264;
+			Match(T__134);
+			State = 1265;
 			superElement();
-			State = 1270;
+			State = 1266;
 			superElementName();
-			State = 1271;
+			State = 1267;
 			loadSetName();
-			State = 1272;
+			State = 1268;
 			description();
 			}
 		}
@@ -13060,20 +13055,20 @@ public partial class JnlParser : Parser {
 		FileTypeContext _localctx = new FileTypeContext(Context, State);
 		EnterRule(_localctx, 428, RULE_fileType);
 		try {
-			State = 1276;
+			State = 1272;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__134:
+			case T__135:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 1274;
+				State = 1270;
 				sinDirectAccess();
 				}
 				break;
-			case T__135:
+			case T__136:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 1275;
+				State = 1271;
 				capacityModel();
 				}
 				break;
@@ -13123,8 +13118,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1278;
-			Match(T__134);
+			State = 1274;
+			Match(T__135);
 			}
 		}
 		catch (RecognitionException re) {
@@ -13169,8 +13164,8 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1280;
-			Match(T__135);
+			State = 1276;
+			Match(T__136);
 			}
 		}
 		catch (RecognitionException re) {
@@ -13216,7 +13211,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1282;
+			State = 1278;
 			Match(Number);
 			}
 		}
@@ -13265,7 +13260,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1284;
+			State = 1280;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -13321,7 +13316,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1286;
+			State = 1282;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -13377,7 +13372,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1288;
+			State = 1284;
 			_la = TokenStream.LA(1);
 			if ( !(_la==T__27 || _la==Identifier || _la==QuotedString) ) {
 			ErrorHandler.RecoverInline(this);
@@ -13445,38 +13440,38 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1290;
-			Match(T__42);
-			State = 1296;
+			State = 1286;
+			Match(T__43);
+			State = 1292;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__136:
+			case T__137:
 				{
-				State = 1291;
+				State = 1287;
 				csvSeparator();
-				}
-				break;
-			case T__140:
-				{
-				State = 1292;
-				writeToCsv();
 				}
 				break;
 			case T__141:
 				{
-				State = 1293;
-				useWeldNormalLine();
+				State = 1288;
+				writeToCsv();
 				}
 				break;
 			case T__142:
 				{
-				State = 1294;
+				State = 1289;
+				useWeldNormalLine();
+				}
+				break;
+			case T__143:
+				{
+				State = 1290;
 				sectorAngle();
 				}
 				break;
-			case T__105:
+			case T__106:
 				{
-				State = 1295;
+				State = 1291;
 				elementScreeningCheckpointSet();
 				}
 				break;
@@ -13530,9 +13525,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1298;
-			Match(T__136);
-			State = 1299;
+			State = 1294;
+			Match(T__137);
+			State = 1295;
 			separatorValue();
 			}
 		}
@@ -13580,9 +13575,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1301;
+			State = 1297;
 			_la = TokenStream.LA(1);
-			if ( !(((((_la - 138)) & ~0x3f) == 0 && ((1L << (_la - 138)) & 2055L) != 0)) ) {
+			if ( !(((((_la - 139)) & ~0x3f) == 0 && ((1L << (_la - 139)) & 2055L) != 0)) ) {
 			ErrorHandler.RecoverInline(this);
 			}
 			else {
@@ -13637,14 +13632,14 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1303;
-			Match(T__140);
-			State = 1305;
+			State = 1299;
+			Match(T__141);
+			State = 1301;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (((((_la - 125)) & ~0x3f) == 0 && ((1L << (_la - 125)) & 8388611L) != 0)) {
+			if (((((_la - 126)) & ~0x3f) == 0 && ((1L << (_la - 126)) & 8388611L) != 0)) {
 				{
-				State = 1304;
+				State = 1300;
 				option();
 				}
 			}
@@ -13698,27 +13693,27 @@ public partial class JnlParser : Parser {
 		OptionContext _localctx = new OptionContext(Context, State);
 		EnterRule(_localctx, 450, RULE_option);
 		try {
-			State = 1310;
+			State = 1306;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__124:
+			case T__125:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 1307;
+				State = 1303;
 				on();
 				}
 				break;
-			case T__125:
+			case T__126:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 1308;
+				State = 1304;
 				off();
 				}
 				break;
 			case Identifier:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 1309;
+				State = 1305;
 				Match(Identifier);
 				}
 				break;
@@ -13772,14 +13767,14 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1312;
-			Match(T__141);
-			State = 1314;
+			State = 1308;
+			Match(T__142);
+			State = 1310;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
-			if (((((_la - 125)) & ~0x3f) == 0 && ((1L << (_la - 125)) & 8388611L) != 0)) {
+			if (((((_la - 126)) & ~0x3f) == 0 && ((1L << (_la - 126)) & 8388611L) != 0)) {
 				{
-				State = 1313;
+				State = 1309;
 				weldNormalLineOption();
 				}
 			}
@@ -13833,27 +13828,27 @@ public partial class JnlParser : Parser {
 		WeldNormalLineOptionContext _localctx = new WeldNormalLineOptionContext(Context, State);
 		EnterRule(_localctx, 454, RULE_weldNormalLineOption);
 		try {
-			State = 1319;
+			State = 1315;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
-			case T__124:
+			case T__125:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 1316;
+				State = 1312;
 				on();
 				}
 				break;
-			case T__125:
+			case T__126:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 1317;
+				State = 1313;
 				off();
 				}
 				break;
 			case Identifier:
 				EnterOuterAlt(_localctx, 3);
 				{
-				State = 1318;
+				State = 1314;
 				Match(Identifier);
 				}
 				break;
@@ -13906,9 +13901,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1321;
-			Match(T__142);
-			State = 1322;
+			State = 1317;
+			Match(T__143);
+			State = 1318;
 			sectorAngleValue();
 			}
 		}
@@ -13957,7 +13952,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1324;
+			State = 1320;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -14013,9 +14008,9 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1326;
-			Match(T__105);
-			State = 1327;
+			State = 1322;
+			Match(T__106);
+			State = 1323;
 			checkpointSetNameValue();
 			}
 		}
@@ -14064,7 +14059,7 @@ public partial class JnlParser : Parser {
 		try {
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1329;
+			State = 1325;
 			_la = TokenStream.LA(1);
 			if ( !(_la==Number || _la==Identifier) ) {
 			ErrorHandler.RecoverInline(this);
@@ -14087,7 +14082,7 @@ public partial class JnlParser : Parser {
 	}
 
 	private static int[] _serializedATN = {
-		4,1,152,1332,2,0,7,0,2,1,7,1,2,2,7,2,2,3,7,3,2,4,7,4,2,5,7,5,2,6,7,6,2,
+		4,1,153,1328,2,0,7,0,2,1,7,1,2,2,7,2,2,3,7,3,2,4,7,4,2,5,7,5,2,6,7,6,2,
 		7,7,7,2,8,7,8,2,9,7,9,2,10,7,10,2,11,7,11,2,12,7,12,2,13,7,13,2,14,7,14,
 		2,15,7,15,2,16,7,16,2,17,7,17,2,18,7,18,2,19,7,19,2,20,7,20,2,21,7,21,
 		2,22,7,22,2,23,7,23,2,24,7,24,2,25,7,25,2,26,7,26,2,27,7,27,2,28,7,28,
@@ -14146,387 +14141,386 @@ public partial class JnlParser : Parser {
 		74,1,75,1,75,1,76,1,76,1,77,1,77,1,78,1,78,1,79,1,79,1,80,1,80,1,81,1,
 		81,1,82,1,82,1,82,1,82,1,83,1,83,1,84,1,84,1,84,1,85,1,85,1,86,1,86,1,
 		86,1,86,1,86,3,86,771,8,86,1,87,1,87,1,87,1,87,1,87,3,87,778,8,87,1,88,
-		1,88,1,88,1,88,3,88,784,8,88,1,88,3,88,787,8,88,1,88,3,88,790,8,88,1,88,
-		3,88,793,8,88,1,89,1,89,1,89,1,89,3,89,799,8,89,1,89,3,89,802,8,89,1,90,
-		1,90,1,90,3,90,807,8,90,3,90,809,8,90,1,90,3,90,812,8,90,1,91,1,91,1,92,
-		1,92,1,93,1,93,1,93,3,93,821,8,93,1,94,1,94,1,94,3,94,826,8,94,1,95,1,
-		95,1,95,3,95,831,8,95,1,96,1,96,1,97,1,97,1,98,1,98,1,98,1,98,1,99,1,99,
-		1,99,1,99,1,100,1,100,1,100,3,100,848,8,100,1,101,1,101,1,102,1,102,3,
-		102,854,8,102,1,103,1,103,1,104,1,104,1,105,1,105,1,105,1,105,1,105,1,
-		105,1,105,3,105,867,8,105,1,106,1,106,1,106,3,106,872,8,106,1,107,1,107,
-		1,107,1,107,1,107,1,107,1,107,1,107,1,107,1,107,3,107,884,8,107,1,108,
-		1,108,1,108,1,108,1,108,1,108,3,108,892,8,108,1,108,3,108,895,8,108,1,
-		109,1,109,1,109,3,109,900,8,109,1,110,1,110,1,111,1,111,1,112,1,112,1,
-		112,3,112,909,8,112,3,112,911,8,112,1,113,1,113,1,113,3,113,916,8,113,
-		1,114,1,114,1,114,1,114,1,115,1,115,1,115,1,115,1,115,1,115,1,116,1,116,
-		1,116,1,116,1,116,1,116,1,117,1,117,1,118,1,118,3,118,938,8,118,1,119,
-		1,119,1,120,1,120,1,120,1,121,1,121,3,121,947,8,121,1,122,1,122,1,122,
-		1,123,1,123,1,123,1,123,1,123,1,124,1,124,1,125,1,125,1,126,1,126,1,127,
-		1,127,1,128,1,128,1,129,1,129,1,130,1,130,1,131,1,131,1,132,1,132,1,133,
-		1,133,1,134,1,134,1,135,1,135,3,135,981,8,135,1,135,3,135,984,8,135,1,
-		136,1,136,3,136,988,8,136,1,136,3,136,991,8,136,1,137,1,137,3,137,995,
-		8,137,1,137,3,137,998,8,137,1,138,1,138,3,138,1002,8,138,1,138,3,138,1005,
-		8,138,1,139,1,139,3,139,1009,8,139,1,139,3,139,1012,8,139,1,140,1,140,
-		3,140,1016,8,140,1,141,1,141,3,141,1020,8,141,1,142,1,142,3,142,1024,8,
-		142,1,143,1,143,3,143,1028,8,143,1,144,1,144,1,144,3,144,1033,8,144,1,
-		145,1,145,3,145,1037,8,145,1,146,1,146,1,147,1,147,1,148,1,148,1,149,1,
-		149,1,150,1,150,1,151,1,151,1,151,5,151,1052,8,151,10,151,12,151,1055,
-		9,151,1,152,1,152,1,152,5,152,1060,8,152,10,152,12,152,1063,9,152,1,153,
-		1,153,1,153,5,153,1068,8,153,10,153,12,153,1071,9,153,1,154,1,154,1,154,
-		3,154,1076,8,154,1,155,1,155,1,155,1,155,1,155,1,155,1,155,1,155,1,156,
-		1,156,1,157,1,157,1,158,1,158,1,159,1,159,1,160,1,160,1,161,1,161,1,162,
-		1,162,1,163,1,163,1,163,5,163,1103,8,163,10,163,12,163,1106,9,163,1,164,
-		1,164,1,165,1,165,1,166,1,166,1,166,1,166,1,166,1,166,1,166,1,166,1,166,
-		1,166,1,166,1,166,1,166,1,166,3,166,1126,8,166,1,167,1,167,1,167,1,168,
-		1,168,1,168,1,169,1,169,1,169,1,169,1,170,1,170,1,170,1,170,1,170,1,171,
-		1,171,1,171,1,171,1,171,1,172,1,172,1,173,1,173,1,174,1,174,1,174,1,174,
-		1,175,1,175,1,175,1,175,1,176,1,176,3,176,1162,8,176,1,177,1,177,1,177,
-		1,178,4,178,1168,8,178,11,178,12,178,1169,1,179,1,179,1,180,1,180,1,181,
-		1,181,1,182,1,182,1,182,1,182,1,183,1,183,1,183,1,183,1,184,1,184,1,185,
-		1,185,1,185,1,186,1,186,1,187,1,187,1,187,1,187,1,187,1,187,1,187,1,188,
-		1,188,1,189,1,189,1,190,1,190,1,191,1,191,1,192,1,192,1,193,1,193,3,193,
-		1212,8,193,1,193,1,193,1,194,1,194,1,195,1,195,1,195,1,196,1,196,1,197,
-		1,197,1,198,1,198,1,199,1,199,1,200,1,200,1,201,1,201,1,202,1,202,3,202,
-		1235,8,202,1,203,1,203,3,203,1239,8,203,1,204,1,204,1,205,1,205,1,206,
-		1,206,1,207,1,207,1,208,1,208,1,209,1,209,1,210,1,210,1,210,1,210,3,210,
-		1257,8,210,1,211,1,211,1,212,1,212,1,212,1,212,3,212,1265,8,212,3,212,
-		1267,8,212,1,213,1,213,1,213,1,213,1,213,1,213,1,214,1,214,3,214,1277,
-		8,214,1,215,1,215,1,216,1,216,1,217,1,217,1,218,1,218,1,219,1,219,1,220,
-		1,220,1,221,1,221,1,221,1,221,1,221,1,221,3,221,1297,8,221,1,222,1,222,
-		1,222,1,223,1,223,1,224,1,224,3,224,1306,8,224,1,225,1,225,1,225,3,225,
-		1311,8,225,1,226,1,226,3,226,1315,8,226,1,227,1,227,1,227,3,227,1320,8,
-		227,1,228,1,228,1,228,1,229,1,229,1,230,1,230,1,230,1,231,1,231,1,231,
-		0,0,232,0,2,4,6,8,10,12,14,16,18,20,22,24,26,28,30,32,34,36,38,40,42,44,
-		46,48,50,52,54,56,58,60,62,64,66,68,70,72,74,76,78,80,82,84,86,88,90,92,
-		94,96,98,100,102,104,106,108,110,112,114,116,118,120,122,124,126,128,130,
-		132,134,136,138,140,142,144,146,148,150,152,154,156,158,160,162,164,166,
-		168,170,172,174,176,178,180,182,184,186,188,190,192,194,196,198,200,202,
-		204,206,208,210,212,214,216,218,220,222,224,226,228,230,232,234,236,238,
-		240,242,244,246,248,250,252,254,256,258,260,262,264,266,268,270,272,274,
-		276,278,280,282,284,286,288,290,292,294,296,298,300,302,304,306,308,310,
-		312,314,316,318,320,322,324,326,328,330,332,334,336,338,340,342,344,346,
-		348,350,352,354,356,358,360,362,364,366,368,370,372,374,376,378,380,382,
-		384,386,388,390,392,394,396,398,400,402,404,406,408,410,412,414,416,418,
-		420,422,424,426,428,430,432,434,436,438,440,442,444,446,448,450,452,454,
-		456,458,460,462,0,23,1,0,21,23,1,0,25,26,1,0,28,32,1,0,33,34,2,0,29,29,
-		37,37,1,0,147,149,1,0,147,148,2,0,56,56,148,148,1,0,62,63,2,0,28,28,148,
-		149,2,0,29,29,147,148,1,0,71,77,1,0,78,79,2,0,63,63,147,148,2,0,28,28,
-		149,149,2,0,29,29,146,147,1,0,112,113,1,0,114,115,1,0,116,117,2,0,62,62,
-		147,148,1,0,148,149,2,0,33,34,148,148,2,0,138,140,149,149,1253,0,467,1,
-		0,0,0,2,479,1,0,0,0,4,481,1,0,0,0,6,494,1,0,0,0,8,496,1,0,0,0,10,499,1,
-		0,0,0,12,504,1,0,0,0,14,506,1,0,0,0,16,514,1,0,0,0,18,517,1,0,0,0,20,520,
-		1,0,0,0,22,523,1,0,0,0,24,526,1,0,0,0,26,532,1,0,0,0,28,537,1,0,0,0,30,
-		539,1,0,0,0,32,541,1,0,0,0,34,543,1,0,0,0,36,545,1,0,0,0,38,547,1,0,0,
-		0,40,559,1,0,0,0,42,567,1,0,0,0,44,575,1,0,0,0,46,577,1,0,0,0,48,579,1,
-		0,0,0,50,581,1,0,0,0,52,583,1,0,0,0,54,586,1,0,0,0,56,588,1,0,0,0,58,590,
-		1,0,0,0,60,592,1,0,0,0,62,594,1,0,0,0,64,597,1,0,0,0,66,600,1,0,0,0,68,
-		602,1,0,0,0,70,605,1,0,0,0,72,607,1,0,0,0,74,614,1,0,0,0,76,616,1,0,0,
-		0,78,618,1,0,0,0,80,622,1,0,0,0,82,624,1,0,0,0,84,631,1,0,0,0,86,635,1,
-		0,0,0,88,638,1,0,0,0,90,644,1,0,0,0,92,658,1,0,0,0,94,660,1,0,0,0,96,667,
-		1,0,0,0,98,671,1,0,0,0,100,673,1,0,0,0,102,675,1,0,0,0,104,677,1,0,0,0,
-		106,680,1,0,0,0,108,686,1,0,0,0,110,691,1,0,0,0,112,696,1,0,0,0,114,699,
-		1,0,0,0,116,702,1,0,0,0,118,705,1,0,0,0,120,708,1,0,0,0,122,711,1,0,0,
-		0,124,713,1,0,0,0,126,715,1,0,0,0,128,717,1,0,0,0,130,719,1,0,0,0,132,
-		721,1,0,0,0,134,723,1,0,0,0,136,725,1,0,0,0,138,727,1,0,0,0,140,729,1,
-		0,0,0,142,731,1,0,0,0,144,733,1,0,0,0,146,735,1,0,0,0,148,737,1,0,0,0,
-		150,740,1,0,0,0,152,742,1,0,0,0,154,744,1,0,0,0,156,746,1,0,0,0,158,748,
-		1,0,0,0,160,750,1,0,0,0,162,752,1,0,0,0,164,754,1,0,0,0,166,758,1,0,0,
-		0,168,760,1,0,0,0,170,763,1,0,0,0,172,765,1,0,0,0,174,772,1,0,0,0,176,
-		779,1,0,0,0,178,794,1,0,0,0,180,803,1,0,0,0,182,813,1,0,0,0,184,815,1,
-		0,0,0,186,820,1,0,0,0,188,825,1,0,0,0,190,830,1,0,0,0,192,832,1,0,0,0,
-		194,834,1,0,0,0,196,836,1,0,0,0,198,840,1,0,0,0,200,847,1,0,0,0,202,849,
-		1,0,0,0,204,851,1,0,0,0,206,855,1,0,0,0,208,857,1,0,0,0,210,859,1,0,0,
-		0,212,868,1,0,0,0,214,873,1,0,0,0,216,885,1,0,0,0,218,899,1,0,0,0,220,
-		901,1,0,0,0,222,903,1,0,0,0,224,905,1,0,0,0,226,915,1,0,0,0,228,917,1,
-		0,0,0,230,921,1,0,0,0,232,927,1,0,0,0,234,933,1,0,0,0,236,937,1,0,0,0,
-		238,939,1,0,0,0,240,941,1,0,0,0,242,946,1,0,0,0,244,948,1,0,0,0,246,951,
-		1,0,0,0,248,956,1,0,0,0,250,958,1,0,0,0,252,960,1,0,0,0,254,962,1,0,0,
-		0,256,964,1,0,0,0,258,966,1,0,0,0,260,968,1,0,0,0,262,970,1,0,0,0,264,
-		972,1,0,0,0,266,974,1,0,0,0,268,976,1,0,0,0,270,978,1,0,0,0,272,985,1,
-		0,0,0,274,992,1,0,0,0,276,999,1,0,0,0,278,1006,1,0,0,0,280,1013,1,0,0,
-		0,282,1017,1,0,0,0,284,1021,1,0,0,0,286,1025,1,0,0,0,288,1032,1,0,0,0,
-		290,1036,1,0,0,0,292,1038,1,0,0,0,294,1040,1,0,0,0,296,1042,1,0,0,0,298,
-		1044,1,0,0,0,300,1046,1,0,0,0,302,1048,1,0,0,0,304,1056,1,0,0,0,306,1064,
-		1,0,0,0,308,1072,1,0,0,0,310,1077,1,0,0,0,312,1085,1,0,0,0,314,1087,1,
-		0,0,0,316,1089,1,0,0,0,318,1091,1,0,0,0,320,1093,1,0,0,0,322,1095,1,0,
-		0,0,324,1097,1,0,0,0,326,1099,1,0,0,0,328,1107,1,0,0,0,330,1109,1,0,0,
-		0,332,1111,1,0,0,0,334,1127,1,0,0,0,336,1130,1,0,0,0,338,1133,1,0,0,0,
-		340,1137,1,0,0,0,342,1142,1,0,0,0,344,1147,1,0,0,0,346,1149,1,0,0,0,348,
-		1151,1,0,0,0,350,1155,1,0,0,0,352,1161,1,0,0,0,354,1163,1,0,0,0,356,1167,
-		1,0,0,0,358,1171,1,0,0,0,360,1173,1,0,0,0,362,1175,1,0,0,0,364,1177,1,
-		0,0,0,366,1181,1,0,0,0,368,1185,1,0,0,0,370,1187,1,0,0,0,372,1190,1,0,
-		0,0,374,1192,1,0,0,0,376,1199,1,0,0,0,378,1201,1,0,0,0,380,1203,1,0,0,
-		0,382,1205,1,0,0,0,384,1207,1,0,0,0,386,1209,1,0,0,0,388,1215,1,0,0,0,
-		390,1217,1,0,0,0,392,1220,1,0,0,0,394,1222,1,0,0,0,396,1224,1,0,0,0,398,
-		1226,1,0,0,0,400,1228,1,0,0,0,402,1230,1,0,0,0,404,1234,1,0,0,0,406,1238,
-		1,0,0,0,408,1240,1,0,0,0,410,1242,1,0,0,0,412,1244,1,0,0,0,414,1246,1,
-		0,0,0,416,1248,1,0,0,0,418,1250,1,0,0,0,420,1252,1,0,0,0,422,1258,1,0,
-		0,0,424,1260,1,0,0,0,426,1268,1,0,0,0,428,1276,1,0,0,0,430,1278,1,0,0,
-		0,432,1280,1,0,0,0,434,1282,1,0,0,0,436,1284,1,0,0,0,438,1286,1,0,0,0,
-		440,1288,1,0,0,0,442,1290,1,0,0,0,444,1298,1,0,0,0,446,1301,1,0,0,0,448,
-		1303,1,0,0,0,450,1310,1,0,0,0,452,1312,1,0,0,0,454,1319,1,0,0,0,456,1321,
-		1,0,0,0,458,1324,1,0,0,0,460,1326,1,0,0,0,462,1329,1,0,0,0,464,466,3,2,
-		1,0,465,464,1,0,0,0,466,469,1,0,0,0,467,465,1,0,0,0,467,468,1,0,0,0,468,
-		470,1,0,0,0,469,467,1,0,0,0,470,471,5,0,0,1,471,1,1,0,0,0,472,480,3,4,
-		2,0,473,480,3,332,166,0,474,480,3,210,105,0,475,480,3,82,41,0,476,480,
-		3,442,221,0,477,480,3,420,210,0,478,480,3,172,86,0,479,472,1,0,0,0,479,
-		473,1,0,0,0,479,474,1,0,0,0,479,475,1,0,0,0,479,476,1,0,0,0,479,477,1,
-		0,0,0,479,478,1,0,0,0,480,3,1,0,0,0,481,482,5,1,0,0,482,483,3,6,3,0,483,
-		5,1,0,0,0,484,495,3,8,4,0,485,495,3,14,7,0,486,495,3,38,19,0,487,495,3,
-		40,20,0,488,495,3,42,21,0,489,495,3,62,31,0,490,495,3,64,32,0,491,495,
-		3,68,34,0,492,495,3,72,36,0,493,495,3,78,39,0,494,484,1,0,0,0,494,485,
-		1,0,0,0,494,486,1,0,0,0,494,487,1,0,0,0,494,488,1,0,0,0,494,489,1,0,0,
-		0,494,490,1,0,0,0,494,491,1,0,0,0,494,492,1,0,0,0,494,493,1,0,0,0,495,
-		7,1,0,0,0,496,497,5,2,0,0,497,498,3,10,5,0,498,9,1,0,0,0,499,500,3,12,
-		6,0,500,501,3,394,197,0,501,502,3,396,198,0,502,503,3,398,199,0,503,11,
-		1,0,0,0,504,505,3,404,202,0,505,13,1,0,0,0,506,512,5,3,0,0,507,513,3,16,
-		8,0,508,513,3,18,9,0,509,513,3,20,10,0,510,513,3,22,11,0,511,513,3,24,
-		12,0,512,507,1,0,0,0,512,508,1,0,0,0,512,509,1,0,0,0,512,510,1,0,0,0,512,
-		511,1,0,0,0,512,513,1,0,0,0,513,15,1,0,0,0,514,515,5,4,0,0,515,516,3,396,
-		198,0,516,17,1,0,0,0,517,518,5,5,0,0,518,519,3,30,15,0,519,19,1,0,0,0,
-		520,521,5,6,0,0,521,522,3,32,16,0,522,21,1,0,0,0,523,524,5,7,0,0,524,525,
-		3,26,13,0,525,23,1,0,0,0,526,527,5,8,0,0,527,528,3,28,14,0,528,25,1,0,
-		0,0,529,533,3,410,205,0,530,533,3,34,17,0,531,533,3,36,18,0,532,529,1,
-		0,0,0,532,530,1,0,0,0,532,531,1,0,0,0,533,27,1,0,0,0,534,538,3,410,205,
-		0,535,538,3,416,208,0,536,538,3,418,209,0,537,534,1,0,0,0,537,535,1,0,
-		0,0,537,536,1,0,0,0,538,29,1,0,0,0,539,540,3,406,203,0,540,31,1,0,0,0,
-		541,542,3,404,202,0,542,33,1,0,0,0,543,544,5,9,0,0,544,35,1,0,0,0,545,
-		546,5,10,0,0,546,37,1,0,0,0,547,553,5,11,0,0,548,554,3,44,22,0,549,554,
-		3,46,23,0,550,554,3,48,24,0,551,554,3,50,25,0,552,554,3,52,26,0,553,548,
-		1,0,0,0,553,549,1,0,0,0,553,550,1,0,0,0,553,551,1,0,0,0,553,552,1,0,0,
-		0,554,555,1,0,0,0,555,556,3,54,27,0,556,557,3,56,28,0,557,558,3,60,30,
-		0,558,39,1,0,0,0,559,561,5,12,0,0,560,562,3,44,22,0,561,560,1,0,0,0,561,
-		562,1,0,0,0,562,563,1,0,0,0,563,564,3,54,27,0,564,565,3,56,28,0,565,566,
-		3,60,30,0,566,41,1,0,0,0,567,569,5,13,0,0,568,570,3,44,22,0,569,568,1,
-		0,0,0,569,570,1,0,0,0,570,571,1,0,0,0,571,572,3,54,27,0,572,573,3,56,28,
-		0,573,574,3,60,30,0,574,43,1,0,0,0,575,576,5,14,0,0,576,45,1,0,0,0,577,
-		578,5,15,0,0,578,47,1,0,0,0,579,580,5,16,0,0,580,49,1,0,0,0,581,582,5,
-		17,0,0,582,51,1,0,0,0,583,584,5,18,0,0,584,585,3,58,29,0,585,53,1,0,0,
-		0,586,587,5,147,0,0,587,55,1,0,0,0,588,589,5,147,0,0,589,57,1,0,0,0,590,
-		591,5,147,0,0,591,59,1,0,0,0,592,593,5,147,0,0,593,61,1,0,0,0,594,595,
-		5,19,0,0,595,596,3,404,202,0,596,63,1,0,0,0,597,598,5,20,0,0,598,599,3,
-		66,33,0,599,65,1,0,0,0,600,601,7,0,0,0,601,67,1,0,0,0,602,603,5,24,0,0,
-		603,604,3,70,35,0,604,69,1,0,0,0,605,606,7,1,0,0,606,71,1,0,0,0,607,609,
-		5,27,0,0,608,610,3,74,37,0,609,608,1,0,0,0,609,610,1,0,0,0,610,612,1,0,
-		0,0,611,613,3,76,38,0,612,611,1,0,0,0,612,613,1,0,0,0,613,73,1,0,0,0,614,
-		615,7,2,0,0,615,75,1,0,0,0,616,617,7,3,0,0,617,77,1,0,0,0,618,619,5,35,
-		0,0,619,620,5,36,0,0,620,621,3,80,40,0,621,79,1,0,0,0,622,623,7,4,0,0,
-		623,81,1,0,0,0,624,629,5,38,0,0,625,630,3,84,42,0,626,630,3,86,43,0,627,
-		630,3,94,47,0,628,630,3,168,84,0,629,625,1,0,0,0,629,626,1,0,0,0,629,627,
-		1,0,0,0,629,628,1,0,0,0,630,83,1,0,0,0,631,632,5,39,0,0,632,633,3,136,
-		68,0,633,634,3,88,44,0,634,85,1,0,0,0,635,636,5,40,0,0,636,637,3,88,44,
-		0,637,87,1,0,0,0,638,639,3,90,45,0,639,640,3,92,46,0,640,89,1,0,0,0,641,
-		645,3,154,77,0,642,645,3,156,78,0,643,645,3,158,79,0,644,641,1,0,0,0,644,
-		642,1,0,0,0,644,643,1,0,0,0,645,91,1,0,0,0,646,659,3,400,200,0,647,659,
-		3,160,80,0,648,659,3,162,81,0,649,659,3,104,52,0,650,659,3,106,53,0,651,
-		659,3,108,54,0,652,659,3,110,55,0,653,659,3,112,56,0,654,659,3,114,57,
-		0,655,659,3,116,58,0,656,659,3,118,59,0,657,659,3,120,60,0,658,646,1,0,
-		0,0,658,647,1,0,0,0,658,648,1,0,0,0,658,649,1,0,0,0,658,650,1,0,0,0,658,
-		651,1,0,0,0,658,652,1,0,0,0,658,653,1,0,0,0,658,654,1,0,0,0,658,655,1,
-		0,0,0,658,656,1,0,0,0,658,657,1,0,0,0,659,93,1,0,0,0,660,661,5,41,0,0,
-		661,662,3,96,48,0,662,663,3,98,49,0,663,95,1,0,0,0,664,668,3,154,77,0,
-		665,668,3,156,78,0,666,668,3,158,79,0,667,664,1,0,0,0,667,665,1,0,0,0,
-		667,666,1,0,0,0,668,97,1,0,0,0,669,672,3,102,51,0,670,672,3,100,50,0,671,
-		669,1,0,0,0,671,670,1,0,0,0,672,99,1,0,0,0,673,674,7,5,0,0,674,101,1,0,
-		0,0,675,676,5,42,0,0,676,103,1,0,0,0,677,678,5,43,0,0,678,679,3,138,69,
-		0,679,105,1,0,0,0,680,681,5,44,0,0,681,682,3,128,64,0,682,684,3,130,65,
-		0,683,685,3,132,66,0,684,683,1,0,0,0,684,685,1,0,0,0,685,107,1,0,0,0,686,
-		687,5,45,0,0,687,689,3,164,82,0,688,690,3,166,83,0,689,688,1,0,0,0,689,
-		690,1,0,0,0,690,109,1,0,0,0,691,692,5,46,0,0,692,693,3,122,61,0,693,694,
-		3,124,62,0,694,695,3,126,63,0,695,111,1,0,0,0,696,697,5,47,0,0,697,698,
-		3,140,70,0,698,113,1,0,0,0,699,700,5,48,0,0,700,701,3,134,67,0,701,115,
-		1,0,0,0,702,703,5,49,0,0,703,704,3,142,71,0,704,117,1,0,0,0,705,706,5,
-		50,0,0,706,707,3,144,72,0,707,119,1,0,0,0,708,709,5,51,0,0,709,710,3,146,
-		73,0,710,121,1,0,0,0,711,712,3,148,74,0,712,123,1,0,0,0,713,714,3,148,
-		74,0,714,125,1,0,0,0,715,716,3,148,74,0,716,127,1,0,0,0,717,718,5,147,
-		0,0,718,129,1,0,0,0,719,720,5,147,0,0,720,131,1,0,0,0,721,722,5,147,0,
-		0,722,133,1,0,0,0,723,724,7,6,0,0,724,135,1,0,0,0,725,726,7,6,0,0,726,
-		137,1,0,0,0,727,728,7,6,0,0,728,139,1,0,0,0,729,730,5,147,0,0,730,141,
-		1,0,0,0,731,732,7,6,0,0,732,143,1,0,0,0,733,734,5,147,0,0,734,145,1,0,
-		0,0,735,736,5,148,0,0,736,147,1,0,0,0,737,738,3,150,75,0,738,739,3,152,
-		76,0,739,149,1,0,0,0,740,741,5,147,0,0,741,151,1,0,0,0,742,743,5,147,0,
-		0,743,153,1,0,0,0,744,745,5,52,0,0,745,155,1,0,0,0,746,747,5,53,0,0,747,
-		157,1,0,0,0,748,749,5,54,0,0,749,159,1,0,0,0,750,751,5,42,0,0,751,161,
-		1,0,0,0,752,753,5,29,0,0,753,163,1,0,0,0,754,755,5,147,0,0,755,756,5,147,
-		0,0,756,757,5,147,0,0,757,165,1,0,0,0,758,759,5,147,0,0,759,167,1,0,0,
-		0,760,761,5,55,0,0,761,762,3,170,85,0,762,169,1,0,0,0,763,764,7,7,0,0,
-		764,171,1,0,0,0,765,770,5,57,0,0,766,771,3,174,87,0,767,771,3,176,88,0,
-		768,771,3,178,89,0,769,771,3,180,90,0,770,766,1,0,0,0,770,767,1,0,0,0,
-		770,768,1,0,0,0,770,769,1,0,0,0,771,173,1,0,0,0,772,773,5,58,0,0,773,774,
-		3,192,96,0,774,775,3,194,97,0,775,777,3,206,103,0,776,778,3,208,104,0,
-		777,776,1,0,0,0,777,778,1,0,0,0,778,175,1,0,0,0,779,780,5,59,0,0,780,781,
-		3,192,96,0,781,783,3,194,97,0,782,784,3,188,94,0,783,782,1,0,0,0,783,784,
-		1,0,0,0,784,786,1,0,0,0,785,787,3,190,95,0,786,785,1,0,0,0,786,787,1,0,
-		0,0,787,789,1,0,0,0,788,790,3,184,92,0,789,788,1,0,0,0,789,790,1,0,0,0,
-		790,792,1,0,0,0,791,793,3,186,93,0,792,791,1,0,0,0,792,793,1,0,0,0,793,
-		177,1,0,0,0,794,795,5,60,0,0,795,796,3,192,96,0,796,798,3,194,97,0,797,
-		799,3,184,92,0,798,797,1,0,0,0,798,799,1,0,0,0,799,801,1,0,0,0,800,802,
-		3,186,93,0,801,800,1,0,0,0,801,802,1,0,0,0,802,179,1,0,0,0,803,808,5,61,
-		0,0,804,806,3,192,96,0,805,807,3,194,97,0,806,805,1,0,0,0,806,807,1,0,
-		0,0,807,809,1,0,0,0,808,804,1,0,0,0,808,809,1,0,0,0,809,811,1,0,0,0,810,
-		812,3,204,102,0,811,810,1,0,0,0,811,812,1,0,0,0,812,181,1,0,0,0,813,814,
-		7,8,0,0,814,183,1,0,0,0,815,816,5,64,0,0,816,185,1,0,0,0,817,821,3,182,
-		91,0,818,821,5,42,0,0,819,821,5,29,0,0,820,817,1,0,0,0,820,818,1,0,0,0,
-		820,819,1,0,0,0,821,187,1,0,0,0,822,826,3,182,91,0,823,826,5,65,0,0,824,
-		826,5,66,0,0,825,822,1,0,0,0,825,823,1,0,0,0,825,824,1,0,0,0,826,189,1,
-		0,0,0,827,831,3,182,91,0,828,831,5,67,0,0,829,831,5,68,0,0,830,827,1,0,
-		0,0,830,828,1,0,0,0,830,829,1,0,0,0,831,191,1,0,0,0,832,833,7,6,0,0,833,
-		193,1,0,0,0,834,835,7,9,0,0,835,195,1,0,0,0,836,837,5,69,0,0,837,838,3,
-		200,100,0,838,839,3,202,101,0,839,197,1,0,0,0,840,841,5,70,0,0,841,842,
-		3,200,100,0,842,843,3,202,101,0,843,199,1,0,0,0,844,848,3,154,77,0,845,
-		848,3,156,78,0,846,848,3,158,79,0,847,844,1,0,0,0,847,845,1,0,0,0,847,
-		846,1,0,0,0,848,201,1,0,0,0,849,850,7,10,0,0,850,203,1,0,0,0,851,853,3,
-		196,98,0,852,854,3,198,99,0,853,852,1,0,0,0,853,854,1,0,0,0,854,205,1,
-		0,0,0,855,856,7,11,0,0,856,207,1,0,0,0,857,858,7,12,0,0,858,209,1,0,0,
-		0,859,866,5,80,0,0,860,867,3,212,106,0,861,867,3,302,151,0,862,867,3,304,
-		152,0,863,867,3,306,153,0,864,867,3,308,154,0,865,867,3,326,163,0,866,
-		860,1,0,0,0,866,861,1,0,0,0,866,862,1,0,0,0,866,863,1,0,0,0,866,864,1,
-		0,0,0,866,865,1,0,0,0,867,211,1,0,0,0,868,871,5,81,0,0,869,872,3,214,107,
-		0,870,872,3,216,108,0,871,869,1,0,0,0,871,870,1,0,0,0,872,213,1,0,0,0,
-		873,883,5,82,0,0,874,884,3,270,135,0,875,884,3,272,136,0,876,884,3,274,
-		137,0,877,884,3,276,138,0,878,884,3,278,139,0,879,884,3,280,140,0,880,
-		884,3,282,141,0,881,884,3,284,142,0,882,884,3,286,143,0,883,874,1,0,0,
-		0,883,875,1,0,0,0,883,876,1,0,0,0,883,877,1,0,0,0,883,878,1,0,0,0,883,
-		879,1,0,0,0,883,880,1,0,0,0,883,881,1,0,0,0,883,882,1,0,0,0,884,215,1,
-		0,0,0,885,886,5,83,0,0,886,887,3,218,109,0,887,888,3,220,110,0,888,889,
-		3,222,111,0,889,891,3,224,112,0,890,892,3,234,117,0,891,890,1,0,0,0,891,
-		892,1,0,0,0,892,894,1,0,0,0,893,895,3,290,145,0,894,893,1,0,0,0,894,895,
-		1,0,0,0,895,217,1,0,0,0,896,900,3,154,77,0,897,900,3,156,78,0,898,900,
-		3,158,79,0,899,896,1,0,0,0,899,897,1,0,0,0,899,898,1,0,0,0,900,219,1,0,
-		0,0,901,902,7,13,0,0,902,221,1,0,0,0,903,904,7,14,0,0,904,223,1,0,0,0,
-		905,910,3,226,113,0,906,908,3,226,113,0,907,909,3,226,113,0,908,907,1,
-		0,0,0,908,909,1,0,0,0,909,911,1,0,0,0,910,906,1,0,0,0,910,911,1,0,0,0,
-		911,225,1,0,0,0,912,916,3,228,114,0,913,916,3,230,115,0,914,916,3,232,
-		116,0,915,912,1,0,0,0,915,913,1,0,0,0,915,914,1,0,0,0,916,227,1,0,0,0,
-		917,918,5,84,0,0,918,919,3,248,124,0,919,920,3,256,128,0,920,229,1,0,0,
-		0,921,922,5,85,0,0,922,923,3,248,124,0,923,924,3,250,125,0,924,925,3,252,
-		126,0,925,926,3,254,127,0,926,231,1,0,0,0,927,928,5,86,0,0,928,929,3,248,
-		124,0,929,930,3,258,129,0,930,931,3,260,130,0,931,932,3,262,131,0,932,
-		233,1,0,0,0,933,934,3,236,118,0,934,235,1,0,0,0,935,938,3,238,119,0,936,
-		938,3,240,120,0,937,935,1,0,0,0,937,936,1,0,0,0,938,237,1,0,0,0,939,940,
-		5,87,0,0,940,239,1,0,0,0,941,942,5,88,0,0,942,943,3,242,121,0,943,241,
-		1,0,0,0,944,947,3,244,122,0,945,947,3,246,123,0,946,944,1,0,0,0,946,945,
-		1,0,0,0,947,243,1,0,0,0,948,949,5,84,0,0,949,950,3,256,128,0,950,245,1,
-		0,0,0,951,952,5,85,0,0,952,953,3,264,132,0,953,954,3,266,133,0,954,955,
-		3,268,134,0,955,247,1,0,0,0,956,957,5,147,0,0,957,249,1,0,0,0,958,959,
-		5,147,0,0,959,251,1,0,0,0,960,961,5,147,0,0,961,253,1,0,0,0,962,963,5,
-		147,0,0,963,255,1,0,0,0,964,965,5,147,0,0,965,257,1,0,0,0,966,967,5,147,
-		0,0,967,259,1,0,0,0,968,969,5,147,0,0,969,261,1,0,0,0,970,971,5,147,0,
-		0,971,263,1,0,0,0,972,973,5,147,0,0,973,265,1,0,0,0,974,975,5,147,0,0,
-		975,267,1,0,0,0,976,977,5,147,0,0,977,269,1,0,0,0,978,980,5,26,0,0,979,
-		981,3,288,144,0,980,979,1,0,0,0,980,981,1,0,0,0,981,983,1,0,0,0,982,984,
-		3,290,145,0,983,982,1,0,0,0,983,984,1,0,0,0,984,271,1,0,0,0,985,987,5,
-		89,0,0,986,988,3,288,144,0,987,986,1,0,0,0,987,988,1,0,0,0,988,990,1,0,
-		0,0,989,991,3,290,145,0,990,989,1,0,0,0,990,991,1,0,0,0,991,273,1,0,0,
-		0,992,994,5,90,0,0,993,995,3,288,144,0,994,993,1,0,0,0,994,995,1,0,0,0,
-		995,997,1,0,0,0,996,998,3,290,145,0,997,996,1,0,0,0,997,998,1,0,0,0,998,
-		275,1,0,0,0,999,1001,5,91,0,0,1000,1002,3,288,144,0,1001,1000,1,0,0,0,
-		1001,1002,1,0,0,0,1002,1004,1,0,0,0,1003,1005,3,290,145,0,1004,1003,1,
-		0,0,0,1004,1005,1,0,0,0,1005,277,1,0,0,0,1006,1008,5,92,0,0,1007,1009,
-		3,288,144,0,1008,1007,1,0,0,0,1008,1009,1,0,0,0,1009,1011,1,0,0,0,1010,
-		1012,3,290,145,0,1011,1010,1,0,0,0,1011,1012,1,0,0,0,1012,279,1,0,0,0,
-		1013,1015,5,93,0,0,1014,1016,3,290,145,0,1015,1014,1,0,0,0,1015,1016,1,
-		0,0,0,1016,281,1,0,0,0,1017,1019,5,94,0,0,1018,1020,3,290,145,0,1019,1018,
-		1,0,0,0,1019,1020,1,0,0,0,1020,283,1,0,0,0,1021,1023,5,95,0,0,1022,1024,
-		3,290,145,0,1023,1022,1,0,0,0,1023,1024,1,0,0,0,1024,285,1,0,0,0,1025,
-		1027,5,96,0,0,1026,1028,3,290,145,0,1027,1026,1,0,0,0,1027,1028,1,0,0,
-		0,1028,287,1,0,0,0,1029,1033,3,292,146,0,1030,1033,3,294,147,0,1031,1033,
-		3,296,148,0,1032,1029,1,0,0,0,1032,1030,1,0,0,0,1032,1031,1,0,0,0,1033,
-		289,1,0,0,0,1034,1037,3,298,149,0,1035,1037,3,300,150,0,1036,1034,1,0,
-		0,0,1036,1035,1,0,0,0,1037,291,1,0,0,0,1038,1039,5,97,0,0,1039,293,1,0,
-		0,0,1040,1041,5,98,0,0,1041,295,1,0,0,0,1042,1043,5,99,0,0,1043,297,1,
-		0,0,0,1044,1045,5,100,0,0,1045,299,1,0,0,0,1046,1047,5,101,0,0,1047,301,
-		1,0,0,0,1048,1049,5,102,0,0,1049,1053,3,362,181,0,1050,1052,5,147,0,0,
-		1051,1050,1,0,0,0,1052,1055,1,0,0,0,1053,1051,1,0,0,0,1053,1054,1,0,0,
-		0,1054,303,1,0,0,0,1055,1053,1,0,0,0,1056,1057,5,103,0,0,1057,1061,5,148,
-		0,0,1058,1060,5,147,0,0,1059,1058,1,0,0,0,1060,1063,1,0,0,0,1061,1059,
-		1,0,0,0,1061,1062,1,0,0,0,1062,305,1,0,0,0,1063,1061,1,0,0,0,1064,1065,
-		5,104,0,0,1065,1069,5,148,0,0,1066,1068,5,147,0,0,1067,1066,1,0,0,0,1068,
-		1071,1,0,0,0,1069,1067,1,0,0,0,1069,1070,1,0,0,0,1070,307,1,0,0,0,1071,
-		1069,1,0,0,0,1072,1073,5,105,0,0,1073,1075,3,312,156,0,1074,1076,3,310,
-		155,0,1075,1074,1,0,0,0,1075,1076,1,0,0,0,1076,309,1,0,0,0,1077,1078,5,
-		85,0,0,1078,1079,3,314,157,0,1079,1080,3,316,158,0,1080,1081,3,318,159,
-		0,1081,1082,3,320,160,0,1082,1083,3,322,161,0,1083,1084,3,324,162,0,1084,
-		311,1,0,0,0,1085,1086,7,6,0,0,1086,313,1,0,0,0,1087,1088,5,147,0,0,1088,
-		315,1,0,0,0,1089,1090,5,147,0,0,1090,317,1,0,0,0,1091,1092,5,147,0,0,1092,
-		319,1,0,0,0,1093,1094,5,147,0,0,1094,321,1,0,0,0,1095,1096,5,147,0,0,1096,
-		323,1,0,0,0,1097,1098,5,147,0,0,1098,325,1,0,0,0,1099,1100,5,106,0,0,1100,
-		1104,3,328,164,0,1101,1103,3,330,165,0,1102,1101,1,0,0,0,1103,1106,1,0,
-		0,0,1104,1102,1,0,0,0,1104,1105,1,0,0,0,1105,327,1,0,0,0,1106,1104,1,0,
-		0,0,1107,1108,7,6,0,0,1108,329,1,0,0,0,1109,1110,7,15,0,0,1110,331,1,0,
-		0,0,1111,1125,5,107,0,0,1112,1126,3,338,169,0,1113,1126,3,340,170,0,1114,
-		1126,3,342,171,0,1115,1126,3,348,174,0,1116,1126,3,350,175,0,1117,1126,
-		3,370,185,0,1118,1126,3,374,187,0,1119,1126,3,386,193,0,1120,1126,3,390,
-		195,0,1121,1126,3,334,167,0,1122,1126,3,336,168,0,1123,1126,3,364,182,
-		0,1124,1126,3,366,183,0,1125,1112,1,0,0,0,1125,1113,1,0,0,0,1125,1114,
-		1,0,0,0,1125,1115,1,0,0,0,1125,1116,1,0,0,0,1125,1117,1,0,0,0,1125,1118,
-		1,0,0,0,1125,1119,1,0,0,0,1125,1120,1,0,0,0,1125,1121,1,0,0,0,1125,1122,
-		1,0,0,0,1125,1123,1,0,0,0,1125,1124,1,0,0,0,1126,333,1,0,0,0,1127,1128,
-		5,108,0,0,1128,1129,5,144,0,0,1129,335,1,0,0,0,1130,1131,5,109,0,0,1131,
-		1132,5,145,0,0,1132,337,1,0,0,0,1133,1134,5,102,0,0,1134,1135,3,400,200,
-		0,1135,1136,3,362,181,0,1136,339,1,0,0,0,1137,1138,5,110,0,0,1138,1139,
-		3,400,200,0,1139,1140,3,362,181,0,1140,1141,3,352,176,0,1141,341,1,0,0,
-		0,1142,1143,5,111,0,0,1143,1144,3,344,172,0,1144,1145,3,346,173,0,1145,
-		1146,3,362,181,0,1146,343,1,0,0,0,1147,1148,7,16,0,0,1148,345,1,0,0,0,
-		1149,1150,5,73,0,0,1150,347,1,0,0,0,1151,1152,7,17,0,0,1152,1153,3,400,
-		200,0,1153,1154,3,356,178,0,1154,349,1,0,0,0,1155,1156,7,18,0,0,1156,1157,
-		3,402,201,0,1157,1158,3,356,178,0,1158,351,1,0,0,0,1159,1162,3,360,180,
-		0,1160,1162,3,354,177,0,1161,1159,1,0,0,0,1161,1160,1,0,0,0,1162,353,1,
-		0,0,0,1163,1164,5,118,0,0,1164,1165,3,358,179,0,1165,355,1,0,0,0,1166,
-		1168,5,147,0,0,1167,1166,1,0,0,0,1168,1169,1,0,0,0,1169,1167,1,0,0,0,1169,
-		1170,1,0,0,0,1170,357,1,0,0,0,1171,1172,7,6,0,0,1172,359,1,0,0,0,1173,
-		1174,5,148,0,0,1174,361,1,0,0,0,1175,1176,5,148,0,0,1176,363,1,0,0,0,1177,
-		1178,5,119,0,0,1178,1179,3,400,200,0,1179,1180,3,312,156,0,1180,365,1,
-		0,0,0,1181,1182,5,120,0,0,1182,1183,3,368,184,0,1183,1184,3,312,156,0,
-		1184,367,1,0,0,0,1185,1186,7,19,0,0,1186,369,1,0,0,0,1187,1188,5,121,0,
-		0,1188,1189,3,372,186,0,1189,371,1,0,0,0,1190,1191,5,147,0,0,1191,373,
-		1,0,0,0,1192,1193,5,122,0,0,1193,1194,3,376,188,0,1194,1195,3,378,189,
-		0,1195,1196,3,380,190,0,1196,1197,3,382,191,0,1197,1198,3,384,192,0,1198,
-		375,1,0,0,0,1199,1200,5,147,0,0,1200,377,1,0,0,0,1201,1202,5,147,0,0,1202,
-		379,1,0,0,0,1203,1204,5,147,0,0,1204,381,1,0,0,0,1205,1206,5,147,0,0,1206,
-		383,1,0,0,0,1207,1208,5,147,0,0,1208,385,1,0,0,0,1209,1211,5,123,0,0,1210,
-		1212,3,400,200,0,1211,1210,1,0,0,0,1211,1212,1,0,0,0,1212,1213,1,0,0,0,
-		1213,1214,3,388,194,0,1214,387,1,0,0,0,1215,1216,5,147,0,0,1216,389,1,
-		0,0,0,1217,1218,5,124,0,0,1218,1219,3,392,196,0,1219,391,1,0,0,0,1220,
-		1221,5,147,0,0,1221,393,1,0,0,0,1222,1223,7,20,0,0,1223,395,1,0,0,0,1224,
-		1225,7,20,0,0,1225,397,1,0,0,0,1226,1227,7,21,0,0,1227,399,1,0,0,0,1228,
-		1229,7,19,0,0,1229,401,1,0,0,0,1230,1231,7,19,0,0,1231,403,1,0,0,0,1232,
-		1235,3,408,204,0,1233,1235,3,410,205,0,1234,1232,1,0,0,0,1234,1233,1,0,
-		0,0,1235,405,1,0,0,0,1236,1239,3,412,206,0,1237,1239,3,414,207,0,1238,
-		1236,1,0,0,0,1238,1237,1,0,0,0,1239,407,1,0,0,0,1240,1241,5,125,0,0,1241,
-		409,1,0,0,0,1242,1243,5,126,0,0,1243,411,1,0,0,0,1244,1245,5,127,0,0,1245,
-		413,1,0,0,0,1246,1247,5,128,0,0,1247,415,1,0,0,0,1248,1249,5,129,0,0,1249,
-		417,1,0,0,0,1250,1251,5,130,0,0,1251,419,1,0,0,0,1252,1256,5,131,0,0,1253,
-		1257,3,422,211,0,1254,1257,3,424,212,0,1255,1257,3,426,213,0,1256,1253,
-		1,0,0,0,1256,1254,1,0,0,0,1256,1255,1,0,0,0,1257,421,1,0,0,0,1258,1259,
-		5,132,0,0,1259,423,1,0,0,0,1260,1261,5,133,0,0,1261,1266,3,428,214,0,1262,
-		1264,3,394,197,0,1263,1265,3,396,198,0,1264,1263,1,0,0,0,1264,1265,1,0,
-		0,0,1265,1267,1,0,0,0,1266,1262,1,0,0,0,1266,1267,1,0,0,0,1267,425,1,0,
-		0,0,1268,1269,5,134,0,0,1269,1270,3,434,217,0,1270,1271,3,436,218,0,1271,
-		1272,3,438,219,0,1272,1273,3,440,220,0,1273,427,1,0,0,0,1274,1277,3,430,
-		215,0,1275,1277,3,432,216,0,1276,1274,1,0,0,0,1276,1275,1,0,0,0,1277,429,
-		1,0,0,0,1278,1279,5,135,0,0,1279,431,1,0,0,0,1280,1281,5,136,0,0,1281,
-		433,1,0,0,0,1282,1283,5,147,0,0,1283,435,1,0,0,0,1284,1285,7,6,0,0,1285,
-		437,1,0,0,0,1286,1287,7,6,0,0,1287,439,1,0,0,0,1288,1289,7,9,0,0,1289,
-		441,1,0,0,0,1290,1296,5,43,0,0,1291,1297,3,444,222,0,1292,1297,3,448,224,
-		0,1293,1297,3,452,226,0,1294,1297,3,456,228,0,1295,1297,3,460,230,0,1296,
-		1291,1,0,0,0,1296,1292,1,0,0,0,1296,1293,1,0,0,0,1296,1294,1,0,0,0,1296,
-		1295,1,0,0,0,1297,443,1,0,0,0,1298,1299,5,137,0,0,1299,1300,3,446,223,
-		0,1300,445,1,0,0,0,1301,1302,7,22,0,0,1302,447,1,0,0,0,1303,1305,5,141,
-		0,0,1304,1306,3,450,225,0,1305,1304,1,0,0,0,1305,1306,1,0,0,0,1306,449,
-		1,0,0,0,1307,1311,3,408,204,0,1308,1311,3,410,205,0,1309,1311,5,148,0,
-		0,1310,1307,1,0,0,0,1310,1308,1,0,0,0,1310,1309,1,0,0,0,1311,451,1,0,0,
-		0,1312,1314,5,142,0,0,1313,1315,3,454,227,0,1314,1313,1,0,0,0,1314,1315,
-		1,0,0,0,1315,453,1,0,0,0,1316,1320,3,408,204,0,1317,1320,3,410,205,0,1318,
-		1320,5,148,0,0,1319,1316,1,0,0,0,1319,1317,1,0,0,0,1319,1318,1,0,0,0,1320,
-		455,1,0,0,0,1321,1322,5,143,0,0,1322,1323,3,458,229,0,1323,457,1,0,0,0,
-		1324,1325,7,6,0,0,1325,459,1,0,0,0,1326,1327,5,106,0,0,1327,1328,3,462,
-		231,0,1328,461,1,0,0,0,1329,1330,7,6,0,0,1330,463,1,0,0,0,81,467,479,494,
-		512,532,537,553,561,569,609,612,629,644,658,667,671,684,689,770,777,783,
-		786,789,792,798,801,806,808,811,820,825,830,847,853,866,871,883,891,894,
-		899,908,910,915,937,946,980,983,987,990,994,997,1001,1004,1008,1011,1015,
-		1019,1023,1027,1032,1036,1053,1061,1069,1075,1104,1125,1161,1169,1211,
-		1234,1238,1256,1264,1266,1276,1296,1305,1310,1314,1319
+		1,88,1,88,1,88,1,88,1,88,3,88,786,8,88,1,88,3,88,789,8,88,1,89,1,89,1,
+		89,1,89,3,89,795,8,89,1,89,3,89,798,8,89,1,90,1,90,1,90,3,90,803,8,90,
+		3,90,805,8,90,1,90,3,90,808,8,90,1,91,1,91,1,92,1,92,1,93,1,93,1,93,3,
+		93,817,8,93,1,94,1,94,1,94,3,94,822,8,94,1,95,1,95,1,95,3,95,827,8,95,
+		1,96,1,96,1,97,1,97,1,98,1,98,1,98,1,98,1,99,1,99,1,99,1,99,1,100,1,100,
+		1,100,3,100,844,8,100,1,101,1,101,1,102,1,102,3,102,850,8,102,1,103,1,
+		103,1,104,1,104,1,105,1,105,1,105,1,105,1,105,1,105,1,105,3,105,863,8,
+		105,1,106,1,106,1,106,3,106,868,8,106,1,107,1,107,1,107,1,107,1,107,1,
+		107,1,107,1,107,1,107,1,107,3,107,880,8,107,1,108,1,108,1,108,1,108,1,
+		108,1,108,3,108,888,8,108,1,108,3,108,891,8,108,1,109,1,109,1,109,3,109,
+		896,8,109,1,110,1,110,1,111,1,111,1,112,1,112,1,112,3,112,905,8,112,3,
+		112,907,8,112,1,113,1,113,1,113,3,113,912,8,113,1,114,1,114,1,114,1,114,
+		1,115,1,115,1,115,1,115,1,115,1,115,1,116,1,116,1,116,1,116,1,116,1,116,
+		1,117,1,117,1,118,1,118,3,118,934,8,118,1,119,1,119,1,120,1,120,1,120,
+		1,121,1,121,3,121,943,8,121,1,122,1,122,1,122,1,123,1,123,1,123,1,123,
+		1,123,1,124,1,124,1,125,1,125,1,126,1,126,1,127,1,127,1,128,1,128,1,129,
+		1,129,1,130,1,130,1,131,1,131,1,132,1,132,1,133,1,133,1,134,1,134,1,135,
+		1,135,3,135,977,8,135,1,135,3,135,980,8,135,1,136,1,136,3,136,984,8,136,
+		1,136,3,136,987,8,136,1,137,1,137,3,137,991,8,137,1,137,3,137,994,8,137,
+		1,138,1,138,3,138,998,8,138,1,138,3,138,1001,8,138,1,139,1,139,3,139,1005,
+		8,139,1,139,3,139,1008,8,139,1,140,1,140,3,140,1012,8,140,1,141,1,141,
+		3,141,1016,8,141,1,142,1,142,3,142,1020,8,142,1,143,1,143,3,143,1024,8,
+		143,1,144,1,144,1,144,3,144,1029,8,144,1,145,1,145,3,145,1033,8,145,1,
+		146,1,146,1,147,1,147,1,148,1,148,1,149,1,149,1,150,1,150,1,151,1,151,
+		1,151,5,151,1048,8,151,10,151,12,151,1051,9,151,1,152,1,152,1,152,5,152,
+		1056,8,152,10,152,12,152,1059,9,152,1,153,1,153,1,153,5,153,1064,8,153,
+		10,153,12,153,1067,9,153,1,154,1,154,1,154,3,154,1072,8,154,1,155,1,155,
+		1,155,1,155,1,155,1,155,1,155,1,155,1,156,1,156,1,157,1,157,1,158,1,158,
+		1,159,1,159,1,160,1,160,1,161,1,161,1,162,1,162,1,163,1,163,1,163,5,163,
+		1099,8,163,10,163,12,163,1102,9,163,1,164,1,164,1,165,1,165,1,166,1,166,
+		1,166,1,166,1,166,1,166,1,166,1,166,1,166,1,166,1,166,1,166,1,166,1,166,
+		3,166,1122,8,166,1,167,1,167,1,167,1,168,1,168,1,168,1,169,1,169,1,169,
+		1,169,1,170,1,170,1,170,1,170,1,170,1,171,1,171,1,171,1,171,1,171,1,172,
+		1,172,1,173,1,173,1,174,1,174,1,174,1,174,1,175,1,175,1,175,1,175,1,176,
+		1,176,3,176,1158,8,176,1,177,1,177,1,177,1,178,4,178,1164,8,178,11,178,
+		12,178,1165,1,179,1,179,1,180,1,180,1,181,1,181,1,182,1,182,1,182,1,182,
+		1,183,1,183,1,183,1,183,1,184,1,184,1,185,1,185,1,185,1,186,1,186,1,187,
+		1,187,1,187,1,187,1,187,1,187,1,187,1,188,1,188,1,189,1,189,1,190,1,190,
+		1,191,1,191,1,192,1,192,1,193,1,193,3,193,1208,8,193,1,193,1,193,1,194,
+		1,194,1,195,1,195,1,195,1,196,1,196,1,197,1,197,1,198,1,198,1,199,1,199,
+		1,200,1,200,1,201,1,201,1,202,1,202,3,202,1231,8,202,1,203,1,203,3,203,
+		1235,8,203,1,204,1,204,1,205,1,205,1,206,1,206,1,207,1,207,1,208,1,208,
+		1,209,1,209,1,210,1,210,1,210,1,210,3,210,1253,8,210,1,211,1,211,1,212,
+		1,212,1,212,1,212,3,212,1261,8,212,3,212,1263,8,212,1,213,1,213,1,213,
+		1,213,1,213,1,213,1,214,1,214,3,214,1273,8,214,1,215,1,215,1,216,1,216,
+		1,217,1,217,1,218,1,218,1,219,1,219,1,220,1,220,1,221,1,221,1,221,1,221,
+		1,221,1,221,3,221,1293,8,221,1,222,1,222,1,222,1,223,1,223,1,224,1,224,
+		3,224,1302,8,224,1,225,1,225,1,225,3,225,1307,8,225,1,226,1,226,3,226,
+		1311,8,226,1,227,1,227,1,227,3,227,1316,8,227,1,228,1,228,1,228,1,229,
+		1,229,1,230,1,230,1,230,1,231,1,231,1,231,0,0,232,0,2,4,6,8,10,12,14,16,
+		18,20,22,24,26,28,30,32,34,36,38,40,42,44,46,48,50,52,54,56,58,60,62,64,
+		66,68,70,72,74,76,78,80,82,84,86,88,90,92,94,96,98,100,102,104,106,108,
+		110,112,114,116,118,120,122,124,126,128,130,132,134,136,138,140,142,144,
+		146,148,150,152,154,156,158,160,162,164,166,168,170,172,174,176,178,180,
+		182,184,186,188,190,192,194,196,198,200,202,204,206,208,210,212,214,216,
+		218,220,222,224,226,228,230,232,234,236,238,240,242,244,246,248,250,252,
+		254,256,258,260,262,264,266,268,270,272,274,276,278,280,282,284,286,288,
+		290,292,294,296,298,300,302,304,306,308,310,312,314,316,318,320,322,324,
+		326,328,330,332,334,336,338,340,342,344,346,348,350,352,354,356,358,360,
+		362,364,366,368,370,372,374,376,378,380,382,384,386,388,390,392,394,396,
+		398,400,402,404,406,408,410,412,414,416,418,420,422,424,426,428,430,432,
+		434,436,438,440,442,444,446,448,450,452,454,456,458,460,462,0,24,1,0,21,
+		23,1,0,25,26,1,0,28,32,1,0,33,34,2,0,29,29,37,37,1,0,39,40,1,0,148,150,
+		1,0,148,149,2,0,57,57,149,149,1,0,63,64,2,0,28,28,149,150,2,0,29,29,148,
+		149,1,0,72,78,1,0,79,80,2,0,64,64,148,149,2,0,28,28,150,150,2,0,29,29,
+		147,148,1,0,113,114,1,0,115,116,1,0,117,118,2,0,63,63,148,149,1,0,149,
+		150,2,0,33,34,149,149,2,0,139,141,150,150,1247,0,467,1,0,0,0,2,479,1,0,
+		0,0,4,481,1,0,0,0,6,494,1,0,0,0,8,496,1,0,0,0,10,499,1,0,0,0,12,504,1,
+		0,0,0,14,506,1,0,0,0,16,514,1,0,0,0,18,517,1,0,0,0,20,520,1,0,0,0,22,523,
+		1,0,0,0,24,526,1,0,0,0,26,532,1,0,0,0,28,537,1,0,0,0,30,539,1,0,0,0,32,
+		541,1,0,0,0,34,543,1,0,0,0,36,545,1,0,0,0,38,547,1,0,0,0,40,559,1,0,0,
+		0,42,567,1,0,0,0,44,575,1,0,0,0,46,577,1,0,0,0,48,579,1,0,0,0,50,581,1,
+		0,0,0,52,583,1,0,0,0,54,586,1,0,0,0,56,588,1,0,0,0,58,590,1,0,0,0,60,592,
+		1,0,0,0,62,594,1,0,0,0,64,597,1,0,0,0,66,600,1,0,0,0,68,602,1,0,0,0,70,
+		605,1,0,0,0,72,607,1,0,0,0,74,614,1,0,0,0,76,616,1,0,0,0,78,618,1,0,0,
+		0,80,622,1,0,0,0,82,624,1,0,0,0,84,631,1,0,0,0,86,635,1,0,0,0,88,638,1,
+		0,0,0,90,644,1,0,0,0,92,658,1,0,0,0,94,660,1,0,0,0,96,667,1,0,0,0,98,671,
+		1,0,0,0,100,673,1,0,0,0,102,675,1,0,0,0,104,677,1,0,0,0,106,680,1,0,0,
+		0,108,686,1,0,0,0,110,691,1,0,0,0,112,696,1,0,0,0,114,699,1,0,0,0,116,
+		702,1,0,0,0,118,705,1,0,0,0,120,708,1,0,0,0,122,711,1,0,0,0,124,713,1,
+		0,0,0,126,715,1,0,0,0,128,717,1,0,0,0,130,719,1,0,0,0,132,721,1,0,0,0,
+		134,723,1,0,0,0,136,725,1,0,0,0,138,727,1,0,0,0,140,729,1,0,0,0,142,731,
+		1,0,0,0,144,733,1,0,0,0,146,735,1,0,0,0,148,737,1,0,0,0,150,740,1,0,0,
+		0,152,742,1,0,0,0,154,744,1,0,0,0,156,746,1,0,0,0,158,748,1,0,0,0,160,
+		750,1,0,0,0,162,752,1,0,0,0,164,754,1,0,0,0,166,758,1,0,0,0,168,760,1,
+		0,0,0,170,763,1,0,0,0,172,765,1,0,0,0,174,772,1,0,0,0,176,779,1,0,0,0,
+		178,790,1,0,0,0,180,799,1,0,0,0,182,809,1,0,0,0,184,811,1,0,0,0,186,816,
+		1,0,0,0,188,821,1,0,0,0,190,826,1,0,0,0,192,828,1,0,0,0,194,830,1,0,0,
+		0,196,832,1,0,0,0,198,836,1,0,0,0,200,843,1,0,0,0,202,845,1,0,0,0,204,
+		847,1,0,0,0,206,851,1,0,0,0,208,853,1,0,0,0,210,855,1,0,0,0,212,864,1,
+		0,0,0,214,869,1,0,0,0,216,881,1,0,0,0,218,895,1,0,0,0,220,897,1,0,0,0,
+		222,899,1,0,0,0,224,901,1,0,0,0,226,911,1,0,0,0,228,913,1,0,0,0,230,917,
+		1,0,0,0,232,923,1,0,0,0,234,929,1,0,0,0,236,933,1,0,0,0,238,935,1,0,0,
+		0,240,937,1,0,0,0,242,942,1,0,0,0,244,944,1,0,0,0,246,947,1,0,0,0,248,
+		952,1,0,0,0,250,954,1,0,0,0,252,956,1,0,0,0,254,958,1,0,0,0,256,960,1,
+		0,0,0,258,962,1,0,0,0,260,964,1,0,0,0,262,966,1,0,0,0,264,968,1,0,0,0,
+		266,970,1,0,0,0,268,972,1,0,0,0,270,974,1,0,0,0,272,981,1,0,0,0,274,988,
+		1,0,0,0,276,995,1,0,0,0,278,1002,1,0,0,0,280,1009,1,0,0,0,282,1013,1,0,
+		0,0,284,1017,1,0,0,0,286,1021,1,0,0,0,288,1028,1,0,0,0,290,1032,1,0,0,
+		0,292,1034,1,0,0,0,294,1036,1,0,0,0,296,1038,1,0,0,0,298,1040,1,0,0,0,
+		300,1042,1,0,0,0,302,1044,1,0,0,0,304,1052,1,0,0,0,306,1060,1,0,0,0,308,
+		1068,1,0,0,0,310,1073,1,0,0,0,312,1081,1,0,0,0,314,1083,1,0,0,0,316,1085,
+		1,0,0,0,318,1087,1,0,0,0,320,1089,1,0,0,0,322,1091,1,0,0,0,324,1093,1,
+		0,0,0,326,1095,1,0,0,0,328,1103,1,0,0,0,330,1105,1,0,0,0,332,1107,1,0,
+		0,0,334,1123,1,0,0,0,336,1126,1,0,0,0,338,1129,1,0,0,0,340,1133,1,0,0,
+		0,342,1138,1,0,0,0,344,1143,1,0,0,0,346,1145,1,0,0,0,348,1147,1,0,0,0,
+		350,1151,1,0,0,0,352,1157,1,0,0,0,354,1159,1,0,0,0,356,1163,1,0,0,0,358,
+		1167,1,0,0,0,360,1169,1,0,0,0,362,1171,1,0,0,0,364,1173,1,0,0,0,366,1177,
+		1,0,0,0,368,1181,1,0,0,0,370,1183,1,0,0,0,372,1186,1,0,0,0,374,1188,1,
+		0,0,0,376,1195,1,0,0,0,378,1197,1,0,0,0,380,1199,1,0,0,0,382,1201,1,0,
+		0,0,384,1203,1,0,0,0,386,1205,1,0,0,0,388,1211,1,0,0,0,390,1213,1,0,0,
+		0,392,1216,1,0,0,0,394,1218,1,0,0,0,396,1220,1,0,0,0,398,1222,1,0,0,0,
+		400,1224,1,0,0,0,402,1226,1,0,0,0,404,1230,1,0,0,0,406,1234,1,0,0,0,408,
+		1236,1,0,0,0,410,1238,1,0,0,0,412,1240,1,0,0,0,414,1242,1,0,0,0,416,1244,
+		1,0,0,0,418,1246,1,0,0,0,420,1248,1,0,0,0,422,1254,1,0,0,0,424,1256,1,
+		0,0,0,426,1264,1,0,0,0,428,1272,1,0,0,0,430,1274,1,0,0,0,432,1276,1,0,
+		0,0,434,1278,1,0,0,0,436,1280,1,0,0,0,438,1282,1,0,0,0,440,1284,1,0,0,
+		0,442,1286,1,0,0,0,444,1294,1,0,0,0,446,1297,1,0,0,0,448,1299,1,0,0,0,
+		450,1306,1,0,0,0,452,1308,1,0,0,0,454,1315,1,0,0,0,456,1317,1,0,0,0,458,
+		1320,1,0,0,0,460,1322,1,0,0,0,462,1325,1,0,0,0,464,466,3,2,1,0,465,464,
+		1,0,0,0,466,469,1,0,0,0,467,465,1,0,0,0,467,468,1,0,0,0,468,470,1,0,0,
+		0,469,467,1,0,0,0,470,471,5,0,0,1,471,1,1,0,0,0,472,480,3,4,2,0,473,480,
+		3,332,166,0,474,480,3,210,105,0,475,480,3,82,41,0,476,480,3,442,221,0,
+		477,480,3,420,210,0,478,480,3,172,86,0,479,472,1,0,0,0,479,473,1,0,0,0,
+		479,474,1,0,0,0,479,475,1,0,0,0,479,476,1,0,0,0,479,477,1,0,0,0,479,478,
+		1,0,0,0,480,3,1,0,0,0,481,482,5,1,0,0,482,483,3,6,3,0,483,5,1,0,0,0,484,
+		495,3,8,4,0,485,495,3,14,7,0,486,495,3,38,19,0,487,495,3,40,20,0,488,495,
+		3,42,21,0,489,495,3,62,31,0,490,495,3,64,32,0,491,495,3,68,34,0,492,495,
+		3,72,36,0,493,495,3,78,39,0,494,484,1,0,0,0,494,485,1,0,0,0,494,486,1,
+		0,0,0,494,487,1,0,0,0,494,488,1,0,0,0,494,489,1,0,0,0,494,490,1,0,0,0,
+		494,491,1,0,0,0,494,492,1,0,0,0,494,493,1,0,0,0,495,7,1,0,0,0,496,497,
+		5,2,0,0,497,498,3,10,5,0,498,9,1,0,0,0,499,500,3,12,6,0,500,501,3,394,
+		197,0,501,502,3,396,198,0,502,503,3,398,199,0,503,11,1,0,0,0,504,505,3,
+		404,202,0,505,13,1,0,0,0,506,512,5,3,0,0,507,513,3,16,8,0,508,513,3,18,
+		9,0,509,513,3,20,10,0,510,513,3,22,11,0,511,513,3,24,12,0,512,507,1,0,
+		0,0,512,508,1,0,0,0,512,509,1,0,0,0,512,510,1,0,0,0,512,511,1,0,0,0,512,
+		513,1,0,0,0,513,15,1,0,0,0,514,515,5,4,0,0,515,516,3,396,198,0,516,17,
+		1,0,0,0,517,518,5,5,0,0,518,519,3,30,15,0,519,19,1,0,0,0,520,521,5,6,0,
+		0,521,522,3,32,16,0,522,21,1,0,0,0,523,524,5,7,0,0,524,525,3,26,13,0,525,
+		23,1,0,0,0,526,527,5,8,0,0,527,528,3,28,14,0,528,25,1,0,0,0,529,533,3,
+		410,205,0,530,533,3,34,17,0,531,533,3,36,18,0,532,529,1,0,0,0,532,530,
+		1,0,0,0,532,531,1,0,0,0,533,27,1,0,0,0,534,538,3,410,205,0,535,538,3,416,
+		208,0,536,538,3,418,209,0,537,534,1,0,0,0,537,535,1,0,0,0,537,536,1,0,
+		0,0,538,29,1,0,0,0,539,540,3,406,203,0,540,31,1,0,0,0,541,542,3,404,202,
+		0,542,33,1,0,0,0,543,544,5,9,0,0,544,35,1,0,0,0,545,546,5,10,0,0,546,37,
+		1,0,0,0,547,553,5,11,0,0,548,554,3,44,22,0,549,554,3,46,23,0,550,554,3,
+		48,24,0,551,554,3,50,25,0,552,554,3,52,26,0,553,548,1,0,0,0,553,549,1,
+		0,0,0,553,550,1,0,0,0,553,551,1,0,0,0,553,552,1,0,0,0,554,555,1,0,0,0,
+		555,556,3,54,27,0,556,557,3,56,28,0,557,558,3,60,30,0,558,39,1,0,0,0,559,
+		561,5,12,0,0,560,562,3,44,22,0,561,560,1,0,0,0,561,562,1,0,0,0,562,563,
+		1,0,0,0,563,564,3,54,27,0,564,565,3,56,28,0,565,566,3,60,30,0,566,41,1,
+		0,0,0,567,569,5,13,0,0,568,570,3,44,22,0,569,568,1,0,0,0,569,570,1,0,0,
+		0,570,571,1,0,0,0,571,572,3,54,27,0,572,573,3,56,28,0,573,574,3,60,30,
+		0,574,43,1,0,0,0,575,576,5,14,0,0,576,45,1,0,0,0,577,578,5,15,0,0,578,
+		47,1,0,0,0,579,580,5,16,0,0,580,49,1,0,0,0,581,582,5,17,0,0,582,51,1,0,
+		0,0,583,584,5,18,0,0,584,585,3,58,29,0,585,53,1,0,0,0,586,587,5,148,0,
+		0,587,55,1,0,0,0,588,589,5,148,0,0,589,57,1,0,0,0,590,591,5,148,0,0,591,
+		59,1,0,0,0,592,593,5,148,0,0,593,61,1,0,0,0,594,595,5,19,0,0,595,596,3,
+		404,202,0,596,63,1,0,0,0,597,598,5,20,0,0,598,599,3,66,33,0,599,65,1,0,
+		0,0,600,601,7,0,0,0,601,67,1,0,0,0,602,603,5,24,0,0,603,604,3,70,35,0,
+		604,69,1,0,0,0,605,606,7,1,0,0,606,71,1,0,0,0,607,609,5,27,0,0,608,610,
+		3,74,37,0,609,608,1,0,0,0,609,610,1,0,0,0,610,612,1,0,0,0,611,613,3,76,
+		38,0,612,611,1,0,0,0,612,613,1,0,0,0,613,73,1,0,0,0,614,615,7,2,0,0,615,
+		75,1,0,0,0,616,617,7,3,0,0,617,77,1,0,0,0,618,619,5,35,0,0,619,620,5,36,
+		0,0,620,621,3,80,40,0,621,79,1,0,0,0,622,623,7,4,0,0,623,81,1,0,0,0,624,
+		629,5,38,0,0,625,630,3,84,42,0,626,630,3,86,43,0,627,630,3,94,47,0,628,
+		630,3,168,84,0,629,625,1,0,0,0,629,626,1,0,0,0,629,627,1,0,0,0,629,628,
+		1,0,0,0,630,83,1,0,0,0,631,632,7,5,0,0,632,633,3,136,68,0,633,634,3,88,
+		44,0,634,85,1,0,0,0,635,636,5,41,0,0,636,637,3,88,44,0,637,87,1,0,0,0,
+		638,639,3,90,45,0,639,640,3,92,46,0,640,89,1,0,0,0,641,645,3,154,77,0,
+		642,645,3,156,78,0,643,645,3,158,79,0,644,641,1,0,0,0,644,642,1,0,0,0,
+		644,643,1,0,0,0,645,91,1,0,0,0,646,659,3,400,200,0,647,659,3,160,80,0,
+		648,659,3,162,81,0,649,659,3,104,52,0,650,659,3,106,53,0,651,659,3,108,
+		54,0,652,659,3,110,55,0,653,659,3,112,56,0,654,659,3,114,57,0,655,659,
+		3,116,58,0,656,659,3,118,59,0,657,659,3,120,60,0,658,646,1,0,0,0,658,647,
+		1,0,0,0,658,648,1,0,0,0,658,649,1,0,0,0,658,650,1,0,0,0,658,651,1,0,0,
+		0,658,652,1,0,0,0,658,653,1,0,0,0,658,654,1,0,0,0,658,655,1,0,0,0,658,
+		656,1,0,0,0,658,657,1,0,0,0,659,93,1,0,0,0,660,661,5,42,0,0,661,662,3,
+		96,48,0,662,663,3,98,49,0,663,95,1,0,0,0,664,668,3,154,77,0,665,668,3,
+		156,78,0,666,668,3,158,79,0,667,664,1,0,0,0,667,665,1,0,0,0,667,666,1,
+		0,0,0,668,97,1,0,0,0,669,672,3,102,51,0,670,672,3,100,50,0,671,669,1,0,
+		0,0,671,670,1,0,0,0,672,99,1,0,0,0,673,674,7,6,0,0,674,101,1,0,0,0,675,
+		676,5,43,0,0,676,103,1,0,0,0,677,678,5,44,0,0,678,679,3,138,69,0,679,105,
+		1,0,0,0,680,681,5,45,0,0,681,682,3,128,64,0,682,684,3,130,65,0,683,685,
+		3,132,66,0,684,683,1,0,0,0,684,685,1,0,0,0,685,107,1,0,0,0,686,687,5,46,
+		0,0,687,689,3,164,82,0,688,690,3,166,83,0,689,688,1,0,0,0,689,690,1,0,
+		0,0,690,109,1,0,0,0,691,692,5,47,0,0,692,693,3,122,61,0,693,694,3,124,
+		62,0,694,695,3,126,63,0,695,111,1,0,0,0,696,697,5,48,0,0,697,698,3,140,
+		70,0,698,113,1,0,0,0,699,700,5,49,0,0,700,701,3,134,67,0,701,115,1,0,0,
+		0,702,703,5,50,0,0,703,704,3,142,71,0,704,117,1,0,0,0,705,706,5,51,0,0,
+		706,707,3,144,72,0,707,119,1,0,0,0,708,709,5,52,0,0,709,710,3,146,73,0,
+		710,121,1,0,0,0,711,712,3,148,74,0,712,123,1,0,0,0,713,714,3,148,74,0,
+		714,125,1,0,0,0,715,716,3,148,74,0,716,127,1,0,0,0,717,718,5,148,0,0,718,
+		129,1,0,0,0,719,720,5,148,0,0,720,131,1,0,0,0,721,722,5,148,0,0,722,133,
+		1,0,0,0,723,724,7,7,0,0,724,135,1,0,0,0,725,726,7,7,0,0,726,137,1,0,0,
+		0,727,728,7,7,0,0,728,139,1,0,0,0,729,730,5,148,0,0,730,141,1,0,0,0,731,
+		732,7,7,0,0,732,143,1,0,0,0,733,734,5,148,0,0,734,145,1,0,0,0,735,736,
+		5,149,0,0,736,147,1,0,0,0,737,738,3,150,75,0,738,739,3,152,76,0,739,149,
+		1,0,0,0,740,741,5,148,0,0,741,151,1,0,0,0,742,743,5,148,0,0,743,153,1,
+		0,0,0,744,745,5,53,0,0,745,155,1,0,0,0,746,747,5,54,0,0,747,157,1,0,0,
+		0,748,749,5,55,0,0,749,159,1,0,0,0,750,751,5,43,0,0,751,161,1,0,0,0,752,
+		753,5,29,0,0,753,163,1,0,0,0,754,755,5,148,0,0,755,756,5,148,0,0,756,757,
+		5,148,0,0,757,165,1,0,0,0,758,759,5,148,0,0,759,167,1,0,0,0,760,761,5,
+		56,0,0,761,762,3,170,85,0,762,169,1,0,0,0,763,764,7,8,0,0,764,171,1,0,
+		0,0,765,770,5,58,0,0,766,771,3,174,87,0,767,771,3,176,88,0,768,771,3,178,
+		89,0,769,771,3,180,90,0,770,766,1,0,0,0,770,767,1,0,0,0,770,768,1,0,0,
+		0,770,769,1,0,0,0,771,173,1,0,0,0,772,773,5,59,0,0,773,774,3,192,96,0,
+		774,775,3,194,97,0,775,777,3,206,103,0,776,778,3,208,104,0,777,776,1,0,
+		0,0,777,778,1,0,0,0,778,175,1,0,0,0,779,780,5,60,0,0,780,781,3,192,96,
+		0,781,782,3,194,97,0,782,783,3,188,94,0,783,785,3,190,95,0,784,786,3,184,
+		92,0,785,784,1,0,0,0,785,786,1,0,0,0,786,788,1,0,0,0,787,789,3,186,93,
+		0,788,787,1,0,0,0,788,789,1,0,0,0,789,177,1,0,0,0,790,791,5,61,0,0,791,
+		792,3,192,96,0,792,794,3,194,97,0,793,795,3,184,92,0,794,793,1,0,0,0,794,
+		795,1,0,0,0,795,797,1,0,0,0,796,798,3,186,93,0,797,796,1,0,0,0,797,798,
+		1,0,0,0,798,179,1,0,0,0,799,804,5,62,0,0,800,802,3,192,96,0,801,803,3,
+		194,97,0,802,801,1,0,0,0,802,803,1,0,0,0,803,805,1,0,0,0,804,800,1,0,0,
+		0,804,805,1,0,0,0,805,807,1,0,0,0,806,808,3,204,102,0,807,806,1,0,0,0,
+		807,808,1,0,0,0,808,181,1,0,0,0,809,810,7,9,0,0,810,183,1,0,0,0,811,812,
+		5,65,0,0,812,185,1,0,0,0,813,817,3,182,91,0,814,817,5,43,0,0,815,817,5,
+		29,0,0,816,813,1,0,0,0,816,814,1,0,0,0,816,815,1,0,0,0,817,187,1,0,0,0,
+		818,822,3,182,91,0,819,822,5,66,0,0,820,822,5,67,0,0,821,818,1,0,0,0,821,
+		819,1,0,0,0,821,820,1,0,0,0,822,189,1,0,0,0,823,827,3,182,91,0,824,827,
+		5,68,0,0,825,827,5,69,0,0,826,823,1,0,0,0,826,824,1,0,0,0,826,825,1,0,
+		0,0,827,191,1,0,0,0,828,829,7,7,0,0,829,193,1,0,0,0,830,831,7,10,0,0,831,
+		195,1,0,0,0,832,833,5,70,0,0,833,834,3,200,100,0,834,835,3,202,101,0,835,
+		197,1,0,0,0,836,837,5,71,0,0,837,838,3,200,100,0,838,839,3,202,101,0,839,
+		199,1,0,0,0,840,844,3,154,77,0,841,844,3,156,78,0,842,844,3,158,79,0,843,
+		840,1,0,0,0,843,841,1,0,0,0,843,842,1,0,0,0,844,201,1,0,0,0,845,846,7,
+		11,0,0,846,203,1,0,0,0,847,849,3,196,98,0,848,850,3,198,99,0,849,848,1,
+		0,0,0,849,850,1,0,0,0,850,205,1,0,0,0,851,852,7,12,0,0,852,207,1,0,0,0,
+		853,854,7,13,0,0,854,209,1,0,0,0,855,862,5,81,0,0,856,863,3,212,106,0,
+		857,863,3,302,151,0,858,863,3,304,152,0,859,863,3,306,153,0,860,863,3,
+		308,154,0,861,863,3,326,163,0,862,856,1,0,0,0,862,857,1,0,0,0,862,858,
+		1,0,0,0,862,859,1,0,0,0,862,860,1,0,0,0,862,861,1,0,0,0,863,211,1,0,0,
+		0,864,867,5,82,0,0,865,868,3,214,107,0,866,868,3,216,108,0,867,865,1,0,
+		0,0,867,866,1,0,0,0,868,213,1,0,0,0,869,879,5,83,0,0,870,880,3,270,135,
+		0,871,880,3,272,136,0,872,880,3,274,137,0,873,880,3,276,138,0,874,880,
+		3,278,139,0,875,880,3,280,140,0,876,880,3,282,141,0,877,880,3,284,142,
+		0,878,880,3,286,143,0,879,870,1,0,0,0,879,871,1,0,0,0,879,872,1,0,0,0,
+		879,873,1,0,0,0,879,874,1,0,0,0,879,875,1,0,0,0,879,876,1,0,0,0,879,877,
+		1,0,0,0,879,878,1,0,0,0,880,215,1,0,0,0,881,882,5,84,0,0,882,883,3,218,
+		109,0,883,884,3,220,110,0,884,885,3,222,111,0,885,887,3,224,112,0,886,
+		888,3,234,117,0,887,886,1,0,0,0,887,888,1,0,0,0,888,890,1,0,0,0,889,891,
+		3,290,145,0,890,889,1,0,0,0,890,891,1,0,0,0,891,217,1,0,0,0,892,896,3,
+		154,77,0,893,896,3,156,78,0,894,896,3,158,79,0,895,892,1,0,0,0,895,893,
+		1,0,0,0,895,894,1,0,0,0,896,219,1,0,0,0,897,898,7,14,0,0,898,221,1,0,0,
+		0,899,900,7,15,0,0,900,223,1,0,0,0,901,906,3,226,113,0,902,904,3,226,113,
+		0,903,905,3,226,113,0,904,903,1,0,0,0,904,905,1,0,0,0,905,907,1,0,0,0,
+		906,902,1,0,0,0,906,907,1,0,0,0,907,225,1,0,0,0,908,912,3,228,114,0,909,
+		912,3,230,115,0,910,912,3,232,116,0,911,908,1,0,0,0,911,909,1,0,0,0,911,
+		910,1,0,0,0,912,227,1,0,0,0,913,914,5,85,0,0,914,915,3,248,124,0,915,916,
+		3,256,128,0,916,229,1,0,0,0,917,918,5,86,0,0,918,919,3,248,124,0,919,920,
+		3,250,125,0,920,921,3,252,126,0,921,922,3,254,127,0,922,231,1,0,0,0,923,
+		924,5,87,0,0,924,925,3,248,124,0,925,926,3,258,129,0,926,927,3,260,130,
+		0,927,928,3,262,131,0,928,233,1,0,0,0,929,930,3,236,118,0,930,235,1,0,
+		0,0,931,934,3,238,119,0,932,934,3,240,120,0,933,931,1,0,0,0,933,932,1,
+		0,0,0,934,237,1,0,0,0,935,936,5,88,0,0,936,239,1,0,0,0,937,938,5,89,0,
+		0,938,939,3,242,121,0,939,241,1,0,0,0,940,943,3,244,122,0,941,943,3,246,
+		123,0,942,940,1,0,0,0,942,941,1,0,0,0,943,243,1,0,0,0,944,945,5,85,0,0,
+		945,946,3,256,128,0,946,245,1,0,0,0,947,948,5,86,0,0,948,949,3,264,132,
+		0,949,950,3,266,133,0,950,951,3,268,134,0,951,247,1,0,0,0,952,953,5,148,
+		0,0,953,249,1,0,0,0,954,955,5,148,0,0,955,251,1,0,0,0,956,957,5,148,0,
+		0,957,253,1,0,0,0,958,959,5,148,0,0,959,255,1,0,0,0,960,961,5,148,0,0,
+		961,257,1,0,0,0,962,963,5,148,0,0,963,259,1,0,0,0,964,965,5,148,0,0,965,
+		261,1,0,0,0,966,967,5,148,0,0,967,263,1,0,0,0,968,969,5,148,0,0,969,265,
+		1,0,0,0,970,971,5,148,0,0,971,267,1,0,0,0,972,973,5,148,0,0,973,269,1,
+		0,0,0,974,976,5,26,0,0,975,977,3,288,144,0,976,975,1,0,0,0,976,977,1,0,
+		0,0,977,979,1,0,0,0,978,980,3,290,145,0,979,978,1,0,0,0,979,980,1,0,0,
+		0,980,271,1,0,0,0,981,983,5,90,0,0,982,984,3,288,144,0,983,982,1,0,0,0,
+		983,984,1,0,0,0,984,986,1,0,0,0,985,987,3,290,145,0,986,985,1,0,0,0,986,
+		987,1,0,0,0,987,273,1,0,0,0,988,990,5,91,0,0,989,991,3,288,144,0,990,989,
+		1,0,0,0,990,991,1,0,0,0,991,993,1,0,0,0,992,994,3,290,145,0,993,992,1,
+		0,0,0,993,994,1,0,0,0,994,275,1,0,0,0,995,997,5,92,0,0,996,998,3,288,144,
+		0,997,996,1,0,0,0,997,998,1,0,0,0,998,1000,1,0,0,0,999,1001,3,290,145,
+		0,1000,999,1,0,0,0,1000,1001,1,0,0,0,1001,277,1,0,0,0,1002,1004,5,93,0,
+		0,1003,1005,3,288,144,0,1004,1003,1,0,0,0,1004,1005,1,0,0,0,1005,1007,
+		1,0,0,0,1006,1008,3,290,145,0,1007,1006,1,0,0,0,1007,1008,1,0,0,0,1008,
+		279,1,0,0,0,1009,1011,5,94,0,0,1010,1012,3,290,145,0,1011,1010,1,0,0,0,
+		1011,1012,1,0,0,0,1012,281,1,0,0,0,1013,1015,5,95,0,0,1014,1016,3,290,
+		145,0,1015,1014,1,0,0,0,1015,1016,1,0,0,0,1016,283,1,0,0,0,1017,1019,5,
+		96,0,0,1018,1020,3,290,145,0,1019,1018,1,0,0,0,1019,1020,1,0,0,0,1020,
+		285,1,0,0,0,1021,1023,5,97,0,0,1022,1024,3,290,145,0,1023,1022,1,0,0,0,
+		1023,1024,1,0,0,0,1024,287,1,0,0,0,1025,1029,3,292,146,0,1026,1029,3,294,
+		147,0,1027,1029,3,296,148,0,1028,1025,1,0,0,0,1028,1026,1,0,0,0,1028,1027,
+		1,0,0,0,1029,289,1,0,0,0,1030,1033,3,298,149,0,1031,1033,3,300,150,0,1032,
+		1030,1,0,0,0,1032,1031,1,0,0,0,1033,291,1,0,0,0,1034,1035,5,98,0,0,1035,
+		293,1,0,0,0,1036,1037,5,99,0,0,1037,295,1,0,0,0,1038,1039,5,100,0,0,1039,
+		297,1,0,0,0,1040,1041,5,101,0,0,1041,299,1,0,0,0,1042,1043,5,102,0,0,1043,
+		301,1,0,0,0,1044,1045,5,103,0,0,1045,1049,3,362,181,0,1046,1048,5,148,
+		0,0,1047,1046,1,0,0,0,1048,1051,1,0,0,0,1049,1047,1,0,0,0,1049,1050,1,
+		0,0,0,1050,303,1,0,0,0,1051,1049,1,0,0,0,1052,1053,5,104,0,0,1053,1057,
+		5,149,0,0,1054,1056,5,148,0,0,1055,1054,1,0,0,0,1056,1059,1,0,0,0,1057,
+		1055,1,0,0,0,1057,1058,1,0,0,0,1058,305,1,0,0,0,1059,1057,1,0,0,0,1060,
+		1061,5,105,0,0,1061,1065,5,149,0,0,1062,1064,5,148,0,0,1063,1062,1,0,0,
+		0,1064,1067,1,0,0,0,1065,1063,1,0,0,0,1065,1066,1,0,0,0,1066,307,1,0,0,
+		0,1067,1065,1,0,0,0,1068,1069,5,106,0,0,1069,1071,3,312,156,0,1070,1072,
+		3,310,155,0,1071,1070,1,0,0,0,1071,1072,1,0,0,0,1072,309,1,0,0,0,1073,
+		1074,5,86,0,0,1074,1075,3,314,157,0,1075,1076,3,316,158,0,1076,1077,3,
+		318,159,0,1077,1078,3,320,160,0,1078,1079,3,322,161,0,1079,1080,3,324,
+		162,0,1080,311,1,0,0,0,1081,1082,7,7,0,0,1082,313,1,0,0,0,1083,1084,5,
+		148,0,0,1084,315,1,0,0,0,1085,1086,5,148,0,0,1086,317,1,0,0,0,1087,1088,
+		5,148,0,0,1088,319,1,0,0,0,1089,1090,5,148,0,0,1090,321,1,0,0,0,1091,1092,
+		5,148,0,0,1092,323,1,0,0,0,1093,1094,5,148,0,0,1094,325,1,0,0,0,1095,1096,
+		5,107,0,0,1096,1100,3,328,164,0,1097,1099,3,330,165,0,1098,1097,1,0,0,
+		0,1099,1102,1,0,0,0,1100,1098,1,0,0,0,1100,1101,1,0,0,0,1101,327,1,0,0,
+		0,1102,1100,1,0,0,0,1103,1104,7,7,0,0,1104,329,1,0,0,0,1105,1106,7,16,
+		0,0,1106,331,1,0,0,0,1107,1121,5,108,0,0,1108,1122,3,338,169,0,1109,1122,
+		3,340,170,0,1110,1122,3,342,171,0,1111,1122,3,348,174,0,1112,1122,3,350,
+		175,0,1113,1122,3,370,185,0,1114,1122,3,374,187,0,1115,1122,3,386,193,
+		0,1116,1122,3,390,195,0,1117,1122,3,334,167,0,1118,1122,3,336,168,0,1119,
+		1122,3,364,182,0,1120,1122,3,366,183,0,1121,1108,1,0,0,0,1121,1109,1,0,
+		0,0,1121,1110,1,0,0,0,1121,1111,1,0,0,0,1121,1112,1,0,0,0,1121,1113,1,
+		0,0,0,1121,1114,1,0,0,0,1121,1115,1,0,0,0,1121,1116,1,0,0,0,1121,1117,
+		1,0,0,0,1121,1118,1,0,0,0,1121,1119,1,0,0,0,1121,1120,1,0,0,0,1122,333,
+		1,0,0,0,1123,1124,5,109,0,0,1124,1125,5,145,0,0,1125,335,1,0,0,0,1126,
+		1127,5,110,0,0,1127,1128,5,146,0,0,1128,337,1,0,0,0,1129,1130,5,103,0,
+		0,1130,1131,3,400,200,0,1131,1132,3,362,181,0,1132,339,1,0,0,0,1133,1134,
+		5,111,0,0,1134,1135,3,400,200,0,1135,1136,3,362,181,0,1136,1137,3,352,
+		176,0,1137,341,1,0,0,0,1138,1139,5,112,0,0,1139,1140,3,344,172,0,1140,
+		1141,3,346,173,0,1141,1142,3,362,181,0,1142,343,1,0,0,0,1143,1144,7,17,
+		0,0,1144,345,1,0,0,0,1145,1146,5,74,0,0,1146,347,1,0,0,0,1147,1148,7,18,
+		0,0,1148,1149,3,400,200,0,1149,1150,3,356,178,0,1150,349,1,0,0,0,1151,
+		1152,7,19,0,0,1152,1153,3,402,201,0,1153,1154,3,356,178,0,1154,351,1,0,
+		0,0,1155,1158,3,360,180,0,1156,1158,3,354,177,0,1157,1155,1,0,0,0,1157,
+		1156,1,0,0,0,1158,353,1,0,0,0,1159,1160,5,119,0,0,1160,1161,3,358,179,
+		0,1161,355,1,0,0,0,1162,1164,5,148,0,0,1163,1162,1,0,0,0,1164,1165,1,0,
+		0,0,1165,1163,1,0,0,0,1165,1166,1,0,0,0,1166,357,1,0,0,0,1167,1168,7,7,
+		0,0,1168,359,1,0,0,0,1169,1170,5,149,0,0,1170,361,1,0,0,0,1171,1172,5,
+		149,0,0,1172,363,1,0,0,0,1173,1174,5,120,0,0,1174,1175,3,400,200,0,1175,
+		1176,3,312,156,0,1176,365,1,0,0,0,1177,1178,5,121,0,0,1178,1179,3,368,
+		184,0,1179,1180,3,312,156,0,1180,367,1,0,0,0,1181,1182,7,20,0,0,1182,369,
+		1,0,0,0,1183,1184,5,122,0,0,1184,1185,3,372,186,0,1185,371,1,0,0,0,1186,
+		1187,5,148,0,0,1187,373,1,0,0,0,1188,1189,5,123,0,0,1189,1190,3,376,188,
+		0,1190,1191,3,378,189,0,1191,1192,3,380,190,0,1192,1193,3,382,191,0,1193,
+		1194,3,384,192,0,1194,375,1,0,0,0,1195,1196,5,148,0,0,1196,377,1,0,0,0,
+		1197,1198,5,148,0,0,1198,379,1,0,0,0,1199,1200,5,148,0,0,1200,381,1,0,
+		0,0,1201,1202,5,148,0,0,1202,383,1,0,0,0,1203,1204,5,148,0,0,1204,385,
+		1,0,0,0,1205,1207,5,124,0,0,1206,1208,3,400,200,0,1207,1206,1,0,0,0,1207,
+		1208,1,0,0,0,1208,1209,1,0,0,0,1209,1210,3,388,194,0,1210,387,1,0,0,0,
+		1211,1212,5,148,0,0,1212,389,1,0,0,0,1213,1214,5,125,0,0,1214,1215,3,392,
+		196,0,1215,391,1,0,0,0,1216,1217,5,148,0,0,1217,393,1,0,0,0,1218,1219,
+		7,21,0,0,1219,395,1,0,0,0,1220,1221,7,21,0,0,1221,397,1,0,0,0,1222,1223,
+		7,22,0,0,1223,399,1,0,0,0,1224,1225,7,20,0,0,1225,401,1,0,0,0,1226,1227,
+		7,20,0,0,1227,403,1,0,0,0,1228,1231,3,408,204,0,1229,1231,3,410,205,0,
+		1230,1228,1,0,0,0,1230,1229,1,0,0,0,1231,405,1,0,0,0,1232,1235,3,412,206,
+		0,1233,1235,3,414,207,0,1234,1232,1,0,0,0,1234,1233,1,0,0,0,1235,407,1,
+		0,0,0,1236,1237,5,126,0,0,1237,409,1,0,0,0,1238,1239,5,127,0,0,1239,411,
+		1,0,0,0,1240,1241,5,128,0,0,1241,413,1,0,0,0,1242,1243,5,129,0,0,1243,
+		415,1,0,0,0,1244,1245,5,130,0,0,1245,417,1,0,0,0,1246,1247,5,131,0,0,1247,
+		419,1,0,0,0,1248,1252,5,132,0,0,1249,1253,3,422,211,0,1250,1253,3,424,
+		212,0,1251,1253,3,426,213,0,1252,1249,1,0,0,0,1252,1250,1,0,0,0,1252,1251,
+		1,0,0,0,1253,421,1,0,0,0,1254,1255,5,133,0,0,1255,423,1,0,0,0,1256,1257,
+		5,134,0,0,1257,1262,3,428,214,0,1258,1260,3,394,197,0,1259,1261,3,396,
+		198,0,1260,1259,1,0,0,0,1260,1261,1,0,0,0,1261,1263,1,0,0,0,1262,1258,
+		1,0,0,0,1262,1263,1,0,0,0,1263,425,1,0,0,0,1264,1265,5,135,0,0,1265,1266,
+		3,434,217,0,1266,1267,3,436,218,0,1267,1268,3,438,219,0,1268,1269,3,440,
+		220,0,1269,427,1,0,0,0,1270,1273,3,430,215,0,1271,1273,3,432,216,0,1272,
+		1270,1,0,0,0,1272,1271,1,0,0,0,1273,429,1,0,0,0,1274,1275,5,136,0,0,1275,
+		431,1,0,0,0,1276,1277,5,137,0,0,1277,433,1,0,0,0,1278,1279,5,148,0,0,1279,
+		435,1,0,0,0,1280,1281,7,7,0,0,1281,437,1,0,0,0,1282,1283,7,7,0,0,1283,
+		439,1,0,0,0,1284,1285,7,10,0,0,1285,441,1,0,0,0,1286,1292,5,44,0,0,1287,
+		1293,3,444,222,0,1288,1293,3,448,224,0,1289,1293,3,452,226,0,1290,1293,
+		3,456,228,0,1291,1293,3,460,230,0,1292,1287,1,0,0,0,1292,1288,1,0,0,0,
+		1292,1289,1,0,0,0,1292,1290,1,0,0,0,1292,1291,1,0,0,0,1293,443,1,0,0,0,
+		1294,1295,5,138,0,0,1295,1296,3,446,223,0,1296,445,1,0,0,0,1297,1298,7,
+		23,0,0,1298,447,1,0,0,0,1299,1301,5,142,0,0,1300,1302,3,450,225,0,1301,
+		1300,1,0,0,0,1301,1302,1,0,0,0,1302,449,1,0,0,0,1303,1307,3,408,204,0,
+		1304,1307,3,410,205,0,1305,1307,5,149,0,0,1306,1303,1,0,0,0,1306,1304,
+		1,0,0,0,1306,1305,1,0,0,0,1307,451,1,0,0,0,1308,1310,5,143,0,0,1309,1311,
+		3,454,227,0,1310,1309,1,0,0,0,1310,1311,1,0,0,0,1311,453,1,0,0,0,1312,
+		1316,3,408,204,0,1313,1316,3,410,205,0,1314,1316,5,149,0,0,1315,1312,1,
+		0,0,0,1315,1313,1,0,0,0,1315,1314,1,0,0,0,1316,455,1,0,0,0,1317,1318,5,
+		144,0,0,1318,1319,3,458,229,0,1319,457,1,0,0,0,1320,1321,7,7,0,0,1321,
+		459,1,0,0,0,1322,1323,5,107,0,0,1323,1324,3,462,231,0,1324,461,1,0,0,0,
+		1325,1326,7,7,0,0,1326,463,1,0,0,0,79,467,479,494,512,532,537,553,561,
+		569,609,612,629,644,658,667,671,684,689,770,777,785,788,794,797,802,804,
+		807,816,821,826,843,849,862,867,879,887,890,895,904,906,911,933,942,976,
+		979,983,986,990,993,997,1000,1004,1007,1011,1015,1019,1023,1028,1032,1049,
+		1057,1065,1071,1100,1121,1157,1165,1207,1230,1234,1252,1260,1262,1272,
+		1292,1301,1306,1310,1315
 	};
 
 	public static readonly ATN _ATN =
