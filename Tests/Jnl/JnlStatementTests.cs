@@ -19,9 +19,9 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace Tests.Jnl;
 
 /// <summary>
-/// (One collection with JnlCommandHelperTests: the CSV settings the SET statements write are static.)
 /// A journal file of each statement family, parsed through JnlCommandHelper into the actions and
-/// directives that 062's command classes build.
+/// directives that 062's command classes build. (One collection with JnlCommandHelperTests: the CSV
+/// settings that SET statements write are static.)
 /// </summary>
 [Collection("JNL")]
 public class JnlStatementTests

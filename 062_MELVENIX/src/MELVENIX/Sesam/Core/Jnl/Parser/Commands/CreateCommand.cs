@@ -323,7 +323,7 @@ public class CreateCommand
     }
 
     /// <summary>
-    /// A missing coordinate system, or one naming neither superelement form, means the global
+    /// A missing coordinate system, or one naming neither superelement form, means the global (Unknown)
     /// system.
     /// </summary>
     private static CoordinateSystemType CoordinateSystem(JnlCoordinateSystem? context)

@@ -103,7 +103,7 @@ namespace OBBEBEX.Sesam.Core.Jnl.Parser.Commands
         }
 
         /// <summary>
-        /// A missing or unrecognised support type gives Sheared, the same result as writing
+        /// A missing or unrecognised support type gives Continuous, the same result as writing
         /// SHEARED.
         /// </summary>
         private static IExecutionAction DefineBucklingSupportTypeContextCommand(BucklingSupportTypeContext parserRuleContext, IJnlVisitor<object> visitor) {
