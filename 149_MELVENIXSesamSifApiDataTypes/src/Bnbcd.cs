@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
-using MELVENIX.Sesam.SifApi.DataTypes.ExceptionTypes;
 
 namespace MELVENIX.Sesam.SifApi.DataTypes
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using MELVENIX.Sesam.SifApi.DataTypes.ExceptionTypes;
 
 namespace MELVENIX.Sesam.SifApi.DataTypes
 {

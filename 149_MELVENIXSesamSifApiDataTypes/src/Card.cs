@@ -126,7 +126,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         /// <summary>
         /// The out tuple reports whether the two cards are equal and the largest difference found.
         /// </summary>
-        public virtual (string Key, string Value) CompareCard(Card other, out (bool equal, double maxError) equal)
+        public virtual (string log, string errorLog) CompareCard(Card other, out (bool equal, double difference) equal)
         {
 
             throw new NotImplementedException($"{nameof(Card)}.{nameof(CompareCard)} -- not implemented");

@@ -5,8 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Core;
-using Core.CoreDefinitions;
-using Core.Exceptions;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using System.Diagnostics;
 
 /// <summary>

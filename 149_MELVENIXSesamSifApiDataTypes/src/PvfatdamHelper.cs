@@ -22,7 +22,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         /// This combines two comparison results: they are equal only if both are equal, and the
         /// larger difference is kept.
         /// </summary>
-        public static (bool IsEqual, double Comparison) GetUpdated((bool IsEqual, double MaxDiff) A,
+        public static (bool IsEqual, double Comparison) GetUpdated(this (bool IsEqual, double MaxDiff) A,
                                                          (bool IsEqual, double MaxDiff) B)
         {
             return (A.IsEqual && B.IsEqual, Math.Max(A.MaxDiff, B.MaxDiff));

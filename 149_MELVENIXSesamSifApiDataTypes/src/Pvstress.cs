@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using Core;
-using Core.Exceptions;
 
 /// <summary>
 /// PVSTRESS represents a stress variable, (normally not used in context to fatigue analysis), and the data type

@@ -43,9 +43,9 @@ public sealed class SuperElementNode : ISuperElementNode
     public TransformationMatrix LocalTransformation { get; }
 
     /// <summary>
-    /// Set by the builder after DFS composition. Null only before build completes.
+    /// Set by the builder after DFS composition. All zero (default) only before build completes.
     /// </summary>
-    public TransformationMatrix ComposedTransformation { get; internal set; } = null!;
+    public TransformationMatrix ComposedTransformation { get; internal set; }
 
     /// <summary>
     /// True when the composed rotation has negative determinant, that is, an odd number of

@@ -1,7 +1,7 @@
 using System;
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.SifApi.DataTypes
+namespace MELVENIX.Sesam.SifApi.DataTypes
 {
     /// <summary>
     /// Shared layout for combination cards: four header fields, then Num triples of (Id, Fact,

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.SifApi.DataTypes
+namespace MELVENIX.Sesam.SifApi.DataTypes
 {
     /// <summary>
     /// Load combination card in a flat numeric layout: four header fields, then Nblc triples of

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.SifApi.DataTypes
+namespace MELVENIX.Sesam.SifApi.DataTypes
 {
     /// <summary>
     /// Base for element result cards whose text-side data is the same array as the numeric data.

@@ -1,6 +1,6 @@
 using System;
 
-namespace MELVENIX.Belvara.SifApi.DataTypes
+namespace MELVENIX.Sesam.SifApi.DataTypes
 {
     using static Core.CoreDefinitions;
 

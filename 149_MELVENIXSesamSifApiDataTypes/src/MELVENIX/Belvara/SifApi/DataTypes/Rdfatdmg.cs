@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
 
-namespace MELVENIX.Belvara.SifApi.DataTypes
+namespace MELVENIX.Sesam.SifApi.DataTypes
 {
     /// <summary>
     /// Fatigue damage card: four header fields, then Npos variable-length position records, each

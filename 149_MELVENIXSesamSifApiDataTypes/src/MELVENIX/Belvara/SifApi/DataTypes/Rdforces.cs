@@ -1,8 +1,8 @@
 using System;
 using System.Diagnostics;
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.SifApi.DataTypes
+namespace MELVENIX.Sesam.SifApi.DataTypes
 {
     /// <summary>
     /// The debugger display reads Icomp[0] to Icomp[2] and fails to show them when there are fewer
