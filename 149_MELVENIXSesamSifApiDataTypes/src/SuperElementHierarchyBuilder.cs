@@ -203,9 +203,9 @@ public static class SuperElementHierarchyBuilder
                 throw new InvalidOperationException(
                     $"Hierarchy DFS visited more nodes ({visited.Count}) than expected ({expectedNodeCount}). Possible cycle.");
 
-            // Child local is applied first, then the parent's composed matrix. Reversing the
-            // operands puts offsets in the wrong frame.
-            var composedData = MultiplyColumnMajor4x4(child.LocalTransformation.T, parent.ComposedTransformation.T);
+            // Child local is applied first, then the parent's composed matrix: composed = parent
+            // * child. Reversing the operands puts offsets in the wrong frame.
+            var composedData = MultiplyColumnMajor4x4(parent.ComposedTransformation.T, child.LocalTransformation.T);
             // ITREF 0 marks a composed matrix that belongs to no card.
             child.ComposedTransformation = new TransformationMatrix(0, composedData, true);
             // Checked on the composed matrix, so two mirrored levels cancel and give false.

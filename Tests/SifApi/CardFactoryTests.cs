@@ -1,0 +1,122 @@
+using MELVENIX.Sesam.SifApi.Core;
+using MELVENIX.Sesam.SifApi.DataTypes;
+using Xunit;
+
+namespace Tests.SifApi;
+
+/// <summary>Card round trips through the card factories of the data types (issue 2, job 4).</summary>
+public class CardFactoryTests
+{
+    public static TheoryData<string, double[]> LoadCards => new()
+    {
+        // Node load, complex: NFIELD LLC LOTYP COMPLX - NODENO NDOF RLOAD(6) ILOAD(6)
+        { "bnload", [19, 3, 0, 1, 0, 12, 6, 1, 2, 3, 4, 5, 6, -1, -2, -3, -4, -5, -6] },
+        // Prescribed node displacement, real
+        { "BNDISPL", [13, 3, 1, 0, 0, 12, 6, 0.1, 0.2, 0.3, 0, 0, 0] },
+        // Element line load: ... LAYER ELNO NDOF INTNO LINE SIDE RLOAD(3)
+        { "BELLO2", [13, 2, 1, 0, 0, 7, 3, 0, 2, 1, 10, 20, 30] },
+        // Element surface load: ... LAYER ELNO NDOF INTNO SIDE RLOAD(4)
+        { "BEUSLO", [13, 2, 1, 0, 0, 7, 4, 0, 1, 5, 5, 5, 5] },
+        // Gravity: NFIELD LLC MODELNODE - OPT GX GY GZ
+        { "BGRAV", [8, 1, 0, 0, 0, 0, 0, -9.81] },
+    };
+
+    [Theory]
+    [MemberData(nameof(LoadCards))]
+    public void LoadCardsRoundTripThroughTheFactory(string name, double[] lfData)
+    {
+        LoadCard card = BLoadFactory.GetLoadCard(name);
+        card.Initialize(lfData);
+
+        Assert.Equal(lfData, card.GetLfData());
+        Assert.Equal((int)lfData[1], card.Llc);
+    }
+
+    [Fact]
+    public void UnknownCardNamesGiveNoCard()
+    {
+        Assert.Null(BLoadFactory.GetLoadCard("GNODE"));
+        Assert.Null(ResultValuesFactory.GetResultValueCard("BNLOAD"));
+    }
+
+    [Fact]
+    public void ResultValueCardsRoundTripThroughTheFactory()
+    {
+        // Nodal displacements, complex: NFIELD IRES IINOD IRDVA ITRANS, then real and imaginary
+        // part of each of the six components in turn.
+        double[] rvnoddis = [17, 1, 5, 2, 0, 1, -1, 2, -2, 3, -3, 4, -4, 5, -5, 6, -6];
+        var displacements = (RvNodalValuesBase)ResultValuesFactory.GetResultValueCard("rvnoddis");
+        displacements.SetComplex(1);
+        displacements.Initialize(rvnoddis);
+        Assert.Equal(rvnoddis, displacements.GetLfData());
+        Assert.Equal([1.0, 2, 3, 4, 5, 6], displacements.Real);
+        Assert.Equal([-1.0, -2, -3, -4, -5, -6], displacements.Imag);
+
+        // Element stresses in two result points with three components each.
+        double[] rvstress = [11, 1, 7, 3, 4, 10, 11, 12, 20, 21, 22];
+        var stress = (RvElementResults)ResultValuesFactory.GetResultValueCard("RVSTRESS");
+        Assert.IsType<Rvstress>(stress);
+        stress.Nsp = 2;
+        stress.Lenrec = 3;
+        stress.Initialize(rvstress);
+        Assert.Equal(rvstress, stress.GetLfData());
+        Assert.Equal([20.0, 21, 22], stress.Real[1]);
+        Assert.Equal(4, ((Rvstress)stress).Irstrs);
+    }
+
+    [Fact]
+    public void ElementResultsMissingValuesAreRejected()
+    {
+        var stress = (RvElementResults)ResultValuesFactory.GetResultValueCard("RVSTRESS");
+        stress.Nsp = 2;
+        stress.Lenrec = 3;
+        Assert.Throws<InvalidOperationException>(() => stress.Initialize([8, 1, 7, 3, 4, 10, 11, 12]));
+    }
+
+    [Fact]
+    public void NodalCardsAreReadThroughTheirFactories()
+    {
+        // GCOORD: NFIELD NODENO X Y Z
+        INodalCoordinates coordinates = NodalCoordinatesFactory.Create([5, 12, 1.5, -2, 3]);
+        Assert.Equal((12, 1.5, -2.0, 3.0), (coordinates.NodeNumber, coordinates.X, coordinates.Y, coordinates.Z));
+        Assert.Equal([5, 12, 1.5, -2, 3], ((Card)coordinates).GetLfData());
+
+        // The same card without its field count is SIF data.
+        INodalCoordinates sif = NodalCoordinatesFactory.Create([12, 1.5, -2, 3]);
+        Assert.Equal(coordinates.X, sif.X);
+
+        // UNITS: NFIELD LENFAC FORFAC TEMPFAC
+        IModelUnits units = ModelUnitsFactory.Create([4, 0.001, 1000, 1]);
+        Assert.Equal((0.001, 1000.0, 1.0), (units.LengthConversionFactor, units.ForceConversionFactor, units.TemperatureDifferenceConversionFactor));
+        Assert.Equal([4, 0.001, 1000, 1], ((Card)units).GetLfData());
+    }
+
+    [Fact]
+    public void ElementCardsAreReadThroughTheirFactories()
+    {
+        // GELMNT1 of a 4-node shell (ELTYP 24): NFIELD ELNOX ELNO ELTYP ELTYAD NODIN(4)
+        double[] gelmnt1 = [9, 101, 1, 24, 0, 11, 12, 13, 14];
+        // GELREF1: NFIELD ELNO MATNO ADDNO INTNO MINTNO STRANO STRENO STREPONO GEONO FIXNO ECCNO TRANSNO,
+        // with one eccentricity per node (ECCNO -1).
+        double[] gelref1 = [17, 1, 3, 0, 0, 0, 0, 0, 0, 2, 0, -1, 0, 5, 6, 7, 8];
+
+        ISifMetaElementData element = SifMetaElementDataFactory.Create(gelmnt1, gelref1);
+
+        Assert.Equal((1, 101, CoreDefinitions.SesamFiniteElementType.FQUS, 4), (element.ElementNumber, element.ExternalElementNumber, element.SesamFiniteElementType, element.NumberOfNodes));
+        Assert.Equal([11, 12, 13, 14], element.ElementNodes);
+        Assert.Equal(3, element.MaterialNumber);
+        Assert.Equal([2], element.GeometryNumbers);
+        Assert.Equal([5, 6, 7, 8], element.EccentricityNumbers);
+        Assert.Equal(gelref1, ((Card)ReferenceToElementDataFactory.Create(24, 4, gelref1)).GetLfData());
+    }
+
+    [Fact]
+    public void TextCardsKeepNameAndText()
+    {
+        var card = new Tdsetnam(0, "");
+        card.Initialize([4, 7, 105, 211], ["DECK ", "first line", "second line"]);
+
+        Assert.Equal((7, "DECK", "first line" + Environment.NewLine + "second line"), (card.TextRefId, card.Gsname, card.Gstext));
+        Assert.Equal([4, 7, 104, 211], card.GetLfData());
+    }
+}
