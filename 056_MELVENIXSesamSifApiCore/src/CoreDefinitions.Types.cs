@@ -966,3 +966,45 @@ public partial class CoreDefinitions
             _ => false,
         };
 }
+
+public partial class CoreDefinitions
+{
+    /// <summary>What a result point interpretation does with the stresses.</summary>
+    public enum Action
+    {
+        Bending = 0,
+        CheckElementStresses = 1,
+        Membrane = 2,
+        SetElementResults = 3,
+        Shell = 4,
+        Solid = 5,
+    }
+
+    /// <summary>How stresses are brought to a result point.</summary>
+    public enum Method
+    {
+        EWM = 0,
+        EXT = 1,
+        Extrapolate = 2,
+        HotSpot = 3,
+        Interpolate = 4,
+        NoAction = 5,
+        SET = 6,
+        StofatMethod = 7,
+    }
+
+    /// <summary>Part of an element a result point interpretation covers.</summary>
+    public enum Area
+    {
+        Corner = 0,
+        End = 1,
+        Face = 2,
+        InPlane = 3,
+        Middle = 4,
+        OneBnd = 5,
+        PlaneStress = 6,
+        WholeSection = 8,
+        XY_area = 7,
+    }
+
+}
