@@ -183,6 +183,9 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         SesamFiniteElementType Ieltyp { get; }
         int Ijkdim { get; }
         int Nrp { get; }
+        double[] Ipoint { get; }
+        double[] GetTransformation(int i);
+        void GetTransformation(int i, double[] tMatrix);
     }
 
     public interface IElementResultPointCoordinates
@@ -192,6 +195,8 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         double[] ExtrapolationMatrixToMidSideNodes { get; }
         double[] ExtrapolationMatrixToSurface { get; }
         double[] InterpolationMatrixToCentroid { get; }
+        void ComputeTex(double[] ipoint);
+        void ComputeTexMex();
     }
 
     /// <summary>An element's result points (RDPOINTS) with their coordinates (RDIELCOR).</summary>
@@ -231,6 +236,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
     public interface ISifElasticMaterial : ISifMaterial
     {
         double Young { get; }
+        double Shear { get; }
         double Poiss { get; }
         double Rho { get; }
         double Damp { get; }
