@@ -1008,3 +1008,16 @@ public partial class CoreDefinitions
     }
 
 }
+
+public partial class CoreDefinitions
+{
+    /// <summary>Definitions of the girder capacity models (imported by the buckling model JSON).</summary>
+    public static class SesamGcmDefinitionsMn
+    {
+    }
+
+    /// <summary>Definitions of the stiffener capacity models (imported by the buckling model JSON).</summary>
+    public static class SesamScmDefinitionsMn
+    {
+    }
+}
