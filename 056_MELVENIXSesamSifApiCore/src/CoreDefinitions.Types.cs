@@ -1021,3 +1021,49 @@ public partial class CoreDefinitions
     {
     }
 }
+
+public partial class CoreDefinitions
+{
+    /// <summary>
+    /// How stress concentration factors apply to an element type: to membrane, axisymmetric and
+    /// solid elements through the axial and shear factors, to shells also through the bending
+    /// factor; other element types take none.
+    /// </summary>
+    public enum ElementTypeForSCF
+    {
+        NotLegal = 0,
+        ElementTypeMembrane = 1,
+        ElementTypeShell = 2,
+        ElementTypeSolid = 3,
+        AxisymmetricElement = 4,
+        MembraneElement = ElementTypeMembrane,
+        ShellElement = ElementTypeShell,
+    }
+
+    public static ElementTypeForSCF IsLegalElementForSCF(SesamFiniteElementType elementType) =>
+        elementType switch
+        {
+            SesamFiniteElementType.AXCS or SesamFiniteElementType.AXLQ or SesamFiniteElementType.AXLS or SesamFiniteElementType.AXQQ
+                => ElementTypeForSCF.AxisymmetricElement,
+            _ => GetSesamFiniteElementTypeDimension(elementType) switch
+            {
+                SesamFiniteElementTypeDimension.Dim2Dm => ElementTypeForSCF.ElementTypeMembrane,
+                SesamFiniteElementTypeDimension.Dim2Ds => ElementTypeForSCF.ElementTypeShell,
+                SesamFiniteElementTypeDimension.Dim3D => ElementTypeForSCF.ElementTypeSolid,
+                _ => ElementTypeForSCF.NotLegal,
+            },
+        };
+}
+
+/// <summary>The element type look-ups of CoreDefinitions called on the element type itself.</summary>
+public static class SesamFiniteElementTypeExtensions
+{
+    public static bool GetElementHasMidsideNodes(this CoreDefinitions.SesamFiniteElementType elementType) =>
+        CoreDefinitions.GetElementHasMidsideNodes(elementType);
+
+    public static bool Is2DElementThickShell(this CoreDefinitions.SesamFiniteElementType elementType) =>
+        CoreDefinitions.Is2DElementThickShell(elementType);
+
+    public static CoreDefinitions.ElementTypeForSCF IsLegalElementForSCF(this CoreDefinitions.SesamFiniteElementType elementType) =>
+        CoreDefinitions.IsLegalElementForSCF(elementType);
+}
