@@ -429,24 +429,24 @@ public partial class CoreDefinitions
         tau_nthstrss = 1048,
     }
 
-    /// <summary>Force component codes of RDFORCES (ICOMP).</summary>
+    /// <summary>Force component codes of RDFORCES (ICOMP): the section forces and moments 1 to 6; the other names get codes of their own.</summary>
     public enum RdforcesCompRef
     {
-        BeamCurved_momentInPlane = 0,
-        BeamCurved_momentNormalToPlane = 1,
-        BeamCurved_normalForce = 2,
-        BeamCurved_shearForceInPlane = 3,
-        BeamCurved_shearForceNormalToPlane = 4,
-        BeamCurved_torsionalMomentInPlane = 5,
-        DistributedForceFx = 6,
-        DistributedForceFy = 7,
-        DistributedForceFz = 8,
-        FX = 9,
-        FY = 10,
-        FZ = 11,
-        MX = 12,
-        MY = 13,
-        MZ = 14,
+        FX = 1,
+        FY = 2,
+        FZ = 3,
+        MX = 4,
+        MY = 5,
+        MZ = 6,
+        BeamCurved_normalForce = 1000,
+        BeamCurved_shearForceInPlane = 1001,
+        BeamCurved_shearForceNormalToPlane = 1002,
+        BeamCurved_torsionalMomentInPlane = 1003,
+        BeamCurved_momentInPlane = 1004,
+        BeamCurved_momentNormalToPlane = 1005,
+        DistributedForceFx = 1006,
+        DistributedForceFy = 1007,
+        DistributedForceFz = 1008,
     }
 
     /// <summary>Strain component codes of RDSTRAIN (ICOMP).</summary>
