@@ -730,6 +730,11 @@ public partial class CoreDefinitions
         WeldNoXCNoX = 94,
         WeldNotchX = 95,
         WeldXCXC = 96,
+        ForElementScreening = 97,
+        GlobalInPlate = 98,
+        GlobalOnPlate = 99,
+        InPlane = 100,
+        ShearAndTorsion = 101,
     }
 
     /// <summary>Side of a fatigue check point.</summary>
