@@ -622,6 +622,7 @@ public partial class CoreDefinitions
         ULS = 16,
         Unconstrained = 17,
         UnitDomainA = 18,
+        Sestra = 19,
     }
 
     /// <summary>Options of core computations.</summary>
@@ -777,6 +778,7 @@ public partial class CoreDefinitions
         Upper = 34,
         UpperSide = 35,
         X = 36,
+        Auto = 37,
     }
 
     /// <summary>Kind of fatigue check point.</summary>
@@ -788,6 +790,9 @@ public partial class CoreDefinitions
         Hotspot = 3,
         JOINT_FORCE = 4,
         Joint = 5,
+        Line = 6,
+        Manual = 7,
+        Point = 8,
     }
 
     /// <summary>Element method of a fatigue check point.</summary>
@@ -913,6 +918,7 @@ public partial class CoreDefinitions
         SectorMethod = 8,
         SesamFatigueSemiCircle = 9,
         SingleSectorOnElementBasis = 10,
+        Automatic = 11,
     }
 
     /// <summary>Angle unit of fatigue input.</summary>
