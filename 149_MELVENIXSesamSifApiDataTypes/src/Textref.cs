@@ -15,6 +15,8 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
     {
         private const int LinesFactor = 100;
 
+        private int _nameLines = 1;
+
         public Textref(int textRefId, string gsname, string gstext, string name) : base(name)
         {
             Nfield = 4;
@@ -48,7 +50,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
             _nameLines = (int)dataArray[2] / LinesFactor;
         }
 
-        public override void InitializeSif(double[] dataArray) => Initialize(CoreDefinitionsShift(dataArray));
+        public override void InitializeSif(double[] dataArray) => Initialize(Core.CoreDefinitions.ResizeAndShiftRight(dataArray));
 
         public override void SetTextData(List<string> text)
         {
@@ -63,10 +65,6 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
 
         /// <summary>The text lines of the card: the name lines, then the text lines.</summary>
         public List<string> GetTextData() => [.. Lines(Gsname), .. Lines(Gstext)];
-
-        private int _nameLines = 1;
-
-        private static double[] CoreDefinitionsShift(double[] dataArray) => Core.CoreDefinitions.ResizeAndShiftRight(dataArray);
 
         private static string[] Lines(string text) =>
             string.IsNullOrEmpty(text) ? [] : text.Split(Environment.NewLine);

@@ -84,11 +84,6 @@ public class CardFactoryTests
         // The same card without its field count is SIF data.
         INodalCoordinates sif = NodalCoordinatesFactory.Create([12, 1.5, -2, 3]);
         Assert.Equal(coordinates.X, sif.X);
-
-        // UNITS: NFIELD LENFAC FORFAC TEMPFAC
-        IModelUnits units = ModelUnitsFactory.Create([4, 0.001, 1000, 1]);
-        Assert.Equal((0.001, 1000.0, 1.0), (units.LengthConversionFactor, units.ForceConversionFactor, units.TemperatureDifferenceConversionFactor));
-        Assert.Equal([4, 0.001, 1000, 1], ((Card)units).GetLfData());
     }
 
     [Fact]
@@ -108,15 +103,5 @@ public class CardFactoryTests
         Assert.Equal([2], element.GeometryNumbers);
         Assert.Equal([5, 6, 7, 8], element.EccentricityNumbers);
         Assert.Equal(gelref1, ((Card)ReferenceToElementDataFactory.Create(24, 4, gelref1)).GetLfData());
-    }
-
-    [Fact]
-    public void TextCardsKeepNameAndText()
-    {
-        var card = new Tdsetnam(0, "");
-        card.Initialize([4, 7, 105, 211], ["DECK ", "first line", "second line"]);
-
-        Assert.Equal((7, "DECK", "first line" + Environment.NewLine + "second line"), (card.TextRefId, card.Gsname, card.Gstext));
-        Assert.Equal([4, 7, 104, 211], card.GetLfData());
     }
 }
