@@ -39,6 +39,29 @@ public class CardFactoryTests
         Assert.Null(ResultValuesFactory.GetResultValueCard("BNLOAD"));
     }
 
+    public static TheoryData<string, double[]> ResultValueCards => new()
+    {
+        // Fatigue damage: NFIELD IRES IIELNO IERES IRNO IFATYP IELTYP NPOS NPARAM, the parameters
+        // (IPARAM PARAM), then each position (IPOS INAME IJOINT NHOTS and NHOTS times IHOTSPOT
+        // DAMAGE CYCLES).
+        { "RVFATDAM", [21, 1, 4, 1, 1, 2, 24, 1, 1, 7, 0.5, 1, 3, 0, 2, 1, 0.01, 1e6, 2, 0.02, 2e6] },
+        // Element nodal forces: NFIELD IRES IIELNO IRTRANS IRELNF and the forces.
+        { "RVELNFOR", [9, 1, 4, 0, 2, 1, 2, 3, 4] },
+        // Sum of loads: NFIELD IRES IRLOAD and six components.
+        { "RSUMLOAD", [9, 1, 1, 10, 20, 30, 40, 50, 60] },
+    };
+
+    [Theory]
+    [MemberData(nameof(ResultValueCards))]
+    public void ResultValueCardsRoundTrip(string name, double[] lfData)
+    {
+        RvValuesBase card = ResultValuesFactory.GetResultValueCard(name);
+        card.Initialize(lfData);
+
+        Assert.Equal(lfData, card.GetLfData());
+        Assert.Equal((int)lfData[1], card.Ires);
+    }
+
     [Fact]
     public void ResultValueCardsRoundTripThroughTheFactory()
     {
