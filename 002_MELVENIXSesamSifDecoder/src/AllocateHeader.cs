@@ -8,7 +8,7 @@ namespace MELVENIX.Sesam.Sif.Decoder;
 /// DEFINE ALLOCATE header
 /// Programmer's Manual says: The length is fixed to 21 words, 168 bytes.
 /// </summary>
-public class AllocateHeader : BaseHeader, IAllocateHeader
+public class AllocateHeader : BaseHeader, IAllocateHeader, IHeaderData
 {
     /// <summary>Constructor for reader</summary>
     public AllocateHeader() : base("ALLOCATE")

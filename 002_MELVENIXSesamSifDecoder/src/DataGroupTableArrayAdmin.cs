@@ -23,7 +23,7 @@ public class DataGroupTableArrayAdmin : IDataGroupTableArrayAdmin
     public List<ISifData> ListOfDataGroups(Stream sinFileStream)
     {
         var addresses =
-            MyDataGroupTableArray.CreateSetOfAddresses(ref sinFileStream, DataGroupTable, StaticHelper.NumberOfRows);
+            MyDataGroupTableArray.CreateSetOfAddresses(ref sinFileStream, DataGroupTable, DataGroupTable.NumberOfDataGroups);
 
         return DataGroupContents.GetAllFromListOfPositions(ref sinFileStream, DataGroupTable, addresses);
     }

@@ -18,7 +18,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// <param name="indexInfo">The current indices.</param>
         /// <param name="wordSize">The word size in bytes.</param>
         /// <returns>The address increment in bytes.</returns>
-        public static long GetAddressIncrement8BytesAddress(int numberOfIndices, bool reversed, string name, int[] maxIndexInfo, int[] indexInfo, long wordSize)
+        public static long GetAddressIncrement8BytesAddress(int numberOfIndices, bool reversed, string name, int[] maxIndexInfo, int[] indexInfo, long wordSize = 8)
         {
             switch (numberOfIndices)
             {

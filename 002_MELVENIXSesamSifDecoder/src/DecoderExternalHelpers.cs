@@ -39,7 +39,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             List<double> nodeThicknesses = new List<double>();
             // Only the first match is used. An element number with no reference record throws from
             // First().
-            var gelref1Readers = sifDataReader.ReadData(Gelref1.cardName, new long[] { elementNumber, -1, -1 });
+            var gelref1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { elementNumber, -1, -1 });
             var gelref1Reader = gelref1Readers.First();
             // The element type fixes how many nodes the reference record is decoded for, so the
             // type passed in must match the element.
@@ -47,7 +47,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             List<Gelth> gelth = new List<Gelth>();
             foreach (var geono in gelref1.Geono)
             {
-                var gelthReaders = sifDataReader.ReadData(Gelth.cardName, new long[] { geono, -1, -1 });
+                var gelthReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGELTH, new long[] { geono, -1, -1 });
                 var gelthReader = gelthReaders.First();
                 gelth.Add(new Gelth(gelthReader.Data));
             }
@@ -82,8 +82,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static (ISifData Gelmnt1Reader, ISifData Gelref1Reader) ElementData(int elementNumber, ISifDataReader sifDataReader)
         {
-            var gelmnt1Readers = sifDataReader.ReadData(Gelmnt1.cardName, new long[] { elementNumber, -1, -1 });
-            var gelref1Readers = sifDataReader.ReadData(Gelref1.cardName, new long[] { elementNumber, -1, -1 });
+            var gelmnt1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1, new long[] { elementNumber, -1, -1 });
+            var gelref1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { elementNumber, -1, -1 });
 
             return (gelmnt1Readers.First(), gelref1Readers.First());
         }
@@ -94,8 +94,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             // This reader requires exactly one definition record and exactly one reference record
             // for the element. Missing or duplicate records both end in an exception.
-            var gelmnt1Readers = sifDataReader.ReadData(Gelmnt1.cardName, new long[] { elementNumber, 0, 0 });
-            var gelref1Readers = sifDataReader.ReadData(Gelref1.cardName, new long[] { elementNumber, 0, 0 });
+            var gelmnt1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1, new long[] { elementNumber, 0, 0 });
+            var gelref1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { elementNumber, 0, 0 });
             // Every out parameter is assigned only on the success path. All other paths throw, so
             // callers never see them half set.
             if (gelmnt1Readers.Count == 1 && gelref1Readers.Count == 1)
@@ -106,7 +106,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 // get node coordinates
                 foreach (int id in gelmnt1.Nodin)
                 {
-                    var gcoordReaders = sifDataReader.ReadData(Gcoord.cardName, new long[] { id, 0, 0 });
+                    var gcoordReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD, new long[] { id, 0, 0 });
                     if (gcoordReaders.Count == 1)
                     {
                         Gcoord gcoord = new Gcoord(gcoordReaders[0].Data);
@@ -125,7 +125,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 // match the node count. Zero means no thickness is given and is rejected.
                 if (gelref1.GeonoOpt > 0)
                 {
-                    var gelthReaders = sifDataReader.ReadData(Gelth.cardName, new long[] { gelref1.GeonoOpt, 0, 0 });
+                    var gelthReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGELTH, new long[] { gelref1.GeonoOpt, 0, 0 });
                     if (gelthReaders.Count == 1)
                     {
                         Gelth gelth = new Gelth(gelthReaders[0].Data);
@@ -145,7 +145,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     {
                         foreach (int geono in gelref1.Geono)
                         {
-                            var gelthReaders = sifDataReader.ReadData(Gelth.cardName, new long[] { geono, 0, 0 });
+                            var gelthReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGELTH, new long[] { geono, 0, 0 });
                             if (gelthReaders.Count == 1)
                             {
                                 Gelth gelth = new Gelth(gelthReaders[0].Data);
@@ -167,7 +167,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     throw new System.ApplicationException("DecoderExternalHelpers.GetCoordinatesThicknessAndMaterial - Thickness is not given.");
                 }
                 // get the material data
-                var misoselReaders = sifDataReader.ReadData(Misosel.cardName, new long[] { gelref1.Matno, 0, 0 });
+                var misoselReaders = sifDataReader.ReadData(CoreDefinitions.NAMEMISOSEL, new long[] { gelref1.Matno, 0, 0 });
                 if (misoselReaders.Count == 1)
                 {
                     Misosel misosel = new Misosel(misoselReaders[0].Data);
@@ -187,14 +187,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static List<Rdresref> GetRdresref(ISifDataReader sifDataReader, double startTime, double stopTime, int timeIncrement = 1)
         {
             // The count comes from the reader. Zero records is an error rather than an empty list.
-            long count = sifDataReader.GetCount(Rdresref.cardName);
+            long count = sifDataReader.GetCount(CoreDefinitions.NAMERDRESREF);
             if (count > 0)
             {
                 // this is needed in the case of repetitinve usage of the reader
-                sifDataReader.SetFirstTimeReadAll(Rdresref.cardName);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMERDRESREF);
                 // A count above int.MaxValue would wrap in this cast.
                 var numberOfRdresref = (int)count;
-                var dataList = sifDataReader.ReadAll(Rdresref.cardName, numberOfRdresref, out bool completed);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMERDRESREF, numberOfRdresref, out bool completed);
                 var rdresefList = new List<Rdresref>();
                 foreach (var data in dataList)
                 {
@@ -218,13 +218,13 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public static List<Rdresref> GetRdresref(ISifDataReader sifDataReader, int startIndex = 0, bool addTimeInstant = false, double deltaT = 0)
         {
-            long count = sifDataReader.GetCount(Rdresref.cardName);
+            long count = sifDataReader.GetCount(CoreDefinitions.NAMERDRESREF);
             if (count > 0)
             {
                 // this is needed in the case of repetitinve usage of the reader
-                sifDataReader.SetFirstTimeReadAll(Rdresref.cardName);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMERDRESREF);
                 var numberOfRdresref = (int)count;
-                var dataList = sifDataReader.ReadAll(Rdresref.cardName, numberOfRdresref, out bool completed);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMERDRESREF, numberOfRdresref, out bool completed);
                 var rdresefList = new List<Rdresref>();
                 int index = 0;
                 double currentTime = 0;
@@ -258,22 +258,22 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public static List<ISifData> GetElementSpec(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 // This resets the bulk read position before reading, for the same reason as in
                 // GetRdresref.
-                sifDataReader.SetFirstTimeReadAll(Gelmnt1.cardName);
-                return sifDataReader.ReadAll(Gelmnt1.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELMNT1);
+                return sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, tabelOfContents.Count, out bool completed);
             }
             throw new System.ApplicationException("DecoderExternalHelpers.GetElementSpec - no GELMNT1 table");
         }
 
         public static SortedDictionary<int, ISifData> GetNodeSpecSorted(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gcoord.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGCOORD.Trim(), out ITableOfContents<int> tabelOfContents))
             {
-                sifDataReader.SetFirstTimeReadAll(Gcoord.cardName);
-                var dataList = sifDataReader.ReadAll(Gcoord.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGCOORD);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGCOORD, tabelOfContents.Count, out bool completed);
                 var sortedDictionary = new SortedDictionary<int, ISifData>();
                 foreach (var data in dataList)
                 {
@@ -332,11 +332,11 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public static SortedDictionary<int, List<double>> GetElementNodeThicknessSorted(List<ISifData> elements, ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelref1.cardName.Trim(), out ITableOfContents<int> toc2) 
-                && sifDataReader.GetToc().TryGetValue(Gelth.cardName.Trim(), out ITableOfContents<int> toc))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELREF1.Trim(), out ITableOfContents<int> toc2) 
+                && sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELTH.Trim(), out ITableOfContents<int> toc))
             {
-                sifDataReader.SetFirstTimeReadAll(Gelth.cardName);
-                var gelthList = sifDataReader.ReadAll(Gelth.cardName, toc.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELTH);
+                var gelthList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELTH, toc.Count, out bool completed);
                 // Both tables must exist and hold records. Every element passed in must then
                 // resolve to exactly one reference record.
                 if (toc2.Count > 0 && gelthList.Count > 0)
@@ -352,7 +352,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     foreach (var elset1 in elements)
                     {
                         var gelmnt1 = new Gelmnt1(elset1.Data);
-                        var tmp = sifDataReader.ReadData(Gelref1.cardName, new long[] { gelmnt1.Elno, -1, -1 });
+                        var tmp = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { gelmnt1.Elno, -1, -1 });
                         if (tmp.Count == 1)
                         {
                             var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, tmp[0].Data);
@@ -421,11 +421,11 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static SortedDictionary<int, int> GetInternalExternalNodeMap(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gnode.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGNODE.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedDictionary = new SortedDictionary<int, int>();
-                sifDataReader.SetFirstTimeReadAll(Gnode.cardName);
-                var dataList = sifDataReader.ReadAll(Gnode.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGNODE);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGNODE, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
                     Gnode gnode = new Gnode(data.Data);
@@ -449,7 +449,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             foreach (var nc in nodeCoordinates)
             {
                 key[0] = nc.Key;
-                var gnodeList = sifDataReader.ReadData(Gnode.cardName.Trim(), key);
+                var gnodeList = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE.Trim(), key);
                 Gnode gnode = new Gnode(gnodeList.First().Data);
                 sortedDictionary.Add(nc.Key, gnode.Nodex);
             }
@@ -459,13 +459,13 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static void UpdateExternalInternalNodeMap(SortedDictionary<int, int> externalInternalNodeMap, SortedDictionary<int, int> internalExternalNodeMap, 
             ISifDataReader sifDataReader, int[] internalNodeNumbers)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gnode.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGNODE.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 long[] key = new long[] { -1, -1, -1 };
                 foreach (var nodeNumber in internalNodeNumbers)
                 {
                     key[0] = nodeNumber;
-                    var gnodeList = sifDataReader.ReadData(Gnode.cardName.Trim(), key);
+                    var gnodeList = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE.Trim(), key);
                     Gnode gnode = new Gnode(gnodeList.First().Data);
                     // The lookup is by internal number, and the record returned must carry that
                     // same number, or the map would pair a node with another node's external
@@ -498,11 +498,11 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static SortedDictionary<int, int> GetExternalInternalNodeMap(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gnode.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGNODE.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedDictionary = new SortedDictionary<int, int>();
-                sifDataReader.SetFirstTimeReadAll(Gnode.cardName);
-                var dataList = sifDataReader.ReadAll(Gnode.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGNODE);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGNODE, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
                     Gnode gnode = new Gnode(data.Data);
@@ -524,7 +524,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             foreach (var nc in nodeCoordinates)
             {
                 key[0] = nc.Key;
-                var gnodeList = sifDataReader.ReadData(Gnode.cardName.Trim(), key);
+                var gnodeList = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE.Trim(), key);
                 Gnode gnode = new Gnode(gnodeList.First().Data);
                 sortedDictionary.Add(gnode.Nodex, nc.Key);
             }
@@ -536,11 +536,11 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static SortedDictionary<int, int> GetExternalInternalElementMap(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedDictionary = new SortedDictionary<int, int>();
-                sifDataReader.SetFirstTimeReadAll(Gelmnt1.cardName);
-                var dataList = sifDataReader.ReadAll(Gelmnt1.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELMNT1);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
                     Gelmnt1 gelmnt1 = new Gelmnt1(data.Data);
@@ -556,11 +556,11 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static SortedDictionary<int, int> GetInternalExternalElementMap(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedDictionary = new SortedDictionary<int, int>();
-                sifDataReader.SetFirstTimeReadAll(Gelmnt1.cardName);
-                var dataList = sifDataReader.ReadAll(Gelmnt1.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELMNT1);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
                     Gelmnt1 gelmnt1 = new Gelmnt1(data.Data);
@@ -574,7 +574,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static List<Gelmnt1> GetElementSpec(ISifDataReader sifDataReader, List<int> hotSpotPatchElements, 
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var vectorOfGelmnt1 = new List<Gelmnt1>();
                 long[] key = new long[] { -1, -1, -1 };
@@ -583,7 +583,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // Every requested external number must be in the map, or the indexer throws
                     // KeyNotFoundException. The output keeps the input order and keeps duplicates.
                     key[0] = externalInternalElementMap[e];
-                    var reader = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
                     vectorOfGelmnt1.Add(new Gelmnt1(reader.Data));
                 }
                 return vectorOfGelmnt1;
@@ -594,14 +594,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static List<Gelmnt1> GetElementSpecForListOfElements(ISifDataReader sifDataReader, List<int> listOfExternalFiniteElementIds,
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var vectorOfGelmnt1 = new List<Gelmnt1>();
                 long[] key = new long[] { -1, -1, -1 };
                 foreach (var e in listOfExternalFiniteElementIds)
                 {
                     key[0] = externalInternalElementMap[e];
-                    var reader = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
                     vectorOfGelmnt1.Add(new Gelmnt1(reader.Data));
                 }
                 return vectorOfGelmnt1;
@@ -612,7 +612,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static SortedDictionary<int, Gelmnt1> GetSortedElementSpecForListOfElements(ISifDataReader sifDataReader, IReadOnlyList<int> listOfExternalFiniteElementIds,
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedGelmnt1Dictionary = new SortedDictionary<int, Gelmnt1>();
                 long[] key = new long[] { -1, -1, -1 };
@@ -621,7 +621,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // Keyed by internal element number. A repeated external number throws from
                     // Add.
                     key[0] = externalInternalElementMap[e];
-                    var reader = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
                     sortedGelmnt1Dictionary.Add((int)key[0], new Gelmnt1(reader.Data));
                 }
                 return sortedGelmnt1Dictionary;
@@ -632,8 +632,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static SortedDictionary<int, Gelref1> GetSortedElementPropForListOfElements(ISifDataReader sifDataReader, IReadOnlyList<int> listOfExternalFiniteElementIds,
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents) &&
-                sifDataReader.GetToc().TryGetValue(Gelref1.cardName.Trim(), out ITableOfContents<int> tabelOfContents2))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents) &&
+                sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELREF1.Trim(), out ITableOfContents<int> tabelOfContents2))
             {
                 var sortedGelref1Dictionary = new SortedDictionary<int, Gelref1>();
                 long[] key = new long[] { -1, -1, -1 };
@@ -642,8 +642,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // The same key is used for both tables, so the definition and the reference
                     // record always belong to the same element.
                     key[0] = externalInternalElementMap[e];
-                    var readerGelmnt1 = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
-                    var readerGelref1 = sifDataReader.ReadData(Gelref1.cardName.Trim(), key).First();
+                    var readerGelmnt1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
+                    var readerGelref1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1.Trim(), key).First();
                     var gelmnt1 = new Gelmnt1(readerGelmnt1.Data);
                     // The reference record is decoded with the node count of its own element
                     // definition.
@@ -657,8 +657,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static (SortedDictionary<int, Gelmnt1> sortedGelmnt1Dictionary ,SortedDictionary<int, Gelref1> sortedGelref1Dictionary) GetSortedElementSpecAndPropForListOfElements(ISifDataReader sifDataReader, IReadOnlyList<int> listOfExternalFiniteElementIds,
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents) &&
-                sifDataReader.GetToc().TryGetValue(Gelref1.cardName.Trim(), out ITableOfContents<int> tabelOfContents2))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents) &&
+                sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELREF1.Trim(), out ITableOfContents<int> tabelOfContents2))
             {
                 var sortedGelmnt1Dictionary = new SortedDictionary<int, Gelmnt1>();
                 var sortedGelref1Dictionary = new SortedDictionary<int, Gelref1>();
@@ -666,8 +666,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 foreach (var e in listOfExternalFiniteElementIds)
                 {
                     key[0] = externalInternalElementMap[e];
-                    var readerGelmnt1 = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
-                    var readerGelref1 = sifDataReader.ReadData(Gelref1.cardName.Trim(), key).First();
+                    var readerGelmnt1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
+                    var readerGelref1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1.Trim(), key).First();
                     var gelmnt1 = new Gelmnt1(readerGelmnt1.Data);
                     sortedGelmnt1Dictionary.Add((int)key[0], gelmnt1);
                     // Both dictionaries get the same keys, added in the same step.
@@ -689,8 +689,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 // of distinct ids.
                 setOfElementNumbers.Add(e);
             }
-            sifDataReader.SetFirstTimeReadAll(Gelmnt1.cardName);
-            var gelmnt1List = sifDataReader.ReadAll(Gelmnt1.cardName, sifDataReader.GetCount(Gelmnt1.cardName), out bool completed);
+            sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELMNT1);
+            var gelmnt1List = sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, sifDataReader.GetCount(CoreDefinitions.NAMEGELMNT1), out bool completed);
             foreach (var gelmnt1 in gelmnt1List)
             {
                 var g1 = new Gelmnt1(gelmnt1.Data);
@@ -712,15 +712,15 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             // The coordinates are found by internal number but stored under the external node
             // number.
-            sifDataReader.SetFirstTimeReadAll(Gnode.cardName.Trim());
-            var gnodeList = sifDataReader.ReadAll(Gnode.cardName.Trim(), sifDataReader.GetCount(Gnode.cardName.Trim()), out bool completed);
+            sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGNODE.Trim());
+            var gnodeList = sifDataReader.ReadAll(CoreDefinitions.NAMEGNODE.Trim(), sifDataReader.GetCount(CoreDefinitions.NAMEGNODE.Trim()), out bool completed);
             long[] key = new long[] { -1, -1, -1 };
             var sortedGcoordDictionary = new SortedDictionary<int, Gcoord>();
             foreach (var g in gnodeList)
             {
                 var gnode = new Gnode(g.Data);
                 key[0] = gnode.Nodeno;
-                var gcoordReader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key);
+                var gcoordReader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key);
                 sortedGcoordDictionary.Add(gnode.Nodex, new Gcoord(gcoordReader.First().Data));
             }
             return sortedGcoordDictionary;
@@ -739,7 +739,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     if (!sortedGcoordDictionary.ContainsKey(id))
                     {
                         key[0] = id;
-                        var gcoordReader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key);
+                        var gcoordReader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key);
                         sortedGcoordDictionary.Add(id, new Gcoord(gcoordReader.First().Data));
                     }
                 }
@@ -750,7 +750,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static List<Gcoord> GetNodeCoordinatesForListOfNodes(ISifDataReader sifDataReader, List<int> listOfExternalFiniteElementNodeIds,
             SortedDictionary<int, int> externalInternalNodeMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gcoord.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGCOORD.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var vectorOfGcoord = new List<Gcoord>();
                 long[] key = new long[] { -1, -1, -1 };
@@ -759,7 +759,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // External ids must all be in the map. The output order follows the input and
                     // keeps repeats.
                     key[0] = externalInternalNodeMap[id];
-                    var reader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key).First();
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key).First();
                     vectorOfGcoord.Add(new Gcoord(reader.Data));
                 }
                 return vectorOfGcoord;
@@ -769,14 +769,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public static List<Gcoord> GetNodeCoordinatesForListOfNodes(ISifDataReader sifDataReader, List<int> listOfInternalFiniteElementNodeIds)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gcoord.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGCOORD.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var vectorOfGcoord = new List<Gcoord>();
                 long[] key = new long[] { -1, -1, -1 };
                 foreach (var id in listOfInternalFiniteElementNodeIds)
                 {
                     key[0] = id;
-                    var reader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key).First();
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key).First();
                     vectorOfGcoord.Add(new Gcoord(reader.Data));
                 }
                 return vectorOfGcoord;
@@ -797,12 +797,12 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // in each dictionary.
                     if (!sortedListOfGcoord.ContainsKey(id))
                     {
-                        var gcoord = sifDataReader.ReadData(Gcoord.cardName, new long[] { id, 0, 0 });
+                        var gcoord = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD, new long[] { id, 0, 0 });
                         if (gcoord.Count == 1)
                             sortedListOfGcoord.Add(id, gcoord[0]);
                         else
                             throw new System.ApplicationException("DecoderExternalHelpers.GetSortedListOfSifGcoord - Ambiguous Gcoord in the test data.");
-                        var gnode = sifDataReader.ReadData(Gnode.cardName, new long[] { id, 0, 0 });
+                        var gnode = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE, new long[] { id, 0, 0 });
                         if (gnode.Count == 1)
                         {
                             var g2 = new Gnode(gnode[0].Data);
@@ -868,12 +868,12 @@ namespace MELVENIX.Sesam.Sif.Decoder
             if (!sortedListOfGcoord.ContainsKey(nodeId))
             {
                 found = true;
-                var gcoord = sifDataReader.ReadData(Gcoord.cardName, new long[] { nodeId, 0, 0 });
+                var gcoord = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD, new long[] { nodeId, 0, 0 });
                 if (gcoord.Count == 1)
                     sortedListOfGcoord.Add(nodeId, gcoord[0]);
                 else
                     throw new System.ApplicationException("DecoderExternalHelpers.GetSortedListOfSifGcoord.AddNodeIfItIsNotPresent - Ambiguous Gcoord in the test data.");
-                var gnode = sifDataReader.ReadData(Gnode.cardName, new long[] { nodeId, 0, 0 });
+                var gnode = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE, new long[] { nodeId, 0, 0 });
                 if (gnode.Count == 1)
                 {
                     var g2 = new Gnode(gnode[0].Data);
@@ -890,14 +890,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static SortedDictionary<int, Gcoord> GetSortedNodeCoordinatesForListOfNodes(ISifDataReader sifDataReader, List<int> listOfExternalFiniteElementNodeIds,
             SortedDictionary<int, int> externalInternalNodeMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gcoord.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGCOORD.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedVectorOfGcoord = new SortedDictionary<int, Gcoord>();
                 long[] key = new long[] { -1, -1, -1 };
                 foreach (var id in listOfExternalFiniteElementNodeIds)
                 {
                     key[0] = externalInternalNodeMap[id];
-                    var reader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key).First();
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key).First();
                     // Keyed by internal node number. A repeated id in the input throws from Add.
                     sortedVectorOfGcoord.Add(externalInternalNodeMap[id], new Gcoord(reader.Data));
                 }
@@ -909,9 +909,9 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static SortedDictionary<int, ISifData> GetSortedListOfSifGelth(SortedDictionary<int, ISifData> nodes, ISifDataReader sifDataReader)
         {
             var gelthSorted = new SortedDictionary<int, ISifData>();
-            sifDataReader.SetFirstTimeReadAll(Gelth.cardName);
-            var numberOfGelth = (int)sifDataReader.GetCount(Gelth.cardName);
-            var gelthList = sifDataReader.ReadAll(Gelth.cardName, numberOfGelth, out bool completed);
+            sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELTH);
+            var numberOfGelth = (int)sifDataReader.GetCount(CoreDefinitions.NAMEGELTH);
+            var gelthList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELTH, numberOfGelth, out bool completed);
             foreach (var data in gelthList)
             {
                 var gelth = new Gelth(data.Data);

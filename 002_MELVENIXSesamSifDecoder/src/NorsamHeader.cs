@@ -12,7 +12,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
     /// Contains all the pointers and number of bytes.
     /// </summary>
     public class NorsamHeader : BaseHeader,
-                                INorsamHeader
+                                INorsamHeader, IHeaderData, INorsamAccess
     {
         private long _nextPositionAtSinFile;
 

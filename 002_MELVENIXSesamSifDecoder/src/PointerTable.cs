@@ -11,7 +11,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
     /// Contains the description of the PTAB structure and methods exposing access to this structure.
     /// Beware: The class contains some naming decisions based on understanding
     /// </summary>
-    public class PointerTable : IPointerTable
+    public class PointerTable : IPointerTable, IHeaderData
     {
         private long _nextPositionAtSinFile;
 

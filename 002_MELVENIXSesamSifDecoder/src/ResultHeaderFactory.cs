@@ -18,7 +18,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public static IHeaderData CreateWriter(long nextPositionAtSinFile, 
             int iref,
-            long pointerToPointerTableForThisSuperElement)
+            long pointerToPointerTableForThisSuperElement = 0)
         {
             return new ResultsHeader(nextPositionAtSinFile, 
                                       iref, 

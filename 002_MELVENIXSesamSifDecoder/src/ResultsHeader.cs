@@ -11,7 +11,7 @@ namespace MELVENIX.Sesam.Sif.Decoder;
 /// Header for one superelement's results, either decoded from an existing file or built for writing
 /// a new one.
 /// </summary>
-public class ResultsHeader : BaseHeader, IResultsHeader
+public class ResultsHeader : BaseHeader, IResultsHeader, IHeaderData, IResultsAccess
 {
     private long _nextPositionAtSinFile;
 

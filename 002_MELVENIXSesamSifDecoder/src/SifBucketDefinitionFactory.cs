@@ -7,17 +7,17 @@ namespace MELVENIX.Sesam.Sif.Decoder;
 /// </summary>
 public static class SifBucketDefinitionFactory
 {
-    public static ISifBucketDefinition Create(long startPositionAtFile,
+    public static ISifBucketDefinition Create(long filePositionInBucketStructure,
                                               int maximalNumberOfEntriesInBucket, int currentNumberOfEntriesInBucket,
-                                              int currentNumberOfBytesInBucket,
-                                              ISifIndex firstIndexInBucket, ISifIndex lastIndexInBucket, bool hasRepeatedIndex = false)
+                                              int sizeOfBucket,
+                                              ISifIndex firstIndex, ISifIndex lastIndex, bool isSpread = false)
     {
-        return new SifBucketDefinition(startPositionAtFile, maximalNumberOfEntriesInBucket, currentNumberOfEntriesInBucket, currentNumberOfBytesInBucket, firstIndexInBucket, lastIndexInBucket, hasRepeatedIndex);
+        return new SifBucketDefinition(filePositionInBucketStructure, maximalNumberOfEntriesInBucket, currentNumberOfEntriesInBucket, sizeOfBucket, firstIndex, lastIndex, isSpread);
     }
 
-    public static ISifBucketDefinition Create(long startPositionAtFile, ISifIndex firstLastIndex)
+    public static ISifBucketDefinition Create(long filePositionInBucketStructure, ISifIndex firstEntry)
     {
-        return new SifBucketData(startPositionAtFile, firstLastIndex);
+        return new SifBucketData(filePositionInBucketStructure, firstEntry);
     }
 
     public static ISifBucketDefinition Create(ISifIndex firstIndexInBucket)

@@ -18,8 +18,7 @@ public class SifBucketFileAdmGeneric : SifBucketFileAdmBase, ISifBucketFileAdmin
         fileNumber: fileNumber,
         maximalNumberOfEntriesInABucket: maximalNumberOfEntriesInABucket,
         maximalDataSizeInMemory: maximalDataSizeInMemory,
-        maxNumberOfSetsInBuffer: maxNumberOfSetsInBuffer,
-        useSin: false)
+        maxNumberOfSetsInBuffer: maxNumberOfSetsInBuffer)
     {
     }
 

@@ -29,7 +29,7 @@ public class SifBucketHandler : ISifBucketHandler, IDisposable
         }
 
         // Indices that map to the same code from indexCodeDivisor share one bucket.
-        ISifIndex bucketIndex = SifIndexCode.GetIndexCodeForBuckets(index: sifIndex, indexCodeDivisor: _indexCodeDivisor);
+        ISifIndex bucketIndex = SifIndexCode.GetIndexCodeForBuckets(sifIndex: sifIndex, indexCodeDivisor: _indexCodeDivisor);
         
         if (!sifBucketHandlerData.SortedBucketData.TryGetValue(key: bucketIndex, value: out ISifBucketDefinition? sifBucketDefinition))
         {
@@ -38,14 +38,14 @@ public class SifBucketHandler : ISifBucketHandler, IDisposable
             sifBucketDefinition = SifBucketDefinitionFactory.Create(filePositionInBucketStructure: sifBucketHandlerData.PositionAtFile, firstEntry: sifIndex);
             // The capacity is the divisor raised to the power of the number of indices. For
             // example, a divisor of 10 gives 100 entries for two indices.
-            sifBucketDefinition.MaximalNumberOfEntriesInBucket = (int)GetNumberOfEntriesInBucket(dataTypeName: dataTypeName, dataTypeNumberOfIndices: CoreDefinitions.GetInfoAboutIndexInfo(indexInfoName: dataTypeName));
+            sifBucketDefinition.MaximalNumberOfEntriesInBucket = (int)GetNumberOfEntriesInBucket(dataTypeName: dataTypeName, dataTypeNumberOfIndices: CoreDefinitions.GetInfoAboutIndexInfo(name: dataTypeName));
             sifBucketHandlerData.PositionAtFile += IncrementPositionAtFile(dataTypeName: dataTypeName);
             sifBucketHandlerData.SortedBucketData.Add(key: bucketIndex,value: sifBucketDefinition);
         }
         else
         {
             // For an existing bucket, the index range is widened before the count is raised.
-            sifBucketDefinition.UpdateMinMaxIndexIfNeeded(inputIndex: sifIndex);
+            sifBucketDefinition.UpdateMinMaxIndexIfNeeded(sifIndex: sifIndex);
             sifBucketDefinition.IncrementCurrentNumberOfEntriesInBucket(sifIndex);
         }
     }
@@ -74,7 +74,7 @@ public class SifBucketHandler : ISifBucketHandler, IDisposable
         // The bytes per entry are index ints at 4 bytes each plus one 8-byte double. For example,
         // one index gives 12 bytes, and with a divisor of 10 each bucket advances the position by
         // 120 bytes.
-        var dataTypeNumberOfIndices = CoreDefinitions.GetInfoAboutIndexInfo(indexInfoName: dataTypeName);
+        var dataTypeNumberOfIndices = CoreDefinitions.GetInfoAboutIndexInfo(name: dataTypeName);
         switch (dataTypeNumberOfIndices)
         {
             // Data types with no indices are sized as if they had one.
@@ -88,7 +88,7 @@ public class SifBucketHandler : ISifBucketHandler, IDisposable
                 return GetNumberOfEntriesInBucket(dataTypeName: dataTypeName, 3) * 20;
             default:
                 throw new NotImplementedException(
-                    $"SifBucketHandler.IncrementPositionAtFile - Undefined number of indices for data type = {dataTypeName.ToString(provider: CultureInfo.InvariantCulture)} - dataTypeNumberOfIndices = {CoreDefinitions.GetInfoAboutIndexInfo(indexInfoName: dataTypeName).ToString(provider: CultureInfo.InvariantCulture)}");
+                    $"SifBucketHandler.IncrementPositionAtFile - Undefined number of indices for data type = {dataTypeName.ToString(provider: CultureInfo.InvariantCulture)} - dataTypeNumberOfIndices = {CoreDefinitions.GetInfoAboutIndexInfo(name: dataTypeName).ToString(provider: CultureInfo.InvariantCulture)}");
         }
     }
 

@@ -49,13 +49,13 @@ public static class SifDataReaderFactory
         {
             // SIN files, and files at or below the threshold, always use the plain adapter.
             usedSinBacking = true;
-            return new SifModelFileAdapterSinDatabase(userFolder: userFolder, modelFileInfo: modelFileInfo,
-                processSelectedDataTypes: processSelectedDataTypes, sifFileType: sifFileType);
+            return new SifModelFileAdapterSinDatabase(userFolder: userFolder, fileInfo: modelFileInfo,
+                processSelectedDataTypes: processSelectedDataTypes, filetype: sifFileType);
         }
 
         usedSinBacking = false;
         return new SifModelFileAdapter(userFolder: userFolder, modelFileInfo: modelFileInfo,
-            processSelectedDataTypes: processSelectedDataTypes, sifFileType: sifFileType);
+            processSelectedDataTypes: processSelectedDataTypes, modelFileType: sifFileType);
     }
 
     /// <summary>
@@ -87,7 +87,7 @@ public static class SifDataReaderFactory
         InputFileExists(modelFileInfo: modelFileInfo);
         var sifFileType = StaticHelper.GetSifFileTypeTop(modelFileInfo);
         return new SifModelFileAdapter(userFolder: userFolder, modelFileInfo: modelFileInfo,
-            processSelectedDataTypes: processSelectedDataTypes, sifFileType: sifFileType);
+            processSelectedDataTypes: processSelectedDataTypes, modelFileType: sifFileType);
     }
 
     /// <summary>

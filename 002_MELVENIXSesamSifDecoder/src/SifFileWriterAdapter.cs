@@ -37,7 +37,7 @@ public class SifFileWriterAdapter : ISifDataWriter, System.IDisposable
         foreach (var iRef in iRefs)
         {
             var singleSinToWriter = SinWriterFactory.Create(sinStream: sinStream);
-            singleSinToWriter.BuildHeader(iref: iRef);
+            singleSinToWriter.BuildHeader(superElementReference: iRef);
             _listOfSinWriters.Add(key: iRef, value: singleSinToWriter);
         }
 
@@ -53,7 +53,7 @@ public class SifFileWriterAdapter : ISifDataWriter, System.IDisposable
     /// </summary>
     public bool CreateTab(string name, long[] tabRef, long assumedCount = 0L)
     {
-        var numberOfIndices = CoreDefinitions.GetInfoAboutIndexInfo(indexInfoName: name);
+        var numberOfIndices = CoreDefinitions.GetInfoAboutIndexInfo(name: name);
         // Non-indexed types need a positive assumedCount, because they have no tabRef dimensions
         // to size them from.
         if (numberOfIndices == 0)
@@ -64,8 +64,8 @@ public class SifFileWriterAdapter : ISifDataWriter, System.IDisposable
                     $"SifFileWriterAdapter.CreateTab: {name}, is a non-indexed data type and an assumed count > 0 must be given");
             }
 
-            _currentSuperElement.AddDataTypeDimension(iref: Iref, key: name.Trim().ToUpperInvariant(),
-                spangLength: assumedCount, modelId: -1, tableId: -1, etId: -1, true);
+            _currentSuperElement.AddDataTypeDimension(iref: Iref, name: name.Trim().ToUpperInvariant(),
+                count: assumedCount, firstDimension: -1, secndDimension: -1, thirdDimension: -1, true);
             return true;
         }
 
@@ -79,16 +79,16 @@ public class SifFileWriterAdapter : ISifDataWriter, System.IDisposable
         switch (numberOfIndices)
         {
             case 1:
-                _currentSuperElement.AddDataTypeDimension(iref: Iref, key: name.Trim().ToUpperInvariant(),
-                    spangLength: assumedCount, modelId: (int)tabRef[0], tableId: -1, etId: -1, true);
+                _currentSuperElement.AddDataTypeDimension(iref: Iref, name: name.Trim().ToUpperInvariant(),
+                    count: assumedCount, firstDimension: (int)tabRef[0], secndDimension: -1, thirdDimension: -1, true);
                 break;
             case 2:
-                _currentSuperElement.AddDataTypeDimension(iref: Iref, key: name.Trim().ToUpperInvariant(),
-                    spangLength: assumedCount, modelId: (int)tabRef[0], tableId: (int)tabRef[1], etId: -1, true);
+                _currentSuperElement.AddDataTypeDimension(iref: Iref, name: name.Trim().ToUpperInvariant(),
+                    count: assumedCount, firstDimension: (int)tabRef[0], secndDimension: (int)tabRef[1], thirdDimension: -1, true);
                 break;
             case 3:
-                _currentSuperElement.AddDataTypeDimension(iref: Iref, key: name.Trim().ToUpperInvariant(),
-                    spangLength: assumedCount, modelId: (int)tabRef[0], tableId: (int)tabRef[1], etId: (int)tabRef[2], true);
+                _currentSuperElement.AddDataTypeDimension(iref: Iref, name: name.Trim().ToUpperInvariant(),
+                    count: assumedCount, firstDimension: (int)tabRef[0], secndDimension: (int)tabRef[1], thirdDimension: (int)tabRef[2], true);
                 break;
             default:
                 throw new InvalidDataException(
@@ -111,10 +111,10 @@ public class SifFileWriterAdapter : ISifDataWriter, System.IDisposable
         var modifiedName = name.Trim().ToUpperInvariant();
 
         // Find the tabDimensions
-        var tab = _currentSuperElement.GetDataTypeDimension(iref: Iref, key: modifiedName);
+        var tab = _currentSuperElement.GetDataTypeDimension(iref: Iref, name: modifiedName);
 
         // Copy its content into a new array
-        var trTab = new long[System.Math.Min(val1: CoreDefinitions.GetInfoAboutIndexInfo(indexInfoName: name), val2: tab.Length)];
+        var trTab = new long[System.Math.Min(val1: CoreDefinitions.GetInfoAboutIndexInfo(name: name), val2: tab.Length)];
 
         System.Array.Copy(sourceArray: tab, destinationArray: trTab, length: trTab.Length);
 
@@ -131,7 +131,7 @@ public class SifFileWriterAdapter : ISifDataWriter, System.IDisposable
     /// <returns>True</returns>
     public bool Write(string name, double[] sifVal, bool shiftRight)
     {
-        _currentSuperElement.WriteDataType(iref: Iref, key: name.Trim().ToUpperInvariant(), data: sifVal, shiftRight: shiftRight);
+        _currentSuperElement.WriteDataType(iref: Iref, name: name.Trim().ToUpperInvariant(), sifVal: sifVal, shiftRight: shiftRight);
         return true;
     }
 
@@ -153,8 +153,8 @@ public class SifFileWriterAdapter : ISifDataWriter, System.IDisposable
     /// </summary>
     public bool WriteData(string name, List<ISifData> listOfData)
     {
-        _currentSuperElement.WriteListOfDataTypes(iref: Iref, key: name.Trim().ToUpperInvariant(),
-            listOfSifData: listOfData);
+        _currentSuperElement.WriteListOfDataTypes(iref: Iref, name: name.Trim().ToUpperInvariant(),
+            listOfData: listOfData);
         return true;
     }
 
@@ -167,16 +167,16 @@ public class SifFileWriterAdapter : ISifDataWriter, System.IDisposable
     {
         // Basic text types are checked before TD text types. A name that is in neither group
         // throws.
-        if (CoreDefinitions.IsSifBasicTextDataType(dataTypeName: name))
+        if (CoreDefinitions.IsSifBasicTextDataType(name: name))
         {
-            _currentSuperElement.WriteTextDate(iref: Iref, key: name.Trim().ToUpperInvariant(), dataTypeIndex: dataTypeIndex,
+            _currentSuperElement.WriteTextDate(iref: Iref, name: name.Trim().ToUpperInvariant(), dataTypeIndex: dataTypeIndex,
                 sifText: sifText);
             return true;
         }
 
-        if (CoreDefinitions.IsSifTdTextDataType(dataTypeName: name))
+        if (CoreDefinitions.IsSifTdTextDataType(name: name))
         {
-            _currentSuperElement.WriteTdText(iref: Iref, key: name.Trim().ToUpperInvariant(), dataTypeIndex: dataTypeIndex, sifText: sifText);
+            _currentSuperElement.WriteTdText(iref: Iref, name: name.Trim().ToUpperInvariant(), dataTypeIndex: dataTypeIndex, sifText: sifText);
             return true;
         }
         
@@ -231,8 +231,8 @@ public class SifFileWriterAdapter : ISifDataWriter, System.IDisposable
         const string dataTypeStringDate = "DATE";
         // The information field is fixed width: the version padded to 9 characters followed by the
         // release date padded to 11.
-        var dateText = new Date(programName: programName.Trim(),
-            programInformation: programVersion.Trim().PadRight(9) +
+        var dateText = new Date(program: programName.Trim(),
+            version: programVersion.Trim().PadRight(9) +
                                 programReleaseDate.Trim().PadRight(11));
         var resultOfWriting = WriteText(name: dataTypeStringDate, dataTypeIndex: -1,
             sifText: dateText.Strings.ToList());

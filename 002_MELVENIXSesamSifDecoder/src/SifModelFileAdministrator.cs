@@ -271,7 +271,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
             // The return value is the number of index values found on the card: 0 means the card
             // is stored as non-indexed.
-            switch (CoreDefinitions.GetSifDataPairsIndexInfo(_cachedInfo.IsSifDataType, _cachedInfo.Name, sifCard.Data, ref id, false, false))
+            switch (CoreDefinitions.GetSifDataPairsIndexInfo(_cachedInfo.IsSifDataType, _cachedInfo.Name, sifCard.Data, out id, false, false))
             {
             case 0:
                 //! Repeated cards is NOT implemented.

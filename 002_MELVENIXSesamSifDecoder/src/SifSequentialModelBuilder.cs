@@ -26,7 +26,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         if (card != null)
         {
           var name = card.Ident.Trim().ToUpperInvariant();
-          CoreDefinitions.GetSifDataPairsIndexInfo(CoreDefinitions.IsSifDataType(name), name, card.Data, ref indexInfo, false, false);
+          CoreDefinitions.GetSifDataPairsIndexInfo(CoreDefinitions.IsSifDataType(name), name, card.Data, out indexInfo, false, false);
           _bucketHandler.Add(name, SifIndexFactory.Create(indexInfo.X, indexInfo.Y, indexInfo.Z));
         }
       }

@@ -851,7 +851,7 @@ public class SinModelFileAdministrator : SifModelFileAdministratorBase<ISifData,
         var dimensionToRead = (int)Math.Min(sizeOfBucketsInThisCase, dimension - numberOfAddressesRead);
 
         dataGroupTableArray.CreateSetOfNonzeroAddresses(setOfAddresses, ref _sinFileStream, dataGroupTable, dimensionToRead,
-                                                        ref sizeRead);
+                                                        out sizeRead);
 
         if (sizeRead <= 0)
         {
@@ -884,7 +884,7 @@ public class SinModelFileAdministrator : SifModelFileAdministratorBase<ISifData,
 
         long sizeRead = 0;
 
-        bucketIndexData.DataGroupTableArray.CreateSetOfAddresses(bucketIndexData.SetOfAddresses, ref _sinFileStream, dataGroupTable, dimensionToRead, ref sizeRead);
+        bucketIndexData.DataGroupTableArray.CreateSetOfAddresses(bucketIndexData.SetOfAddresses, ref _sinFileStream, dataGroupTable, dimensionToRead, out sizeRead);
 
         if (sizeRead <= 0)
         {

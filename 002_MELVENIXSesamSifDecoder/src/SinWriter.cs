@@ -109,7 +109,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
                                 double[] dimMinusDataTypeDefinition = null;
                                 if (CoreDefinitions.MinusDataTypeDefinition(name, dimensions,
-                                        ref dimMinusDataTypeDefinition))
+                                        out dimMinusDataTypeDefinition))
                                 {
                                     sifWriter.WriteCard(name, dimMinusDataTypeDefinition);
                                 }

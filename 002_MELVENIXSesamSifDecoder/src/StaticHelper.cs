@@ -501,7 +501,7 @@ public static class StaticHelper
 		return !isLengthFirst ? CoreDefinitions.ResizeAndShiftRight(sifCard.Data) : sifCard.Data;
 	}
 
-	public static double[] ResizeAndShiftLefttIfNeeded(ISifData sifCard)
+	public static double[] ResizeAndShiftLefttIfNeeded(this ISifData sifCard)
 	{
 		return !CoreDefinitions.IsLengthFirstDataType(sifCard.Ident.ToUpperInvariant().Trim())
 			? CoreDefinitions.ResizeAndShiftLeft(sifCard.Data)

@@ -18,7 +18,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// Add sifbucket -- the concreate type SifBucketDefinitionInData and SifBucketDefinitionInMemory.
         /// </summary>
         /// <param name="bucketDefinition">SifBucketDefinition.</param>
-        void AddBucket(ISifBucketDefinition bucketDefinition);
+        void AddBucket(ISifBucketDefinition sifBucket);
 
         /// <summary>
         /// Get the right bucket definition.

@@ -69,7 +69,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 originalToSubModelElementNumberInternal.Add(elementNumber, originalToSubModelElementNumberInternal.Count + 1);
                 // Elements without exactly one GELMNT1 record still get a new number, but they
                 // contribute no nodes.
-                List<ISifData> sifData = originalModelReader.ReadData(CoreDefinitions.GELMNT1, [elementNumber]);
+                List<ISifData> sifData = originalModelReader.ReadData(CoreDefinitions.NAMEGELMNT1, [elementNumber]);
                 if (sifData.Count == 1)
                 {
                     int[] nodeNumbers = new Gelmnt1(sifData[0].Data, false).Nodin;
@@ -90,8 +90,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
             HashSet<int> conceptRefNumbers = new();
             // The cursor is reset first so that ReadAll starts from the first SCONMESH record.
-            this.originalModelReader.SetFirstTimeReadAll(CoreDefinitions.SCONMESH);
-            foreach (ISifData sifData in this.originalModelReader.ReadAll(CoreDefinitions.SCONMESH, int.MaxValue))
+            this.originalModelReader.SetFirstTimeReadAll(CoreDefinitions.NAMESCONMESH);
+            foreach (ISifData sifData in this.originalModelReader.ReadAll(CoreDefinitions.NAMESCONMESH, int.MaxValue))
             {
                 Sconmesh sconmesh = new Sconmesh();
                 sconmesh.Initialize(sifData.Data);
@@ -127,8 +127,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
             }
 
             Dictionary<int, int> parentNumberLookup = new();
-            this.originalModelReader.SetFirstTimeReadAll(CoreDefinitions.SCONCEPT);
-            foreach (ISifData sifData in this.originalModelReader.ReadAll(CoreDefinitions.SCONCEPT, int.MaxValue))
+            this.originalModelReader.SetFirstTimeReadAll(CoreDefinitions.NAMESCONCEPT);
+            foreach (ISifData sifData in this.originalModelReader.ReadAll(CoreDefinitions.NAMESCONCEPT, int.MaxValue))
             {
                 Sconcept sconcept = new Sconcept();
                 sconcept.Initialize(sifData.Data);
@@ -196,11 +196,11 @@ namespace MELVENIX.Sesam.Sif.Decoder
             {
                 if (this.conceptsToInclude.Contains(ircon))
                 {
-                    if (standardizedName == CoreDefinitions.SCONMESH)
+                    if (standardizedName == CoreDefinitions.NAMESCONMESH)
                     {
                         double[] modifiedSconmesh = GetModifiedValuesArray(sifVal);
                         this.UpdateSCONMESH(ref modifiedSconmesh);
-                        return subModelWriter.Write(CoreDefinitions.SCONMESH, modifiedSconmesh);
+                        return subModelWriter.Write(CoreDefinitions.NAMESCONMESH, modifiedSconmesh);
                     }
                     else
                     {
@@ -231,7 +231,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
             switch (standardizedName)
             {
-                case CoreDefinitions.TDSCONC:
+                case CoreDefinitions.NAMETDSCONC:
                     {
                         // TDSCONC text is keyed by concept number, which is not renumbered, so the
                         // original index is passed through.
@@ -242,7 +242,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                         }
                     }
                     break;
-                case CoreDefinitions.TDELEM:
+                case CoreDefinitions.NAMETDELEM:
                     {
                         int elementNumberInternal = (int)dataTypeIndex;
                         if (this.originalToSubModelElementNumberInternal.TryGetValue(elementNumberInternal, out int newElementNumber))
@@ -251,7 +251,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                         }
                     }
                     break;
-                case CoreDefinitions.TDNODE:
+                case CoreDefinitions.NAMETDNODE:
                     {
                         int nodeNumberInternal = (int)dataTypeIndex;
                         if (this.originalToSubModelNodeNumberInternal.TryGetValue(nodeNumberInternal, out int newNodeNumber))
@@ -260,7 +260,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                         }
                     }
                     break;
-                case CoreDefinitions.TDFATDAM:
+                case CoreDefinitions.NAMETDFATDAM:
                     throw new Exception("This utility cannot be used for results containing the TDFATDAM datatype.");
                 default:
                     // Text types not listed here are copied through with their original index.
@@ -332,7 +332,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             ircon = -1;
 
-            if (standardizedName == CoreDefinitions.SCONCEPT || standardizedName == CoreDefinitions.SCONMESH || standardizedName == CoreDefinitions.SCONPLIS)
+            if (standardizedName == CoreDefinitions.NAMESCONCEPT || standardizedName == CoreDefinitions.NAMESCONMESH || standardizedName == CoreDefinitions.NAMESCONPLIS)
             {
                 // Each of the three concept types stores Ircon at index 1.
                 ircon = (int)sifVal[1];//Ircon is on the second place (indexer 1)
@@ -508,31 +508,31 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             switch (standardizedName)
             {
-                case CoreDefinitions.PVFATDAM:
-                case CoreDefinitions.RVFATDMG:
-                case CoreDefinitions.RVFATPRP:
+                case CoreDefinitions.NAMEPVFATDAM:
+                case CoreDefinitions.NAMERVFATDMG:
+                case CoreDefinitions.NAMERVFATPRP:
                     // These fatigue types are never written to the sub-model.
                     return false;
 
-                case CoreDefinitions.BAHAMAS:
-                case CoreDefinitions.GELREF1:
-                case CoreDefinitions.WHYCOEL:
-                case CoreDefinitions.WHYPREL:
+                case CoreDefinitions.NAMEBAHAMAS:
+                case CoreDefinitions.NAMEGELREF1:
+                case CoreDefinitions.NAMEWHYCOEL:
+                case CoreDefinitions.NAMEWHYPREL:
                     return this.ReplaceInternalElementNumber(ref data, 1);
 
-                case CoreDefinitions.RVFATDAM:
-                case CoreDefinitions.RVSTRAIN:
-                case CoreDefinitions.RVELNFOR:
-                case CoreDefinitions.RVSTRESS:
-                case CoreDefinitions.BEDRAG1:
-                case CoreDefinitions.BEMASS1:
-                case CoreDefinitions.BEWAKIN:
-                case CoreDefinitions.BEWALO1:
-                case CoreDefinitions.RDPOINTS:
-                case CoreDefinitions.RVFORCES:
+                case CoreDefinitions.NAMERVFATDAM:
+                case CoreDefinitions.NAMERVSTRAIN:
+                case CoreDefinitions.NAMERVELNFOR:
+                case CoreDefinitions.NAMERVSTRESS:
+                case CoreDefinitions.NAMEBEDRAG1:
+                case CoreDefinitions.NAMEBEMASS1:
+                case CoreDefinitions.NAMEBEWAKIN:
+                case CoreDefinitions.NAMEBEWALO1:
+                case CoreDefinitions.NAMERDPOINTS:
+                case CoreDefinitions.NAMERVFORCES:
                     return this.ReplaceInternalElementNumber(ref data, 2);
 
-                case CoreDefinitions.GELMNT1:
+                case CoreDefinitions.NAMEGELMNT1:
                     int itype = (int)data[3];
                     // The element number is at index 2 and the node numbers start at index 5, with
                     // the node count given by the element type at index 3.
@@ -550,15 +550,15 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     }
                     return false;
 
-                case CoreDefinitions.BELOAD1:
-                case CoreDefinitions.BEISTE:
-                case CoreDefinitions.BEUSLO:
-                case CoreDefinitions.BEUVLO:
-                case CoreDefinitions.BELLAX:
-                case CoreDefinitions.BELLO2:
+                case CoreDefinitions.NAMEBELOAD1:
+                case CoreDefinitions.NAMEBEISTE:
+                case CoreDefinitions.NAMEBEUSLO:
+                case CoreDefinitions.NAMEBEUVLO:
+                case CoreDefinitions.NAMEBELLAX:
+                case CoreDefinitions.NAMEBELLO2:
                     return this.ReplaceInternalElementNumber(ref data, 5);
 
-                case CoreDefinitions.GSETMEMB:
+                case CoreDefinitions.NAMEGSETMEMB:
                     // GSETMEMB with index 3 equal to 2 is an element set; any other set type
                     // passes this step unchanged.
                     return data[3] != 2 || this.UpdateSet(this.originalToSubModelElementNumberInternal, this.numberOfGsetmembOnElementSet, ref data);
@@ -572,39 +572,39 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             switch (standardizedName)
             {
-                case CoreDefinitions.PVFATDAM:
+                case CoreDefinitions.NAMEPVFATDAM:
                     return false;//NO-OP
 
-                case CoreDefinitions.BNBCD:
-                case CoreDefinitions.BNDOF:
-                case CoreDefinitions.BNMASS:
-                case CoreDefinitions.GCOORD:
+                case CoreDefinitions.NAMEBNBCD:
+                case CoreDefinitions.NAMEBNDOF:
+                case CoreDefinitions.NAMEBNMASS:
+                case CoreDefinitions.NAMEGCOORD:
                     return this.ReplaceInternalNodeNumbers(ref data, 1);
 
-                case CoreDefinitions.RVNODACC:
-                case CoreDefinitions.RVNODVEL:
-                case CoreDefinitions.RVNODDIS:
-                case CoreDefinitions.RVNODREA:
-                case CoreDefinitions.GNODE:
-                case CoreDefinitions.BNWALO:
+                case CoreDefinitions.NAMERVNODACC:
+                case CoreDefinitions.NAMERVNODVEL:
+                case CoreDefinitions.NAMERVNODDIS:
+                case CoreDefinitions.NAMERVNODREA:
+                case CoreDefinitions.NAMEGNODE:
+                case CoreDefinitions.NAMEBNWALO:
                     return this.ReplaceInternalNodeNumbers(ref data, 2);
 
-                case CoreDefinitions.BLDEP:
-                case CoreDefinitions.BNIEQ:
+                case CoreDefinitions.NAMEBLDEP:
+                case CoreDefinitions.NAMEBNIEQ:
                     return this.ReplaceInternalNodeNumbers(ref data, 1, 2);
 
-                case CoreDefinitions.BNDISPL:
-                case CoreDefinitions.BNACCLO:
-                case CoreDefinitions.BNINCO:
-                case CoreDefinitions.BNLOAX:
-                case CoreDefinitions.BNLOAD:
-                case CoreDefinitions.BNTEMP:
+                case CoreDefinitions.NAMEBNDISPL:
+                case CoreDefinitions.NAMEBNACCLO:
+                case CoreDefinitions.NAMEBNINCO:
+                case CoreDefinitions.NAMEBNLOAX:
+                case CoreDefinitions.NAMEBNLOAD:
+                case CoreDefinitions.NAMEBNTEMP:
                     return this.ReplaceInternalNodeNumbers(ref data, 5);
 
-                case CoreDefinitions.BQDP:
+                case CoreDefinitions.NAMEBQDP:
                     throw new NotSupportedException();
 
-                case CoreDefinitions.GSETMEMB:
+                case CoreDefinitions.NAMEGSETMEMB:
                     // GSETMEMB with index 3 equal to 1 is a node set; any other set type passes
                     // this step unchanged.
                     return data[3] != 1 || this.UpdateSet(this.originalToSubModelNodeNumberInternal, this.numberOfGsetmembOnNodeSet, ref data);

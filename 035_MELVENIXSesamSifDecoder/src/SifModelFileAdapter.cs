@@ -225,15 +225,15 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         private void BuildHierarchyIfPresent()
         {
-            if (GetCount(CoreDefinitions.HIERARCH) == 0)
+            if (GetCount(CoreDefinitions.NAMEHIERARCH) == 0)
                 return;
 
-            var hierarchData = ReadAll(CoreDefinitions.HIERARCH, 10_000);
-            var hsuptranData = ReadAll(CoreDefinitions.HSUPTRAN, 10_000);
+            var hierarchData = ReadAll(CoreDefinitions.NAMEHIERARCH, 10_000);
+            var hsuptranData = ReadAll(CoreDefinitions.NAMEHSUPTRAN, 10_000);
             // The read cursors are reset so that later callers of ReadAll start from the first
             // record.
-            SetFirstTimeReadAll(CoreDefinitions.HIERARCH);
-            SetFirstTimeReadAll(CoreDefinitions.HSUPTRAN);
+            SetFirstTimeReadAll(CoreDefinitions.NAMEHIERARCH);
+            SetFirstTimeReadAll(CoreDefinitions.NAMEHSUPTRAN);
 
             try
             {

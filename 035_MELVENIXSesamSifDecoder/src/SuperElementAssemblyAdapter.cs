@@ -527,7 +527,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             _bucketIndexAdministration = BucketIndexAdministratorFactory.Create(
                 $"{modelFileInfo.Name}_IREF{preferredSuperElementReference}",
                 userFolder,
-                isBinary: false);
+                writeLogInformation: false);
 
             _userDataTypes = UserDataTypesFactory.Create(userFolder, processSelectedDataTypes);
             _modelFileAdministrator = new SinModelFileAdministrator(

@@ -26,5 +26,5 @@ public interface IBackingStorage
 
     List<ISifData> GetDataOnPosition(IDataGroupTable dataGroupTable, long position, bool addChainedData);
     List<ISifData> GetDataListOfPositions(IDataGroupTable dataGroupTable, long[] positions, long sizeToRead, bool addChainedData);
-    List<ISifData> GetDataListOfPositions(IDataGroupTable dataGroupTable, List<long> positions, bool addChainedData);
+    List<ISifData> GetDataListOfPositions(IDataGroupTable dataGroupTable, List<long> positions, bool addChainedData = false);
 }

@@ -78,7 +78,7 @@ public class SifInput : ISifInput
         SetAddress(id);
         // Stays empty if the reader finds no text to put into result.
         var result = string.Empty;
-        _sifDataReader.ReadText(name, address, ref result);
+        _sifDataReader.ReadText(name, address, out result);
         return result;
     }
 

@@ -49,10 +49,10 @@ public class SubmodelLibrary
                     // Records are read in batches of 10000 until the reader signals the end.
                     while (!endReached)
                     {
-                        var row = reader.ReadAll(us, 10000, ref endReached);
+                        var row = reader.ReadAll(us, 10000, out endReached);
                         foreach (var d in row)
                         {
-                            CoreDefinitions.GetIndexToIndexInfo(us, ref indexMap);
+                            CoreDefinitions.GetIndexToIndexInfo(us, out indexMap);
                             var address = CoreDefinitions.GetIndexInfo(d.Data, indexMap);
                             var us2 = us.ToUpperInvariant().PadRight(8);
                             // Date and text records go through WriteText with their first index
