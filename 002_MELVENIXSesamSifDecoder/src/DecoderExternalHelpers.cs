@@ -43,13 +43,13 @@ namespace MELVENIX.Sesam.Sif.Decoder
             var gelref1Reader = gelref1Readers.First();
             // The element type fixes how many nodes the reference record is decoded for, so the
             // type passed in must match the element.
-            Gelref1 gelref1 = new Gelref1((int)elementType, Gelmnt1.GetNumberOfNodes((int)elementType), gelref1Reader.Data);
+            Gelref1 gelref1 = new Gelref1((int)elementType, Gelmnt1.GetNumberOfNodes((int)elementType), gelref1Reader.Data, false);
             List<Gelth> gelth = new List<Gelth>();
             foreach (var geono in gelref1.Geono)
             {
                 var gelthReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGELTH, new long[] { geono, -1, -1 });
                 var gelthReader = gelthReaders.First();
-                gelth.Add(new Gelth(gelthReader.Data));
+                gelth.Add(new Gelth(gelthReader.Data, false));
             }
             // Either one thickness per node, or a single thickness copied to every node. Any other
             // count, including zero, throws. For a four-node element, one record gives four equal
@@ -100,7 +100,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             // callers never see them half set.
             if (gelmnt1Readers.Count == 1 && gelref1Readers.Count == 1)
             {
-                Gelmnt1 gelmnt1 = new Gelmnt1(gelmnt1Readers[0].Data);
+                Gelmnt1 gelmnt1 = new Gelmnt1(gelmnt1Readers[0].Data, false);
                 elementType = gelmnt1.SesamFiniteElementType;
                 nodeCoordinates = new List<Point>();
                 // get node coordinates
@@ -109,7 +109,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     var gcoordReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD, new long[] { id, 0, 0 });
                     if (gcoordReaders.Count == 1)
                     {
-                        Gcoord gcoord = new Gcoord(gcoordReaders[0].Data);
+                        Gcoord gcoord = new Gcoord(gcoordReaders[0].Data, false);
                         nodeCoordinates.Add(new Point(gcoord.Nodeno, gcoord.Xcoord, gcoord.Ycoord, gcoord.Zcoord));
                     }
                     else
@@ -118,7 +118,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     }
                 }
                 // get node thicknesses
-                var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, gelref1Readers[0].Data);
+                var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, gelref1Readers[0].Data, false);
                 nodeThicknesses = new List<double>();
                 // A positive GeonoOpt means one thickness record for the whole element, copied
                 // once per node. A negative value means one record per node, and the count must
@@ -128,7 +128,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     var gelthReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGELTH, new long[] { gelref1.GeonoOpt, 0, 0 });
                     if (gelthReaders.Count == 1)
                     {
-                        Gelth gelth = new Gelth(gelthReaders[0].Data);
+                        Gelth gelth = new Gelth(gelthReaders[0].Data, false);
                         for (int i = 0; i < gelmnt1.Nodin.Length; i++)
                         {
                             nodeThicknesses.Add(gelth.Th);
@@ -148,7 +148,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                             var gelthReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGELTH, new long[] { geono, 0, 0 });
                             if (gelthReaders.Count == 1)
                             {
-                                Gelth gelth = new Gelth(gelthReaders[0].Data);
+                                Gelth gelth = new Gelth(gelthReaders[0].Data, false);
                                 nodeThicknesses.Add(gelth.Th);
                             }
                             else
@@ -170,7 +170,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 var misoselReaders = sifDataReader.ReadData(CoreDefinitions.NAMEMISOSEL, new long[] { gelref1.Matno, 0, 0 });
                 if (misoselReaders.Count == 1)
                 {
-                    Misosel misosel = new Misosel(misoselReaders[0].Data);
+                    Misosel misosel = new Misosel(misoselReaders[0].Data, false);
                     misoselData = misosel.GetLfData();
                 }
                 else
@@ -277,7 +277,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 var sortedDictionary = new SortedDictionary<int, ISifData>();
                 foreach (var data in dataList)
                 {
-                    Gcoord gcoord = new Gcoord(data.Data);
+                    Gcoord gcoord = new Gcoord(data.Data, false);
                     // Keyed by internal node number. A duplicate node number in the file throws
                     // from Add.
                     sortedDictionary.Add(gcoord.Nodeno, data);
@@ -315,8 +315,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             if (nodes.TryGetValue(firstNode, out ISifData xyz1sif) && nodes.TryGetValue(secndNode, out ISifData xyz2sif))
             {
-                Gcoord xyz1 = new Gcoord(xyz1sif.Data);
-                Gcoord xyz2 = new Gcoord(xyz2sif.Data);
+                Gcoord xyz1 = new Gcoord(xyz1sif.Data, false);
+                Gcoord xyz2 = new Gcoord(xyz2sif.Data, false);
                 return new double[]
                 {
                 xyz2.Xcoord - xyz1.Xcoord,
@@ -344,18 +344,18 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     var gelthSorted = new SortedDictionary<int, Gelth>();
                     foreach (var data in gelthList)
                     {
-                        var gelth = new Gelth(data.Data);
+                        var gelth = new Gelth(data.Data, false);
                         // A duplicate geometry number throws here.
                         gelthSorted.Add(gelth.Geono, gelth);
                     }
                     var sortedDictionary = new SortedDictionary<int, List<double>>();
                     foreach (var elset1 in elements)
                     {
-                        var gelmnt1 = new Gelmnt1(elset1.Data);
+                        var gelmnt1 = new Gelmnt1(elset1.Data, false);
                         var tmp = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { gelmnt1.Elno, -1, -1 });
                         if (tmp.Count == 1)
                         {
-                            var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, tmp[0].Data);
+                            var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, tmp[0].Data, false);
                             // This uses the same rule as the single-element reader: positive gives
                             // one shared thickness for all nodes, negative gives one thickness per
                             // node, zero is an error. Unlike there, the per-node list length is
@@ -428,7 +428,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGNODE, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
-                    Gnode gnode = new Gnode(data.Data);
+                    Gnode gnode = new Gnode(data.Data, false);
                     sortedDictionary.Add(gnode.Nodeno, gnode.Nodex);
                 }
                 return sortedDictionary;
@@ -450,7 +450,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             {
                 key[0] = nc.Key;
                 var gnodeList = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE.Trim(), key);
-                Gnode gnode = new Gnode(gnodeList.First().Data);
+                Gnode gnode = new Gnode(gnodeList.First().Data, false);
                 sortedDictionary.Add(nc.Key, gnode.Nodex);
             }
             return sortedDictionary;
@@ -466,7 +466,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 {
                     key[0] = nodeNumber;
                     var gnodeList = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE.Trim(), key);
-                    Gnode gnode = new Gnode(gnodeList.First().Data);
+                    Gnode gnode = new Gnode(gnodeList.First().Data, false);
                     // The lookup is by internal number, and the record returned must carry that
                     // same number, or the map would pair a node with another node's external
                     // number.
@@ -505,7 +505,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGNODE, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
-                    Gnode gnode = new Gnode(data.Data);
+                    Gnode gnode = new Gnode(data.Data, false);
                     sortedDictionary.Add(gnode.Nodex, gnode.Nodeno);
                 }
                 return sortedDictionary;
@@ -525,7 +525,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             {
                 key[0] = nc.Key;
                 var gnodeList = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE.Trim(), key);
-                Gnode gnode = new Gnode(gnodeList.First().Data);
+                Gnode gnode = new Gnode(gnodeList.First().Data, false);
                 sortedDictionary.Add(gnode.Nodex, nc.Key);
             }
             return sortedDictionary;
@@ -543,7 +543,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
-                    Gelmnt1 gelmnt1 = new Gelmnt1(data.Data);
+                    Gelmnt1 gelmnt1 = new Gelmnt1(data.Data, false);
                     sortedDictionary.Add(gelmnt1.Elnox, gelmnt1.Elno);
                 }
                 return sortedDictionary;
@@ -563,7 +563,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
-                    Gelmnt1 gelmnt1 = new Gelmnt1(data.Data);
+                    Gelmnt1 gelmnt1 = new Gelmnt1(data.Data, false);
                     sortedDictionary.Add(gelmnt1.Elno, gelmnt1.Elnox);
                 }
                 return sortedDictionary;
@@ -584,7 +584,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // KeyNotFoundException. The output keeps the input order and keeps duplicates.
                     key[0] = externalInternalElementMap[e];
                     var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
-                    vectorOfGelmnt1.Add(new Gelmnt1(reader.Data));
+                    vectorOfGelmnt1.Add(new Gelmnt1(reader.Data, false));
                 }
                 return vectorOfGelmnt1;
             }
@@ -602,7 +602,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 {
                     key[0] = externalInternalElementMap[e];
                     var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
-                    vectorOfGelmnt1.Add(new Gelmnt1(reader.Data));
+                    vectorOfGelmnt1.Add(new Gelmnt1(reader.Data, false));
                 }
                 return vectorOfGelmnt1;
             }
@@ -622,7 +622,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // Add.
                     key[0] = externalInternalElementMap[e];
                     var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
-                    sortedGelmnt1Dictionary.Add((int)key[0], new Gelmnt1(reader.Data));
+                    sortedGelmnt1Dictionary.Add((int)key[0], new Gelmnt1(reader.Data, false));
                 }
                 return sortedGelmnt1Dictionary;
             }
@@ -644,10 +644,10 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     key[0] = externalInternalElementMap[e];
                     var readerGelmnt1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
                     var readerGelref1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1.Trim(), key).First();
-                    var gelmnt1 = new Gelmnt1(readerGelmnt1.Data);
+                    var gelmnt1 = new Gelmnt1(readerGelmnt1.Data, false);
                     // The reference record is decoded with the node count of its own element
                     // definition.
-                    sortedGelref1Dictionary.Add((int)key[0], new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, readerGelref1.Data));
+                    sortedGelref1Dictionary.Add((int)key[0], new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, readerGelref1.Data, false));
                 }
                 return sortedGelref1Dictionary;
             }
@@ -668,10 +668,10 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     key[0] = externalInternalElementMap[e];
                     var readerGelmnt1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
                     var readerGelref1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1.Trim(), key).First();
-                    var gelmnt1 = new Gelmnt1(readerGelmnt1.Data);
+                    var gelmnt1 = new Gelmnt1(readerGelmnt1.Data, false);
                     sortedGelmnt1Dictionary.Add((int)key[0], gelmnt1);
                     // Both dictionaries get the same keys, added in the same step.
-                    sortedGelref1Dictionary.Add((int)key[0], new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, readerGelref1.Data));
+                    sortedGelref1Dictionary.Add((int)key[0], new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, readerGelref1.Data, false));
                 }
                 return (sortedGelmnt1Dictionary, sortedGelref1Dictionary);
             }
@@ -693,7 +693,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             var gelmnt1List = sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, sifDataReader.GetCount(CoreDefinitions.NAMEGELMNT1), out bool completed);
             foreach (var gelmnt1 in gelmnt1List)
             {
-                var g1 = new Gelmnt1(gelmnt1.Data);
+                var g1 = new Gelmnt1(gelmnt1.Data, false);
                 if (setOfElementNumbers.Contains(g1.Elnox))
                 {
                     listOfSifGelmnt1.Add(gelmnt1);
@@ -718,10 +718,10 @@ namespace MELVENIX.Sesam.Sif.Decoder
             var sortedGcoordDictionary = new SortedDictionary<int, Gcoord>();
             foreach (var g in gnodeList)
             {
-                var gnode = new Gnode(g.Data);
+                var gnode = new Gnode(g.Data, false);
                 key[0] = gnode.Nodeno;
                 var gcoordReader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key);
-                sortedGcoordDictionary.Add(gnode.Nodex, new Gcoord(gcoordReader.First().Data));
+                sortedGcoordDictionary.Add(gnode.Nodex, new Gcoord(gcoordReader.First().Data, false));
             }
             return sortedGcoordDictionary;
         }
@@ -740,7 +740,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     {
                         key[0] = id;
                         var gcoordReader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key);
-                        sortedGcoordDictionary.Add(id, new Gcoord(gcoordReader.First().Data));
+                        sortedGcoordDictionary.Add(id, new Gcoord(gcoordReader.First().Data, false));
                     }
                 }
             }
@@ -760,7 +760,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // keeps repeats.
                     key[0] = externalInternalNodeMap[id];
                     var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key).First();
-                    vectorOfGcoord.Add(new Gcoord(reader.Data));
+                    vectorOfGcoord.Add(new Gcoord(reader.Data, false));
                 }
                 return vectorOfGcoord;
             }
@@ -777,7 +777,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 {
                     key[0] = id;
                     var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key).First();
-                    vectorOfGcoord.Add(new Gcoord(reader.Data));
+                    vectorOfGcoord.Add(new Gcoord(reader.Data, false));
                 }
                 return vectorOfGcoord;
             }
@@ -790,7 +790,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             var sortedExternalInternalNodeId = new SortedDictionary<int, int>();
             foreach (var gelmnt1 in listOfSifGelmnt1)
             {
-                var g1 = new Gelmnt1(gelmnt1.Data);
+                var g1 = new Gelmnt1(gelmnt1.Data, false);
                 foreach (var id in g1.Nodin)
                 {
                     // A node already collected is skipped, so shared nodes produce a single entry
@@ -805,7 +805,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                         var gnode = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE, new long[] { id, 0, 0 });
                         if (gnode.Count == 1)
                         {
-                            var g2 = new Gnode(gnode[0].Data);
+                            var g2 = new Gnode(gnode[0].Data, false);
                             // The node map goes from external to internal and is keyed by external
                             // number.
                             sortedExternalInternalNodeId.Add(g2.Nodex, g2.Nodeno);
@@ -827,7 +827,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             var sortedExternalInternalNodeId = new SortedDictionary<int, int>();
             foreach (var gelmnt1 in listOfSifGelmnt1)
             {
-                var g1 = new Gelmnt1(gelmnt1.Data);
+                var g1 = new Gelmnt1(gelmnt1.Data, false);
                 foreach (var id in g1.Nodin)
                 {
                     // Mesh nodes are gathered first, so any requested node found afterwards is
@@ -876,7 +876,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 var gnode = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE, new long[] { nodeId, 0, 0 });
                 if (gnode.Count == 1)
                 {
-                    var g2 = new Gnode(gnode[0].Data);
+                    var g2 = new Gnode(gnode[0].Data, false);
                     sortedExternalInternalNodeId.Add(g2.Nodex, g2.Nodeno);
                 }
                 else
@@ -899,7 +899,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     key[0] = externalInternalNodeMap[id];
                     var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key).First();
                     // Keyed by internal node number. A repeated id in the input throws from Add.
-                    sortedVectorOfGcoord.Add(externalInternalNodeMap[id], new Gcoord(reader.Data));
+                    sortedVectorOfGcoord.Add(externalInternalNodeMap[id], new Gcoord(reader.Data, false));
                 }
                 return sortedVectorOfGcoord;
             }
@@ -914,7 +914,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             var gelthList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELTH, numberOfGelth, out bool completed);
             foreach (var data in gelthList)
             {
-                var gelth = new Gelth(data.Data);
+                var gelth = new Gelth(data.Data, false);
                 // Geometry numbers must be unique. A repeated number throws here instead of
                 // letting one record silently replace another.
                 if (!gelthSorted.ContainsKey(gelth.Geono))
