@@ -22,8 +22,6 @@ namespace MELVENIX.Sesam.Sif.Decoder
             NSPI = nspi;
             long pos = pointerTable.PointerToArrayOfPointers;
 
-            sinFileStream.Seek(pos, SeekOrigin.Begin);
-
             if(NSPI == 2)
             {
               StoreData(GetValidNumberOfDataGroups(pointerTable.NGFILE, pos, 8, sinFileStream), sinFileStream);
@@ -53,6 +51,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             {
                 throw new ArgumentException("PointerTableArray.Create -- Invalid NGFILE = " + ngfile.ToString(CultureInfo.InvariantCulture));
             }
+            sinFileStream.Seek(pos, SeekOrigin.Begin);
             return (int)ngfile;
         }
 
