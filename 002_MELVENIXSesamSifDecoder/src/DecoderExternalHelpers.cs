@@ -39,17 +39,17 @@ namespace MELVENIX.Sesam.Sif.Decoder
             List<double> nodeThicknesses = new List<double>();
             // Only the first match is used. An element number with no reference record throws from
             // First().
-            var gelref1Readers = sifDataReader.ReadData(Gelref1.cardName, new long[] { elementNumber, -1, -1 });
+            var gelref1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { elementNumber, -1, -1 });
             var gelref1Reader = gelref1Readers.First();
             // The element type fixes how many nodes the reference record is decoded for, so the
             // type passed in must match the element.
-            Gelref1 gelref1 = new Gelref1((int)elementType, Gelmnt1.GetNumberOfNodes((int)elementType), gelref1Reader.Data);
+            Gelref1 gelref1 = new Gelref1((int)elementType, Gelmnt1.GetNumberOfNodes((int)elementType), gelref1Reader.Data, false);
             List<Gelth> gelth = new List<Gelth>();
             foreach (var geono in gelref1.Geono)
             {
-                var gelthReaders = sifDataReader.ReadData(Gelth.cardName, new long[] { geono, -1, -1 });
+                var gelthReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGELTH, new long[] { geono, -1, -1 });
                 var gelthReader = gelthReaders.First();
-                gelth.Add(new Gelth(gelthReader.Data));
+                gelth.Add(new Gelth(gelthReader.Data, false));
             }
             // Either one thickness per node, or a single thickness copied to every node. Any other
             // count, including zero, throws. For a four-node element, one record gives four equal
@@ -82,8 +82,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static (ISifData Gelmnt1Reader, ISifData Gelref1Reader) ElementData(int elementNumber, ISifDataReader sifDataReader)
         {
-            var gelmnt1Readers = sifDataReader.ReadData(Gelmnt1.cardName, new long[] { elementNumber, -1, -1 });
-            var gelref1Readers = sifDataReader.ReadData(Gelref1.cardName, new long[] { elementNumber, -1, -1 });
+            var gelmnt1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1, new long[] { elementNumber, -1, -1 });
+            var gelref1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { elementNumber, -1, -1 });
 
             return (gelmnt1Readers.First(), gelref1Readers.First());
         }
@@ -94,22 +94,22 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             // This reader requires exactly one definition record and exactly one reference record
             // for the element. Missing or duplicate records both end in an exception.
-            var gelmnt1Readers = sifDataReader.ReadData(Gelmnt1.cardName, new long[] { elementNumber, 0, 0 });
-            var gelref1Readers = sifDataReader.ReadData(Gelref1.cardName, new long[] { elementNumber, 0, 0 });
+            var gelmnt1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1, new long[] { elementNumber, 0, 0 });
+            var gelref1Readers = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { elementNumber, 0, 0 });
             // Every out parameter is assigned only on the success path. All other paths throw, so
             // callers never see them half set.
             if (gelmnt1Readers.Count == 1 && gelref1Readers.Count == 1)
             {
-                Gelmnt1 gelmnt1 = new Gelmnt1(gelmnt1Readers[0].Data);
+                Gelmnt1 gelmnt1 = new Gelmnt1(gelmnt1Readers[0].Data, false);
                 elementType = gelmnt1.SesamFiniteElementType;
                 nodeCoordinates = new List<Point>();
                 // get node coordinates
                 foreach (int id in gelmnt1.Nodin)
                 {
-                    var gcoordReaders = sifDataReader.ReadData(Gcoord.cardName, new long[] { id, 0, 0 });
+                    var gcoordReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD, new long[] { id, 0, 0 });
                     if (gcoordReaders.Count == 1)
                     {
-                        Gcoord gcoord = new Gcoord(gcoordReaders[0].Data);
+                        Gcoord gcoord = new Gcoord(gcoordReaders[0].Data, false);
                         nodeCoordinates.Add(new Point(gcoord.Nodeno, gcoord.Xcoord, gcoord.Ycoord, gcoord.Zcoord));
                     }
                     else
@@ -118,17 +118,17 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     }
                 }
                 // get node thicknesses
-                var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, gelref1Readers[0].Data);
+                var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, gelref1Readers[0].Data, false);
                 nodeThicknesses = new List<double>();
                 // A positive GeonoOpt means one thickness record for the whole element, copied
                 // once per node. A negative value means one record per node, and the count must
                 // match the node count. Zero means no thickness is given and is rejected.
                 if (gelref1.GeonoOpt > 0)
                 {
-                    var gelthReaders = sifDataReader.ReadData(Gelth.cardName, new long[] { gelref1.GeonoOpt, 0, 0 });
+                    var gelthReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGELTH, new long[] { gelref1.GeonoOpt, 0, 0 });
                     if (gelthReaders.Count == 1)
                     {
-                        Gelth gelth = new Gelth(gelthReaders[0].Data);
+                        Gelth gelth = new Gelth(gelthReaders[0].Data, false);
                         for (int i = 0; i < gelmnt1.Nodin.Length; i++)
                         {
                             nodeThicknesses.Add(gelth.Th);
@@ -145,10 +145,10 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     {
                         foreach (int geono in gelref1.Geono)
                         {
-                            var gelthReaders = sifDataReader.ReadData(Gelth.cardName, new long[] { geono, 0, 0 });
+                            var gelthReaders = sifDataReader.ReadData(CoreDefinitions.NAMEGELTH, new long[] { geono, 0, 0 });
                             if (gelthReaders.Count == 1)
                             {
-                                Gelth gelth = new Gelth(gelthReaders[0].Data);
+                                Gelth gelth = new Gelth(gelthReaders[0].Data, false);
                                 nodeThicknesses.Add(gelth.Th);
                             }
                             else
@@ -167,10 +167,10 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     throw new System.ApplicationException("DecoderExternalHelpers.GetCoordinatesThicknessAndMaterial - Thickness is not given.");
                 }
                 // get the material data
-                var misoselReaders = sifDataReader.ReadData(Misosel.cardName, new long[] { gelref1.Matno, 0, 0 });
+                var misoselReaders = sifDataReader.ReadData(CoreDefinitions.NAMEMISOSEL, new long[] { gelref1.Matno, 0, 0 });
                 if (misoselReaders.Count == 1)
                 {
-                    Misosel misosel = new Misosel(misoselReaders[0].Data);
+                    Misosel misosel = new Misosel(misoselReaders[0].Data, false);
                     misoselData = misosel.GetLfData();
                 }
                 else
@@ -187,14 +187,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static List<Rdresref> GetRdresref(ISifDataReader sifDataReader, double startTime, double stopTime, int timeIncrement = 1)
         {
             // The count comes from the reader. Zero records is an error rather than an empty list.
-            long count = sifDataReader.GetCount(Rdresref.cardName);
+            long count = sifDataReader.GetCount(CoreDefinitions.NAMERDRESREF);
             if (count > 0)
             {
                 // this is needed in the case of repetitinve usage of the reader
-                sifDataReader.SetFirstTimeReadAll(Rdresref.cardName);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMERDRESREF);
                 // A count above int.MaxValue would wrap in this cast.
                 var numberOfRdresref = (int)count;
-                var dataList = sifDataReader.ReadAll(Rdresref.cardName, numberOfRdresref, out bool completed);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMERDRESREF, numberOfRdresref, out bool completed);
                 var rdresefList = new List<Rdresref>();
                 foreach (var data in dataList)
                 {
@@ -218,13 +218,13 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public static List<Rdresref> GetRdresref(ISifDataReader sifDataReader, int startIndex = 0, bool addTimeInstant = false, double deltaT = 0)
         {
-            long count = sifDataReader.GetCount(Rdresref.cardName);
+            long count = sifDataReader.GetCount(CoreDefinitions.NAMERDRESREF);
             if (count > 0)
             {
                 // this is needed in the case of repetitinve usage of the reader
-                sifDataReader.SetFirstTimeReadAll(Rdresref.cardName);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMERDRESREF);
                 var numberOfRdresref = (int)count;
-                var dataList = sifDataReader.ReadAll(Rdresref.cardName, numberOfRdresref, out bool completed);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMERDRESREF, numberOfRdresref, out bool completed);
                 var rdresefList = new List<Rdresref>();
                 int index = 0;
                 double currentTime = 0;
@@ -258,26 +258,26 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public static List<ISifData> GetElementSpec(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 // This resets the bulk read position before reading, for the same reason as in
                 // GetRdresref.
-                sifDataReader.SetFirstTimeReadAll(Gelmnt1.cardName);
-                return sifDataReader.ReadAll(Gelmnt1.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELMNT1);
+                return sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, tabelOfContents.Count, out bool completed);
             }
             throw new System.ApplicationException("DecoderExternalHelpers.GetElementSpec - no GELMNT1 table");
         }
 
         public static SortedDictionary<int, ISifData> GetNodeSpecSorted(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gcoord.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGCOORD.Trim(), out ITableOfContents<int> tabelOfContents))
             {
-                sifDataReader.SetFirstTimeReadAll(Gcoord.cardName);
-                var dataList = sifDataReader.ReadAll(Gcoord.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGCOORD);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGCOORD, tabelOfContents.Count, out bool completed);
                 var sortedDictionary = new SortedDictionary<int, ISifData>();
                 foreach (var data in dataList)
                 {
-                    Gcoord gcoord = new Gcoord(data.Data);
+                    Gcoord gcoord = new Gcoord(data.Data, false);
                     // Keyed by internal node number. A duplicate node number in the file throws
                     // from Add.
                     sortedDictionary.Add(gcoord.Nodeno, data);
@@ -315,8 +315,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             if (nodes.TryGetValue(firstNode, out ISifData xyz1sif) && nodes.TryGetValue(secndNode, out ISifData xyz2sif))
             {
-                Gcoord xyz1 = new Gcoord(xyz1sif.Data);
-                Gcoord xyz2 = new Gcoord(xyz2sif.Data);
+                Gcoord xyz1 = new Gcoord(xyz1sif.Data, false);
+                Gcoord xyz2 = new Gcoord(xyz2sif.Data, false);
                 return new double[]
                 {
                 xyz2.Xcoord - xyz1.Xcoord,
@@ -332,11 +332,11 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public static SortedDictionary<int, List<double>> GetElementNodeThicknessSorted(List<ISifData> elements, ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelref1.cardName.Trim(), out ITableOfContents<int> toc2) 
-                && sifDataReader.GetToc().TryGetValue(Gelth.cardName.Trim(), out ITableOfContents<int> toc))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELREF1.Trim(), out ITableOfContents<int> toc2) 
+                && sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELTH.Trim(), out ITableOfContents<int> toc))
             {
-                sifDataReader.SetFirstTimeReadAll(Gelth.cardName);
-                var gelthList = sifDataReader.ReadAll(Gelth.cardName, toc.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELTH);
+                var gelthList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELTH, toc.Count, out bool completed);
                 // Both tables must exist and hold records. Every element passed in must then
                 // resolve to exactly one reference record.
                 if (toc2.Count > 0 && gelthList.Count > 0)
@@ -344,18 +344,18 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     var gelthSorted = new SortedDictionary<int, Gelth>();
                     foreach (var data in gelthList)
                     {
-                        var gelth = new Gelth(data.Data);
+                        var gelth = new Gelth(data.Data, false);
                         // A duplicate geometry number throws here.
                         gelthSorted.Add(gelth.Geono, gelth);
                     }
                     var sortedDictionary = new SortedDictionary<int, List<double>>();
                     foreach (var elset1 in elements)
                     {
-                        var gelmnt1 = new Gelmnt1(elset1.Data);
-                        var tmp = sifDataReader.ReadData(Gelref1.cardName, new long[] { gelmnt1.Elno, -1, -1 });
+                        var gelmnt1 = new Gelmnt1(elset1.Data, false);
+                        var tmp = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { gelmnt1.Elno, -1, -1 });
                         if (tmp.Count == 1)
                         {
-                            var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, tmp[0].Data);
+                            var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, tmp[0].Data, false);
                             // This uses the same rule as the single-element reader: positive gives
                             // one shared thickness for all nodes, negative gives one thickness per
                             // node, zero is an error. Unlike there, the per-node list length is
@@ -421,14 +421,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static SortedDictionary<int, int> GetInternalExternalNodeMap(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gnode.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGNODE.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedDictionary = new SortedDictionary<int, int>();
-                sifDataReader.SetFirstTimeReadAll(Gnode.cardName);
-                var dataList = sifDataReader.ReadAll(Gnode.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGNODE);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGNODE, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
-                    Gnode gnode = new Gnode(data.Data);
+                    Gnode gnode = new Gnode(data.Data, false);
                     sortedDictionary.Add(gnode.Nodeno, gnode.Nodex);
                 }
                 return sortedDictionary;
@@ -449,8 +449,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
             foreach (var nc in nodeCoordinates)
             {
                 key[0] = nc.Key;
-                var gnodeList = sifDataReader.ReadData(Gnode.cardName.Trim(), key);
-                Gnode gnode = new Gnode(gnodeList.First().Data);
+                var gnodeList = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE.Trim(), key);
+                Gnode gnode = new Gnode(gnodeList.First().Data, false);
                 sortedDictionary.Add(nc.Key, gnode.Nodex);
             }
             return sortedDictionary;
@@ -459,14 +459,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static void UpdateExternalInternalNodeMap(SortedDictionary<int, int> externalInternalNodeMap, SortedDictionary<int, int> internalExternalNodeMap, 
             ISifDataReader sifDataReader, int[] internalNodeNumbers)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gnode.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGNODE.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 long[] key = new long[] { -1, -1, -1 };
                 foreach (var nodeNumber in internalNodeNumbers)
                 {
                     key[0] = nodeNumber;
-                    var gnodeList = sifDataReader.ReadData(Gnode.cardName.Trim(), key);
-                    Gnode gnode = new Gnode(gnodeList.First().Data);
+                    var gnodeList = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE.Trim(), key);
+                    Gnode gnode = new Gnode(gnodeList.First().Data, false);
                     // The lookup is by internal number, and the record returned must carry that
                     // same number, or the map would pair a node with another node's external
                     // number.
@@ -498,14 +498,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static SortedDictionary<int, int> GetExternalInternalNodeMap(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gnode.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGNODE.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedDictionary = new SortedDictionary<int, int>();
-                sifDataReader.SetFirstTimeReadAll(Gnode.cardName);
-                var dataList = sifDataReader.ReadAll(Gnode.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGNODE);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGNODE, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
-                    Gnode gnode = new Gnode(data.Data);
+                    Gnode gnode = new Gnode(data.Data, false);
                     sortedDictionary.Add(gnode.Nodex, gnode.Nodeno);
                 }
                 return sortedDictionary;
@@ -524,8 +524,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
             foreach (var nc in nodeCoordinates)
             {
                 key[0] = nc.Key;
-                var gnodeList = sifDataReader.ReadData(Gnode.cardName.Trim(), key);
-                Gnode gnode = new Gnode(gnodeList.First().Data);
+                var gnodeList = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE.Trim(), key);
+                Gnode gnode = new Gnode(gnodeList.First().Data, false);
                 sortedDictionary.Add(gnode.Nodex, nc.Key);
             }
             return sortedDictionary;
@@ -536,14 +536,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static SortedDictionary<int, int> GetExternalInternalElementMap(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedDictionary = new SortedDictionary<int, int>();
-                sifDataReader.SetFirstTimeReadAll(Gelmnt1.cardName);
-                var dataList = sifDataReader.ReadAll(Gelmnt1.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELMNT1);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
-                    Gelmnt1 gelmnt1 = new Gelmnt1(data.Data);
+                    Gelmnt1 gelmnt1 = new Gelmnt1(data.Data, false);
                     sortedDictionary.Add(gelmnt1.Elnox, gelmnt1.Elno);
                 }
                 return sortedDictionary;
@@ -556,14 +556,14 @@ namespace MELVENIX.Sesam.Sif.Decoder
         /// </summary>
         public static SortedDictionary<int, int> GetInternalExternalElementMap(ISifDataReader sifDataReader)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedDictionary = new SortedDictionary<int, int>();
-                sifDataReader.SetFirstTimeReadAll(Gelmnt1.cardName);
-                var dataList = sifDataReader.ReadAll(Gelmnt1.cardName, tabelOfContents.Count, out bool completed);
+                sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELMNT1);
+                var dataList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, tabelOfContents.Count, out bool completed);
                 foreach (var data in dataList)
                 {
-                    Gelmnt1 gelmnt1 = new Gelmnt1(data.Data);
+                    Gelmnt1 gelmnt1 = new Gelmnt1(data.Data, false);
                     sortedDictionary.Add(gelmnt1.Elno, gelmnt1.Elnox);
                 }
                 return sortedDictionary;
@@ -574,7 +574,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static List<Gelmnt1> GetElementSpec(ISifDataReader sifDataReader, List<int> hotSpotPatchElements, 
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var vectorOfGelmnt1 = new List<Gelmnt1>();
                 long[] key = new long[] { -1, -1, -1 };
@@ -583,8 +583,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // Every requested external number must be in the map, or the indexer throws
                     // KeyNotFoundException. The output keeps the input order and keeps duplicates.
                     key[0] = externalInternalElementMap[e];
-                    var reader = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
-                    vectorOfGelmnt1.Add(new Gelmnt1(reader.Data));
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
+                    vectorOfGelmnt1.Add(new Gelmnt1(reader.Data, false));
                 }
                 return vectorOfGelmnt1;
             }
@@ -594,15 +594,15 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static List<Gelmnt1> GetElementSpecForListOfElements(ISifDataReader sifDataReader, List<int> listOfExternalFiniteElementIds,
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var vectorOfGelmnt1 = new List<Gelmnt1>();
                 long[] key = new long[] { -1, -1, -1 };
                 foreach (var e in listOfExternalFiniteElementIds)
                 {
                     key[0] = externalInternalElementMap[e];
-                    var reader = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
-                    vectorOfGelmnt1.Add(new Gelmnt1(reader.Data));
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
+                    vectorOfGelmnt1.Add(new Gelmnt1(reader.Data, false));
                 }
                 return vectorOfGelmnt1;
             }
@@ -612,7 +612,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static SortedDictionary<int, Gelmnt1> GetSortedElementSpecForListOfElements(ISifDataReader sifDataReader, IReadOnlyList<int> listOfExternalFiniteElementIds,
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedGelmnt1Dictionary = new SortedDictionary<int, Gelmnt1>();
                 long[] key = new long[] { -1, -1, -1 };
@@ -621,8 +621,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // Keyed by internal element number. A repeated external number throws from
                     // Add.
                     key[0] = externalInternalElementMap[e];
-                    var reader = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
-                    sortedGelmnt1Dictionary.Add((int)key[0], new Gelmnt1(reader.Data));
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
+                    sortedGelmnt1Dictionary.Add((int)key[0], new Gelmnt1(reader.Data, false));
                 }
                 return sortedGelmnt1Dictionary;
             }
@@ -632,8 +632,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static SortedDictionary<int, Gelref1> GetSortedElementPropForListOfElements(ISifDataReader sifDataReader, IReadOnlyList<int> listOfExternalFiniteElementIds,
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents) &&
-                sifDataReader.GetToc().TryGetValue(Gelref1.cardName.Trim(), out ITableOfContents<int> tabelOfContents2))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents) &&
+                sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELREF1.Trim(), out ITableOfContents<int> tabelOfContents2))
             {
                 var sortedGelref1Dictionary = new SortedDictionary<int, Gelref1>();
                 long[] key = new long[] { -1, -1, -1 };
@@ -642,12 +642,12 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // The same key is used for both tables, so the definition and the reference
                     // record always belong to the same element.
                     key[0] = externalInternalElementMap[e];
-                    var readerGelmnt1 = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
-                    var readerGelref1 = sifDataReader.ReadData(Gelref1.cardName.Trim(), key).First();
-                    var gelmnt1 = new Gelmnt1(readerGelmnt1.Data);
+                    var readerGelmnt1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
+                    var readerGelref1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1.Trim(), key).First();
+                    var gelmnt1 = new Gelmnt1(readerGelmnt1.Data, false);
                     // The reference record is decoded with the node count of its own element
                     // definition.
-                    sortedGelref1Dictionary.Add((int)key[0], new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, readerGelref1.Data));
+                    sortedGelref1Dictionary.Add((int)key[0], new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, readerGelref1.Data, false));
                 }
                 return sortedGelref1Dictionary;
             }
@@ -657,8 +657,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static (SortedDictionary<int, Gelmnt1> sortedGelmnt1Dictionary ,SortedDictionary<int, Gelref1> sortedGelref1Dictionary) GetSortedElementSpecAndPropForListOfElements(ISifDataReader sifDataReader, IReadOnlyList<int> listOfExternalFiniteElementIds,
             SortedDictionary<int, int> externalInternalElementMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gelmnt1.cardName.Trim(), out ITableOfContents<int> tabelOfContents) &&
-                sifDataReader.GetToc().TryGetValue(Gelref1.cardName.Trim(), out ITableOfContents<int> tabelOfContents2))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELMNT1.Trim(), out ITableOfContents<int> tabelOfContents) &&
+                sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGELREF1.Trim(), out ITableOfContents<int> tabelOfContents2))
             {
                 var sortedGelmnt1Dictionary = new SortedDictionary<int, Gelmnt1>();
                 var sortedGelref1Dictionary = new SortedDictionary<int, Gelref1>();
@@ -666,12 +666,12 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 foreach (var e in listOfExternalFiniteElementIds)
                 {
                     key[0] = externalInternalElementMap[e];
-                    var readerGelmnt1 = sifDataReader.ReadData(Gelmnt1.cardName.Trim(), key).First();
-                    var readerGelref1 = sifDataReader.ReadData(Gelref1.cardName.Trim(), key).First();
-                    var gelmnt1 = new Gelmnt1(readerGelmnt1.Data);
+                    var readerGelmnt1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELMNT1.Trim(), key).First();
+                    var readerGelref1 = sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1.Trim(), key).First();
+                    var gelmnt1 = new Gelmnt1(readerGelmnt1.Data, false);
                     sortedGelmnt1Dictionary.Add((int)key[0], gelmnt1);
                     // Both dictionaries get the same keys, added in the same step.
-                    sortedGelref1Dictionary.Add((int)key[0], new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, readerGelref1.Data));
+                    sortedGelref1Dictionary.Add((int)key[0], new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, readerGelref1.Data, false));
                 }
                 return (sortedGelmnt1Dictionary, sortedGelref1Dictionary);
             }
@@ -689,11 +689,11 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 // of distinct ids.
                 setOfElementNumbers.Add(e);
             }
-            sifDataReader.SetFirstTimeReadAll(Gelmnt1.cardName);
-            var gelmnt1List = sifDataReader.ReadAll(Gelmnt1.cardName, sifDataReader.GetCount(Gelmnt1.cardName), out bool completed);
+            sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELMNT1);
+            var gelmnt1List = sifDataReader.ReadAll(CoreDefinitions.NAMEGELMNT1, sifDataReader.GetCount(CoreDefinitions.NAMEGELMNT1), out bool completed);
             foreach (var gelmnt1 in gelmnt1List)
             {
-                var g1 = new Gelmnt1(gelmnt1.Data);
+                var g1 = new Gelmnt1(gelmnt1.Data, false);
                 if (setOfElementNumbers.Contains(g1.Elnox))
                 {
                     listOfSifGelmnt1.Add(gelmnt1);
@@ -712,16 +712,16 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             // The coordinates are found by internal number but stored under the external node
             // number.
-            sifDataReader.SetFirstTimeReadAll(Gnode.cardName.Trim());
-            var gnodeList = sifDataReader.ReadAll(Gnode.cardName.Trim(), sifDataReader.GetCount(Gnode.cardName.Trim()), out bool completed);
+            sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGNODE.Trim());
+            var gnodeList = sifDataReader.ReadAll(CoreDefinitions.NAMEGNODE.Trim(), sifDataReader.GetCount(CoreDefinitions.NAMEGNODE.Trim()), out bool completed);
             long[] key = new long[] { -1, -1, -1 };
             var sortedGcoordDictionary = new SortedDictionary<int, Gcoord>();
             foreach (var g in gnodeList)
             {
-                var gnode = new Gnode(g.Data);
+                var gnode = new Gnode(g.Data, false);
                 key[0] = gnode.Nodeno;
-                var gcoordReader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key);
-                sortedGcoordDictionary.Add(gnode.Nodex, new Gcoord(gcoordReader.First().Data));
+                var gcoordReader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key);
+                sortedGcoordDictionary.Add(gnode.Nodex, new Gcoord(gcoordReader.First().Data, false));
             }
             return sortedGcoordDictionary;
         }
@@ -739,8 +739,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     if (!sortedGcoordDictionary.ContainsKey(id))
                     {
                         key[0] = id;
-                        var gcoordReader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key);
-                        sortedGcoordDictionary.Add(id, new Gcoord(gcoordReader.First().Data));
+                        var gcoordReader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key);
+                        sortedGcoordDictionary.Add(id, new Gcoord(gcoordReader.First().Data, false));
                     }
                 }
             }
@@ -750,7 +750,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static List<Gcoord> GetNodeCoordinatesForListOfNodes(ISifDataReader sifDataReader, List<int> listOfExternalFiniteElementNodeIds,
             SortedDictionary<int, int> externalInternalNodeMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gcoord.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGCOORD.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var vectorOfGcoord = new List<Gcoord>();
                 long[] key = new long[] { -1, -1, -1 };
@@ -759,8 +759,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // External ids must all be in the map. The output order follows the input and
                     // keeps repeats.
                     key[0] = externalInternalNodeMap[id];
-                    var reader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key).First();
-                    vectorOfGcoord.Add(new Gcoord(reader.Data));
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key).First();
+                    vectorOfGcoord.Add(new Gcoord(reader.Data, false));
                 }
                 return vectorOfGcoord;
             }
@@ -769,15 +769,15 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public static List<Gcoord> GetNodeCoordinatesForListOfNodes(ISifDataReader sifDataReader, List<int> listOfInternalFiniteElementNodeIds)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gcoord.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGCOORD.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var vectorOfGcoord = new List<Gcoord>();
                 long[] key = new long[] { -1, -1, -1 };
                 foreach (var id in listOfInternalFiniteElementNodeIds)
                 {
                     key[0] = id;
-                    var reader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key).First();
-                    vectorOfGcoord.Add(new Gcoord(reader.Data));
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key).First();
+                    vectorOfGcoord.Add(new Gcoord(reader.Data, false));
                 }
                 return vectorOfGcoord;
             }
@@ -790,22 +790,22 @@ namespace MELVENIX.Sesam.Sif.Decoder
             var sortedExternalInternalNodeId = new SortedDictionary<int, int>();
             foreach (var gelmnt1 in listOfSifGelmnt1)
             {
-                var g1 = new Gelmnt1(gelmnt1.Data);
+                var g1 = new Gelmnt1(gelmnt1.Data, false);
                 foreach (var id in g1.Nodin)
                 {
                     // A node already collected is skipped, so shared nodes produce a single entry
                     // in each dictionary.
                     if (!sortedListOfGcoord.ContainsKey(id))
                     {
-                        var gcoord = sifDataReader.ReadData(Gcoord.cardName, new long[] { id, 0, 0 });
+                        var gcoord = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD, new long[] { id, 0, 0 });
                         if (gcoord.Count == 1)
                             sortedListOfGcoord.Add(id, gcoord[0]);
                         else
                             throw new System.ApplicationException("DecoderExternalHelpers.GetSortedListOfSifGcoord - Ambiguous Gcoord in the test data.");
-                        var gnode = sifDataReader.ReadData(Gnode.cardName, new long[] { id, 0, 0 });
+                        var gnode = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE, new long[] { id, 0, 0 });
                         if (gnode.Count == 1)
                         {
-                            var g2 = new Gnode(gnode[0].Data);
+                            var g2 = new Gnode(gnode[0].Data, false);
                             // The node map goes from external to internal and is keyed by external
                             // number.
                             sortedExternalInternalNodeId.Add(g2.Nodex, g2.Nodeno);
@@ -827,7 +827,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             var sortedExternalInternalNodeId = new SortedDictionary<int, int>();
             foreach (var gelmnt1 in listOfSifGelmnt1)
             {
-                var g1 = new Gelmnt1(gelmnt1.Data);
+                var g1 = new Gelmnt1(gelmnt1.Data, false);
                 foreach (var id in g1.Nodin)
                 {
                     // Mesh nodes are gathered first, so any requested node found afterwards is
@@ -868,15 +868,15 @@ namespace MELVENIX.Sesam.Sif.Decoder
             if (!sortedListOfGcoord.ContainsKey(nodeId))
             {
                 found = true;
-                var gcoord = sifDataReader.ReadData(Gcoord.cardName, new long[] { nodeId, 0, 0 });
+                var gcoord = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD, new long[] { nodeId, 0, 0 });
                 if (gcoord.Count == 1)
                     sortedListOfGcoord.Add(nodeId, gcoord[0]);
                 else
                     throw new System.ApplicationException("DecoderExternalHelpers.GetSortedListOfSifGcoord.AddNodeIfItIsNotPresent - Ambiguous Gcoord in the test data.");
-                var gnode = sifDataReader.ReadData(Gnode.cardName, new long[] { nodeId, 0, 0 });
+                var gnode = sifDataReader.ReadData(CoreDefinitions.NAMEGNODE, new long[] { nodeId, 0, 0 });
                 if (gnode.Count == 1)
                 {
-                    var g2 = new Gnode(gnode[0].Data);
+                    var g2 = new Gnode(gnode[0].Data, false);
                     sortedExternalInternalNodeId.Add(g2.Nodex, g2.Nodeno);
                 }
                 else
@@ -890,16 +890,16 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static SortedDictionary<int, Gcoord> GetSortedNodeCoordinatesForListOfNodes(ISifDataReader sifDataReader, List<int> listOfExternalFiniteElementNodeIds,
             SortedDictionary<int, int> externalInternalNodeMap)
         {
-            if (sifDataReader.GetToc().TryGetValue(Gcoord.cardName.Trim(), out ITableOfContents<int> tabelOfContents))
+            if (sifDataReader.GetToc().TryGetValue(CoreDefinitions.NAMEGCOORD.Trim(), out ITableOfContents<int> tabelOfContents))
             {
                 var sortedVectorOfGcoord = new SortedDictionary<int, Gcoord>();
                 long[] key = new long[] { -1, -1, -1 };
                 foreach (var id in listOfExternalFiniteElementNodeIds)
                 {
                     key[0] = externalInternalNodeMap[id];
-                    var reader = sifDataReader.ReadData(Gcoord.cardName.Trim(), key).First();
+                    var reader = sifDataReader.ReadData(CoreDefinitions.NAMEGCOORD.Trim(), key).First();
                     // Keyed by internal node number. A repeated id in the input throws from Add.
-                    sortedVectorOfGcoord.Add(externalInternalNodeMap[id], new Gcoord(reader.Data));
+                    sortedVectorOfGcoord.Add(externalInternalNodeMap[id], new Gcoord(reader.Data, false));
                 }
                 return sortedVectorOfGcoord;
             }
@@ -909,12 +909,12 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public static SortedDictionary<int, ISifData> GetSortedListOfSifGelth(SortedDictionary<int, ISifData> nodes, ISifDataReader sifDataReader)
         {
             var gelthSorted = new SortedDictionary<int, ISifData>();
-            sifDataReader.SetFirstTimeReadAll(Gelth.cardName);
-            var numberOfGelth = (int)sifDataReader.GetCount(Gelth.cardName);
-            var gelthList = sifDataReader.ReadAll(Gelth.cardName, numberOfGelth, out bool completed);
+            sifDataReader.SetFirstTimeReadAll(CoreDefinitions.NAMEGELTH);
+            var numberOfGelth = (int)sifDataReader.GetCount(CoreDefinitions.NAMEGELTH);
+            var gelthList = sifDataReader.ReadAll(CoreDefinitions.NAMEGELTH, numberOfGelth, out bool completed);
             foreach (var data in gelthList)
             {
-                var gelth = new Gelth(data.Data);
+                var gelth = new Gelth(data.Data, false);
                 // Geometry numbers must be unique. A repeated number throws here instead of
                 // letting one record silently replace another.
                 if (!gelthSorted.ContainsKey(gelth.Geono))
