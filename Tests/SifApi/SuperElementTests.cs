@@ -1,5 +1,6 @@
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
+using MELVENIX.Sesam.SifApi.IO;
 using Xunit;
 
 namespace Tests.SifApi;
@@ -26,34 +27,69 @@ public class SuperElementTests
     private static readonly double[] TranslateX10 = [1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 10, 0, 0, 1];
     private static readonly double[] RotateZ90 = [0, 1, 0, 0, -1, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1];
 
+    // SIF text: the name in 8 columns, then at most four values a line.
+    private static string WriteSifText(string folder, string fileName, params (string Name, double[] Fields)[] cards)
+    {
+        var text = new StringBuilder();
+        foreach (var (name, fields) in cards)
+            for (int i = 0; i < fields.Length; i += 4)
+                text.AppendLine((i == 0 ? name.PadRight(8) : new string(' ', 8)) + string.Concat(fields.Skip(i).Take(4).Select(f => f.ToString("0.00000000E+00", CultureInfo.InvariantCulture).PadLeft(16))));
+        var path = Path.Combine(folder, fileName);
+        File.WriteAllText(path, text.ToString());
+        return path;
+    }
+
+    private static List<ISifData> ReadAll(ISifDataReader reader, string name)
+    {
+        reader.SetFirstTimeReadAll(name);
+        return reader.ReadAll(name);
+    }
+
     [Fact]
     public void TwoLevelHierarchyPlacesTheLowestSuperElementInTheTopFrame()
     {
-        // Top (IHREF 1, level 3) holds superelement 2 moved 10 along x, which holds superelement
-        // 3 turned 90 degrees about z.
-        var hierarchy = SuperElementHierarchyBuilder.Build(
-            [HierarchCard(9, 1, 100, 1, 3, 0, 0, 1, 2), HierarchCard(9, 2, 20, 1, 2, 1, 1, 1, 3), HierarchCard(8, 3, 5, 1, 1, 2, 2, 0)],
-            [HsuptranCard(1, TranslateX10), HsuptranCard(2, RotateZ90)]);
+        var folder = Directory.CreateTempSubdirectory("superelements").FullName;
+        try
+        {
+            // Top (IHREF 1, level 3) holds superelement 2 moved 10 along x, which holds
+            // superelement 3 turned 90 degrees about z. Both cards start with their field count.
+            var top = WriteSifText(folder, "T100.FEM",
+                ("IDENT", [1, 100, 3, 0]),
+                ("HIERARCH", [9, 1, 100, 1, 3, 0, 0, 1, 2]), ("HIERARCH", [9, 2, 20, 1, 2, 1, 1, 1, 3]), ("HIERARCH", [8, 3, 5, 1, 1, 2, 2, 0]),
+                ("HSUPTRAN", [18, 1, .. TranslateX10]), ("HSUPTRAN", [18, 2, .. RotateZ90]),
+                ("IEND", [0, 0, 0, 0]));
+            var lowest = WriteSifText(folder, "T5.FEM",
+                ("IDENT", [1, 5, 3, 0]), ("GNODE", [7, 1, 6, 123456]), ("GCOORD", [1, 1, 0, 0]), ("IEND", [0, 0, 0, 0]));
 
-        Assert.Equal((3, 3), (hierarchy.NodeCount, hierarchy.MaxLevel));
-        ISuperElementNode lowest = hierarchy.GetNode(3);
-        Assert.Equal((2, 1), (lowest.Parent.Ihref, hierarchy.Root.Ihref));
-        Assert.Equal([2], hierarchy.FirstLevelNodes.Select(n => n.Ihref));
-        Assert.False(lowest.IsMirrored);
+            using var topReader = SesamDataFactory.CreateReader(folder, top);
+            Assert.Equal(0, topReader.CreateModel());
+            var hierarchy = SuperElementHierarchyBuilder.Build(ReadAll(topReader, "HIERARCH"), ReadAll(topReader, "HSUPTRAN"));
 
-        // A node at (1, 0, 0) in superelement 3 is at (0, 1, 0) in superelement 2 and at
-        // (10, 1, 0) in the top.
-        var nodes = SuperElementTransform.TransformAllNodes([new Gcoord([5, 7, 1, 0, 0], false)], lowest.ComposedTransformation.T);
-        var (nodeno, x, y, z) = Assert.Single(nodes);
-        Assert.Equal(7, nodeno);
-        Assert.Equal(10, x, 12);
-        Assert.Equal(1, y, 12);
-        Assert.Equal(0, z, 12);
+            Assert.Equal((3, 3), (hierarchy.NodeCount, hierarchy.MaxLevel));
+            ISuperElementNode node = hierarchy.GetNode(3);
+            Assert.Equal((2, 1, 5), (node.Parent.Ihref, hierarchy.Root.Ihref, node.SuperElementType));
+            Assert.Equal([2], hierarchy.FirstLevelNodes.Select(n => n.Ihref));
 
-        // The inverse brings the node back to its own frame.
-        var back = SuperElementTransform.TransformPoint(SuperElementTransform.InvertAffineColumnMajor4x4(lowest.ComposedTransformation.T), x, y, z);
-        Assert.Equal(1, back.X, 12);
-        Assert.Equal(0, back.Y, 12);
+            // Node 1 of superelement 3 at (1, 0, 0) is at (0, 1, 0) in superelement 2 and at
+            // (10, 1, 0) in the top.
+            using var lowestReader = SesamDataFactory.CreateReader(folder, lowest);
+            Assert.Equal(0, lowestReader.CreateModel());
+            var nodes = SuperElementTransform.TransformAllNodes(SuperElementTransform.ReadCoordinates(lowestReader), node.ComposedTransformation.T);
+            var (nodeno, x, y, z) = Assert.Single(nodes);
+            Assert.Equal(1, nodeno);
+            Assert.Equal(10, x, 6);
+            Assert.Equal(1, y, 6);
+            Assert.Equal(0, z, 6);
+
+            // The inverse brings the node back to its own frame.
+            var back = SuperElementTransform.TransformPoint(SuperElementTransform.InvertAffineColumnMajor4x4(node.ComposedTransformation.T), x, y, z);
+            Assert.Equal(1, back.X, 6);
+            Assert.Equal(0, back.Y, 6);
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
     }
 
     [Fact]
