@@ -1,5 +1,6 @@
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
+using MELVENIX.Sesam.Sif.Decoder;
 using MELVENIX.Sesam.SifApi.IO;
 using Xunit;
 
@@ -80,6 +81,25 @@ public class SuperElementTests
             Assert.Equal(10, x, 6);
             Assert.Equal(1, y, 6);
             Assert.Equal(0, z, 6);
+
+            // Its displacement in result case 2, along x of superelement 3, is along y in the top.
+            var results = Path.Combine(folder, "R5.SIN");
+            using (var writer = SesamDataFactory.CreateWriter(results))
+            {
+                writer.CreateTab("RDRESREF", [2], 2);
+                writer.CreateTab("RVNODDIS", [2, 1], 2);
+                writer.Write("RDRESREF", [7, 1, 1, 1, 1, 0, 0]);
+                writer.Write("RDRESREF", [7, 2, 2, 2, 1, 0, 0]);
+                writer.Write("RVNODDIS", [11, 1, 1, 0, 0, 0.25, 0, 0, 0, 0, 0]);
+                writer.Write("RVNODDIS", [11, 2, 1, 0, 0, 0.5, 0, 0, 0, 0, 0]);
+            }
+            using var resultReader = SifDataReaderFactory.Create(folder, results, false);
+            Assert.Equal(0, resultReader.CreateModel());
+            Assert.Single(SuperElementTransform.FilterResultCases(SuperElementTransform.ReadResultCases(resultReader), 2));
+            var displacement = Assert.Single(SuperElementTransform.FilterNodalDisplacements(SuperElementTransform.ReadNodalDisplacements(resultReader), 2, 1));
+            var moved = SuperElementTransform.TransformVector(node.ComposedTransformation.T, displacement.Real[0], displacement.Real[1], displacement.Real[2]);
+            Assert.Equal(0, moved.X, 6);
+            Assert.Equal(0.5, moved.Y, 6);
 
             // The inverse brings the node back to its own frame.
             var back = SuperElementTransform.TransformPoint(SuperElementTransform.InvertAffineColumnMajor4x4(node.ComposedTransformation.T), x, y, z);
