@@ -6,7 +6,7 @@ using MELVENIX.Sesam.RecTool.Commons;
 using MELVENIX.Sesam.RecTool.Sif;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
-using MELVENIX.Sesam.SIF.IO;
+using MELVENIX.Sesam.SifApi.IO;
 
 namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
 {

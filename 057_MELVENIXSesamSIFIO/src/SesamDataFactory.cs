@@ -864,6 +864,12 @@ public static partial class SesamDataFactory
             for (int j = 0; j < data.Length; j++) { sifF32s[i + j] = (float)data[j]; }
             return ISifSubModelWriter_Write(_writer, SifDataType_Make(name, _ihref), sifF32s, _model);
         }
+
+        public override unsafe bool WriteText(string name, long dataTypeIndex, List<string> sifText)
+        {
+            return WithTexts(sifText, (texts, count) =>
+                ISifSubModelWriter_WriteText(_writer, SifDataType_Make(name, _ihref), (int)dataTypeIndex, (data_t*)texts, count, _model));
+        }
     }
 
     // ── SifInput ──────────────────────────────────────────────────────────────

@@ -1,6 +1,6 @@
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.Sif.Decoder;
-using MELVENIX.Sesam.SIF.IO;
+using MELVENIX.Sesam.SifApi.IO;
 using System.IO;
 using System.Text.RegularExpressions;
 using MELVENIX.Sesam.SifApi.Core;

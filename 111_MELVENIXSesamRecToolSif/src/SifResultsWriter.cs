@@ -2,7 +2,7 @@ using MELVENIX.Sesam.SifApi.DataTypes;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using MELVENIX.Sesam.SIF.IO;
+using MELVENIX.Sesam.SifApi.IO;
 using MELVENIX.Sesam.Sif.Decoder;
 using MELVENIX.Sesam.SifApi.Core;
 using System.Threading.Channels;

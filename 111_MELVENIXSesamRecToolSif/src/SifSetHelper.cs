@@ -1,7 +1,7 @@
 using System.IO;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
-using MELVENIX.Sesam.SIF.IO;
+using MELVENIX.Sesam.SifApi.IO;
 
 namespace MELVENIX.Sesam.RecTool.Sif;
 

@@ -4,7 +4,7 @@ using System.IO;
 using MELVENIX.Sesam.Sif.Ellib.Cpp;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
-using MELVENIX.Sesam.SIF.IO;
+using MELVENIX.Sesam.SifApi.IO;
 using MELVENIX.Sesam.RecTool.Sif;
 
 namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
