@@ -77,7 +77,12 @@ namespace OBBEBEX.One.TaskExecution
 
             public override bool Equals(object obj)
             {
-                return true;
+                return obj is ProcessingCapability c && c.Name == Name && Equals(c.SupportedVersion, SupportedVersion);
+            }
+
+            public override int GetHashCode()
+            {
+                return (Name?.GetHashCode() ?? 0) ^ (SupportedVersion?.GetHashCode() ?? 0);
             }
         }
     }

@@ -232,7 +232,7 @@ namespace GALDALOR.Commons.Mathematics
 
             // First sweep the interval for possible roots before we try a "time-boxed" root solver.
 
-            var bracket = FindNearestBracket(x => fDf(x).Value, a, b, x0);
+            var bracket = FindNearestBracket(x => fDf(x).F, a, b, x0);
 
             // NaN tells the caller there was no bracket, since this overload has no bool result.
             if (bracket == null)
@@ -250,7 +250,7 @@ namespace GALDALOR.Commons.Mathematics
             {
                 // fDf is called twice for each point, once for the value and once for the
                 // derivative.
-                return new FDf(fDf(x).Value, fDf(x).Derivative);
+                return new FDf(fDf(x).F, fDf(x).Df);
             };
             var apf = new AnalyticalPrimitiveFunctionDfImpl(f);
             var q = new HybridNonlinearEquationsSolver(apf);

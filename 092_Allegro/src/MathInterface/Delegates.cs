@@ -54,3 +54,10 @@ public delegate void VectorMatrixMap(double[] x, double[,] j);
 /// <param name="result">the result of the mapping operation.</param>
 /// <param name="parameters">addtional parameters that specifiy the mapping.</param>
 public delegate void ParametricVectormap(double[] x, double[] result, double[] parameters);
+
+/// <summary>
+/// A function that maps a vector to a vector of the same length.
+/// </summary>
+/// <param name="x">the vector to be mapped.</param>
+/// <returns>the mapped vector.</returns>
+public delegate double[] VectorFunc(double[] x);

@@ -7,6 +7,12 @@ using System;
 /// </summary>
 public struct FDf
 {
+    public FDf( double f, double df )
+    {
+        F = f;
+        Df = df;
+    }
+
     public double F;
 
     public double Df;
