@@ -144,6 +144,14 @@ namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 
 		private void DerivedContextUpdated(IExecutionContext derivedContext)
 		{
+			// While this work runs, its progress is the mean of the contexts derived from it.
+			if (Status == WorkStatus.Completed || Status == WorkStatus.Failed || Status == WorkStatus.Aborted)
+			{
+				return;
+			}
+
+			Status = WorkStatus.InProgress;
+			UpdateProgress(derivedContexts.Average(c => c.Progress), derivedContext.Message);
 		}
 
 		private bool UpdateProgress(double progress, string message)
