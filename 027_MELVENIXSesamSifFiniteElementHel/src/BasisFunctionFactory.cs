@@ -18,31 +18,31 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Helper
             // named here.
             switch (elementType)
             {
-                case CoreDefinitions.SesamFiniteElementType.HermiteBeam1d:
+                case CoreDefinitions.SesamFiniteElementType.HermiteBeam1d: case CoreDefinitions.SesamFiniteElementType.HermiteOneDim:
                     return new HermiteBasisOneDim(elementType);
-                case CoreDefinitions.SesamFiniteElementType.LinearBeam1d:
+                case CoreDefinitions.SesamFiniteElementType.LinearBeam1d: case CoreDefinitions.SesamFiniteElementType.LinearOneDim:
                     return new LinearBasisOneDim(elementType);
-                case CoreDefinitions.SesamFiniteElementType.QuadraticBeamShell1d:
+                case CoreDefinitions.SesamFiniteElementType.QuadraticBeamShell1d: case CoreDefinitions.SesamFiniteElementType.BTSS:
                     return new QuadraticBasisOneDim(elementType);
-                case CoreDefinitions.SesamFiniteElementType.LinearTriangle2d:
+                case CoreDefinitions.SesamFiniteElementType.LinearTriangle2d: case CoreDefinitions.SesamFiniteElementType.CSTA: case CoreDefinitions.SesamFiniteElementType.FTRS: case CoreDefinitions.SesamFiniteElementType.FTAS: case CoreDefinitions.SesamFiniteElementType.THTS:
                 case CoreDefinitions.SesamFiniteElementType.LinearShell3d:
                 case CoreDefinitions.SesamFiniteElementType.LinearSolid3d:
-                // The tetrahedral set is reused for these types, so the node list passed later
+                // The triangle set is reused for these types, so the node list passed later
                 // must match the count that CoreDefinitions gives for each type.
                 case CoreDefinitions.SesamFiniteElementType.LinearBeamShellTriangle3d:                
                     return new LinearBasis(elementType);
-                case CoreDefinitions.SesamFiniteElementType.BiLinearShell3d:
+                case CoreDefinitions.SesamFiniteElementType.BiLinearShell3d: case CoreDefinitions.SesamFiniteElementType.LQUA: case CoreDefinitions.SesamFiniteElementType.FQUS: case CoreDefinitions.SesamFiniteElementType.FQAS: case CoreDefinitions.SesamFiniteElementType.THQS:
                 case CoreDefinitions.SesamFiniteElementType.LinearQuadrangle2d:
                 case CoreDefinitions.SesamFiniteElementType.LinearSolid3dpenta:
                 case CoreDefinitions.SesamFiniteElementType.LinearBeamShellQuadrangle3d:
                     return new BiLinearBasis(elementType);
-                case CoreDefinitions.SesamFiniteElementType.QuadraticTriangle2d:
+                case CoreDefinitions.SesamFiniteElementType.QuadraticTriangle2d: case CoreDefinitions.SesamFiniteElementType.ILST:
                     return new QuadraticBasis(elementType);
-                case CoreDefinitions.SesamFiniteElementType.QuadraticTriangleShell:
+                case CoreDefinitions.SesamFiniteElementType.QuadraticTriangleShell: case CoreDefinitions.SesamFiniteElementType.SCTS:
                     return new QuadraticBasisShell(elementType);
-                case CoreDefinitions.SesamFiniteElementType.QuadraticQuadrangle2d:
+                case CoreDefinitions.SesamFiniteElementType.QuadraticQuadrangle2d: case CoreDefinitions.SesamFiniteElementType.IQQE:
                     return new BiQuadraticBasis(elementType);
-                case CoreDefinitions.SesamFiniteElementType.QuadraticQuadrangleShell:
+                case CoreDefinitions.SesamFiniteElementType.QuadraticQuadrangleShell: case CoreDefinitions.SesamFiniteElementType.SCQS:
                      return new BiQuadraticBasisShell(elementType);
                 case CoreDefinitions.SesamFiniteElementType.CubicTriangle2d:
                 case CoreDefinitions.SesamFiniteElementType.QuarticTriangle2d:

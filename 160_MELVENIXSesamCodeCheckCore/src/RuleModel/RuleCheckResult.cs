@@ -51,6 +51,11 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
         }
 
         /// <summary>
+        /// A rule for which no criterion was evaluated: not checked, not satisfied.
+        /// </summary>
+        public RuleCheckResult(IRuleDefinition ruleDefinition) : this(ruleDefinition, null) { }
+
+        /// <summary>
         /// Copy constructor. Creates a shallow copy of the given rule check result
         /// </summary>
         /// <param name="result">The rule check result to copy </param>
