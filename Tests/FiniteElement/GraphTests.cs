@@ -1,0 +1,47 @@
+using MELVENIX.Sesam.Sif.Graph;
+using MELVENIX.Sesam.SifApi.Graph;
+
+namespace Tests.FiniteElement;
+
+public class GraphTests
+{
+    // Element number -> its nodes.
+    private static Adjacency Elements(params int[][] elements)
+    {
+        var elementNodes = new Adjacency(true);
+        for (var e = 0; e < elements.Length; e++)
+            elementNodes.Add(e + 1, new Vertex(e + 1, elements[e]));
+        return elementNodes;
+    }
+
+    [Fact]
+    public void NodesOfAQuadStripAreConnectedThroughTheirElements()
+    {
+        // 1-2-3 over 4-5-6: two quads sharing the edge 2-5.
+        var elementNodes = Elements([1, 2, 5, 4], [2, 3, 6, 5]);
+        var nodeElements = new Adjacency(elementNodes);
+        var graph = new AdjacencyStructure(nodeElements, elementNodes, false);
+
+        Assert.Equal(6, graph.NumberOfVertices);
+        Assert.Equal(new List<int> { 2, 4, 5 }, graph.GetListOfNeighbours(1));
+        Assert.Equal(new List<int> { 1, 3, 4, 5, 6 }, graph.GetListOfNeighbours(2));
+
+        var levels = graph.BuildRootedLevelStructure(1);
+        Assert.Equal(new List<int> { 1 }, levels.GetListOfNeighbours(1));
+        Assert.Equal(new List<int> { 2, 4, 5 }, levels.GetListOfNeighbours(2));
+        Assert.Equal(new List<int> { 3, 6 }, levels.GetListOfNeighbours(3));
+        Assert.Equal(3, levels.MaximalWidthOfLevelStructure);
+
+        Assert.True(GraphAlgorithmsSparse.BreadthFirstSearch(1, elementNodes, nodeElements, out var bfsLevels));
+        Assert.Equal(new List<int> { 3, 6 }, bfsLevels[2]);
+    }
+
+    [Fact]
+    public void BreadthFirstSearchReportsADisconnectedModel()
+    {
+        var elementNodes = Elements([1, 2, 3], [4, 5, 6]);
+        var nodeElements = new Adjacency(elementNodes);
+
+        Assert.False(GraphAlgorithmsSparse.BreadthFirstSearch(1, elementNodes, nodeElements, out _));
+    }
+}
