@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.Core;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;

@@ -1,4 +1,5 @@
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using Action = MELVENIX.Sesam.SifApi.Core.CoreDefinitions.Action;
 
 namespace MELVENIX.Sesam.SifApi.AnalysisModel
 {

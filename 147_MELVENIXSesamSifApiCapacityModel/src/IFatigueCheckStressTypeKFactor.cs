@@ -8,7 +8,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// Setting the stress type K factor is expected to make IsStressTypeKFactorAssigned return
         /// true.
         /// </summary>
-        void SetStressTypeKFactor(CoreDefinitions.IStressTypeKFactor stressTypeKFactor);
+        void SetStressTypeKFactor(IStressTypeKFactor stressTypeKFactor);
         bool IsStressTypeKFactorAssigned { get; }
     }
 }

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using MELVENIX.Sesam.SifApi.Core;
+using MELVENIX.Sesam.SifApi.DataTypes;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+
+namespace MELVENIX.Sesam.SifApi.CapacityModel
+{
+    /// <summary>
+    /// What FatigueExtrapolateData offers its callers.
+    /// </summary>
+    public interface IFatigueExtrapolateData
+    {
+        double ElementThicknessAtHotSpot { get; }
+        CoreDefinitions.SesamFatigueHotSpotType SesamFatigueHotSpotActionType { get; }
+        CoreDefinitions.SesamFatigueHotSpotEffectiveStressMethodS4341 SesamFatigueHotSpotEffectiveStressRpc203MethodS4341 { get; }
+        Point WeldNormalLineXDirection { get; }
+        Point WeldNormalLineYDirection { get; }
+        Point WeldNormalLineZDirection { get; }
+        IFatigueCurveFit CurveOnTheWeldNormalLine { get; }
+        IFatigueArcLengthComputer ForCurveOnTheWeldNormalLine { get; }
+        List<FatigueExtrapolateDimension> Dimensions { get; }
+        IFatigueCheckPointHotSpotGeometryOptions FatigueCheckPointHotSpotGeometryOptions { get; }
+    }
+}

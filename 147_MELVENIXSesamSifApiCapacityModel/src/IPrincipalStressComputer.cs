@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using MELVENIX.Sesam.SifApi.AnalysisModel;
+using MELVENIX.Sesam.SifApi.Core;
+using MELVENIX.Sesam.SifApi.DataTypes;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+
+namespace MELVENIX.Sesam.SifApi.CapacityModel
+{
+    /// <summary>
+    /// What PrincipalStressComputer offers its callers.
+    /// </summary>
+    public interface IPrincipalStressComputer
+    {
+        void ComputePrincipalStresses( Double[] stressArray, List<FiniteElementResultDescription> stressArrayComponents);
+        void ComputePrincipalStresses( Double[] stressArray, List<FiniteElementResultDescription> stressArrayComponents, Double[] principalStresses);
+        void ComputePrincipalStressesAndDirectionVectors( Double[] stressArray, List<FiniteElementResultDescription> stressArrayComponents, Double[] principalStresses, Double[] directionVectors, CoreDefinitions.SesamFatigueCheckPointElementMethod sesamFatigueCheckPointElementMethod);
+        int NumberOfPrincipalStresses { get; }
+        List<Double> PrincipalStresses { get; }
+        List<Double[]> DirectionVectors { get; }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using MELVENIX.Sesam.SifApi.Core;
+using MELVENIX.Sesam.SifApi.DataTypes;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+
+namespace MELVENIX.Sesam.SifApi.CapacityModel
+{
+    /// <summary>
+    /// What RainflowCycleCountAccumulatorS4341 offers its callers.
+    /// </summary>
+    public interface IRainflowCycleCountAccumulator
+    {
+        void Accumulate(SortedDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults, bool addFirstPoint = false, bool isNotFirstSequence = false);
+        void AccumulateAndStoreTurningPoints(SortedDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults, bool addFirstPoint = false, bool isNotFirstSequence = false);
+        List<IPeakAndValleyData> GetTurningPoints();
+        List<IRainflowCycleCounter> RainflowCycleCounters { get; }
+    }
+}
