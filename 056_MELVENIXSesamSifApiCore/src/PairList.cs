@@ -15,4 +15,7 @@ public class PairList<T>
     public T[] ListA { get; }
 
     public T[] ListB { get; }
+
+    /// <summary>True when the second list is there (a complex result).</summary>
+    public bool IsListBSet => ListB != null;
 }
