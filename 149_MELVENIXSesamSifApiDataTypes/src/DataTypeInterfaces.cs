@@ -197,6 +197,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         double[] InterpolationMatrixToCentroid { get; }
         void ComputeTex(double[] ipoint);
         void ComputeTexMex();
+        bool ElementSupportExtrapolationToNodes();
     }
 
     /// <summary>An element's result points (RDPOINTS) with their coordinates (RDIELCOR).</summary>

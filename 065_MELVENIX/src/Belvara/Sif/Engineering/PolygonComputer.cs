@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.Sif.Engineering;
+namespace MELVENIX.Sesam.Sif.Engineering;
 
 /// <summary>
 /// Computer methods for polygon operations including coplanarity and collinearity detection.

@@ -1,6 +1,6 @@
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.Sif.Engineering;
+namespace MELVENIX.Sesam.Sif.Engineering;
 
 /// <summary>
 /// Represents an edge in the polygon with thickness information.

@@ -1,8 +1,8 @@
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace MELVENIX.Belvara.Sif.Engineering
+namespace MELVENIX.Sesam.Sif.Engineering
 {
     public class PolygonNode
     {

@@ -164,7 +164,6 @@ namespace MELVENIX.Sesam.Sif.Engineering
                     out areaCentre,
                     out Point principalAxis,
                     out bool isCollinearFromStraightLine,
-                    useTrefftzDiagonal: false,
                     tolerance: tolerance);
             }
             else
@@ -355,7 +354,7 @@ namespace MELVENIX.Sesam.Sif.Engineering
             double totalArea;
             // These axes must match the ones used inside ComputeShearCenter for the local
             // coordinates to map back correctly.
-            if (!graph.ComputeAreaCenterAndPrincipalAxesFullTensor(out totalArea, out areaCentre, out principalAxis1, out principalAxis2, out principalAxis3, tolerance, forceSVD: true))
+            if (!graph.ComputeAreaCenterAndPrincipalAxesFullTensor(out totalArea, out areaCentre, out principalAxis1, out principalAxis2, out principalAxis3, tolerance, numericallyStable: true))
                 return false;
 
             double shearLocalX1, shearLocalX2;

@@ -7,7 +7,7 @@ using System.Linq;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.Core;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
-using MELVENIX.Sesam.SifApi.DataTypes.MxlFileDataTypes;
+using MELVENIX.Sesam.SifApi.CapacityModel;
 
 
 /// <summary>
