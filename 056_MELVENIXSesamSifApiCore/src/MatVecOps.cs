@@ -44,6 +44,20 @@ public static class MatVecOps
     public static double[] MatrixMultiplyPreTransPost(int n, double[] t, double[] a) =>
         Multiply(n, Multiply(n, t, true, a, false), false, t, false);
 
+    /// <summary>
+    /// a * b * transpose(a) for a symmetric b given by its upper triangle row by row (n (n + 1) / 2
+    /// values); the result is the full n x n matrix.
+    /// </summary>
+    public static double[] MatrixMultiplyPrePostSpecial_BSym(double[] a, double[] bUpper)
+    {
+        int n = (int)Math.Round((Math.Sqrt(8.0 * bUpper.Length + 1.0) - 1.0) / 2.0);
+        var b = new double[n * n];
+        for (int i = 0, k = 0; i < n; i++)
+            for (int j = i; j < n; j++, k++)
+                b[j * n + i] = b[i * n + j] = bUpper[k];
+        return MatrixMultiplyPrePostTrans(n, a, b);
+    }
+
     /// <summary>a times the n values of x from offset on.</summary>
     public static double[] MatrixVectorMultiply(int n, double[] a, double[] x, int offset = 0)
     {

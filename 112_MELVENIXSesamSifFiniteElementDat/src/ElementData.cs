@@ -218,13 +218,13 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Data
                 if (MaterialData.Count == 1)
                 {
                     var elmat = new ElasticityMatrix(morsmel);
-                    this.elasticityMatrix = elmat.AnIsotropicPlaneStress(ref youngsModulus, this.NodeGcoord);
+                    this.elasticityMatrix = elmat.AnIsotropicPlaneStress(out youngsModulus, this.NodeGcoord);
                 }
                 else if (MaterialData.Count == 2)
                 {
                     var material2 = MaterialData[1] as Mtrmel;
                     var mel = new ElasticityMatrix(morsmel, material2);
-                    this.elasticityMatrix = mel.AnIsotropicPlaneStress(ref youngsModulus, this.NodeGcoord);
+                    this.elasticityMatrix = mel.AnIsotropicPlaneStress(out youngsModulus, this.NodeGcoord);
                 }
                 else
                 {
