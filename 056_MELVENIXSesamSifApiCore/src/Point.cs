@@ -35,6 +35,24 @@ public class Point
     public double Z { get; set; }
     public PointType Type { get; set; }
 
+    public void UpdatePointId(int id) => Id = id;
+
+    /// <summary>Adds the coordinates to this point (e.g. to sum points before AveragePoint).</summary>
+    public void AddToPoint(double x, double y, double z)
+    {
+        X += x;
+        Y += y;
+        Z += z;
+    }
+
+    /// <summary>Divides the coordinates by the number of points summed into this one.</summary>
+    public void AveragePoint(int numberOfPoints)
+    {
+        X /= numberOfPoints;
+        Y /= numberOfPoints;
+        Z /= numberOfPoints;
+    }
+
     public static string ToString(Point point) =>
         point == null ? "null" : string.Create(CultureInfo.InvariantCulture, $"Id = {point.Id}, X = {point.X}, Y = {point.Y}, Z = {point.Z}, Type = {point.Type}");
 
