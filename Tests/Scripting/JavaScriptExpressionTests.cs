@@ -43,6 +43,71 @@ namespace Tests.Scripting
         }
     }
 
+    public class ScriptTextAndErrorTests
+    {
+        [Fact]
+        public void QuantitiesWithUnitsAdd()
+        {
+            var expression = new JavaScriptExpression { QuantityProvider = new UnitQuantityProvider() };
+            expression.Parse("var d = 5 m + 20 cm; d / 2 cm");
+
+            Assert.Equal(260.0, (double)expression.Evaluate(new JavaScriptExecutionContext()), 9);
+        }
+
+        [Fact]
+        public void ToScriptGivesTextThatParsesToTheSameResult()
+        {
+            const string script = "function f(a, b) { if (a > b) return a - b; else return b; } var s = 0; for (var i = 0; i < 4; i++) s += f(i, 1); s * 2";
+            var first = new JavaScriptExpression();
+            first.Parse(script);
+            var builder = new OBBEBEX.Sigma.Scripting.Core.ScriptBuilder();
+            first.ExpressionTree.ToScript(builder);
+
+            var second = new JavaScriptExpression();
+            second.Parse(builder.ToString());
+
+            Assert.Equal(first.Evaluate(new JavaScriptExecutionContext()), second.Evaluate(new JavaScriptExecutionContext()));
+            Assert.Equal(10, second.Evaluate(new JavaScriptExecutionContext()));
+        }
+
+        [Fact]
+        public void SyntaxAndRuntimeErrorsRaiseScriptExceptionWithPlace()
+        {
+            var expression = new JavaScriptExpression();
+            var syntax = Assert.Throws<ScriptException>(() => expression.Parse("var a = 1;\nvar b = (a + ;"));
+            Assert.Equal((2, 14), (syntax.Line, syntax.Column));
+
+            expression.Parse("var a = 1;\n  a = missing + 1;");
+            var runtime = Assert.Throws<ScriptException>(() => expression.Evaluate(new JavaScriptExecutionContext()));
+            Assert.Equal((2, 7), (runtime.Line, runtime.Column));
+        }
+
+        [Fact]
+        public void AbortScriptExceptionStopsARunningScript()
+        {
+            var context = new JavaScriptExecutionContext();
+            var expression = new JavaScriptExpression();
+            expression.Parse("var n = 0;\nwhile (true) { n = n + 1; }");
+            expression.NotifyBeforeStatementExecute((statement, line) =>
+                context.HasVariable("n") && (int)context.GetValue("n") >= 3 ? throw new AbortScriptException("stopped", line, 0) : true);
+
+            var abort = Assert.Throws<AbortScriptException>(() => expression.Evaluate(context));
+
+            Assert.Equal(2, abort.Line);
+            Assert.Equal(3, context.GetValue("n"));
+        }
+
+        /// <summary>Units and their arithmetic as the workspace's quantity provider (025) gives them.</summary>
+        private class UnitQuantityProvider : OBBEBEX.Sigma.Scripting.Core.IScriptableQuantityProvider
+        {
+            public object FindUnit(string unit) => QuantityTypes.UnitProvider.Default.GetUnit(unit);
+            public object Scale(object q, double f) => f * (dynamic)q;
+            public object Multiply(object q1, object q2) => (dynamic)q1 * (dynamic)q2;
+            public object Divide(object q1, object q2) => (dynamic)q1 / (dynamic)q2;
+            public object Pow(object q, int n) => throw new NotSupportedException();
+        }
+    }
+
     internal static class ContextExtensions
     {
         public static JavaScriptExecutionContext With(this JavaScriptExecutionContext context, string name, object value)

@@ -305,8 +305,10 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
         {
             switch (token.Rule.Id)
             {
-                case 4: return new StatementList(token);
-                case 19: return new EmptyStatement(token);
+                case 4:
+                case 5: return new StatementList(token);
+                case 19:
+                case 149: return new EmptyStatement(token);
                 case 21: return new ContinueStatement(token);
                 case 22: return new BreakStatement(token);
                 case 23: return new ObjectLiteralElement(token);
