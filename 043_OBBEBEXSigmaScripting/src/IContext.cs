@@ -16,12 +16,9 @@ namespace OBBEBEX.Sigma.Scripting
         void BindVariable(string variableName, object value);
         bool SetValueIfDefined(string varName, object value);
         void UnbindVariable(string varName);
-        IDictionary<string, object> Variables { get; }
         IEnumerable<string> VariableNames { get; }
         IList<string> UsingNamespaces { get; set; }
-        void AddNamespace(string ns);
         IContext New();
-        IScope Scope { get; }
     }
 
     /// <summary>
