@@ -292,39 +292,39 @@ public partial class CoreDefinitions
         IIFOneReference1ManyWithTheSameReference = 51,
         IIFTwoReference15ManyWithTheSameReference = 52,
         HIERARCH = 1000,
-        Invalid = 1001,
-        One = 1002,
-        OneWhereOneEqualBlock = 1003,
-        OneWhereOneEqualElementTypCoord = 1004,
-        OneWhereOneEqualOneGroup = 1005,
-        OneWhereOneEqualSuperElement = 1006,
-        OneWhereOneEqualTwoGroups = 1007,
-        OneWithOneReadact = 1008,
-        OneWithTwoReaderfts = 1009,
-        SifDataTypeConnectionMasterConnectionElements = 1010,
-        SifDataTypeTableOfContextIndexes = 1011,
+        Invalid = NoIndexTypeDefined,
+        One = OneDimensional,
+        OneWhereOneEqualBlock = IIFOneReference1DataField,
+        OneWhereOneEqualElementTypCoord = IIFTwoReference12DataField,
+        OneWhereOneEqualOneGroup = IIFOneReference2DataField,
+        OneWhereOneEqualSuperElement = RIFOneReference,
+        OneWhereOneEqualTwoGroups = RIFTwoReference,
+        OneWithOneReadact = IIFNoReference,
+        OneWithTwoReaderfts = IIFNoReferenceDateText,
+        SifDataTypeConnectionMasterConnectionElements = IIFTwoReference15ManyWithTheSameReference,
+        SifDataTypeTableOfContextIndexes = IIFOneReference1ManyWithTheSameReference,
         SifIndexDefinitionMustBeDefined = 1012,
         SifIndexDefinitionUndefined = 1013,
-        Three = 1014,
-        Two = 1015,
-        WithAnyKindOfRepetitionMultipleTimes = 1016,
-        WithExtraDataTypRows = 1017,
-        Zero = 1018,
+        Three = ThreeDimensional,
+        Two = TwoDimensional,
+        WithAnyKindOfRepetitionMultipleTimes = IIFOneReference1ManyWithTheSameReference,
+        WithExtraDataTypRows = IIFTwoReference15ManyWithTheSameReference,
+        Zero = NoReference,
     }
 
     /// <summary>Kind of interface file.</summary>
     public enum SifFileType
     {
-        InputSifFile = 0,
+        InputSifFile = SIF,
         SIF = 1,
         SIN = 2,
         SIU = 3,
         Sie = 4,
-        Sif = 5,
+        Sif = SIF,
         SifResultFile = 6,
-        Sin = 7,
-        SinFile = 8,
-        Siu = 9,
+        Sin = SIN,
+        SinFile = SIN,
+        Siu = SIU,
     }
 
     /// <summary>Kind of card (see GetCardType).</summary>
@@ -429,24 +429,24 @@ public partial class CoreDefinitions
         tau_nthstrss = 1048,
     }
 
-    /// <summary>Force component codes of RDFORCES (ICOMP).</summary>
+    /// <summary>Force component codes of RDFORCES (ICOMP): the section forces and moments 1 to 6; the other names get codes of their own.</summary>
     public enum RdforcesCompRef
     {
-        BeamCurved_momentInPlane = 0,
-        BeamCurved_momentNormalToPlane = 1,
-        BeamCurved_normalForce = 2,
-        BeamCurved_shearForceInPlane = 3,
-        BeamCurved_shearForceNormalToPlane = 4,
-        BeamCurved_torsionalMomentInPlane = 5,
-        DistributedForceFx = 6,
-        DistributedForceFy = 7,
-        DistributedForceFz = 8,
-        FX = 9,
-        FY = 10,
-        FZ = 11,
-        MX = 12,
-        MY = 13,
-        MZ = 14,
+        FX = 1,
+        FY = 2,
+        FZ = 3,
+        MX = 4,
+        MY = 5,
+        MZ = 6,
+        BeamCurved_normalForce = 1000,
+        BeamCurved_shearForceInPlane = 1001,
+        BeamCurved_shearForceNormalToPlane = 1002,
+        BeamCurved_torsionalMomentInPlane = 1003,
+        BeamCurved_momentInPlane = 1004,
+        BeamCurved_momentNormalToPlane = 1005,
+        DistributedForceFx = 1006,
+        DistributedForceFy = 1007,
+        DistributedForceFz = 1008,
     }
 
     /// <summary>Strain component codes of RDSTRAIN (ICOMP).</summary>
@@ -622,6 +622,7 @@ public partial class CoreDefinitions
         ULS = 16,
         Unconstrained = 17,
         UnitDomainA = 18,
+        Sestra = 19,
     }
 
     /// <summary>Options of core computations.</summary>
@@ -730,6 +731,11 @@ public partial class CoreDefinitions
         WeldNoXCNoX = 94,
         WeldNotchX = 95,
         WeldXCXC = 96,
+        ForElementScreening = 97,
+        GlobalInPlate = 98,
+        GlobalOnPlate = 99,
+        InPlane = 100,
+        ShearAndTorsion = 101,
     }
 
     /// <summary>Side of a fatigue check point.</summary>
@@ -772,6 +778,7 @@ public partial class CoreDefinitions
         Upper = 34,
         UpperSide = 35,
         X = 36,
+        Auto = 37,
     }
 
     /// <summary>Kind of fatigue check point.</summary>
@@ -783,6 +790,9 @@ public partial class CoreDefinitions
         Hotspot = 3,
         JOINT_FORCE = 4,
         Joint = 5,
+        Line = 6,
+        Manual = 7,
+        Point = 8,
     }
 
     /// <summary>Element method of a fatigue check point.</summary>
@@ -908,6 +918,7 @@ public partial class CoreDefinitions
         SectorMethod = 8,
         SesamFatigueSemiCircle = 9,
         SingleSectorOnElementBasis = 10,
+        Automatic = 11,
     }
 
     /// <summary>Angle unit of fatigue input.</summary>
@@ -965,4 +976,105 @@ public partial class CoreDefinitions
             ElementLine.ElementInternal => !edgesOnly,
             _ => false,
         };
+}
+
+public partial class CoreDefinitions
+{
+    /// <summary>What a result point interpretation does with the stresses.</summary>
+    public enum Action
+    {
+        Bending = 0,
+        CheckElementStresses = 1,
+        Membrane = 2,
+        SetElementResults = 3,
+        Shell = 4,
+        Solid = 5,
+    }
+
+    /// <summary>How stresses are brought to a result point.</summary>
+    public enum Method
+    {
+        EWM = 0,
+        EXT = 1,
+        Extrapolate = 2,
+        HotSpot = 3,
+        Interpolate = 4,
+        NoAction = 5,
+        SET = 6,
+        StofatMethod = 7,
+    }
+
+    /// <summary>Part of an element a result point interpretation covers.</summary>
+    public enum Area
+    {
+        Corner = 0,
+        End = 1,
+        Face = 2,
+        InPlane = 3,
+        Middle = 4,
+        OneBnd = 5,
+        PlaneStress = 6,
+        WholeSection = 8,
+        XY_area = 7,
+    }
+
+}
+
+public partial class CoreDefinitions
+{
+    /// <summary>Definitions of the girder capacity models (imported by the buckling model JSON).</summary>
+    public static class SesamGcmDefinitionsMn
+    {
+    }
+
+    /// <summary>Definitions of the stiffener capacity models (imported by the buckling model JSON).</summary>
+    public static class SesamScmDefinitionsMn
+    {
+    }
+}
+
+public partial class CoreDefinitions
+{
+    /// <summary>
+    /// How stress concentration factors apply to an element type: to membrane, axisymmetric and
+    /// solid elements through the axial and shear factors, to shells also through the bending
+    /// factor; other element types take none.
+    /// </summary>
+    public enum ElementTypeForSCF
+    {
+        NotLegal = 0,
+        ElementTypeMembrane = 1,
+        ElementTypeShell = 2,
+        ElementTypeSolid = 3,
+        AxisymmetricElement = 4,
+        MembraneElement = ElementTypeMembrane,
+        ShellElement = ElementTypeShell,
+    }
+
+    public static ElementTypeForSCF IsLegalElementForSCF(SesamFiniteElementType elementType) =>
+        elementType switch
+        {
+            SesamFiniteElementType.AXCS or SesamFiniteElementType.AXLQ or SesamFiniteElementType.AXLS or SesamFiniteElementType.AXQQ
+                => ElementTypeForSCF.AxisymmetricElement,
+            _ => GetSesamFiniteElementTypeDimension(elementType) switch
+            {
+                SesamFiniteElementTypeDimension.Dim2Dm => ElementTypeForSCF.ElementTypeMembrane,
+                SesamFiniteElementTypeDimension.Dim2Ds => ElementTypeForSCF.ElementTypeShell,
+                SesamFiniteElementTypeDimension.Dim3D => ElementTypeForSCF.ElementTypeSolid,
+                _ => ElementTypeForSCF.NotLegal,
+            },
+        };
+}
+
+/// <summary>The element type look-ups of CoreDefinitions called on the element type itself.</summary>
+public static class SesamFiniteElementTypeExtensions
+{
+    public static bool GetElementHasMidsideNodes(this CoreDefinitions.SesamFiniteElementType elementType) =>
+        CoreDefinitions.GetElementHasMidsideNodes(elementType);
+
+    public static bool Is2DElementThickShell(this CoreDefinitions.SesamFiniteElementType elementType) =>
+        CoreDefinitions.Is2DElementThickShell(elementType);
+
+    public static CoreDefinitions.ElementTypeForSCF IsLegalElementForSCF(this CoreDefinitions.SesamFiniteElementType elementType) =>
+        CoreDefinitions.IsLegalElementForSCF(elementType);
 }
