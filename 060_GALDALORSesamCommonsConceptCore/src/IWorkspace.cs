@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using OBBEBEX.Sigma.ApplicationCore;
 using System.Collections.Generic;
 using GALDALOR.Commons.ModelCore;

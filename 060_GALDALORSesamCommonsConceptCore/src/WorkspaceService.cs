@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using System.Diagnostics;
 using Trace = System.Diagnostics.Trace;
 using System.Reflection;

@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using MELVENIX.Sesam.Telemetry.Logger.Interfaces;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;

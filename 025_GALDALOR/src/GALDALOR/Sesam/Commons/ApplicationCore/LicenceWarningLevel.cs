@@ -7,6 +7,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore {
         None,
         Info,
         Warning,
-        Error
+        Error,
+        Highlighted
     }
 }

@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using OBBEBEX.Sigma.ApplicationCore;
 using System;
