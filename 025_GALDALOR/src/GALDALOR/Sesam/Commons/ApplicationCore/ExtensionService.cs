@@ -80,7 +80,7 @@ public abstract class ExtensionService : IExtensionService
             // Only major and minor form the folder name, so version 3.2.5 uses "3.2" and builds of
             // one minor version share extensions.
             var productVersion = $"{version?.Major ?? 0}.{version?.Minor ?? 0}";
-            extensionsFolder = Path.Combine(localAppData, $"{companyName}\\{productName}\\{productVersion}\\{ExtensionsFolderName}");
+            extensionsFolder = Path.Combine(localAppData, companyName, productName, productVersion, ExtensionsFolderName);
             if (!Directory.Exists(extensionsFolder))
             {
                 Directory.CreateDirectory(extensionsFolder);
