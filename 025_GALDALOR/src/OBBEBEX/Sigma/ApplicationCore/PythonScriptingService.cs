@@ -11,6 +11,7 @@ using Trace = System.Diagnostics.Trace;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 
@@ -165,6 +166,11 @@ namespace OBBEBEX.Sigma.ApplicationCore
 
         public static IEnumerable<string> FindPythonDlls()
         {
+            if (!OperatingSystem.IsWindows())
+            {
+                return SharedLibraryFolders().SelectMany(d => Directory.EnumerateFiles(d, "libpython3*.so")).ToList();
+            }
+
             var psi = new ProcessStartInfo("where", "python.exe")
             {
                 UseShellExecute = false,
@@ -206,6 +212,12 @@ namespace OBBEBEX.Sigma.ApplicationCore
 
         public static string FindPythonHomeDirectory()
         {
+            if (!OperatingSystem.IsWindows())
+            {
+                // Outside Windows the home is the folder of the system's Python shared library.
+                return SharedLibraryFolders().FirstOrDefault(d => Directory.EnumerateFiles(d, "libpython3*.so").Any()) ?? string.Empty;
+            }
+
             using var process = new Process();
             var psi = new ProcessStartInfo("where", "python.exe")
             {
@@ -230,8 +242,18 @@ namespace OBBEBEX.Sigma.ApplicationCore
             }
         }
 
+        /// <summary>The folders that hold shared libraries on Linux (the Debian multiarch folder first).</summary>
+        private static IEnumerable<string> SharedLibraryFolders() =>
+            new[] { $"/usr/lib/{RuntimeInformation.ProcessArchitecture.ToString().ToLowerInvariant().Replace("x64", "x86_64").Replace("arm64", "aarch64")}-linux-gnu", "/usr/lib", "/usr/local/lib" }
+                .Where(Directory.Exists);
+
         private static string FindPythonDll(string path)
         {
+            if (!OperatingSystem.IsWindows())
+            {
+                return Directory.EnumerateFiles(path, "libpython3*.so").OrderByDescending(f => f).FirstOrDefault() ?? string.Empty;
+            }
+
             return Directory.EnumerateFiles(path, "python*.dll")
                 .Where(py => !py.EndsWith("python3.dll")).FirstOrDefault() ?? string.Empty;
         }

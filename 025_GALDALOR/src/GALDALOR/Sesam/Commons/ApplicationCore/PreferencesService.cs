@@ -54,7 +54,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
 			};
 
 		public PreferencesService()
-			: this(ApplicationUtilities.GetApplicationName(), WindowsIdentity.GetCurrent().ToString().ToUpper())
+			: this(ApplicationUtilities.GetApplicationName(), (OperatingSystem.IsWindows() ? WindowsIdentity.GetCurrent().ToString() : typeof(WindowsIdentity).FullName).ToUpper())
 		{ }
 
 		private PreferencesService(string applicationName, string scope)

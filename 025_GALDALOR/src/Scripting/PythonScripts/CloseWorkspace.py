@@ -1,0 +1,6 @@
+# Helper script of the Python scripting service (written from its callers).
+
+
+def CloseWorkspace():
+    """Closes the current workspace."""
+    _environment().CloseWorkspace()

@@ -1,0 +1,20 @@
+using GALDALOR.Sesam.Commons.ApplicationCore;
+using OBBEBEX.Sigma.ApplicationCore;
+using QuantityTypes;
+using Xunit;
+
+namespace Tests.Geometry;
+
+public class PythonScriptingServiceTests
+{
+    [Fact]
+    public void ScriptRunsOnTheSystemPythonWithUnitsAndBoundVariables()
+    {
+        using var python = new PythonScriptingService(new QuantityProvider(), new PreferencesService(), new SessionInfo());
+
+        python.BindVariable("count", 3);
+        python.Execute("length = count * Unit('m') + 20 * Unit('mm')");
+
+        Assert.Equal(3.02, ((Length)python.GetValue("length")).Value, 12);
+    }
+}
