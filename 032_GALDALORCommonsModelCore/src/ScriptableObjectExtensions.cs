@@ -30,6 +30,9 @@ namespace GALDALOR.Commons.ModelCore
                     return !(scriptableAttribute != null && !scriptableAttribute.IsScriptable);
                 case ScriptableMode.OptIn:
                     return scriptableAttribute != null && scriptableAttribute.IsScriptable;
+                case ScriptableMode.ReadProperties:
+                    // Public properties, unless marked otherwise.
+                    return IsPublic(instanceProperty) && !(scriptableAttribute != null && !scriptableAttribute.IsScriptable);
                 default:
                     return true;
             }
@@ -54,6 +57,8 @@ namespace GALDALOR.Commons.ModelCore
                     return !(scriptableAttribute != null && !scriptableAttribute.ExportableToScript);
                 case ScriptableMode.OptIn:
                     return scriptableAttribute != null && scriptableAttribute.ExportableToScript;
+                case ScriptableMode.ReadProperties:
+                    return IsPublic(instanceProperty) && !(scriptableAttribute != null && !scriptableAttribute.ExportableToScript);
                 default:
                     return true;
             }
@@ -63,6 +68,8 @@ namespace GALDALOR.Commons.ModelCore
         /// Matches the attribute type exactly, so derived attribute types are ignored; attributes
         /// inherited from base types are included.
         /// </summary>
+        private static bool IsPublic(PropertyInfo property) => property.GetMethod?.IsPublic == true;
+
         private static TAttribute GetAttribute<TAttribute>(this Type type) where TAttribute : Attribute
         {
             var attributes = type.GetTypeInfo().GetCustomAttributes(true).ToList();
