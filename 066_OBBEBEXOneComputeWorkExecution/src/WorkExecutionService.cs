@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using OBBEBEX.One.Compute.Core.FlowModel;
+using MELVENIX.One.Compute.Core.FlowModel;
 using OBBEBEX.One.Compute.WorkExecution.ExecutionModel;
 namespace OBBEBEX.One.Compute.WorkExecution
 {

@@ -1,5 +1,5 @@
-using OBBEBEX.One.Compute.Core.FlowModel;
-using OBBEBEX.One.Compute.Core.Scheduling;
+using MELVENIX.One.Compute.Core.FlowModel;
+using MELVENIX.One.Compute.Core.Scheduling;
 using OBBEBEX.One.Compute.WorkExecution;
 using OBBEBEX.One.Compute.WorkExecution.ExecutionModel;
 using Xunit;

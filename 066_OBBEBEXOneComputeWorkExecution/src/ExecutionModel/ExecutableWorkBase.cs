@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using OBBEBEX.One.Compute.Core.FlowModel;
+using MELVENIX.One.Compute.Core.FlowModel;
 namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 {
 

@@ -1,5 +1,5 @@
 using System;
-using OBBEBEX.One.Compute.Core.Scheduling;
+using MELVENIX.One.Compute.Core.Scheduling;
 
 namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 {

@@ -1,4 +1,4 @@
-using OBBEBEX.One.Compute.Core.FlowModel;
+using MELVENIX.One.Compute.Core.FlowModel;
 
 namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using OBBEBEX.One.Compute.Core.Scheduling;
+using MELVENIX.One.Compute.Core.Scheduling;
 namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 {
 	/// <summary>

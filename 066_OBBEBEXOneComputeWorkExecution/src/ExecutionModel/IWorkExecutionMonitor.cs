@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using OBBEBEX.One.Compute.Core.Scheduling;
+using MELVENIX.One.Compute.Core.Scheduling;
 
 namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 {

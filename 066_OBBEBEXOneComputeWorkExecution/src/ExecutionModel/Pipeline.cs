@@ -2,7 +2,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using OBBEBEX.One.Compute.Core.FlowModel;
+using MELVENIX.One.Compute.Core.FlowModel;
 namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 {
 	/// <summary>

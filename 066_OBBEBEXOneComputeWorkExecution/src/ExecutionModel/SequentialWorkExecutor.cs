@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using OBBEBEX.One.Compute.Core.FlowModel;
+using MELVENIX.One.Compute.Core.FlowModel;
 
 namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 {

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using OBBEBEX.One.Compute.Core.Scheduling;
+using MELVENIX.One.Compute.Core.Scheduling;
 
 namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 {

@@ -1,5 +1,5 @@
 using System;
-using OBBEBEX.One.Compute.Core.FlowModel;
+using MELVENIX.One.Compute.Core.FlowModel;
 
 namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 {

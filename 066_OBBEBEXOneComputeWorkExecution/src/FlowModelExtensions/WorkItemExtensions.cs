@@ -1,4 +1,4 @@
-using OBBEBEX.One.Compute.Core.FlowModel;
+using MELVENIX.One.Compute.Core.FlowModel;
 using OBBEBEX.One.Compute.WorkExecution.ExecutionModel;
 
 namespace OBBEBEX.One.Compute.WorkExecution.FlowModelExtensions

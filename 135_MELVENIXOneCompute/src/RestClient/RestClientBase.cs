@@ -27,7 +27,7 @@ namespace MELVENIX.One.Compute.RestClient
         protected Func<Task<string>>? GetAccessTokenCallbackAsync { get; set; }
 
         /// <summary>Posts body to given path and returns the <see cref="HttpResponseMessage"/>.</summary>
-        protected async Task<HttpResponseMessage> PostAsync(string path, object? body, CancellationToken cancellationToken = default)
+        protected async Task<HttpResponseMessage> PostAsync(string path, object? body = null, CancellationToken cancellationToken = default)
         {
             HttpContent? content = null;
             if (body != null)

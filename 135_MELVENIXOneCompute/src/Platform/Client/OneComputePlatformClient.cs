@@ -28,7 +28,7 @@ namespace MELVENIX.One.Compute.Platform.Client
     /// <summary>
     /// To create an instance of a <see cref="IOneComputePlatformClient"/> user must call one of the constructors of <see cref="OneComputePlatformClient"/>, else it will not work.
     /// </summary>
-    public class OneComputePlatformClient : RestClientBase, IOneComputePlatformClient
+    public partial class OneComputePlatformClient : RestClientBase, IOneComputePlatformClient
     {
         /// <summary>
         /// OneComputeWebApiBaseAddressMustBeGivenErrorMessage

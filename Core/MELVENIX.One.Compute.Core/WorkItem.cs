@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace OBBEBEX.One.Compute.Core.FlowModel
+namespace MELVENIX.One.Compute.Core.FlowModel
 {
     /// <summary>
     /// A node of a compute flow model: a unit of work or a composition of work items.
@@ -77,7 +77,7 @@ namespace OBBEBEX.One.Compute.Core.FlowModel
     }
 }
 
-namespace OBBEBEX.One.Compute.Core.Scheduling
+namespace MELVENIX.One.Compute.Core.Scheduling
 {
     /// <summary>
     /// Status of a work item.
