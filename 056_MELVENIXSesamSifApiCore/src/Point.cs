@@ -20,6 +20,12 @@ public class Point
 
     public Point(double x, double y, double z) : this(0, x, y, z) { }
 
+    /// <summary>A point in the x-y plane (z = 0), e.g. area coordinates of a triangle.</summary>
+    public Point(double x, double y) : this(0, x, y, 0.0) { }
+
+    /// <summary>A point with the coordinates xyz[0..2].</summary>
+    public Point(int idIn, double[] xyz) : this(idIn, xyz[0], xyz[1], xyz[2]) { }
+
     public Point(int idIn, double xIn, double yIn, double zIn, PointType typeIn = PointType.None)
     {
         Id = idIn;
@@ -34,6 +40,9 @@ public class Point
     public double Y { get; set; }
     public double Z { get; set; }
     public PointType Type { get; set; }
+
+    /// <summary>The coordinates as a new array { X, Y, Z }.</summary>
+    public double[] Xyz => [X, Y, Z];
 
     public static string ToString(Point point) =>
         point == null ? "null" : string.Create(CultureInfo.InvariantCulture, $"Id = {point.Id}, X = {point.X}, Y = {point.Y}, Z = {point.Z}, Type = {point.Type}");

@@ -1,9 +1,7 @@
 using System.IO;
 using MELVENIX.Sesam.Sif.Ellib.Hub;
-using MELVENIX.Sesam.Sif.Ellib.Hub.ComputeElementNode;
 using MELVENIX.Sesam.Sif.FiniteElement.Data;
 using MELVENIX.Sesam.Sif.FiniteElement.Helper;
-using MELVENIX.Sesam.Sif.FiniteElement.OutputStrings;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 

@@ -1,4 +1,5 @@
 using MELVENIX.Sesam.SifApi.AnalysisModel;
+using MELVENIX.Sesam.SifApi.Core;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Sif.FiniteElement;

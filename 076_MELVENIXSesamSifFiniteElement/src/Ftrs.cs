@@ -8,7 +8,6 @@ using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.Core;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
-using MELVENIX.Sesam.SifApi.Graph.Utility;
 using Point = MELVENIX.Sesam.SifApi.Core.Point;
 
 namespace MELVENIX.Sesam.Sif.FiniteElement

@@ -42,6 +42,18 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
             }
         }
 
+        /// <summary>
+        /// Displacement of a node with the six degrees of freedom UX, UY, UZ, RX, RY, RZ; complex when
+        /// an imaginary part is given.
+        /// </summary>
+        public static INodeDisplacement CreateDisplacement(ISifIndex id, double[] nodeResultsReal, double[] nodeResultsImag = null)
+        {
+            return new NodeDisplacement(id, nodeResultsImag != null,
+                [NodeComponents.DisplacementX, NodeComponents.DisplacementY, NodeComponents.DisplacementZ,
+                 NodeComponents.RotationX, NodeComponents.RotationY, NodeComponents.RotationZ],
+                nodeResultsReal, nodeResultsImag);
+        }
+
     }
     /// <summary>
     /// Class for basic implementation  of INodeResult 

@@ -265,7 +265,7 @@ public class SesamCoreElement : ISesamCoreElement, ISesamCoreWarpControl
             if (point.Z == 0.0)
             {
                 // Mid plane of the element, use the nodal coordinates
-                BasisFunctions.GlobalPoints(ref globalPoint, point, NodeCoordinates);
+                BasisFunctions.GlobalPoints(out globalPoint, point, NodeCoordinates);
             }
             else
             {
@@ -275,7 +275,7 @@ public class SesamCoreElement : ISesamCoreElement, ISesamCoreWarpControl
                 }
 
                 var points = CoordinatesInAPlane(point.Z, NodalTransformationMatricesBackingField);
-                BasisFunctions.GlobalPoints(ref globalPoint, point, points);
+                BasisFunctions.GlobalPoints(out globalPoint, point, points);
             }
             return globalPoint;
         }
@@ -550,7 +550,7 @@ public class SesamCoreElement : ISesamCoreElement, ISesamCoreWarpControl
             // The plane nodes are rebuilt for every point, because the points may lie at different
             // gamma values.
             var transformedNodeCoordinates = CoordinatesInAPlane(unit.Z, NodalTransformationMatricesBackingField);
-            BasisFunctions.GlobalPoints(ref point, unit, transformedNodeCoordinates);
+            BasisFunctions.GlobalPoints(out point, unit, transformedNodeCoordinates);
             result.Add(point);
         }
 
@@ -564,7 +564,7 @@ public class SesamCoreElement : ISesamCoreElement, ISesamCoreWarpControl
         Point point = default;
         foreach(var unit in unitDomainPoints)
         {
-            BasisFunctions.GlobalPoints(ref point, unit, nodeCoordinates);
+            BasisFunctions.GlobalPoints(out point, unit, nodeCoordinates);
             result.Add(point);
         }
 
@@ -622,7 +622,7 @@ public class SesamCoreElement : ISesamCoreElement, ISesamCoreWarpControl
         Point localX = default, localY = default;
         // The tangent vectors from the basis functions need not be orthogonal on a distorted
         // element. Only the x direction is kept as given.
-        basisFunctions.TangentVectors(ref localX, ref localY, point, nodeCoordinates);
+        basisFunctions.TangentVectors(out localX, out localY, point, nodeCoordinates);
         var nx = PointAlgorithms.Normalize(localX);
         var ny = PointAlgorithms.Normalize(localY);
         var cross = PointAlgorithms.CrossProduct(nx, ny);

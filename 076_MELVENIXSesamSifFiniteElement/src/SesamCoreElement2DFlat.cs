@@ -351,7 +351,7 @@ public class SesamCoreElement2DFlat : SesamCoreElement
   /// <param name="numberOfStressStateComponents"></param>
   /// <returns>An array of doubles holding the stresses at the middle of the left line followed by those at the middle of
   /// the right line; for other sides than the element side, the average of these two.</returns>
-  protected static double[] GetSigmaArrayMidPoint((int, int, int, int) tuple, ElementSide side, double[] sigma, int numberOfStressStateComponents)
+  protected static double[] GetSigmaArrayMidPoint((int, int, int, int) tuple, ElementSide side, double[] sigma, int numberOfStressStateComponents = 3)
   {
     // we want the points approximately in the middle on the lines from point 0 to 3 and on the lines from 1 to 2,
     // i.e. point 0-3 and point 1-2 are the extreme points on the corresponding line, and (point 0 + point 3)/2 is
@@ -402,7 +402,7 @@ public class SesamCoreElement2DFlat : SesamCoreElement
   /// <returns>An array of doubles holding, in order, the stresses at the left-bottom point, the left mid point, the left-top
   /// point, the right-bottom point, the right mid point and the right-top point; for other sides than the element side,
   /// the averages of the bottom, mid and top stresses of the two lines.</returns>
-  protected static double[] GetSigmaArrayEndPointsAndMidPoint((int, int, int, int) tuple, ElementSide side, double[] sigma, int numberOfStressStateComponents)
+  protected static double[] GetSigmaArrayEndPointsAndMidPoint((int, int, int, int) tuple, ElementSide side, double[] sigma, int numberOfStressStateComponents = 3)
   {
     // points 0 and 1 are the end points of the line where we want to compute the stresses
     // and points 2 and 3 are the end points of the line where we want to compute the derivative of the stresses with respect to position
@@ -474,7 +474,7 @@ public class SesamCoreElement2DFlat : SesamCoreElement
   /// <param name="numberOfStressStateComponents"></param>
   /// <returns>An array of doubles containing the stress values at the two specified result points, arranged in the order
   /// of the tuple items.</returns>
-  public static double[] GetSigmaArrayPoint((int, int) tuple, ElementSide side, double[] sigma, int numberOfStressStateComponents)
+  public static double[] GetSigmaArrayPoint((int, int) tuple, ElementSide side, double[] sigma, int numberOfStressStateComponents = 3)
   {
     // points 0 and 1 are the end points of the line where we want to compute the stresses; these are result points (unlike in 'GetSigmaArrayEndPointsAndMidPoint')
     (int point0, int point1) = tuple;

@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Core = MELVENIX.Sesam.SifApi.Core;
 
 namespace MELVENIX.Sesam.Sif.FiniteElement
 {
+    using Core = MELVENIX.Sesam.SifApi.Core;
+
     public class SesamCoreElementBtss : SesamCoreElementBeamCurved
     {
         private readonly double _delta;

@@ -167,6 +167,12 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
 
 
 
+        private static INodeDisplacement Get6DofNodeDisplacementReal(double[] real) =>
+            NodeResultFactory.CreateDisplacement(null, real);
+
+        private static INodeDisplacement Get6DofNodeDisplacementComplex(double[] real, double[] imag) =>
+            NodeResultFactory.CreateDisplacement(null, real, imag);
+
         /// <summary>
         /// Averages the six degrees of freedom component by component, for example 2.0 and 4.0 give
         /// 3.0. Only indices 0 to 5 are read, so each input needs at least six entries.

@@ -71,6 +71,12 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
         /// </summary>
         public double[] Data { get;  }
 
+        public int Id => _materialMatrix.Id;
+
+        public bool ColumnMajorOrder => _materialMatrix.ColumnMajorOrder;
+
+        public double[] T => _materialMatrix.T;
+
 
         #endregion
 
