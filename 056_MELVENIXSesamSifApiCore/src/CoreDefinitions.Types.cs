@@ -600,20 +600,21 @@ public partial class CoreDefinitions
         Top = 23,
     }
 
-    /// <summary>Context a core computation runs in.</summary>
+    /// <summary>Context a core computation runs in. Global, LocalCore and SesamA are the names other
+    /// versions give the standard (SesamCore) context, Assembly that of the element routine's own order (UnitDomainA).</summary>
     public enum SesamCoreContext
     {
         UNDEFINED = 0,
-        Assembly = 1,
+        Assembly = UnitDomainA,
         Constrained = 2,
         FinelBool = 3,
         FourNodeShell = 4,
-        Global = 5,
+        Global = SesamCore,
         Legacy = 6,
-        LocalCore = 7,
+        LocalCore = SesamCore,
         ReferenceSesamCore = 8,
         ScreeningDecimation_and_PostProcessing = 9,
-        SesamA = 10,
+        SesamA = SesamCore,
         SesamAnalyzer = 11,
         SesamCore = 12,
         SesamFatigue = 13,
