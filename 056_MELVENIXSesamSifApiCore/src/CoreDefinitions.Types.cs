@@ -623,6 +623,7 @@ public partial class CoreDefinitions
         ULS = 16,
         Unconstrained = 17,
         UnitDomainA = 18,
+        Sestra = 19,
     }
 
     /// <summary>Options of core computations.</summary>
@@ -731,6 +732,11 @@ public partial class CoreDefinitions
         WeldNoXCNoX = 94,
         WeldNotchX = 95,
         WeldXCXC = 96,
+        ForElementScreening = 97,
+        GlobalInPlate = 98,
+        GlobalOnPlate = 99,
+        InPlane = 100,
+        ShearAndTorsion = 101,
     }
 
     /// <summary>Side of a fatigue check point.</summary>
@@ -773,6 +779,7 @@ public partial class CoreDefinitions
         Upper = 34,
         UpperSide = 35,
         X = 36,
+        Auto = 37,
     }
 
     /// <summary>Kind of fatigue check point.</summary>
@@ -784,6 +791,9 @@ public partial class CoreDefinitions
         Hotspot = 3,
         JOINT_FORCE = 4,
         Joint = 5,
+        Line = 6,
+        Manual = 7,
+        Point = 8,
     }
 
     /// <summary>Element method of a fatigue check point.</summary>
@@ -909,6 +919,7 @@ public partial class CoreDefinitions
         SectorMethod = 8,
         SesamFatigueSemiCircle = 9,
         SingleSectorOnElementBasis = 10,
+        Automatic = 11,
     }
 
     /// <summary>Angle unit of fatigue input.</summary>

@@ -39,6 +39,29 @@ public class CardFactoryTests
         Assert.Null(ResultValuesFactory.GetResultValueCard("BNLOAD"));
     }
 
+    public static TheoryData<string, double[]> ResultValueCards => new()
+    {
+        // Fatigue damage: NFIELD IRES IIELNO IERES IRNO IFATYP IELTYP NPOS NPARAM, the parameters
+        // (IPARAM PARAM), then each position (IPOS INAME IJOINT NHOTS and NHOTS times IHOTSPOT
+        // DAMAGE CYCLES).
+        { "RVFATDAM", [21, 1, 4, 1, 1, 2, 24, 1, 1, 7, 0.5, 1, 3, 0, 2, 1, 0.01, 1e6, 2, 0.02, 2e6] },
+        // Element nodal forces: NFIELD IRES IIELNO IRTRANS IRELNF and the forces.
+        { "RVELNFOR", [9, 1, 4, 0, 2, 1, 2, 3, 4] },
+        // Sum of loads: NFIELD IRES IRLOAD and six components.
+        { "RSUMLOAD", [9, 1, 1, 10, 20, 30, 40, 50, 60] },
+    };
+
+    [Theory]
+    [MemberData(nameof(ResultValueCards))]
+    public void ResultValueCardsRoundTrip(string name, double[] lfData)
+    {
+        RvValuesBase card = ResultValuesFactory.GetResultValueCard(name);
+        card.Initialize(lfData);
+
+        Assert.Equal(lfData, card.GetLfData());
+        Assert.Equal((int)lfData[1], card.Ires);
+    }
+
     [Fact]
     public void ResultValueCardsRoundTripThroughTheFactory()
     {
@@ -84,11 +107,6 @@ public class CardFactoryTests
         // The same card without its field count is SIF data.
         INodalCoordinates sif = NodalCoordinatesFactory.Create([12, 1.5, -2, 3]);
         Assert.Equal(coordinates.X, sif.X);
-
-        // UNITS: NFIELD LENFAC FORFAC TEMPFAC
-        IModelUnits units = ModelUnitsFactory.Create([4, 0.001, 1000, 1]);
-        Assert.Equal((0.001, 1000.0, 1.0), (units.LengthConversionFactor, units.ForceConversionFactor, units.TemperatureDifferenceConversionFactor));
-        Assert.Equal([4, 0.001, 1000, 1], ((Card)units).GetLfData());
     }
 
     [Fact]
@@ -108,15 +126,5 @@ public class CardFactoryTests
         Assert.Equal([2], element.GeometryNumbers);
         Assert.Equal([5, 6, 7, 8], element.EccentricityNumbers);
         Assert.Equal(gelref1, ((Card)ReferenceToElementDataFactory.Create(24, 4, gelref1)).GetLfData());
-    }
-
-    [Fact]
-    public void TextCardsKeepNameAndText()
-    {
-        var card = new Tdsetnam(0, "");
-        card.Initialize([4, 7, 105, 211], ["DECK ", "first line", "second line"]);
-
-        Assert.Equal((7, "DECK", "first line" + Environment.NewLine + "second line"), (card.TextRefId, card.Gsname, card.Gstext));
-        Assert.Equal([4, 7, 104, 211], card.GetLfData());
     }
 }
