@@ -53,7 +53,7 @@ public class FiniteElementNodeResult : IFiniteElementNodeResult
             SortedDictionary<int, Pair<double>>  pairSorted = [];
             // Component numbers are 1-based, so component 1 reads Real[0]. A missing component
             // throws, and a duplicate number makes Add throw.
-            List<int> components = _rdnodres.Icomp;
+            List<int> components = [.. _rdnodres.Icomp];
             foreach (int component in components)
             {
                 double real = _rvnodres.Real[component - 1];
@@ -77,7 +77,7 @@ public class FiniteElementNodeResult : IFiniteElementNodeResult
             // text.
             bool eigenMode = !(_rvnodres.Itrans == 1);
             SortedDictionary<int, FiniteElementNodeResultDescription> componentsSorted = [];
-            List<int> components = _rdnodres.Icomp;
+            List<int> components = [.. _rdnodres.Icomp];
             foreach (int component in components)
             {
                 componentsSorted.Add(component, new FiniteElementNodeResultDescription(component, Rdnodres.GetNodeComponentName((NodeComponents)component, _nodeResultType), Rdnodres.GetNodeComponentDescription((NodeComponents)component, _nodeResultType, eigenMode)));

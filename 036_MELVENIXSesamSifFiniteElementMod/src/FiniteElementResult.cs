@@ -1,4 +1,5 @@
 using MELVENIX.Sesam.SifApi.AnalysisModel;
+using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.Sif.Engineering;

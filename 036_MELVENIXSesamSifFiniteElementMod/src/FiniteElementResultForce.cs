@@ -7,7 +7,7 @@ public class FiniteElementResultForce : FiniteElementResult
     /// <summary>
     /// Force results share all of the base behaviour.
     /// </summary>
-    public FiniteElementResultForce(global::Rvforces rvforces) : base(rvforces)
+    public FiniteElementResultForce(SifApi.DataTypes.Rvforces rvforces) : base(rvforces)
     {
     }
 }
