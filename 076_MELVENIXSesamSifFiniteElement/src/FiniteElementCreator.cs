@@ -209,7 +209,7 @@ public static class FiniteElementCreator
          List<ISifData> isotropic_material = sifDataReader.ReadData( "MISOSEL ", id);
          if (isotropic_material.Count == 1)
          {
-            materials.Add( SesamCoreMaterialFactory<IIsotropicMaterial>.Create( gelmnt1.SesamFiniteElementType, isotropic_material[0].Data));
+            materials.Add( SesamCoreMaterialFactory<IIsotropicMaterial>.Create( gelmnt1.SesamFiniteElementType, isotropic_material[0].Data, false));
          }
          else if (isotropic_material.Count > 1)
          {
