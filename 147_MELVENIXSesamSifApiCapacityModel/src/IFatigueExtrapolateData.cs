@@ -6,7 +6,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What FatigueExtrapolateData offers its callers.
+    /// Geometry of a hot spot that stresses are extrapolated to: the weld normal line axes, the curve along it and the thickness at the hot spot.
     /// </summary>
     public interface IFatigueExtrapolateData
     {

@@ -7,7 +7,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What FatigueModelVerifier offers its callers.
+    /// Checks the element patch around a hot spot (boundary, start nodes, element levels) and records its findings as named diagnostics.
     /// </summary>
     public interface IFatigueModelVerifier
     {

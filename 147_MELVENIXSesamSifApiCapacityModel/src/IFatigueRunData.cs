@@ -6,7 +6,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What FatigueRunData offers its callers.
+    /// The S-N curve a fatigue run uses and the thickness correction of its stress ranges.
     /// </summary>
     public interface IFatigueRunData
     {

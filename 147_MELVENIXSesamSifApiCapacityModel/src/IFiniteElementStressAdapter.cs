@@ -7,7 +7,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What FiniteElementStressAdapter offers its callers.
+    /// The element type and result points an element fatigue check reads its stresses at.
     /// </summary>
     public interface IFiniteElementStressAdapter
     {

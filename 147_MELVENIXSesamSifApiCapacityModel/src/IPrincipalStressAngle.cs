@@ -6,7 +6,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What PrincipalStressAngle offers its callers.
+    /// Accumulates principal stress directions over a stress history and gives their angle statistics.
     /// </summary>
     public interface IPrincipalStressAngle
     {

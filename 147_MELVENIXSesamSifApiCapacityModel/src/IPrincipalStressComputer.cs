@@ -7,7 +7,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What PrincipalStressComputer offers its callers.
+    /// Principal stresses and their directions from a stress array.
     /// </summary>
     public interface IPrincipalStressComputer
     {

@@ -6,7 +6,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What RainflowCycleCountAccumulatorS4341 offers its callers.
+    /// Collects the turning points of hot-spot stress histories and counts their cycles.
     /// </summary>
     public interface IRainflowCycleCountAccumulator
     {

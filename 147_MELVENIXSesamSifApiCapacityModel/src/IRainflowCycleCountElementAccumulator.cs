@@ -6,7 +6,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What RainflowCycleCountAccumulatorElement offers its callers.
+    /// Collects the principal stress histories of an element check and counts their cycles, one counter per stress component.
     /// </summary>
     public interface IRainflowCycleCountElementAccumulator
     {

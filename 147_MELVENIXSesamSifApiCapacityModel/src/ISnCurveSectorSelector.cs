@@ -6,7 +6,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What SnCurveSectorSelector offers its callers.
+    /// Picks the S-N curve sector that a principal stress direction falls in.
     /// </summary>
     public interface ISnCurveSectorSelector
     {

@@ -6,7 +6,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
-    /// What PlaneStressPrecondition offers its callers.
+    /// A condition a stress strategy checks before it runs.
     /// </summary>
     public interface IStrategyPrecondition
     {
