@@ -44,4 +44,15 @@ public class EllibBeamTests
         Assert.Equal(-forces[4], forces[16], 6);
         Assert.Equal(3000.0, Math.Abs(forces[2]), 6);
     }
+
+    [Fact]
+    public void BeamAxesNeedTwoDistinctEndsAndAnOffAxisReferencePoint()
+    {
+        var axes = Dcos30.ComputeDirectionCosines([0, 2, 0], [0, 0, 0], [0, 0, 1]);
+        // Local x along global X, local y = z-reference x local x, local z completes the frame.
+        Assert.Equal([1, 0, 0, 0, 1, 0, 0, 0, 1], axes.Select(v => Math.Round(v, 12) + 0.0));
+
+        Assert.Throws<InvalidOperationException>(() => Dcos30.ComputeDirectionCosines([1, 1, 0], [0, 0, 0], [0, 0, 1]));
+        Assert.Throws<InvalidOperationException>(() => Dcos30.ComputeDirectionCosines([0, 1, 2], [0, 0, 0], [0, 0, 0]));
+    }
 }
