@@ -1,0 +1,9 @@
+namespace MELVENIX.Sesam.SifApi.CapacityModel
+{
+    /// <summary>
+    /// A brace of a tubular joint.
+    /// </summary>
+    public interface IBrace
+    {
+    }
+}
