@@ -67,7 +67,7 @@ namespace OBBEBEX.Sestra.API
 
             // Prevent Windows from sleeping during the computation, which pauses the engine
             // process and stalls the gRPC stream. Equivalent to caffeinate -i on macOS.
-            SetThreadExecutionState(ES_CONTINUOUS | ES_SYSTEM_REQUIRED);
+            if (OperatingSystem.IsWindows()) SetThreadExecutionState(ES_CONTINUOUS | ES_SYSTEM_REQUIRED);
             try
             {
                 var sw = Stopwatch.StartNew();
@@ -226,7 +226,7 @@ namespace OBBEBEX.Sestra.API
             {
                 // Clearing ES_SYSTEM_REQUIRED while keeping ES_CONTINUOUS ends the wake request
                 // made at the start.
-                SetThreadExecutionState(ES_CONTINUOUS); // restore normal sleep behaviour
+                if (OperatingSystem.IsWindows()) SetThreadExecutionState(ES_CONTINUOUS); // restore normal sleep behaviour
             }
         }
 
