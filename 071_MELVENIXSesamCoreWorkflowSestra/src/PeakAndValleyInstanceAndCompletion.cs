@@ -129,6 +129,10 @@ public  class PeakAndValleyInstanceAndCompletion
         stressComputersOnInternalElementId.TryAdd(internalElementId, SesamCoreElementStressComputerFactory.Create(element, material));
     }
 
+    // Result cases come whole, keyed by node, from the streaming runner; the per-element form has no node ids.
+    void ISestraElementInstance.Instance(int elementId, double[] rdresref, List<double[]> displacements, double conversionFactorLength) =>
+        throw new NotSupportedException("Peak and valley displacements are taken per result case, from the streaming runner.");
+
     void ISestraElementInstance.Instance(double[] rdresref, IDictionary<int, double[]> rvnoddiss, double conversionFactorLength)
     {
         Dictionary<int, INodeDisplacement> nodeDisplacements = new();

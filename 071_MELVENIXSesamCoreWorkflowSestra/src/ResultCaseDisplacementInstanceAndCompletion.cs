@@ -27,6 +27,10 @@ public class ResultCaseDisplacementInstanceAndCompletion : SestraElementCompleti
         });
     }
 
+    // Result cases come whole, keyed by node, from the streaming runner; the per-element form has no node ids.
+    void ISestraElementInstance.Instance(int elementId, double[] rdresref, List<double[]> displacements, double conversionFactorLength) =>
+        throw new NotSupportedException("Result case displacements are taken per result case, from the streaming runner.");
+
     void ISestraElementInstance.Instance(double[] rdresref, IDictionary<int, double[]> displacements, double conversionFactorLength)
     {
         Dictionary<int, double[]> nodeDisplacements = new Dictionary<int, double[]>();

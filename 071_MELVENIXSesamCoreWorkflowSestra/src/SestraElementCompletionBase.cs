@@ -1,5 +1,7 @@
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.Core;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using Action = System.Action;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Sif.FiniteElement;
@@ -29,8 +31,8 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
             this.onModelComplete = callback;
         }
 
-        public abstract void Complete(IDisplacementResultSource resultSource);
-        public abstract void Complete();
+        public virtual void Complete(IDisplacementResultSource resultSource) => Complete();
+        public virtual void Complete() { }
 
         protected IPostProcessingPipeline Pipeline
         {

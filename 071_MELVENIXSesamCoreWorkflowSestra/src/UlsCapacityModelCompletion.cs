@@ -87,6 +87,14 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
             postProcessingPipeline.Push(elementProperties);
         }
 
+        void ISestraElementCompletion.Complete(IDisplacementResultSource resultSource)
+        {
+        }
+
+        void ISestraElementCompletion.Complete()
+        {
+        }
+
         //Called after all elements are initialized.
         void ISestraElementCompletion.CompleteModel()
         {

@@ -6,8 +6,6 @@ using MELVENIX.Sesam.Core.Workflow.Network.Logging;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Utilities;
 using MELVENIX.Sesam.RecTool.RecTool1;
-using MELVENIX.Sesam.RecTool.RecTool1.Input;
-using MELVENIX.Sesam.Sestra.API.Contracts;
 using MELVENIX.Sesam.Sif.FiniteElement;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.SifApi.Core;

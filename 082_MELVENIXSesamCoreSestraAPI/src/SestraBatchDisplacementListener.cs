@@ -31,7 +31,7 @@ public class SestraBatchDisplacementListener : SestraDisplacementListenerBase, I
     /// Yields one entry per cached result case whose time lies in the interval, in cache order. An
     /// element without a node map yields nothing.
     /// </summary>
-    IEnumerable<(Rdresref rdresref, List<INodeDisplacement> displacements)> IDisplacementResultSource.GetElementDisplacementHistory(int internalElementId, double timeStart, double timeEnd)
+    IEnumerable<(Rdresref, List<INodeDisplacement>)> IDisplacementResultSource.GetElementDisplacementHistory(int internalElementId, double timeStart, double timeEnd)
     {
         if (!ModelListener.GetGlobalNodesInternalOnElementInternal(internalElementId, out List<int> nodes))
             yield break;
@@ -68,7 +68,7 @@ public class SestraBatchDisplacementListener : SestraDisplacementListenerBase, I
         }
     }
 
-    (Rdresref rdresref, IEnumerable<(int element, List<INodeDisplacement> displacements)>) IDisplacementResultSource.GetElementDisplacements(int resultCase, IEnumerable<int> elementsInternal)
+    (Rdresref, IEnumerable<(int, List<INodeDisplacement>)>) IDisplacementResultSource.GetElementDisplacements(int resultCase, IEnumerable<int> elementsInternal)
     {
         // An unknown result case returns (null, null) rather than throwing.
         if (!CaseToRdresref.TryGetValue(resultCase, out double[] rdresref))

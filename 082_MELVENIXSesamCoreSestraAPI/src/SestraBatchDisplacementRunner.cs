@@ -4,7 +4,6 @@ using MELVENIX.Sesam.Core.Sestra.API;
 using OBBEBEX.Sestra.API;
 
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.FiniteElement;
 namespace MELVENIX.Sesam.Core.Sestra.API
 {
     

@@ -5,7 +5,6 @@ using MELVENIX.Sesam.Core.Sestra.Utilities;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using MELVENIX.Sesam.Core.Workflow.Sestra;
 
-using MELVENIX.Sesam.SifApi.FiniteElement;
 namespace MELVENIX.Sesam.Core.Sestra.API
 {
     /// <summary>

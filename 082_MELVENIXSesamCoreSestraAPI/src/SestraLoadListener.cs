@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.Core.Workflow.Network;
-using MELVENIX.Sesam.SifApi.FiniteElement;
 namespace MELVENIX.Sesam.Core.Sestra.API
 {
   

@@ -10,8 +10,8 @@ namespace MELVENIX.Sesam.Core.Sestra
     {
         int GetNumberOfTimeSteps();
         IEnumerable<int> GetResultCases(double timeStart, double timeEnd);
-        IEnumerable<(Rdresref caseInfo, List<INodeDisplacement> displacements)> GetElementDisplacementHistory(int internalElementId, double timeStart, double timeEnd);
-        (Rdresref caseInfo, IEnumerable<(int elementId, List<INodeDisplacement> displacements)> data) GetElementDisplacements(int resultCase, IEnumerable<int> elementsInternal);
+        IEnumerable<(Rdresref, List<INodeDisplacement>)> GetElementDisplacementHistory(int internalElementId, double timeStart, double timeEnd);
+        (Rdresref, IEnumerable<(int, List<INodeDisplacement>)>) GetElementDisplacements(int resultCase, IEnumerable<int> elementsInternal);
 
         long GetTemporaryFileSizeBytes();
 

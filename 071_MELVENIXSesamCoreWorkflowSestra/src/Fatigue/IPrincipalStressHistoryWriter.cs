@@ -10,6 +10,6 @@ public interface IPrincipalStressHistoryWriter
 {
     void Write(
         string outputPath,
-        IReadOnlyDictionary<(int elementInternalId, int checkPointId), (IReadOnlyList<double> timeInstants, IReadOnlyList<ResultPointStressHistory> histories)> histories,
+        IReadOnlyDictionary<(int elementNumber, int checkPointId), (IReadOnlyList<double> timeInstants, IReadOnlyList<ResultPointStressHistory> stressHistoriesByResultPoint)> histories,
         char separator);
 }

@@ -8,7 +8,6 @@ using Actions;
 using FatigueAnalysis.Directives.Assign;
 using FatigueAnalysis.Directives.Define;
 using FatigueAnalysis.Directives.Run;
-using FatigueAnalysis.Parsers;
 
 /// <summary>
 /// Validates fatigue JNL command sequences: per-command checks, shared time-history checks, then

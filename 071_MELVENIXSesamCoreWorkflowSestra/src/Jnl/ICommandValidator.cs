@@ -1,5 +1,4 @@
 using MELVENIX.Sesam.Core.Workflow.Sestra.Listeners;
-using MELVENIX.Sesam.Core.Workflow.Contracts.Jnl;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 

@@ -2,7 +2,6 @@ using MELVENIX.Sesam.CodeCheck.Core;
 using MELVENIX.Sesam.CodeCheck.Core.RuleModel;
 using MELVENIX.Sesam.Core.ProgressLogger;
 using MELVENIX.Sesam.Core.Workflow.Contracts;
-using MELVENIX.Sesam.Core.Workflow.Contracts.Messages;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using MELVENIX.Sesam.Sif.CapacityModel;
 using MELVENIX.Sesam.Sif.FiniteElement;

@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 using MELVENIX.Sesam.Core.Sestra;
-using MELVENIX.Sesam.Core.Workflow.Network.Message;
 using MELVENIX.Sesam.Core.Workflow.Network.Nodes;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 

@@ -4,8 +4,6 @@ using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Define;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Sestra.Messages;
 using MELVENIX.Sesam.Core.Workflow.Network;
-using MELVENIX.Sesam.Core.Workflow.Network.Contracts;
-using MELVENIX.Sesam.Core.Workflow.Network.Messages;
 using MELVENIX.Sesam.Core.Workflow.Network.Nodes;
 using MELVENIX.Sesam.Core.Workflow.Sestra.CapacityModel;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Fatigue;

@@ -1,7 +1,6 @@
 using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Run;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Network;
-using MELVENIX.Sesam.Core.Workflow.Network.MessagePipe;
 using MELVENIX.Sesam.Core.Workflow.Network.Nodes;
 using MELVENIX.Sesam.Core.Workflow.Sestra.ElementMapping;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;

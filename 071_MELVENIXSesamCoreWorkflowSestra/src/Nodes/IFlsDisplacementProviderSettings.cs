@@ -1,5 +1,4 @@
 using MELVENIX.Sesam.Core.Workflow.Sestra.Fatigue;
-using MELVENIX.Sesam.Core.Workflow.Sestra.Nodes.ResultProviders;
 using System.Collections.Generic;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Fatigue;
 using MELVENIX.Sesam.Core.Workflow.Sestra.ElementMapping;

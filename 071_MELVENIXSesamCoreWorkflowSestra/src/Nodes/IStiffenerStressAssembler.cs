@@ -1,7 +1,6 @@
 using MELVENIX.Sesam.CodeCheck.Core;
 using MELVENIX.Sesam.CodeCheck.Plates;
-using MELVENIX.Sesam.CodeCheck.Plates.CommonEnums;
-using MELVENIX.Sesam.Core.Sestra.Model.ResultModel;
+using static MELVENIX.Sesam.CodeCheck.Plates.CommonEnums;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using System.Collections.Generic;

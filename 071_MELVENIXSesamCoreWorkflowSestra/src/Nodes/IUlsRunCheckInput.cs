@@ -1,7 +1,6 @@
 using MELVENIX.Sesam.Core.Messages;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
-using MELVENIX.Sesam.SifApi.CodeCheckWorkflow;
 using System.Collections.Generic;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes

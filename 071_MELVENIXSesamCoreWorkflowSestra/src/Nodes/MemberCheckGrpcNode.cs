@@ -18,7 +18,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
         private readonly MemberCheckRunDirective? memberCheckDirective;
         private readonly CodeOfPracticeDirective? codeOfPracticeDirective;
         private readonly FatigueAnalysis.Directives.File.OpenFile? fileOpenDirective;
-        private readonly Jnl.Uls.Directives.Define.BeamSplitDirective? beamSplitDirective;
+        private readonly MELVENIX.Sesam.Core.Jnl.Uls.Directives.Define.BeamSplitDirective? beamSplitDirective;
         private readonly string serviceUrl;
         private readonly ICodeCheckServiceHost serviceHost;
         private readonly IGrpcBeamCodeCheckClient grpcClient;

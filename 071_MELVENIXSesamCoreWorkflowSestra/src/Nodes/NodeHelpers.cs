@@ -5,6 +5,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
     using MELVENIX.Sesam.Core.Workflow.Sestra.Fatigue;
     using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
     using MELVENIX.Sesam.Sif.CapacityModel;
+    using MELVENIX.Sesam.SifApi.CapacityModel;
 
     /// <summary>
     /// Contains node helper functions.

@@ -1,9 +1,7 @@
-using MELVENIX.Sesam.Core.Jnl.Messages;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using MELVENIX.Sesam.Core.Workflow.Network.Nodes;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
-using MELVENIX.Sesam.SifApi.AnalysisModel.Serialization;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using System.Collections.Generic;
@@ -39,7 +37,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
         /// <param name="timeStart"></param>
         /// <param name="timeEnd"></param>
         /// <returns></returns>
-        public IEnumerable<(Rdresref resultCaseId, List<INodeDisplacement> elementDisplacements)> GetElementDisplacementHistory(int elementId, double timeStart, double timeEnd)
+        public IEnumerable<(Rdresref, List<INodeDisplacement>)> GetElementDisplacementHistory(int elementId, double timeStart, double timeEnd)
         {
             yield return (null, null);
         }
@@ -50,7 +48,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
         /// <param name="resultCase"></param>
         /// <param name="elements"></param>
         /// <returns></returns>
-        public (Rdresref resultCaseId, IEnumerable<(int elementId, List<INodeDisplacement> elementDisplacements)> nodesAndDisplacements) GetElementDisplacements(int resultCase, IEnumerable<int> elements)
+        public (Rdresref, IEnumerable<(int, List<INodeDisplacement>)>) GetElementDisplacements(int resultCase, IEnumerable<int> elements)
         {
             return (null, null);
         }

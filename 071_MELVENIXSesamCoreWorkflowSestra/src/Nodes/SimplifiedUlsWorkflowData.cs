@@ -1,7 +1,6 @@
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Assign;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Define;
 using MELVENIX.Sesam.Core.Messages;
-using MELVENIX.Sesam.Core.Workflow.Contracts.Jnl;
 using MELVENIX.Sesam.Core.Workflow.Sestra.CapacityModel;
 using MELVENIX.Sesam.Core.Workflow.Sestra.ElementMapping;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Jnl;

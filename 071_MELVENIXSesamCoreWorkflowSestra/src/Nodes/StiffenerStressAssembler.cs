@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MELVENIX.Sesam.CodeCheck.Plates.CommonEnums;
+using static MELVENIX.Sesam.CodeCheck.Plates.CommonEnums;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
 

@@ -2,7 +2,6 @@ using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Assign;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Define;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Run;
 using MELVENIX.Sesam.Core.Messages;
-using MELVENIX.Sesam.Core.Sestra.Utilities.Log;
 using MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders;
 using MELVENIX.Sesam.Sif.CapacityModel;
 using MELVENIX.Sesam.Sif.Json;

@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using System.Linq;
 using System.Collections.Generic;
 using MELVENIX.Sesam.SifApi.IO;
-using MELVENIX.Sesam.SifApi.IO.Json;
 using MELVENIX.Sesam.Sif.Json;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;

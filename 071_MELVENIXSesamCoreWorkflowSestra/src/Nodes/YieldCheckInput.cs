@@ -5,6 +5,7 @@ using MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders;
 using MELVENIX.Sesam.Sif.Json;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
+using YieldCheck = MELVENIX.Sesam.Core.Jnl.Uls.Directives.Run.YieldCheck;
 
 public class YieldCheckInput : UlsRunCheckInputBase
 {

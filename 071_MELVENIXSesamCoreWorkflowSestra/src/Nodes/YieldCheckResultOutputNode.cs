@@ -6,7 +6,6 @@ using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using MELVENIX.Sesam.Core.Workflow.Network.Nodes;
 using MELVENIX.Sesam.Core.YieldCheck.Plates;
-using MELVENIX.Sesam.Sif.FiniteElement.Plates;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
 {

@@ -1,12 +1,7 @@
 using MELVENIX.Sesam.Core.Messages;
-using MELVENIX.Sesam.Core.Workflow.Interfaces;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
-using MELVENIX.Sesam.Core.Workflow.Sestra.Reports;
-using MELVENIX.Sesam.Core.Workflow.Sestra.Reports.CompositeSection;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Utilities;
-using MELVENIX.Sesam.Core.Workflow.Sestra.Utilities.ContractExpansion;
-using MELVENIX.Sesam.Core.Workflow.Sestra.Utilities.JNL;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.SifApi.IO;

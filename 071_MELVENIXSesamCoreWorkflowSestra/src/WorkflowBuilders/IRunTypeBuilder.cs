@@ -1,4 +1,3 @@
-using MELVENIX.Sesam.Core.Workflow.Interfaces;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,6 +11,7 @@ using MELVENIX.Sesam.Core.Messages;
 
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders;
+using YieldCheck = MELVENIX.Sesam.Core.Jnl.Uls.Directives.Run.YieldCheck;
 
 /// <summary>
 /// Builds buckling and yield check nodes; settings from assign, define and select commands apply to

@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Linq;
 using MELVENIX.Sesam.Core.Sestra.API;
-using MELVENIX.Sesam.Core.Sestra.Interfaces;
 
 namespace MELVENIX.Sesam.Core.Sestra.Shared
 {

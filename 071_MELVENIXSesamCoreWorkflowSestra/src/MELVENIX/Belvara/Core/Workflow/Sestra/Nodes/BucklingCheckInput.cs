@@ -2,17 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using MELVENIX.Belvara.Core.Jnl.Uls.Directives.Assign;
-using MELVENIX.Belvara.Core.Jnl.Uls.Directives.Define;
-using MELVENIX.Belvara.Core.Jnl.Uls.Directives.Run;
-using MELVENIX.Belvara.Core.Messages;
-using MELVENIX.Belvara.Core.Workflow.Network;
-using MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders;
-using MELVENIX.Belvara.Sif.Json;
-using MELVENIX.Belvara.Sif.CapacityModel;
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Assign;
+using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Define;
+using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Run;
+using MELVENIX.Sesam.Core.Messages;
+using MELVENIX.Sesam.Core.Workflow.Network;
+using MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders;
+using MELVENIX.Sesam.Sif.Json;
+using MELVENIX.Sesam.Sif.CapacityModel;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.Core.Workflow.Sestra.Nodes;
+namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
 
 /// <summary>
 /// Builds the per capacity model state for a buckling check run: limit-state models, connection
@@ -104,17 +104,17 @@ public class BucklingCheckInput :UlsRunCheckInputBase, IBucklingCheckInput
                 // exceptions arise; each is logged and no entry is stored for the model.
                 finalSegmentResultPointsByUlsModel.Add(um.CapacityModel, um.GetResultPoints);
             }
-            catch (BelvaraCoreUlsAlphaLimitExceededException ex)
+            catch (SesamCoreUlsAlphaLimitExceededException ex)
             {
                 Logger.WriteLine($"{DateTime.Now:T} *** Aborts current buckling model -- Name: {um.CapacityModel.Name.ToString(CultureInfo.InvariantCulture)}, Id: "
                                  + $"{um.CapacityModel.Id.ToString(CultureInfo.InvariantCulture)}{Environment.NewLine}{ex.Message}", false);
             }
-            catch (BelvaraCoreUlsBetaLimitExceededException ex)
+            catch (SesamCoreUlsBetaLimitExceededException ex)
             {
                 Logger.WriteLine($"{DateTime.Now:T} *** Aborts current buckling model -- Name: {um.CapacityModel.Name.ToString(CultureInfo.InvariantCulture)}, Id: "
                                  + $"{um.CapacityModel.Id.ToString(CultureInfo.InvariantCulture)}{Environment.NewLine}{ex.Message}", false);
             }
-            catch (BelvaraCoreUlsCapacityModelException ex)
+            catch (SesamCoreUlsCapacityModelException ex)
             {
                 Logger.WriteLine($"{DateTime.Now:T} *** Aborts current buckling model -- Name: {um.CapacityModel.Name.ToString(CultureInfo.InvariantCulture)}, Id: "
                                  + $"{um.CapacityModel.Id.ToString(CultureInfo.InvariantCulture)}{Environment.NewLine}{ex.Message}", false);

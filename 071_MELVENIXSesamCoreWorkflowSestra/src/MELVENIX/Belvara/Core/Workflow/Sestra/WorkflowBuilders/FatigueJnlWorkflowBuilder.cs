@@ -2,28 +2,28 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using MELVENIX.Belvara.Core.Actions;
-using MELVENIX.Belvara.Core.Directives;
-using MELVENIX.Belvara.Core.Jnl.Uls.Directives.Set;
-using MELVENIX.Belvara.Core.Workflow.Network;
-using MELVENIX.Belvara.Core.Workflow.Sestra.ElementMapping;
-using MELVENIX.Belvara.Core.Workflow.Sestra.ElementNodeMappingCommon;
-using MELVENIX.Belvara.Core.Workflow.Sestra.Fatigue;
-using MELVENIX.Belvara.Core.Workflow.Sestra.Nodes;
-using MELVENIX.Belvara.Core.Workflow.Sestra.NodeMapping;
-using MELVENIX.Belvara.Sif.CapacityModel;
-using MELVENIX.Belvara.Sif.Json;
-using MELVENIX.Belvara.SifApi.CapacityModel;
-using MELVENIX.Belvara.SifApi.Core.CoreDefinitions;
+using MELVENIX.Sesam.Core.Actions;
+using MELVENIX.Sesam.Core.Directives;
+using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Set;
+using MELVENIX.Sesam.Core.Workflow.Network;
+using MELVENIX.Sesam.Core.Workflow.Sestra.ElementMapping;
+using MELVENIX.Sesam.Core.Workflow.Sestra.ElementNodeMappingCommon;
+using MELVENIX.Sesam.Core.Workflow.Sestra.Fatigue;
+using MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
+using MELVENIX.Sesam.Core.Workflow.Sestra.NodeMapping;
+using MELVENIX.Sesam.Sif.CapacityModel;
+using MELVENIX.Sesam.Sif.Json;
+using MELVENIX.Sesam.SifApi.CapacityModel;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
-using MELVENIX.Belvara.Core.FatigueAnalysis.Directives.Assign;
-using MELVENIX.Belvara.Core.FatigueAnalysis.Directives.Create;
-using MELVENIX.Belvara.Core.FatigueAnalysis.Directives.Define;
-using MELVENIX.Belvara.Core.FatigueAnalysis.Directives.File;
-using MELVENIX.Belvara.Core.FatigueAnalysis.Directives.Run;
-using MELVENIX.Belvara.Core.FatigueAnalysis.Helpers;
+using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Assign;
+using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Create;
+using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Define;
+using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.File;
+using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Run;
+using MELVENIX.Sesam.Core.FatigueAnalysis.Helpers;
 
-namespace MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders
+namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
 {
     /// <summary>
     /// Provides the nodes for the fatigue check workflow describes in the JNL file
@@ -32,12 +32,12 @@ namespace MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders
     {
         // Setting readers (the resulting parsed values):
 
-        public BelvaraFatigueSectorMethod GetSectorMethod()
+        public SesamFatigueSectorMethod GetSectorMethod()
         {
             return sectorMethod;
         }
 
-        public BelvaraFatigueCheckPointElementMethod GetElementScreeningMethod()
+        public SesamFatigueCheckPointElementMethod GetElementScreeningMethod()
         {
             return elementScreeningMethod;
         }
@@ -103,12 +103,12 @@ namespace MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders
 
         private FatigueCheckPointSpecificationSestra? currentElementCheckPointSpecification;
         private TimeHistoryFatigueTime? timeHistoryDirective;
-        private BelvaraFatigueCheckPointElementMethod elementScreeningMethod;
+        private SesamFatigueCheckPointElementMethod elementScreeningMethod;
         /// <summary>
         /// Stays Automatic unless the journal assigns a method, and the flag below records whether
         /// it did.
         /// </summary>
-        private BelvaraFatigueSectorMethod sectorMethod = BelvaraFatigueSectorMethod.Automatic;
+        private SesamFatigueSectorMethod sectorMethod = SesamFatigueSectorMethod.Automatic;
         private bool sectorMethodExplicitlyAssigned = false;
 
         private readonly List<FatigueCheckPointSpecificationSestra> checkPointSpecs;
@@ -242,7 +242,7 @@ namespace MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders
             };
         }
 
-        private IEnumerable<IAnalysisNetworkNode?> ParseFileCommand(File fileCommand)
+        private IEnumerable<IAnalysisNetworkNode?> ParseFileCommand(Actions.File fileCommand)
         {
             yield return fileCommand.Directive switch
             {
@@ -598,7 +598,7 @@ namespace MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders
                     // CheckPoint RUN.
                     var activeIds = ResolveActiveCheckpointIds();
                     return new ElementCheckPreparationNode(screeningModel, snCurveLibrary, unitAdapter, elementMapperStressTypeKFactors,
-                        BelvaraCoreContext.Sestra, elementScreeningMethod, sectorMethod, useWeldNormalLine, sectorAngleDegrees,
+                        SesamCoreContext.Sestra, elementScreeningMethod, sectorMethod, useWeldNormalLine, sectorAngleDegrees,
                         timeHistoryDirective, peakAndValley, activeIds);
                 }
                 case RunCalculationType.HotSpotPlate:
@@ -664,7 +664,7 @@ namespace MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders
                         || activeCheckpointSetName.Equals("ALL", StringComparison.OrdinalIgnoreCase)
                         ? fatigueCheck.RunName
                         : fatigueCheck.RunName + "_" + activeCheckpointSetName;
-                    return new ElementFatigueCheckNode(BelvaraCoreContext.Sestra, elementSets)
+                    return new ElementFatigueCheckNode(SesamCoreContext.Sestra, elementSets)
                     {
                         RunName = runNameLean,
                         RunDescription = fatigueCheck.RunDescription,
@@ -736,8 +736,8 @@ namespace MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders
         {
             // For these global, in-plane and shear-and-torsion checks, the side selected in the
             // journal is replaced by Auto.
-            if (cp.ElementCheck is BelvaraFatigueElementCheck.GlobalOnPlate or BelvaraFatigueElementCheck.GlobalInPlate or BelvaraFatigueElementCheck.InPlane or BelvaraFatigueElementCheck.ShearAndTorsion)
-                cp.CheckPointSide = BelvaraFatigueCheckPointSide.Auto;
+            if (cp.ElementCheck is SesamFatigueElementCheck.GlobalOnPlate or SesamFatigueElementCheck.GlobalInPlate or SesamFatigueElementCheck.InPlane or SesamFatigueElementCheck.ShearAndTorsion)
+                cp.CheckPointSide = SesamFatigueCheckPointSide.Auto;
 
             // Every specification is kept, but only Line-type specifications become the current
             // element specification.
@@ -745,7 +745,7 @@ namespace MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders
 
             // A later element CREATE replaces the current specification. Point and Manual types
             // leave it untouched.
-            if (cp.CheckPointType == BelvaraFatigueCheckPointType.Line)
+            if (cp.CheckPointType == SesamFatigueCheckPointType.Line)
                 currentElementCheckPointSpecification = cp;
         }
 
@@ -754,16 +754,16 @@ namespace MELVENIX.Belvara.Core.Workflow.Sestra.WorkflowBuilders
             {
                 CheckPointType = fatigueCheckPoints.CheckPoints switch
                 {
-                    ElementCheck => BelvaraFatigueCheckPointType.Line,
-                    HotspotCheck => BelvaraFatigueCheckPointType.Point,
-                    _ => BelvaraFatigueCheckPointType.Manual
+                    ElementCheck => SesamFatigueCheckPointType.Line,
+                    HotspotCheck => SesamFatigueCheckPointType.Point,
+                    _ => SesamFatigueCheckPointType.Manual
                 },
                 ElementCheck = fatigueCheckPoints.CheckPoints is ElementCheck elementCheck
                     ? elementCheck.ElementCheckType
-                    : BelvaraFatigueElementCheck.ForElementScreening,
+                    : SesamFatigueElementCheck.ForElementScreening,
                 CheckPointSide = fatigueCheckPoints.CheckPoints is ElementCheck elementCheck2
                     ? elementCheck2.CheckPointsSelectionType
-                    : BelvaraFatigueCheckPointSide.Auto
+                    : SesamFatigueCheckPointSide.Auto
             };
     }
 }
