@@ -29,5 +29,16 @@ namespace MELVENIX.Sesam.RecTool.Core
         /// The Hann window function.
         /// </summary>
         Hann = 4,
+
+        /// <summary>
+        /// The discrete prolate spheroidal sequence (Slepian) window: the input's default.
+        /// </summary>
+        DPSS = 5,
+
+        // The names the Fourier helpers switch on.
+        TukeyWindow = Tukey,
+        PlanckTaperWindow = PlanckTaper,
+        HammingWindow = Hamming,
+        HannWindow = Hann,
     }
 }
