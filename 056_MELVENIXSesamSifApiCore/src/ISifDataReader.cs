@@ -27,7 +27,7 @@ namespace MELVENIX.Sesam.SifApi.Core
         List<ISifData> ReadAll(string name, long blockSize = 10000);
         List<ISifData> ReadAllBlock(string name, long blocksize);
         List<double[]> ReadAllAsDoubleArrayBlock(string name, long blocksize);
-        List<ISifData> ReadData(string cardName, long[] id);
+        List<ISifData> ReadData(string cardName, params long[] id);
         double[] ReadExt(string cardName, long[] id);
         SortedDictionary<string, ITableOfContents<int>> GetToc();
         void WriteToc(StreamWriter logFile);

@@ -6,10 +6,9 @@ namespace MELVENIX.Sesam.RecTool.Core;
 public interface IFastFourierTransformer
 {
     /// <summary>
-    /// Transforms a time domain input signal to a double vector of frequencies in [rad/s]
-    /// and a double vector of amplitudes in [rad].
+    /// Transforms a time domain input signal to the real and imaginary parts of its spectrum.
     /// </summary>
     /// <param name="timeSignal">Time domain signal.</param>
-    /// <returns>A double tuple of frequencies in [rad/s] and amplitudes in [rad]</returns>
-    (double[] Frequencies, double[] Amplitudes) Transform(double[] timeSignal);
+    /// <returns>A double tuple of the real and the imaginary parts</returns>
+    (double[] Real, double[] Imaginary) Transform(double[] timeSignal);
 }
