@@ -55,8 +55,8 @@ namespace MELVENIX.Sesam.RecTool.Parsers
             // section, material, eccentricity, coordinate or orientation data fails here rather
             // than during conversion.
             Initialize(model, ignoreHinges);
-            beasData = new EllibBeamDataPOH(CallType.BEAS);
-            btssData = new EllibBeamDataPOH(CallType.BTSS);
+            beasData = new EllibBeamDataPOH(2); // BEAS: two nodes
+            btssData = new EllibBeamDataPOH(3); // BTSS: three nodes
             this.ignoreHinges = ignoreHinges;
             this.logger = logger;
         }

@@ -12,7 +12,7 @@ namespace MELVENIX.Sesam.RecTool.Core
         public static double DegToRad(double deg) => deg * Math.PI / 180.0;
 
         /// <summary>Converts radians to degrees.</summary>
-        public static double RadToDeg(double rad) => rad * 180.0 / Math.PI;
+        public static double RadToDeg(this double rad) => rad * 180.0 / Math.PI;
 
         /// <summary>
         /// Calculates the slope of the least-squares line through equally spaced values.

@@ -4,7 +4,7 @@ using MELVENIX.Sesam.RecTool.Core;
 using MELVENIX.Sesam.SifApi.Core;
 using System;
 using System.Runtime.CompilerServices;
-using MELVENIX.Sesam.RecTool.UnitResponseDataSource;
+using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
 using MELVENIX.Sesam.RecTool.Commons;
 using System.Numerics;
 

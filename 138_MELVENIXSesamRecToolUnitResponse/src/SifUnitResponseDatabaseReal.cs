@@ -1,4 +1,4 @@
-using MELVENIX.Sesam.RecTool.UnitResponseDataSource;
+using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
 using System;
 using System.Linq;
 using System.Numerics;

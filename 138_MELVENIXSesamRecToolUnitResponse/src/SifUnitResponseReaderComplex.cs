@@ -1,5 +1,5 @@
 using MELVENIX.Sesam.RecTool.Core;
-using MELVENIX.Sesam.RecTool.UnitResponseDataSource;
+using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
 using System.Linq;
 using MELVENIX.Sesam.RecTool.Commons;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using MELVENIX.Sesam.RecTool.UnitResponseDataSource;
+using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
 
 namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
 {
@@ -79,8 +79,8 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
         {
             return dataSource.StorageOrder switch
             {
-                PrecomputeDataStorageOrder.FORCE_NODE_HEADING_FREQ => false,// cache unit response in memory
-                PrecomputeDataStorageOrder.RESULT_CASE_NODE_COMPONENT => true,// read on demand
+                PrecomputeDataStorageOrder.NodeOrElementMajor => false,// cache unit response in memory
+                PrecomputeDataStorageOrder.ResultCaseMajor => true,// read on demand
                 _ => throw new ArgumentException($"Unsupported storage order: {dataSource.StorageOrder}"),
             };
         }
