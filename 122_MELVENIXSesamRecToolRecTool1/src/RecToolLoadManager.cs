@@ -1,6 +1,5 @@
 using MELVENIX.Sesam.RecTool.HydSim.Interfaces;
 using MELVENIX.Sesam.RecTool.RecTool1;
-using MELVENIX.Sesam.RecTool.RecTool1.Input;
 using MELVENIX.Sesam.RecTool.RecTool1.SimulationReaders;
 using MELVENIX.Sesam.RecTool.Parsers;
 using MELVENIX.Sesam.RecTool.Sif;
@@ -13,30 +12,6 @@ using Microsoft.Extensions.Logging.Abstractions;
 
 namespace MELVENIX.Sesam.RecTool.RecTool1
 {
-    /// <summary>
-    /// Holds a pair of a nodal force signal input by the user and
-    /// optionally a force signal deliberately intended for static
-    /// correction purposes.
-    /// </summary>
-    public struct NodalForce
-    {
-        public string name;
-        public SesamNodalLoads signal;
-        public int[] signalNodePermutation; // nodal indexing of the signal in the unit response database
-        public SesamNodalLoads? staticCorrection;
-        public int[]? staticCorrectionNodePermutation;
-
-        public NodalForce(string name, SesamNodalLoads signal, int[] signalNodePermutation, SesamNodalLoads? staticCorrection, int[]? staticCorrectionNodePermutation)
-        {
-            this.name = name;
-            this.signal = signal;
-            this.signalNodePermutation = signalNodePermutation;
-            this.staticCorrection = staticCorrection;
-            this.staticCorrectionNodePermutation = staticCorrectionNodePermutation;
-        }
-    }
-
-
     public partial class RecToolLoadManager : IDisposable
     {
         private IHydrodynamicSimulation? hydrodynamicSimulation;
@@ -232,8 +207,6 @@ namespace MELVENIX.Sesam.RecTool.RecTool1
             VerifyNodesExist(signal.GetLoadedEntities());
             // Get permutation for indexing of nodes based on the precomputed unit-response databases
             int[] signalNodePermutation = unitResponseDatabases.GetNodalIndexationInformation().GetNodeIndices(signal.GetLoadedEntities()).ToArray();
-            // Assigning the field only changes the local copy, because NodalForce is a struct. The
-            // list entry is overwritten at the end of this method.
             dn.signalNodePermutation = signalNodePermutation;
             // The static correction signal is not added here. It is initialized later against the
             // final computation interval.
@@ -246,7 +219,6 @@ namespace MELVENIX.Sesam.RecTool.RecTool1
                 int[] correctionNodePermutation = unitResponseDatabases.GetNodalIndexationInformation().GetNodeIndices(correctionSignal.GetLoadedEntities()).ToArray();
                 dn.staticCorrectionNodePermutation = correctionNodePermutation;
             }
-            // store the completed entry, as NodalForce is a value type
             nodalForces[nodalForces.Count - 1] = dn;
         }
 

@@ -8,8 +8,6 @@ using MELVENIX.Sesam.RecTool.Sif;
 using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
 using Newtonsoft.Json.Linq;
 using System.Text;
-using MELVENIX.Sesam.RecTool.Fourier.Database;
-using MELVENIX.Sesam.RecTool.RecTool1.Input;
 using MELVENIX.Sesam.RecTool.Fourier.CL;
 
 namespace MELVENIX.Sesam.RecTool.RecTool1

@@ -5,7 +5,6 @@ using System.Numerics;
 using MELVENIX.Sesam.RecTool.Core;
 using MELVENIX.Sesam.RecTool.HydSim;
 using MELVENIX.Sesam.RecTool.HydSim.Interfaces;
-using MELVENIX.Sesam.RecTool.Sif.Utilities;
 using MELVENIX.Sesam.RecTool.Fourier;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;

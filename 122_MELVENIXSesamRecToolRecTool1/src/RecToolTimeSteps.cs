@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MELVENIX.Sesam.RecTool.Core;
-using MELVENIX.Sesam.RecTool.HydSim.ImplHelperExtensions;
 using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
-using MELVENIX.Sesam.RecTool.Sif.Utilities;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using System.Numerics;
@@ -13,7 +11,6 @@ using MELVENIX.Sesam.RecTool.HydSim.Interfaces;
 using MELVENIX.Sesam.RecTool.Fourier;
 using MELVENIX.Sesam.RecTool.Parsers;
 using MELVENIX.Sesam.RecTool.Commons;
-using MELVENIX.Sesam.RecTool.Core.InterpolationStrategies;
 using MELVENIX.Sesam.RecTool.Interpolation;
 
 

@@ -8,7 +8,6 @@ using MELVENIX.Sesam.RecTool.Parsers;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.RecTool.HydSim.Interfaces;
 using MELVENIX.Sesam.RecTool.HydSim;
-using MELVENIX.Sesam.RecTool.RecTool1.Input;
 using Microsoft.Extensions.Logging;
 using System.Collections.Concurrent;
 using MELVENIX.Sesam.RecTool.Interpolation;
