@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using MELVENIX.Sesam.Core.Messages;
 using System.IO;
 using Sesam.Connector.Extensions.Console;
-using MELVENIX.Sesam.Core.CLI.Commands.Utils;
 using System.Threading;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Network;

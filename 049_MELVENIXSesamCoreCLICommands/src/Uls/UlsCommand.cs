@@ -1,15 +1,9 @@
 using MELVENIX.ApplicationVersionManager.Core;
-using MELVENIX.Sesam.Core.Entitlement.NET;
-using MELVENIX.Sesam.Core.Entitlement.NET.Configuration;
-using MELVENIX.Sesam.Core.Entitlement.NET.Exceptions;
 using MELVENIX.Sesam.Core.Jnl.Uls;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives;
-using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Buckling;
-using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Element;
 using MELVENIX.Sesam.Core.Messages;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Jnl;
-using MELVENIX.Sesam.RecTool.RecTool1.Input;
 using OBBEBEX.ApplicationVersionManager.AzureBatch;
 using McMaster.Extensions.CommandLineUtils;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using MELVENIX.Sesam.Core.Entitlement.NET.Exceptions;
 using MELVENIX.Sesam.Core.Messages;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using Sesam.Connector.Interfaces.exceptions;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using MELVENIX.Sesam.Core.CLI.Commands.Base;
 using MELVENIX.Sesam.Core.Messages;
 using MELVENIX.Sesam.Core.Sestra;
 using McMaster.Extensions.CommandLineUtils;

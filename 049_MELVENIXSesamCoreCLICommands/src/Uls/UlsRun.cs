@@ -1,9 +1,7 @@
 using System.Diagnostics;
 using MELVENIX.Sesam.Core.Actions;
-using MELVENIX.Sesam.Core.CLI.Options;
 using MELVENIX.Sesam.Core.Directives;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Run;
-using MELVENIX.Sesam.Core.Licensing;
 using MELVENIX.Sesam.Core.Messages;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using MELVENIX.Sesam.Core.Sestra;

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Builder;
 using System.ComponentModel.Composition;
 using MELVENIX.Sesam.Core.API.Core;
 using MELVENIX.Sesam.Core.API.Extensions.Services;

@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Logging;
 using MELVENIX.Sesam.Core.API.Fatigue.Grpc;
 using MELVENIX.Sesam.Core.CLI.Commands.Fatigue;
 using MELVENIX.Sesam.Core.Messages;
