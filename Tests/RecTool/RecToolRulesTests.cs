@@ -1,0 +1,148 @@
+using System.Globalization;
+using MELVENIX.Sesam.RecTool.Commons.Licensing;
+using MELVENIX.Sesam.RecTool.Core;
+using MELVENIX.Sesam.RecTool.Fourier;
+using MELVENIX.Sesam.RecTool.Interpolation;
+using MELVENIX.Sesam.RecTool.Parsers;
+using Microsoft.Extensions.Logging.Abstractions;
+
+namespace Tests.RecTool;
+
+/// <summary>Response reconstruction rules: transforms, SIMA parsers, interpolation and core helpers (issue 8, jobs 4 and 5).</summary>
+public sealed class RecToolRulesTests : IDisposable
+{
+    private readonly string folder = Directory.CreateTempSubdirectory("rectool").FullName;
+
+    public void Dispose() => Directory.Delete(folder, true);
+
+    private string Write(string name, IEnumerable<string> lines)
+    {
+        var path = Path.Combine(folder, name);
+        File.WriteAllLines(path, lines);
+        return path;
+    }
+
+    private static string Line(params double[] values) => string.Join(" ", values.Select(v => v.ToString("R", CultureInfo.InvariantCulture)));
+
+    [Fact]
+    public void RealFftHasTheBinsComputedByHandAndItsInverseGivesTheSignalBack()
+    {
+        const int n = 16;
+        var signal = Enumerable.Range(0, n).Select(i => 3 + 2 * Math.Cos(2 * Math.PI * 2 * i / n) + Math.Sin(2 * Math.PI * 5 * i / n)).ToArray();
+
+        var (real, imaginary) = new FastFourierTransformer().TransformReal(signal);
+
+        Assert.Equal(n / 2 + 1, real.Length);
+        Assert.Equal(3.0 * n, real[0], 9);   // mean times N: the forward transform is unscaled
+        Assert.Equal(1.0 * n, real[2], 9);   // a cosine of amplitude 2 gives N in its bin
+        Assert.Equal(-n / 2.0, imaginary[5], 9); // a sine of amplitude 1 gives -N/2 (negative exponent)
+        Assert.Equal(0.0, real[3], 9);
+
+        var packed = new double[n + 2];
+        for (int k = 0; k < real.Length; k++)
+        {
+            packed[2 * k] = real[k];
+            packed[2 * k + 1] = imaginary[k];
+        }
+        InverseFastFourierTransformer.ComputeReal(n, packed);
+        for (int i = 0; i < n; i++)
+        {
+            Assert.Equal(signal[i], packed[i], 9);
+        }
+    }
+
+    [Fact]
+    public void SimaForceFileTurnsBodyForcesToGlobalAxesAndItsLowPassKeepsOnlyTheSlowComponent()
+    {
+        const int n = 64;
+        const double dt = 0.5, period = n * dt;
+        // One node at (1, 2, -10); forces in body axes; the body is turned 90 degrees about z.
+        var lines = new List<string> { "1 1", "1 2 -10", "0 0 0" };
+        var slow = new double[n];
+        for (int i = 0; i < n; i++)
+        {
+            double t = i * dt;
+            slow[i] = 100 + 10 * Math.Sin(2 * Math.PI * t / period);
+            double fast = 5 * Math.Sin(2 * Math.PI * 20 * t / period);
+            lines.Add(Line(t, slow[i] + fast, 0, 0, 0, 0, 7));
+        }
+        var rotation = LinearAlgebra.Get3x3TransformationMatrix(Math.PI / 2, 0, 0);
+
+        var parser = new SimaForceParser(Write("forces.txt", lines), rotation);
+        Assert.Equal(n, parser.GetNumberOfTimeInstants());
+        Assert.Equal(dt, parser.GetDeltaT(), 12);
+        parser.Initialize(0, (n - 1) * dt);
+
+        // global = transpose(R) * local: a body x force lies along global -y.
+        var first = parser.GetForceHistory().First();
+        Assert.Equal(0.0, first[0], 9);
+        Assert.Equal(-(slow[0] + 0), first[1], 9);
+        Assert.Equal(7.0, first[5], 9);
+        Assert.Equal(new[] { 1.0, 2.0, -10.0 }, parser.GetCoordinates(0));
+
+        parser.ApplyLowPassFilter(cutOffFrequency: 5 / period, WindowFunctionType.None, 0);
+        for (int i = 0; i < n; i++)
+        {
+            Assert.Equal(-slow[i], parser.GetSignal(i, 0, 1), 6);
+        }
+    }
+
+    [Fact]
+    public void SimaParsersRejectMissingFilesAndForcesNotGivenInBodyAxes()
+    {
+        Assert.Throws<FileNotFoundException>(() => new SimaForceParser(Path.Combine(folder, "none.txt"), LinearAlgebra.IdentityMatrix3x3));
+        Assert.Throws<FileNotFoundException>(() => new SimaMotionParser(Path.Combine(folder, "none.txt")));
+
+        var global = new SimaForceParser(Write("global.txt", ["1 1", "0 0 0", "1 0 0", Line(0, 1, 2, 3, 4, 5, 6), Line(1, 1, 2, 3, 4, 5, 6)]), LinearAlgebra.IdentityMatrix3x3);
+        var error = Assert.ThrowsAny<Exception>(() => global.Initialize(0, 1));
+        Assert.Contains("body-fixed", error.Message);
+    }
+
+    [Fact]
+    public void SimaMotionFileGivesAnglesInRadiansWithinTheRequestedTimes()
+    {
+        var path = Write("motions.txt", ["# time surge sway heave roll pitch yaw", "", Line(0, 1, 2, 3, 90, 0, 0), Line(1, 1.5, 2, 3, 0, 180, 0), Line(2, 2, 2, 3, 0, 0, -45)]);
+
+        var parser = new SimaMotionParser(path);
+        Assert.Equal(3, parser.GetNumberOfTimeInstants());
+        parser.Initialize(0.5, 2);
+
+        Assert.Equal(new[] { 1.0, 2.0 }, new[] { parser.GetInitialTime(), parser.GetFinalTime() });
+        Assert.Equal(new[] { 1.5, 2.0 }, parser.GetSignal(0));
+        Assert.Equal(Math.PI, parser.GetSignal(4).First(), 12);
+        Assert.Equal(-Math.PI / 4, parser.GetSignal(5).Last(), 12);
+    }
+
+    [Fact]
+    public void PeriodicHeadingInterpolationWrapsAcrossTheFullCircle()
+    {
+        var interpolation = new InterpolationPeriodic([330, 30, 90], [4, 1, 7], 360);
+
+        Assert.Equal(1.0, interpolation.GetValueAt(30), 12);
+        Assert.Equal(4.0, interpolation.GetValueAt(-30), 12);
+        Assert.Equal(4.0, interpolation.GetValueAt(60), 12);          // halfway 30..90
+        Assert.Equal(4 / 3.0 + 2 / 3.0, interpolation.GetValueAt(10), 12); // 2/3 of the 330..30 gap
+        Assert.Equal(4 * 0.75 + 0.25, interpolation.GetValueAt(345), 12);
+        Assert.Equal(330.0, InterpolationHelpers.GetModuloPeriod(-30, 0, 360), 12);
+    }
+
+    [Fact]
+    public void WaveNumbersSolveTheDispersionRelationAndNonPositiveDepthIsRefused()
+    {
+        const double g = 9.81;
+        Assert.Equal(1.0 / g, Dispersion.GetWaveNumber(1000, g, 1.0), 6);  // deep water: k = omega^2 / g
+        double k = Dispersion.GetWaveNumber(10, g, 0.5);
+        Assert.Equal(0.25 / g, k * Math.Tanh(k * 10), 6);
+        Assert.Equal(0.0, Dispersion.GetWaveNumber(10, g, 0));
+        Assert.ThrowsAny<Exception>(() => Dispersion.GetWaveNumber(-1, g, 1.0));
+        Assert.Equal(-170.0, MathUtilities.NormalizeAngleDeg(190), 9);
+    }
+
+    [Fact]
+    public void ReconstructionLicenceIsRefusedByTheLicenceServer()
+    {
+        using var checker = new LicenseChecker();
+        var error = Assert.ThrowsAny<Exception>(() => checker.GetLicenceTicket(NullLogger.Instance, LicenseFeatureNames.ScoreReconstruct));
+        Assert.Contains("Licence check failed for feature 'SCORE_RECONSTRUCT'", error.Message);
+    }
+}
