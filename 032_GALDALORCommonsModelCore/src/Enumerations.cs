@@ -33,7 +33,21 @@ namespace GALDALOR.Commons.ModelCore
         /// <summary>
         /// By default validation is enabled for all properties.
         /// </summary>
-        NoValidation = 8
+        NoValidation = 8,
+
+        AffectsConceptVisualization = 16,
+
+        AffectsGeometry = 32,
+
+        Refresh = 64,
+
+        ResultInvalidChange = 128,
+
+        NoAutoUpdate = 256,
+
+        SkipHistoryChanges = 512,
+
+        NotifyAfterValueChanged = 1024
     }
 
     public enum ScriptableMode
@@ -42,7 +56,8 @@ namespace GALDALOR.Commons.ModelCore
         /// The default value of this enum.
         /// </summary>
         OptOut,
-        OptIn
+        OptIn,
+        ReadProperties
     }
 
     public enum DimensionType

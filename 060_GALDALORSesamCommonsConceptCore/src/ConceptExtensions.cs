@@ -1,14 +1,13 @@
 using System.IO;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
-using GALDALOR.Sesam.Commons.ApplicationCore.BlobStorage;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore;
 
 /// <summary>
 /// Additional methods for <see cref="IConcept"/>.
 /// </summary>
-public static class ConceptExtensions
+public static partial class ConceptExtensions
 {
     /// <summary>
     /// Get a reference to a resource (external file).
