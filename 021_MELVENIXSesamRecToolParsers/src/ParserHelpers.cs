@@ -36,7 +36,7 @@ namespace MELVENIX.Sesam.RecTool.Parsers
         /// Takes the step size from the first two samples only, assuming the time steps are
         /// uniform. Returns NaN when there are fewer than two samples.
         /// </summary>
-        public static double GetStepSize(IList<double> times)
+        public static double GetStepSize(this IList<double> times)
         {
             if (times.Count < 2)
             {

@@ -19,5 +19,9 @@ namespace MELVENIX.Sesam.RecTool.Core
         /// A low-pass filter with a motion backing cut-off frequency.
         /// </summary>
         LowPassFromMotion = 2,
+
+        // The names the messages switch on.
+        Fixed = LowPassUserDefined,
+        Automatic = LowPassFromMotion,
     }
 }

@@ -9,7 +9,7 @@ namespace MELVENIX.Sesam.RecTool.Core
     public static class MathUtilities
     {
         /// <summary>Converts degrees to radians.</summary>
-        public static double DegToRad(double deg) => deg * Math.PI / 180.0;
+        public static double DegToRad(this double deg) => deg * Math.PI / 180.0;
 
         /// <summary>Converts radians to degrees.</summary>
         public static double RadToDeg(this double rad) => rad * 180.0 / Math.PI;
@@ -234,7 +234,7 @@ namespace MELVENIX.Sesam.RecTool.Core
         /// <summary>Returns true if two doubles are equal within an absolute or a relative tolerance.</summary>
         [System.Runtime.CompilerServices.MethodImpl(
             System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-        public static bool AlmostEqual(double a, double b, double relTolerance = 1e-9, double absTolerance = 1e-12)
+        public static bool AlmostEqual(this double a, double b, double relTolerance = 1e-9, double absTolerance = 1e-12)
         {
             // Equal values, including equal infinities, count as equal before the NaN and infinity
             // checks.

@@ -91,7 +91,7 @@ namespace MELVENIX.Sesam.RecTool.Core;
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveOptimization)]
         public static void ScalarMultiply(
-            ReadOnlySpan<Complex> source,
+            this ReadOnlySpan<Complex> source,
             double scalar,
             Span<Complex> destination,
             int count)

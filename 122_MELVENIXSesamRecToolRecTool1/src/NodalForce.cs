@@ -224,7 +224,7 @@ namespace MELVENIX.Sesam.RecTool.RecTool1
 
             // The mean is taken over computation steps 0 to numberOfComputationTimeSteps, not only
             // over the output window.
-            return MeanForceComputer.ComputeMeanForces(forceProvider.GetAllDataAtTimestep, firstTimeIndex: 0, lastTimeIndex: numberOfComputationTimeSteps);
+            return MeanForceComputer.ComputeMeanForces(forceProvider.GetAllDataAtTimestep, 0, numberOfComputationTimeSteps);
         }
 
         public void AddResponseFromForcesAtTimeStep(int timeStep, double[] cachedData, List<double[]> responseData, double loadFactor, ITimeDomainForce forceProvider, int[] permutation)

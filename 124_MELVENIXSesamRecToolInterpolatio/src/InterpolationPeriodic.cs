@@ -26,7 +26,7 @@ namespace MELVENIX.Sesam.RecTool.Interpolation
         /// Returns caller indices and weights that sum to 1, ordered so the smaller index comes
         /// first.
         /// </summary>
-        public ((int index, double weight) left, (int index, double weight) right) GetIndicesAndWeights(double t)
+        public ((int index, double weight) Lower, (int index, double weight) Upper) GetIndicesAndWeights(double t)
         {
             var t1 = InterpolationHelpers.GetModuloPeriodAssumingOnlyFewWindsNeeded(t, period);  // a heading value between min and max defined heading
             var index = Array.BinarySearch(x, t1);
