@@ -13,4 +13,10 @@ public record SyncProgressInfo(int PollCount, TimeSpan Elapsed, int Status, stri
         0 => "Synchronization completed",
         _ => $"Synchronization failed with status {status}"
     };
+
+    /// <summary>The poll as the licence manager's busy overlay shows it.</summary>
+    public string LogMessage => DescribeStatusCode(Status);
+
+    /// <summary>The poll as the licence manager logs it.</summary>
+    public string Diagnostics => $"poll {PollCount}, status {Status} ({StatusDescription}), after {Elapsed.TotalSeconds:F0} s";
 }

@@ -27,4 +27,15 @@ public class ProductKeys
 public class ProductKey
 {
     public Guid PkId { get; set; }
+    public bool Active { get; set; }
+    public string ProductId { get; set; } = "";
+    public string ProductName { get; set; } = "";
+    public string ProductVersionId { get; set; } = "";
+    public ProductFeature[]? Features { get; set; }
+    public DateTime? Expires { get; set; }
+}
+
+public class ProductFeature
+{
+    public string Name { get; set; } = "";
 }

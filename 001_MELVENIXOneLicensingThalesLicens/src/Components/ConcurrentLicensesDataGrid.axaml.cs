@@ -7,7 +7,7 @@ using Avalonia.Markup.Xaml;
 
 namespace MELVENIX.One.Licensing.Thales.LicenseManager.Components;
 
-public class ConcurrentLicensesDataGrid : UserControl
+public partial class ConcurrentLicensesDataGrid : UserControl
 {
     public ConcurrentLicensesDataGrid()
     {
@@ -25,13 +25,5 @@ public class ConcurrentLicensesDataGrid : UserControl
     {
         get => GetValue(ItemsSourceProperty);
         set => SetValue(ItemsSourceProperty, value);
-    }
-
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }

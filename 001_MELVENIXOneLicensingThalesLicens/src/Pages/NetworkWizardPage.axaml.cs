@@ -17,21 +17,8 @@ using global::Avalonia.Markup.Xaml.Styling;
 using global::Avalonia.Media;
 namespace MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
 
-public class NetworkWizardPage : WizardPageBase
+public partial class NetworkWizardPage : WizardPageBase
 {
-    #pragma warning disable 414
-    /// <summary>
-    /// Passing false skips loading the markup, which leaves the page without its buttons, server
-    /// name and licence lists.
-    /// </summary>
-    [global::System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.3.11.0")]
-    [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-            AvaloniaXamlLoader.Load(this);
-    }
-
     public NetworkWizardPage()
     {
         // This must run first; without it nothing declared in the markup exists.

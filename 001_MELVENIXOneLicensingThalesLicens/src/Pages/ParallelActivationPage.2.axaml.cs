@@ -1,6 +1,8 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Data;
+using Avalonia.Input;
+using ReflectionBinding = Avalonia.Data.Binding; // Avalonia 11 names the reflection binding Binding
 using Avalonia.Layout;
 using Avalonia.Media;
 

@@ -7,7 +7,6 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Platform.Storage;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Components;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Interfaces;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
 using ReactiveUI;
 #pragma warning restore CS0105

@@ -9,6 +9,7 @@ public partial class ParallelActivationPage : WizardPageBase
     public ParallelActivationPage()
     {
         InitializeComponent();
+        LicencesHost.Content = BuildLicensesView();
     }
 
     protected override void SetWindowSize()

@@ -86,14 +86,14 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.Services {
         public (LicenseCheckResult result, FeatureInfo info) CheckFeatureAcrossServers(string featureName, string version, System.Collections.Generic.IReadOnlyCollection<string> configuredServers)
         {
             // This default is returned when `configuredServers` is empty or every server throws.
-            var (result, info) = (LicenseCheckResult.NO_FEATURE, new FeatureInfo { Name = featureName });
+            var (result, info) = (LicenseCheckResult.NotAvailable, new FeatureInfo { Name = featureName });
             foreach (string serverName in configuredServers) {
                 // A throwing server is logged and skipped. `result` keeps the value from the last
                 // server that answered.
                 try {
                     (result, info) = _licenseService.CheckForLicenseAvailabilityOnServer(featureName, serverName, version);
                     // The first FOUND wins, so servers are tried in the order given.
-                    if (result == LicenseCheckResult.FOUND) {
+                    if (result == LicenseCheckResult.Available) {
                         return (result, info);
                     }
                 }
@@ -205,7 +205,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.Services {
                     // The version is passed as an empty string here, unlike
                     // `CheckFeatureAcrossServers`.
                     var (result, _) = _licenseService.CheckForLicenseAvailabilityOnServer(feature, serverName, "");
-                    if (result == LicenseCheckResult.FOUND) {
+                    if (result == LicenseCheckResult.Available) {
                         return true;
                     }
                 }

@@ -1,7 +1,6 @@
 using Avalonia;
 using Avalonia.Media;
 using Avalonia.Threading;
-using MELVENIX.One.Licensing.Diagnostics;
 using MELVENIX.One.Licensing.Thales.Enums;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Views;
@@ -115,7 +114,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
             LicensingErrorCode.LicenseVersionNotHighEnough => TranslationManager.Translate("LicenseVersionNotHighEnough", _productSuiteViewModel?.VersionAsDate.ToString("dd-MMM-yyyy"), SlaExpiration.ToString("dd-MMM-yyyy")),
             LicensingErrorCode.LicenseExpired => TranslationManager.Translate("LicenseExpired"),
             LicensingErrorCode.ThalesError => TranslationManager.Translate("ThalesError", ThalesErrorCode.ToString()),
-            LicensingErrorCode.CloudLicenseNotAvailable => TranslationManager.Translate("CloudLicenseError"),
+            LicensingErrorCode.CloudLicenseError => TranslationManager.Translate("CloudLicenseError"),
             LicensingErrorCode.InvalidThalesErrorXml => TranslationManager.Translate("InvalidThalesErrorXml"),
             LicensingErrorCode.UsageLimitReached => TranslationManager.Translate("UsageLimitReached"),
             LicensingErrorCode.LicenseModeNotSet => TranslationManager.Translate("LicenseModeNotSet"),
@@ -824,6 +823,9 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
         public string PrivateVendorInformation { get; set; }
         public string PublicVendorInformation { get; set; }
         public DateTime LeaseExpiration { get; set; }
+
+        // A product that has held a lease keeps its lease expiry.
+        public bool WasLeased => LeaseExpiration != DateTime.MinValue;
         public DateTime FullExpiration { get; set; }
         public string EntitlementId { get; set; }
 

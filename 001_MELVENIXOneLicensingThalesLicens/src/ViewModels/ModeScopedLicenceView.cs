@@ -111,7 +111,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
                     return TranslationManager.Translate("Activated");
                 // StillLive is checked before HasResult, so that code always shows the version
                 // message rather than the generic failure.
-                if (Result.ErrorStatusCode == LicensingErrorCode.StillLive)
+                if (Result.ErrorStatusCode == LicensingErrorCode.LicenseVersionNotHighEnough)
                     return TranslationManager.Translate("LicenceDoesNotSupportThisVersion");
                 return Result.HasResult
                     ? TranslationManager.Translate("ActivationNotPossible")

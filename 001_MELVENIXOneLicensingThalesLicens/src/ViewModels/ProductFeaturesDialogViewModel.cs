@@ -128,12 +128,12 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
                             featureInfo?.ErrorStatusCode,
                             featureInfo?.ThalesErrorCode);
 
-                        featureVm.IsAvailable = checkResult == LicenseCheckResult.FEATURE_AVAILABLE;
+                        featureVm.IsAvailable = checkResult == LicenseCheckResult.Available;
                         featureVm.StatusMessage = featureInfo?.ErrorStatusMessage ?? string.Empty;
 
                         // The mode name is set only for available features, so unavailable rows
                         // keep their default.
-                        if (checkResult == LicenseCheckResult.FEATURE_AVAILABLE && featureInfo != null)
+                        if (checkResult == LicenseCheckResult.Available && featureInfo != null)
                         {
                             featureVm.LicenseModeName = featureInfo.LicenseType.GetDisplayName();
                         }

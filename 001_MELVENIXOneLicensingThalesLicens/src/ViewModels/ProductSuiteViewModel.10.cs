@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Avalonia.Collections;
 using Avalonia.Controls;
 using MELVENIX.One.Licensing.Thales.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Dtos;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Components;
 using ReactiveUI;
 
@@ -40,7 +39,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
             // Use single method to add or correct the product
             configuration.AddOrCorrectProduct(
-                productName: productName,
+                name: productName,
                 displayName: CleanProductName(productName),
                 featureNames: featureNames,
                 iconPath: "default.png"
@@ -225,7 +224,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         productLicense.SlaExpiration = featureInfo?.SlaExpirationDate ?? DateTime.MinValue;
         productLicense.LeaseExpiration = featureInfo?.LeaseExpirationDate ?? DateTime.MinValue;
         productLicense.FullExpiration = featureInfo?.FullExpirationDate ?? DateTime.MinValue;
-        productLicense.ErrorStatusCode = featureInfo?.ErrorStatusCode ?? LicensingErrorCode.TheOperationHasCompletedSuccessfully;
+        productLicense.ErrorStatusCode = featureInfo?.ErrorStatusCode ?? LicensingErrorCode.NoError;
         productLicense.ThalesErrorCode = featureInfo?.ThalesErrorCode ?? 0;
 
         // The cloud seat counts fill the concurrent-licence properties whatever the reported mode.
@@ -234,7 +233,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
         // The type is only overwritten when the feature reports a real mode, so the default set at
         // creation survives a None or missing type.
-        if (featureInfo?.LicenseType != null && featureInfo.LicenseType != LicenseMode.None)
+        if (featureInfo?.LicenseType != null && featureInfo.LicenseType != LicenseMode.Unknown)
         {
             productLicense.LicenseType = featureInfo.LicenseType;
         }

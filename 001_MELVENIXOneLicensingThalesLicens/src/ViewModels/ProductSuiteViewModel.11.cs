@@ -1,3 +1,4 @@
+using static MELVENIX.One.Licensing.Thales.LicenseLogger;
 using System.Collections.ObjectModel;
 using System.Collections.Concurrent;
 using ReactiveUI;
@@ -5,17 +6,9 @@ using System.Diagnostics;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using Avalonia.Threading;
-using MELVENIX.One.Licensing.Thales.Component.Entities;
-using MELVENIX.One.Licensing.Thales.Component.Enums;
-using MELVENIX.One.Licensing.Thales.Component.Exceptions;
-using MELVENIX.One.Licensing.Thales.Component.Services;
 using MELVENIX.One.Licensing.Thales.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseLogger;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Enums;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Views;
-using MELVENIX.One.Licensing.Thales.Models;
-using MELVENIX.One.Licensing.Thales.Component.Common;
 using Microsoft.Win32;
 using Avalonia.Interactivity;
 
@@ -32,9 +25,9 @@ public partial class ProductSuiteViewModel : ViewModelBase
         }
 
         var currentModes = LicenseService.LicenseModes ?? [];
-        // Network results are only filled in when Network or BothCloudAndNetwork is among the
+        // Network results are only filled in when Network is among the
         // active modes.
-        if (!currentModes.Contains(LicenseMode.Network) && !currentModes.Contains(LicenseMode.BothCloudAndNetwork))
+        if (!currentModes.Contains(LicenseMode.Network))
         {
             return;
         }
@@ -181,7 +174,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         ConcurrentDictionary<string, (LicenseCheckResult Result, FeatureInfo? FeatureInfo)> checkedFeatures,
         Func<string, Task<(LicenseCheckResult Result, FeatureInfo? FeatureInfo)>> checkFeature)
     {
-        var result = LicenseCheckResult.Invalid;
+        var result = LicenseCheckResult.NotAvailable;
         FeatureInfo? featureInfo = null;
 
         foreach (var featureName in featureNames)
@@ -198,7 +191,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
             // Stops at the first feature that is not OK. The returned pair is then that feature's
             // result, or the last feature's result when all pass. An empty name list would return
             // Invalid with no info, but the caller rules that out.
-            if (result != LicenseCheckResult.OK)
+            if (result != LicenseCheckResult.Available)
             {
                 break;
             }
@@ -341,12 +334,12 @@ public partial class ProductSuiteViewModel : ViewModelBase
     {
         // A server contact failure on any product takes precedence over a cloud error. Both take
         // precedence over the generic message.
-        if (productLicenses.Any(x => x.ErrorStatusCode == LicensingErrorCode.CannotContactServer))
+        if (productLicenses.Any(x => x.ErrorStatusCode == LicensingErrorCode.NetworkServerUnreachable))
         {
             return ("CannotContactLicenseServer", InformationBarStates.Error);
         }
 
-        if (productLicenses.Any(x => x.ErrorStatusCode == LicensingErrorCode.CloudErrorDuringCheck))
+        if (productLicenses.Any(x => x.ErrorStatusCode == LicensingErrorCode.CloudLicenseError))
         {
             return ("CloudLicenseError", InformationBarStates.Error);
         }
@@ -390,7 +383,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         var isValid = true;
         // Only Cloud and OnDevice modes depend on the SCP configuration. Both conditions are
         // checked, and each posts its own error.
-        if (LicenceMode == LicenseMode.Cloud || LicenceMode == LicenseMode.OnDevice)
+        if (LicenceMode == LicenseMode.Cloud || LicenceMode == LicenseMode.Lease)
         {
             if (ScpConfigFileUtils.MultipleScpConfigPaths)
             {
@@ -563,16 +556,15 @@ public partial class ProductSuiteViewModel : ViewModelBase
     {
         switch (licenceMode)
         {
-            // OnDevice shares the cloud page, and BothCloudAndNetwork shares the network page.
-            case LicenseMode.OnDevice:
+            // Lease (device-locked) shares the cloud page.
+            case LicenseMode.Lease:
             case LicenseMode.Cloud:
                 await NavigateToActivationPage(LicenseModePageIndex.CloudModePage);
                 break;
             case LicenseMode.Network:
-            case LicenseMode.BothCloudAndNetwork:
                 await NavigateToActivationPage(LicenseModePageIndex.NetworkModePage);
                 break;
-            // Lease and any other mode not listed land on the initial activation page.
+            // Any other mode lands on the initial activation page.
             default:
                 await NavigateToInitialActivationPage();
                 break;

@@ -1,23 +1,10 @@
 using System.Linq.Expressions;
 using Avalonia.Controls;
 using Avalonia.Styling;
-using MELVENIX.One.Licensing.Thales.Component.Exceptions;
 using MELVENIX.One.Licensing.Thales.DTO;
 using MELVENIX.One.Licensing.Thales.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Extensions;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models.ActivateOrUpgradeComponents;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models.ActivationLeaseComponents;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models.DownloadComponents;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models.PreferencesComponents;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models.ProductPageComponents;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models.ProductSuitePageComponents;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models.ServerSettingsComponents;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Overlays.SynchronizationInProgress;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Utilities;
 using Serilog;
 using Task = System.Threading.Tasks.Task;
 

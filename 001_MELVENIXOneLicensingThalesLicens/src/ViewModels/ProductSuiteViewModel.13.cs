@@ -1,8 +1,5 @@
 using MELVENIX.One.Licensing.Thales.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -19,15 +16,15 @@ public partial class ProductSuiteViewModel : ViewModelBase
         // A mode other than these three clears nothing and still returns true.
         switch (LicenceMode)
         {
-            case LicenseMode.SharedLicense:
+            case LicenseMode.Network:
                 MainViewModel.SetInformationBar(TranslationManager.Translate("ResettingNetworkPleaseWait", Array.Empty<string>()), InformationBarStates.Information, false, false);
                 LicenseService.LicenseConfiguration.StoreNetworkServer("");
                 break;
-            case LicenseMode.CloudBased:
+            case LicenseMode.Cloud:
                 MainViewModel.SetInformationBar(TranslationManager.Translate("ResettingAccessKeyPleaseWait", Array.Empty<string>()), InformationBarStates.Information, false, false);
                 ScpConfigFileUtils.ClearRegistrationToken();
                 break;
-            case LicenseMode.DeviceBased:
+            case LicenseMode.Lease:
                 // If the leases cannot be cancelled, stop before any local settings are cleared.
                 var cancelled = await CancelLeaseEntitlementsIfNeeded();
                 if (!cancelled)
@@ -97,7 +94,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
     public async Task NavigateToBeginning()
     {
         // A missing configuration goes to the initial activation page.
-        if (LicenseService.LicenseConfiguration?.LicenceMode == LicenseMode.DeviceBased)
+        if (LicenseService.LicenseConfiguration?.LicenceMode == LicenseMode.Lease)
         {
             MainViewModel.ErrorMessage = "";
             await NavigateToAccessKeyActivationPage();
@@ -121,7 +118,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         LicenseService.SetSyncProgressDetailCallback(info =>
         {
             LastSyncDiagnostics = info.Diagnostics;
-            MainViewModel.UpdateBusyOverlayDetail(BuildSyncDetail(info.LogMessage, stopwatch.Elapsed, info.StatusDescription));
+            MainViewModel.UpdateBusyOverlayDetail(BuildSyncDetail(info.LogMessage, stopwatch.Elapsed));
         });
 
         MainViewModel.UpdateBusyOverlayDetail(BuildSyncDetail(statusDescription, TimeSpan.Zero));

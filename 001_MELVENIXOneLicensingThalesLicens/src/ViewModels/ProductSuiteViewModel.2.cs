@@ -11,13 +11,9 @@ using Avalonia;
 using Avalonia.Styling;
 using MELVENIX.One.Licensing.Thales.Enums;
 using MELVENIX.One.Licensing.Thales.LicenceManager.Services;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Enums;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Tools;
 using ReactiveUI;
-using LicenseLogger = MELVENIX.One.Licensing.Thales.LicenceManager.Services.LicenseLogger;
-using RegionManager = MELVENIX.One.Licensing.Thales.LicenceManager.Services.RegionManager;
 
 namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels;
 public partial class ProductSuiteViewModel : ViewModelBase
@@ -304,7 +300,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     /// <summary>Network-mode view: same products breakdown.</summary>
     public List<ModeScopedLicenceView> NetworkLicences =>
-        Licences.Where(l => l.IsVisibleInList).Select(l => new ModeScopedLicenceView(l, LicenseMode.NetworkServer)).ToList();
+        Licences.Where(l => l.IsVisibleInList).Select(l => new ModeScopedLicenceView(l, LicenseMode.Network)).ToList();
 
     public List<ModeScopedLicenceView> NetworkProductLicenses => NetworkLicences.Where(v => !v.IsExtension).ToList();
 
@@ -475,7 +471,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         await ProcessPageChange();
     }
 
-    private async Task NavigateToActivationPage(int tabIndex)
+    private async Task NavigateToActivationPage(int tabIndex = AccessKeyTabIndex)
     {
         // The tab index is set before navigating, so it is already in place while the page change
         // is processed.

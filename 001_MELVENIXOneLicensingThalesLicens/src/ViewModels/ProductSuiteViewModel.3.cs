@@ -4,18 +4,11 @@ using Avalonia.Media;
 using Avalonia.Platform;
 using Avalonia.Styling;
 using MELVENIX.One.Licensing.Thales;
-using MELVENIX.One.Licensing.Thales.Component;
 using MELVENIX.One.Licensing.Thales.Enums;
 using MELVENIX.One.Licensing.Thales.LicenseManager;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Components;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Images;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Logging;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Models;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Utilities;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Views.Controls;
 using ReactiveUI;
 using System;
 using System.Collections.Concurrent;
@@ -27,8 +20,6 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using static MELVENIX.One.Licensing.Thales.LicenseManager.Components.DisplayAlertComponent;
-using static MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels.ParallelActivationViewModel;
 
 namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 {
@@ -70,10 +61,10 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 														Enum.Parse<MELVENIX.One.Licensing.Thales.Enums.LogLevel>(this.Settings.LogLevel.Value!),
 														this.Settings.ConsoleLoggingEnabled,
 														this.Settings.ThalesLoggingEnabled,
-														retainedFileCountLimit: 10,
-														rollingInterval: 10,
-														maxRetentionDays: 5,
-														skipNetworkServerPing: this.Settings.DisablePingCheck,
+														maxLogFileCount: 10,
+														logRetentionDays: 10,
+														maxFileSizeMb: 5,
+														disablePingCheck: this.Settings.DisablePingCheck,
 														checkAllFeaturesForProductAvailability: this.Settings.CheckAllFeaturesForProductAvailability,
 														maxRetryDelayMs: this.Settings.MaxRetryDelayMs,
 														sortProductListByName: config?.SortProductListByName ?? false);
@@ -153,7 +144,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 			}
 
 			// Text that is not recognized as an access key is treated as a network server address.
-			if (GetLicenceModeFromKey(value) == MELVENIX.One.Licensing.Thales.Enums.LicenseMode.None)
+			if (GetLicenceModeFromKey(value) == MELVENIX.One.Licensing.Thales.Enums.LicenseMode.Unknown)
 			{
 				if (!AllowActivationUsingNetworkServer)
 				{
@@ -237,7 +228,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 				CursorService.SetWaitCursor();
 
 				// Save Network server
-				this.StoreLicenseMode(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.NetworkLicense);
+				this.StoreLicenseMode(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.Network);
 				this.MainViewModel.ErrorMessage = "";
 
 				// Use all configured servers when present; otherwise fall back to the single bound field.
@@ -279,17 +270,17 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 
 				// Any failure is logged, but only NoResponseFromServer reverts the mode to None.
 				// Other failures still go on to the activation page.
-				if (result != LicenseCheckResult.CheckSucceeded)
+				if (result != LicenseCheckResult.Available)
 				{
 					var logMsg = $"'{featureInfo.ErrorStatusCode}', '{featureInfo.ErrorStatusMessage}', '{ThalesErrorCodeTranslator.GetErrorMessage(featureInfo.ThalesErrorCode)}'";
 					LicenseLogger.LicenseLog.Error(logMsg);
 				}
 
-				if (result == LicenseCheckResult.NoResponseFromServer)
+				if (result == LicenseCheckResult.NetworkServerUnreachable)
 				{
 					// Could not connect with Network server
 					this.MainViewModel.ErrorMessage = TranslationManager.Translate("NetworkServerUnreachable");
-					this.StoreLicenseMode(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.None);
+					this.StoreLicenseMode(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.Unset);
 					return;
 				}
 
@@ -301,7 +292,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 			catch (Exception ex)
 			{
 				this.MainViewModel.SetInformationBar(ex.Message, InformationBarStates.Error, true, true);
-				this.StoreLicenseMode(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.None);
+				this.StoreLicenseMode(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.Unset);
 				this.ActivatingLicense = false;
 			}
 			finally
@@ -499,7 +490,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 			this.SyncNetworkServersToConfiguration();
 			this.OnPropertyChanged(nameof(this.HasConfiguredServers));
 			// Falls back to None when no modes are left.
-			this.LicenceMode = this.LicenseService.LicenseModes.Count > 0 ? this.LicenseService.LicenseModes[0] : MELVENIX.One.Licensing.Thales.Enums.LicenseMode.None;
+			this.LicenceMode = this.LicenseService.LicenseModes.Count > 0 ? this.LicenseService.LicenseModes[0] : MELVENIX.One.Licensing.Thales.Enums.LicenseMode.Unset;
 			RefreshActiveLicenseModes();
 
 			// Fire and forget. Failures are logged inside with this message, and the overlay is
@@ -531,7 +522,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 			this.SyncNetworkServersToConfiguration();
 			this.OnPropertyChanged(nameof(this.HasConfiguredServers));
 			this.ResetInformationBarAfterLastActivationEntryRemoved();
-			this.LicenceMode = this.LicenseService.LicenseModes.Count > 0 ? this.LicenseService.LicenseModes[0] : MELVENIX.One.Licensing.Thales.Enums.LicenseMode.None;
+			this.LicenceMode = this.LicenseService.LicenseModes.Count > 0 ? this.LicenseService.LicenseModes[0] : MELVENIX.One.Licensing.Thales.Enums.LicenseMode.Unset;
 			RefreshActiveLicenseModes();
 
 			_ = this.ReconfigureAndRefreshServerListAfterRemovalAsync("Failed to refresh availability after removing network server");
@@ -591,7 +582,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 				this.ResetNetworkResultsForAllLicences();
 				// Network checks run only while servers remain and NetworkLicense is still among
 				// the modes.
-				if (this.HasConfiguredServers && this.LicenseService?.LicenseModes?.Contains(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.NetworkLicense) == true)
+				if (this.HasConfiguredServers && this.LicenseService?.LicenseModes?.Contains(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.Network) == true)
 				{
 					await this.RunCheckWithElapsedOverlay(
 						TranslationManager.Translate("OverlayCheckingNetworkLicence"),
@@ -670,7 +661,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 				return false;
 			}
 
-			var remainingModes = this.GetRemainingModesAfterRemoving(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.LeaseLicense);
+			var remainingModes = this.GetRemainingModesAfterRemoving(MELVENIX.One.Licensing.Thales.Enums.LicenseMode.Lease);
 			if (remainingModes.Count == 0)
 			{
 				return false;

@@ -5,13 +5,9 @@ using System.Reactive;
 using System.Threading.Tasks;
 using Avalonia.Threading;
 using Avalonia;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Runtime;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
 using MELVENIX.One.Licensing.Thales.Enums;
-using LicenseLogger = MELVENIX.One.Licensing.Thales.LicenseManager.Logging.LicenseLogger;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Views;
-using SentinelLicensing.API;
 
 namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels;
 
@@ -97,7 +93,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private bool ValidateAccessKey(string key, LicenseMode keyMode)
     {
-        if (keyMode == LicenseMode.Invalid)
+        if (keyMode == LicenseMode.Unknown)
         {
             MainViewModel!.SetInformationBar(TranslationService.Translate("InvalidAccessKey"), InformationBarStates.Error, true, true);
             LicenceKey = string.Empty;
@@ -155,12 +151,12 @@ public partial class ProductSuiteViewModel : ViewModelBase
     /// </summary>
     private void EnsureLicenseModeForKey(LicenseMode keyMode)
     {
-        if (LicenceMode != LicenseMode.Invalid && LicenceMode == keyMode)
+        if (LicenceMode != LicenseMode.Unknown && LicenceMode == keyMode)
         {
             return;
         }
 
-        if (LicenceMode != LicenseMode.Invalid && keyMode != LicenceMode)
+        if (LicenceMode != LicenseMode.Unknown && keyMode != LicenceMode)
         {
             AddModeToExistingModes(keyMode);
         }
@@ -341,7 +337,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         }
 
         var remainingModes = LicenseService.LicenseModes
-            .Where(m => !modesToRemove.Contains(m) && m != LicenseMode.Invalid && m != LicenseMode.Unknown)
+            .Where(m => !modesToRemove.Contains(m) && m != LicenseMode.Unknown && m != LicenseMode.Unknown)
             .ToList();
 
         if (remainingModes.Count > 0)
@@ -350,7 +346,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         }
         else
         {
-            StoreLicenseMode(LicenseMode.Invalid);
+            StoreLicenseMode(LicenseMode.Unknown);
         }
     }
 
@@ -465,19 +461,19 @@ public partial class ProductSuiteViewModel : ViewModelBase
         try
         {
             var (checkResult, featureInfo) = LicenseService!.CheckForLicenseAvailabilityForCloudMode(feature, "");
-            if (checkResult == LicenseCheckResult.Success)
+            if (checkResult == LicenseCheckResult.Available)
             {
                 return CloudCheckResult.Available;
             }
 
             // NO_SELECTED_LICENSE is reported as an expired or invalid key, and FEATURE_NOT_FOUND
             // as no licence available.
-            if (featureInfo.ErrorStatusCode == LicensingErrorCode.NO_SELECTED_LICENSE)
+            if (featureInfo.ErrorStatusCode == LicensingErrorCode.LicenseExpired)
             {
                 return CloudCheckResult.ExpiredOrInvalidKey;
             }
 
-            return featureInfo.ErrorStatusCode == LicensingErrorCode.FEATURE_NOT_FOUND
+            return featureInfo.ErrorStatusCode == LicensingErrorCode.FeatureNotAvailable
                 ? CloudCheckResult.NoLicenseAvailable
                 : CloudCheckResult.Failed;
         }
@@ -605,7 +601,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
             else
             {
                 syncTask = _activeSyncTask =
-                    RunSynchronizeLicensesWithRetry(expectedEntitlementId, expectedFeatureNames);
+                    SynchronizeLicensesUntilExpectedEntitlementOrFeatureIsPresentAsync(expectedEntitlementId, expectedFeatureNames);
                 _activeSyncExpectedEntitlementId = expectedEntitlementId;
                 _activeSyncExpectedFeatureNamesKey = expectedFeatureNamesKey;
             }
@@ -679,7 +675,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
                 expectedEntitlementId);
         }
 
-        return await RunSynchronizeLicensesWithRetry(expectedEntitlementId, expectedFeatureNames);
+        return await SynchronizeLicensesUntilExpectedEntitlementOrFeatureIsPresentAsync(expectedEntitlementId, expectedFeatureNames);
     }
 
     private Task SynchronizeLicensesAsync(

@@ -1,12 +1,10 @@
+using static MELVENIX.One.Licensing.Thales.LicenseLogger;
 using Avalonia.Controls;
 using Avalonia.Threading;
 using MELVENIX.One.Licensing.Thales.DTO;
 using MELVENIX.One.Licensing.Thales.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Enums;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
-using MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels.Tabs;
-using LicenseLogger;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -149,7 +147,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         // Excludes PendingConfirmation and -1 so neither can become the next active mode. An empty
         // result sends Reset to a full reset.
         return LicenseService.LicenseModes
-            .Where(m => m != modeToRemove && m != LicenseMode.PendingConfirmation && (int)m != -1)
+            .Where(m => m != modeToRemove && m != LicenseMode.Unset && (int)m != -1)
             .ToList();
     }
 
@@ -192,7 +190,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         // Remove if already exists (to allow re-prioritization)
         currentModes.Remove(newMode);
         // Also remove PendingConfirmation and undefined modes so they don't interfere with ordering
-        currentModes.RemoveAll(m => m == LicenseMode.PendingConfirmation || (int)m == -1);
+        currentModes.RemoveAll(m => m == LicenseMode.Unset || (int)m == -1);
 
         // Add the new mode
         currentModes.Add(newMode);
@@ -233,7 +231,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         // SwapModes applies ActiveLicenseModes indices directly to LicenseModes. The two line up
         // only while LicenseModes holds no PendingConfirmation or -1 entries.
         List<LicenseMode> filtered = LicenseService.LicenseModes
-            .Where(m => m != LicenseMode.PendingConfirmation && (int)m != -1)
+            .Where(m => m != LicenseMode.Unset && (int)m != -1)
             .ToList();
         foreach (LicenseMode mode in filtered)
         {
@@ -666,7 +664,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         MainViewModel.ErrorMessage = "";
 
         // If mode-specific clearing fails, products and modes are left untouched.
-        if (!await ClearModeSpecificState())
+        if (!await ResetApplicationAsync())
         {
             return;
         }
@@ -801,7 +799,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
             _entitlementIds.Clear();
             NotifyLeaseKeysChanged();
         }
-        if (modeBeingReset == LicenseMode.Package || modeBeingReset == LicenseMode.ThalesID)
+        if (modeBeingReset == LicenseMode.Network)
         {
             ConfiguredNetworkServers.Clear();
             OnPropertyChanged(nameof(HasConfiguredServers));
@@ -823,7 +821,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
     private async Task PerformFullReset()
     {
         // PendingConfirmation is stored before ConfigureLicensing runs with it.
-        LicenceMode = LicenseMode.PendingConfirmation;
+        LicenceMode = LicenseMode.Unset;
         StoreLicenseMode(LicenceMode);
         LicenseService?.ConfigureLicensing();
 

@@ -5,11 +5,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using MELVENIX.One.Licensing.Thales.DTO;
 using MELVENIX.One.Licensing.Thales.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Extensions;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Restart;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
-using MELVENIX.One.Licensing.Thales.Sentinel;
 using Avalonia.Threading;
 
 namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
@@ -19,7 +15,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 		/// <summary>
 		/// Downloads the specified product licenses using lease mechanism
 		/// </summary>
-		public async Task DownloadLeaseLicense(LicenceInfoViewModel[] selectedProductLicenseViewModels)
+		public async Task DownloadLeaseLicense(params LicenceInfoViewModel[] selectedProductLicenseViewModels)
 		{
 			MainViewModel.ShowBusyOverlay(TranslationManager.Translate("OverlaySynchronizing"));
 			try
@@ -152,7 +148,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 
 		private async Task RefreshLeaseAvailabilityIfNeeded()
 		{
-			if (IsInLeaseMode())
+			if (IsLeaseMode)
 			{
 				await GetLeaseLicenceAvailability();
 			}
@@ -594,7 +590,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 			MainViewModel.SetInformationBar(TranslationManager.Translate("GettingProductKeysPleaseWait"), InformationBarStates.Information, true, false);
 			var productKeys = GetActiveProductKeysFromEntitlement(entitlement);
 
-			if (LicenseService.LicenseConfiguration.PopulateProductListMethod == PopulateProductListMethod.ProductKeyTable)
+			if (LicenseService.LicenseConfiguration.PopulateProductListMethod == PopulateProductListMethod.FromEMS)
 			{
 				MainViewModel.SetInformationBar(TranslationManager.Translate("DownloadingProductKeysPleaseWait"), InformationBarStates.Information, true, false);
 				UpdateLicencesWithProductsFromEntitlement(productKeys, Licences, "sesam.png");

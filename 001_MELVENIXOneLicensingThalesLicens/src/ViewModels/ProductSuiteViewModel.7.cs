@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Diagnostics.CodeAnalysis;
 using System.ComponentModel;
 using MELVENIX.One.Licensing.Thales.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Views.UIElements;
 
 namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 {
@@ -135,7 +134,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 
             // Any result other than FeatureAvailable leaves the product's flags and ownership
             // unchanged.
-            if (result != LicenseCheckResult.FeatureAvailable)
+            if (result != LicenseCheckResult.Available)
                 return;
 
             ApplyLeaseAvailabilityToProduct(productLicense, entitlementId, featureInfo);
@@ -202,14 +201,14 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
             LicenceInfoViewModel productLicense,
             ConcurrentDictionary<string, (LicenseCheckResult result, FeatureInfo featureInfo)> checkedFeatures)
         {
-            var result = LicenseCheckResult.FeatureUnavailable;
+            var result = LicenseCheckResult.NotAvailable;
             FeatureInfo? featureInfo = null;
 
             foreach (var featureName in productLicense.FeatureNames)
             {
                 (result, featureInfo) = await CheckSingleLeaseFeatureAsync(featureName, checkedFeatures);
 
-                if (result != LicenseCheckResult.FeatureAvailable)
+                if (result != LicenseCheckResult.Available)
                 {
                     LogUnavailableLeaseFeature(featureName, productLicense.Name, result);
                     break;

@@ -9,12 +9,9 @@ using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Threading;
 using MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels;
-using MELVENIX.One.Licensing.Thales.Logging;
 using Serilog;
-using SentinelLicensing;
 using ReactiveUI;
-using ReactiveUI.Avalonia;
-using MELVENIX.One.Licensing.Thales.Component.Licensing;
+using Avalonia.ReactiveUI;
 using MELVENIX.One.Licensing.Thales.DTO;
 
 namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels

@@ -8,14 +8,10 @@ using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Avalonia.Media;
-using MELVENIX.One.Licensing.Thales.Component.Enums;
 using MELVENIX.One.Licensing.Thales.Enums;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Views;
-using MELVENIX.One.Licensing.Thales.LicenseManagerApi;
-using MELVENIX.One.Licensing.Thales.NetworkApi;
-using MELVENIX.One.Licensing.Thales.Services;
 using ReactiveUI;
 using Trace = System.Diagnostics.Trace;
 
@@ -106,7 +102,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 
         public bool AllowResetAndReturn { get; set; }
 
-        public bool IsStandaloneLeaseMode => LicenceMode == LicenseMode.LEASEONLY;
+        public bool IsStandaloneLeaseMode => LicenceMode == LicenseMode.Lease;
 
 
         /// <summary>
@@ -209,14 +205,14 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
             }
         }
 
-        public bool IsCloudMode => LicenseService.LicenseModes.Contains(LicenseMode.CLOUDONLY);
+        public bool IsCloudMode => LicenseService.LicenseModes.Contains(LicenseMode.Cloud);
 
-        public bool IsLeaseMode => LicenseService.LicenseModes.Contains(LicenseMode.LEASEONLY);
+        public bool IsLeaseMode => LicenseService.LicenseModes.Contains(LicenseMode.Lease);
 
         /// <summary>
         /// Both NETWORKONLY and NETWORK count as network mode.
         /// </summary>
-        public bool IsNetworkMode => LicenseService.LicenseModes.Contains(LicenseMode.NETWORKONLY) || LicenseService.LicenseModes.Contains(LicenseMode.NETWORK);
+        public bool IsNetworkMode => LicenseService.LicenseModes.Contains(LicenseMode.Network);
 
         /// <summary>
         /// Cloud and lease modes are both activated with an access key.
@@ -298,11 +294,11 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
                 // The key is filled lazily from the registration token only in cloud-only mode and
                 // only while empty. Any exception is swallowed, so the getter returns null or
                 // empty. The field is assigned directly, so no change notification is raised.
-                if (string.IsNullOrEmpty(_currentCloudKey) && LicenceMode == LicenseMode.CLOUDONLY)
+                if (string.IsNullOrEmpty(_currentCloudKey) && LicenceMode == LicenseMode.Cloud)
                 {
                     try
                     {
-                        string? scriptKey = Utils.ScpConfigFileUtils.GetCloudConnectRegistrationToken();
+                        string? scriptKey = ScpConfigFileUtils.GetCloudConnectRegistrationToken();
 
                         if (!string.IsNullOrEmpty(scriptKey))
                         {
@@ -407,7 +403,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
             {
                 // This checks the single LicenseService.LicenseMode, not the LicenseModes list
                 // used by IsCloudMode and IsNetworkMode.
-                if(LicenseService.LicenseMode == LicenseMode.CLOUDONLY || LicenseService.LicenseMode == LicenseMode.NETWORKONLY)
+                if(LicenseService.LicenseMode == LicenseMode.Cloud || LicenseService.LicenseMode == LicenseMode.Network)
                 {
                     return Licences.Any(l => l.DisplayConcurrentMessage);
                 }
@@ -586,7 +582,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
             }
         }
 
-        public bool ActivatingLeaseLicense => ActivatingLicense && LicenceMode == LicenseMode.LEASEONLY;
+        public bool ActivatingLeaseLicense => ActivatingLicense && LicenceMode == LicenseMode.Lease;
 
         public bool ActivatingLeaseLicenseAndLicenseAvailable => ActivatingLeaseLicense && Licences.Any(l => l.IsDownloadable);
         
@@ -632,7 +628,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
         /// </summary>
         public bool AnyLicensesAvailableForActivationOrFromConfigMode => Licences.Any(l => l.IsDownloadable) ||
                                                                 LicenseService?.LicenseConfiguration?.PopulateProductListMethod ==
-                                                                PopulateProductListMethod.FROMLICENSECONFIGURATION;
+                                                                PopulateProductListMethod.AllAvailable;
 
         public bool AnyLicensesAvailableForActivationAndNoneActive => Licences.Any(l => l.IsDownloadable) && !Licences.Any(l => l.IsAvailable);
     }

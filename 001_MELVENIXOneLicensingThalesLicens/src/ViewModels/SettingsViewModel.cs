@@ -35,16 +35,16 @@ public class SettingsViewModel : ViewModelBase, INotifyDataErrorInfo {
     public string ScpEnvironmentVariable => Environment.GetEnvironmentVariable("SCP_CONFIG_FILEPATH_DNVAS") ?? "";
     public string Product => _productSuiteViewModel?.Description ?? "";
     public string LicenceMode => _productSuiteViewModel?.LicenceMode.GetDisplayName() ?? "N/A";
-    public bool DisplayAccessKey => _productSuiteViewModel.LicenceMode == LicenseMode.CloudConnect;
-    public bool DisplayEntitlements => _productSuiteViewModel.LicenceMode == LicenseMode.ManualCloud;
+    public bool DisplayAccessKey => _productSuiteViewModel.LicenceMode == LicenseMode.Cloud;
+    public bool DisplayEntitlements => _productSuiteViewModel.LicenceMode == LicenseMode.Lease;
     public bool DisplayLogToConsoleOption { get; private set; } = true;
     /// <summary>
     /// The token is read from the SCP config file only in CloudConnect mode, and is empty in every
     /// other mode.
     /// </summary>
-    public string AccessKey => _productSuiteViewModel?.LicenceMode == LicenseMode.CloudConnect ?
+    public string AccessKey => _productSuiteViewModel?.LicenceMode == LicenseMode.Cloud ?
         ScpConfigFileUtils.GetCloudConnectRegistrationToken() : "";
-    public string Entitlements => _productSuiteViewModel?.LicenceMode == LicenseMode.ManualCloud ?
+    public string Entitlements => _productSuiteViewModel?.LicenceMode == LicenseMode.Lease ?
         string.Join(",", _productSuiteViewModel?.Entitlements ?? []) : "";
     public bool ConsoleLoggingEnabled { get; set; }
     public string LogFilePath { get; set; } = "";
