@@ -455,13 +455,13 @@ public class Merger : IMerger, IDisposable
                                         firstToc.UpdateSecondIndex(kvpToC.Value.SecndIndex);
                                     }
 
-                                    firstToc.Merge(kvpToC.Value);
+                                    firstToc.Merge(kvpToC.Value, 1);
                                     break;
                                 }
 
                             case Rule.Setting.Compare:
                                 {
-                                    firstToc.Compare(kvpToC.Value);
+                                    firstToc.Compare(kvpToC.Value, 1);
                                     break;
                                 }
 
@@ -472,7 +472,7 @@ public class Merger : IMerger, IDisposable
                                         && mergeFileNumber > 1
                                     )
                                     {
-                                        firstToc.Merge(kvpToC.Value);
+                                        firstToc.Merge(kvpToC.Value, 1);
                                     }
 
                                     break;

@@ -1,4 +1,5 @@
 using System.IO;
+using MELVENIX.Sesam.SifApi.Merger;
 
 namespace MELVENIX.Sesam.Sif.Merger;
 

@@ -37,7 +37,9 @@ namespace MELVENIX.Sesam.SifApi.Merger
       /// NoRule is -1 so it sits apart from the real settings, which are numbered from 1 upward:
       /// Add 1, Merge 2, Compare 3, Disregard 4.
       /// </summary>
-      NoRule = -1, Add = 1, Merge, Compare, Disregard
+      NoRule = -1, Add = 1, Merge, Compare, Disregard,
+      // the names the merger (016) uses for the same settings
+      UseFirst = Disregard, Override = Merge, Undefined = NoRule
     }
   }
 
