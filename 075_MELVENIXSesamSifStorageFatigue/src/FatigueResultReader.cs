@@ -12,7 +12,7 @@ public class FatigueResultReader : IFatigueResultReader
     public FatigueResultReader(string fileName)
     {
         // Opens the file from the current directory, and CreateModel is called before any read.
-        _fileAdapter = SifDataReaderFactory.Create(".\\", fileName, false);
+        _fileAdapter = SifDataReaderFactory.Create(".", fileName, false);
         _fileAdapter.CreateModel();
     }
 
