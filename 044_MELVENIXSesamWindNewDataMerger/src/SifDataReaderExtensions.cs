@@ -19,7 +19,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger
             bool allCardsHaveBeenRead = false;
             do
             {
-                cards = modelReader.ReadAll(name, 10000L, ref allCardsHaveBeenRead);
+                cards = modelReader.ReadAll(name, 10000L, out allCardsHaveBeenRead);
                 result.AddRange(cards);
             } while (!allCardsHaveBeenRead);
 

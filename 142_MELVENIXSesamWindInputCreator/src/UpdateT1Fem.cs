@@ -108,7 +108,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
             try
             {
                 string tmpOutFile = outFile + ".tmp"; // Use a temporary file
-                List<ISifData> currentBsellCardsAndMore = FEMFile.Cards.ReadCardsFromFile(inFile);
+                List<ISifData> currentBsellCardsAndMore = Helpers.FEMFile.Cards.ReadCardsFromFile(inFile);
                 using (SifWriter writer = new SifWriter(File.Create(tmpOutFile)))
                 {
                     // Existing BSELL and IEND cards are dropped so the new range replaces any old

@@ -5,6 +5,9 @@ namespace MELVENIX.Sesam.Wind.InputCreator;
 /// </summary>
 public class WaveTextFieldsData
 {
+    public const string WaveHeightText = "Wave Height";
+    public const string WavePeriodText = "Wave Period";
+    public const string PeakShapeText = "Peak Shape";
     public bool SpectrumEnabled { get; set; }
     public bool SpectrumUserDefinedInFile { get; set; }
     public int WaveSpectrum { get; set; }

@@ -173,7 +173,7 @@ namespace MELVENIX.Sesam.Wind.ModifyInputFiles
         /// already have BNBCD records.
         /// </summary>
         public static void AddBnbcdWhenInterfaceDisplacement(bool interfaceDisplacement, string structurePath, List<int> nodeNumbers, 
-            int boundaryCondition, bool checkBnbcdForInterfacePoints)
+            int boundaryCondition = 4, bool checkBnbcdForInterfacePoints = false)
         {
             if (interfaceDisplacement)
             {

@@ -12,9 +12,9 @@ using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.SifApi.IO;
 using MELVENIX.Sesam.Wind.Helpers.Extensions;
-using File = Helpers.File.FileUtils;
+using File = MELVENIX.Sesam.Wind.Helpers.File.FileUtils;
 using Logger;
-using Math = Helpers.Math.Basics;
+using Math = MELVENIX.Sesam.Wind.Helpers.Math.Basics;
 using Validation;
 
 [ExcludeFromCodeCoverage]
@@ -411,7 +411,7 @@ public static class SeismicDataReader
 
     public static IList<double> NumbersInThisLine(string line, bool hasNodeNumberOrZLevelInFile, string fileName, int lineNumber)
     {
-        var tokenizedLine = line.Split(Constants.SeismicAccelerationDataFileSeparator, StringSplitOptions.RemoveEmptyEntries);
+        var tokenizedLine = line.Split(NewDataMerger.Constants.SeismicAccelerationDataFileSeparator, StringSplitOptions.RemoveEmptyEntries);
         var lineAsNumbers = SeriesReader.NumbersInLine(tokenizedLine);
 
         var minNumberOfColumns = hasNodeNumberOrZLevelInFile ? 8 : 7;

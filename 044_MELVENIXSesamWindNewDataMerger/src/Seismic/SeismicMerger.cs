@@ -10,7 +10,6 @@ using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.NewDataMerger.Validation;
 using MELVENIX.Sesam.Wind.NewDataMerger.Wind;
 using MELVENIX.Sesam.Wind.Logger;
-using MELVENIX.Sesam.Wind.Model.SIFAPI;
 
 namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
 {
@@ -22,7 +21,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
 
         public SeismicMerger(SeismicDataConfiguration configuration) : base(configuration) { }
 
-        public override (bool HasSucceeded, string Message) Execute()
+        public override (bool, string) Execute()
         {
             try
             {

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Reflection;
-using MELVENIX.Sesam.DataService.WindOperator;
-using MELVENIX.Sesam.Wind.Helpers.Timer;
 using MELVENIX.Sesam.Wind.Logger;
 
 namespace MELVENIX.Sesam.Wind.NewDataMerger.Wind
@@ -18,7 +16,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Wind
         {
             Interpolate = false;
         }
-        public override (bool success, string outputFile, string message) Execute()
+        public override (bool success, string lcGroups, string errorMessage) Execute()
         {
             Log.Info("Starting: static wave loads merging.");
             Stopwatch sw = Stopwatch.StartNew();

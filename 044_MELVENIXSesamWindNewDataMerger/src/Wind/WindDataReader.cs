@@ -11,7 +11,6 @@ using MELVENIX.Sesam.Wind.Helpers.Extensions;
 using MELVENIX.Sesam.Wind.Helpers.Math;
 using MELVENIX.Sesam.Wind.Logger;
 using MELVENIX.Sesam.Wind.NewDataMerger.Cards;
-using MELVENIX.Sesam.Wind.NewDataMerger.Validation.Checks.FileLines;
 
 namespace MELVENIX.Sesam.Wind.NewDataMerger.Wind
 {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 
-using MELVENIX.Sesam.SifApi.Core.Bn;
 using MELVENIX.Sesam.Wind.Common;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Helpers.Math;
@@ -59,8 +58,8 @@ public class WindLoadsReader
             }
         }
 
-        var bnLoadCards = WindDataReader.ReadAndGroupCardsByNodeId<BNLoad>(externalNodeId, 1,
-            windDataFile, nodeIdsInFile: nodeIdsInFile, checkUnsupportedLines: true, validationErrors);
+        var bnLoadCards = WindDataReader.ReadAndGroupCardsByNodeId(externalNodeId, 1,
+            windDataFile, nodeIdsInFile: nodeIdsInFile, sortAndCheckForDuplicates: true, validationErrors);
 
         // Read errors raise ArgumentException, while the time checks below raise
         // WindDataException, so callers can tell the two stages apart.
@@ -91,7 +90,7 @@ public class WindLoadsReader
         {
             nodeNumberConverter = new NodeNumberConverter(structureFilePath);
             bnLoadCards = nodeNumberConverter.ConvertCardsToInternalNodeNumbers(
-                bnLoadCards, windDataFile, includeOversizedNodes: false);
+                bnLoadCards, windDataFile);
             // Refreshed so the returned node list matches the internal numbering of the converted
             // cards.
             nodeNumbers = bnLoadCards.Keys.ToList();

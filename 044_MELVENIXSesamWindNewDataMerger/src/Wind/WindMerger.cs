@@ -1,8 +1,6 @@
 using System.Globalization;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
-using MELVENIX.Sesam.SifApi.Core.Enumeration;
-using MELVENIX.Sesam.SifApi.Core.Extensions;
 using MELVENIX.Sesam.Wind.Common;
 using MELVENIX.Sesam.Wind.Helpers;
 using MELVENIX.Sesam.Wind.Helpers.Extensions;
@@ -38,7 +36,7 @@ public class WindMerger : WindOperatorBase
             : null!;
     }
 
-    public override (bool ExecutionStatus, string outputFile, string log) Execute()
+    public override (bool success, string lcGroups, string errorMessage) Execute()
     {
         Log.Info("Starting: wave loads merging.");
 

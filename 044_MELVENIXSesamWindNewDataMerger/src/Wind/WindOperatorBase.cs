@@ -1,5 +1,4 @@
 using MELVENIX.Sesam.Wind.NewDataMerger.Cards;
-using MELVENIX.Sesam.Wind.NewDataMerger.Wind.Loads;
 
 namespace MELVENIX.Sesam.Wind.NewDataMerger.Wind;
 

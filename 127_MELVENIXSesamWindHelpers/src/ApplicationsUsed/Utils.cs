@@ -131,7 +131,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.ApplicationsUsed
             {
                 // Float division keeps the fraction; 3 decimals gives MiB-level steps, e.g.
                 // 2147483648 bytes gives 2.0.
-                return Math.Round(new PerformanceCounter("Memory", "Available Bytes").NextValue() / 1024 / 1024 / 1024, 3);
+                return System.Math.Round(new PerformanceCounter("Memory", "Available Bytes").NextValue() / 1024 / 1024 / 1024, 3);
             }
             catch (Exception)
             {

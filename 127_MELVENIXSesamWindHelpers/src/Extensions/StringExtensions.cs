@@ -7,6 +7,12 @@ namespace MELVENIX.Sesam.Wind.Helpers.Extensions
 {
     public static class StringExtensions
     {
+        public static string ReplaceLastOccurrenceInString(this string text, string find, string replaceWith)
+        {
+            var index = text.LastIndexOf(find, System.StringComparison.Ordinal);
+            return index < 0 ? text : text.Remove(index, find.Length).Insert(index, replaceWith);
+        }
+
         public static bool IsDigitsOnly(this string str)
         {
             // Only ASCII '0' to '9' pass, and an empty string returns true.

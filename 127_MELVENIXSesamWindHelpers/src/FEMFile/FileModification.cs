@@ -7,7 +7,7 @@ public static class FileModification
 {
     private const string IENDLine = "IEND      0.00000000E+00  0.00000000E+00  0.00000000E+00  0.00000000E+00";
 
-    public static void RemoveLastIendFromFemFile(string destFileName)
+    public static void RemoveLastIendFromFemFile(this string destFileName)
     {
         // A read-only file would make the FileStream open fail.
         System.IO.File.SetAttributes(destFileName, FileAttributes.Normal);
@@ -28,13 +28,13 @@ public static class FileModification
         }
     }
 
-    public static void AppendIendCardToEndOfFile(string fileToAppendTo)
+    public static void AppendIendCardToEndOfFile(this string fileToAppendTo)
     {
         // The append flag adds the card after any existing content.
         FileUtils.UsingRetryableStreamWriter(fileToAppendTo, true, AppendIendCardToEndOfFile);
     }
 
-    public static void AppendIendCardToEndOfFile(StreamWriter writer)
+    public static void AppendIendCardToEndOfFile(this StreamWriter writer)
     {
         writer?.WriteLine(IENDLine);
     }

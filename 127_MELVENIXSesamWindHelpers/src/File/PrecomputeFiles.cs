@@ -42,7 +42,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
 
             if (model.General?.ShallRunResponseReconstruction ?? false)
             {
-                var runNo = FileNames.GetStructureFilePrefixAndNumber(model.ProjectSettings.StructureFile).number;
+                var runNo = FileNames.GetStructureFilePrefixAndNumber(model.ProjectSettings.StructureFile).superelementNumber;
 
                 validationMessage += FilesInFolders.CheckIfFileExists(precomputeFolderPath, $"*DiR{runNo}.SIN", "Diffraction", out DiFilePath);
                 validationMessage += FilesInFolders.CheckIfFileExists(precomputeFolderPath, $"*RaTxR{runNo}.SIN", "Radiation Tx", out TxFilePath);

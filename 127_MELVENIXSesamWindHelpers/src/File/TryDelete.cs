@@ -14,7 +14,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
     {
       try
       {
-        if (String.IsNullOrEmpty(path)) return true;
+        if (string.IsNullOrEmpty(path)) return true;
         if (Directory.Exists(path))
         {
           Directory.Delete(path, true);
@@ -37,7 +37,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
     /// Same retry rule as Folder, but an empty path is passed to File.Exists, which returns false,
     /// so it also succeeds.
     /// </summary>
-    public static bool File(string path, int maxNoOfRetries)
+    public static bool File(string path, int maxNoOfRetries = 5)
     {
       try
       {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using  MELVENIX.Sesam.Wind.Helpers.File;
 using  MELVENIX.Sesam.Wind.Logger;
-using  MELVENIX.Sesam.Wind.Logger.Environment;
 
 namespace  MELVENIX.Sesam.Wind.Helpers.FrameworkMlgReader
 {

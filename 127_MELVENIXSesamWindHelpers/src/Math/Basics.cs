@@ -10,14 +10,14 @@ namespace  MELVENIX.Sesam.Wind.Helpers.Math
         /// </summary>
         public const double ToleranceAroundZeroForNotSoSmallNumbers = 0.00001;
         public const double ToleranceAroundZero = 0.0000000000001;
-        public static bool IsZero(double value, double tolerance = ToleranceAroundZero) => System.Math.Abs(value) < tolerance;
+        public static bool IsZero(this double value, double tolerance = ToleranceAroundZero) => System.Math.Abs(value) < tolerance;
 
         public static bool NotZero(double value)
         {
             return !IsZero(value, ToleranceAroundZero);
         }
 
-        public static bool NotEqual(double value1, double value2)
+        public static bool NotEqual(this double value1, double value2)
         {
             double diff = System.Math.Abs(value1 - value2);
             return !IsZero(diff, ToleranceAroundZero);
@@ -34,7 +34,7 @@ namespace  MELVENIX.Sesam.Wind.Helpers.Math
             return System.Math.Abs(res - System.Math.Round(res, MidpointRounding.AwayFromZero)) <= ToleranceAroundZeroForNotSoSmallNumbers;
         }
 
-        public static bool NearlyEqual(double value, double baseValue, double epsilon = ToleranceAroundZero)
+        public static bool NearlyEqual(this double value, double baseValue, double epsilon = ToleranceAroundZero)
         {
             // https://docs.microsoft.com/en-us/dotnet/api/system.double.epsilon?view=netframework-4.8
             // The Equals(Double) method should be used only to test for Double values that PositiveInfinity or NegativeInfinity; 

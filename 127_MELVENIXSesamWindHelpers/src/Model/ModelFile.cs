@@ -4,7 +4,6 @@ using SesamWindModel;
 using  MELVENIX.Sesam.Wind.Helpers.Core;
 using  MELVENIX.Sesam.Wind.Helpers.File;
 using  MELVENIX.Sesam.Wind.Logger;
-using  MELVENIX.Sesam.Wind.Logger.Environment;
 
 namespace  MELVENIX.Sesam.Wind.Helpers.Model
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using  MELVENIX.Sesam.Wind.Helpers.File;
 using  MELVENIX.Sesam.Wind.Logger;
-using  MELVENIX.Sesam.Wind.Logger.Environment;
 
 namespace  MELVENIX.Sesam.Wind.Helpers.Resource
 {

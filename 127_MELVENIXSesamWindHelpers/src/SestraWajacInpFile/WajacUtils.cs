@@ -5,7 +5,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using MELVENIX.Sesam.Wind.Logger;
-using MELVENIX.Sesam.Wind.Logger.Environment;
 
 namespace MELVENIX.Sesam.Wind.Helpers.SestraWajacInpFile
 {

@@ -81,7 +81,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.String
         /// </summary>
         /// <param name="input">Input string</param>
         /// <returns>Encoded or decoded string</returns>
-        public static string Rot13(string input)
+        public static string Rot13(this string input)
         {
             try
             {

@@ -19,7 +19,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.String
         /// amount. The PluralS method lets you easily compose your string.
         /// </summary>
         /// <param name="number">The number of choices a user has made.</param>
-        public static string PluralS(int number)
+        public static string PluralS(this int number)
         {
             // Zero and negative counts are treated as singular, so 0 gives "" and not "s".
             if (number <= 1)
@@ -58,7 +58,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.String
         /// Another version of the isOrAre method used for conditionally composing a message
         /// </summary>
         /// <param name="number">The number of choices a user has made.</param>
-        public static string DoOrDoes(int number)
+        public static string DoOrDoes(this int number)
         {
             // The forms follow third person agreement, so a count of 1 gives "does" and larger
             // counts give "do".
@@ -114,7 +114,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.String
         /// <param name="i">Integer to convert</param>
         /// <param name="lengthOfString"></param>
         /// <returns></returns>
-        public static string IntToPaddedString(int i, int lengthOfString)
+        public static string IntToPaddedString(this int i, int lengthOfString)
         {
             // One position is kept for the trailing dot; with length 5 the number gets 4
             // positions.
@@ -136,7 +136,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.String
         /// <param name="d">Double to convert</param>
         /// <param name="lengthOfString"></param>
         /// <returns></returns>
-        public static string DoubleToPaddedString(double d, int lengthOfString)
+        public static string DoubleToPaddedString(this double d, int lengthOfString)
         {
             // Values of 1e8 or more become blanks only. The format always shows at least two
             // decimals, and the result is cut to the field width from the left, so the rightmost
@@ -154,7 +154,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.String
         /// <param name="d">Double to convert</param>
         /// <param name="lengthOfString"></param>
         /// <returns></returns>
-        public static string DoubleToPaddedStringWithOneDecimalDigit(double d, int lengthOfString)
+        public static string DoubleToPaddedStringWithOneDecimalDigit(this double d, int lengthOfString)
         {
             // Do not include .00 in string for decimals
             var tempString = (d < 100000000.0
