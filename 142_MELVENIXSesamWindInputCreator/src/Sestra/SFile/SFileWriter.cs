@@ -8,7 +8,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator.Sestra.SFile
 {
     /// <summary>
     /// Writes an S-file from its model: the LOHI command, the load time (TILO) and output time (TOUT)
-    /// commands, and the load case selection (LCOM), in 8-column names and 10-column fields.
+    /// commands, and the load case selection (LCOM), in 10-column fields (the first holds the name).
     /// </summary>
     public static class SFileWriter
     {
@@ -36,23 +36,28 @@ namespace MELVENIX.Sesam.Wind.InputCreator.Sestra.SFile
             }
         }
 
+        /// <summary>
+        /// Option 2 (start, increment, end) on one line; option 1 (the list of points) with five points on
+        /// the first line and seven on each continuation line.
+        /// </summary>
         private static string Card(string name, SelectionSpecification selection)
         {
-            var values = selection.IsOption2
-                ? selection.Steps.Prepend(selection.Steps.Length).Prepend(2)
-                : new[] { 1, selection.Start, selection.Increment ?? 0, selection.End };
-            var card = new StringBuilder(name.PadRight(8));
-            var fieldsOnLine = 0;
-            foreach (var value in values)
+            var card = new StringBuilder(name.PadRight(4)).Append("    1.        0.");
+            if (!selection.IsOption2)
             {
-                if (fieldsOnLine == 4)
+                return card.Append("        2.").Append(SFileHelper.DoubleToText(selection.Start))
+                    .Append(SFileHelper.DoubleToText(selection.Increment ?? 0)).Append(SFileHelper.DoubleToText(selection.End)).ToString();
+            }
+
+            card.Append("        1.");
+            for (var index = 0; index < selection.Steps.Length; index++)
+            {
+                if (index >= 5 && (index - 5) % 7 == 0)
                 {
-                    card.AppendLine().Append(new string(' ', 8));
-                    fieldsOnLine = 0;
+                    card.AppendLine().Append("        0.");
                 }
 
-                card.Append(SFileHelper.DoubleToText(value));
-                fieldsOnLine++;
+                card.Append(SFileHelper.DoubleToText(selection.Steps[index]));
             }
 
             return card.ToString();

@@ -1,0 +1,74 @@
+using System.Globalization;
+using MELVENIX.Sesam.Wind.NewDataMerger.Wind;
+
+namespace Tests.Wind;
+
+/// <summary>
+/// Job 2 of the wind back end: a wind time series merged into the Sestra load file that Wajac wrote.
+/// </summary>
+public class DataMergerTests : IDisposable
+{
+    private readonly string folder = Directory.CreateTempSubdirectory("wind-merge").FullName;
+
+    public void Dispose() => Directory.Delete(folder, true);
+
+    private static string Field(double value) => value.ToString("0.0###", CultureInfo.InvariantCulture).PadLeft(10);
+
+    /// <summary>
+    /// A Wajac S-file with loads at 0, 0.5 ... 2 s (TILO option 2) and load cases 1 to 5, and its L-file.
+    /// </summary>
+    private WindOperatorConfiguration WaveFilesAndConfiguration(string windLines, double simulationLength = 2.0)
+    {
+        File.WriteAllLines(Path.Combine(folder, "Jacket_withWave_S1.FEM"), new[]
+        {
+            "TILO    1.        0.        2." + Field(0) + Field(0.5) + Field(2),
+            "LCOM    1.        0.        2." + Field(1) + Field(1) + Field(5),
+        });
+        File.WriteAllLines(Path.Combine(folder, "Jacket_withWave_L1.FEM"), new[]
+        {
+            "BELOAD1  1.00000000E+00  1.00000000E+00  0.00000000E+00  0.00000000E+00",
+            "IEND",
+        });
+        File.WriteAllText(Path.Combine(folder, "turbine.wind"), windLines);
+        return new WindOperatorConfiguration
+        {
+            Prefix = "Jacket_withWave_L1",
+            WorkingDirectory = folder,
+            ExternalNodeId = 7,
+            WindDataFile = Path.Combine(folder, "turbine.wind"),
+            Increment = 0.5,
+            SimulationLength = simulationLength,
+        };
+    }
+
+    [Fact]
+    public void WindLoadsAreAddedToTheWaveLoadFileAsNodeLoadCards()
+    {
+        var windLines = string.Join(Environment.NewLine,
+            "# time Fx Fy Fz Mx My Mz",
+            "0.0 100 0 0 0 0 0",
+            "1.0 200 0 0 0 0 0",
+            "2.0 300 0 0 0 0 0");
+        var merger = new WindMerger(WaveFilesAndConfiguration(windLines));
+
+        var (success, outputFile, message) = merger.Execute();
+
+        Assert.True(success, message);
+        var lines = File.ReadAllLines(Path.Combine(folder, outputFile));
+        Assert.StartsWith("BELOAD1", lines[0]);
+        Assert.Equal(5, lines.Count(l => l.StartsWith("BNLOAD")));
+        Assert.StartsWith("IEND", lines.Last());
+    }
+
+    [Fact]
+    public void AWindSeriesShorterThanTheSimulationIsRefused()
+    {
+        var windLines = "0.0 100 0 0 0 0 0" + Environment.NewLine + "1.0 200 0 0 0 0 0";
+        var merger = new WindMerger(WaveFilesAndConfiguration(windLines));
+
+        var (success, _, message) = merger.Execute();
+
+        Assert.False(success);
+        Assert.Contains("turbine.wind", message);
+    }
+}
