@@ -63,6 +63,7 @@ public class LicenseServiceTests(LicensingEnvironment environment)
     [Fact]
     public void NetworkServerIsProbedAndThenRefusesTheFeature()
     {
+        TranslationService.TranslationProvider = null; // 041 on its own, without the licence manager's translations
         var server = new TcpListener(IPAddress.Loopback, 0);
         server.Start();
         var port = ((IPEndPoint)server.LocalEndpoint).Port;
