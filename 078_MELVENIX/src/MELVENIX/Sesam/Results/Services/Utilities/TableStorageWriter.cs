@@ -105,7 +105,7 @@ public class TableStorageWriter
                     }
                     catch (AggregateException e)
                     {
-                        if (e.InnerExceptions.OfType<Microsoft.Azure.Storage.StorageException>().Any())
+                        if (e.InnerExceptions.OfType<RequestFailedException>().Any())
                         {
                             // The retry as UpdateReplace runs only when the whole batch was Add,
                             // so an entity that already exists gets overwritten.
