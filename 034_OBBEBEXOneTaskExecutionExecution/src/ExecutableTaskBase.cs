@@ -46,7 +46,7 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
         #region IExecutableTask Members
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public virtual double GetEstimatedDuration() { return 0; }
+        public virtual double GetEstimatedDuration() { return EstimatedDuration; }
 
         public Guid Oid { [MethodImpl(MethodImplOptions.NoInlining)] get { return _oid; } [MethodImpl(MethodImplOptions.NoInlining)] set { _oid = value; } }
         public string Name

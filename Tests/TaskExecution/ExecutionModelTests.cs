@@ -117,7 +117,7 @@ public class ExecutionModelTests
     public void ContainerSerialisesToXmlAndBack()
     {
         var inner = new CompositeExecutableTask { Name = "inner", RunSequentially = true };
-        inner.TaskContainer.Tasks.Add(new ExecuteActionTask { Name = "leaf" });
+        inner.TaskContainer.Tasks.Add(new ExecuteActionTask { Name = "leaf", EstimatedDuration = 2.5 });
         var container = new ExecutableTaskContainer { MaxDegreeOfParallelism = 3, ContinueOnError = true };
         container.Tasks.Add(inner);
 
@@ -131,6 +131,7 @@ public class ExecutionModelTests
         var innerCopy = Assert.IsType<CompositeExecutableTask>(Assert.Single(copy.Tasks));
         Assert.Equal(inner.Oid, innerCopy.Oid);
         Assert.True(innerCopy.RunSequentially);
+        Assert.Equal(2.5, innerCopy.GetEstimatedDuration());
         Assert.Equal("leaf", Assert.IsType<ExecuteActionTask>(Assert.Single(innerCopy.TaskContainer.Tasks)).Name);
     }
 
