@@ -30,12 +30,19 @@ public sealed class ResultIngestionTests : IDisposable
         socket.Start();
         var port = ((IPEndPoint)socket.LocalEndpoint).Port;
         socket.Stop();
-        emulator = Process.Start(new ProcessStartInfo("azurite-table", $"--tableHost {IPAddress.Loopback} --tablePort {port} --inMemoryPersistence --skipApiVersionCheck")
+        try
         {
-            RedirectStandardOutput = true,
-            UseShellExecute = false,
-            WorkingDirectory = Path.GetTempPath(),
-        }) ?? throw new InvalidOperationException("azurite-table did not start");
+            emulator = Process.Start(new ProcessStartInfo("azurite-table", $"--tableHost {IPAddress.Loopback} --tablePort {port} --inMemoryPersistence --skipApiVersionCheck")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+                WorkingDirectory = Path.GetTempPath(),
+            }) ?? throw new InvalidOperationException("azurite-table did not start");
+        }
+        catch (System.ComponentModel.Win32Exception e)
+        {
+            throw new InvalidOperationException("The table emulator azurite-table is not installed (npm install -g azurite@3.37.0).", e);
+        }
         while (!(emulator.StandardOutput.ReadLine() ?? throw new InvalidOperationException("azurite-table stopped")).Contains("successfully started"))
         {
         }
