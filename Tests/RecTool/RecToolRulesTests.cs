@@ -52,6 +52,18 @@ public sealed class RecToolRulesTests : IDisposable
     }
 
     [Fact]
+    public void FftLengthIsAWholeMultipleOfTheComponentSpacingAndComponentsSharingABinAreRefused()
+    {
+        var requirements = new FFTLengthRequirements(sourceFrequencySpacingHz: 0.01, dT: 0.1, minimumNumberOfTimeSteps: 1500);
+
+        // 1 / (0.1 s * 0.01 Hz) = 1000 samples a spacing; 1500 rounds up to two spacings.
+        Assert.Equal(2000, FFTAdapter.CalculateNumberOfTimeStepsForFFT([[0.01, 0.02, 0.03]], requirements, out double error));
+        Assert.Equal(0.0, error, 12);
+        Assert.Equal(10, FFTAdapter.CalculateNearestBinIndex(0.25, 400, 0.1));
+        Assert.Throws<InvalidOperationException>(() => FFTAdapter.CalculateNumberOfTimeStepsForFFT([[0.01, 0.01001]], requirements, out _));
+    }
+
+    [Fact]
     public void SimaForceFileTurnsBodyForcesToGlobalAxesAndItsLowPassKeepsOnlyTheSlowComponent()
     {
         const int n = 64;
