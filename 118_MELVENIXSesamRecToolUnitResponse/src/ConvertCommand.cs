@@ -40,7 +40,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator.CLI
 
             var logToConsoleOption = Option("--log-to-console", "logs output to console.", CommandOptionType.NoValue);
 
-            OnExecuteAsync(async _ =>
+            this.OnExecuteAsync(async _ =>
             {
                 // The host is created with the output folder before any conversion and disposed
                 // after all inputs finish, including after a failure.

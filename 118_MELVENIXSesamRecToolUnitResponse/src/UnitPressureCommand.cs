@@ -28,7 +28,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator.CLI
 
             var logToConsoleOption = Option("--log-to-console", "logs output to console.", CommandOptionType.NoValue);
 
-            OnExecuteAsync(async _ =>
+            this.OnExecuteAsync(async _ =>
             {
                 // The host is built from the output folder, which the option validator already
                 // checked exists, so results and logs go to the same place.

@@ -78,13 +78,13 @@ public class UnitResponseCommand : CommandBase
 
         maxDegreeOfParallelismOption.DefaultValue = 4;
 
-        CommandOption<RunOptions> runOptions = this.Option<RunOptions>("-r|--run-option", "defines the run options.", CommandOptionType.MultipleValue).Accepts(v => v.Enum());
+        CommandOption<RunOptions> runOptions = this.Option<RunOptions>("-r|--run-option", "defines the run options.", CommandOptionType.MultipleValue).Accepts(v => v.Enum<RunOptions>());
 
         // When no -r is given, parsed values fall back to All, so the Aggregate below never sees
         // an empty sequence.
         runOptions.DefaultValue = RunOptions.All;
 
-        CommandOption<OutputFormat> outputFormatOptions = this.Option<OutputFormat>("-of|--output-format <FORMAT>", "specifies the output format. Allowed values are 'Sesam' (SIN/SIF) and 'Optimized' (binary .bin). Can be specified multiple times to produce both formats. Defaults to both Sesam and Optimized.", CommandOptionType.MultipleValue).Accepts(v => v.Enum());
+        CommandOption<OutputFormat> outputFormatOptions = this.Option<OutputFormat>("-of|--output-format <FORMAT>", "specifies the output format. Allowed values are 'Sesam' (SIN/SIF) and 'Optimized' (binary .bin). Can be specified multiple times to produce both formats. Defaults to both Sesam and Optimized.", CommandOptionType.MultipleValue).Accepts(v => v.Enum<OutputFormat>());
 
         CommandOption logToConsoleOption = this.Option("--log-to-console", "logs output to console.", CommandOptionType.NoValue);
 

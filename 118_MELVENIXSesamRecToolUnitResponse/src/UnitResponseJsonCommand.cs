@@ -41,7 +41,7 @@ public class UnitResponseJsonCommand : CommandBase
                 // Enums are read from their names through JsonStringEnumConverter; a literal JSON
                 // null yields null rather than throwing.
                 options = JsonSerializer.Deserialize<UnitResponseGeneratorOptions>(
-                    await File.ReadAllTextAsync(inputFile.ParsedValue, ct), new()
+                    await File.ReadAllTextAsync(inputFile.ParsedValue, ct), new JsonSerializerOptions()
                     {
                         Converters = { new JsonStringEnumConverter() }
                     });

@@ -29,7 +29,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
         /// <param name="analysis"></param>
         /// <param name="sharedContext"></param>
         /// <returns></returns>
-        public List<IExecutableCommand> GetPressureLoadExecutableCommands(IUnitResponseAnalysis analysis, SharedContext sharedContext, RunOptions runOptions = RunOptions.ALL)
+        public List<IExecutableCommand> GetPressureLoadExecutableCommands(IUnitResponseAnalysis analysis, SharedContext sharedContext, RunOptions runOptions = RunOptions.All)
         {
             // Builds one sequential chain per run option from 0 to 6 that is included in
             // runOptions.

@@ -46,10 +46,10 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
         outputFolder, Host host)
         {
 
-            if (!IsValidInput(logger, new List<string?>{
-                inputFolder,
-                executionFolder,
-                outputFolder}))
+            if (!IsValidInput(logger!,
+                inputFolder!,
+                executionFolder!,
+                outputFolder!))
             {
                 return;
             }

@@ -75,18 +75,18 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
         /// <returns></returns>
         public static RunOptions GetRunOption(int? i = null)
         {
-            // Maps loop index 0..6 to the pressure run options; any other value, including null,
-            // maps to DYNAMIC.
+            // Maps loop index 0..6 (the IDOF of the prefixes: diffraction, then radiation Tx..Rz) to
+            // the run options; any other value, including null, maps to diffraction, as the prefix does.
             return i switch
             {
-                0 => RunOptions.AP,
-                1 => RunOptions.AP_SINGLE_DOF,
-                2 => RunOptions.DL,
-                3 => RunOptions.FD,
-                4 => RunOptions.REP,
-                5 => RunOptions.RESI,
-                6 => RunOptions.IX_SINGLE_DOF,
-                _ => RunOptions.DYNAMIC,
+                0 => RunOptions.StaticAndUnitWaveResponse,
+                1 => RunOptions.UnitMotionResponseTx,
+                2 => RunOptions.UnitMotionResponseTy,
+                3 => RunOptions.UnitMotionResponseTz,
+                4 => RunOptions.UnitMotionResponseRx,
+                5 => RunOptions.UnitMotionResponseRy,
+                6 => RunOptions.UnitMotionResponseRz,
+                _ => RunOptions.StaticAndUnitWaveResponse,
             };
         }
 

@@ -3,7 +3,7 @@ using System.IO;
 using MELVENIX.One.Workflow.CommandModel.ExecutableCommands;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using Microsoft.Extensions.Logging;
-using static MELVENIX.Sesam.RecTool.UnitResponseGenerator.DirectoryExtensions;
+using static MELVENIX.Sesam.RecTool.DirectoryExtensions;
 
 namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator.Execution;
 

@@ -8,4 +8,9 @@ namespace Sesam.Connector.Commands;
 /// </summary>
 public abstract class CommandBase : CommandLineApplication, ICommand
 {
+    /// <summary>
+    /// An option of type <typeparamref name="T"/> that needs no further configuration, the form the verbs call.
+    /// </summary>
+    public CommandOption<T> Option<T>(string template, string description, CommandOptionType optionType) =>
+        Option<T>(template, description, optionType, _ => { }, inherited: false);
 }
