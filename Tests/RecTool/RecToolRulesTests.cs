@@ -126,6 +126,22 @@ public sealed class RecToolRulesTests : IDisposable
     }
 
     [Fact]
+    public void SimaWaveFileGivesTheMainHeadingAndTheElevationWithinTheRequestedTimesAndRefusesAnOffsetOrigin()
+    {
+        string[] header = ["# number of waves, lowest and highest frequency", "3,0.1,2.0", "30", "0,0", "1"];
+        var parser = new SimaWaveParser(Write("wave.txt", [.. header, Line(0, 0.5), Line(0.5, 1.5), Line(1, -0.25), Line(1.5, 2)]));
+        Assert.Equal(4, parser.GetNumberOfTimeInstants());
+
+        parser.Initialize(0.5, 1.0);
+        Assert.Equal(30.0, parser.GetHeadingDeg());
+        Assert.Equal(new[] { 1.5, -0.25 }, parser.GetSignal());
+        Assert.Equal(0.5, parser.GetDeltaT(), 12);
+
+        string[] offset = ["3,0.1,2.0", "30", "10,0", "1"];
+        Assert.ThrowsAny<Exception>(() => new SimaWaveParser(Write("offset.txt", [.. offset, Line(0, 0.5)])));
+    }
+
+    [Fact]
     public void PeriodicHeadingInterpolationWrapsAcrossTheFullCircle()
     {
         var interpolation = new InterpolationPeriodic([330, 30, 90], [4, 1, 7], 360);
