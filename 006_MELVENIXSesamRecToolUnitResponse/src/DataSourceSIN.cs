@@ -217,7 +217,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
         
         public bool TryGetNodalDisplacementAllResultCases(int nodeNumber, Span<double> displacement)
         {
-            throw new NotImplementedException();
+            return TryFillAllResultCases(displacement, (resultCase, values) => TryGetNodalDisplacement(resultCase, nodeNumber, values));
         }
 
         public bool TryGetNodalReactionForceAllResultCases(int nodeNumber, double[] reaction)
@@ -227,7 +227,41 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
         
         public bool TryGetNodalReactionForceAllResultCases(int nodeNumber, Span<double> reaction)
         {
-            throw new NotImplementedException();
+            return TryFillAllResultCases(reaction, (resultCase, values) => TryGetNodalReactionForce(resultCase, nodeNumber, values));
+        }
+
+        private delegate bool TryFillResultCase(int resultCase, Span<double> values);
+
+        /// <summary>
+        /// Fills one block a result case, in the layout of the memory-mapped format: the dofs of a case, as
+        /// real/imaginary pairs when any case of the database is complex (a real case then has zero imaginary parts).
+        /// </summary>
+        private bool TryFillAllResultCases(Span<double> buffer, TryFillResultCase fill)
+        {
+            int blockSize = hasAComplexCase ? 2 * NumberOfDofsPerNode : NumberOfDofsPerNode;
+            Span<double> values = stackalloc double[2 * NumberOfDofsPerNode];
+            for (int resultCase = 1; resultCase <= NumberOfResultCases; resultCase++)
+            {
+                values.Clear();
+                if (!fill(resultCase, values))
+                {
+                    return false;
+                }
+                var block = buffer.Slice((resultCase - 1) * blockSize, blockSize);
+                if (hasAComplexCase && !complexCases[resultCase - 1])
+                {
+                    for (int dof = 0; dof < NumberOfDofsPerNode; dof++)
+                    {
+                        block[2 * dof] = values[dof];
+                        block[2 * dof + 1] = 0;
+                    }
+                }
+                else
+                {
+                    values[..blockSize].CopyTo(block);
+                }
+            }
+            return true;
         }
         
         public bool TryGetLoadSumAllResultCases(double[] loadSum)

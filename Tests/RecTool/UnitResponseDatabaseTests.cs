@@ -69,6 +69,18 @@ public sealed class UnitResponseDatabaseTests : IDisposable
             Assert.Equal(-c * 1000.0 - 1, sumBin[0]);
             Assert.Equal(sumSin, sumBin);
         }
+        // As the reconstruction reads them: the nodal unit responses of a node, case after case (SIN read on
+        // demand, .bin cached in memory).
+        foreach (var database in new[] { sin, bin })
+        {
+            using var databases = new UnitResponseDatabases(false);
+            databases.SetUnitNodalResponse(database);
+            Assert.Equal(2, databases.NumberOfNodes);
+            var unitResponses = databases.GetUnitNodalResponse();
+            var block = new double[unitResponses.NodalDataBlockSize];
+            unitResponses.FillUnitDisplacementsForNodeIndex(1, block);
+            Assert.Equal(Displacement(1, 2).Concat(Displacement(2, 2)), block);
+        }
         Assert.Equal(fromSin.GetAllResultCaseMetadata().Select(m => m.ResultCaseIdExternal), fromBin.GetAllResultCaseMetadata().Select(m => m.ResultCaseIdExternal));
     }
 }
