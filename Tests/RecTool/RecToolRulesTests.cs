@@ -52,6 +52,31 @@ public sealed class RecToolRulesTests : IDisposable
     }
 
     [Fact]
+    public void ResponseToAWaveComponentIsTheWaveTimesTheTransferFunctionAtItsFrequency()
+    {
+        const int n = 32;
+        const double dt = 0.25, amplitude = 1.5;
+        var wave = Enumerable.Range(0, n).Select(i => amplitude * Math.Cos(2 * Math.PI * 3 * i / n)).ToArray();
+        var (real, imaginary) = new FastFourierTransformer().TransformReal(wave);
+        var coefficients = real.Zip(imaginary, (re, im) => new System.Numerics.Complex(re, im)).ToArray();
+        var frequencies = FastFourierTransformer.GetFrequenciesReal(n, dt);
+        var everyFrequency = new InterpolationSmoothingConfiguration { LowerFrequency = 0, UpperFrequency = 10 };
+
+        var transformer = new InverseFastFourierTransformer(n);
+        transformer.Init(coefficients, frequencies, everyFrequency);
+        // Transfer function 2i at every frequency: twice the wave, a quarter period ahead.
+        var transfer = Enumerable.Repeat(new System.Numerics.Complex(0, 2), 3).ToArray();
+        var response = new double[n + 2];
+        transformer.ComputeReal(transfer, [0.0, 1.0, 2.0], response, everyFrequency);
+
+        for (int i = 0; i < n; i++)
+        {
+            Assert.Equal(-2 * amplitude * Math.Sin(2 * Math.PI * 3 * i / n), response[i], 9);
+        }
+        Assert.Throws<ArgumentException>(() => transformer.Init(coefficients, frequencies.Reverse().ToArray(), everyFrequency));
+    }
+
+    [Fact]
     public void FftLengthIsAWholeMultipleOfTheComponentSpacingAndComponentsSharingABinAreRefused()
     {
         var requirements = new FFTLengthRequirements(sourceFrequencySpacingHz: 0.01, dT: 0.1, minimumNumberOfTimeSteps: 1500);
