@@ -167,6 +167,27 @@ public sealed class RecToolRulesTests : IDisposable
     }
 
     [Fact]
+    public void SimaWaveComponentFileGroupsComponentsByHeadingAndChecksTheirCount()
+    {
+        // V2; global transform (phase factor and term, both negated, so "-1 0" keeps the phase; direction factor 1;
+        // heading offset 0); the count; then period, amplitude, direction and phase (degrees) a component.
+        string[] lines = ["V2", "-1 0 1 0", "3", Line(10, 2, 0, 90), Line(5, 1, 0, 0), Line(8, 0.5, 45, 180)];
+        var data = SimaWaveComponentParser.Parse(Write("components.txt", lines));
+
+        Assert.Equal(3, data.NumberOfComponents);
+        Assert.Equal(2, data.WaveComponentSets.Count);
+        var ahead = data.WaveComponentSets[0];
+        Assert.Equal(new[] { 0.1, 0.2 }, ahead.FrequenciesHz);
+        Assert.Equal(0.0, ahead.Coefficients[0].Real, 12);
+        Assert.Equal(2.0, ahead.Coefficients[0].Imaginary, 12);   // amplitude 2 at phase 90 degrees
+        Assert.Equal(45.0, data.WaveComponentSets[1].HeadingDeg[0], 12);
+        Assert.Equal(-0.5, data.WaveComponentSets[1].Coefficients[0].Real, 12);
+
+        var miscounted = Write("miscounted.txt", ["V2", "-1 0 1 0", "4", Line(10, 2, 0, 90)]);
+        Assert.Contains("does not match", Assert.ThrowsAny<Exception>(() => SimaWaveComponentParser.Parse(miscounted)).Message);
+    }
+
+    [Fact]
     public void PeriodicHeadingInterpolationWrapsAcrossTheFullCircle()
     {
         var interpolation = new InterpolationPeriodic([330, 30, 90], [4, 1, 7], 360);
