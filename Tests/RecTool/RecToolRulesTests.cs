@@ -52,6 +52,43 @@ public sealed class RecToolRulesTests : IDisposable
     }
 
     [Fact]
+    public void ResponseToAWaveComponentIsTheWaveTimesTheTransferFunctionAtItsFrequency()
+    {
+        const int n = 32;
+        const double dt = 0.25, amplitude = 1.5;
+        var wave = Enumerable.Range(0, n).Select(i => amplitude * Math.Cos(2 * Math.PI * 3 * i / n)).ToArray();
+        var (real, imaginary) = new FastFourierTransformer().TransformReal(wave);
+        var coefficients = real.Zip(imaginary, (re, im) => new System.Numerics.Complex(re, im)).ToArray();
+        var frequencies = FastFourierTransformer.GetFrequenciesReal(n, dt);
+        var everyFrequency = new InterpolationSmoothingConfiguration { LowerFrequency = 0, UpperFrequency = 10 };
+
+        var transformer = new InverseFastFourierTransformer(n);
+        transformer.Init(coefficients, frequencies, everyFrequency);
+        // Transfer function 2i at every frequency: twice the wave, a quarter period ahead.
+        var transfer = Enumerable.Repeat(new System.Numerics.Complex(0, 2), 3).ToArray();
+        var response = new double[n + 2];
+        transformer.ComputeReal(transfer, [0.0, 1.0, 2.0], response, everyFrequency);
+
+        for (int i = 0; i < n; i++)
+        {
+            Assert.Equal(-2 * amplitude * Math.Sin(2 * Math.PI * 3 * i / n), response[i], 9);
+        }
+        Assert.Throws<ArgumentException>(() => transformer.Init(coefficients, frequencies.Reverse().ToArray(), everyFrequency));
+    }
+
+    [Fact]
+    public void FftLengthIsAWholeMultipleOfTheComponentSpacingAndComponentsSharingABinAreRefused()
+    {
+        var requirements = new FFTLengthRequirements(sourceFrequencySpacingHz: 0.01, dT: 0.1, minimumNumberOfTimeSteps: 1500);
+
+        // 1 / (0.1 s * 0.01 Hz) = 1000 samples a spacing; 1500 rounds up to two spacings.
+        Assert.Equal(2000, FFTAdapter.CalculateNumberOfTimeStepsForFFT([[0.01, 0.02, 0.03]], requirements, out double error));
+        Assert.Equal(0.0, error, 12);
+        Assert.Equal(10, FFTAdapter.CalculateNearestBinIndex(0.25, 400, 0.1));
+        Assert.Throws<InvalidOperationException>(() => FFTAdapter.CalculateNumberOfTimeStepsForFFT([[0.01, 0.01001]], requirements, out _));
+    }
+
+    [Fact]
     public void SimaForceFileTurnsBodyForcesToGlobalAxesAndItsLowPassKeepsOnlyTheSlowComponent()
     {
         const int n = 64;
@@ -111,6 +148,43 @@ public sealed class RecToolRulesTests : IDisposable
         Assert.Equal(new[] { 1.5, 2.0 }, parser.GetSignal(0));
         Assert.Equal(Math.PI, parser.GetSignal(4).First(), 12);
         Assert.Equal(-Math.PI / 4, parser.GetSignal(5).Last(), 12);
+    }
+
+    [Fact]
+    public void SimaWaveFileGivesTheMainHeadingAndTheElevationWithinTheRequestedTimesAndRefusesAnOffsetOrigin()
+    {
+        string[] header = ["# number of waves, lowest and highest frequency", "3,0.1,2.0", "30", "0,0", "1"];
+        var parser = new SimaWaveParser(Write("wave.txt", [.. header, Line(0, 0.5), Line(0.5, 1.5), Line(1, -0.25), Line(1.5, 2)]));
+        Assert.Equal(4, parser.GetNumberOfTimeInstants());
+
+        parser.Initialize(0.5, 1.0);
+        Assert.Equal(30.0, parser.GetHeadingDeg());
+        Assert.Equal(new[] { 1.5, -0.25 }, parser.GetSignal());
+        Assert.Equal(0.5, parser.GetDeltaT(), 12);
+
+        string[] offset = ["3,0.1,2.0", "30", "10,0", "1"];
+        Assert.ThrowsAny<Exception>(() => new SimaWaveParser(Write("offset.txt", [.. offset, Line(0, 0.5)])));
+    }
+
+    [Fact]
+    public void SimaWaveComponentFileGroupsComponentsByHeadingAndChecksTheirCount()
+    {
+        // V2; global transform (phase factor and term, both negated, so "-1 0" keeps the phase; direction factor 1;
+        // heading offset 0); the count; then period, amplitude, direction and phase (degrees) a component.
+        string[] lines = ["V2", "-1 0 1 0", "3", Line(10, 2, 0, 90), Line(5, 1, 0, 0), Line(8, 0.5, 45, 180)];
+        var data = SimaWaveComponentParser.Parse(Write("components.txt", lines));
+
+        Assert.Equal(3, data.NumberOfComponents);
+        Assert.Equal(2, data.WaveComponentSets.Count);
+        var ahead = data.WaveComponentSets[0];
+        Assert.Equal(new[] { 0.1, 0.2 }, ahead.FrequenciesHz);
+        Assert.Equal(0.0, ahead.Coefficients[0].Real, 12);
+        Assert.Equal(2.0, ahead.Coefficients[0].Imaginary, 12);   // amplitude 2 at phase 90 degrees
+        Assert.Equal(45.0, data.WaveComponentSets[1].HeadingDeg[0], 12);
+        Assert.Equal(-0.5, data.WaveComponentSets[1].Coefficients[0].Real, 12);
+
+        var miscounted = Write("miscounted.txt", ["V2", "-1 0 1 0", "4", Line(10, 2, 0, 90)]);
+        Assert.Contains("does not match", Assert.ThrowsAny<Exception>(() => SimaWaveComponentParser.Parse(miscounted)).Message);
     }
 
     [Fact]
