@@ -347,10 +347,10 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             }
 
             // The root segment is removed by length. For example, with a workspace named "Ws",
-            // "/Ws/Group/Item" becomes "\Ws\Group\Item", loses its first 3 characters, and is
-            // trimmed to "Group\Item". This relies on the concept path starting with the workspace
-            // name.
-            var conceptPath = GetConceptPath().Replace('/', '\\').Substring(1 + workspace.Name.Length).Trim('\\');
+            // "/Ws/Group/Item" becomes "\Ws\Group\Item" (with the system's directory separator),
+            // loses its first 3 characters, and is trimmed to "Group\Item". This relies on the
+            // concept path starting with the workspace name.
+            var conceptPath = GetConceptPath().Replace('/', System.IO.Path.DirectorySeparatorChar).Substring(1 + workspace.Name.Length).Trim(System.IO.Path.DirectorySeparatorChar);
 
             // Defense-in-depth: reject relative path segments and embedded separators
             if (conceptPath.Contains("..") || conceptPath.Contains('~')
