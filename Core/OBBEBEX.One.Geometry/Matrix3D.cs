@@ -30,9 +30,12 @@ namespace OBBEBEX.One.Geometry
             X20 = x20; X21 = x21; X22 = x22; X23 = x23;
         }
 
-        /// <summary>A 4x4 matrix row by row; the last row (projective part) is not kept.</summary>
-        public Matrix3D(double x00, double x01, double x02, double x03, double x10, double x11, double x12, double x13, double x20, double x21, double x22, double x23, double x30, double x31, double x32, double x33)
-            : this(x00, x01, x02, x10, x11, x12, x20, x21, x22, x03, x13, x23)
+        /// <summary>
+        /// A 4x4 matrix in the row-vector layout (points transform as p * M): the 3x3 linear part
+        /// row by row with the projective column (m14, m24, m34, not kept), then the offsets and m44.
+        /// </summary>
+        public Matrix3D(double m11, double m12, double m13, double m14, double m21, double m22, double m23, double m24, double m31, double m32, double m33, double m34, double offsetX, double offsetY, double offsetZ, double m44)
+            : this(m11, m21, m31, m12, m22, m32, m13, m23, m33, offsetX, offsetY, offsetZ)
         {
         }
 
@@ -44,23 +47,38 @@ namespace OBBEBEX.One.Geometry
 
         public static Matrix3D Identity => new Matrix3D();
 
+        // The same matrix in the row-vector layout of the 16-value constructor.
         public double M11 => X00;
 
-        public double M12 => X01;
+        public double M12 => X10;
 
-        public double M13 => X02;
+        public double M13 => X20;
 
-        public double M21 => X10;
+        public double M14 => 0;
+
+        public double M21 => X01;
 
         public double M22 => X11;
 
-        public double M23 => X12;
+        public double M23 => X21;
 
-        public double M31 => X20;
+        public double M24 => 0;
 
-        public double M32 => X21;
+        public double M31 => X02;
+
+        public double M32 => X12;
 
         public double M33 => X22;
+
+        public double M34 => 0;
+
+        public double M44 => 1;
+
+        public double OffsetX => X03;
+
+        public double OffsetY => X13;
+
+        public double OffsetZ => X23;
 
         /// <summary>The translation part.</summary>
         public Vector3D TranslationPart => new Vector3D(X03, X13, X23);

@@ -79,6 +79,8 @@ namespace OBBEBEX.One.Geometry
 
         public Point3D Min => Location;
 
+        public Point3D P1 => Location;
+
         public Point3D Max => new Point3D(Right, Top, Front);
 
         public Point3D Center => new Point3D(X + SizeX / 2, Y + SizeY / 2, Z + SizeZ / 2);

@@ -15,8 +15,8 @@ public class SifHierarchyTests
             writer.WriteCard("IDENT", 3, 1, 3);
             writer.WriteCard("HIERARCH", 9, 1, 100, 0, 0, 0, 0, 0, 1);
             writer.WriteCard("HIERARCH", 9, 2, 7, 0, 0, 5, 1, 0, 1);
-            // A quarter turn about Z, then a shift by (10, 0, 0): rows of the 4x4 matrix.
-            writer.WriteCard("HSUPTRAN", 18, 5, 0, -1, 0, 10, 1, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1);
+            // A quarter turn about Z, then a shift by (10, 0, 0): the 4x4 matrix column by column.
+            writer.WriteCard("HSUPTRAN", 18, 5, 0, 1, 0, 0, -1, 0, 0, 0, 0, 0, 1, 0, 10, 0, 0, 1);
         }
 
         var file = SifFile.Load(new MemoryStream(stream.ToArray()));
