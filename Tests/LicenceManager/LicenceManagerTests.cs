@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
 using Avalonia.ReactiveUI;
 using MELVENIX.One.Licensing.Thales.LicenseManager;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
@@ -32,15 +33,19 @@ public class LicenceManagerTests(LicensingEnvironment environment)
     private const string Product =
         "<Product index=\"0\"><Name>Core</Name><DisplayName>Core</DisplayName><FeatureNames>SCORE</FeatureNames></Product>";
 
-    private static async Task<ClassicDesktopStyleApplicationLifetime> Start(params string[] args)
+    /// <summary>The windows the program opened (the lifetime tracks windows only once started).</summary>
+    private readonly List<Window> opened = [];
+
+    private async Task<ClassicDesktopStyleApplicationLifetime> Start(params string[] args)
     {
+        using var _ = Window.WindowOpenedEvent.AddClassHandler<Window>((window, _) => opened.Add(window));
         AppArguments.Product = AppArguments.Language = AppArguments.ErrorMessage = string.Empty;
         AppArguments.AdminMode = AppArguments.SkipLangBar = AppArguments.LocalDirectoriesOnly = false;
         Program.ParseArguments(args);
         // The session's App holds the resources; a second App instance runs the start-up under a desktop lifetime.
         var desktop = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
         new App { ApplicationLifetime = desktop }.OnFrameworkInitializationCompleted();
-        await Until(() => desktop.MainWindow != null || desktop.Windows.Count > 0);
+        await Until(() => opened.Count > 0);
         return desktop;
     }
 
@@ -76,5 +81,52 @@ public class LicenceManagerTests(LicensingEnvironment environment)
         Assert.IsType<ParallelActivationPage>(viewModel.ProductSuite.CurrentPage);
         Assert.Equal("Core", Assert.Single(viewModel.ProductSuite.Licences).Name);
         desktop.MainWindow.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task TwoConfigurationFilesShowTheSuiteSelectionFirst()
+    {
+        environment.WriteProductConfiguration("LmSuiteA", "<LicenceMode>Network</LicenceMode>" + Product);
+        environment.WriteProductConfiguration("LmSuiteB", "<LicenceMode>Network</LicenceMode>" + Product);
+
+        var desktop = await Start();
+        var selection = Assert.IsType<ProductSuiteSelectionWindow>(Assert.Single(opened));
+        Assert.Null(desktop.MainWindow);
+        Assert.Contains("LmSuiteA", selection.AvailableProductSuites);
+        Assert.Contains("LmSuiteB", selection.AvailableProductSuites);
+
+        selection.SelectedProductSuite = "LmSuiteB";
+        selection.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.None);
+
+        var viewModel = await MainWindowOf(desktop);
+        Assert.Equal("LmSuiteB", viewModel.ProductSuite.Name);
+        Assert.Equal("LmSuiteB - Licence Activation", desktop.MainWindow!.Title);
+        desktop.MainWindow.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task LanguageBarChangesTheTexts()
+    {
+        environment.WriteProductConfiguration("LmLanguage", "<LicenceMode>Network</LicenceMode>" + Product);
+        var desktop = await Start("--product", "LmLanguage");
+        var viewModel = await MainWindowOf(desktop);
+        var window = desktop.MainWindow!;
+
+        try
+        {
+            viewModel.ChangeLanguageCommand.Execute("es").Subscribe();
+            Assert.Equal("LmLanguage - Activación de licencia", window.Title);
+            Assert.Equal("Activar", window.FindResource("Activate"));
+
+            viewModel.ChangeLanguageCommand.Execute("zh-CHS").Subscribe();
+            Assert.Equal("LmLanguage - 许可证激活", window.Title);
+            Assert.Equal("zh-CHS", viewModel.CurrentLanguage);
+        }
+        finally
+        {
+            viewModel.ChangeLanguageCommand.Execute("en-GB").Subscribe();
+        }
+        Assert.Equal("LmLanguage - Licence Activation", window.Title);
+        window.Close();
     }
 }

@@ -43,7 +43,7 @@ public partial class ProductSuiteViewModel
         SelectActivationModeCommand = ReactiveCommand.CreateFromTask(SelectActivationMode);
         RestartActivationCommand = ReactiveCommand.CreateFromTask(NavigateToBeginning);
         ActivateANewLicenseCommand = ReactiveCommand.CreateFromTask(ActivateWithNewAccessKey);
-        InstallCommand = ReactiveCommand.CreateFromTask(Activate);
+        InstallCommand = ReactiveCommand.Create(InstallLicence);
         ResetCommand = ReactiveCommand.CreateFromTask(Reset);
         ResetSelectedLeaseKeyCommand = ReactiveCommand.CreateFromTask(() => RevokeLeaseKey(LeaseKeyGroups[Math.Clamp(SelectedLeaseTabIndex, 0, LeaseKeyGroups.Count - 1)].EntitlementId));
         ForceLeaseSynchronizationCommand = ReactiveCommand.CreateFromTask(SynchronizeAndRefreshLeaseAvailability);
@@ -203,6 +203,28 @@ public partial class ProductSuiteViewModel
             }
         };
         return await dialog.ShowDialog<bool>(owner);
+    }
+
+    /// <summary>
+    /// Installs the entered standalone licence key (a licence line) through the licensing client;
+    /// a refusal is shown in the information bar.
+    /// </summary>
+    private void InstallLicence()
+    {
+        var key = LicenceKey?.Trim() ?? "";
+        try
+        {
+            LicenseService.InstallNetworkLicense(key);
+            MainViewModel.SetInformationBar(TranslationManager.Translate("KeyEnteredSuccessful"), InformationBarStates.Success);
+        }
+        catch (LicenseInstallFailureInvalidLockingCodeException)
+        {
+            MainViewModel.ErrorMessage = TranslationManager.Translate("FailedToInstallNetworkLicenseInvalidLockingCode", key);
+        }
+        catch (Exception ex)
+        {
+            MainViewModel.ErrorMessage = TranslationManager.Translate("FailedToInstallNetworkLicense", key, ex.Message);
+        }
     }
 
     /// <summary>Starts the licence manager again with the same arguments and closes this one.</summary>

@@ -52,7 +52,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         var checkResult = await RunLicenceCheckForKey(keyMode, newEntry);
         ShowCloudCheckErrorIfNeeded(keyMode, checkResult);
 
-        if (keyMode == LicenseMode.NetworkLease)
+        if (keyMode == LicenseMode.Lease)
         {
             RefreshLeaseKeyGroups();
             OnPropertyChanged(nameof(HasActivatedLeaseKeys));
@@ -64,7 +64,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private async Task<bool> ValidateLeaseKeyCustomer(LicenseMode keyMode)
     {
-        if (keyMode != LicenseMode.NetworkLease || _entitlementIds.Count <= 0)
+        if (keyMode != LicenseMode.Lease || _entitlementIds.Count <= 0)
         {
             return true;
         }
@@ -79,7 +79,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private void ShowCloudCheckErrorIfNeeded(LicenseMode keyMode, object? checkResult)
     {
-        if (keyMode == LicenseMode.AccessKey &&
+        if (keyMode == LicenseMode.Cloud &&
             checkResult is CloudCheckResult cloudCheckResult &&
             cloudCheckResult != CloudCheckResult.Available)
         {
@@ -101,8 +101,8 @@ public partial class ProductSuiteViewModel : ViewModelBase
         }
 
         // At most one cloud key is allowed at a time.
-        if (keyMode == LicenseMode.AccessKey &&
-            ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.AccessKey.GetDisplayName()))
+        if (keyMode == LicenseMode.Cloud &&
+            ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.Cloud.GetDisplayName()))
         {
             MainViewModel!.SetInformationBar(TranslationService.Translate("OnlyOneCloudKeyAllowed"), InformationBarStates.Error, true, true);
             LicenceKey = string.Empty;
@@ -121,12 +121,12 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private void PersistAccessKey(string key, LicenseMode keyMode, string keyDescription)
     {
-        if (keyMode == LicenseMode.AccessKey)
+        if (keyMode == LicenseMode.Cloud)
         {
             ScpConfigFileUtils.StoreRegistrationToken(key);
             CurrentCloudKey = key;
         }
-        else if (keyMode == LicenseMode.NetworkLease)
+        else if (keyMode == LicenseMode.Lease)
         {
             // Entitlement IDs are kept unique ignoring case.
             if (!_entitlementIds.Contains(key, StringComparer.OrdinalIgnoreCase))
@@ -172,12 +172,12 @@ public partial class ProductSuiteViewModel : ViewModelBase
     /// </summary>
     private async Task<object?> RunLicenceCheckForKey(LicenseMode keyMode, AccessKeyEntry entry)
     {
-        if (keyMode == LicenseMode.AccessKey)
+        if (keyMode == LicenseMode.Cloud)
         {
             return await RunCloudLicenceCheckForEntry(entry);
         }
 
-        if (keyMode == LicenseMode.NetworkLease)
+        if (keyMode == LicenseMode.Lease)
         {
             await RunLeaseSyncAndCheckForEntry(entry);
         }
@@ -194,7 +194,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
         // Removal of a lease key is refused while any licence is locked to this device through it.
         // The entry then stays in the list and in storage.
-        if (entry.KeyType == LicenseMode.NetworkLease.GetDisplayName() && HasProductsLockedToDeviceForKey(entry.Key))
+        if (entry.KeyType == LicenseMode.Lease.GetDisplayName() && HasProductsLockedToDeviceForKey(entry.Key))
         {
             MainViewModel!.SetInformationBar(
                 TranslationManager.Translate("CannotRemoveKeyWithDeviceLockedProducts"),
@@ -215,7 +215,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
         // After removing the cloud key, cloud results are reset. They are filled again only if
         // cloud mode is still active.
-        if (entry.KeyType == LicenseMode.AccessKey.GetDisplayName())
+        if (entry.KeyType == LicenseMode.Cloud.GetDisplayName())
         {
             await RefreshCloudAvailabilityAfterRemovalAsync("Failed to refresh Cloud availability after removing access key");
         }
@@ -270,7 +270,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private void CleanUpRemovedAccessKey(AccessKeyEntry entry)
     {
-        if (entry.KeyType == LicenseMode.AccessKey.GetDisplayName())
+        if (entry.KeyType == LicenseMode.Cloud.GetDisplayName())
         {
             ScpConfigFileUtils.ClearRegistrationToken();
             CurrentCloudKey = string.Empty;
@@ -282,7 +282,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
                 false,
                 false);
         }
-        else if (entry.KeyType == LicenseMode.NetworkLease.GetDisplayName())
+        else if (entry.KeyType == LicenseMode.Lease.GetDisplayName())
         {
             RemoveEntitlement(entry.Key);
             // The configuration is updated before the licence list is synchronised with it.
@@ -298,7 +298,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         {
             ResetCloudResultsForAllLicences();
 
-            if (LicenseService?.LicenseModes?.Contains(LicenseMode.AccessKey) == true)
+            if (LicenseService?.LicenseModes?.Contains(LicenseMode.Cloud) == true)
             {
                 await RunCheckWithElapsedOverlay(
                     TranslationManager.Translate("OverlayCheckingCloudLicence"),
@@ -317,18 +317,18 @@ public partial class ProductSuiteViewModel : ViewModelBase
     /// </summary>
     private void RemoveOrphanedModes()
     {
-        var hasCloudKeys = ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.AccessKey.GetDisplayName());
-        var hasLeaseKeys = ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.NetworkLease.GetDisplayName());
+        var hasCloudKeys = ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.Cloud.GetDisplayName());
+        var hasLeaseKeys = ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.Lease.GetDisplayName());
         var modesToRemove = new List<LicenseMode>();
 
-        if (!hasCloudKeys && LicenseService.LicenseModes.Contains(LicenseMode.AccessKey))
+        if (!hasCloudKeys && LicenseService.LicenseModes.Contains(LicenseMode.Cloud))
         {
-            modesToRemove.Add(LicenseMode.AccessKey);
+            modesToRemove.Add(LicenseMode.Cloud);
         }
 
-        if (!hasLeaseKeys && LicenseService.LicenseModes.Contains(LicenseMode.NetworkLease))
+        if (!hasLeaseKeys && LicenseService.LicenseModes.Contains(LicenseMode.Lease))
         {
-            modesToRemove.Add(LicenseMode.NetworkLease);
+            modesToRemove.Add(LicenseMode.Lease);
         }
 
         if (modesToRemove.Count == 0)
