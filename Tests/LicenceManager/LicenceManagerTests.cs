@@ -8,6 +8,7 @@ using Avalonia.ReactiveUI;
 using MELVENIX.One.Licensing.Thales.LicenseManager;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
 using MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels;
+using System.Reactive.Linq;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Views;
 using Tests.Licensing;
 
@@ -128,5 +129,92 @@ public class LicenceManagerTests(LicensingEnvironment environment)
         }
         Assert.Equal("LmLanguage - Licence Activation", window.Title);
         window.Close();
+    }
+
+    private const string Activation =
+        "<LicenceMode>Unset</LicenceMode><AllowActivationUsingAccessKey>true</AllowActivationUsingAccessKey><AllowActivationUsingNetworkServer>true</AllowActivationUsingNetworkServer>";
+
+    [AvaloniaFact]
+    public async Task AccessKeysOfEachKindAreRefusedByTheLicenceSourceAndShown()
+    {
+        environment.WriteProductConfiguration("LmKeys", Activation + Product);
+        var desktop = await Start("--product", "LmKeys");
+        var viewModel = await MainWindowOf(desktop);
+        var suite = viewModel.ProductSuite;
+        var page = Assert.IsType<ParallelActivationPage>(suite.CurrentPage);
+
+        // The page's own check: an empty entry is not taken.
+        var entryBox = page.FindControl<TextBox>("ActivationEntryTextBox")!;
+        entryBox.Focus();
+        entryBox.Text = "   ";
+        desktop.MainWindow!.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.None);
+        Assert.Empty(suite.ConfiguredAccessKeys);
+        Assert.Empty(suite.LicenseService.LicenseConfiguration!.Entitlements);
+
+        async Task<AccessKeyEntry?> Enter(string key)
+        {
+            suite.ActivationEntryText = key;
+            await suite.AddActivationEntryCommand.Execute();
+            await Until(() => !viewModel.IsBusyOverlayVisible);
+            return suite.ConfiguredAccessKeys.SingleOrDefault(entry => entry.Key == key);
+        }
+
+        // A standalone key (a licence line): the licensing client refuses to install it outside
+        // network mode, and the error is shown.
+        var standaloneKey = "*N" + new string('7', 60) + " aggregate##AID=" + new string('1', 40);
+        await Enter(standaloneKey);
+        Assert.Equal($"Failed to install licence line : {standaloneKey} - License mode is not network", viewModel.ErrorMessage);
+        Assert.Equal(InformationBarStates.Error, viewModel.InformationBarState);
+
+        // A cloud key: the cloud check finds no licence.
+        var cloud = (await Enter(Convert.ToBase64String(Enumerable.Range(0, 96).Select(i => (byte)i).ToArray())))!;
+        Assert.Equal("Cloud", cloud.KeyType);
+        Assert.Equal("No cloud licence is available for the configured products", cloud.LicenceCheckStatus);
+        Assert.Equal(cloud.LicenceCheckStatus, viewModel.InformationBarText);
+        Assert.NotEqual(InformationBarStates.Success, viewModel.InformationBarState);
+
+        // A lease key (entitlement ID): its synchronisation is refused and the entitlement service
+        // does not know it, so it is removed again.
+        var leaseKey = Guid.NewGuid().ToString();
+        Assert.Null(await Enter(leaseKey));
+        Assert.StartsWith("The entitlement is no longer available", viewModel.InformationBarText);
+        Assert.Equal(InformationBarStates.Warning, viewModel.InformationBarState);
+        Assert.DoesNotContain(leaseKey, suite.LicenseService.LicenseConfiguration!.Entitlements);
+        Assert.DoesNotContain(suite.Licences, licence => licence.IsAvailable || licence.IsAvailableViaLease);
+
+        desktop.MainWindow.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task NetworkServerOnThisMachineIsTestedAndItsFeatureCheckRefused()
+    {
+        // A licence server port on this machine that accepts connections.
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        try
+        {
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            environment.WriteProductConfiguration("LmServer", Activation + $"<LicenseNetworkServerPort>{port}</LicenseNetworkServerPort>" + Product);
+            var desktop = await Start("--product", "LmServer");
+            var viewModel = await MainWindowOf(desktop);
+            var suite = viewModel.ProductSuite;
+
+            suite.NetworkServerAddress = "localhost";
+            await suite.ActivateNetworkServerCommand.Execute();
+            await Until(() => !viewModel.IsBusyOverlayVisible);
+
+            var server = Assert.Single(suite.ConfiguredNetworkServers);
+            Assert.Equal("localhost", server.Name);
+            Assert.Equal("OK", server.PingStatus);
+            Assert.Equal("OK", server.ConnectionTestStatus);
+            Assert.Equal("Failed", server.LicenceCheckStatus);
+            Assert.Equal(["localhost"], suite.LicenseService.LicenseConfiguration!.NetworkServers);
+            Assert.DoesNotContain(suite.Licences, licence => licence.IsAvailable);
+            desktop.MainWindow!.Close();
+        }
+        finally
+        {
+            listener.Stop();
+        }
     }
 }

@@ -43,7 +43,7 @@ public partial class ProductSuiteViewModel
         SelectActivationModeCommand = ReactiveCommand.CreateFromTask(SelectActivationMode);
         RestartActivationCommand = ReactiveCommand.CreateFromTask(NavigateToBeginning);
         ActivateANewLicenseCommand = ReactiveCommand.CreateFromTask(ActivateWithNewAccessKey);
-        InstallCommand = ReactiveCommand.Create(InstallLicence);
+        InstallCommand = ReactiveCommand.Create(() => InstallLicence(LicenceKey?.Trim() ?? ""));
         ResetCommand = ReactiveCommand.CreateFromTask(Reset);
         ResetSelectedLeaseKeyCommand = ReactiveCommand.CreateFromTask(() => RevokeLeaseKey(LeaseKeyGroups[Math.Clamp(SelectedLeaseTabIndex, 0, LeaseKeyGroups.Count - 1)].EntitlementId));
         ForceLeaseSynchronizationCommand = ReactiveCommand.CreateFromTask(SynchronizeAndRefreshLeaseAvailability);
@@ -206,12 +206,11 @@ public partial class ProductSuiteViewModel
     }
 
     /// <summary>
-    /// Installs the entered standalone licence key (a licence line) through the licensing client;
+    /// Installs a standalone licence key (a licence line) through the licensing client;
     /// a refusal is shown in the information bar.
     /// </summary>
-    private void InstallLicence()
+    private void InstallLicence(string key)
     {
-        var key = LicenceKey?.Trim() ?? "";
         try
         {
             LicenseService.InstallNetworkLicense(key);

@@ -182,6 +182,12 @@ public partial class ProductSuiteViewModel : ViewModelBase
             await RunLeaseSyncAndCheckForEntry(entry);
         }
 
+        // A standalone key is a licence line for the licence source.
+        if (keyMode == LicenseMode.AccessKey)
+        {
+            InstallLicence(entry.Key);
+        }
+
         return null;
     }
 
