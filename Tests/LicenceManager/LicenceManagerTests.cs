@@ -217,4 +217,61 @@ public class LicenceManagerTests(LicensingEnvironment environment)
             listener.Stop();
         }
     }
+
+    [AvaloniaFact]
+    public async Task SettingsAreSavedAndKeptAfterARestartAndLogAnalysisHighlightsFeatures()
+    {
+        environment.WriteProductConfiguration("LmSettings", "<LicenceMode>Network</LicenceMode>" + Product);
+        var logFolder = Directory.CreateDirectory(Path.Combine(environment.Folder, "logs")).FullName;
+        var logFile = Path.Combine(logFolder, "licence.log");
+
+        var desktop = await Start("--product", "LmSettings");
+        var suite = (await MainWindowOf(desktop)).ProductSuite;
+        await suite.DisplaySettingsCommand.Execute();
+        Assert.IsType<SettingsPage>(suite.CurrentPage);
+        suite.Settings.LoggingEnabled = true;
+        suite.Settings.LogFilePath = logFile;
+        suite.Settings.LogLevel = suite.Settings.LogLevels.Single(level => level.Value == "Warning");
+        suite.Settings.DisablePingCheck = true;
+        await suite.Settings.OKCommand.Execute();
+        Assert.IsType<ParallelActivationPage>(suite.CurrentPage);
+        desktop.MainWindow!.Close();
+
+        var saved = File.ReadAllText(Path.Combine(environment.Folder, "LicenceManagerConfigurationLmSettings.xml"));
+        Assert.Contains("<LoggingEnabled>True</LoggingEnabled>", saved);
+        Assert.Contains($"<LicenseLogPath>{logFile}</LicenseLogPath>", saved);
+        Assert.Contains("<LicenseLogLevel>Warning</LicenseLogLevel>", saved);
+
+        // After a restart the settings page shows what was saved.
+        desktop = await Start("--product", "LmSettings");
+        suite = (await MainWindowOf(desktop)).ProductSuite;
+        await suite.DisplaySettingsCommand.Execute();
+        var settings = suite.Settings;
+        Assert.True(settings.LoggingEnabled);
+        Assert.Equal(logFile, settings.LogFilePath);
+        Assert.Equal("Warning", settings.LogLevel.Value);
+        Assert.True(settings.DisablePingCheck);
+
+        // Log analysis over the log folder highlights the features, registration tokens and expiries.
+        File.WriteAllLines(Path.Combine(logFolder, "LicenceComponentLogs-20260101.log"),
+        [
+            "2026-01-01 10:00:00 [INF] Licence manager started",
+            "2026-01-01 10:00:01 [ERR] Checking feature 'SCORE_FLS' failed: Feature not found",
+            "2026-01-01 10:00:02 [WRN] Registration token stored, licence expired on 2025-12-31"
+        ]);
+        using var _ = Window.WindowOpenedEvent.AddClassHandler<Window>((window, _) => opened.Add(window));
+        settings.AnalyzeLogsCommand.Execute().Subscribe();
+        await Until(() => opened.OfType<LogAnalysisDialog>().Any());
+        var dialog = opened.OfType<LogAnalysisDialog>().Single();
+        var analysis = (LogAnalysisDialogViewModel)dialog.DataContext!;
+        await Until(() => !analysis.IsLoading && analysis.Report.Length > 0);
+
+        Assert.DoesNotContain("Licence manager started", analysis.Report);
+        var report = dialog.FindControl<SelectableTextBlock>("ReportTextBlock")!;
+        var bold = report.Inlines!.OfType<Avalonia.Controls.Documents.Run>()
+            .Where(run => run.FontWeight == Avalonia.Media.FontWeight.Bold).Select(run => run.Text).ToList();
+        Assert.Equal(["SCORE_FLS", "Registration token", "expired"], bold);
+        dialog.Close();
+        desktop.MainWindow!.Close();
+    }
 }
