@@ -29,8 +29,11 @@ public static class LicenceManagerTestApp
 /// source is the refusing Sentinel stand-in.
 /// </summary>
 [Collection("Licensing")]
-public class LicenceManagerTests(LicensingEnvironment environment)
+public class LicenceManagerTests(LicensingEnvironment environment) : IDisposable
 {
+    // App registers its translations with the licensing client; the client's own tests run without them.
+    public void Dispose() => MELVENIX.One.Licensing.Thales.TranslationService.TranslationProvider = null;
+
     private const string Product =
         "<Product index=\"0\"><Name>Core</Name><DisplayName>Core</DisplayName><FeatureNames>SCORE</FeatureNames></Product>";
 
