@@ -40,8 +40,9 @@ public class MainViewModel : ViewModelBase
     public string WindowTitle => ProductSuite.Name + " - " + TranslationManager.Translate("LicenceActivation");
     public string LicenceActivationText => TranslationManager.Translate("LicenceActivation");
     public string ApplicationVersion => typeof(MainViewModel).Assembly.GetName().Version?.ToString(3) ?? "";
-    public IImage? ProductBackgroundImage => null;
-    public IImage? ProductImagePath => null;
+    // Placeholders: a plain brand-coloured banner and the default product icon.
+    public IImage ProductBackgroundImage { get; } = LoadAsset("ProductBackground.png");
+    public IImage ProductImagePath { get; } = LoadAsset("MELVENIX32.png");
     public bool IsRunningAgainstDevSentinel { get; set; }
     public string MyMelvenixSoftwareLicenseSupportUrl { get; set; } = "";
 
@@ -190,6 +191,9 @@ public class MainViewModel : ViewModelBase
             .Distinct(StringComparer.OrdinalIgnoreCase)
             .ToList();
     }
+
+    private static IImage LoadAsset(string name) =>
+        new Avalonia.Media.Imaging.Bitmap(Avalonia.Platform.AssetLoader.Open(new Uri($"avares://MELVENIX.One.Licensing.Thales.LicenceManager/Assets/{name}")));
 
     private void OpenLinkToLogs()
     {
