@@ -5,6 +5,7 @@ using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.ReactiveUI;
+using MELVENIX.One.Licensing.Thales.Enums;
 using MELVENIX.One.Licensing.Thales.LicenseManager;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
 using MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels;
@@ -276,5 +277,19 @@ public class LicenceManagerTests(LicensingEnvironment environment) : IDisposable
         Assert.Equal(["SCORE_FLS", "Registration token", "expired"], bold);
         dialog.Close();
         desktop.MainWindow!.Close();
+    }
+
+    [Fact]
+    public void KeyKindIsTakenFromTheKeysForm()
+    {
+        var base64 = Convert.ToBase64String(new byte[72]);
+        Assert.Equal(96, base64.Length);
+        Assert.Equal(LicenseMode.Lease, ProductSuiteViewModel.GetLicenceModeFromKey(Guid.NewGuid().ToString()));
+        Assert.Equal(LicenseMode.Cloud, ProductSuiteViewModel.GetLicenceModeFromKey(base64));
+        Assert.Equal(LicenseMode.AccessKey, ProductSuiteViewModel.GetLicenceModeFromKey("*N" + new string('7', 60) + " aggregate##AID=" + new string('1', 40)));
+        // Base64 of 90 characters or fewer is no cloud key.
+        Assert.Equal(LicenseMode.Unknown, ProductSuiteViewModel.GetLicenceModeFromKey(base64[..88]));
+        Assert.Equal(LicenseMode.Unknown, ProductSuiteViewModel.GetLicenceModeFromKey("licence-server.local"));
+        Assert.Equal(LicenseMode.Unknown, ProductSuiteViewModel.GetLicenceModeFromKey(""));
     }
 }
