@@ -8,10 +8,35 @@ namespace GALDALOR.Commons.ModelCore
     public class RelationalList<T> : ScriptableList<T>
         where T : class, IRelationalObject
     {
+        private readonly bool scoped;
+
         public RelationalList(IRelationalObject parent, string propertyName)
             : base(parent, propertyName)
         {
         }
+
+        /// <summary>With <paramref name="scoped"/>, each change of the list is one undo step, as in <see cref="ScopedScriptableList{T}"/>.</summary>
+        public RelationalList(IRelationalObject parent, string propertyName, bool scoped)
+            : this(parent, propertyName)
+        {
+            this.scoped = scoped;
+        }
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            if (!scoped || Parent is not UndoableObject undoable)
+            {
+                base.OnCollectionChanged(e);
+                return;
+            }
+
+            using var scope = undoable.BeginUndoScope();
+            base.OnCollectionChanged(e);
+            scope.Complete();
+        }
+
+        /// <summary>Moves the item at <paramref name="oldIndex"/> to <paramref name="newIndex"/>.</summary>
+        public void ChangeIndex(int oldIndex, int newIndex) => Move(oldIndex, newIndex);
 
         protected override void InsertItem(int index, T item)
         {
@@ -56,8 +81,11 @@ namespace GALDALOR.Commons.ModelCore
         }
     }
 
-    /// <summary>A list of references to objects held elsewhere: each item knows the owner as a referrer.</summary>
-    public class ReferentialList<T> : ScriptableList<T>
+    /// <summary>
+    /// A list of references to objects held elsewhere: each referenced object knows the owner as a
+    /// referrer.
+    /// </summary>
+    public class ReferentialList<T> : ScriptableList<Reference<T>>
         where T : ScriptableObject
     {
         public ReferentialList(IRelationalObject parent, string propertyName)
@@ -65,31 +93,31 @@ namespace GALDALOR.Commons.ModelCore
         {
         }
 
-        protected override void InsertItem(int index, T item)
+        protected override void InsertItem(int index, Reference<T> item)
         {
             base.InsertItem(index, item);
-            item?.AddReferrer(Parent);
+            item.Value?.AddReferrer(Parent);
         }
 
-        protected override void SetItem(int index, T item)
+        protected override void SetItem(int index, Reference<T> item)
         {
-            this[index]?.RemoveReferrer(Parent);
+            this[index].Value?.RemoveReferrer(Parent);
             base.SetItem(index, item);
-            item?.AddReferrer(Parent);
+            item.Value?.AddReferrer(Parent);
         }
 
         protected override void RemoveItem(int index)
         {
             var item = this[index];
             base.RemoveItem(index);
-            item?.RemoveReferrer(Parent);
+            item.Value?.RemoveReferrer(Parent);
         }
 
         protected override void ClearItems()
         {
             var items = this.ToList();
             base.ClearItems();
-            items.ForEach(i => i?.RemoveReferrer(Parent));
+            items.ForEach(i => i.Value?.RemoveReferrer(Parent));
         }
 
         public override string BuildCollectionChangeScript(IScriptBuilder scriptBuilder, NotifyCollectionChangedAction action, IList newItems, IList oldItems, int newStartingIndex, int oldStartingIndex, Dictionary<string, object> variables)
