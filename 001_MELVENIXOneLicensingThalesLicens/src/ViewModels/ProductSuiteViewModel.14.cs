@@ -72,7 +72,7 @@ public partial class ProductSuiteViewModel
         MoveServerDownForEntryCommand = ReactiveCommand.Create<ServerEntry>(MoveServerDownForEntry);
         RefreshServerForEntryCommand = ReactiveCommand.CreateFromTask<ServerEntry>(RefreshServerForEntryAsync);
         RemoveServerForEntryCommand = ReactiveCommand.Create<ServerEntry>(RemoveServerForEntry);
-        CurrentPage = WizardPages[0];
+        Initialize();
     }
 
     /// <summary>What the last synchronisation poll reported, for the log.</summary>
