@@ -20,6 +20,9 @@ namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands
 
         public bool RunSequentially { get; set; }
 
+        /// <summary>Whether the other children still run after one fails (150's builders).</summary>
+        public bool ContinueOnError { get; set; }
+
         public bool FetchInput { get; set; }
 
         public int MaxDegreeOfParallelism { get; set; } = 1;
@@ -34,7 +37,7 @@ namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands
                     OutputConverter = (_, _) => { },
                 }
                 : command.GetExecutableTask());
-            return new CompositeExecutableTask(tasks.ToArray()) { RunSequentially = RunSequentially, MaxDegreeOfParallelism = MaxDegreeOfParallelism };
+            return new CompositeExecutableTask(tasks.ToArray()) { RunSequentially = RunSequentially, ContinueOnError = ContinueOnError, MaxDegreeOfParallelism = MaxDegreeOfParallelism };
         }
 
         public override object GetTaskInput(object parentInput = null) =>

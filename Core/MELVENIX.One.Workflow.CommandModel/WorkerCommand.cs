@@ -14,6 +14,9 @@ namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands
     {
         public virtual string CommandId => GetType().Name;
 
+        /// <summary>The folder the command's work runs in (045 and 014 commands).</summary>
+        public string WorkingDirectory { get; set; }
+
         public abstract IExecutableTask GetExecutableTask();
 
         public virtual object GetTaskInput(object parentInput = null) => parentInput;

@@ -61,35 +61,83 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<Process> EnumerateChildProcesses(Process proc)
         {
-            yield return (Process) null!;
+            foreach (var candidate in Process.GetProcesses())
+            {
+                if (candidate.Id != proc.Id && GetParentProcessId(candidate.Id) == proc.Id)
+                    yield return candidate;
+            }
         }
 
         
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double GetMemoryUsage(Process p)
         {
-            return (double) 0;
+            p.Refresh();
+            return p.PrivateMemorySize64;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void KillRecursivelyAsync(Process process)
         {
+            Task.Run(() => KillRecursively(process));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void KillRecursively(Process process)
         {
+            // Children first, so none is left running under a dead parent.
+            foreach (var child in EnumerateChildProcesses(process).ToList())
+                KillRecursively(child);
+            try
+            {
+                if (!process.HasExited)
+                    process.Kill();
+            }
+            catch (InvalidOperationException)
+            {
+                // It ended meanwhile.
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void KillRecursively(int processId)
         {
+            KillRecursively(Process.GetProcessById(processId));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static int GetParentProcessId(int currentProcessId)
         {
-            return 0;
+            if (!OperatingSystem.IsWindows())
+            {
+                // /proc/<pid>/stat: "pid (name) state ppid ..."; the name may hold spaces.
+                try
+                {
+                    var stat = File.ReadAllText($"/proc/{currentProcessId}/stat");
+                    var fields = stat.Substring(stat.LastIndexOf(')') + 2).Split(' ');
+                    return int.Parse(fields[1]);
+                }
+                catch (IOException)
+                {
+                    return 0;
+                }
+            }
+
+            var snapshot = CreateToolhelp32Snapshot(2 /* TH32CS_SNAPPROCESS */, 0);
+            try
+            {
+                var entry = new PROCESSENTRY32 { dwSize = (uint)Marshal.SizeOf<PROCESSENTRY32>() };
+                for (var more = Process32First(snapshot, ref entry); more; more = Process32Next(snapshot, ref entry))
+                {
+                    if (entry.th32ProcessID == currentProcessId)
+                        return (int)entry.th32ParentProcessID;
+                }
+                return 0;
+            }
+            finally
+            {
+                CloseHandle(snapshot);
+            }
         }
     }
 }

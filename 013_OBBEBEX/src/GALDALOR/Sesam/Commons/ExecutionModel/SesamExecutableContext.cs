@@ -43,19 +43,19 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel;
         public string? TerminationMessage { get; set; }
 
     /// <summary>
-    /// Always reports a cloud run in this form of the context.
+    /// True when a cloud provider's application packages are on this machine.
     /// </summary>
     public bool IsCloudRun()
     {
-      return true;
+      return OBBEBEX.Sesam.Commons.ExecutionModel.ExecutionEnvironmentDetector.IsCloudExecution();
     }
 
     /// <summary>
-    /// No shared folder is given here, so callers must handle a null result.
+    /// The shared folder of a cloud job (OC_SHARED_FOLDER); null when none is given, so callers must handle it.
     /// </summary>
     public string? SharedFolderDirectory()
     {
-      return null;
+      return Environment.GetEnvironmentVariable("OC_SHARED_FOLDER");
     }
 
     /// <summary>

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
+using OBBEBEX.Sesam.Commons.ExecutionModel;
+using GALDALOR.Sesam.Commons.IO;
 
 namespace GALDALOR.Sesam.Commons.ExecutionModel;
 
@@ -215,6 +217,90 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel;
     /// </summary>
     protected override void ExecuteTask(IScope scope, TContext context)
     {
+        var workingDirectory = string.IsNullOrEmpty(context.WorkingDirectory) ? Directory.GetCurrentDirectory() : context.WorkingDirectory;
+        if (!Directory.Exists(workingDirectory))
+            Fail(scope, context, WorkingDirectoryNotFoundMessage ?? $"The working directory {workingDirectory} does not exist.");
+        if (context.InputErrorsDetected)
+            Fail(scope, context, context.InputErrorsInfo ?? $"Input errors were detected for {context.Name ?? Application}.");
+
+        PreExecute(scope, context);
+        LogMessage(scope, ExecutingMessage);
+        var executable = GetApplicationExecutablePath();
+        if (executable == null || !File.Exists(executable))
+            Fail(scope, context, ExecutableNotFoundMessage ?? $"Could not find {DefaultExecutableName} of {Application} ({executable ?? "not registered"}).");
+
+        var startInfo = new ProcessStartInfo(executable!, context.Arguments ?? string.Empty)
+        {
+            WorkingDirectory = workingDirectory,
+            UseShellExecute = UseShellExecute,
+            WindowStyle = TaskWindowStyle,
+            CreateNoWindow = TaskWindowStyle == ProcessWindowStyle.Hidden,
+        };
+        if (!UseShellExecute)
+        {
+            startInfo.RedirectStandardOutput = startInfo.RedirectStandardError = RedirectStandardStreamsToConsole;
+            if (AppendWorkingDirectoryToEnvPath)
+                startInfo.Environment["PATH"] = workingDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
+        }
+
+        LogMessage(scope, ExecutionStartingMessage);
+        Trace.WriteLine($"{ExecutionStartedTraceMessage}: {executable} {startInfo.Arguments} in {workingDirectory}");
+        using var process = Process.Start(startInfo)!;
+        if (startInfo.RedirectStandardOutput)
+        {
+            process.OutputDataReceived += (_, e) => { if (e.Data != null) Console.WriteLine(e.Data); };
+            process.ErrorDataReceived += (_, e) => { if (e.Data != null) Console.Error.WriteLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+        }
+
+        try
+        {
+            // Until the program ends: abort and suspend requests, status, progress and the
+            // termination callback are checked every update interval.
+            while (!process.WaitForExit(Math.Max(UpdateInterval, 1) * 1000))
+            {
+                scope?.CheckIfSuspendOrAbort();
+                UpdateStatus(scope, context, process);
+                var progress = ReadProgress(context);
+                if (scope != null && progress > 0)
+                    scope.Progress = progress;
+                if (TerminateWhen != null && TerminateWhen(process, context))
+                {
+                    context.TerminationMessage ??= AbortedMessage ?? $"{Application} was terminated.";
+                    ProcessUtilities.KillRecursively(process);
+                    process.WaitForExit();
+                    break;
+                }
+            }
+            process.WaitForExit();
+        }
+        catch (ExecutableTaskAbortException)
+        {
+            ProcessUtilities.KillRecursively(process);
+            LogErrorMessage(scope, context.TerminationMessage = AbortedMessage ?? $"{Application} was aborted.");
+            throw;
+        }
+
+        var exitCode = process.ExitCode;
+        OnApplicationExit(scope, context, exitCode);
+        if (!IgnoreApplicationExitCode && exitCode != ExpectedReturnCode)
+            Fail(scope, context, $"{ExecutionFailedMessage ?? (Application + " failed.")} Exit code {exitCode}.");
+        LogMessage(scope, ExecutionCompletedMessage);
+
+        if (ShouldMoveOutputFiles)
+            MoveFiles(workingDirectory, OutputFilesToInclude, OutputFilesToExclude);
+        PostExecute(scope, context);
+    }
+
+    /// <summary>
+    /// Records why the run stops and stops it.
+    /// </summary>
+    private static void Fail(IScope scope, TContext context, string message)
+    {
+        context.TerminationMessage = message;
+        LogErrorMessage(scope, message);
+        throw new TaskException(scope, message);
     }
 #endregion
 
@@ -222,7 +308,13 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel;
 
         protected string? GetApplicationExecutablePath()
         {
-            return null;
+            var path = SkipApplicationFind
+                ? Path.Combine(ExecutableFolder ?? string.Empty, DefaultExecutableName ?? string.Empty)
+                : FindExecutable(Application!, RequiredVersion!, Platform!, DefaultExecutableName!);
+            // Off Windows a program's start has no ".exe" suffix.
+            if (path != null && !File.Exists(path) && !OperatingSystem.IsWindows() && path.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
+                path = path.Substring(0, path.Length - 4);
+            return path;
         }
 
     /// <summary>
@@ -230,7 +322,7 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel;
     /// </summary>
     protected string GetApplicationDeploymentDirectory(string appId, string versionId = "")
     {
-      return null;
+      return ApplicationLocatorService.FindApplicationDeploymentDirectory(appId, versionId);
     }
 
         /// <summary>
@@ -243,7 +335,7 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel;
             string platform,
             string defaultExeName)
         {
-            return null;
+            return ApplicationLocatorService.FindApplicationExecutable(applicationName, requiredVersion, platform, defaultExeName);
         }
 
     /// <summary>
@@ -272,14 +364,24 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel;
 
     protected static void LogMessage(IScope scope, string message)
     {
+      if (string.IsNullOrEmpty(message))
+        return;
+      Console.WriteLine(message);
+      UpdateStatus(scope, message);
     }
 
     protected static void LogErrorMessage(IScope scope, string message)
     {
+      Console.Error.WriteLine(message);
+      scope?.PostEvent(TaskProgressEventType.Error, message);
     }
 
     protected static void UpdateStatus(IScope scope, string message)
     {
+      if (scope == null)
+        return;
+      scope.Status = message;
+      scope.Update();
     }
 #endregion
 
@@ -290,6 +392,9 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel;
     ///</summary>
     private static void MoveFiles(string? workingDir, IEnumerable<string> filesToInclude, IEnumerable<string> filesToExclude)
     {
+      // The files the program left in subfolders of the working directory come up into it.
+      foreach (var file in FileHelper.FindFiles(workingDir!, filesToInclude, filesToExclude))
+        FileHelper.MoveFileWithUniqueName(file, workingDir!);
     }
     #endregion
 

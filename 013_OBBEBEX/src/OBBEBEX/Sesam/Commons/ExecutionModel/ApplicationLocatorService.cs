@@ -15,14 +15,21 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string FindApplicationDeploymentDirectory(string applicationId, string versionId = "")
         {
-            return (string) null;
+            return ExecuteApplicationLookup(applicationId, versionId,
+                (cloud, id, version) => cloud.GetApplicationVersionInfo(id, version)?.DeploymentPath,
+                (finder, id, version) => finder.FindApplicationDeploymentDirectory(id, version));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string? FindApplicationExecutable(string applicationName, string requiredVersion,
             string? platform = null, string? defaultExecutableName = null)
         {
-            return null;
+            // In the cloud a package holds the executable directly in its deployment folder.
+            return ExecuteApplicationLookup(applicationName, requiredVersion,
+                (cloud, id, version) => cloud.GetApplicationVersionInfo(id, version) is { } info
+                    ? info.ExecutablePath ?? (defaultExecutableName == null ? null : Path.Combine(info.DeploymentPath, defaultExecutableName))
+                    : null,
+                (finder, id, version) => finder.FindApplicationExecutable(id, version, defaultExecutableName));
         }
         
         /// <param name="applicationId">e.g.GeniE</param>
@@ -32,7 +39,11 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel
             Func<ICloudApplicationEnvironment, string, string, T?> cloudLookup,
             Func<IApplicationFinder, string, string, T?> localLookup) where T : class
         {
-            return default(T);
+            var cloud = CloudApplicationEnvironmentFactory.GetProvider();
+            if (cloud != null)
+                return cloudLookup(cloud, applicationId, versionId);
+            var finder = GALDALOR.Sesam.Commons.ExecutionModel.SesamExecutableContext.CurrentApplicationFinder ?? new Tasks.AvmApplicationFinder();
+            return localLookup(finder, applicationId, versionId);
         }
     }
 }

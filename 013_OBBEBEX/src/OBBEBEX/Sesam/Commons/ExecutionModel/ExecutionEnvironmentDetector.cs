@@ -13,25 +13,26 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static ExecutionEnvironmentType DetectExecutionEnvironment()
         {
-            return default(ExecutionEnvironmentType);
+            return IsCloudExecution() ? GetSpecificCloudEnvironment() : ExecutionEnvironmentType.Local;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetCloudProvider()
         {
-            return (string) null;
+            return CloudApplicationEnvironmentFactory.GetProvider()?.ProviderName;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsCloudExecution()
         {
-            return true;
+            return CloudApplicationEnvironmentFactory.GetProvider() != null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static ExecutionEnvironmentType GetSpecificCloudEnvironment()
         {
-            return default(ExecutionEnvironmentType);
+            var provider = GetCloudProvider();
+            return provider == null ? ExecutionEnvironmentType.Unknown : MapProviderToEnvironmentType(provider);
         }
 
         /// <summary>
@@ -40,7 +41,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static ExecutionEnvironmentType MapProviderToEnvironmentType(string providerName)
         {
-            return default(ExecutionEnvironmentType);
+            return providerName == "AzureBatch" ? ExecutionEnvironmentType.AzureBatch : ExecutionEnvironmentType.Cloud;
         }
     }
 }

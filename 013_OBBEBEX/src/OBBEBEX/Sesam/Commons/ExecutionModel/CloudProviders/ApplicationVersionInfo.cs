@@ -30,6 +30,13 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         public ApplicationVersionInfo(string applicationId, string versionId, string deploymentPath,
             string? executablePath = null)
         {
+            this.applicationId = applicationId;
+            this.versionId = versionId;
+            this.deploymentPath = deploymentPath;
+            // A relative executable path is taken as relative to the deployment path.
+            this.executablePath = executablePath == null || IsAbsolutePath(executablePath)
+                ? NormalizePath(executablePath)
+                : NormalizePath(Path.Combine(deploymentPath, executablePath));
         }
 
         /// <summary>
@@ -37,7 +44,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         /// </summary>
         public string ApplicationId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get => (string) null;
+            [MethodImpl(MethodImplOptions.NoInlining)] get => applicationId;
         }
 
         /// <summary>
@@ -45,7 +52,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         /// </summary>
         public string VersionId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get => (string) null;
+            [MethodImpl(MethodImplOptions.NoInlining)] get => versionId;
         }
 
         /// <summary>
@@ -53,7 +60,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         /// </summary>
         public string DeploymentPath
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get => (string) null;
+            [MethodImpl(MethodImplOptions.NoInlining)] get => deploymentPath;
         }
 
         /// <summary>
@@ -61,7 +68,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         /// </summary>
         public string? ExecutablePath
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get => (string) null;
+            [MethodImpl(MethodImplOptions.NoInlining)] get => executablePath;
         }
         
         /// <summary>
@@ -70,7 +77,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool IsAbsolutePath(string path)
         {
-            return false;
+            return Path.IsPathRooted(path);
         }
         
         /// <summary>
@@ -79,7 +86,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string? NormalizePath(string path)
         {
-            return (string) null;
+            return string.IsNullOrEmpty(path) ? null : Path.GetFullPath(path);
         }
     }
 }

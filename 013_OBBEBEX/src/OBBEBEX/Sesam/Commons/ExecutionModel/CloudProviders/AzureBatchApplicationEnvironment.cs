@@ -22,7 +22,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         /// </summary>
         public string ProviderName
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get => (string) null;
+            [MethodImpl(MethodImplOptions.NoInlining)] get => "AzureBatch";
         }
 
         /// <summary>
@@ -31,7 +31,8 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool CanHandle()
         {
-            return true;
+            // A batch node hands its application packages to the task as environment variables.
+            return GetAllInstalledApplicationEnvironmentVariables().Count > 0;
         }
 
         /// <summary>
@@ -40,7 +41,15 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ApplicationVersionInfo? GetApplicationVersionInfo(string applicationId, string? versionId = default(string))
         {
-            return null;
+            if (string.IsNullOrEmpty(versionId))
+                return GetApplicationVersionInfoFromIdOnly(applicationId);
+            var path = Environment.GetEnvironmentVariable(GetEnvironmentVariableName(applicationId, versionId));
+            if (string.IsNullOrEmpty(path))
+            {
+                ListAllInstalledApplicationsBeforeFailing(applicationId);
+                return null;
+            }
+            return new ApplicationVersionInfo(applicationId, versionId, path);
         }
 
         /// <summary>
@@ -50,6 +59,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetApplicationEnvironmentVariable(string applicationId, string versionId, string value)
         {
+            Environment.SetEnvironmentVariable(GetEnvironmentVariableName(applicationId, versionId), value);
         }
 
         /// <summary>
@@ -58,6 +68,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DeleteApplicationEnvironmentVariable(string applicationId, string? versionId)
         {
+            Environment.SetEnvironmentVariable(GetEnvironmentVariableName(applicationId, versionId), null);
         }
 
         /// <summary>
@@ -66,7 +77,13 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetEnvironmentVariableName(string applicationId, string? versionId = default(string))
         {
-            return (string) null;
+            var name = applicationId;
+            if (!string.IsNullOrEmpty(versionId))
+            {
+                var underscore = versionId.IndexOf('_');
+                name += "_" + (underscore < 0 ? versionId : versionId.Substring(0, underscore));
+            }
+            return ApplicationPackagePrefix + name.Replace('.', '_').Replace('-', '_').ToUpperInvariant();
         }
 
         /// <summary>
@@ -76,7 +93,13 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static ApplicationVersionInfo? GetApplicationVersionInfoFromIdOnly(string applicationId)
         {
-            return null;
+            var path = Environment.GetEnvironmentVariable(GetEnvironmentVariableName(applicationId));
+            if (string.IsNullOrEmpty(path))
+            {
+                ListAllInstalledApplicationsBeforeFailing(applicationId);
+                return null;
+            }
+            return new ApplicationVersionInfo(applicationId, ApplicationVersionInfo.DefaultVersion, path);
         }
 
         /// <summary>
@@ -86,6 +109,9 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void ListAllInstalledApplicationsBeforeFailing(string applicationId)
         {
+            Console.WriteLine($"Application package '{applicationId}' is not installed on this node. Installed packages:");
+            foreach (var entry in GetAllInstalledApplicationEnvironmentVariables())
+                Console.WriteLine($"  {entry.Key}={entry.Value}");
         }
 
         /// <summary>
@@ -94,7 +120,13 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static Dictionary<string, string> GetAllInstalledApplicationEnvironmentVariables()
         {
-            return (Dictionary<string, string>) null;
+            var variables = new Dictionary<string, string>();
+            foreach (System.Collections.DictionaryEntry entry in Environment.GetEnvironmentVariables())
+            {
+                if (entry.Key is string name && name.StartsWith(ApplicationPackagePrefix, StringComparison.OrdinalIgnoreCase))
+                    variables[name] = entry.Value as string ?? string.Empty;
+            }
+            return variables;
         }
     }
 }

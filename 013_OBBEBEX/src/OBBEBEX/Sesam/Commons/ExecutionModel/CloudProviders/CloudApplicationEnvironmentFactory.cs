@@ -29,6 +29,8 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RegisterProvider(ICloudApplicationEnvironment provider)
         {
+            lock (RegisteredProviders)
+                RegisteredProviders.Add(provider);
         }
 
         /// <summary>
@@ -38,7 +40,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         public static ICloudApplicationEnvironment? GetProvider()
         {
             // A null result means no registered provider can handle the current environment.
-            return null;
+            return GetAllProviders().FirstOrDefault();
         }
 
         /// <summary>
@@ -48,7 +50,8 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.CloudProviders
         public static IEnumerable<ICloudApplicationEnvironment> GetAllProviders()
         {
             // Unlike GetProvider, this returns every matching provider rather than a single one.
-            return default(IEnumerable<ICloudApplicationEnvironment>);
+            lock (RegisteredProviders)
+                return RegisteredProviders.Where(p => p.CanHandle()).ToList();
         }
     }
 }

@@ -1,6 +1,7 @@
 #nullable enable
 using System.Runtime.CompilerServices;
 using OBBEBEX.One.TaskExecution.ExecutionModel.Core;
+using MELVENIX.ApplicationVersionManager.Core;
 
 namespace OBBEBEX.Sesam.Commons.ExecutionModel.Tasks
 {
@@ -12,7 +13,11 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.Tasks
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string FindApplicationDeploymentDirectory(string applicationId, string versionId)
         {
-            return (string) null;
+            var searcher = AppVersionServiceLocator.Default.AppVersionSearcher;
+            var application = string.IsNullOrEmpty(versionId)
+                ? searcher.GetDefaultApplication(applicationId)
+                : searcher.GetApplication(applicationId, versionId);
+            return application?.InstallDir;
         }
 
         /// <summary>
@@ -21,7 +26,15 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.Tasks
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string? FindApplicationExecutable(string applicationId, string versionId, string? executableName = null)
         {
-            return null;
+            try
+            {
+                return AppVersionServiceLocator.Default.AppVersionSearcher.GetExecutablePath(applicationId, versionId, null, executableName);
+            }
+            catch (InvalidOperationException)
+            {
+                // The version manager knows no such application (or no folder for it).
+                return null;
+            }
         }
     }
 }

@@ -26,6 +26,7 @@ namespace OBBEBEX.Sesam.Commons.ExecutionModel.Tasks
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void ExecuteTask(IScope scope, SesamExecutableContext context)
         {
+            base.ExecuteTask(scope, context);
         }
     }
 }
