@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using GALDALOR.Sesam.Commons.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Tasks;
 using MELVENIX.Sesam.Commons.SesamCommands;

@@ -1,5 +1,4 @@
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using GALDALOR.Sesam.Commons.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Tasks;
 using MELVENIX.Sesam.Commons.SesamCommands;

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using GALDALOR.Sesam.Commons.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Tasks;
 using MELVENIX.Sesam.Commons.SesamCommands;
@@ -59,7 +58,7 @@ namespace MELVENIX.Sesam.Commons.HydroCommands.Wasim
             {
                 // Only the Completed event reaches the handler; other status changes, including
                 // failure, are ignored here.
-                if (e.EventType == TaskProgressEventType.Completed)
+                if (e.EventType == TaskProgressEventType.TaskCompleted)
                 {
                     // The handler receives null if the event context is not a
                     // WasimSnapshotContext, and nothing runs when no handler is set.

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using GALDALOR.Sesam.Commons.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Tasks;
 using MELVENIX.Sesam.Commons.SesamCommands;
@@ -59,7 +58,7 @@ namespace MELVENIX.Sesam.Commons.HydroCommands.Wasim
             {
                 // Only the Completed event triggers the handler; failures and progress events pass
                 // through without a call.
-                if (e.EventType == TaskProgressEventType.Completed)
+                if (e.EventType == TaskProgressEventType.TaskCompleted)
                 {
                     // A context of another type reaches the handler as null, and nothing runs when
                     // no handler is set.

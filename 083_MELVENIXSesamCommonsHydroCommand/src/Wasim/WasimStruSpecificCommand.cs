@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using GALDALOR.Sesam.Commons.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Tasks;
 using MELVENIX.Sesam.Commons.SesamCommands;
@@ -58,7 +57,7 @@ namespace MELVENIX.Sesam.Commons.HydroCommands.Wasim
             executable.TaskStatusChanged += e =>
             {
                 // Only the Completed event triggers the handler; other events are ignored.
-                if (e.EventType == TaskProgressEventType.Completed)
+                if (e.EventType == TaskProgressEventType.TaskCompleted)
                 {
                     // A context that is not a WasimStruContext reaches the handler as null, and
                     // nothing runs when no handler is set.

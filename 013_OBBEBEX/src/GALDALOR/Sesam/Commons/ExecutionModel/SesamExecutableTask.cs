@@ -217,13 +217,14 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel;
     /// </summary>
     protected override void ExecuteTask(IScope scope, TContext context)
     {
+        // A task prepares its context (arguments, folders) before anything is checked.
+        PreExecute(scope, context);
         var workingDirectory = string.IsNullOrEmpty(context.WorkingDirectory) ? Directory.GetCurrentDirectory() : context.WorkingDirectory;
         if (!Directory.Exists(workingDirectory))
             Fail(scope, context, WorkingDirectoryNotFoundMessage ?? $"The working directory {workingDirectory} does not exist.");
         if (context.InputErrorsDetected)
             Fail(scope, context, context.InputErrorsInfo ?? $"Input errors were detected for {context.Name ?? Application}.");
 
-        PreExecute(scope, context);
         LogMessage(scope, ExecutingMessage);
         var executable = GetApplicationExecutablePath();
         if (executable == null || !File.Exists(executable))

@@ -1,0 +1,23 @@
+#!/bin/sh
+# Stand-in for the analysis programs that the commands of 045/083 and the tasks of 013 start (wadam,
+# wasim_*, wajac, framework, GeniERuntime, sre of SIMA): engines, not rebuilt here. Each name in bin/ is
+# this script. It checks that the input the arguments name is in the working folder (exit 2 if not),
+# and writes a listing of its run (arguments, the folder's files) to <program>_output/<program>.lis,
+# and for SIMA sima.log; exit 0.
+program=$(basename "$0")
+input=""
+for argument in "$@"; do
+  case "$argument" in
+    /input=*) input=${argument#/input=} ;;
+  esac
+done
+[ "$program" = wadam ] && input=WADAM1.FEM
+if [ -n "$input" ] && [ ! -f "$input" ] && [ ! -f "$input.inp" ]; then
+  echo "$program: input file $input not found in $(pwd)" >&2
+  exit 2
+fi
+echo "$program (stand-in) $*"
+mkdir -p "${program}_output"
+{ echo "program: $program"; echo "arguments: $*"; echo "files:"; ls -1; } > "${program}_output/$program.lis"
+[ "$program" = sre ] && echo "sre (stand-in) $*" > sima.log
+exit 0
