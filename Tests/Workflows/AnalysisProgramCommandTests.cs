@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts;
 using MELVENIX.ApplicationVersionManager.Core;
 using MELVENIX.One.Workflow.CommandModel.ExecutableCommands;
@@ -63,7 +64,7 @@ public class AnalysisProgramCommandTests
         Register(StandIns, "Wadam");
         var folder = NewFolder(); // no WADAM1.FEM: the program ends with exit code 2
         var command = new WadamCommand { WorkingDirectory = folder };
-        var input = (GALDALOR.Sesam.Commons.ExecutionModel.SesamExecutableContext)command.GetTaskInput();
+        var input = (SesamExecutableContext)command.GetTaskInput();
 
         var error = Assert.Throws<TaskException>(() => command.GetExecutableTask().Execute(null, input));
         Assert.Contains("Exit code 2", error.Message);
@@ -105,6 +106,28 @@ public class AnalysisProgramCommandTests
 
         Assert.Same(solve.Context, completed);
         Assert.True(File.Exists(Path.Combine(folder, "wasim_solve_output", "wasim_solve.lis")));
+    }
+
+    [Fact]
+    public void AVersionedBatchPackageIsNamedWithoutDotsDashesOrTheVersionsSuffix()
+    {
+        var folder = NewFolder();
+        File.WriteAllText(Path.Combine(folder, "wasim_setup.inp"), "");
+        var task = new SesamExecutableTask<SesamExecutableContext>
+        {
+            Application = "Wasim", RequiredVersion = "5.2-01_beta", DefaultExecutableName = "wasim_setup.exe", UseShellExecute = false,
+        };
+        Environment.SetEnvironmentVariable("AZ_BATCH_APP_PACKAGE_WASIM_5_2_01", Path.Combine(StandIns, "bin"));
+        try
+        {
+            task.Execute(null, new SesamExecutableContext { WorkingDirectory = folder, Arguments = "/input=wasim_setup" });
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("AZ_BATCH_APP_PACKAGE_WASIM_5_2_01", null);
+        }
+
+        Assert.True(File.Exists(Path.Combine(folder, "wasim_setup_output", "wasim_setup.lis")));
     }
 
     [Fact]
