@@ -21,7 +21,7 @@ public class RunCommandsTests
         AnalysisProgramCommandTests.RegisterWithExecutable(scoreFolder, Path.Combine(scoreFolder, "score.exe"), "SesamCore");
         var workspace = AnalysisProgramCommandTests.NewFolder();
         var template = Path.Combine(workspace, "buckling.jnl");
-        File.WriteAllText(template, "DEFINE TIME-HISTORY-BUCKLING-TIME UNIT-TIME #BUCKLINGSTART #BUCKLINGEND 1");
+        File.WriteAllText(template, "DEFINE TIME-HISTORY-BUCKLING-TIME UNIT-TIME #BUCKLINGSTART# #BUCKLINGEND# 1");
         var run = Path.Combine(workspace, "Runs", "DLC1.1", "uls");
 
         var commands = new CompositeExecutableCommand(

@@ -17,8 +17,8 @@ namespace MELVENIX.SesamX.SesamWorkflows.Concepts.Uls.ExecutionModel
             var content = File.ReadAllText(data.InputFile);
             // Invariant culture keeps a decimal point, so 12.5 is written as "12.5" whatever the
             // locale.
-            content = content.Replace("#BUCKLINGSTART", data.StartTime.ToString(System.Globalization.CultureInfo.InvariantCulture))
-                             .Replace("#BUCKLINGEND", data.EndTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            content = content.Replace("#BUCKLINGSTART#", data.StartTime.ToString(System.Globalization.CultureInfo.InvariantCulture))
+                             .Replace("#BUCKLINGEND#", data.EndTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             // OutputFile must be set; a null path throws here.
             File.WriteAllText(data.OutputFile!, content);
