@@ -1,3 +1,7 @@
+using Grpc.AspNetCore.Web;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Hosting;
 using System.ComponentModel.Composition;
 using MELVENIX.Sesam.Core.API.Core;
 using MELVENIX.Sesam.Core.API.Extensions.ApplicationExtensions;

@@ -1,3 +1,4 @@
+using MELVENIX.Sesam.Sif.Decoder;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Sestra.ElementMapping;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Listeners;

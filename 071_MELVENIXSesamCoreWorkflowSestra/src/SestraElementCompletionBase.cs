@@ -86,7 +86,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
                 }
             }
             
-            ISesamCoreElement element = SesamCoreElementFactory.CreateSpecific(sesamElementType, nodes, elementThicknesses, beamProperties);
+            ISesamCoreElement element = SesamCoreElementFactory.CreateSpecific(sesamElementType, nodes, elementThicknesses, beamProperties, SesamCoreContext.Sestra);
 
             
             var elementProperties = new SestraElementProperties

@@ -8,6 +8,8 @@ using MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.Core;
+using MELVENIX.Sesam.Sif.FiniteElement;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 namespace MELVENIX.Sesam.Core.Workflow.Sestra
@@ -69,7 +71,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
                 }
             }
 
-            ISesamCoreElement element = SesamCoreElementFactory.CreateSpecific(sesamElementType, nodes, elementThicknesses, beamProperties);
+            ISesamCoreElement element = SesamCoreElementFactory.CreateSpecific(sesamElementType, nodes, elementThicknesses, beamProperties, SesamCoreContext.Sestra);
             
             var elementProperties = new SestraElementProperties
             {

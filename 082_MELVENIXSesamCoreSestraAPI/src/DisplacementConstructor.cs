@@ -1,3 +1,4 @@
+using MELVENIX.Sesam.Sif.Decoder;
 using MELVENIX.Sesam.Core.Jnl.Parser;
 using MELVENIX.Sesam.Core.Sestra.API;
 using MELVENIX.Sesam.Core.Sestra.Utilities;

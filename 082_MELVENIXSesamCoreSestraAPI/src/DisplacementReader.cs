@@ -1,3 +1,5 @@
+using MELVENIX.Sesam.Core.Workflow.Network;
+using MELVENIX.Sesam.Sif.Decoder;
 using MELVENIX.One.Workflow.CommandModel;
 using MELVENIX.Sesam.Core.Sestra.Utilities;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Utilities;

@@ -17,5 +17,25 @@ public enum FatigueAnalysisWorkflows
     /// <summary>
     /// Full analysis. Includes running reconstruction.
     /// </summary>
-    Full
+    Full,
+
+    /// <summary>
+    /// Post-processing of displacement results on file only (the fatigue command's --post-proc).
+    /// </summary>
+    PostProcessingOnly,
+
+    /// <summary>
+    /// Displacements from a displacement source (a Sestra run).
+    /// </summary>
+    DisplacementSource,
+
+    /// <summary>
+    /// Displacements from a response reconstruction.
+    /// </summary>
+    Reconstruction,
+
+    /// <summary>
+    /// A fatigue analysis requested through the API service.
+    /// </summary>
+    FatigueAnalysis
 }

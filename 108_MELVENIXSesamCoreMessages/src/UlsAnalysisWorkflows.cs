@@ -19,5 +19,20 @@ public enum UlsAnalysisWorkflows
     /// <summary>
     /// Includes OBBEBEX-CG-0128 analsysis and all necessary reconstruction.
     /// </summary>
-    Full
+    Full,
+
+    /// <summary>
+    /// Code check with a Sestra run (the uls command's default).
+    /// </summary>
+    CodeCheckWithSestraRun,
+
+    /// <summary>
+    /// Post-processing with displacements from a local displacement provider.
+    /// </summary>
+    PostProcessLocalDisplacementProvider,
+
+    /// <summary>
+    /// A Sestra run first, then post-processing with a local displacement provider.
+    /// </summary>
+    PreProcessWithSestraLocalDisplacementProvider
 }

@@ -123,7 +123,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
             {
                 var message = "The type of fatigue check was not specified. Specify the type of fatigue check to be done by using one or both of the --screen or --hotspot command-line options.";
 
-                Logger.LogError(message, force: true);
+                Logger.LogError(message);
                 throw new ExceptionWithErrorCode(new ArgumentException(message), -100, message);
             }
 

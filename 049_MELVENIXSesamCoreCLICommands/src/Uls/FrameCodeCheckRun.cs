@@ -1,3 +1,4 @@
+using File = System.IO.File;
 using System.Diagnostics;
 using Sesam.Connector.Interfaces.exceptions;
 using MELVENIX.Sesam.Core.Actions;
@@ -35,10 +36,10 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Uls
 
         private AnalysisNetwork? analysis;
         /// <summary>
-        /// storeMaxResult is false, so the store keeps the individual code check results rather
+        /// storeAllResultsToCache is true, so the store keeps the individual code check results rather
         /// than only the maximum.
         /// </summary>
-        private readonly UlsResultStore results = new UlsResultStore(storeMaxResult: false);
+        private readonly UlsResultStore results = new UlsResultStore(storeAllResultsToCache: true);
 
         public FrameCodeCheckRun(UlsAnalysisOptions executionOptions, IDisplacementSourceFactory displacementSourceFactory) : base(executionOptions)
         {

@@ -40,8 +40,8 @@ internal sealed class UlsModelLoader
         {
             if (!string.IsNullOrEmpty(error))
             {
-                LogError($"Buckling model {spec.UlsModelFile} could not be loaded because it contained invalid or insufficient data. Detailed validation error follows:", toConsole: false);
-                LogError(error, toConsole: true);
+                LogError($"Buckling model {spec.UlsModelFile} could not be loaded because it contained invalid or insufficient data. Detailed validation error follows:");
+                LogError(error);
             }
             throw new Exception($"Invalid buckling capacity model: {spec.UlsModelFile}");
         }
@@ -149,17 +149,16 @@ internal sealed class UlsModelLoader
     /// </summary>
     private static void LogMissingElements(string modelKind, string modelFile, string femFile, List<int> missing)
     {
-        LogError($"{modelKind} and FEM models are inconsistent.", toConsole: true);
-        WriteLine($"{modelKind} model {modelFile} references {missing.Count} elements that are missing from {femFile}.",
-                  toConsole: true);
-        WriteLine("The following elements are missing:", toConsole: false);
+        LogError($"{modelKind} and FEM models are inconsistent.");
+        WriteLine($"{modelKind} model {modelFile} references {missing.Count} elements that are missing from {femFile}.");
+        WriteLine("The following elements are missing:");
         foreach (var elementId in missing.Take(20))
         {
-            WriteLine($"{elementId}", toConsole: false);
+            WriteLine($"{elementId}");
         }
         if (missing.Count > 20)
         {
-            WriteLine($"+ {missing.Count - 20} more elements.", toConsole: false);
+            WriteLine($"+ {missing.Count - 20} more elements.");
         }
     }
 

@@ -1,3 +1,4 @@
+using File = System.IO.File;
 using System.Diagnostics;
 using MELVENIX.Sesam.Core.Actions;
 using MELVENIX.Sesam.Core.Directives;
@@ -6,6 +7,7 @@ using MELVENIX.Sesam.Core.Messages;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Contracts;
+using MELVENIX.Sesam.Core.Workflow.Sestra;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Jnl;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
@@ -15,6 +17,7 @@ using Sesam.Connector.Interfaces.exceptions;
 using MELVENIX.Sesam.Sif.CapacityModel;
 
 namespace MELVENIX.Sesam.Core.CLI.Commands.Uls;
+using YieldCheck = MELVENIX.Sesam.Core.Jnl.Uls.Directives.Run.YieldCheck;
 
 /// <summary>
 /// Class to handle execution of ULS analysis.
@@ -195,7 +198,7 @@ public class UlsRun : PostProcessingRun, IProvideWorkProgressInfo
             actions = LoadJnlCommands(ulsJnlFile).ToList();
             // Options that belong to the UlsCommandFile itself are excluded from this validation,
             // since the file is read here only for its command sequence.
-            var validationResult = UlsJnlValidator.ValidateCommandSequence(actions, includeUlsCommandFileOptions: false);
+            var validationResult = UlsJnlValidator.ValidateCommandSequence(actions, false);
             if (!validationResult.IsValid)
             {
                 LogJnlErrors(ulsJnlFile, validationResult);
@@ -326,7 +329,7 @@ public class UlsRun : PostProcessingRun, IProvideWorkProgressInfo
     {
         // The specification argument is not used. The node gets its input later through
         // PostDisplacementInput.
-        return new SestraResultCaseDisplacementHandlingNode(displacementSourceFactory, postProcessing: null);
+        return new SestraResultCaseDisplacementHandlingNode(displacementSourceFactory, pipeline: null);
     }
 
     /// <summary>

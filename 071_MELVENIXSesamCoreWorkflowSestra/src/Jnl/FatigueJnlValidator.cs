@@ -132,7 +132,7 @@ public class FatigueJnlValidator : ICommandValidator
             {
                 Directive: TimeHistoryFatigueTime
                 {
-                    Selection: TimeHistoryFatigueTimeSelection.DefineTimeHistory
+                    Selection: TimeHistoryFatigueTimeSelection.UnitTime
                 }
             }
             );

@@ -133,7 +133,7 @@ public class UlsJnlValidator : ICommandValidator
                 {
                     Directive: TimeHistoryBucklingTimeDirective
                     {
-                        Selection: TimeHistoryBucklingTimeSelection.DefineTimeHistory
+                        Selection: TimeHistoryBucklingTimeSelection.UnitTime
                     }
                 });
 

@@ -348,7 +348,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                         UlsCompressiveDesignForceComputer designForceComputer
                             = GetCompressiveDesignForceComputer(um, connection, timeStep, out Dictionary<ISifIndex, ConstantLinePlaneStressState> crossSectionAverageConstantStresses, out Dictionary<ISifIndex, List<BeamForceAndResultants>> crossSectionConstantBeamForce);
 
-                        RuleCheckResult result = checker.Check(designForceComputer, crossSectionAverageConstantStresses, crossSectionConstantBeamForce, connection.Key);
+                        RuleCheckResult result = (RuleCheckResult)checker.Check(designForceComputer, crossSectionAverageConstantStresses, crossSectionConstantBeamForce, connection.Key);
 
                         message.ConnectionIds.Add(connection.Key);
                         message.Results.Add(result);
@@ -540,7 +540,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
 
             crossSectionAverageConstantStresses = [];
             crossSectionConstantBeamForce = [];
-            (Geometry leftPlateGeometry, Geometry rightPlateGeometry) = CapacityModelHelpers.GetCapacityModelGeometriesForLeftAndRightPlate(um, connection.Key);
+            var (leftPlateGeometry, rightPlateGeometry) = CapacityModelHelpers.GetCapacityModelGeometriesForLeftAndRightPlate(um, connection.Key);
 
             foreach ((ISifIndex key, SortedDictionary<UlsAxisSide, SortedDictionary<double, List<IElementIdAndStressForce>>> value) in forceStress)
             {

@@ -83,7 +83,7 @@ public class BucklingCodeCheckResultOutputNode : AnalysisNetworkNode, IDisposabl
     {
         switch (ulsProcessingCompleted.ProcessingType)
         {
-            case ProcessingTypeUls.ResultCombinations:
+            case ProcessingTypeUls.ResultCases:
                 // Blocks the calling thread until every capacity model has received exactly the
                 // number of result cases reported as processed, so no footer is written before the
                 // last result row.

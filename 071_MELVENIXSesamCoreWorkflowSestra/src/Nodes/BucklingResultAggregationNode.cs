@@ -57,9 +57,9 @@ public class BucklingResultAggregationNode : AnalysisNetworkNode
                 var repre = UlsCapacityModelHelper.GetEntSGCMnReinforcementStringRepresentation(codeChecker.CapacityModel.Type);
                 // The formatter is built from the first capacity model with a code checker; later
                 // models must use the same reinforcement definition.
-                formatter ??= new UlsResultFormatter(reinforcementDefinition: repre,
-                    sigmaFormatString: "0.000000E+00", 
-                    usageFactorFormatString: " 0.0000E+00;-0.0000E+00");
+                formatter ??= new UlsResultFormatter(connectionType: repre,
+                    formatCsv: "0.000000E+00", 
+                    formatLis: " 0.0000E+00;-0.0000E+00");
 
                 if (reinforcementDefinition.Length > 0 && repre != reinforcementDefinition)
                 {
@@ -79,7 +79,7 @@ public class BucklingResultAggregationNode : AnalysisNetworkNode
         }
         // With no capacity model that has a code checker, a formatter labelled Undefined is used
         // so the summaries still get headers.
-        formatter ??= new UlsResultFormatter("Undefined", sigmaFormatString: "0.000000E+00", usageFactorFormatString: " 0.0000E+00;-0.0000E+00");
+        formatter ??= new UlsResultFormatter("Undefined", formatCsv: "0.000000E+00", formatLis: " 0.0000E+00;-0.0000E+00");
 
         if (formatter != null)
         {
@@ -98,7 +98,7 @@ public class BucklingResultAggregationNode : AnalysisNetworkNode
     {
         switch (message.ProcessingType)
         {
-            case ProcessingTypeUls.ResultCombinations:
+            case ProcessingTypeUls.ResultCases:
                 numberOfTimeSteps = message.NumberOfResultCasesProcessed;
                 numberOfCapacityModels = message.NumberOfCapacityModelProcessed;
                 // If results are still outstanding, aggregation is left to the AddCodeCheckResult

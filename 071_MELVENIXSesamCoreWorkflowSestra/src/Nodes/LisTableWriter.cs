@@ -78,7 +78,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
         /// Writes multiple columns for one row.
         /// </summary>
         /// <param name="entries">Row entries.</param>
-        public void WriteRow(string[] entries)
+        public void WriteRow(params string[] entries)
         {
             for (int i = 0; i < entries.Length; i++)
             {

@@ -36,7 +36,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
         /// Initializes a new instance of the <see cref="MemberCheckChainNode"/> class.
         /// </summary>
         /// <param name="totalRuns">Total number of member check runs in the JNL.</param>
-        public MemberCheckChainNode(int totalRuns) : base(enableMessageThrottling: false)
+        public MemberCheckChainNode(int totalRuns) : base(throttleMessagesFromThisNode: false)
         {
             // A chain without runs would never receive a completion, so zero or fewer runs is
             // rejected.

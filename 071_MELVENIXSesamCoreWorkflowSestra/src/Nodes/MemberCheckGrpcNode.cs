@@ -42,7 +42,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             IGrpcBeamCodeCheckClient grpcClient,
             int runIndex = 0,
             string serviceUrl = "http://localhost:5000")
-            : base(enableMessageThrottling: false)
+            : base(throttleMessagesFromThisNode: false)
         {
             // Each node keeps its own copy of the inputs; the run index selects which continue
             // message it reacts to.

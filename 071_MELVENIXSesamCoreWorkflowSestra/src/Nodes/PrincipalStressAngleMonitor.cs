@@ -4,6 +4,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
     using System.Collections.Generic;
     using System.Globalization;
     using MELVENIX.Sesam.Sif.CapacityModel;
+    using MELVENIX.Sesam.SifApi.CapacityModel;
 
     /// <summary>
     /// Monitors principal stress directions for screened elements to verify whether they remain broadly aligned during fatigue evaluation.
@@ -43,7 +44,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                 this.monitoredPoints[key] = analyzer;
             }
 
-            analyzer.Accumulate(direction);
+            analyzer.Accumulate(direction, direction.Length == 2 ? IPrincipalStressAngle.VectorDimension.VectorDimension2D : IPrincipalStressAngle.VectorDimension.VectorDimension3D);
         }
 
         /// <summary>

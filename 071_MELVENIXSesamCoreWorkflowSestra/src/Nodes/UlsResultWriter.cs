@@ -108,6 +108,40 @@ public class UlsResultWriter : IDisposable
         }
     }
 
+    /// <summary>
+    /// Writes one code check result: its rows in the LIS table and the CSV file (those at or above
+    /// the usage factor threshold), and the result in the criteria JSON file when all results are wanted.
+    /// </summary>
+    public void WriteResult(UlsCodeCheckResult result)
+    {
+        WriteTableRowsForPanel(result, resultOutputConfiguration.ResultOutputUfThreshold, resultOutputConfiguration.UsageFactorsOnly);
+    }
+
+    /// <summary>
+    /// Closes the table with the maximum usage factor over all result cases and the notes on
+    /// connections that were not checked, and closes the criteria JSON array.
+    /// </summary>
+    public void WriteTableFooter()
+    {
+        lock (writeLock)
+        {
+            lisTableWriter.EndTable();
+            lisFileWriter.WriteLine();
+            if (maxStiffenerId >= 0)
+            {
+                lisFileWriter.WriteLine(FormattableString.Invariant(
+                    $"Maximum usage factor {maxUfAllResultCases:F3} ({maxCriterionIdAllResultCases}) for {connectionType} {stiffenerNameByConnectionId[maxStiffenerId]}, result case {maxResultCase}, time instant {maxResultTimeInstant}"));
+            }
+
+            foreach (var info in lisFileSummaryInfo)
+            {
+                lisFileWriter.WriteLine(info);
+            }
+
+            criterionResultsWriter?.WriteLine("]");
+        }
+    }
+
     public void Dispose()
     {
         // The lock keeps disposal from running while another thread is writing a row.

@@ -109,7 +109,7 @@ public class UlsSgcmChecker
             throw new SesamCoreUlsCapacityModelException(
                 "UlsSGCMChecker.Check -- " +
                 $"No defined stiffener/girder check model for connection ID = {connectionId.ToString(CultureInfo.InvariantCulture)}." +
-                Messages.AbortsCurrentCapacityModelB);
+                RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
     }
 
@@ -131,7 +131,7 @@ public class UlsSgcmChecker
                 throw new SesamCoreUlsCapacityModelException(
                     "UlsSGCMChecker.Check -- " +
                     $"The stiffener check model for connection ID = {connectionId.ToString(CultureInfo.InvariantCulture)} could not be found." +
-                    Messages.AbortsCurrentCapacityModelB);
+                    RPC201References.Messages.AbortsCurrentCapacityModelB);
             }
             var stiffenerLoads = GetStiffenerLoads(
                 stiffenerCheckModel,
@@ -152,7 +152,7 @@ public class UlsSgcmChecker
                 throw new SesamCoreUlsCapacityModelException(
                     "UlsSGCMChecker.Check -- " +
                     $"The girder check model for connection ID = {connectionId.ToString(CultureInfo.InvariantCulture)} could not be found." +
-                    Messages.AbortsCurrentCapacityModelB);
+                    RPC201References.Messages.AbortsCurrentCapacityModelB);
             }
             var girderLoads = GetGirderLoads(
                 girderCheckModel,
@@ -168,7 +168,7 @@ public class UlsSgcmChecker
         throw new SesamCoreUlsCapacityModelException(
             "UlsSGCMChecker.Check -- " +
             $"A buckling check was attempted, but a girder (GCM) or stiffener (SCM) capacity model has not been specified." +
-            Messages.AbortsCurrentCapacityModelB);
+            RPC201References.Messages.AbortsCurrentCapacityModelB);
     }
 
     private StiffenerLoads GetStiffenerLoads(
@@ -184,7 +184,7 @@ public class UlsSgcmChecker
         {
             throw new SesamCoreUlsCapacityModelException(
                 "UlsSGCMChecker.GetStiffenerLoads -- " +
-                "Stresses are not computed at three cross-sections." + Messages.AbortsCurrentCapacityModelB);
+                "Stresses are not computed at three cross-sections." + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
 
         // The same three weights are used to average the section eccentricity, so loads and
@@ -284,7 +284,7 @@ public class UlsSgcmChecker
         );
     }
 
-    public IEnumerable<(ICriterionDefinition, VariableDefinition)> GetCriteriaAndVariables()
+    public IEnumerable<(ICriterionDefinition Criteria, VariableDefinition VariableDefinition)> GetCriteriaAndVariables()
     {
         var criteriaAndVariables = new List<(ICriterionDefinition, VariableDefinition)>();
         // Criteria are flattened into one list of criterion and variable pairs, in criterion
@@ -505,7 +505,7 @@ public class UlsSgcmChecker
         {
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetStiffenerModelForRuleCheck -- " +
                 "The stiffener is not specified as a EntStiffenerFunction.Stiffener." +
-                Messages.AbortsCurrentCapacityModelB);
+                RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
 
         var stiffener = stiffenerAndPlates.Stiffener;
@@ -517,7 +517,7 @@ public class UlsSgcmChecker
         {
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetStiffenerModelForRuleCheck -- " +
                 $"The stiffener does not have two plates." +
-                Messages.AbortsCurrentCapacityModelB);
+                RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
 
         var traceInfo = string.Empty;
@@ -542,7 +542,7 @@ public class UlsSgcmChecker
                 {
                     Logger.LogError("The material factor 'gamma_M' is not positive.");
                     throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetMaterialForStiffenerModel. -- " +
-                        "The material factor 'gamma_M' is not positive." + Messages.AbortsCurrentCapacityModelB);
+                        "The material factor 'gamma_M' is not positive." + RPC201References.Messages.AbortsCurrentCapacityModelB);
                 }
 
                 var recToolMaterial = new CodeCheck.Plates.Material(
@@ -616,7 +616,7 @@ public class UlsSgcmChecker
                     var logText = $"The buckling capacity model {model.CapacityModel.Name} of type {model.CapacityModel.Type}, does not have any section defined for the stiffener(s).";
                     Logger.LogError(logText.ToString(CultureInfo.InvariantCulture));
                     throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetStiffenerModelForRuleCheck. -- " +
-                        logText.ToString(CultureInfo.InvariantCulture) + Messages.AbortsCurrentCapacityModelB);
+                        logText.ToString(CultureInfo.InvariantCulture) + RPC201References.Messages.AbortsCurrentCapacityModelB);
                 }
             // SCM1 and SCM3 reach this branch and are rejected, even though the constructor
             // accepts them.
@@ -625,7 +625,7 @@ public class UlsSgcmChecker
                     "which is unsupported. Supported stiffener types are SCM2 and SCM4.";
                 Logger.LogError(logText2.ToString(CultureInfo.InvariantCulture));
                 throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetStiffenerModelForRuleCheck. -- " +
-                    logText2.ToString(CultureInfo.InvariantCulture) + Messages.AbortsCurrentCapacityModelB);
+                    logText2.ToString(CultureInfo.InvariantCulture) + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
     }
 
@@ -646,7 +646,7 @@ public class UlsSgcmChecker
             {
                 Logger.LogError("The material properties of the stiffener and the plates are not equal.");
                 throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetMaterialForStiffenerModel. -- " +
-                    "The material properties of the stiffener and the plates are not equal." + Messages.AbortsCurrentCapacityModelB);
+                    "The material properties of the stiffener and the plates are not equal." + RPC201References.Messages.AbortsCurrentCapacityModelB);
             }
         }
         if (!AreMaterialEqual(
@@ -656,35 +656,35 @@ public class UlsSgcmChecker
         {
             Logger.LogError("The material properties of the stiffener and the plates are not equal.");
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetMaterialForStiffenerModel. -- " +
-                    "The material properties of the stiffener and the plates are not equal." + Messages.AbortsCurrentCapacityModelB);
+                    "The material properties of the stiffener and the plates are not equal." + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
         // Minimum value set in spesi.uls definition of MAT.
         if (firstMaterial.fy <= 0)
         {
             Logger.LogError("The yield stress 'f_y' of the material is not positive.");
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetMaterialForStiffenerModel. -- " +
-                    "The yield stress 'f_y' of the material is not positive." + Messages.AbortsCurrentCapacityModelB);
+                    "The yield stress 'f_y' of the material is not positive." + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
         // Minimum value set in spesi.uls definition of MAT.
         if (firstMaterial.E <= 0)
         {
             Logger.LogError("The elasticity modulus 'E' of the material is not positive.");
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetMaterialForStiffenerModel. -- " +
-                    "The elasticity modulus 'E' of the material is not positive." + Messages.AbortsCurrentCapacityModelB);
+                    "The elasticity modulus 'E' of the material is not positive." + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
         // Minimum value set in spesi.uls definition of MAT.
         if (firstMaterial.G <= 0)
         {
             Logger.LogError("The shear modulus 'G' of the material is not positive.");
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetMaterialForStiffenerModel. -- " +
-                    "The shear modulus 'G' of the material is not positive." + Messages.AbortsCurrentCapacityModelB);
+                    "The shear modulus 'G' of the material is not positive." + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
         // A Poisson ratio of zero is accepted. Only negative values are rejected.
         if (firstMaterial.PoissonRatio < 0)
         {
             Logger.LogError("The Poisson ratio of the material is negative.");
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetMaterialForStiffenerModel. -- " +
-                   "The Poisson ratio of the material is negative." + Messages.AbortsCurrentCapacityModelB);
+                   "The Poisson ratio of the material is negative." + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
         return firstMaterial;
     }
@@ -756,7 +756,7 @@ public class UlsSgcmChecker
                     model.CapacityModel.Type.ToString();
                 Logger.LogError(logText1);
                 throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetEccentricityAndOrientation. -- " +
-                    logText1 + Messages.AbortsCurrentCapacityModelB);
+                    logText1 + RPC201References.Messages.AbortsCurrentCapacityModelB);
             }
 
             var weights = GetTheCrossSectionWeights();
@@ -772,7 +772,7 @@ public class UlsSgcmChecker
                     dblTol.ToString(CultureInfo.InvariantCulture);
                     Logger.LogError(logText2);
                     throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetEccentricityAndOrientation. -- " +
-                        logText2 + Messages.AbortsCurrentCapacityModelB);
+                        logText2 + RPC201References.Messages.AbortsCurrentCapacityModelB);
                 }
                 // IndexOf gives the list position used to pick the weight. The eccentricity is
                 // averaged with 0.2, 0.6 and 0.2, just like the loads.
@@ -841,7 +841,7 @@ public class UlsSgcmChecker
                     model.CapacityModel.Type.ToString();
             Logger.LogError(logText);
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetEccentricityAndOrientation. -- " +
-                logText + Messages.AbortsCurrentCapacityModelB);
+                logText + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
     }
 
@@ -883,7 +883,7 @@ public class UlsSgcmChecker
                 {
                     Logger.LogError("The stiffener is not a beam, or there are multiple beams defined for the stiffener.");
                     throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetEccentricityAndOrientation. -- " +
-                        "The stiffener is not a beam, or there are multiple beams defined for the stiffener." + Messages.AbortsCurrentCapacityModelB);
+                        "The stiffener is not a beam, or there are multiple beams defined for the stiffener." + RPC201References.Messages.AbortsCurrentCapacityModelB);
                 }
             }
         }
@@ -975,7 +975,7 @@ public class UlsSgcmChecker
                 $"the beam segments on connection {connectionKey} have different values for 'HasBeamOnAxis' or 'BeamIsOnAxisAligned'. " +
                 "This is an error condition.";
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetBeamSegmentAndTransformationInformation. -- " +
-                logText + Messages.AbortsCurrentCapacityModelB);
+                logText + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
     }
 
@@ -994,7 +994,7 @@ public class UlsSgcmChecker
                 $"not all beam segments on connection {connectionKey} has a beam attached. " +
                 "This is an error condition.";
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetBeamSegmentAndTransformationInformation. -- " +
-                logString + Messages.AbortsCurrentCapacityModelC);
+                logString + RPC201References.Messages.AbortsCurrentCapacityModelC);
         }
         // Check that all stiffener segments have the same direction
         var first = list.First();
@@ -1033,7 +1033,7 @@ public class UlsSgcmChecker
             }
             logString += "This is an error condition.";
             throw new SesamCoreUlsCapacityModelException("UlsSGCMChecker.GetBeamSegmentAndTransformationInformation. -- " +
-                logString + Messages.AbortsCurrentCapacityModelC);
+                logString + RPC201References.Messages.AbortsCurrentCapacityModelC);
         }
     }
 
@@ -1047,7 +1047,7 @@ public class UlsSgcmChecker
         if (stiffenerAndPlates.Stiffener.StiffenerFunction != EntStiffenerFunction.Girder)
         {
             throw new SesamCoreUlsCapacityModelException("The found reinforcement is not specified as a " +
-                "EntStiffenerFunction.Girder, but a girder check is requested." + Messages.AbortsCurrentCapacityModelB);
+                "EntStiffenerFunction.Girder, but a girder check is requested." + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
 
         var model2 = model.CapacityModel;
@@ -1113,14 +1113,14 @@ public class UlsSgcmChecker
             {
                 var logText = $"The buckling capacity model {model2.Name} of type {model2.Type}, does not have any section defined for the girder(s).";
                 Logger.LogError(logText);
-                throw new SesamCoreUlsCapacityModelException(logText + Messages.AbortsCurrentCapacityModelB);
+                throw new SesamCoreUlsCapacityModelException(logText + RPC201References.Messages.AbortsCurrentCapacityModelB);
             }
         }
         else
         {
             var logText2 = $"The buckling capacity model {model2.Name} is of type {model2.Type}, which is unsupported. Supported girder types are GCM3.";
             Logger.LogError(logText2);
-            throw new SesamCoreUlsCapacityModelException(logText2 + Messages.AbortsCurrentCapacityModelB);
+            throw new SesamCoreUlsCapacityModelException(logText2 + RPC201References.Messages.AbortsCurrentCapacityModelB);
         }
     }
 

@@ -25,7 +25,7 @@ public class YieldCheckInput : UlsRunCheckInputBase
         // Update utilization scaling factors if all yield elements should be rescaled
         foreach (YieldStressFactorDirective directive in workflowData.YieldStressFactors)
         {
-            if (directive.Selection == YieldStressFactorSelection.AllYieldElements)
+            if (directive.Selection == YieldStressFactorSelection.Default)
             {
                 foreach (var elementSet in this.yieldModelJson.ElementSets)
                 {
@@ -40,7 +40,7 @@ public class YieldCheckInput : UlsRunCheckInputBase
         // Update utilization scaling factors if an element set should be rescaled
         foreach (YieldStressFactorDirective directive in workflowData.YieldStressFactors)
         {
-            if (directive.Selection == YieldStressFactorSelection.YieldElementSet)
+            if (directive.Selection == YieldStressFactorSelection.ElementSet)
             {
                 foreach (var elementSet in this.yieldModelJson.ElementSets)
                 {

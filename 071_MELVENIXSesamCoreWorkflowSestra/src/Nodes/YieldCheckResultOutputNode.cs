@@ -27,7 +27,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
         private ConcurrentDictionary<int, YieldResultCaseComputationCompletedMessage> yieldProcessingCompletedMessages = new ConcurrentDictionary<int, YieldResultCaseComputationCompletedMessage>();
         private readonly string runId;
 
-        public YieldCheckResultOutputNode(YieldCheckInput yieldCheckInput, string workingDirectory): base(silent:false)
+        public YieldCheckResultOutputNode(YieldCheckInput yieldCheckInput, string workingDirectory): base()
         {
             DefineAction<YieldStressElementResult>(message => OutputYieldResults(message));
             DefineAction<YieldResultCaseComputationCompletedMessage>(message => CompleteYieldOutputForResultCase(message));

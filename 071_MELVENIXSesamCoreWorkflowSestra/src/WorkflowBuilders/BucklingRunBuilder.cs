@@ -47,10 +47,10 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
             // A regular check yields no nodes at all, and the shared and buckling directives are
             // not cleared and the run count is not incremented, so they carry over to the next
             // run.
-            if(BucklingCheck.Type == BucklingType.Regular)
+            if(BucklingCheck.Option == BucklingCheckOptions.Regular)
             {
-                Logger.WriteLine("BUCKLING-CHECK REGULAR for option PLATE is not supported.", consoleOnly: false);
-                Logger.WriteLine($"The following JNL command will be ignored: {RunCommand}", consoleOnly: false);
+                Logger.WriteLine("BUCKLING-CHECK REGULAR for option PLATE is not supported.");
+                Logger.WriteLine($"The following JNL command will be ignored: {RunCommand}");
                 yield break;
             }
             // Directives only reach the workflow data when flagged as assigned or defined;
@@ -77,8 +77,8 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
             {
                 TimeHistoryDirective = TimeHistoryDirective,
                 LoadFactors = LoadFactors,
-                ResultOutputConfiguration = SharedState.OutputConfiguration,
-                LoadCasesExternal = GetLoadCasesFromDirective(BucklingCheck.HasSelCon && BucklingCheck.LoadCaseSelection == RunLoadCaseSelection.LoadCase)
+                ResultOutputConfiguration = SharedState.OutputConfiguration.GetValueOrDefault(),
+                LoadCasesExternal = GetLoadCasesFromDirective(BucklingCheck.HasSelCon && BucklingCheck.LoadCaseSelection == RunLoadCaseSelection.Current)
             };
 
             // Clearing happens after the input has captured the directive values, so the next run

@@ -110,7 +110,7 @@ public class MemberCheckJnlWorkflowBuilder : IJnlWorkflowBuilder, IDisposable
     {
         if (fileCommand.Directive is Sesam.Core.FatigueAnalysis.Directives.File.OpenFile fileToBeSelected)
         {
-            if (fileToBeSelected.FileType == Core.FatigueAnalysis.Directives.File.FileType.Sif)
+            if (fileToBeSelected.FileType == Core.FatigueAnalysis.Directives.File.FileType.SinDirectAccess)
             {
                 memberCheckRunBuilder.OpenFile = fileToBeSelected;
             }

@@ -61,7 +61,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
             {
                 TimeHistoryDirective = TimeHistoryDirective,
                 ResultOutputConfiguration = SharedState.OutputConfiguration ?? outputConfiguration,
-                LoadCasesExternal = GetLoadCasesFromDirective(YieldCheck.HasSelCon && YieldCheck.LoadCaseSelection == RunLoadCaseSelection.LoadCase)!
+                LoadCasesExternal = GetLoadCasesFromDirective(YieldCheck.HasSelCon && YieldCheck.LoadCaseSelection == RunLoadCaseSelection.Current)!
             };
 
             ClearSharedDirectives();

@@ -143,7 +143,7 @@ public class BucklingCheckInput :UlsRunCheckInputBase, IBucklingCheckInput
     public IUlsFemModel UlsFemModel { get; }
     public EntSGCMn[] CapacityModels => capacityModels;
     public BucklingCheckOptions BucklingCheckType => bucklingCheck.Option;
-    public bool RunSimplifiedCheck => BucklingCheckType == BucklingCheckOptions.SIMPLIFIED;
+    public bool RunSimplifiedCheck => BucklingCheckType == BucklingCheckOptions.Simplified;
     public TimeHistoryBucklingTimeDirective TimeHistoryDirective { get; internal set; }
 
     protected override ITimeHistoryDirective GetTimeHistoryDirective() => TimeHistoryDirective;
