@@ -18,14 +18,11 @@ using OBBEBEX.Sigma.ApplicationCore;
 using OBBEBEX.Sigma.ApplicationCore.Logging;
 using OBBEBEX.Sigma.ApplicationCore.Logging.Telemetry;
 using OBBEBEX.Sigma.ConceptCore.ViewSettings;
-using OBBEBEX.Sigma.Quantities;
 using GALDALOR.Commons.ModelCore;
-using GALDALOR.Commons.ModelCore.ObjectModel;
-using GALDALOR.Commons.Properties;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.Quantities;
 using QuantityTypes;
-using Color = OBBEBEX.Sigma.Quantities.Color;
+using Color = GALDALOR.Sesam.Commons.ConceptCore.Color;
 using Point3D = OBBEBEX.One.Geometry.Point3D;
 using Vector3D = OBBEBEX.One.Geometry.Vector3D;
 
@@ -1076,9 +1073,9 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 
         private void HandleWorkspaceChanged(WorkspaceChangedMessage message)
         {
-            // Opens the view automatically only when a workspace is added and OpenWhenLoaded is
+            // Opens the view automatically only when a workspace is opened and OpenWhenLoaded is
             // set.
-            if (message.Action == ItemsChangedAction.Added && this.OpenWhenLoaded)
+            if (message.Action == WorkspaceChangeAction.Opened && this.OpenWhenLoaded)
             {
                 this.OpenVisualizationView();
             }
