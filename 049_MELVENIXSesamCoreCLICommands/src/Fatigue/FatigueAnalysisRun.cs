@@ -311,8 +311,8 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
             IStressRangeObserver stressRangeObserver = new NullStressRangeObserver();
             CheckPointIdLookup? checkPointIdLookup = null;
             var elementScreeningMethod = SesamFatigueCheckPointElementMethod.Screening2D;
-            var analysisDataOutputOptions = CheckPointAnalysisDataOptions.None;
-            AnalysisDataTextFileFormat textFileFormat = AnalysisDataTextFileFormat.Lis;
+            ICheckPointAnalysisDataOptions analysisDataOutputOptions = CheckPointAnalysisDataOptions.None;
+            AnalysisDataTextFileFormat textFileFormat = AnalysisDataTextFileFormat.Dat;
             var csvSeparator = ',';
 
             if (Screen)
@@ -327,7 +327,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                     throw new Exception($"Error in screening JNL file {screeningJnlFile}. Details can be found in the SCORE.MLG file.");
                 }
 
-                var jnlWorkflowBuilder = new FatigueJnlWorkflowBuilder(elementModel, elementModel, screeningModel!, hotSpotModels: null, installationSnCurveLibrary, unitAdapter, UseScreeningWorkflowWithPeakAndValleyCompressionOnTheFly);
+                var jnlWorkflowBuilder = new FatigueJnlWorkflowBuilder(elementModel, elementModel, screeningModel!, hotSpots: null, installationSnCurveLibrary, unitAdapter, UseScreeningWorkflowWithPeakAndValleyCompressionOnTheFly);
                 var screeningPostProcessingWorkflow = jnlWorkflowBuilder.BuildWorkflow(screeningCommands!).ToArray();
                 elementScreeningMethod = jnlWorkflowBuilder.GetElementScreeningMethod();
                 analysisDataOutputOptions = jnlWorkflowBuilder.GetAnalysisDataOutputOptions();
@@ -881,7 +881,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                 // Save hot spot results.
 
                 var resultGroups = aggregatedResults.FatigueCheckPointResults
-                .Where(r => r.RunCalculationType == RunCalculationType.HotSpotPlate || r.RunCalculationType == RunCalculationType.HotSpotMultiDir || r.RunCalculationType == RunCalculationType.HotSpotPlateFromShell).GroupBy(r => r.RunName);
+                .Where(r => r.RunCalculationType == RunCalculationType.HotspotFatigueCheckPlate || r.RunCalculationType == RunCalculationType.HotspotFatigueCheckPlateMultiDir || r.RunCalculationType == RunCalculationType.HotspotMultiaxial).GroupBy(r => r.RunName);
 
                 foreach (var runResultGroup in resultGroups)
                 {
@@ -893,7 +893,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                     // file, and the later one overwrites the earlier.
                     var runCalculationType = runResultGroup.FirstOrDefault()?.RunCalculationType;
 
-                    if (runCalculationType == RunCalculationType.HotSpotPlate)
+                    if (runCalculationType == RunCalculationType.HotspotFatigueCheckPlate)
                     {
                         // Writing is retried on IOException, for example when the file is briefly
                         // locked. Each attempt reopens and truncates the file, so a retry never
@@ -902,13 +902,13 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                         continue;
                     }
 
-                    if (runCalculationType == RunCalculationType.HotSpotMultiDir)
+                    if (runCalculationType == RunCalculationType.HotspotFatigueCheckPlateMultiDir)
                     {
                         Retry<IOException>(() => SaveHotspotPlateMultiDirResultsToLisFile(resultGroupFilePath, runName, runResultGroup));
                         continue;
                     }
 
-                    if (runCalculationType == RunCalculationType.HotSpotPlateFromShell)
+                    if (runCalculationType == RunCalculationType.HotspotMultiaxial)
                     {
                         Retry<IOException>(() => SaveHotspotPlateResultsToLisFile(resultGroupFilePath, runResultGroup));
                         continue;
@@ -921,7 +921,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                 // Save screening results.
 
                 var resultGroups = aggregatedResults.FatigueCheckPointResults
-                .Where(r => r.RunCalculationType == RunCalculationType.ScreeningPlate).GroupBy(r => r.RunName);
+                .Where(r => r.RunCalculationType == RunCalculationType.ElementFatigueCheck).GroupBy(r => r.RunName);
 
                 foreach (var runResultGroup in resultGroups)
                 {

@@ -249,7 +249,7 @@ public static class ScreeningWeldNormalLineHelper
             }
 
             IEnumerable<int> matchingElements;
-            if (assignment.Selection == WeldNormalLineToCheckpointSetSelection.SingleElement)
+            if (assignment.Selection == WeldNormalLineToCheckpointSetSelection.Default)
             {
                 // SINGLE-ELEMENT reaches every screening element and never consults the checkpoint
                 // set definitions.

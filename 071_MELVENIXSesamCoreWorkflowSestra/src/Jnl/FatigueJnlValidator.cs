@@ -209,7 +209,7 @@ public class FatigueJnlValidator : ICommandValidator
         {
             Directive: FatigueCheck
             {
-                RunCalculationType: RunCalculationType.ElementScreening
+                RunCalculationType: RunCalculationType.ElementFatigueCheck
             }
         });
         if (!hotSpotCheckIsPresent)
@@ -260,7 +260,7 @@ public class FatigueJnlValidator : ICommandValidator
         {
             Directive: FatigueCheck
             {
-                RunCalculationType: RunCalculationType.ElementScreening
+                RunCalculationType: RunCalculationType.ElementFatigueCheck
             }
         });
         if (onlyScreeningCheckCommand)

@@ -1,3 +1,4 @@
+using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Run;
 using System;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using System.Collections.Generic;
@@ -418,7 +419,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                 PublishResults = true,
                 RunName = RunName,
                 RunDescription = RunDescription,
-                RunCalculationType = RunCalculationType.Legacy,
+                RunCalculationType = RunCalculationType.ElementFatigueCheck,
                 CheckPointId = checkPointId,
                 CheckPointName = $"ElementCheckPoint",
                 SesamEntityId = externalElementId,
@@ -513,7 +514,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                     PublishResults = false,
                     RunName = RunName,
                     RunDescription = RunDescription,
-                    RunCalculationType = RunCalculationType.Legacy,
+                    RunCalculationType = RunCalculationType.ElementFatigueCheck,
                     CheckPointId = elementCheck.CheckPointId,
                     SesamEntityId = elementCheck.ElementId
                 };

@@ -162,7 +162,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                     // Real sector angles are used only for screen-reconstruct-calculate runs with
                     // a registered hotspot; otherwise a single (0, 0) sector is written, and a
                     // null start or end angle becomes 0.
-                    if (checkPointResult.RunCalculationType == RunCalculationType.ScreenReconstructAndCalculate)
+                    if (checkPointResult.RunCalculationType == RunCalculationType.HotspotFatigueCheckPlateMultiDir)
                     {
                         if (!hotspots.ContainsKey(checkPointResult.CheckPointId))
                         {

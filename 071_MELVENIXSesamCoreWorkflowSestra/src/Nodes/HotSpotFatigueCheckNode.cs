@@ -450,7 +450,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             double duration = hotspot.TimeStepInformation.LastTimeStep - hotspot.TimeStepInformation.FirstTimeStep;
 
             return FatigueCheckPointResultBuilder.Build(
-                RunCalculationType.HotspotPlate,
+                RunCalculationType.HotspotFatigueCheckPlate,
                 hotspot,
                 context,
                 evaluations.ToArray(),

@@ -166,7 +166,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             double durationInSeconds = hotspot.TimeStepInformation.LastTimeStep - hotspot.TimeStepInformation.FirstTimeStep;
 
             return FatigueCheckPointResultBuilder.Build(
-                RunCalculationType.StrengthAssessmentFatigue,
+                RunCalculationType.HotspotFatigueCheckPlateMultiDir,
                 hotspot,
                 context,
                 evaluations.ToArray(),

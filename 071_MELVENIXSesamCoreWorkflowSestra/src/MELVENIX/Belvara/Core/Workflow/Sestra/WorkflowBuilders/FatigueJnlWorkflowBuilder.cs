@@ -232,7 +232,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
         {
             return command switch
             {
-                File fileCommand => ParseFileCommand(fileCommand),
+                Actions.File fileCommand => ParseFileCommand(fileCommand),
                 Create createCommand => ParseCreateCommand(createCommand),
                 Assign assignCommand => ParseAssignCommand(assignCommand),
                 Define defineCommand => ParseDefineCommand(defineCommand),
@@ -255,9 +255,9 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
         {
             switch (openFile.FileType)
             {
-                case FileType.Sin:
+                case FileType.SinDirectAccess:
                     throw new NotImplementedException("SIN file reading not yet implemented.");
-                case FileType.JsonJnl:
+                case FileType.CapacityModel:
                     // The prefix is resolved against the current working directory. A missing file
                     // throws, and no node is produced.
                     string path = System.IO.Path.GetFullPath(openFile.FilePrefix);
@@ -302,7 +302,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
 
             switch (stressTypeKFactors.Selection)
             {
-                case StressTypeKFactorSelection.Element:
+                case StressTypeKFactorSelection.ElementId:
                     // Entries are appended in journal order. The mapper's treatment of overlapping
                     // element, set and default entries then depends on that order.
                     elementStressTypeKFactorsAssignments.Add(new ElementAssignment<StressTypeKFactorsSpecification>
@@ -339,7 +339,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
 
             switch (stressTypeKFactors.Selection)
             {
-                case HotSpotStressTypeKFactorSelection.Node:
+                case HotSpotStressTypeKFactorSelection.NodeId:
                     // Like the element variant, this records in journal order and defers mapping
                     // until the first hot-spot RUN.
                     nodeStressTypeKFactorsAssignments.Add(new NodeAssignment<StressTypeKFactorsSpecification>
@@ -396,7 +396,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
         {
             switch (directive.Selection)
             {
-                case WeldNormalLineToElementSelection.Element:
+                case WeldNormalLineToElementSelection.ElementId:
                     weldNormalLineToElementAssignments.Add(new ElementAssignment<string>
                     {
                         ElementId = directive.ElementId,
@@ -534,7 +534,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
             // each element execution node as it is.
             switch (snCurve.Selection)
             {
-                case SnCurveSelection.Element:
+                case SnCurveSelection.ElementId:
                     snCurveAssignments.Add(new ElementAssignment<SnCurveReference>
                     {
                         ElementId = snCurve.ElementId,
@@ -577,7 +577,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
         {
             switch (fatigueCheck.RunCalculationType)
             {
-                case RunCalculationType.CheckPoint:
+                case RunCalculationType.ElementFatigueCheck:
                 {
                     // Only the first CheckPoint RUN builds an element preparation node. Later
                     // CheckPoint runs reuse it, so stress-type K-factor assignments, SET values or
@@ -601,9 +601,9 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
                         SesamCoreContext.Sestra, elementScreeningMethod, sectorMethod, useWeldNormalLine, sectorAngleDegrees,
                         timeHistoryDirective, peakAndValley, activeIds);
                 }
-                case RunCalculationType.HotSpotPlate:
-                case RunCalculationType.HotSpotMultiAxial:
-                case RunCalculationType.HotSpotPlateMultiDir:
+                case RunCalculationType.HotspotFatigueCheckPlate:
+                case RunCalculationType.HotspotMultiaxial:
+                case RunCalculationType.HotspotFatigueCheckPlateMultiDir:
                 {
                     // This guard works like the element one: the first hot-spot RUN of any of the
                     // three hot-spot types builds the single hot-spot preparation node.
@@ -655,7 +655,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
             {
                 // The execution node is built on every CheckPoint RUN, unlike the preparation
                 // node, so several runs can share one preparation.
-                case RunCalculationType.CheckPoint:
+                case RunCalculationType.ElementFatigueCheck:
                 {
                     // When the JNL has selected a named ELEMENT-SCREENING-CHECKPOINT-SET, the
                     // run name is suffixed with the set name. The restriction
@@ -675,9 +675,9 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
                         FatigueCheckPointSpecification = currentElementCheckPointSpecification
                     };
                 }
-                case RunCalculationType.HotSpotPlate:
-                case RunCalculationType.HotSpotMultiAxial:
-                case RunCalculationType.HotSpotPlateMultiDir:
+                case RunCalculationType.HotspotFatigueCheckPlate:
+                case RunCalculationType.HotspotMultiaxial:
+                case RunCalculationType.HotspotFatigueCheckPlateMultiDir:
                     return new HotSpotFatigueCheckNode(elementSets)
                     {
                         RunName = fatigueCheck.RunName,
@@ -699,9 +699,9 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
         private static IHotspotFatigueStrategy CreateHotspotFatigueStrategy(RunCalculationType calculationType)
             => calculationType switch
             {
-                RunCalculationType.HotSpotPlate         => new HotspotPlateFatigueStrategy(),
-                RunCalculationType.HotSpotPlateMultiDir => new HotspotPlateMultiDirFatigueStrategy(),
-                RunCalculationType.HotSpotMultiAxial    => new HotspotMultiaxialFatigueStrategy(),
+                RunCalculationType.HotspotFatigueCheckPlate         => new HotspotPlateFatigueStrategy(),
+                RunCalculationType.HotspotFatigueCheckPlateMultiDir => new HotspotPlateMultiDirFatigueStrategy(),
+                RunCalculationType.HotspotMultiaxial    => new HotspotMultiaxialFatigueStrategy(),
                 _ => throw new ArgumentOutOfRangeException(
                         nameof(calculationType), calculationType,
                         "No hotspot fatigue strategy for the given calculation type."),
@@ -759,11 +759,35 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
                     _ => SesamFatigueCheckPointType.Manual
                 },
                 ElementCheck = fatigueCheckPoints.CheckPoints is ElementCheck elementCheck
-                    ? elementCheck.ElementCheckType
+                    ? ToElementCheck(elementCheck.ElementCheckType)
                     : SesamFatigueElementCheck.ForElementScreening,
                 CheckPointSide = fatigueCheckPoints.CheckPoints is ElementCheck elementCheck2
-                    ? elementCheck2.CheckPointsSelectionType
+                    ? ToCheckPointSide(elementCheck2.CheckPointsSelectionType)
                     : SesamFatigueCheckPointSide.Auto
             };
+
+        // The JNL's element check points and sides, as the capacity model names them.
+        private static SesamFatigueElementCheck ToElementCheck(ElementCheckType type) => type switch
+        {
+            ElementCheckType.ElementStressPoints => SesamFatigueElementCheck.ElementStress,
+            ElementCheckType.ElementSurfaces => SesamFatigueElementCheck.ElementSurfaceStress,
+            ElementCheckType.ElementCorners => SesamFatigueElementCheck.NodalElementStress,
+            ElementCheckType.CentreStressPoints => SesamFatigueElementCheck.CentreElementStress,
+            ElementCheckType.CentreSurfacePoints => SesamFatigueElementCheck.CentreElementSurfaceStress,
+            ElementCheckType.ElementMiddlePlane => SesamFatigueElementCheck.MiddlePlaneElementStress,
+            ElementCheckType.ElementMembrane => SesamFatigueElementCheck.MiddlePlaneElementSurfaceStress,
+            ElementCheckType.CentroidElement => SesamFatigueElementCheck.CentroidalElementStress,
+            ElementCheckType.CentroidMembrane => SesamFatigueElementCheck.CentroidalElementSurfaceStress,
+            _ => SesamFatigueElementCheck.ForElementScreening
+        };
+
+        private static SesamFatigueCheckPointSide ToCheckPointSide(CheckPointsSelectionType type) => type switch
+        {
+            CheckPointsSelectionType.BothSide => SesamFatigueCheckPointSide.Both,
+            CheckPointsSelectionType.NegativeZSide => SesamFatigueCheckPointSide.NegativeZ,
+            CheckPointsSelectionType.MiddleSide => SesamFatigueCheckPointSide.MiddlePlane,
+            CheckPointsSelectionType.PositiveZSide => SesamFatigueCheckPointSide.PositiveZ,
+            _ => SesamFatigueCheckPointSide.Auto
+        };
     }
 }
