@@ -25,6 +25,12 @@ public static class Helpers
         } while (!b);
         return all;
     }
+    /// <summary>Reads the cards of the named table at the given indices.</summary>
+    public static List<ISifData> ReadData(this ISifDataReader model, string name, params long[] id) => model.ReadData(name, id);
+
+    /// <summary>Reads the text of the named table at the given index.</summary>
+    public static bool ReadText(this ISifDataReader model, string name, long id, out string text) => model.ReadText(name, [id], out text);
+
     /// <summary>
     /// Maps a numeric element type code to a VTFx element type. Unlisted codes give ET_NOT_DEFINED
     /// rather than throwing, so callers must handle that value.

@@ -11,6 +11,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using File = Ceetron.CeetronEnvision.VTFx.File;
 
 namespace MELVENIX.Sesam.Vtfx.Writers;
 

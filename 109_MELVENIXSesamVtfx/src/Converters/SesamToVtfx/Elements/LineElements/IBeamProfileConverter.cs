@@ -1,4 +1,4 @@
-using Ceetron.CeetronEnvision.VTFx.CrossSectionsBlock;
+using static Ceetron.CeetronEnvision.VTFx.CrossSectionsBlock;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.Vtfx.Types.Vtfx.Elements.LineElements;
 
