@@ -1,6 +1,7 @@
 using MELVENIX.Sesam.Sif.Merger;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.IO;
+using MELVENIX.Sesam.SifApi.Merger;
 using Xunit;
 
 namespace Tests.Accumulation;
@@ -55,5 +56,28 @@ public sealed class SifMergeTests : IDisposable
         Assert.Equal([(1, 10.0), (2, 20.0)], Read(reader, "BNLOAD").Select(c => ((int)c.Data[1], c.Data[7])));
         Assert.Equal([(1, 1), (2, 2)], Read(reader, "RDRESREF").Select(c => ((int)c.Data[1], (int)c.Data[2])));
         Assert.Equal([(1, 10.0), (2, 20.0)], Read(reader, "RVNODDIS").Select(c => ((int)c.Data[1], c.Data[5])));
+    }
+
+    [Fact]
+    public void RulesTakeModelDataOnlyWhereTheRuleAddsItAndLeaveUnknownTypesOut()
+    {
+        var defaults = MergerRulesFactory.Create();
+        var addModel = MergerRulesFactory.Create(new ModelRule(Rule.Setting.Add));
+        Assert.False(defaults.ToHandle("GNODE"));
+        Assert.True(addModel.ToHandle("GNODE"));
+        // Loads are model data but follow the load rule, results the result rule.
+        Assert.Equal(Rule.Setting.Override, defaults.Action("BNLOAD").Applied);
+        Assert.Equal(Rule.Setting.Override, defaults.Action("RVNODDIS").Applied);
+        Assert.False(defaults.ToHandle("NOSUCHDT"));
+        // A setting that has no name is no rule.
+        Assert.Equal(Rule.Setting.NoRule, new Rule((Rule.Setting)7).Applied);
+    }
+
+    [Fact]
+    public void MissingInputFileIsReportedOnItsSide()
+    {
+        var merger = MergerFactory.Create(_folder, WriteRun("a.SIN", 10), new FileInfo(Path.Combine(_folder, "none.SIN")), new FileInfo(Path.Combine(_folder, "merged.SIN")));
+        Assert.Equal(new KeyValuePair<int, int>(0, -1), merger.GetDiagnostic);
+        merger.Close();
     }
 }

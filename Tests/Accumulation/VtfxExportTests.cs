@@ -88,4 +88,20 @@ public sealed class VtfxExportTests : IDisposable
         var selection = cases["Screening"].GetProperty("Properties").EnumerateArray().Single(p => p.GetProperty("Type").GetString() == "result_selection");
         Assert.Equal(damageResult.GetProperty("ResultId").GetInt32(), selection.GetProperty("Values").GetProperty("fringes_result_id").GetInt32());
     }
+
+    [Fact]
+    public void SetupsThatBreakTheRulesAreRefusedBeforeAnythingIsWritten()
+    {
+        var vtfx = Path.Combine(_folder, "model.vtfx");
+        Assert.Throws<ArgumentException>(() => new VtfxModel(new ModelSetup { ModelName = "No reader" }, new FileSettings { Name = vtfx }));
+        Assert.False(File.Exists(vtfx));
+
+        using var reader = SesamDataFactory.CreateReader(_folder, WriteModel());
+        Assert.Equal(0, reader.CreateModel());
+        var setup = new ModelSetup { SifModel = reader, ModelName = "Small", IncludeResults = false };
+        using var model = new VtfxModel(setup, new FileSettings { Name = vtfx });
+        Assert.Throws<ArgumentException>(() => model.DefineMeshCase("Mesh", "", modelSetup: setup, modelRef: model.BaseModelRef));
+        Assert.Throws<ArgumentException>(() => model.DefineMeshCase("Mesh", "", new PartsVisibilitySetup { Opacity = 1.5f }));
+        Assert.Throws<ArgumentException>(() => model.DefineMeshCase("Mesh", "", new PartsVisibilitySetup { Color = new Color { R = 2 } }));
+    }
 }
