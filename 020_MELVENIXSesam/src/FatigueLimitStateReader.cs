@@ -293,9 +293,8 @@ namespace MELVENIX.Sesam
 
                         if (flsReader2.FatigueDamageResult.TryGetValue(r.Key, out Pvfatdam s))
                         {
-                            // CompareCard updates compareState through ref, so later entries see
-                            // the state left by earlier ones.
-                            var (compStr, warnStr) = r.Value.CompareCard(s, ref compareState);
+                            // CompareCard sets compareState for this entry.
+                            var (compStr, warnStr) = r.Value.CompareCard(s, out compareState);
 
                             if (!string.IsNullOrEmpty(warnStr))
                             {

@@ -98,8 +98,8 @@ public class GenerateInputCommand : BaseAccumulationCommand
         {
             FloatingFlsReportType = reportType,
             ProbabilityMode = mode,
-            AccumulationTime = mode == ProbabilityMode.Occurrence ? null : accumulationYears,
-            SumProbabilitiesForSelectedOnly = mode == ProbabilityMode.Occurrence ? null : useSelectedOnly,
+            AccumulationTime = mode == ProbabilityMode.AbsoluteOccurrence ? null : accumulationYears,
+            SumProbabilitiesForSelectedOnly = mode == ProbabilityMode.AbsoluteOccurrence ? null : useSelectedOnly,
             CapacityFilePath = reportType == FloatingFlsReportType.ElementScreening ? capacityModelFile : null,
             LoadCases = lcs,
         };

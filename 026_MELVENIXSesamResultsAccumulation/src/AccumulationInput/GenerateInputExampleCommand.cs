@@ -48,8 +48,8 @@ namespace MELVENIX.Sesam.Results.AccumulationCommands.AccumulationInput
             {
                 FloatingFlsReportType = reportType,
                 ProbabilityMode = mode,
-                AccumulationTime = mode == ProbabilityMode.Annual ? null : 20.0,
-                SumProbabilitiesForSelectedOnly = mode == ProbabilityMode.Annual ? null : false,
+                AccumulationTime = mode == ProbabilityMode.AbsoluteOccurrence ? null : 20.0,
+                SumProbabilitiesForSelectedOnly = mode == ProbabilityMode.AbsoluteOccurrence ? null : false,
                 CapacityFilePath = @"C:\path\to\capacity-model.json",
                 LoadCases = ExamplesHelper.GetExampleLoadCases().ToList()
             };

@@ -38,7 +38,7 @@ namespace MELVENIX.Sesam.Results.Floating.Accumulation
             }
         }
 
-        public async Task<(List<IAccumulatedResults<TLoadCase>> accumulatedResults, List<string> errorMessages)> GetAccumulatedResultsAsync<TLoadCase>(
+        public async Task<(List<IAccumulatedResults<TLoadCase>> accumulatedResults, List<string> warnings)> GetAccumulatedResultsAsync<TLoadCase>(
             IResultsAccumulationInput<TLoadCase> input) where TLoadCase : ILoadCase
         {
             CheckLicense(input);
@@ -51,7 +51,7 @@ namespace MELVENIX.Sesam.Results.Floating.Accumulation
             return (accumulatedResults, errorMessages);
         }
 
-        public async Task<(List<IFatigueResult<TLoadCase>> detailedResults, List<IAccumulatedResults<TLoadCase>> accumulatedResults, List<string> errorMessages)>
+        public async Task<(List<IFatigueResult<TLoadCase>> fatigueResults, List<IAccumulatedResults<TLoadCase>> accumulatedResults, List<string> warnings)>
             GetCompleteResultsAsync<TLoadCase>(
             IResultsAccumulationInput<TLoadCase> input) where TLoadCase : ILoadCase
         {
@@ -65,7 +65,7 @@ namespace MELVENIX.Sesam.Results.Floating.Accumulation
             return (fatigueResultsFromAllFiles, accumulatedResults, errorMessages);
         }
 
-        public async Task<(List<IFatigueResult<TLoadCase>> fatigueResultsFromAllFiles, List<string> errorMessages)>
+        public async Task<(List<IFatigueResult<TLoadCase>> fatigueResults, List<string> warnings)>
             ReadFatigueResultsFromFilesAsync<TLoadCase>(IResultsAccumulationInput<TLoadCase> input)
             where TLoadCase : ILoadCase
         {
@@ -73,7 +73,7 @@ namespace MELVENIX.Sesam.Results.Floating.Accumulation
 
             SifScreeningModelJson? capacityModel = null;
 
-            if (input.FloatingFlsReportType == FloatingFlsReportType.Screening)
+            if (input.FloatingFlsReportType == FloatingFlsReportType.ElementScreening)
             {
                 // Read capacity model
                 if (!File.Exists(input.CapacityFilePath))
@@ -97,7 +97,7 @@ namespace MELVENIX.Sesam.Results.Floating.Accumulation
                 {
                     // Read
                     var occurrenceFactor = OccurenceFactorCalculator.CalculateOccurrenceFactor(loadCase, input);
-                    return input.FloatingFlsReportType == FloatingFlsReportType.Screening
+                    return input.FloatingFlsReportType == FloatingFlsReportType.ElementScreening
                         ? ReadScreeningResults(capacityModel!, loadCase, occurrenceFactor)
                         : ReadHotSpotResults(loadCase, occurrenceFactor);
                 }
@@ -260,8 +260,8 @@ namespace MELVENIX.Sesam.Results.Floating.Accumulation
                     });
                     break;
 
-                case FloatingFlsReportType.Screening:
-                case FloatingFlsReportType.HotSpot:
+                case FloatingFlsReportType.ElementScreening:
+                case FloatingFlsReportType.HotSpotPlate:
                     fatigueResultEachCheckpoint?.ForEach(l =>
                     {
                         var onlyUpper =

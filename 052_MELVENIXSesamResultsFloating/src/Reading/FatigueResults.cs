@@ -12,6 +12,7 @@ using MELVENIX.Sesam.SifApi.Core;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.SifApi.ResultInterpreter;
+using HotSpot = MELVENIX.Sesam.Results.Floating.Core.HotSpot;
 
 #endregion
 

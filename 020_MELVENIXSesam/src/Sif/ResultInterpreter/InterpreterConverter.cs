@@ -49,9 +49,8 @@ namespace MELVENIX.Sesam.Sif.ResultInterpreter
                 // it.
                 convert = true;
 
-                // The same buffer is reused per record; only the first three index values form the
-                // key.
-                CoreDefinitions.GetIndexInfo(identity, sifdata.Data, ref one);
+                // Only the first three index values form the key.
+                CoreDefinitions.GetIndexInfo(identity, sifdata.Data, out one);
 
                 var item = new T();
                 item.Initialize(sifdata.Data);

@@ -56,7 +56,7 @@ namespace MELVENIX.Sesam.Sif.ResultInterpreter
                 // A new index buffer per record; unlike the converter, every record here is taken
                 // as a T card with no identity check.
                 var one = new int[4];
-                CoreDefinitions.GetIndexInfo(identity, dataArray, ref one);
+                CoreDefinitions.GetIndexInfo(identity, dataArray, out one);
 
                 var item = new T();
                 item.Initialize(dataArray);
