@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using Trace = System.Diagnostics.Trace;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -15,7 +16,6 @@ using OBBEBEX.One.Graphics;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using QuantityTypes.Csv;
-using GALDALOR.Sesam.Commons.ConceptCore.Event;
 using static OBBEBEX.Sigma.ModelCore.ScriptingExtensions;
 using ChangeNotificationScope = GALDALOR.Commons.ModelCore.ChangeNotificationScope;
 using ScriptingExtensions = OBBEBEX.Sigma.ModelCore.ScriptingExtensions;
@@ -652,7 +652,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             var serializer = JsonSerializer;
             try
             {
-                serializer.Serialize(stream, data, JsonSerializationMode.None);
+                serializer.Serialize(stream, data, JsonSerializationMode.Basic);
                 return true;
             }
             catch (Exception exception)
@@ -858,6 +858,12 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         }
 
         #endregion
+        /// <summary>An undo scope that records a call of the calling method on this concept.</summary>
+        protected UndoTransactionScope BeginInvokeMethodUndoScope(object[] parameters = null, [System.Runtime.CompilerServices.CallerMemberName] string callerMethodName = null)
+        {
+            return BeginInvokeMethodUndoScope(null, this, callerMethodName, parameters ?? Array.Empty<object>());
+        }
+
         protected UndoTransactionScope BeginInvokeMethodUndoScope(string assignTo, IScriptableObject instance,
             string methodName, params object[] arguments)
         {

@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using OBBEBEX.Sigma.ApplicationCore;
 using System.Collections.Generic;
 using GALDALOR.Commons.ModelCore;
@@ -83,5 +84,6 @@ public interface IWorkspace : IConcept, IModifiableObject
     /// Returns the display unit used for the given quantity type.
     /// </summary>
     string GetDisplayUnit(System.Type type);
+    CompositeConcept FirstValidParent(System.Type type);
     IContainerFacade GetContainerFacade();
 }

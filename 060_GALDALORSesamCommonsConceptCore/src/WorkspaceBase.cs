@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using System;
 using System.IO;
 using System.Linq;
@@ -11,11 +12,8 @@ using System.Reflection;
 using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations.Schema;
 using MELVENIX.Sesam.Telemetry.Logger.Interfaces;
-using MELVENIX.Sigma.Units;
 using OBBEBEX.Sigma.ApplicationCore;
-using OBBEBEX.Sigma.Commons.Files;
 using OBBEBEX.Sigma.ModelCore;
-using GALDALOR.Commons.ApplicationCore;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.Quantities;
