@@ -105,14 +105,14 @@ public abstract class BaseAccumulationCommand : CommandBase
 
     /// <summary>
     /// The file must not exist yet and the path must be legal. When defaultFileName is given, the
-    /// default is that name in the current directory, joined with a backslash.
+    /// default is that name in the current directory.
     /// </summary>
     protected CommandOption<string> GetOutputOption(string description, string defaultFileName = null)
     {
         var outputPath = this.Option<string>($"-o|--output <FILE>", description, CommandOptionType.SingleValue)
             .Accepts(v => v.NonExistingFile().LegalFilePath());
         if (defaultFileName is not null)
-            outputPath.DefaultValue = Environment.CurrentDirectory + "\\" + defaultFileName;
+            outputPath.DefaultValue = Path.Combine(Environment.CurrentDirectory, defaultFileName);
         return outputPath;
     }
 

@@ -56,7 +56,7 @@ namespace MELVENIX.Sesam.Results.AccumulationCommands.Accumulate
             Description = "Accumulates FLS results for Floating OWT.";
             ShowInHelpText = true;
 
-            var inputFile = this.Option("-i|--input <FILE>", "[Required] Full file path for created accumulation input file.", CommandOptionType.SingleValue)
+            var inputFile = this.Option<string>("-i|--input <FILE>", "[Required] Full file path for created accumulation input file.", CommandOptionType.SingleValue)
                 .IsRequired()
                 .Accepts(v => v.ExistingFile().LegalFilePath());
             // A null default lets the command build a timestamped file name when no output path is
@@ -101,7 +101,7 @@ namespace MELVENIX.Sesam.Results.AccumulationCommands.Accumulate
             // second share a file.
             var outputPath = !string.IsNullOrWhiteSpace(outputFile.ParsedValue)
                 ? outputFile.ParsedValue
-                : $"{Directory.GetCurrentDirectory()}\\accumulation-results-{accumulationInput!.FloatingFlsReportType.ToString()}-{DateTime.Now:yyyy-MM-dd-HH-mm-ss}.json";
+                : Path.Combine(Directory.GetCurrentDirectory(), $"accumulation-results-{accumulationInput!.FloatingFlsReportType.ToString()}-{DateTime.Now:yyyy-MM-dd-HH-mm-ss}.json");
 
             // Errors are logged, but results are still written, so a run can have partial output.
             await PrintOutErrors("Error occured during the accumulation", errors, LogLevel.Error);

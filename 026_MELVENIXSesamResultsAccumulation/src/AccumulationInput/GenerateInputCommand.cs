@@ -110,7 +110,7 @@ public class GenerateInputCommand : BaseAccumulationCommand
         // current directory. The timestamp has one-second resolution, so two runs in the same
         // second overwrite each other.
         string accInputPath = string.IsNullOrWhiteSpace(outputPathOption.ParsedValue) ?
-            $"{Directory.GetCurrentDirectory()}\\{_accumulationInputFileNamePrefix}-{reportType.ToString()}-{DateTime.Now:yyyy-MM-dd-HH-mm-ss}.json" :
+            Path.Combine(Directory.GetCurrentDirectory(), $"{_accumulationInputFileNamePrefix}-{reportType.ToString()}-{DateTime.Now:yyyy-MM-dd-HH-mm-ss}.json") :
             outputPathOption.ParsedValue;
         await File.WriteAllTextAsync(accInputPath, output, ct);
         WriteToLogAndConsole($"Accumulation input file saved to: '{accInputPath}'", LogLevel.Information);
