@@ -16,7 +16,7 @@ public sealed class VtfxExportTests : IDisposable
 
     // Three nodes, a pipe beam (external 10) with a transformation, a triangular shell (external 20),
     // a set holding the beam, and one result case where node 3 moves 0.1 in Z.
-    private string WriteModel()
+    private string WriteModel(int steps = 1)
     {
         (string Name, double[] Data)[] cards =
         [
@@ -27,14 +27,17 @@ public sealed class VtfxExportTests : IDisposable
             ("GPIPE", [9, 1, 0.56, 0.6, 0.02, 1, 1, 0, 0]),
             ("GUNIVEC", [5, 1, 0, 0, 1]),
             ("GSETMEMB", [6, 1, 1, 2, 0, 1]),
-            ("RDRESREF", [7, 1, 1, 1, 1, 0, 0]),
-            ("RVNODDIS", [11, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0]), ("RVNODDIS", [11, 1, 2, 0, 0, 0, 0, 0, 0, 0, 0]),
-            ("RVNODDIS", [11, 1, 3, 0, 0, 0, 0, 0.1, 0, 0, 0]),
+            .. Enumerable.Range(1, steps).SelectMany(step => new (string, double[])[]
+            {
+                ("RDRESREF", [7, step, 1, 1, 1, 0, 0]),
+                ("RVNODDIS", [11, step, 1, 0, 0, 0, 0, 0, 0, 0, 0]), ("RVNODDIS", [11, step, 2, 0, 0, 0, 0, 0, 0, 0, 0]),
+                ("RVNODDIS", [11, step, 3, 0, 0, 0, 0, 0.1 * step, 0, 0, 0]),
+            }),
         ];
         var path = Path.Combine(_folder, "model.SIN");
         using var writer = SesamDataFactory.CreateWriter(path);
         foreach (var group in cards.GroupBy(c => c.Name))
-            writer.CreateTab(group.Key, group.Key switch { "RVNODDIS" => [1, 3], "GSETMEMB" => [1, 1, 2], "GELMNT1" => [2], _ => [group.Max(c => (long)c.Data[1])] }, group.Count());
+            writer.CreateTab(group.Key, group.Key switch { "RVNODDIS" => [steps, 3], "GSETMEMB" => [1, 1, 2], "GELMNT1" => [2], _ => [group.Max(c => (long)c.Data[1])] }, group.Count());
         writer.CreateTab("TDSETNAM", [1], 1);
         foreach (var (name, data) in cards)
             writer.Write(name, data, false);
@@ -103,5 +106,26 @@ public sealed class VtfxExportTests : IDisposable
         Assert.Throws<ArgumentException>(() => model.DefineMeshCase("Mesh", "", modelSetup: setup, modelRef: model.BaseModelRef));
         Assert.Throws<ArgumentException>(() => model.DefineMeshCase("Mesh", "", new PartsVisibilitySetup { Opacity = 1.5f }));
         Assert.Throws<ArgumentException>(() => model.DefineMeshCase("Mesh", "", new PartsVisibilitySetup { Color = new Color { R = 2 } }));
+    }
+
+    [Fact]
+    public void ResultCasesOfOneRunAndResultNumberBecomeTheStatesOfOneCase()
+    {
+        var vtfx = Path.Combine(_folder, "steps.vtfx");
+        using (var reader = SesamDataFactory.CreateReader(_folder, WriteModel(steps: 2)))
+        {
+            Assert.Equal(0, reader.CreateModel());
+            new VtfxModel(new ModelSetup { SifModel = reader, ModelName = "Steps" }, new FileSettings { Name = vtfx }).Dispose();
+        }
+
+        var file = JsonDocument.Parse(File.ReadAllText(vtfx)).RootElement;
+        var blocks = file.GetProperty("Databases")[0].GetProperty("Blocks").EnumerateArray().ToList();
+        var states = blocks.Single(b => b.GetProperty("Kind").GetString() == "BlockType_STATE_INFO").GetProperty("States");
+        Assert.Equal([1, 2], states.EnumerateArray().Select(s => s.GetProperty("StateId").GetInt32()));
+        var displacement = blocks.Single(b => b.GetProperty("Kind").GetString() == "BlockType_RESULT" && b.GetProperty("Type").GetString() == "DisplacementOnNodes");
+        Assert.Equal([1, 2], displacement.GetProperty("ValuesBlocks").EnumerateArray().Select(v => v.GetProperty("Item2").GetInt32()));
+        var only = Assert.Single(file.GetProperty("Cases").EnumerateArray());
+        var selection = only.GetProperty("Properties").EnumerateArray().Single(p => p.GetProperty("Type").GetString() == "state_selection");
+        Assert.Equal(1, selection.GetProperty("Values").GetProperty("state_ids")[0].GetInt32());
     }
 }
