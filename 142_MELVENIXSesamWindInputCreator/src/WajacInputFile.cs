@@ -27,7 +27,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
                 if (value == null) return;
                 if (Directory.Exists(value))
                 {
-                    propertyProjectDirectory = System.IO.Path.GetFullPath(value.TrimEnd(' ', '\\')) + "\\";
+                    propertyProjectDirectory = System.IO.Path.GetFullPath(value.TrimEnd(' ', '\\')) + System.IO.Path.DirectorySeparatorChar;
                 }
                 else
                 {

@@ -1,0 +1,81 @@
+using MELVENIX.Sesam.Wind.InputCreator;
+using MELVENIX.Sesam.Wind.InputCreator.Sestra.InputFile;
+using SesamWindModel;
+
+namespace Tests.Wind;
+
+/// <summary>
+/// Job 3 of the wind back end: the input files of the analysis programs for one load case, from the
+/// templates that ship with the program, and the checks that refuse a bad one.
+/// </summary>
+public class InputCreatorTests : IDisposable
+{
+    private readonly string project = Directory.CreateTempSubdirectory("wind-input").FullName;
+
+    public void Dispose() => Directory.Delete(project, true);
+
+    private static SesamWindExtensionSetUpWaveWindCombination Combination() => new()
+    {
+        Name = "DLC1",
+        UniqueId = "u1",
+        WaveHeight = "2.5",
+        ZeroCrossingPeriod = "6",
+        Gamma = "3.3",
+        WaveHeightEnabled = true,
+        WavePeriodEnabled = true,
+        PeakShapeEnabled = true,
+        WaveSpectrum = 2,
+        SpectrumEnabled = true,
+        MainWaveDirection = 30,
+        WaveSeed = 11,
+        SeedEnabled = true,
+    };
+
+    private static void AssertEveryTagFilled(string file)
+    {
+        Assert.True(File.Exists(file), file);
+        Assert.DoesNotMatch("#[^#\\s]*#", File.ReadAllText(file));
+    }
+
+    [Fact]
+    public void TheInputFilesOfALoadCaseAreWrittenFromTheTemplates()
+    {
+        var loadCaseFolder = Directory.CreateDirectory(Path.Combine(project, "DLC1-u1")).FullName + Path.DirectorySeparatorChar;
+
+        var wajac = new WajacInputFile(project, "WAJAC1.INP");
+        Assert.True(wajac.CreateInputFile(Path.Combine(project, "WAJAC.INP"), "Jacket_", "Jacket_withWave_", Combination(), 1, 600,
+            3, 0.1, 30, 2, new[] { 2.5 }, new[] { 0.0 }, new[] { 6.0 }, new[] { 0.0 }, 0.07, 0.09, new[] { 3.3 }, new[] { 0.0 }, false));
+        AssertEveryTagFilled(wajac.InputFilePath);
+
+        var sestra = new SestraInputFile(project, loadCaseFolder, "SESTRA_STATIC.INP");
+        Assert.True(sestra.CreateInputFile("Jacket_", "Jacket_withWave_new_", SestraInputFile.AnalysisTypes.SingleSuperElement,
+            false, 0.1, false, 10, 0, 0, 0, MELVENIX.Sesam.Wind.Common.SuperelementFormatType.None));
+        AssertEveryTagFilled(sestra.GetFileWithFullPath());
+
+        FrameworkInputFile.CopyTemplateFrameworkJnlToFolder(project, "Framework_const.jnl");
+        Assert.True(FrameworkInputFile.IsInputFileContentOk(Path.Combine(project, "Framework_const.jnl"), out var message), message);
+
+        WasimInputFile.CopyTemplateWasimInpToFolder(project, "Wasim_setup.inp");
+        new WasimInputFile(project, loadCaseFolder, "Wasim_setup.inp").CreateSetupInputFile("a.SSG", "a.JOU", 9.81, 30);
+        AssertEveryTagFilled(Path.Combine(loadCaseFolder, "Wasim_setup.inp"));
+    }
+
+    [Fact]
+    public void AFrameworkJournalSelectingLoadCasesBeforeTheFactoredCombinationsIsRefused()
+    {
+        var journal = Path.Combine(project, "Framework_const.jnl");
+        File.WriteAllLines(journal, new[] { "SELECT LOAD-CASE #LCSTART# TO #LCEND#", "#FactoredResultCombinations#", "RUN" });
+
+        Assert.False(FrameworkInputFile.IsInputFileContentOk(journal, out var message));
+        Assert.Contains("SELECT LOAD-CASE", message);
+    }
+
+    [Fact]
+    public void TwoWaveHeightsForASinglePeakWajacTemplateAreRefused()
+    {
+        var content = WajacInputFile.GetWajacInpTemplateFileContent();
+
+        Assert.Throws<MELVENIX.Sesam.Wind.Common.WindDataException>(() => WajacInputFileChecks.CheckIrregularWaveContent(
+            content, new[] { 2.5, 1.0 }, true, new[] { 6.0 }, true, new[] { 3.3 }, true, 2));
+    }
+}
