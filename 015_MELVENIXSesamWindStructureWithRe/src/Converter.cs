@@ -137,14 +137,14 @@ public class Converter
                     string tempDir = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(sinFile), "InertiaTemp"));
                     Directory.CreateDirectory(tempDir);
 
-                    SifModelFileAdapter tempInertiaLoadsSifModel = new SifModelFileAdapter(tempDir, new FileInfo(inertiaFile));
+                    SifModelFileAdapter tempInertiaLoadsSifModel = new SifModelFileAdapter(tempDir, new FileInfo(inertiaFile), false);
                     tempInertiaLoadsSifModel.CreateModel();
                     long[] dimensionsInertialLoad = tempInertiaLoadsSifModel.GetTabDimensions("BELOAD1 ");
 
                     string tempLineLoadsDir = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(sinFile), "LineLoadsTemp"));
                     Directory.CreateDirectory(tempLineLoadsDir);
 
-                    SifModelFileAdapter tempLineLoadsSifModel = new SifModelFileAdapter(tempLineLoadsDir, new FileInfo(lineLoadsFile));
+                    SifModelFileAdapter tempLineLoadsSifModel = new SifModelFileAdapter(tempLineLoadsDir, new FileInfo(lineLoadsFile), false);
                     tempLineLoadsSifModel.CreateModel();
                     long[] dimensionsLineLoads = tempLineLoadsSifModel.GetTabDimensions("BELOAD1 ");
 

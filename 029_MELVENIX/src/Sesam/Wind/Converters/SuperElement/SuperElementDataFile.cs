@@ -69,7 +69,7 @@ namespace MELVENIX.Sesam.Wind.Converters.SuperElement
                     file.WriteLine($"6\t{dimension}\t{dimension}\tReduced Mass");
                     WriteMatrixToFile(massMatrix, file);
                     file.WriteLine($"7\t{dimension}\t{dimension}\tReduced Damping");
-                    SparseSymmetricMatrix damping = mFileHelper.GetDampingMatrix(calculateDamping, sesamMfile, transposeToGetCorrectSerieOfMatrixM1: true, massMatrix, stiffnessMatrix);
+                    SparseSymmetricMatrix damping = mFileHelper.GetDampingMatrix(calculateDamping, sesamMfile, useFallbackWhenNoAmddamp: true, massMatrix, stiffnessMatrix);
                     WriteMatrixToFile(damping.FullMatrix!, file);
                     file.WriteLine($"8\t{dimension}\t{dimension}\tReduced Stiffness");
                     WriteMatrixToFile(stiffnessMatrix, file);
@@ -173,7 +173,7 @@ namespace MELVENIX.Sesam.Wind.Converters.SuperElement
                     WriteMatrixToFile(massMatrix, file);
 
                     file.WriteLine("2      Damping     ");
-                    SparseSymmetricMatrix damping = mFileHelper.GetDampingMatrix(calculateDamping, sesamMfile, transposeToGetCorrectSerieOfMatrixM1: true, massMatrix, stiffnessMatrix);
+                    SparseSymmetricMatrix damping = mFileHelper.GetDampingMatrix(calculateDamping, sesamMfile, useFallbackWhenNoAmddamp: true, massMatrix, stiffnessMatrix);
                     WriteMatrixToFile(damping.FullMatrix!, file);
 
                     file.WriteLine("3     Stiffness    ");

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MELVENIX.Belvara.Sif.Decoder;
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.Sif.Decoder;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.Wind.Converters.SuperElement.Helpers.FemFile
+namespace MELVENIX.Sesam.Wind.Converters.SuperElement.Helpers.FemFile
 {
     /// <summary>
     /// Work with sif files using tools

@@ -1,6 +1,6 @@
 using System.Globalization;
 
-namespace MELVENIX.Belvara.Wind.Converters.SuperElement.Helpers.FemFile
+namespace MELVENIX.Sesam.Wind.Converters.SuperElement.Helpers.FemFile
 {
     /// <summary>
     /// Convert double to string with SIN fortmat (8E15.8)
@@ -8,7 +8,7 @@ namespace MELVENIX.Belvara.Wind.Converters.SuperElement.Helpers.FemFile
     /// </summary>
     internal static class ConvertDoubleToString
     {
-        public static string ToFitInSinFormat(double d)
+        public static string ToFitInSinFormat(this double d)
         {
             // Invariant culture keeps the decimal point a dot, and PadLeft(15) right-aligns to the
             // 15-character field; e.g. 6.889E-06 gives " 6.88900000E-06".

@@ -1,6 +1,6 @@
 using System;
 
-namespace MELVENIX.Belvara.Wind.Converters.SuperElement.Helpers.FemFile
+namespace MELVENIX.Sesam.Wind.Converters.SuperElement.Helpers.FemFile
 {
     internal static class Nodes
     {
