@@ -16,8 +16,9 @@ public class FatigueDamage:IFatigueDamage
         // Text slot 0 holds the mother beam name, so position names start at slot 1; Gstext needs
         // one entry per position plus one or indexing throws.
         int k = 0;
+        var gstext = tdfatdam.Gstext.Split(Environment.NewLine);
         ElementMemberName = tdfatdam.Gsname.Trim();
-        MotherBeamName = tdfatdam.Gstext[k++].Trim();
+        MotherBeamName = gstext[k++].Trim();
         double position = 0.0;
         double memberPosition = 0.0;
         string scfCalculationRule = null;
@@ -26,11 +27,10 @@ public class FatigueDamage:IFatigueDamage
             IFatigueDamagePosition fatigueDamagePosition = FatigueDamagePositionFactory.Create();
             IPositionEntry positionEntry = item.Value;
             fatigueDamagePosition.Iname = positionEntry.Iname;
-            fatigueDamagePosition.Name = tdfatdam.Gstext[k].Trim();
+            fatigueDamagePosition.Name = gstext[k].Trim();
             k++;
-            // These three values are passed by ref and carry over between positions, so a position
-            // whose properties leave one unset keeps the previous position's value.
-            Rdfatdmg.GetRdfatDmgMemberPositionAndBeamPosition(positionEntry.PositionProperties, ref position, ref memberPosition, ref scfCalculationRule);
+            // A position whose properties leave one of these three unset gets the helper's "not set" value.
+            Rdfatdmg.GetRdfatDmgMemberPositionAndBeamPosition(positionEntry.PositionProperties, out position, out memberPosition, out scfCalculationRule);
             fatigueDamagePosition.MemberPosition = position;
             // The helper's "position" goes to MemberPosition and its "memberPosition" to
             // BeamPosition; keep this pairing if either side changes.
