@@ -1,9 +1,8 @@
 namespace MELVENIX.Sesam.Wind.Common;
 
 /// <summary>
-/// The letters of the Sesam file names (prefix + symbol + superelement number + extension, e.g.
-/// "Jacket_T1.FEM"); callers write the value into names, so each name is the symbol itself and the
-/// descriptive names stand for the same letters.
+/// The symbols of the Sesam file names (prefix + symbol + superelement number + extension, e.g.
+/// "Jacket_T1.FEM"); callers write the value into names, so each member's name is the symbol itself.
 /// </summary>
 public enum FileSymbol
 {
@@ -11,7 +10,6 @@ public enum FileSymbol
     S,
     L,
     R,
-    F,
     F_,
     R_,
     S_,
@@ -19,20 +17,31 @@ public enum FileSymbol
     L3_,
     S3_,
     _,
-    StructuralModel = T,
-    Model = S,
-    StructureLoadsL = L,
-    StructureLoadsS = S,
-    StructureLoadsPL = L3_,
-    StructureLoadsPS = S3_,
-    ResultsInterface = R,
-    CardImageFile = R,
-    Underscore = _,
-    WaveLoads = L,
-    WaveLoadsPermanent = L3_,
-    WaveTimings = S,
-    WaveTimingsPermanent = S3_,
-    ParametersFile = 100,
+    ParametersFile,
     Logfile,
     BarToolPreprocessing,
+}
+
+/// <summary>
+/// The descriptive names of the file symbols. They are extension members rather than enum aliases,
+/// because an enum value with several names may print as any of them.
+/// </summary>
+public static class FileSymbolNames
+{
+    extension(FileSymbol)
+    {
+        public static FileSymbol StructuralModel => FileSymbol.T;
+        public static FileSymbol Model => FileSymbol.S;
+        public static FileSymbol StructureLoadsL => FileSymbol.L;
+        public static FileSymbol StructureLoadsS => FileSymbol.S;
+        public static FileSymbol StructureLoadsPL => FileSymbol.L3_;
+        public static FileSymbol StructureLoadsPS => FileSymbol.S3_;
+        public static FileSymbol WaveLoads => FileSymbol.L;
+        public static FileSymbol WaveLoadsPermanent => FileSymbol.L3_;
+        public static FileSymbol WaveTimings => FileSymbol.S;
+        public static FileSymbol WaveTimingsPermanent => FileSymbol.S3_;
+        public static FileSymbol ResultsInterface => FileSymbol.R;
+        public static FileSymbol CardImageFile => FileSymbol.R;
+        public static FileSymbol Underscore => FileSymbol._;
+    }
 }

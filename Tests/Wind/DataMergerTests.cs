@@ -72,3 +72,19 @@ public class DataMergerTests : IDisposable
         Assert.Contains("turbine.wind", message);
     }
 }
+
+/// <summary>
+/// The Sesam file names the steps hand to each other, built from the structure file's name.
+/// </summary>
+public class FileNameTests
+{
+    [Fact]
+    public void FileNamesCarryTheSymbolLettersOfTheStructureFile()
+    {
+        Assert.Equal(("Jacket_", 2), MELVENIX.Sesam.Wind.Helpers.File.FileNames.GetStructureFilePrefixAndNumber("Jacket_T2.FEM"));
+        Assert.Equal("Jacket_withWave_L1.FEM", MELVENIX.Sesam.Wind.Helpers.File.FileNames.GetWajacOutputL("Jacket_T1.FEM", 1));
+        Assert.Equal("Jacket_withWave_S1.FEM", MELVENIX.Sesam.Wind.Helpers.File.FileNames.GetWajacOutputS("Jacket_T1.FEM", 1));
+        MELVENIX.Sesam.Wind.NewDataMerger.Wind.WindMerger.GetPrefixes("", "Jacket_T1.FEM", 1, out var merged);
+        Assert.Equal("Jacket_withWave__1", merged);
+    }
+}
