@@ -88,3 +88,66 @@ public class FileNameTests
         Assert.Equal("Jacket_withWave__1", merged);
     }
 }
+
+/// <summary>
+/// Job 2 of the wind back end: a seismic acceleration series merged into the load file as prescribed
+/// support motions (BNDISPL cards).
+/// </summary>
+public class SeismicMergerTests : IDisposable
+{
+    private readonly string folder = Directory.CreateTempSubdirectory("wind-seismic").FullName;
+
+    public void Dispose() => Directory.Delete(folder, true);
+
+    private static string Card(string name, params double[] values)
+        => name.PadRight(8) + string.Concat(values.Select(v => v.ToString("0.00000000E+00", CultureInfo.InvariantCulture).PadLeft(16)));
+
+    private MELVENIX.Sesam.Wind.NewDataMerger.Seismic.SeismicDataConfiguration Configuration(string accelerationLines)
+    {
+        var structure = Path.Combine(folder, "Jacket_T1.FEM");
+        File.WriteAllLines(structure, new[]
+        {
+            Card("IDENT", 1, 1, 3, 0),
+            Card("GNODE", 11, 1, 6, 123456), Card("GNODE", 12, 2, 6, 123456),
+            Card("GCOORD", 11, 0, 0, -30), Card("GCOORD", 12, 0, 0, 10),
+            Card("IEND", 0, 0, 0, 0),
+        });
+        var loads = Path.Combine(folder, "Jacket_withWave_new_L1.FEM");
+        File.WriteAllLines(loads, new[] { Card("BNLOAD", 1, 1, 0, 0) + Environment.NewLine + Card("", 2, 6, 1, 0), Card("IEND", 0, 0, 0, 0) });
+        File.WriteAllText(Path.Combine(folder, "quake.quakeAcc"), accelerationLines);
+        return new()
+        {
+            LoadCaseWorkingDirectory = folder,
+            StructureFilePath = structure,
+            LFileToUpdate = loads,
+            SeismicAccelerationDataFile = Path.Combine(folder, "quake.quakeAcc"),
+            InternalNodeNumbersToApplySeismicLoadsTo = new List<int> { 1 },
+            Increment = 0.5,
+            SimulationLength = 1.0,
+        };
+    }
+
+    [Fact]
+    public void SupportAccelerationsBecomePrescribedMotionCards()
+    {
+        var configuration = Configuration("0.0 0.1 0 0 0 0 0\n0.5 0.2 0 0 0 0 0\n1.0 0.3 0 0 0 0 0\n");
+
+        var (success, message) = new MELVENIX.Sesam.Wind.NewDataMerger.Seismic.SeismicMerger(configuration).Execute();
+
+        Assert.True(success, message);
+        var lines = File.ReadAllLines(configuration.LFileToUpdate);
+        Assert.Contains(lines, l => l.StartsWith("BNDISPL"));
+        Assert.StartsWith("IEND", lines.Last());
+    }
+
+    [Fact]
+    public void AnAccelerationSeriesNotStartingAtZeroIsRefused()
+    {
+        var configuration = Configuration("0.5 0.2 0 0 0 0 0\n1.0 0.3 0 0 0 0 0\n");
+
+        var (success, message) = new MELVENIX.Sesam.Wind.NewDataMerger.Seismic.SeismicMerger(configuration).Execute();
+
+        Assert.False(success);
+        Assert.Contains("quake.quakeAcc", message);
+    }
+}
