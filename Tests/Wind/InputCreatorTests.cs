@@ -79,3 +79,43 @@ public class InputCreatorTests : IDisposable
             content, new[] { 2.5, 1.0 }, true, new[] { 6.0 }, true, new[] { 3.3 }, true, 2));
     }
 }
+
+/// <summary>
+/// The workspace setup file the start reads: saved and read back through 127's ModelFile.
+/// </summary>
+public class WorkspaceFileTests : IDisposable
+{
+    private readonly string folder = Directory.CreateTempSubdirectory("wind-workspace").FullName;
+
+    public void Dispose() => Directory.Delete(folder, true);
+
+    [Fact]
+    public void AWorkspaceReadBackScalesCombinationsWithoutAnEnvironmentFactorByOne()
+    {
+        var file = Path.Combine(folder, "ws.xml");
+        var saved = new SesamWindExtensionSetUp
+        {
+            ProjectSettings = new SesamWindExtensionSetUpProjectSettings { StructureFile = "Jacket_T1.FEM" },
+            WaveWindCombination = new[] { new SesamWindExtensionSetUpWaveWindCombination { Name = "DLC1", UniqueId = "u1", Selected = true } },
+        };
+
+        Assert.True(MELVENIX.Sesam.Wind.Helpers.Model.ModelFile.SerializeSetupFile(file, saved).success);
+        Assert.True(MELVENIX.Sesam.Wind.Helpers.File.XmlFile.IsWorkspaceFile(file));
+        var (read, _) = MELVENIX.Sesam.Wind.Helpers.Model.ModelFile.DeserializeSetupFile(file);
+
+        var combination = Assert.Single(read.WaveWindCombination);
+        Assert.Equal("DLC1", combination.Name);
+        Assert.Equal(1.0, combination.LoadFactorEnvironment);
+        Assert.NotNull(read.General);
+    }
+
+    [Fact]
+    public void AWorkspaceWithoutProjectSettingsIsNoWorkspace()
+    {
+        var file = Path.Combine(folder, "ws.xml");
+        File.WriteAllText(file, "<SesamWindExtensionSetUp><WaveWindCombination><Name>DLC1</Name></WaveWindCombination></SesamWindExtensionSetUp>");
+
+        Assert.False(MELVENIX.Sesam.Wind.Helpers.File.XmlFile.IsWorkspaceFile(file));
+        Assert.Null(MELVENIX.Sesam.Wind.Helpers.Model.ModelFile.DeserializeSetupFile(file).setUp);
+    }
+}
