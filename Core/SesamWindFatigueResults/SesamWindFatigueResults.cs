@@ -13,6 +13,58 @@ public partial class SesamWindFatigueResults
 
     [XmlArrayItem("Application", IsNullable = false)]
     public SesamWindFatigueResultsApplication[] ApplicationsUsed { get; set; }
+
+    [XmlElement("Beam")]
+    public SesamWindFatigueResultsBeam[] Beam { get; set; }
+}
+
+public partial class SesamWindFatigueResultsBeam
+{
+    public string ElementName { get; set; }
+    public int InternalNumber { get; set; }
+
+    [XmlElement("Joint")]
+    public SesamWindFatigueResultsBeamJoint[] Joint { get; set; }
+}
+
+public partial class SesamWindFatigueResultsBeamJoint
+{
+    public string JointName { get; set; }
+
+    [XmlElement("Position")]
+    public SesamWindFatigueResultsBeamJointPosition[] Position { get; set; }
+}
+
+public partial class SesamWindFatigueResultsBeamJointPosition
+{
+    public int PositionNr { get; set; }
+    public string SideDescription { get; set; }
+    public double RelativePositionAlongElement { get; set; }
+
+    [XmlElement("Hotspot")]
+    public SesamWindFatigueResultsBeamJointPositionHotspot[] Hotspot { get; set; }
+}
+
+public partial class SesamWindFatigueResultsBeamJointPositionHotspot
+{
+    public int HotSpot { get; set; }
+    public double DamageSum { get; set; }
+
+    [XmlElement("DamageData")]
+    public SesamWindFatigueResultsBeamJointPositionHotspotDamageData[] DamageData { get; set; }
+}
+
+public partial class SesamWindFatigueResultsBeamJointPositionHotspotDamageData
+{
+    public string Name { get; set; }
+    public string UniqueID { get; set; }
+    public double WaveDirection { get; set; }
+    public double WindDirection { get; set; }
+    public string WaveHeight { get; set; }
+    public double WindSpeed { get; set; }
+    public string WavePeriod { get; set; }
+    public double WaveSeed { get; set; }
+    public double Damage { get; set; }
 }
 
 public partial class SesamWindFatigueResultsApplication

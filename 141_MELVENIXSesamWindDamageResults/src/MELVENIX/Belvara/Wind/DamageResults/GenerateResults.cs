@@ -5,10 +5,10 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using MELVENIX.Belvara.Wind.Logger;
-using BelvaraWindModel;
+using MELVENIX.Sesam.Wind.Logger;
+using SesamWindModel;
 
-namespace MELVENIX.Belvara.Wind.DamageResults
+namespace MELVENIX.Sesam.Wind.DamageResults
 {
     /// <summary>
     /// Utility class to generate table row of results - either detailed or ULS table of presenters
@@ -22,13 +22,13 @@ namespace MELVENIX.Belvara.Wind.DamageResults
         /// </summary>
         public static async Task<ObservableCollection<DetailedResultsTableRow>> GenerateResultsTable(
             UlsResultsTableRow ulsRow,
-            List<BelvaraWindExtensionSetUpWaveWindCombination> modelWaveWindCombinations,
-            BelvaraWindExtensionSetUp model = null)
+            List<SesamWindExtensionSetUpWaveWindCombination> modelWaveWindCombinations,
+            SesamWindExtensionSetUp model = null)
         {
             try
             {
                 // update Load cases
-                var combinationsAndDamages = new ConcurrentDictionary<string, Tuple<UlsResultsSingleResult, BelvaraWindExtensionSetUpWaveWindCombination>>();
+                var combinationsAndDamages = new ConcurrentDictionary<string, Tuple<UlsResultsSingleResult, SesamWindExtensionSetUpWaveWindCombination>>();
                 // Builds a lookup from combination UniqueId to its matching ULS result, so each
                 // result can find its load case settings. TryAdd keeps only the first entry per
                 // UniqueId, so duplicate UniqueIds in the input do not throw.
@@ -89,7 +89,7 @@ namespace MELVENIX.Belvara.Wind.DamageResults
         /// gathered into a list that is later summed. A null row or null Damages is logged and
         /// gives an empty collection.
         /// </summary>
-        public static async Task<ObservableCollection<DetailedResultsTableRow>> GenerateResultsTable(DamageResultsTableRow row, List<BelvaraWindExtensionSetUpWaveWindCombination> modelWaveWindCombinations)
+        public static async Task<ObservableCollection<DetailedResultsTableRow>> GenerateResultsTable(DamageResultsTableRow row, List<SesamWindExtensionSetUpWaveWindCombination> modelWaveWindCombinations)
         {
             string location = "FLS Case.  GenerateResultsTable";
             try
@@ -165,7 +165,7 @@ namespace MELVENIX.Belvara.Wind.DamageResults
         /// marks a ULS row: load factors come from ulsResult and damage is its utilization factor,
         /// or 0 when ulsResult is null.
         /// </summary>
-        private static DetailedResultsTableRow GetDetailedResultsTableRow(BelvaraWindExtensionSetUpWaveWindCombination dlc, List<double> runsList, UlsResultsTableRow ulsRow = null, UlsResultsSingleResult ulsResult = null, BelvaraWindExtensionSetUp model = null)
+        private static DetailedResultsTableRow GetDetailedResultsTableRow(SesamWindExtensionSetUpWaveWindCombination dlc, List<double> runsList, UlsResultsTableRow ulsRow = null, UlsResultsSingleResult ulsResult = null, SesamWindExtensionSetUp model = null)
         {
             // An exact, case-sensitive match: "True" or " true" gives false.
             bool IsTrue(string data)
@@ -245,7 +245,7 @@ namespace MELVENIX.Belvara.Wind.DamageResults
                 TimeStep = ulsResult?.LoadCase ?? 0,
                 Outcome = ulsResult?.Outcome,
                 Run = ulsResult?.Run ?? 0,
-                PostProcessingFileName = ulsResult?.PostProcessingFileName ?? Helpers.GetPostProcessingFileName( ulsResult?.Run ?? 0, model?.ProjectSettings?.CodeCheckWithBelvaraCore ?? false )
+                PostProcessingFileName = ulsResult?.PostProcessingFileName ?? Helpers.GetPostProcessingFileName( ulsResult?.Run ?? 0, model?.ProjectSettings?.CodeCheckWithSesamCore ?? false )
             };
             // When ulsResult is null, Run is 0 and the post-processing file name is derived from
             // run 0.
