@@ -97,9 +97,9 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                     {
                         // Every hotspot of the position is written with the same joint, side and
                         // relative position. Only the hotspot data differs.
-                        Array.ForEach(jointResult.Hotspot, hotspot =>
+                        foreach (var hotspot in jointResult.Hotspot)
                             AddResultsToSchema.AddJoint(damageResultXml, GetElementName(tdfatdamValues.ToArray(), beamMapping), key, jointName,
-                                posNr, sideDescription, hotspot, relPosAlongElement));
+                                posNr, sideDescription, hotspot, relPosAlongElement);
                     }
                     catch (Exception)
                     {

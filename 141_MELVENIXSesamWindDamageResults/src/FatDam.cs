@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Xml.Serialization;
 using MELVENIX.Sesam.Wind.Helpers.Core;
 using MELVENIX.Sesam.Wind.Helpers.File;
+using MELVENIX.Sesam.Wind.Logger;
 
 namespace MELVENIX.Sesam.Wind.DamageResults
 {
@@ -20,6 +21,8 @@ namespace MELVENIX.Sesam.Wind.DamageResults
 	/// </summary>
 	public class FatDam
 	{
+		private static readonly ISWiMLog Log = LoggerFactory.CreateLogger(typeof(FatDam));
+
 		public class FatDamResultsCalculatedEventArgs
 		{
 			public FatDamResultsCalculatedEventArgs(int resultsCalculated)

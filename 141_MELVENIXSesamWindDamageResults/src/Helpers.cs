@@ -34,7 +34,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
 
         public record ModelDataInfo(int NumberOfNodes, int NumberOfElements, int ElementsBetweenSeaLevelAndMudLine);
 
-        public static SelectedCombinationsInfo GetSelectedCombinationsInfo(SesamWindExtensionSetUp model)
+        public static SelectedCombinationsInfo GetSelectedCombinationsInfo(this SesamWindExtensionSetUp model)
         {
             // Unlike the method below, this dereferences WaveWindCombination without a null check,
             // so a model without combinations throws here.
@@ -72,7 +72,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                     return new(0, 0, 0);
                 }
 
-                var ApplicationsUsed = Operations.GetDeserialized(filePath);
+                var ApplicationsUsed = SesamWindFatigueResultsModel.Operations.GetDeserialized(filePath);
                 var modelData = ApplicationsUsed?.AnalysisInformation?.ModelData;
                 return modelData != null ? new(modelData.NumberOfNodes, modelData.NumberOfElements, modelData.ElementsBetweenSeaLevelAndMudLine) : new(0, 0, 0);
             }
@@ -223,7 +223,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
             return (!string.IsNullOrEmpty(name) ? name + "-" : string.Empty) + uniqueId;
         }
 
-        public static string RemoveInvalidXmlChars(string text)
+        public static string RemoveInvalidXmlChars(this string text)
         {
             return new string(text.Where(ch => XmlConvert.IsXmlChar(ch)).ToArray());
         }
@@ -437,7 +437,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
 
             var reader = new ResultFileReader(filePath);
 
-            var allCards = reader.Read(skipAstronCards: false, debugMode: false);
+            var allCards = reader.Read(false, false);
             if (allCards != null && allCards.Any())
             {
                 return allCards[0];

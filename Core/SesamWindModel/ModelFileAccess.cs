@@ -12,7 +12,7 @@ public static class ModelFileAccess
     /// The numbers of a semicolon-separated entry; unparsable items are dropped and the list is
     /// filled up to minNoOfValues with 1 (the neutral load factor).
     /// </summary>
-    public static List<double> GetListOfEntriesAsDouble(string entry, int minNoOfValues)
+    public static List<double> GetListOfEntriesAsDouble(this string entry, int minNoOfValues)
     {
         var values = (entry ?? string.Empty).Split(';')
             .Select(item => double.TryParse(item.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out var value) ? (double?)value : null)

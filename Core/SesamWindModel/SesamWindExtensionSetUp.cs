@@ -14,10 +14,41 @@ public partial class SesamWindExtensionSetUp
 
     [XmlElement("WaveWindCombination")]
     public SesamWindExtensionSetUpWaveWindCombination[] WaveWindCombination { get; set; }
+
+    // Which columns the load-case tables and reports show: a column is shown when a combination uses it.
+
+    private bool Any(Func<SesamWindExtensionSetUpWaveWindCombination, bool> uses) => WaveWindCombination?.Any(uses) ?? false;
+
+    public bool FixedDirectResultsCommonVisible() => Any(c => c.HasDirectResultInputFile());
+
+    public bool FixedSequentialCommonVisible() => Any(c => c.HasNoDirectResultInputFile());
+
+    public bool FixedSequentialConstrainedVisible()
+        => Any(c => new[] { c.ConstrainedWaveTimeEnabled, c.ConstrainedWaveHeightEnabled, c.ConstrainedWavePeriodEnabled }.Contains("true"));
+
+    public bool DepthVisible() => Any(c => c.WaterDepthDifference != 0);
+
+    public bool FixedOccProbVisible() => Any(c => c.NumberofOccurrences != 0);
+
+    public bool FixedFEnvVisible() => Any(c => c.LoadFactorEnvironment != 1);
+
+    public bool FixedFGravBuoVisible()
+        => Any(c => ModelFileAccess.GetListOfEntriesAsDouble(c.LoadFactorGravity, 1).Concat(ModelFileAccess.GetListOfEntriesAsDouble(c.LoadFactorBuoyancy, 1)).Any(f => f != 1));
+
+    public bool SimulationLengthPerLoadCaseVisible() => Any(c => c.SeastatsSimulationLength > 0);
+
+    public bool InterfaceLoadsFilesVisible() => Any(c => !string.IsNullOrEmpty(c.WindInputFile));
+
+    public bool InterfaceDisplacementFilesVisible() => Any(c => !string.IsNullOrEmpty(c.InterfaceDisplacementFile));
+
+    public bool SeismicAccelerationFilesVisible() => Any(c => !string.IsNullOrEmpty(c.SeismicAccelerationInputFile));
+
+    public bool SeismicDisplacementFilesVisible() => Any(c => !string.IsNullOrEmpty(c.SeismicDisplacementInputFile));
 }
 
 public partial class SesamWindExtensionSetUpProjectSettings
 {
+    public WorkspaceType WorkspaceType { get; set; }
     public string StructureFile { get; set; }
     public string WasimSsgFile { get; set; }
     public bool CodeCheckWithSesamCore { get; set; }
@@ -102,6 +133,20 @@ public partial class SesamWindExtensionSetUpWaveWindCombination
     public string ConstrainedWaveHeightEnabled { get; set; }
     public string ConstrainedWavePeriodEnabled { get; set; }
     public string ConstrainedWaveTimeEnabled { get; set; }
+    public string SeaStateDescription { get; set; }
+    public double WindSpeed { get; set; }
+    public double WindDirection { get; set; }
+    public double YawError { get; set; }
+    public double WaterDepthDifference { get; set; }
+    public double NumberofOccurrences { get; set; }
+    public double SeastatsSimulationLength { get; set; }
+    public double FatigueStopTime { get; set; }
+    public double OffsetTime { get; set; }
+    public double WindDataRotation { get; set; }
+    public double InterfaceDisplacementRotation { get; set; }
+    public bool MainWaveDirectionEnabled { get; set; }
+    public bool MainWaveDirection2Enabled { get; set; }
+    public string Spectrum2TextColor { get; set; }
     public string JobStatus { get; set; }
     public double Progress { get; set; }
 

@@ -19,7 +19,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
         /// The full path of <paramref name="path"/> taken relative to <paramref name="root"/>; a path that
         /// leads out of the root folder is refused.
         /// </summary>
-        public static string GetValidatedPathUnderRoot(string root, string path)
+        public static string GetValidatedPathUnderRoot(this string root, string path)
         {
             var fullRoot = Path.GetFullPath(root);
             var fullPath = Path.GetFullPath(Path.Combine(fullRoot, path));
