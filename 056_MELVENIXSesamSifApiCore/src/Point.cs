@@ -41,6 +41,9 @@ public class Point
     public double Z { get; set; }
     public PointType Type { get; set; }
 
+    /// <summary>The coordinates as a new array { X, Y, Z }.</summary>
+    public double[] Xyz => [X, Y, Z];
+
     public void UpdatePointId(int id) => Id = id;
 
     /// <summary>Adds the coordinates to this point (e.g. to sum points before AveragePoint).</summary>
@@ -58,9 +61,6 @@ public class Point
         Y /= numberOfPoints;
         Z /= numberOfPoints;
     }
-
-    /// <summary>The coordinates as a new array { X, Y, Z }.</summary>
-    public double[] Xyz => [X, Y, Z];
 
     public static string ToString(Point point) =>
         point == null ? "null" : string.Create(CultureInfo.InvariantCulture, $"Id = {point.Id}, X = {point.X}, Y = {point.Y}, Z = {point.Z}, Type = {point.Type}");

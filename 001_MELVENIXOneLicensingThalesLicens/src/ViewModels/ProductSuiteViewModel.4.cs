@@ -5,13 +5,9 @@ using System.Reactive;
 using System.Threading.Tasks;
 using Avalonia.Threading;
 using Avalonia;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Enums;
-using MELVENIX.One.Licensing.Thales.LicenseManager.Runtime;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
 using MELVENIX.One.Licensing.Thales.Enums;
-using LicenseLogger = MELVENIX.One.Licensing.Thales.LicenseManager.Logging.LicenseLogger;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Views;
-using SentinelLicensing.API;
 
 namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels;
 
@@ -56,7 +52,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         var checkResult = await RunLicenceCheckForKey(keyMode, newEntry);
         ShowCloudCheckErrorIfNeeded(keyMode, checkResult);
 
-        if (keyMode == LicenseMode.NetworkLease)
+        if (keyMode == LicenseMode.Lease)
         {
             RefreshLeaseKeyGroups();
             OnPropertyChanged(nameof(HasActivatedLeaseKeys));
@@ -68,7 +64,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private async Task<bool> ValidateLeaseKeyCustomer(LicenseMode keyMode)
     {
-        if (keyMode != LicenseMode.NetworkLease || _entitlementIds.Count <= 0)
+        if (keyMode != LicenseMode.Lease || _entitlementIds.Count <= 0)
         {
             return true;
         }
@@ -83,7 +79,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private void ShowCloudCheckErrorIfNeeded(LicenseMode keyMode, object? checkResult)
     {
-        if (keyMode == LicenseMode.AccessKey &&
+        if (keyMode == LicenseMode.Cloud &&
             checkResult is CloudCheckResult cloudCheckResult &&
             cloudCheckResult != CloudCheckResult.Available)
         {
@@ -97,7 +93,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private bool ValidateAccessKey(string key, LicenseMode keyMode)
     {
-        if (keyMode == LicenseMode.Invalid)
+        if (keyMode == LicenseMode.Unknown)
         {
             MainViewModel!.SetInformationBar(TranslationService.Translate("InvalidAccessKey"), InformationBarStates.Error, true, true);
             LicenceKey = string.Empty;
@@ -105,8 +101,8 @@ public partial class ProductSuiteViewModel : ViewModelBase
         }
 
         // At most one cloud key is allowed at a time.
-        if (keyMode == LicenseMode.AccessKey &&
-            ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.AccessKey.GetDisplayName()))
+        if (keyMode == LicenseMode.Cloud &&
+            ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.Cloud.GetDisplayName()))
         {
             MainViewModel!.SetInformationBar(TranslationService.Translate("OnlyOneCloudKeyAllowed"), InformationBarStates.Error, true, true);
             LicenceKey = string.Empty;
@@ -125,12 +121,12 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private void PersistAccessKey(string key, LicenseMode keyMode, string keyDescription)
     {
-        if (keyMode == LicenseMode.AccessKey)
+        if (keyMode == LicenseMode.Cloud)
         {
             ScpConfigFileUtils.StoreRegistrationToken(key);
             CurrentCloudKey = key;
         }
-        else if (keyMode == LicenseMode.NetworkLease)
+        else if (keyMode == LicenseMode.Lease)
         {
             // Entitlement IDs are kept unique ignoring case.
             if (!_entitlementIds.Contains(key, StringComparer.OrdinalIgnoreCase))
@@ -155,12 +151,12 @@ public partial class ProductSuiteViewModel : ViewModelBase
     /// </summary>
     private void EnsureLicenseModeForKey(LicenseMode keyMode)
     {
-        if (LicenceMode != LicenseMode.Invalid && LicenceMode == keyMode)
+        if (LicenceMode != LicenseMode.Unknown && LicenceMode == keyMode)
         {
             return;
         }
 
-        if (LicenceMode != LicenseMode.Invalid && keyMode != LicenceMode)
+        if (LicenceMode != LicenseMode.Unknown && keyMode != LicenceMode)
         {
             AddModeToExistingModes(keyMode);
         }
@@ -176,14 +172,20 @@ public partial class ProductSuiteViewModel : ViewModelBase
     /// </summary>
     private async Task<object?> RunLicenceCheckForKey(LicenseMode keyMode, AccessKeyEntry entry)
     {
-        if (keyMode == LicenseMode.AccessKey)
+        if (keyMode == LicenseMode.Cloud)
         {
             return await RunCloudLicenceCheckForEntry(entry);
         }
 
-        if (keyMode == LicenseMode.NetworkLease)
+        if (keyMode == LicenseMode.Lease)
         {
             await RunLeaseSyncAndCheckForEntry(entry);
+        }
+
+        // A standalone key is a licence line for the licence source.
+        if (keyMode == LicenseMode.AccessKey)
+        {
+            InstallLicence(entry.Key);
         }
 
         return null;
@@ -198,7 +200,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
         // Removal of a lease key is refused while any licence is locked to this device through it.
         // The entry then stays in the list and in storage.
-        if (entry.KeyType == LicenseMode.NetworkLease.GetDisplayName() && HasProductsLockedToDeviceForKey(entry.Key))
+        if (entry.KeyType == LicenseMode.Lease.GetDisplayName() && HasProductsLockedToDeviceForKey(entry.Key))
         {
             MainViewModel!.SetInformationBar(
                 TranslationManager.Translate("CannotRemoveKeyWithDeviceLockedProducts"),
@@ -219,7 +221,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
         // After removing the cloud key, cloud results are reset. They are filled again only if
         // cloud mode is still active.
-        if (entry.KeyType == LicenseMode.AccessKey.GetDisplayName())
+        if (entry.KeyType == LicenseMode.Cloud.GetDisplayName())
         {
             await RefreshCloudAvailabilityAfterRemovalAsync("Failed to refresh Cloud availability after removing access key");
         }
@@ -274,7 +276,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
 
     private void CleanUpRemovedAccessKey(AccessKeyEntry entry)
     {
-        if (entry.KeyType == LicenseMode.AccessKey.GetDisplayName())
+        if (entry.KeyType == LicenseMode.Cloud.GetDisplayName())
         {
             ScpConfigFileUtils.ClearRegistrationToken();
             CurrentCloudKey = string.Empty;
@@ -286,7 +288,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
                 false,
                 false);
         }
-        else if (entry.KeyType == LicenseMode.NetworkLease.GetDisplayName())
+        else if (entry.KeyType == LicenseMode.Lease.GetDisplayName())
         {
             RemoveEntitlement(entry.Key);
             // The configuration is updated before the licence list is synchronised with it.
@@ -302,7 +304,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         {
             ResetCloudResultsForAllLicences();
 
-            if (LicenseService?.LicenseModes?.Contains(LicenseMode.AccessKey) == true)
+            if (LicenseService?.LicenseModes?.Contains(LicenseMode.Cloud) == true)
             {
                 await RunCheckWithElapsedOverlay(
                     TranslationManager.Translate("OverlayCheckingCloudLicence"),
@@ -321,18 +323,18 @@ public partial class ProductSuiteViewModel : ViewModelBase
     /// </summary>
     private void RemoveOrphanedModes()
     {
-        var hasCloudKeys = ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.AccessKey.GetDisplayName());
-        var hasLeaseKeys = ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.NetworkLease.GetDisplayName());
+        var hasCloudKeys = ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.Cloud.GetDisplayName());
+        var hasLeaseKeys = ConfiguredAccessKeys.Any(e => e.KeyType == LicenseMode.Lease.GetDisplayName());
         var modesToRemove = new List<LicenseMode>();
 
-        if (!hasCloudKeys && LicenseService.LicenseModes.Contains(LicenseMode.AccessKey))
+        if (!hasCloudKeys && LicenseService.LicenseModes.Contains(LicenseMode.Cloud))
         {
-            modesToRemove.Add(LicenseMode.AccessKey);
+            modesToRemove.Add(LicenseMode.Cloud);
         }
 
-        if (!hasLeaseKeys && LicenseService.LicenseModes.Contains(LicenseMode.NetworkLease))
+        if (!hasLeaseKeys && LicenseService.LicenseModes.Contains(LicenseMode.Lease))
         {
-            modesToRemove.Add(LicenseMode.NetworkLease);
+            modesToRemove.Add(LicenseMode.Lease);
         }
 
         if (modesToRemove.Count == 0)
@@ -341,7 +343,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         }
 
         var remainingModes = LicenseService.LicenseModes
-            .Where(m => !modesToRemove.Contains(m) && m != LicenseMode.Invalid && m != LicenseMode.Unknown)
+            .Where(m => !modesToRemove.Contains(m) && m != LicenseMode.Unknown && m != LicenseMode.Unknown)
             .ToList();
 
         if (remainingModes.Count > 0)
@@ -350,7 +352,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
         }
         else
         {
-            StoreLicenseMode(LicenseMode.Invalid);
+            StoreLicenseMode(LicenseMode.Unknown);
         }
     }
 
@@ -465,19 +467,19 @@ public partial class ProductSuiteViewModel : ViewModelBase
         try
         {
             var (checkResult, featureInfo) = LicenseService!.CheckForLicenseAvailabilityForCloudMode(feature, "");
-            if (checkResult == LicenseCheckResult.Success)
+            if (checkResult == LicenseCheckResult.Available)
             {
                 return CloudCheckResult.Available;
             }
 
             // NO_SELECTED_LICENSE is reported as an expired or invalid key, and FEATURE_NOT_FOUND
             // as no licence available.
-            if (featureInfo.ErrorStatusCode == LicensingErrorCode.NO_SELECTED_LICENSE)
+            if (featureInfo.ErrorStatusCode == LicensingErrorCode.LicenseExpired)
             {
                 return CloudCheckResult.ExpiredOrInvalidKey;
             }
 
-            return featureInfo.ErrorStatusCode == LicensingErrorCode.FEATURE_NOT_FOUND
+            return featureInfo.ErrorStatusCode == LicensingErrorCode.FeatureNotAvailable
                 ? CloudCheckResult.NoLicenseAvailable
                 : CloudCheckResult.Failed;
         }
@@ -605,7 +607,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
             else
             {
                 syncTask = _activeSyncTask =
-                    RunSynchronizeLicensesWithRetry(expectedEntitlementId, expectedFeatureNames);
+                    SynchronizeLicensesUntilExpectedEntitlementOrFeatureIsPresentAsync(expectedEntitlementId, expectedFeatureNames);
                 _activeSyncExpectedEntitlementId = expectedEntitlementId;
                 _activeSyncExpectedFeatureNamesKey = expectedFeatureNamesKey;
             }
@@ -679,7 +681,7 @@ public partial class ProductSuiteViewModel : ViewModelBase
                 expectedEntitlementId);
         }
 
-        return await RunSynchronizeLicensesWithRetry(expectedEntitlementId, expectedFeatureNames);
+        return await SynchronizeLicensesUntilExpectedEntitlementOrFeatureIsPresentAsync(expectedEntitlementId, expectedFeatureNames);
     }
 
     private Task SynchronizeLicensesAsync(
