@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Interop;
+using GALDALOR.Sesam.Commons.Presentation.Controls;
 
 namespace OBBEBEX.Sigma.Presentation.Controls.Helpers
 {
