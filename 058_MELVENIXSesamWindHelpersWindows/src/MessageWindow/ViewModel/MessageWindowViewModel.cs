@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using JetBrains.Annotations;
 
 namespace MELVENIX.Sesam.Wind.Helpers.Windows.MessageWindow.ViewModel
 {
