@@ -18,15 +18,15 @@ namespace GALDALOR.Commons.Scripting.AutoCompletion.Controls
         {
             switch (completionItemType)
             {
-                case CompletionItemType.NameSpace: return GetImage("NameSpace");
+                case CompletionItemType.Namespace: return GetImage("NameSpace");
                 case CompletionItemType.Type: return GetImage("Class");
                 case CompletionItemType.Property: return GetImage("Property");
-                // Member shares the Field icon. Event has no icon, and any other value throws.
-                case CompletionItemType.Member: 
+                // Variable shares the Field icon. Keyword has no icon, and any other value throws.
+                case CompletionItemType.Variable: 
                 case CompletionItemType.Field: return GetImage("Field");
                 case CompletionItemType.Method: return GetImage("Method");
                 case CompletionItemType.Constructor: return GetImage("Constructor");
-                case CompletionItemType.Event: return null;
+                case CompletionItemType.Keyword: return null;
                 default: throw new ArgumentException("The CompletionItemType value is not supported");
             }
         }
