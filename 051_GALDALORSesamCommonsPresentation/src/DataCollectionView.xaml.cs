@@ -31,7 +31,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
         {
             // The close button is hidden only while no preference is set, leaving the page's own
             // controls as the way out.
-            if (DataContext is DataCollectionViewModel viewModel && viewModel.GetTelemetryPreference() == TelemetryPreference.NotSet)
+            if (DataContext is DataCollectionViewModel viewModel && viewModel.GetTelemetryPreference() == TelemetryPreference.Unset)
             {
                 WindowStyleHelper.HideCloseButton(Window.GetWindow(this));
             }

@@ -33,7 +33,7 @@ public class DataCollectionViewModel : DialogViewModel
                                    IPresentationPreferences presentationPreferences,
                                    IPreferencesService preferencesService,
                                    IApplicationConstants applicationConstants)
-        : base(localizationService, presentationPreferences, applyChangesButton: false, minimizeMaximizeButton: false)
+        : base(localizationService, presentationPreferences, includeSubmitCommand: false)
     {
         Width = 500;
         Height = 600;
@@ -50,26 +50,26 @@ public class DataCollectionViewModel : DialogViewModel
 
     public void ProcessTelemetryPreference(String preference)
     {
-        preferencesService.Set<string>(PreferenceKeys.TelemetryUserPreference, preference);
+        preferencesService.Set<string>(PreferenceKeys.DataCollectionPreference, preference);
         // The timestamp is written with the current culture, so anything parsing it back must use
         // the same culture.
-        preferencesService.Set<String>(PreferenceKeys.TelemetryPreferenceSetDate,
+        preferencesService.Set<String>(PreferenceKeys.DataCollectionPreferenceTimestamp,
                                        DateTime.Now.ToString(CultureInfo.CurrentCulture));
     }
 
     /// <summary>
-    /// Parsing ignores case; an empty, missing or unrecognised stored value gives NotSet rather
+    /// Parsing ignores case; an empty, missing or unrecognised stored value gives Unset rather
     /// than an exception.
     /// </summary>
     public TelemetryPreference GetTelemetryPreference()
     {
-        var storedPref = preferencesService.Get<String>(PreferenceKeys.TelemetryUserPreference);
+        var storedPref = preferencesService.Get<String>(PreferenceKeys.DataCollectionPreference);
         if (!String.IsNullOrEmpty(storedPref) &&
             Enum.TryParse(storedPref, true, out TelemetryPreference parsed))
         {
             return parsed;
         }
 
-        return TelemetryPreference.NotSet;
+        return TelemetryPreference.Unset;
     }
 }

@@ -16,7 +16,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
     {
         private IDictionary<string, DelegateCommand> dialogCommands;
 
-        private DialogResult dialogResult = DialogResult.Cancelled;
+        private DialogResult dialogResult = DialogResult.Cancel;
         private SizeToContent sizeToContent;
 
         protected DialogViewModel(ILocalizationService localizationService, IPresentationPreferences presentationPreferences,
@@ -67,7 +67,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
 
         protected DelegateCommand SubmitCommand { get; private set; }
 
-        public bool Accepted() => DialogResult == DialogResult.Accepted;
+        public bool Accepted() => DialogResult == DialogResult.OK;
 
         public override bool CanClose()
         {
@@ -76,7 +76,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
 
         public virtual void Cancel()
         {
-            dialogResult = DialogResult.Cancelled;
+            dialogResult = DialogResult.Cancel;
             // Cancel closes without asking CanClose. Only Submit can be held back by CanClose.
             Close();
         }
@@ -107,7 +107,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
         {
             // If CanClose refuses, the window stays open and the result stays Accepted until
             // Cancel resets it.
-            dialogResult = DialogResult.Accepted;
+            dialogResult = DialogResult.OK;
             TryClose();
         }
 

@@ -1,5 +1,4 @@
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sesam.Commons.ModelCore.Actions;
 
 namespace GALDALOR.Sesam.Commons.PresentationCore
 {

@@ -1,5 +1,4 @@
 using GALDALOR.Sesam.Commons.PresentationCore.Ribbon;
-using GALDALOR.Sesam.Commons.ModelCore.Actions;
 
 namespace GALDALOR.Sesam.Commons.PresentationCore
 {

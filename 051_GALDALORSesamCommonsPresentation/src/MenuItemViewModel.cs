@@ -324,19 +324,19 @@ public class MenuItemViewModel : ObservableObject
     }
 
     private ICommand CreateCommand(Action execute, Func<bool> canExecute, string commandName,
-                                   TelemetryEventSources telemetryEventSource = TelemetryEventSources.UI)
+                                   TelemetryEventSources telemetryEventSource = TelemetryEventSources.ContextMenuItem)
     {
         return new DelegateCommand(execute, canExecute, true).WithTelemetry(commandName, telemetryLogger, telemetryEventSource);
     }
 
     private ICommand CreateCommand<T>(Action<T> execute, Func<T, bool> canExecute, string commandName,
-                                   TelemetryEventSources telemetryEventSource = TelemetryEventSources.UI)
+                                   TelemetryEventSources telemetryEventSource = TelemetryEventSources.ContextMenuItem)
     {
         return new DelegateCommand<T>(execute, canExecute, true).WithTelemetry(commandName, telemetryLogger, telemetryEventSource);
     }
 
     private ICommand WrapCommand(ICommand command, string commandName,
-                                 TelemetryEventSources telemetryEventSource = TelemetryEventSources.UI)
+                                 TelemetryEventSources telemetryEventSource = TelemetryEventSources.ContextMenuItem)
     {
         // A null command would be passed straight on to WithTelemetry.
         return command.WithTelemetry(commandName, telemetryLogger, telemetryEventSource);

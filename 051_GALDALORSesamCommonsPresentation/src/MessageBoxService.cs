@@ -9,7 +9,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
     /// </summary>
     public sealed class MessageBoxService : IMessageBoxService
     {
-        public DialogResult Show(string message, string title = null, MessageBoxButtons buttons = MessageBoxButtons.Ok, MessageBoxIcon icon = MessageBoxIcon.None, object owner = null)
+        public DialogResult Show(string message, string title = null, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None, object owner = null)
         {
             var messageBoxButtons = GetMessageBoxButtons(buttons);
             var messageBoxImage = GetMessageBoxImage(icon);
@@ -36,7 +36,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
             {
                 MessageBoxResult.Yes => DialogResult.Yes,
                 MessageBoxResult.No => DialogResult.No,
-                MessageBoxResult.OK => DialogResult.Ok,
+                MessageBoxResult.OK => DialogResult.OK,
                 MessageBoxResult.Cancel => DialogResult.Cancel,
                 _ => DialogResult.None // Default for None
             };
@@ -72,7 +72,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
         {
             return buttons switch
             {
-                MessageBoxButtons.OkCancel => MessageBoxButton.OKCancel,
+                MessageBoxButtons.OKCancel => MessageBoxButton.OKCancel,
                 MessageBoxButtons.YesNo => MessageBoxButton.YesNo,
                 MessageBoxButtons.YesNoCancel => MessageBoxButton.YesNoCancel,
                 _ => MessageBoxButton.OK// Default for None
@@ -87,12 +87,8 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
             return icon switch
             {
                 MessageBoxIcon.Question => MessageBoxImage.Question,
-                MessageBoxIcon.Asterisk => MessageBoxImage.Asterisk,
                 MessageBoxIcon.Error => MessageBoxImage.Error,
-                MessageBoxIcon.Exclamation => MessageBoxImage.Exclamation,
-                MessageBoxIcon.Hand => MessageBoxImage.Hand,
                 MessageBoxIcon.Information => MessageBoxImage.Information,
-                MessageBoxIcon.Stop => MessageBoxImage.Stop,
                 MessageBoxIcon.Warning => MessageBoxImage.Warning,
                 _ => MessageBoxImage.None// Default for None
             };

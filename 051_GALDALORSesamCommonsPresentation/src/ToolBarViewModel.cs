@@ -53,7 +53,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
             Description = this.GetString(description, localized),
             Icon = this.GetIcon(icon),
             Command = execute is null ? null :
-               new DelegateCommand(execute, canExecute).WithTelemetry(text?.ToString() ?? execute.Method.Name, this.telemetryLogger, TelemetryEventSources.Command),
+               new DelegateCommand(execute, canExecute).WithTelemetry(text?.ToString() ?? execute.Method.Name, this.telemetryLogger, TelemetryEventSources.ToolBar),
             InputGesture = new KeyGesture(key, modifierKeys),
             AutomationId = MenuItemViewModel.CreateAutomationId(localized, text ?? description, icon, automationId)
          };
@@ -74,7 +74,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
             Text = this.GetString(text, localized),
             Description = this.GetString(description, localized),
             Icon = this.GetIcon(icon),
-            Command = command.WithTelemetry(text?.ToString() ?? "unknown", this.telemetryLogger, TelemetryEventSources.Command),
+            Command = command.WithTelemetry(text?.ToString() ?? "unknown", this.telemetryLogger, TelemetryEventSources.ToolBar),
             InputGesture = new KeyGesture(key, modifierKeys),
             AutomationId = MenuItemViewModel.CreateAutomationId(localized, text ?? description, icon, automationId)
          };
@@ -100,7 +100,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
             Description = this.GetString(description, localized),
             Icon = this.GetIcon(icon, iconPath),
             Command = execute is null ? null :
-               new DelegateCommand<T>(execute, canExecute).WithTelemetry(text?.ToString() ?? execute.Method.Name, this.telemetryLogger, TelemetryEventSources.Command),
+               new DelegateCommand<T>(execute, canExecute).WithTelemetry(text?.ToString() ?? execute.Method.Name, this.telemetryLogger, TelemetryEventSources.ToolBar),
             CommandParameter = commandParameter,
             InputGesture = new KeyGesture(key, modifierKeys),
             AutomationId = MenuItemViewModel.CreateAutomationId(localized, text ?? description, icon, automationId)

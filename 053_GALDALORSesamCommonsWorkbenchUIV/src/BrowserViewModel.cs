@@ -1989,7 +1989,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             {
                 var vm = dialogService.ShowDialog<SettingReferenceViewModel>(
                     viewModel => viewModel.Initialize(referencer), true);
-                if (vm.DialogResult == DialogResult.Accepted)
+                if (vm.DialogResult == DialogResult.OK)
                 {
                     targetConcept.FindAll().OfType<IPlottableDataSourceReferencer>()
                         .ForEach(x =>
@@ -2026,7 +2026,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
                 var vm = dialogService.ShowDialog<SettingReferenceViewModel>(
                     viewModel => viewModel.Initialize(referencer), true);
-                if (vm.DialogResult == DialogResult.Accepted)
+                if (vm.DialogResult == DialogResult.OK)
                 {
                     targetConcept.FindAll().OfType<IDataSourceReferencer>()
                         .ForEach(x =>

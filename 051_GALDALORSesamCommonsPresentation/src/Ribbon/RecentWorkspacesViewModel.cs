@@ -94,7 +94,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Ribbon
         /// </summary>
         protected virtual IList<MenuItemViewModel> CreateContextMenuItems()
         {
-            MenuItemViewModel contextMenu = new MenuItemViewModel(this);
+            MenuItemViewModel contextMenu = new MenuItemViewModel(this, this);
 
             //Pin/unpin
             string togglePinStatusKey = this.LocalizationService.GetString(this.SelectedItem.IsPinned ? LocalizationKeys.UnpinFromList : LocalizationKeys.PinToList, typeof(RecentWorkspacesViewModel));

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 
-using GALDALOR.Sesam.Commons.ModelCore.Actions;
 
 namespace GALDALOR.Sesam.Commons.PresentationCore.Ribbon
 {

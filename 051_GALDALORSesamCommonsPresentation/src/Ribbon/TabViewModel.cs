@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sesam.Commons.ModelCore.Actions;
 
 namespace GALDALOR.Sesam.Commons.PresentationCore.Ribbon
 {

@@ -1,6 +1,5 @@
 using System;
 
-using GALDALOR.Sesam.Commons.ModelCore.Actions;
 
 namespace GALDALOR.Sesam.Commons.PresentationCore.Ribbon
 {

@@ -1,4 +1,3 @@
-using GALDALOR.Sesam.Commons.ModelCore.Actions;
 
 namespace GALDALOR.Sesam.Commons.PresentationCore.Ribbon
 {
