@@ -4,7 +4,7 @@
 namespace OBBEBEX.One.Graphics
 {
     /// <summary>A node of a 3D scene.</summary>
-    public abstract class Model
+    public abstract partial class Model
     {
     }
 

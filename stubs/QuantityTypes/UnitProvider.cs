@@ -58,6 +58,16 @@ public class UnitProvider : IUnitProvider
         var text = input.Trim();
         provider ??= Culture;
         var table = Table(type);
+        // A bare unit symbol is one of that unit (126 reads display units this way, e.g. "mm").
+        lock (sync)
+        {
+            if (table.Units.TryGetValue(text, out var bare))
+            {
+                result = bare;
+                return true;
+            }
+        }
+
         // The longest leading number whose remainder is empty or a unit symbol of the type.
         for (var i = text.Length; i > 0; i--)
         {

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using OBBEBEX.One.Geometry;
 using OBBEBEX.One.Graphics;
+using Color = OBBEBEX.One.Graphics.Color;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using static OBBEBEX.One.Graphics.GestureManager;
+using OBBEBEX.One.Graphics.GestureManager;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.Measurement;
 

@@ -4,6 +4,7 @@ using System.Globalization;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using OBBEBEX.One.Geometry;
 using OBBEBEX.One.Graphics;
+using Color = OBBEBEX.One.Graphics.Color;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.Measurement
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 
 using OBBEBEX.One.Graphics;
+using Color = OBBEBEX.One.Graphics.Color;
 using OBBEBEX.One.Graphics.GestureManager;
 using OBBEBEX.One.Geometry;
 using GALDALOR.Sesam.Commons.ConceptCore;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using OBBEBEX.One.Graphics;
+using Color = OBBEBEX.One.Graphics.Color;
 using GALDALOR.Sesam.Commons.ConceptCore;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.Measurement
