@@ -7,9 +7,9 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro;
 /// <summary>
 /// Adds and removes ribbon keyboard bindings; a null gesture is ignored by both methods.
 /// </summary>
-public class BehaviorHelper
+public static class BehaviorHelper
     {
-        public static void AddInputBinding(RibbonBehavior ribbonBehavior, InputGesture inputGesture, ICommand command, object commandParameter = null)
+        public static void AddInputBinding(this RibbonBehavior ribbonBehavior, InputGesture inputGesture, ICommand command, object commandParameter = null)
         {
             if (inputGesture == null)
             {
@@ -19,7 +19,7 @@ public class BehaviorHelper
             ribbonBehavior.InputBindings.Items.Add(new InputBinding(command, inputGesture) { CommandParameter = commandParameter });
         }
 
-        public static void RemoveInputBinding(RibbonBehavior ribbonBehavior, InputGesture inputGesture)
+        public static void RemoveInputBinding(this RibbonBehavior ribbonBehavior, InputGesture inputGesture)
         {
             if (inputGesture == null)
             {

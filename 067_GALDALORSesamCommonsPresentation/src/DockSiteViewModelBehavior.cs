@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using ActiproSoftware.Windows;
 using ActiproSoftware.Windows.Controls.Docking;
-using GALDALOR.Sesam.Commons.PresentationCore.Model.Docking;
 
 namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
 {

@@ -10,7 +10,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro;
 /// </summary>
 public static class RibbonExtensions
     {
-        public static void LoadQuickAccessToolBarFromString(this Ribbon ribbon, string s)
+        public static void LoadQuickAccessToolBarFromString(this ActiproSoftware.Windows.Controls.Ribbon.Ribbon ribbon, string s)
         {
             // A null, empty or blank string means nothing was saved, so the toolbar is seeded with
             // clones of the common items instead of being deserialized.
@@ -29,7 +29,7 @@ public static class RibbonExtensions
             ribbon.DeserializeQuickAccessToolBarItems(s);
         }
 
-        public static string SaveQuickAccessBarToString(this Ribbon ribbon)
+        public static string SaveQuickAccessBarToString(this ActiproSoftware.Windows.Controls.Ribbon.Ribbon ribbon)
         {
             return ribbon.SerializeQuickAccessToolBarItems();
         }
