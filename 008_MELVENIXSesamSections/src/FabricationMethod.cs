@@ -6,6 +6,7 @@ namespace MELVENIX.Sesam.Sections
     public enum FabricationMethod: int
     {
 		Unknown = 0x0,
+		Other = Unknown,
 		Rolled = 0x1,
 		Welded = 0x2,
     }

@@ -123,7 +123,7 @@ public class SectionGeneral : Section
         CppClassHandler<SectionGeneral>.TryUpcast(this, handleSectionGeneral);
     }
 
-    public SectionGeneral(Double area, Double ix, Double iy, Double iz, Double iyz, Double wxmin, Double wymin, Double wzmin, Double shary, Double sharz, Double shceny, Double shcenz, Double sy, Double sz, Double wpy, Double wpz, FabricationMethod fabricationMethod, GeneralPropertiesAlgorithm generalPropertiesAlgorithm) : base(new CppHandle(0))
+    public SectionGeneral(Double area, Double ix, Double iy, Double iz, Double iyz, Double wxmin, Double wymin, Double wzmin, Double shary, Double sharz, Double shceny, Double shcenz, Double sy, Double sz, Double wpy, Double wpz, FabricationMethod fabricationMethod = FabricationMethod.Unknown, GeneralPropertiesAlgorithm generalPropertiesAlgorithm = GeneralPropertiesAlgorithm.Computed) : base(new CppHandle(0))
     {
         // Every double is passed to the native call as its raw 64-bit pattern, so values arrive
         // exactly, with NaN and signed zero kept. Enums go as their integer value. The argument

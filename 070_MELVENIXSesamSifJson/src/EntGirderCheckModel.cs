@@ -6,7 +6,7 @@ namespace MELVENIX.Sesam.Sif.Json
     public static class EntCapacityModelTypeExtensions
     {
         /// <summary>
-        /// Only these four types count as girder models. Every other value, including any added to
+        /// Only the four girder capacity models (GCM1-GCM4) count. Every other value, including any added to
         /// the enum later, gives false. This drives which connection fields EntSGCMn.Validate
         /// requires.
         /// </summary>
@@ -14,10 +14,10 @@ namespace MELVENIX.Sesam.Sif.Json
         {
             return type switch
             {
-                EntCapacityModelType.FlatGirderPlatingStiffnerHorizontal => true,
-                EntCapacityModelType.FlatGirderWeb => true,
-                EntCapacityModelType.AngleFlatGirderWeb => true,
-                EntCapacityModelType.UnsymFlatGirderWebFlangeAtTopOrBottom => true,
+                EntCapacityModelType.GCM1 => true,
+                EntCapacityModelType.GCM2 => true,
+                EntCapacityModelType.GCM3 => true,
+                EntCapacityModelType.GCM4 => true,
                 _ => false,
             };
         }

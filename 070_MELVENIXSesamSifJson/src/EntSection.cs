@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 namespace MELVENIX.Sesam.Sif.Json

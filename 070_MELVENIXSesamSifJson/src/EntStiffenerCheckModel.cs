@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 namespace MELVENIX.Sesam.Sif.Json
 {
     /// <summary>

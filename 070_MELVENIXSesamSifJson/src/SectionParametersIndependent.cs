@@ -30,7 +30,7 @@ namespace MELVENIX.Sesam.Sif.Json
 
         public SectionParametersIndependent()
         {
-            WebOrientation = WebOrientation.POS;
+            WebOrientation = WebOrientation.Positive;
             FilletRadius = 0;
             FilletRadiusInner = 0;
             FlangeThickness = NotDefinedSectionParameter;

@@ -29,7 +29,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
         /// <param name="hotSpotFinalResults">Accumulated final results indexed by result point id.</param>
         /// <returns>An angle assessment composite result.</returns>
         public IAngleAssessment Create(
-            (int MemberModelId, int HotSpotModelId) hotSpotModelId,
+            (int, int) hotSpotModelId,
             SortedDictionary<int, IAngleAnalysis> hotSpotPrincipalStressAngles,
             SortedDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults)
         {

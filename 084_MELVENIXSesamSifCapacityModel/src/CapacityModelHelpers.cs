@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MELVENIX.Sesam.Sif.FiniteElement;
 using MELVENIX.Sesam.SifApi.CapacityModel;
+using Geometry = MELVENIX.Sesam.Sif.Json.Geometry;
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 
 /// <summary>

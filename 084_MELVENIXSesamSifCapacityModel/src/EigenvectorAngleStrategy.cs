@@ -14,7 +14,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
         public bool IsStandardMethod => true;
 
         /// <inheritdoc/>
-        public (SortedDictionary<int, IAngleAnalysis> Angles, IReadOnlyList<string> Diagnostics) Assess(
+        public (SortedDictionary<int, IAngleAnalysis>, IReadOnlyList<string>) Assess(
             (int, int) hotSpotModelId,
             SortedDictionary<int, IAngleAnalysis> hotSpotPrincipalStressAngles,
             SortedDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults)

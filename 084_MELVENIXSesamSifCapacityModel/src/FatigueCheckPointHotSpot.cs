@@ -150,7 +150,7 @@ public class FatigueCheckPointHotSpot : FatigueCheckPoint, IFatigueCheckPointHot
         }
     }
 
-    public List<(string diagnosticsMessage, int diagnosticsInteger)> Diagnostics { get; }
+    public List<(string, int)> Diagnostics { get; }
     public SortedDictionary<int, List<ElementLevelEntry>> ElementLevels { get; private set; } // { key = level[0,1,2,...] }
     public SortedDictionary<int, Dictionary<int, Point>> NodeLevels { get; } // { key = level[0,1,2,...] }
     public IFatigueExtrapolateData FatigueExtrapolateData { get; }
@@ -200,7 +200,7 @@ public class FatigueCheckPointHotSpot : FatigueCheckPoint, IFatigueCheckPointHot
         throw new NotSupportedException("SetResultAdapter is not supported for hot spot check points. Use SetResultSpecifications instead.");
     }
 
-    public override void SetResultAdapter(ISesamCoreElementStressComputer sesamCoreElementStressComputer, (List<IResultPointLayer> resultPointLayers, List<IResultPointLayer> otherStandardResultPointLayers) standardResultPoints)
+    public override void SetResultAdapter(ISesamCoreElementStressComputer sesamCoreElementStressComputer, (List<IResultPointLayer> Closed, List<IResultPointLayer> Open) standardResultPoints)
     {
         throw new NotSupportedException("SetResultAdapter is not supported for hot spot check points. Use SetResultSpecifications instead.");
     }

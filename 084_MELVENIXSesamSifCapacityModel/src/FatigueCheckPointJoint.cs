@@ -64,7 +64,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
     }
     /// <inheritdoc />
     /// <exception cref="NotSupportedException">Thrown because this method is not supported for joint check points.</exception>
-    public override void SetResultAdapter(ISesamCoreElementStressComputer sesamCoreElementStressComputer, (List<IResultPointLayer> upperPoint, List<IResultPointLayer> lowerPoint) standardResultPoints)
+    public override void SetResultAdapter(ISesamCoreElementStressComputer sesamCoreElementStressComputer, (List<IResultPointLayer> Closed, List<IResultPointLayer> Open) standardResultPoints)
     {
       throw new NotSupportedException("SetResultAdapter is not supported for joint check points.");
     }

@@ -6,6 +6,7 @@ using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.Graph;
 using System.Globalization;
 using DataClasses = MELVENIX.Sesam.SifApi.DataTypes;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 /// <summary>

@@ -6,7 +6,7 @@ using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.SifApi.Graph;
 using MELVENIX.Sesam.Sif.Graph;
-using MELVENIX.Sesam.Sif.Graph.GraphAlgorithmsSparse;
+using static MELVENIX.Sesam.Sif.Graph.GraphAlgorithmsSparse;
 using MELVENIX.Sesam.SifApi.Core;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel

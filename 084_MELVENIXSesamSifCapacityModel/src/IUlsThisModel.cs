@@ -3,6 +3,7 @@ using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
+using Geometry = MELVENIX.Sesam.Sif.Json.Geometry;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel
 {

@@ -1,4 +1,5 @@
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using MELVENIX.Sesam.SifApi.CapacityModel;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 

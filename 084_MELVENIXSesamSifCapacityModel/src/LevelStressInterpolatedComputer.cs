@@ -1,6 +1,6 @@
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.Surface;
+//TMPusing MELVENIX.Sesam.SifApi.Core.Surface;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 

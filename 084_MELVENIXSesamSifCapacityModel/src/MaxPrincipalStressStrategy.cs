@@ -87,7 +87,7 @@ public class MaxPrincipalStressStrategy : IElementMethodStrategy {
 	public void SelectComponents(
 		WnlContext wnlContext,
 		int resultPointId,
-		List<(int selectedComponent, List<double> principalStressValues, double[] direction)> list,
+		List<(int, List<double> ps, double[] pv)> list,
 		double[] principalStresses,
 		double[] principalStressDirectionVectors,
 		int numberOfPrincipalStresses)

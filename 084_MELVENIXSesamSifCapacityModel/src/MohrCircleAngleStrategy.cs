@@ -19,8 +19,8 @@ public sealed class MohrCircleAngleStrategy : IAngleAssessmentStrategy {
 	public bool IsStandardMethod => false;
 
 	/// <inheritdoc />
-	public (SortedDictionary<int, IAngleAnalysis> HotSpotPrincipalStressAngles, IReadOnlyList<string> Warnings) Assess(
-			(int GlobalAnalysisIdentifier, int ModelIdentifier) hotSpotModelId,
+	public (SortedDictionary<int, IAngleAnalysis>, IReadOnlyList<string>) Assess(
+			(int, int) hotSpotModelId,
 			SortedDictionary<int, IAngleAnalysis> hotSpotPrincipalStressAngles,
 			SortedDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults) {
 		// Built anew on each call; the hotSpotPrincipalStressAngles argument is neither read nor

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.Core.Reporting;
+//TMPusing MELVENIX.Sesam.SifApi.Core.Reporting;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MELVENIX.Sesam.SifApi.Core.Reporting;
+//TMPusing MELVENIX.Sesam.SifApi.Core.Reporting;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 

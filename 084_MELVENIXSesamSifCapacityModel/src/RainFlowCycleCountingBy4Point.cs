@@ -61,7 +61,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
         }
 
 
-        public List<(int Start, int End)> Count(IPeakAndValleyData peakAndValleyData, bool isNotTheFirstSeries = false)
+        public List<(int, int)> Count(IPeakAndValleyData peakAndValleyData, bool isNotTheFirstSeries = false)
         {
             var cycleIndices = new List<(int Start, int End)>();
 
@@ -114,8 +114,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
         /// <summary>
         /// Set of all Cycles as mean and Range
         /// </summary>
-        public List<(double Mean, double Range)> Cycles { get; set; }
-        public List<(int Start, int End)> CycleIndices { get; }
+        public List<(double, double)> Cycles { get; set; }
+        public List<(int, int)> CycleIndices { get; }
         public List<List<double>> AssociatedRanges { get; }
 
 

@@ -12,6 +12,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel;
 /// </summary>
 public class RainflowCycleCount : IRainflowCycleCount
 {
+    /// <summary>Counting methods the factories name: 0 = 3-point (ASTM), 1 = 4-point.</summary>
+    public const int Method3Point = 0, Method4Point = 1;
+
     #region Core
     public RainflowCycleCount(List<double> timeSeries, bool addFirstPoint = false, bool ignoreTheResidual = false)
     {
@@ -244,9 +247,9 @@ public class RainflowCycleCount : IRainflowCycleCount
     /// <summary>
     /// The count is always 1.0 per range. Halves would only come from the 4-point counter path.
     /// </summary>
-    public List<(double count, double range)> Cycles { get; set; }
+    public List<(double, double)> Cycles { get; set; }
 
-    public List<(int start, int end)> CycleIndices { get; }
+    public List<(int, int)> CycleIndices { get; }
 
     public List<List<double>> AssociatedRanges { get; }
 

@@ -107,7 +107,7 @@ public class Screening2DStrategy : IElementMethodStrategy
     /// Selects all principal stress range components.
     /// Validates that exactly 2 principal stresses are provided (Screening requires plane stress).
     /// </summary>
-    public void SelectComponents(WnlContext wnlContext, int resultPointId, List<(int PrincipalStressComponentNumber, List<double> PrincipalStressValue, double[] PrincipalStressDirectionVector)> list, double[] principalStresses, double[] principalStressDirectionVectors, int numberOfPrincipalStresses)
+    public void SelectComponents(WnlContext wnlContext, int resultPointId, List<(int, List<double> ps, double[] pv)> list, double[] principalStresses, double[] principalStressDirectionVectors, int numberOfPrincipalStresses)
     {
         // The count is checked before selection so that a stress state that is not plane fails
         // here with a clear message instead of failing later inside the selector.

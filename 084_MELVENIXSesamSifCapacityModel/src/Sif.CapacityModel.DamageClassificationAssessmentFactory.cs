@@ -1,5 +1,6 @@
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using System.Linq;
+using ResultPointNo = int;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 

@@ -1,5 +1,6 @@
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using ResultPointNo = int;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 

@@ -2,6 +2,7 @@ using System.Collections.Immutable;
 using MELVENIX.Sesam.Sif.FiniteElement;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.SifApi.Graph;
+using DataTypes = MELVENIX.Sesam.SifApi.DataTypes;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 

@@ -4,6 +4,7 @@ using MELVENIX.Sesam.SifApi.DataTypes;
 using System.Globalization;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.Sif.Json;
+using Geometry = MELVENIX.Sesam.Sif.Json.Geometry;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel
 {

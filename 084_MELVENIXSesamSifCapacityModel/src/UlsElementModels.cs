@@ -1,3 +1,6 @@
+using MELVENIX.Sesam.SifApi.Core;
+using MELVENIX.Sesam.SifApi.DataTypes;
+
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 
 /// <summary>

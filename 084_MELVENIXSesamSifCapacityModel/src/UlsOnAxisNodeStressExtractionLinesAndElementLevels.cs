@@ -6,6 +6,7 @@ using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.SifApi.Graph;
+using Geometry = MELVENIX.Sesam.Sif.Json.Geometry;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 

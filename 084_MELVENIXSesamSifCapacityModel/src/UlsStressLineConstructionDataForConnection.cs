@@ -3,6 +3,7 @@ using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.SifApi.Core;
 using static MELVENIX.Sesam.Sif.CapacityModel.UlsThisModelEnums;
+using Geometry = MELVENIX.Sesam.Sif.Json.Geometry;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel
 {

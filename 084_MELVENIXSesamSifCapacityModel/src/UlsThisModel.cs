@@ -6,6 +6,7 @@ using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using static MELVENIX.Sesam.Sif.CapacityModel.UlsThisModelEnums;
+using Geometry = MELVENIX.Sesam.Sif.Json.Geometry;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 

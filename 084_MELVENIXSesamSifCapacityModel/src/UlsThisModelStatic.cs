@@ -4,6 +4,7 @@ using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.SifApi.Graph;
 using System.Globalization;
+using Geometry = MELVENIX.Sesam.Sif.Json.Geometry;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 

@@ -40,7 +40,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// </summary>
         double GetCircularStdDevDeg();
 
-        (double rayleighR, double pValue) GetRayleighTestStatistic();
+        (double TestStatistic, double PValue) GetRayleighTestStatistic();
 
         double GetSecondTrigonometricMoment();
 
@@ -50,10 +50,10 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// </summary>
         double GetBimodalityIndex();
 
-        (double lowerBoundDeg, double upperBoundDeg) GetCircularMeanConfidenceIntervalDeg(double confidenceLevel = 0.95);
+        (double LowerBoundDeg, double UpperBoundDeg) GetCircularMeanConfidenceIntervalDeg(double confidenceLevel = 0.95);
 
-        (double maxExcursionDeg, bool isBimodal) GetMaxAngularExcursion(double halfBandDeg = 10.0);
+        (double MaxExcursionDeg, bool StaysWithinBand) GetMaxAngularExcursion(double halfBandDeg = 10.0);
 
-        (double overallCpi, ProportionalityRiskLevel riskLevel, string recommendation) ComputeProportionalityIndex(System.Collections.Generic.IReadOnlyList<double> boundariesDeg);
+        (double PIScore, ProportionalityRiskLevel RiskLevel, string? InconclusiveReason) ComputeProportionalityIndex(System.Collections.Generic.IReadOnlyList<double> boundariesDeg);
     }
 }

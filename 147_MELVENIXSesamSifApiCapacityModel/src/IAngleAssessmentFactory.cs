@@ -11,7 +11,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// Creates an angle assessment given the angle per result point and the assessment log.
         /// </summary>
         IAngleAssessment Create(
-            (int modelNumber, int patchTypeCode) hotSpotModelId,
+            (int, int) hotSpotModelId,
             SortedDictionary<int, IAngleAnalysis> hotSpotPrincipalStressAngles,
             SortedDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults);
     }

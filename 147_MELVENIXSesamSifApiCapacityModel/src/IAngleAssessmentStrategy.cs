@@ -33,7 +33,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// assessment: list of log messages).
         /// </returns>
         (SortedDictionary<int, IAngleAnalysis>, IReadOnlyList<string>) Assess(
-            (int modelNumber, int patchTypeCode) hotSpotModelId,
+            (int, int) hotSpotModelId,
             SortedDictionary<int, IAngleAnalysis> hotSpotPrincipalStressAngles,
             SortedDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults
         );

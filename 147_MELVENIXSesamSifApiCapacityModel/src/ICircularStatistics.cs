@@ -18,6 +18,6 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// </summary>
         double GetMeanResultantLength();
         double GetCircularStdDevDeg();
-        (double maxExcursionDeg, bool isBimodal) GetMaxAngularExcursion(double halfBandDeg = 10.0);
+        (double MaxExcursionDeg, bool StaysWithinBand) GetMaxAngularExcursion(double halfBandDeg = 10.0);
     }
 }

@@ -32,7 +32,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// <summary>
         /// Each inner list holds the entries of one time step, tagged with their result point id.
         /// </summary>
-        List<List<(int rpId, PrincipalStressHistoryEntry entry)>> GetPrincipalStressHistory();
+        List<List<(int TimeStepId, PrincipalStressHistoryEntry Entry)>> GetPrincipalStressHistory();
         /// <summary>
         /// This flag must be set before ComputePrincipalStress runs for that call to record
         /// history.

@@ -56,7 +56,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// The effective stress method chooses how the stress components are combined before damage
         /// is computed.
         /// </summary>
-        List<(int resultCaseIdentifier, double[] Damage)> ComputeDamage(IFatigueRunData fatigueRunData, IRainflowCycleCountAccumulator rainflowCycleCountAccumulator, ITimeStepInformation timeStepData, CoreDefinitions.SesamFatigueHotSpotEffectiveStressMethod method);
+        List<(int componentNumber, double[] damage)> ComputeDamage(IFatigueRunData fatigueRunData, IRainflowCycleCountAccumulator rainflowCycleCountAccumulator, ITimeStepInformation timeStepData, CoreDefinitions.SesamFatigueHotSpotEffectiveStressMethod method);
 
     }
 }

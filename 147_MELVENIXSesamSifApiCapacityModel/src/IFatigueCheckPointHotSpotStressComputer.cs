@@ -21,7 +21,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// The second-order variant also returns a list of doubles alongside the stresses, for
         /// higher-order extrapolation.
         /// </summary>
-        ValueTuple<SortedDictionary<int, List<double[]>>, List<double>> GetSecondOrderStressesForExtrapolation(ITimeStepAndResult result);
+        (SortedDictionary<int, List<double[]>> LevelStresses, List<double> ResultPoints) GetSecondOrderStressesForExtrapolation(ITimeStepAndResult result);
 
         IFatigueCheckPointHotSpotPatchGeometry FatigueCheckPointHotSpotPatchGeometry { get; }
 

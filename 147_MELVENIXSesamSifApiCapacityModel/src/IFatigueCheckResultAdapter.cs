@@ -16,11 +16,11 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
             IElementStressResultSpecification finiteElementResultSpecification);
 
         /// <summary>
-        /// The standard result points are passed as two lists of layers, named first and second.
+        /// The standard result points are passed as two lists of layers, named Closed and Open.
         /// </summary>
         void SetResultAdapter(
             ISesamCoreElementStressComputer sesamCoreElementStressComputer,
-            (System.Collections.Generic.List<IResultPointLayer> first, System.Collections.Generic.List<IResultPointLayer> second) standardResultPoints);
+            (System.Collections.Generic.List<IResultPointLayer> Closed, System.Collections.Generic.List<IResultPointLayer> Open) standardResultPoints);
 
         /// <summary>
         /// IsResultAdapterAssigned should be true before results are read through the adapter.

@@ -8,6 +8,6 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
     /// </summary>
     public interface IProportionalityAssessment
     {
-        (double overallCpi, ProportionalityRiskLevel riskLevel, string recommendation) ComputeProportionalityIndex(IReadOnlyList<double> boundariesDeg);
+        (double PIScore, ProportionalityRiskLevel RiskLevel, string? InconclusiveReason) ComputeProportionalityIndex(IReadOnlyList<double> boundariesDeg);
     }
 }

@@ -1,0 +1,24 @@
+namespace MELVENIX.Sesam.Sif.CapacityModel;
+
+/// <summary>
+/// Warnings a ULS capacity-model run collects instead of throwing, when the caller asks to ignore
+/// the error (e.g. a transformed stress state that is not plane).
+/// </summary>
+public class SesamCoreUlsWarning
+{
+    private readonly List<string> _planeStressStateWarnings = new();
+
+    public IReadOnlyList<string> PlaneStressStateWarnings => _planeStressStateWarnings;
+
+    /// <summary>
+    /// Records the message once; repeated messages are counted in <see cref="PlaneStressStateWarningCount"/>.
+    /// </summary>
+    public void UpdatePlaneStressStateWarningMessage(string message)
+    {
+        PlaneStressStateWarningCount++;
+        if (!_planeStressStateWarnings.Contains(message))
+            _planeStressStateWarnings.Add(message);
+    }
+
+    public int PlaneStressStateWarningCount { get; private set; }
+}
