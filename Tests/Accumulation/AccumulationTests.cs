@@ -3,6 +3,7 @@ using MELVENIX.Sesam.Results.Floating.Accumulation;
 using MELVENIX.Sesam.Results.Floating.Core;
 using MELVENIX.Sesam.Results.Floating.Helpers;
 using MELVENIX.Sesam.Results.Floating.Reading;
+using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.Sif.Storage.Fatigue;
 using Tests.Host;
 using Xunit;
@@ -116,5 +117,43 @@ public sealed class AccumulationTests : IDisposable
         Assert.Equal(0, OccurenceFactorCalculator.CalculateOccurrenceFactor(Case(0), With(ProbabilityMode.RelativeOccurrence, 20, false, Case(0))));
         // Probability without an accumulation time cannot be scaled.
         Assert.Throws<ArgumentException>(() => OccurenceFactorCalculator.CalculateOccurrenceFactor(three, With(ProbabilityMode.Probability, null, false, three)));
+    }
+
+    // A screening result file: element 5's check point 1 with two result points (lower and upper
+    // side), at one or two candidate angles.
+    private FileInfo WriteScreeningResults(params (double Lower, double Upper)[] angles)
+    {
+        var path = Path.Combine(_folder, $"screening{angles.Length}.SIN");
+        using (var stream = File.Create(path))
+        using (var writer = FatigueResultWriterFactory.Create(stream, 1, 1))
+        {
+            writer.DefineFatigueCheckPoint(1, [(0, 0)], [angles.Length], 5, 1, 2, 100);
+            for (var angle = 0; angle < angles.Length; angle++)
+                writer.AddCheckPointResults(1, 1, 0, angle, 30 * angle,
+                    [ResultPointDamageResultFactory.Create(1, angles[angle].Lower, 1e6), ResultPointDamageResultFactory.Create(2, angles[angle].Upper, 1e6)]);
+            writer.FinalizeFatigueCheckPointResults(1, 1);
+        }
+        return new FileInfo(path);
+    }
+
+    private static readonly SifScreeningModelJson ScreeningModel = new()
+    {
+        Header = new SifHeaderJson { Program = "tests" },
+        ScreeningElements = [new SifScreeningElementJson { CheckPointId = 1, Element = 5, Nodes = [1, 2], WeldNormalLine = new WeldNormalLineJson { Vector = new CoordinatesJson { Z = 1 } } }],
+    };
+
+    [Fact]
+    public void ScreeningDamageIsTheLargestOverTheAnglesOnEachSideAndOldFilesAreRefused()
+    {
+        var elements = FatigueResultAdministratorFactory.Create(WriteScreeningResults((1e-4, 3e-4), (2e-4, 1e-4)), ScreeningModel, _folder, _folder).ReadResults(10);
+
+        var element = Assert.Single(elements.Values);
+        Assert.Equal((1, 5), (element.Checkpoint.Id, element.Checkpoint.ElementId));
+        var damage = Assert.Single(element.FatigueLimitStateResults[0].Damage);
+        Assert.Equal((2e-3, 3e-3), (Math.Round(damage.DamageLower, 9), Math.Round(damage.DamageUpper, 9)));
+
+        // A result point that appears only once is the layout of files from Sesam Core older than 4.1.0.
+        var old = FatigueResultAdministratorFactory.Create(WriteScreeningResults((1e-4, 3e-4)), ScreeningModel, _folder, _folder);
+        Assert.Throws<InvalidOperationException>(() => old.ReadResults(10));
     }
 }
