@@ -374,7 +374,7 @@ public sealed class ResultBlock(int id, ResultBlock.ResultType resultType, Resul
 
 public sealed class ResultValuesBlock(int id, ResultValuesBlock.ResultValueDimension dimension, bool withIds) : Block(id)
 {
-    public enum ResultValueDimension { Scalar = 1, Vector3D = 3, Vector6D = 6 }
+    public enum ResultValueDimension { Scalar = 1, Vector3D = 3 }
 
     public ResultValueDimension Dimension { get; } = dimension;
 
