@@ -11,6 +11,7 @@ public class ScoreHostTests
         var (helpCode, help) = AppRunner.Run("score", "score.dll", folder, none, "--help");
         Assert.Equal(0, helpCode);
         Assert.Contains("Usage: score", help);
+        Assert.Contains("accumulation", help); // 026's verb, composed from MELVENIX.Sesam.Core
 
         var (exitCode, _) = AppRunner.Run("score", "score.dll", folder, none, "no-such-verb");
         Assert.Equal(-100, (sbyte)exitCode);
