@@ -15,7 +15,7 @@ public class MassMatrix
     private double mass;
 
     // Public properties
-    public double Mass { get => 0; set { } }
+    public double Mass { get => mass; set => mass = value; }
 
     public Point3D CenterOfGravity
     {
@@ -137,10 +137,25 @@ public class MassMatrix
         return null;
     }
 
+    /// <summary>Moves the centre of gravity into the transformation's target coordinates.</summary>
     public MassMatrix Transform(Matrix3D transform)
     {
-        return null;
+        centerOfGravity = transform.Transform(centerOfGravity);
+        return this;
     }
+
+    /// <summary>Adds a point mass: the total mass grows and the centre of gravity moves toward it.</summary>
+    public void Add(Point3D position, double pointMass)
+    {
+        if (mass + pointMass == 0)
+            return;
+        var f = pointMass / (mass + pointMass);
+        centerOfGravity = new Point3D(centerOfGravity.X + (position.X - centerOfGravity.X) * f,
+            centerOfGravity.Y + (position.Y - centerOfGravity.Y) * f, centerOfGravity.Z + (position.Z - centerOfGravity.Z) * f);
+        mass += pointMass;
+    }
+
+    public Point3D CalculateCenterOfGravity() => centerOfGravity;
 
     /// <summary>
     /// Translates the moments of inertia to a new position described by the direction and length of the translation vector. By default positive translation is assumed.

@@ -30,6 +30,9 @@ namespace GALDALOR.Belvara.Commons.ElementModel
         /// </summary>
         public Point3D Position { get => position; internal set => position = value; }
 
+        /// <summary>The node's label: its external number.</summary>
+        public string Name => ExternalNodeNumber.ToString();
+
         public override string ToString()
         {
             return $"Node number: {NodeNumber}, External number: {ExternalNodeNumber}";

@@ -3,7 +3,6 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
     using System.Collections.Generic;
     using OBBEBEX.One.Geometry;
     using GALDALOR.Sesam.Commons.Geometry.Evaluation;
-    using OBBEBEX.Commons.Mathematics.QuantitiesTypes;
     using System.Runtime.CompilerServices;
 
     /// <summary>
@@ -47,7 +46,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
 
         /// <exclude />
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal override void SetReferences(ElementDataReference elref, SuperElementLoader temporaryData) { }
+        internal override void SetReferences(ElementDataReference elref, SuperElementLoader temporaryData) => base.SetReferences(elref, temporaryData);
 
         /// <exclude />
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -2,8 +2,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
     using System;
     using System.Collections.Generic;
     using OBBEBEX.One.Geometry;
+    using GALDALOR.Belvara.Commons.ElementModel;
     using GALDALOR.Sesam.Commons.Geometry.Evaluation;
-    using OBBEBEX.Commons.Mathematics.QuantitiesTypes;
     using System.Runtime.CompilerServices;
 
     /// <summary>
@@ -239,9 +239,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
         /// <returns>The mass matrix of the element.</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override MassMatrix GetMassMatrix(SuperElement parent, Plane? crossSection, double? inputDensity = null) {
-            // Returns null for any plane or density, so callers summing mass must skip null
-            // results.
-            return null;
+            return base.GetMassMatrix(parent, crossSection, inputDensity);
         }
 
         /// <summary>
@@ -253,8 +251,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
         /// <returns>The mass matrix of the element.</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override MassMatrix GetMassMatrix(SuperElement parent, IList<Plane> crossSections, double? inputDensity = null) {
-            // The multi-plane overload behaves the same: null for any list of planes.
-            return null;
+            return base.GetMassMatrix(parent, crossSections, inputDensity);
         }
 
         /// <summary>
@@ -289,8 +286,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
         /// <returns>Index Array.</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override int[] GetTriangles(int llc) {
-            // Returns null for every load case. Drawing code must not assume an index array.
-            return null;
+            return GetTriangleArray();
         }
 
         /// <summary>
@@ -337,7 +333,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
 
         /// <exclude />
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal override void SetReferences(ElementDataReference elref, SuperElementLoader temporaryData) { }
+        internal override void SetReferences(ElementDataReference elref, SuperElementLoader temporaryData) => base.SetReferences(elref, temporaryData);
 
         /// <exclude />
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -363,15 +359,21 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal TriangularMesh3D CreateTriangulatedMesh(SuperElement source) {
-            // Returns null for any source.
-            return null;
+            return new TriangularMesh3D(Points, GetTriangleArray());
         }
 
         /// <exclude />
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override int[] GetTriangleArray() {
-            // Returns null instead of one of the static triangle tables.
-            return null;
+            // The table of the element's node count: triangle, quad, 6-noded triangle, 8- and 9-noded quad.
+            switch (Nodes.Length) {
+                case 3: return TriangleShellTriangles;
+                case 4: return QuadShellTriangles;
+                case 6: return CurvedTriangularShellTriangles;
+                case 8: return CurvedQuadShellTriangles;
+                case 9: return NineNodedShellTriangles;
+                default: throw new ElementModelException($"A plate of {Nodes.Length} nodes has no triangle table.");
+            }
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using OBBEBEX.One.Geometry;
 using GALDALOR.Sesam.Commons.IO;
+using GALDALOR.Belvara.Commons.ElementModel;
 
 namespace GALDALOR.Sesam.Commons.ElementModel
 {
@@ -25,7 +26,11 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         private SuperElement so;
 
         public SuperElementModel(int seltyp)
-        { }
+        {
+            sn = new Dictionary<int, SuperElement> { [seltyp] = new SuperElement(seltyp) };
+            so = sn[seltyp];
+            sm = new SuperElementHierarchyNode(seltyp, null);
+        }
 
         protected SuperElementModel()
         { }
@@ -73,16 +78,22 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         }
 
         public static SuperElementModel Create(int superElementNumber)
-        { return null; }
+        { return new SuperElementModel(superElementNumber); }
 
         public static SuperElementModel Load(ISuperElementProvider provider,
             EventHandler<SifReader.ReadProgressEventArgs> progressChanged = null,
             EventHandler<ElementLoadingEventArgs> elementLoading = null,
             EventHandler<ErrorArgs> errorHandler = null,
             bool throwExceptionOnError = false)
-        { return null; }
+        {
+            return Load(provider, new LoadingOptions { ProgressChanged = progressChanged, ElementLoading = elementLoading, ErrorHandler = errorHandler, ThrowExceptionOnError = throwExceptionOnError });
+        }
         public static SuperElementModel Load(ISuperElementProvider provider, LoadingOptions options)
-        { return null; }
+        {
+            var model = new SuperElementModel();
+            model.LoadInternal(provider, options);
+            return model;
+        }
 
         public void AddModel(SuperElementModel model, Matrix3D transformation)
         { }
@@ -94,9 +105,9 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             {
                 if (e is PositionedElement p)
                 {
-                    foreach (Point3D point in p.GetPoints())
+                    foreach (Point3D local in p.GetPoints())
                     {
-                        point.Transform(m);
+                        Point3D point = local.Transform(m);
                         // An all-zero Rect3D is taken as "not yet started" and replaced by the
                         // first point. A model whose true box is a single point at the origin
                         // keeps being reset this way.
@@ -116,13 +127,13 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         {
             // Returns null when no super element has a load case with this id; if ids repeat, the
             // first match wins.
-            return sn.Values.SelectMany(se => se.LoadCases).FirstOrDefault(c => c.Id == lc)?.Name;
+            return sn.Values.SelectMany(se => se.LoadCases).FirstOrDefault(c => c.LoadCaseNumber == lc)?.Name;
         }
 
         public HashSet<int> GetLoadCases()
         {
             // Ids shared by several super elements appear only once.
-            return new HashSet<int>(sn.Values.SelectMany(se => se.LoadCases.Select(c => c.Id)));
+            return new HashSet<int>(sn.Values.SelectMany(se => se.LoadCases.Select(c => c.LoadCaseNumber)));
         }
 
         public MassMatrix GetMassMatrix(Plane? crossSection = null, Action<double> progressAction = null)
@@ -289,7 +300,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 
             sn = new Dictionary<int, SuperElement>();
 
-            Root = provider.Load(options);
+            Root = provider.Load(options, sn);
+            TopLevelSuperElement = sn[provider.TopLevelSuperElementNumber];
         }
 
         private void TraverseSuperElements(SuperElementHierarchyNode parent, Action<SuperElementHierarchyNode, SuperElement, Matrix3D> action, Matrix3D matrix)
@@ -301,8 +313,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             SuperElement se = parent.Model ? sn[parent.SuperElement.Value].CloneWithChildren() : null;
             // The node's own transformation is applied before the accumulated parent matrix, so a
             // child's local placement is composed inside its parent's.
-            if (parent.Transformation.HasValue)
-                matrix = Matrix3D.Multiply(parent.Transformation.Value, matrix);
+            if (parent.Transformation != null)
+                matrix = Matrix3D.Multiply(parent.Transformation, matrix);
             foreach (SuperElementHierarchyNode node in parent.Nodes)
                 TraverseSuperElements(node, action, matrix);
             if (se != null)

@@ -50,10 +50,10 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
       double cax = 0;
       double cay = 0;
       double caz = 0;
-      Model.SuperElementHierarchy().WalkHierarchy((shn, se, transform) => {
-        // Only the first substructure of each visited node is read, and the transform is not
+      Model.TraverseSuperElements((shn, se, transform) => {
+        // The elements of each visited super element are read, and the transform is not
         // applied.
-        foreach (Element element in se.Substructures[0].Elements) {
+        foreach (Element element in se.Elements) {
           if (element is not Plate p) {
             continue;
           }
@@ -100,8 +100,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public double GetVolume() {
       double totalVolume = 0;
-      Model.SuperElementHierarchy().WalkHierarchy((shn, se, transform) => {
-        foreach (Element element in se.Substructures[0].Elements) {
+      Model.TraverseSuperElements((shn, se, transform) => {
+        foreach (Element element in se.Elements) {
           if (element is not Plate p) {
             continue;
           }
@@ -117,24 +117,21 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Triangulate() {
-      Model.SuperElementHierarchy().WalkHierarchy(
+      Model.TraverseSuperElements(
         (shn, se, transform) => {
-          foreach (Element e in se.Substructures[0].Elements) {
+          foreach (Element e in se.Elements) {
             switch (e) {
               case Plate p:
                 // Meshes are keyed by element number, so the first plate seen with a number is
                 // used and later ones are skipped.
                 if (!Triangulations.ContainsKey(p.Number)) {
                   Triangulations.Add(p.Number,
-                    TriangularMesh3D.Create(p));
+                    p.CreateTriangulatedMesh(se));
                 }
                 break;
 
               // Beams, solids and other elements get no mesh here.
               case Beam b:
-                continue;
-
-              case Solid s:
                 continue;
 
               default:

@@ -1,0 +1,108 @@
+using System.Globalization;
+using System.Text;
+using GALDALOR.Sesam.Commons.ElementModel;
+using GALDALOR.Sesam.Commons.IO.NET;
+using OBBEBEX.One.Geometry;
+using Xunit;
+
+namespace Tests.ElementModel;
+
+/// <summary>104's super element model loaded from FEM files through 152's SuperElementProvider (issue 10, job 4).</summary>
+public sealed class ElementModelTests : IDisposable
+{
+    private readonly string _folder = Directory.CreateTempSubdirectory("elementmodel").FullName;
+
+    public void Dispose() => Directory.Delete(_folder, true);
+
+    private static string Card(string name, params double[] values)
+    {
+        var sb = new StringBuilder(name.PadRight(8));
+        for (int i = 0; i < values.Length; i++)
+        {
+            if (i > 0 && i % 4 == 0)
+                sb.Append('\n').Append(' ', 8);
+            sb.Append(values[i].ToString("E8", CultureInfo.InvariantCulture).PadLeft(16));
+        }
+        return sb.Append('\n').ToString();
+    }
+
+    private static double[] Translation(double x, double y, double z) => [1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, x, y, z, 1];
+
+    /// <summary>
+    /// Top level T1 (a beam) holding the plate panel T2 twice: moved by (10,0,0) and by (0,20,0).
+    /// </summary>
+    private string WriteModel(string panelElements = null)
+    {
+        File.WriteAllText(Path.Combine(_folder, "modelT1.FEM"),
+            Card("IDENT", 1, 1, 3) +
+            Card("HIERARCH", 9, 1, 1, 1, 1, 0, 0, 2, 2, 3) +
+            Card("HIERARCH", 7, 2, 2, 1, 2, 1, 1) +
+            Card("HIERARCH", 7, 3, 2, 1, 2, 2, 1) +
+            Card("HSUPTRAN", [18, 1, .. Translation(10, 0, 0)]) +
+            Card("HSUPTRAN", [18, 2, .. Translation(0, 20, 0)]) +
+            Card("GNODE", 1, 1, 6, 123456) + Card("GNODE", 2, 2, 6, 123456) +
+            Card("GCOORD", 1, 0, 0, 0) + Card("GCOORD", 2, 0, 0, 5) +
+            Card("GELMNT1", 1, 1, 15, 0, 1, 2) +
+            Card("MISOSEL", 1, 2.1e11, 0.3, 7850, 0, 0, 0, 3.55e8));
+        File.WriteAllText(Path.Combine(_folder, "modelT2.FEM"),
+            Card("IDENT", 1, 2, 3) +
+            Card("GNODE", 11, 1, 6, 123456) + Card("GNODE", 12, 2, 6, 123456) +
+            Card("GNODE", 13, 3, 6, 123456) + Card("GNODE", 14, 4, 6, 123456) +
+            Card("GCOORD", 1, 0, 0, 0) + Card("GCOORD", 2, 1, 0, 0) + Card("GCOORD", 3, 1, 1, 0) + Card("GCOORD", 4, 0, 1, 0) +
+            (panelElements ?? Card("GELMNT1", 101, 1, 24, 0, 1, 2, 3, 4)) +
+            Card("GELREF1", 1, 1, 0, 0, 0, 0, 0, 0, 1, 0, 0, 0) +
+            Card("GELTH", 1, 0.01, 5) +
+            Card("MISOSEL", 1, 2.1e11, 0.3, 7850, 0, 0, 0, 3.55e8) +
+            Card("TDLOAD", 4, 1, 104, 0) + "        Wave load\n");
+        return Path.Combine(_folder, "modelT1.FEM");
+    }
+
+    [Fact]
+    public void LoadsTwoLevelModelAndPlacesEachPanelByItsHierarchyTransform()
+    {
+        var loading = new List<int>();
+        var model = SuperElementModel.Load(new SuperElementProvider(WriteModel()),
+            new SuperElementModel.LoadingOptions { ElementLoading = (s, e) => loading.Add(e.SuperElementType) });
+
+        Assert.Equal([1, 2], loading);
+        Assert.Equal(1, model.TopLevelSuperElement.TypeNumber);
+        Assert.Equal(2, model.Root.Nodes.Count);
+        Assert.Equal("Wave load", model.GetLoadCaseName(1));
+
+        var plates = new List<Point3D[]>();
+        model.TraverseElements<Plate>((p, m) => plates.Add(p.GetPoints().Select(m.Transform).ToArray()));
+        Assert.Equal(2, plates.Count);
+        Assert.Contains(plates, p => p[2] == new Point3D(11, 1, 0));
+        Assert.Contains(plates, p => p[2] == new Point3D(1, 21, 0));
+        Assert.Equal(10, model.GetAllPoints().Count);
+
+        var panel = (Plate)model.SuperElements[2].Elements.Single();
+        Assert.Equal((101, 7850.0, 0.01), (panel.Number, panel.Material.Density, panel.Thickness.Value));
+        Assert.Equal([0, 1, 3, 3, 1, 2], panel.GetTriangles(1));
+
+        // Box over both placed panels and the beam (0..11, 0..21, 0..5).
+        var box = model.GetBoundingBox();
+        Assert.Equal((0, 0, 0, 11, 21, 5), (box.X, box.Y, box.Z, box.Width, box.Height, box.Depth));
+
+        // Shell mass 7850 * 0.01 * 1 m2 per placed panel, centred between the two panels.
+        var mass = model.GetMassMatrix();
+        Assert.Equal(157, mass.Mass, 6);
+        var cog = mass.CalculateCenterOfGravity();
+        Assert.Equal((5.5, 10.5), (Math.Round(cog.X, 6), Math.Round(cog.Y, 6)));
+    }
+
+    [Fact]
+    public void ElementOnAMissingNodeIsReportedAndSkippedOrStopsTheLoad()
+    {
+        string path = WriteModel(Card("GELMNT1", 101, 1, 24, 0, 1, 2, 3, 9) + Card("GELMNT1", 102, 2, 20, 0, 1, 2, 3, 4));
+        var errors = new List<ErrorArgs>();
+        var model = SuperElementModel.Load(new SuperElementProvider(path), errorHandler: (s, e) => errors.Add(e));
+
+        Assert.Empty(model.SuperElements[2].Elements);
+        Assert.Equal(["GELMNT1", "GELMNT1", "GELREF1"], errors.Select(e => e.Card.Ident));
+        Assert.Contains("unsupported element type 20", errors[1].Message);
+
+        Assert.Throws<ElementModelException>(() => SuperElementModel.Load(new SuperElementProvider(path), throwExceptionOnError: true));
+        Assert.Throws<ArgumentException>(() => SuperElementModel.Load(null, new SuperElementModel.LoadingOptions()));
+    }
+}
