@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Text;
 using GALDALOR.Sesam.Commons.ElementModel;
 using GALDALOR.Sesam.Commons.IO.NET;
+using MELVENIX.Sesam.Wind.Helpers.FEMFile;
 using OBBEBEX.One.Geometry;
 using Xunit;
 
@@ -89,6 +90,16 @@ public sealed class ElementModelTests : IDisposable
         Assert.Equal(157, mass.Mass, 6);
         var cog = mass.CalculateCenterOfGravity();
         Assert.Equal((5.5, 10.5), (Math.Round(cog.X, 6), Math.Round(cog.Y, 6)));
+    }
+
+    [Fact]
+    public void WindHelpersCountTheTopLevelBeamsAndThoseBetweenMudLineAndSeaLevel()
+    {
+        string path = WriteModel();
+        // The beam runs from z = 0 to z = 5: the sea level (mud line -30 plus depth 30) counts, the mud line does not.
+        Assert.Equal((1, 2), (Beams.GetNumberOfElementsInModel(path), Beams.GetNumberOfNodes(path)));
+        Assert.Equal(1, Beams.GetNumberOfElementsBetweenSeaLevelAndMudLine(path, -30, 30));
+        Assert.Equal(0, Beams.GetNumberOfElementsBetweenSeaLevelAndMudLine(path, 0, 4));
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 using GALDALOR.Sesam.Commons.ElementModel;
-using GALDALOR.Sesam.Commons.IO.SifReader;
+using static GALDALOR.Sesam.Commons.IO.SifReader;
 using GALDALOR.Sesam.Commons.IO;
 using GALDALOR.Sesam.Commons.IO.NET;
 using System;
