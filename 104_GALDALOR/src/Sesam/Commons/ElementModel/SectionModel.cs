@@ -111,35 +111,14 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// </summary>
         private void LoadInternal(ISectionModelReader reader)
         {
-            // Load model info
-            Name = reader.ReadModelTitle();
-            reader.ReadModelInfo(out bool isSymmetricFlag, out double apX, out double fpX);
+            SectionModel read = reader.ReadSectionModel();
+            Name = read.Name;
+            IsSymmetric = read.IsSymmetric;
+            ApX = read.ApX;
+            FpX = read.FpX;
 
-            IsSymmetric = isSymmetricFlag;
-            ApX = apX;
-            FpX = fpX;
-
-            // Load all sections
             SectionPatches.Clear();
-
-            // A patch is read only while the reader both advances and yields a header; the first
-            // false from either call ends the whole load.
-            while (reader.NextPatch() && reader.ReadPatchHeader(out string name, out SectionOrientation orientation))
-            {
-                var patch = new SectionPatch(name, orientation);
-
-                // Sections of one patch are read until the reader stops advancing or a section
-                // record fails to parse, whichever comes first.
-                while (reader.NextSection() &&
-                       reader.ReadSectionData(out string secName, out var flangeWidth, out var flangeHeight, out var flangeThickness, out var plateWidth))
-                {
-                    Section section = new Section(secName, flangeWidth, flangeHeight, flangeThickness, plateWidth);
-                    patch.AddSection(section);
-                }
-                // The patch is appended even when it received no sections, so empty patches
-                // survive a load.
-                SectionPatches.Add(patch);
-            }
+            SectionPatches.AddRange(read.SectionPatches);
         }
 
         #endregion Load

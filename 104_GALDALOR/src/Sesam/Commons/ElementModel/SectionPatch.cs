@@ -65,7 +65,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// <summary>
         /// Initializes a new instance of the SectionPatchClass class.
         /// </summary>
-        public SectionPatch(string name, SectionOrientation orientation)
+        public SectionPatch(string name, SectionOrientation orientation = SectionOrientation.None)
         {
             this.name = name;
             this.orientation = orientation;
@@ -92,38 +92,16 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         #region Exposed methods
 
         /// <summary>
-        /// Returns the bounding box given by the zero- and finite- offset of all the combined beam sections.
+        /// Returns the bounding box of the points of all the sections.
         /// </summary>
         /// <returns>The bounding box.</returns>
         public Rect3D GetBoundingBox()
         {
-            // Starts from a default box, which is returned unchanged when the patch has no
+            // Starts from an empty box, which is returned unchanged when the patch has no
             // sections.
-            Rect3D bounding = new Rect3D();
-            Section last = null;
+            Rect3D bounding = Rect3D.Empty;
             foreach (Section section in Sections)
-            {
-                Rect3D body = new Rect3D();
-                // Because last is set after the first pass, only the first section contributes to
-                // the box.
-                if (last == null)
-                {
-                    // Centred on Y with a half-width of the larger of plate and flange width, for
-                    // example plate 0.4 and flange 0.3 give X from -0.2 and width 0.4; depth is
-                    // zero.
-                    body = new Rect3D(
-                       new Point3D(
-                       new Length(-Math.Max(section.PlateWidth.Value / 2, section.FlangeWidth / 2).Value),
-                       new Length(0.0),
-                       new Length(0.0)),
-                          new Size3D(
-                          Math.Max(section.PlateWidth.Value, section.FlangeWidth),
-                          Math.Max(section.PlateWidth.Value, section.FlangeHeight),
-                          0.0));
-                    bounding.Join(body);
-                }
-                last = section;
-            }
+                bounding.Join(section.GetBoundingBox());
             return bounding;
         }
         #endregion
