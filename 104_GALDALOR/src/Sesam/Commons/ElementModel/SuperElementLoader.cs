@@ -163,13 +163,12 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         }
 
         /// <summary>
-        /// The element of a type number: beams (BEAS 15, BTSS 23) and shells (FQUS 24, FTRS 25, SCTS 26, SCQS 28);
-        /// null for the types the model does not hold.
+        /// The element of a type number: beams and shells; null for the types the model does not hold.
         /// </summary>
-        private static Element CreateElement(int eltyp) => eltyp switch
+        private static Element CreateElement(int eltyp) => (ElementType)eltyp switch
         {
-            15 or 23 => new Beam(),
-            24 or 25 or 26 or 28 => new Plate(),
+            ElementType.BEAS or ElementType.BTSS => new Beam(),
+            ElementType.FQUS or ElementType.FTRS or ElementType.SCTS or ElementType.SCQS => new Plate(),
             _ => null,
         };
 
