@@ -1,3 +1,5 @@
+using GALDALOR.Sesam.Commons;
+
 namespace GALDALOR.Belvara.Commons.ElementModel
 {
     /// <summary>
