@@ -93,6 +93,22 @@ public sealed class ElementModelTests : IDisposable
     }
 
     [Fact]
+    public void ClosedPlateModelTriangulatesToItsEnclosedVolume()
+    {
+        // A unit cube of six quad shells (FQUS), each numbered outward; no hierarchy, so the file is the model.
+        string cube = string.Concat(Enumerable.Range(1, 8).Select(n => Card("GNODE", n, n, 6, 123456) +
+            Card("GCOORD", n, (n - 1) % 4 is 1 or 2 ? 1 : 0, (n - 1) % 4 >= 2 ? 1 : 0, n > 4 ? 1 : 0)));
+        int[][] faces = [[1, 4, 3, 2], [5, 6, 7, 8], [1, 2, 6, 5], [4, 8, 7, 3], [1, 5, 8, 4], [2, 3, 7, 6]];
+        cube += string.Concat(faces.Select((f, i) => Card("GELMNT1", [i + 1, i + 1, 24, 0, .. f.Select(n => (double)n)])));
+        File.WriteAllText(Path.Combine(_folder, "cubeT1.FEM"), Card("IDENT", 1, 1, 3) + cube);
+
+        var triangulated = SuperElementModel.Load(new SuperElementProvider(Path.Combine(_folder, "cubeT1.FEM"))).Triangulate();
+
+        Assert.Equal(6, triangulated.Triangulations.Count);
+        Assert.Equal(1, triangulated.GetVolume(), 9);
+    }
+
+    [Fact]
     public void WindHelpersCountTheTopLevelBeamsAndThoseBetweenMudLineAndSeaLevel()
     {
         string path = WriteModel();
