@@ -102,10 +102,14 @@ public sealed class ElementModelTests : IDisposable
         cube += string.Concat(faces.Select((f, i) => Card("GELMNT1", [i + 1, i + 1, 24, 0, .. f.Select(n => (double)n)])));
         File.WriteAllText(Path.Combine(_folder, "cubeT1.FEM"), Card("IDENT", 1, 1, 3) + cube);
 
-        var triangulated = SuperElementModel.Load(new SuperElementProvider(Path.Combine(_folder, "cubeT1.FEM"))).Triangulate();
+        var model = SuperElementModel.Load(new SuperElementProvider(Path.Combine(_folder, "cubeT1.FEM")));
+        var triangulated = model.Triangulate();
 
         Assert.Equal(6, triangulated.Triangulations.Count);
         Assert.Equal(1, triangulated.GetVolume(), 9);
+        // Lengths doubled: eight times the volume.
+        model.Scale(2, 1);
+        Assert.Equal(8, model.Triangulate().GetVolume(), 9);
     }
 
     [Fact]

@@ -128,6 +128,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         {
             foreach (var n in Nodes)
                 n.Position = new Point3D(n.Position.X * lengthScaleFactor, n.Position.Y * lengthScaleFactor, n.Position.Z * lengthScaleFactor);
+            foreach (var e in Elements)
+                e.Points = e.Nodes.Select(n => n.Position).ToArray();
             foreach (var m in Materials)
                 m.Density *= densityScaleFactor;
             foreach (var t in Thicknesses)
