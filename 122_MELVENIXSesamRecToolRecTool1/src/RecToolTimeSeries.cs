@@ -188,12 +188,12 @@ namespace MELVENIX.Sesam.RecTool.RecTool1 {
             TryBuildTimeSeries(accumulator => {
                 // The static response cases and StaticLoadFactors are matched by index, so both
                 // must have the same order and length.
-                for (int case_index = 0; case_index < unitResponseDatabases.NumberOfUnitStaticResponses; case_index++) {
-                    var static_response = unitResponseDatabases.GetUnitStaticResponse(case_index);
+                for (int case_index = 0; case_index < (unitResponseDatabases.HasStaticResponse ? 1 : 0); case_index++) {
+                    var static_response = unitResponseDatabases.GetStaticResponse();
                     var load = loadManager.StaticLoadFactors[case_index];
                     // A case whose load sum cannot be filled is skipped silently instead of
                     // failing the whole series.
-                    if (static_response.TryFillStaticLoadSum(responseStatic)) {
+                    if (static_response.TryFillStaticResponseLoadSum(responseStatic)) {
                         AddStaticResponse(accumulator, responseStatic, load);
                     }
                 }

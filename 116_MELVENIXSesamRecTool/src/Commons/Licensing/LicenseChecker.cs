@@ -92,7 +92,7 @@ public class LicenseChecker : IDisposable
 
                 logger.LogCritical(message);
 
-                throw new Exception(message, ex);
+                throw new LicensingException(message, ex.ErrorCode);
             }
             catch (Exception ex)
             {

@@ -1,0 +1,6 @@
+namespace MELVENIX.Sesam.RecTool.HydSim.Interfaces
+{
+    public static class HydSimFunctionalityInterfaces
+    {
+    }
+}
