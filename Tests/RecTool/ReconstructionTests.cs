@@ -1,5 +1,6 @@
 using System.Globalization;
 using MELVENIX.Sesam.RecTool.RecTool1;
+using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.IO;
 using Tests.Host;
 
@@ -22,24 +23,16 @@ public sealed class ReconstructionTests : IDisposable
     // The forces on node 2 at step i: six components.
     private static double[] Force(int i) => [10 + 2 * Math.Sin(i), 3, -1, 0.5 * i, 0, 4 * Math.Cos(i)];
 
-    /// <summary>A two-node beam model with six nodal unit load cases on node 2 (also the model file), its metadata,
-    /// and a SIMA force file on node 2's position.</summary>
-    private (string Database, string Forces) WriteInput()
+    /// <summary>A two-node beam model (T1.SIN), six nodal unit load cases on node 2 on the same model (L1.SIN) with
+    /// their metadata, and a SIMA force file on node 2's position.</summary>
+    private (string Model, string Database, string Forces) WriteInput()
     {
-        var sin = Path.Combine(folder, "L1.SIN");
-        using (var writer = SesamDataFactory.CreateWriter(sin))
+        var model = WriteSif("T1.SIN", _ => { });
+        var sin = WriteSif("L1.SIN", writer =>
         {
-            writer.CreateTab("GNODE", [2], 2);
-            writer.CreateTab("GCOORD", [2], 2);
-            writer.CreateTab("GELMNT1", [1], 1);
             writer.CreateTab("RDRESREF", [6], 6);
             writer.CreateTab("RVNODDIS", [6, 2], 12);
             writer.CreateTab("RSUMLOAD", [6], 6);
-            writer.Write("GNODE", [5, 1, 1, 6, 123456]);
-            writer.Write("GNODE", [5, 2, 2, 6, 123456]);
-            writer.Write("GCOORD", [5, 1, 0, 0, 0]);
-            writer.Write("GCOORD", [5, 2, 10, 0, 0]);
-            writer.Write("GELMNT1", [7, 1, 1, 15, 0, 1, 2]);
             for (int c = 1; c <= 6; c++)
             {
                 writer.Write("RDRESREF", [7, c, c, c, 1, 0, 0]);
@@ -49,21 +42,37 @@ public sealed class ReconstructionTests : IDisposable
                     writer.Write("RVNODDIS", [11, c, n, 0, 0, .. Unit(c, n)]);
                 }
             }
-        }
+        });
         File.WriteAllText(Path.Combine(folder, "ResponseDatabase.json"), """{ "InternalNodeNumbers": [2], "InternalElementNumbers": [] }""");
         var lines = new List<string> { "1 1", "10 0 0", "0 0 0" };
         lines.AddRange(Enumerable.Range(0, Steps).Select(i => string.Join(" ", new[] { i * Dt }.Concat(Force(i)).Select(v => v.ToString("R", CultureInfo.InvariantCulture)))));
         var forces = Path.Combine(folder, "forces.txt");
         File.WriteAllLines(forces, lines);
-        return (sin, forces);
+        return (model, sin, forces);
+    }
+
+    private string WriteSif(string name, Action<ISifDataWriter> results)
+    {
+        var path = Path.Combine(folder, name);
+        using var writer = SesamDataFactory.CreateWriter(path);
+        writer.CreateTab("GNODE", [2], 2);
+        writer.CreateTab("GCOORD", [2], 2);
+        writer.CreateTab("GELMNT1", [1], 1);
+        writer.Write("GNODE", [5, 1, 1, 6, 123456]);
+        writer.Write("GNODE", [5, 2, 2, 6, 123456]);
+        writer.Write("GCOORD", [5, 1, 0, 0, 0]);
+        writer.Write("GCOORD", [5, 2, 10, 0, 0]);
+        writer.Write("GELMNT1", [7, 1, 1, 15, 0, 1, 2]);
+        results(writer);
+        return path;
     }
 
     [Fact]
     public void ScoreReconstructDisplacementIsRefusedByTheLicenceCheckWithMinus200()
     {
-        var (database, forces) = WriteInput();
+        var (model, database, forces) = WriteInput();
         var input = Path.Combine(folder, "input.json");
-        File.WriteAllText(input, $$"""{ "ModelFile": "{{database}}", "NodalUnitResponsesPath": "{{database}}", "SimaForcePath": "{{forces}}", "ReconstructionInput": {} }""");
+        File.WriteAllText(input, $$"""{ "ModelFile": "{{model}}", "NodalUnitResponsesPath": "{{database}}", "SimaForcePath": "{{forces}}", "ReconstructionInput": {} }""");
 
         var (exitCode, _) = AppRunner.Run("score", "score.dll", folder, new Dictionary<string, string>(), "reconstruct", "displacement", "-i", input);
 
@@ -75,15 +84,17 @@ public sealed class ReconstructionTests : IDisposable
     [Fact]
     public void NodeDisplacementIsTheUnitResponsesTimesTheNodalForcesAndGoesToItsCsvFile()
     {
-        var (database, forces) = WriteInput();
+        var (model, database, forces) = WriteInput();
         var input = new RecToolInput
         {
             RestrictNodalForcesToNodesOnBeams = false,
             PrintCsvFileForTimeSeries = true,
             CsvFilePrefix = folder + Path.DirectorySeparatorChar,
+            CreateSesamResultsInterfaceFile = true,
+            SesamResultsInterfaceFileName = Path.Combine(folder, "R1.SIN"),
         };
         var files = new RecToolInputFiles { NodalUnitResponsesPath = database, SimaForcePath = forces };
-        using var recTool = new RecTool1(input, new RecToolWorkflowInput { ModelFileName = database, MultithreadedLoading = false });
+        using var recTool = new RecTool1(input, new RecToolWorkflowInput { ModelFileName = model, MultithreadedLoading = false });
 
         recTool.InitializeFromInputFiles(files);
         var series = RecToolUtilities.GetNodalDisplacementList(recTool.GetOutputTimes().Count());
@@ -100,6 +111,11 @@ public sealed class ReconstructionTests : IDisposable
         }
         var csv = File.ReadAllLines(Path.Combine(folder, "Displacement_Node1.csv"));
         Assert.Equal(Steps + 1, csv.Length);
+        recTool.Complete();
+        using var results = new MELVENIX.Sesam.RecTool.UnitResponseDatabase.DataSourceSIN(Path.Combine(folder, "R1.SIN"));
+        var written = new double[6];
+        Assert.True(results.TryGetNodalDisplacement(Steps, 1, written)); // the last step's result case
+        Assert.Equal(series[Steps - 1], written, (a, b) => Math.Abs(a - b) < 1e-5);
         Assert.Throws<Exception>(() => recTool.InitializeFromInputFiles(files));
     }
 }
