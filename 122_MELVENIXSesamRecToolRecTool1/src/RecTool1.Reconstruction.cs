@@ -115,7 +115,7 @@ namespace MELVENIX.Sesam.RecTool.RecTool1
                     var times = GetOutputTimes();
                     if (input.LoadSumCsv)
                     {
-                        if (timeSeriesReconstructor.TryGetTimeSeriesLoadSumWave(out List<double[]> wave))
+                        if (unitResponseDatabases.HasWaveResponse && timeSeriesReconstructor.TryGetTimeSeriesLoadSumWave(out List<double[]> wave))
                             timeSeriesWriterCsv.WriteLoadSumTimeSeries(times, wave, "LoadSumWave.csv", digits);
                         if (unitResponseDatabases.HasMotionResponse && timeSeriesReconstructor.TryGetTimeSeriesLoadSumMotion(out List<double[]> motion))
                             timeSeriesWriterCsv.WriteLoadSumTimeSeries(times, motion, "LoadSumMotion.csv", digits);

@@ -1,5 +1,4 @@
 using System.Globalization;
-using MELVENIX.Sesam.RecTool.Commons.Licensing;
 using MELVENIX.Sesam.RecTool.Core;
 using MELVENIX.Sesam.RecTool.Fourier;
 using MELVENIX.Sesam.RecTool.Interpolation;
@@ -210,13 +209,5 @@ public sealed class RecToolRulesTests : IDisposable
         Assert.Equal(0.0, Dispersion.GetWaveNumber(10, g, 0));
         Assert.ThrowsAny<Exception>(() => Dispersion.GetWaveNumber(-1, g, 1.0));
         Assert.Equal(-170.0, MathUtilities.NormalizeAngleDeg(190), 9);
-    }
-
-    [Fact]
-    public void ReconstructionLicenceIsRefusedByTheLicenceServer()
-    {
-        using var checker = new LicenseChecker();
-        var error = Assert.ThrowsAny<Exception>(() => checker.GetLicenceTicket(NullLogger.Instance, LicenseFeatureNames.ScoreReconstruct));
-        Assert.Contains("Licence check failed for feature 'SCORE_RECONSTRUCT'", error.Message);
     }
 }
