@@ -118,4 +118,22 @@ public sealed class ReconstructionTests : IDisposable
         Assert.Equal(series[Steps - 1], written, (a, b) => Math.Abs(a - b) < 1e-5);
         Assert.Throws<Exception>(() => recTool.InitializeFromInputFiles(files));
     }
+
+    [Fact]
+    public void AMissingUnitResponseDatabaseAndAStaticCorrectionBesideTheMeanForceCorrectionAreRefused()
+    {
+        var (model, database, forces) = WriteInput();
+        var workflow = new RecToolWorkflowInput { ModelFileName = model, MultithreadedLoading = false };
+
+        using (var recTool = new RecTool1(new RecToolInput(), workflow))
+        {
+            var missing = new RecToolInputFiles { NodalUnitResponsesPath = database + ".gone", SimaForcePath = forces };
+            Assert.Contains(database + ".gone", Assert.Throws<Exception>(() => recTool.InitializeFromInputFiles(missing)).Message);
+        }
+        using (var recTool = new RecTool1(new RecToolInput { ApplyMeanNodalForcesStaticCorrection = true }, workflow))
+        {
+            var withStaticForces = new RecToolInputFiles { NodalUnitResponsesPath = database, SimaForcePath = forces, SimaStaticForcePath = forces };
+            Assert.Throws<ArgumentException>(() => recTool.InitializeFromInputFiles(withStaticForces));
+        }
+    }
 }
