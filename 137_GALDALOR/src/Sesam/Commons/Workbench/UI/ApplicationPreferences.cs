@@ -52,12 +52,12 @@ public class ApplicationPreferences : IApplicationPreferences
             {
             // The value is materialized into an array so the stored list is parsed once per read
             // rather than once per enumeration.
-            return (from x in this.preferencesService.Get(PreferenceKeys.InstalledTemplates, Array.Empty<string>())
+            return (from x in this.preferencesService.Get(PreferenceKeys.Templates, Array.Empty<string>())
                 select PackageSpec.Parse(x)).ToArray();
             }
         set
             {
-            this.preferencesService.Set(PreferenceKeys.InstalledTemplates, (from x in value
+            this.preferencesService.Set(PreferenceKeys.Templates, (from x in value
                 select x.ToString()).ToArray());
             }
     }
@@ -66,12 +66,12 @@ public class ApplicationPreferences : IApplicationPreferences
     {
         get
             {
-            return (from x in this.preferencesService.Get(PreferenceKeys.InstalledExtensions, Array.Empty<string>())
+            return (from x in this.preferencesService.Get(PreferenceKeys.Extensions, Array.Empty<string>())
                 select PackageSpec.Parse(x)).ToArray();
             }
         set
             {
-            this.preferencesService.Set(PreferenceKeys.InstalledExtensions, (from x in value
+            this.preferencesService.Set(PreferenceKeys.Extensions, (from x in value
                 select x.ToString()).ToArray());
             }
     }

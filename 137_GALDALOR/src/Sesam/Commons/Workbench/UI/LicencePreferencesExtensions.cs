@@ -19,7 +19,7 @@ public class LicencePreferencesExtensions
         {
             return true;
         }
-        return preferencesService.Get(PreferenceKeys.ShowLicencesDialog, defaultValue: true);
+        return preferencesService.Get(PreferenceKeys.ShowLicencesDialogOnStartup, defaultValue: true);
     }
 
     public static void SetShowLicencesDialogOnStartup(IPreferencesService preferencesService, bool doNotShowAgain)
@@ -28,7 +28,7 @@ public class LicencePreferencesExtensions
         {
             // The stored flag means "show the dialog", so the "do not show again" choice is
             // inverted before it is saved.
-            preferencesService.Set(PreferenceKeys.ShowLicencesDialog, !doNotShowAgain);
+            preferencesService.Set(PreferenceKeys.ShowLicencesDialogOnStartup, !doNotShowAgain);
         }
     }
 
@@ -40,7 +40,7 @@ public class LicencePreferencesExtensions
     {
         try
         {
-            string text = preferencesService.Get(PreferenceKeys.UsedLicences, string.Empty);
+            string text = preferencesService.Get(PreferenceKeys.UsedLicenceKeys, string.Empty);
             return (string.IsNullOrEmpty(text) ? new List<string>() : text.Split(';').ToList());
         }
         catch (Exception ex)
@@ -56,7 +56,7 @@ public class LicencePreferencesExtensions
         string value = string.Join(";", usedLicences);
         if (preferencesService != null)
         {
-            preferencesService.Set(PreferenceKeys.UsedLicences, value);
+            preferencesService.Set(PreferenceKeys.UsedLicenceKeys, value);
         }
     }
 }
