@@ -5,7 +5,6 @@ using OBBEBEX.Sigma.ApplicationCore;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sesam.Commons.ConceptCore.ExpressionServices;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 {

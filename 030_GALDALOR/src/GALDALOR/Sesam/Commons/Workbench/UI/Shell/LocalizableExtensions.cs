@@ -14,9 +14,9 @@ public static class LocalizableExtensions
         // Falls back to the assembly of the localizable's type when no entry assembly exists, such
         // as under a test host.
         var assembly = Assembly.GetEntryAssembly() ?? Assembly.GetAssembly(localizable.GetType())!;
-        var legalCopyright = assembly.GetLegalCopyright();
-        var productName = assembly.GetProductName();
-        var versionString = assembly.GetSesamVersionString();
+        var legalCopyright = OBBEBEX.Commons.CrashReporting.Wpf.AssemblyExtensions.GetLegalCopyright(assembly);
+        var productName = OBBEBEX.Commons.CrashReporting.Wpf.AssemblyExtensions.GetProductName(assembly);
+        var versionString = OBBEBEX.Commons.CrashReporting.Wpf.AssemblyExtensions.GetSesamVersionString(assembly);
         var buildDate = assembly.GetSesamBuildDate(true);
         localizable.TraceLine(productName + " " + versionString);
         localizable.TraceLine(legalCopyright);
