@@ -282,7 +282,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
                 preferencesService.Set(PreferenceKeys.DefaultTemplate, defaultTemplateItem?.FilePath);
 
                 var defaultInputUnit = InputUnitDefinitionFiles.FirstOrDefault(i => i.IsDefault);
-                preferencesService.Set(PreferenceKeys.DefaultInputUnitDefinition, defaultInputUnit?.FilePath);
+                preferencesService.Set(PreferenceKeys.DefaultInputUnit, defaultInputUnit?.FilePath);
                 preferencesService.Save();
             }
 
@@ -401,7 +401,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
         /// </summary>
         private void InitializeInputUnits()
         {
-            var defaultInputUnit = preferencesService.Get<string>(PreferenceKeys.DefaultInputUnitDefinition);
+            var defaultInputUnit = preferencesService.Get<string>(PreferenceKeys.DefaultInputUnit);
             var inputUnitFiles = inputUnitManager.GetAllInputUnitFiles();
             inputUnitFiles.ForEach(file =>
             {

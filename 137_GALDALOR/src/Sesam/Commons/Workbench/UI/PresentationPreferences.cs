@@ -19,8 +19,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
         readonly IPreferencesService preferencesService;
         readonly IApplicationConstants applicationConstants;
 
-        public string OutputViewFontFamily { get => preferencesService.Get(PreferenceKeys.OutputFontFamily, "Courier New"); }
-        public double OutputViewFontSize { get => preferencesService.Get(PreferenceKeys.OutputFontSize, 12.0); }
+        public string OutputViewFontFamily { get => preferencesService.Get(PreferenceKeys.OutputViewFontFamily, "Courier New"); }
+        public double OutputViewFontSize { get => preferencesService.Get(PreferenceKeys.OutputViewFontSize, 12.0); }
         public double ShellWindowScale
         {
             get => preferencesService.Get(PreferenceKeys.ShellWindowScale, 1.0);

@@ -329,7 +329,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             string template,
             string commandFilePath,
             string inputUnitFile,
-            ScriptingLanguage scriptingLanguage = ScriptingLanguage.CSharp)
+            ScriptingLanguage scriptingLanguage = ScriptingLanguage.JavaScript)
         {
             using (new WaitCursorScope())
             {

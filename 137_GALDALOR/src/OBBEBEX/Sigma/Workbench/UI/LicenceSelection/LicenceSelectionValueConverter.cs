@@ -32,9 +32,9 @@ public class LicenceWarningLevelToColorConverter : IValueConverter
         // them apart.
         return level switch
         {
-            LicenceWarningLevel.Unlicensed => Brushes.Red,
-            LicenceWarningLevel.NotAvailable => Brushes.Blue,
-            LicenceWarningLevel.NotTheAvailable => Brushes.Orange,
+            LicenceWarningLevel.Error => Brushes.Red,
+            LicenceWarningLevel.Info => Brushes.Blue,
+            LicenceWarningLevel.Warning => Brushes.Orange,
             _ => Brushes.Black
         };
     }
@@ -68,9 +68,9 @@ public class LicenceWarningLevelToIconConverter : IValueConverter
         // Levels without an entry here show no icon.
         return level switch
         {
-            LicenceWarningLevel.Unlicensed => "⚠",
-            LicenceWarningLevel.NotAvailable => "ℹ",
-            LicenceWarningLevel.NotTheAvailable => "⚠",
+            LicenceWarningLevel.Error => "⚠",
+            LicenceWarningLevel.Info => "ℹ",
+            LicenceWarningLevel.Warning => "⚠",
             _ => string.Empty
         };
     }
