@@ -104,7 +104,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         /// <summary>
         /// Busy or suspended activities cannot be removed; they have to be aborted first.
         /// </summary>
-        private bool CanRemoveActivity() => AnySelected(a => a.IsCompleted || a.Status == ActivityStatus.Pending);
+        private bool CanRemoveActivity() => AnySelected(a => a.IsCompleted || a.Status == ActivityStatus.NotStarted);
         private bool CanRemoveCompletedActivities() => this.Activities.Any(a => a.IsCompleted);
         private bool CanResumeActivity() => AnySelected(a => a.CanResume());
         private bool CanSuspendActivity() => AnySelected(a => a.CanSuspend());
@@ -166,11 +166,11 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
         private void HandleWorkspaceChanged(WorkspaceChangedMessage msg)
         {
-            if (msg.Action == WorkspaceChangeAction.Cleared)
+            if (msg.Action == WorkspaceChangeAction.Closed)
             {
                 // Only Busy activities are aborted; suspended ones are left alone. ToArray takes a
                 // snapshot before any status change events fire.
-                foreach (var activity in this.Activities.Where(x => x.Status == ActivityStatus.Busy).ToArray())
+                foreach (var activity in this.Activities.Where(x => x.Status == ActivityStatus.Executing).ToArray())
                 {
                     activity.Abort();
                 }

@@ -3,6 +3,7 @@ using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Commons.ModelCore;
 using System.Diagnostics;
+using Activity = GALDALOR.Sesam.Commons.ApplicationCore.Activity;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 {
@@ -48,7 +49,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             get
             {
                 return this.Status == GALDALOR.Sesam.Commons.ApplicationCore.ActivityStatus.Completed ||
-                       this.Status == GALDALOR.Sesam.Commons.ApplicationCore.ActivityStatus.Failed ||
+                       this.Status == GALDALOR.Sesam.Commons.ApplicationCore.ActivityStatus.Faulted ||
                        this.Status == GALDALOR.Sesam.Commons.ApplicationCore.ActivityStatus.Aborted;
             }
         }
@@ -100,9 +101,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         }
                 
         public void Abort() => Activity.Abort();
-        public bool CanAbort() => Status == ActivityStatus.Busy || Status == ActivityStatus.BusySuspended;
-        public bool CanResume() => Status == ActivityStatus.BusySuspended;
-        public bool CanSuspend() => Status == ActivityStatus.Busy;
+        public bool CanAbort() => Status == ActivityStatus.Executing || Status == ActivityStatus.Suspended;
+        public bool CanResume() => Status == ActivityStatus.Suspended;
+        public bool CanSuspend() => Status == ActivityStatus.Executing;
         public void Resume() => Activity.Resume();
         public void Suspend() => Activity.Suspend();
         public void Unqueue() => Activity.Unqueue();
@@ -136,7 +137,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             }
             if (ExpressionUtilities.Equals<Activity, ActivityStatus>(m.PropertyName, a => a.Status))
             {
-                if (Status == ActivityStatus.Busy)
+                if (Status == ActivityStatus.Executing)
                 {
                     // A resume sets Busy again, but the original start time is kept.
                     if (this.timeStarted.Ticks == 0)
@@ -151,7 +152,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                         this.stopwatch.Start();
                     }
                 }
-                if (this.IsCompleted || this.Status == ActivityStatus.BusySuspended)
+                if (this.IsCompleted || this.Status == ActivityStatus.Suspended)
                 {
                     if (this.stopwatch.IsRunning)
                     {

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
-using GALDALOR.Sigma.ConceptCore.ConceptModel;
 using OBBEBEX.Sigma.ConceptCore.ConceptModel;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Views

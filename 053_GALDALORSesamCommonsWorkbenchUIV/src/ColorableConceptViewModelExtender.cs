@@ -1,7 +1,6 @@
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sigma.ConceptCore.ConceptModel;
 using OBBEBEX.One.Graphics;
 using Color = GALDALOR.Sesam.Commons.ConceptCore.Color;
 

@@ -2,7 +2,6 @@ using System.Linq;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sigma.ConceptCore.ConceptModel;
 using IExecutable = GALDALOR.Sesam.Commons.ConceptCore.IExecutable;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Views

@@ -82,7 +82,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         {
             switch (msg.Action)
             {
-                case WorkspaceChangeAction.Close:
+                case WorkspaceChangeAction.Closed:
                     SelectedConcepts = null;
                     break;
             }

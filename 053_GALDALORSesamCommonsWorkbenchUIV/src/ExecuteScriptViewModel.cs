@@ -72,7 +72,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                 if (currentCommand != value)
                 {
                     currentCommand = value;
-                    RaisePropertyChanged();
+                    RaisePropertyChanged(nameof(CurrentCommand));
                     ExecuteCommand.RaiseCanExecuteChanged();
                 }
             }
@@ -166,7 +166,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                 }
                 finally
                 {
-                    telemetryEvent.AddProperties((TelemetryProperties.SucceededOrFailed, scriptExecutionSucceded ? "Completed" : "Failed"));
+                    telemetryEvent.AddProperties((TelemetryProperties.Result, scriptExecutionSucceded ? "Completed" : "Failed"));
                     outputService.ActivateOutputView = true;
                     // Clearing the input also raises CanExecuteChanged, so Execute becomes
                     // disabled.

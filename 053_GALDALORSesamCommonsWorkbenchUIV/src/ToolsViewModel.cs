@@ -2,11 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using GALDALOR.Sesam.Commons.ApplicationCore;
-using GALDALOR.Sesam.Commons.ApplicationCore.Debugging;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sesam.Commons.ConceptCore.Errors;
 using GALDALOR.Sesam.Commons.ConceptCore.Localization;
-using GALDALOR.Sesam.Commons.ConceptCore.Logging;
 using GALDALOR.Sesam.Commons.ConceptCore.Reporting;
 using GALDALOR.Sesam.Commons.PresentationCore;
 
