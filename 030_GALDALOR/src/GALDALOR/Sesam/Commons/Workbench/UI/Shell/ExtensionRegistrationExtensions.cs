@@ -4,6 +4,7 @@ using System.Reflection;
 using OBBEBEX.Sigma.ApplicationCore;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using GALDALOR.Sesam.Commons.ConceptCore;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
