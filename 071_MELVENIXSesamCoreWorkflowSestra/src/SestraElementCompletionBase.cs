@@ -73,7 +73,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
 
             foreach (double[] gcoord in gcoords)
             {
-                Gcoord concreteGcoord = new Gcoord(gcoord);
+                Gcoord concreteGcoord = new Gcoord(gcoord, false);
 
                 nodes.Add(new Point(concreteGcoord.Nodeno, conversionFactorLength * concreteGcoord.Xcoord, conversionFactorLength * concreteGcoord.Ycoord,
                     conversionFactorLength * concreteGcoord.Zcoord));

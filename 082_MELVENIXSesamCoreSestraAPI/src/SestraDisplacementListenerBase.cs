@@ -4,6 +4,7 @@ using MELVENIX.Sesam.Core.Jnl.Parser;
 using MELVENIX.Sesam.Core.Sestra.Utilities;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using MELVENIX.Sesam.Core.Workflow.Sestra;
+using MELVENIX.Sesam.SifApi.Core;
 
 namespace MELVENIX.Sesam.Core.Sestra.API
 {
