@@ -139,7 +139,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
             // stops an empty value with error code -100 before any file access.
             if (string.IsNullOrEmpty(filename))
             {
-                throw new Sesam.Connector.Interfaces.exceptions.ExceptionWithErrorCode(null, 
+                throw new global::Sesam.Connector.Interfaces.exceptions.ExceptionWithErrorCode(null, 
                     -100, "No input file given");
             }
 

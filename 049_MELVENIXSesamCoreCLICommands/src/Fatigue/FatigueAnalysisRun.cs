@@ -933,6 +933,26 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
             }
         }
 
+        /// <summary>
+        /// Runs the action, and again (up to three attempts, a short pause between them) while it
+        /// throws the given exception; the last attempt's exception is thrown.
+        /// </summary>
+        private static void Retry<TException>(System.Action action, int attempts = 3) where TException : Exception
+        {
+            for (var attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    action();
+                    return;
+                }
+                catch (TException) when (attempt < attempts)
+                {
+                    Thread.Sleep(500);
+                }
+            }
+        }
+
         private void SaveScreeningResultsToLisFile(string filePath, IEnumerable<Workflow.Sestra.Messages.FatigueCheckPointResult> results)
         {
             // The first result decides element check and side for the whole file. .Value throws
