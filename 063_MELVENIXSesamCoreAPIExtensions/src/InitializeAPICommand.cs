@@ -4,8 +4,6 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Hosting;
 using System.ComponentModel.Composition;
 using MELVENIX.Sesam.Core.API.Core;
-using MELVENIX.Sesam.Core.API.Extensions.ApplicationExtensions;
-using MELVENIX.Sesam.Core.API.Extensions.Services;
 using McMaster.Extensions.CommandLineUtils;
 using Microsoft.Extensions.DependencyInjection;
 using Sesam.Connector.Interfaces;
