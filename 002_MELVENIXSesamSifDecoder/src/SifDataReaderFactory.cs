@@ -24,6 +24,65 @@ public static class SifDataReaderFactory
     }
 
     /// <summary>
+    ///     Opens a superelement assembly from its top-level model file. The files of the other
+    ///     superelement types are looked up beside it under the same naming, prefix + "T" + type +
+    ///     extension (e.g. JacketT1.FEM gives JacketT3.FEM for type 3), and their results as
+    ///     prefix + "R" + type + ".SIN"; files not found are listed in MissingFiles. A model file
+    ///     without a superelement hierarchy gives an assembly whose Hierarchy is null.
+    /// </summary>
+    public static ISuperElementAssemblyReader CreateAssembly(string userFolder, string modelFile)
+    {
+        var modelFileInfo = new FileInfo(fileName: modelFile);
+        InputFileExists(modelFileInfo: modelFileInfo);
+        var topLevelAdapter = new SifModelFileAdapter(userFolder: userFolder, modelFileInfo: modelFileInfo,
+            processSelectedDataTypes: false, modelFileType: StaticHelper.GetSifFileTypeTop(modelFileInfo));
+        if (topLevelAdapter.Hierarchy == null)
+            return new PlainModelAssembly(topLevelAdapter);
+
+        var match = System.Text.RegularExpressions.Regex.Match(modelFileInfo.Name, @"^(.*)T(\d+)(\.[^.]+)$",
+            System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+        int rootSeltyp = topLevelAdapter.Hierarchy.Root.SuperElementType;
+        string prefix = match.Success ? match.Groups[1].Value : Path.GetFileNameWithoutExtension(modelFileInfo.Name);
+        string extension = match.Success ? match.Groups[3].Value : modelFileInfo.Extension;
+        var files = new Dictionary<int, FileInfo> { [rootSeltyp] = modelFileInfo };
+        var missing = new Dictionary<int, string>();
+        var resultFiles = new Dictionary<int, FileInfo>();
+        var missingResults = new Dictionary<int, string>();
+        foreach (int seltyp in topLevelAdapter.Hierarchy.DistinctSuperElementTypes)
+        {
+            var typeFile = new FileInfo(Path.Combine(modelFileInfo.DirectoryName!, prefix + "T" + seltyp.ToString(CultureInfo.InvariantCulture) + extension));
+            if (seltyp != rootSeltyp)
+            {
+                if (typeFile.Exists) files[seltyp] = typeFile;
+                else missing[seltyp] = typeFile.FullName;
+            }
+            var resultFile = new FileInfo(Path.Combine(modelFileInfo.DirectoryName!, prefix + "R" + seltyp.ToString(CultureInfo.InvariantCulture) + CoreDefinitions.NAMESINEXT));
+            if (resultFile.Exists) resultFiles[seltyp] = resultFile;
+            else missingResults[seltyp] = resultFile.FullName;
+        }
+        return new SuperElementAssemblyAdapter(userFolder, topLevelAdapter,
+            new ResolvedFileSet(files, missing, rootSeltyp), new ResolvedFileSet(resultFiles, missingResults, rootSeltyp));
+    }
+
+    /// <summary>The assembly of a model file without superelements: only its own reader, no hierarchy.</summary>
+    private sealed class PlainModelAssembly(SifModelFileAdapter topLevelAdapter) : ISuperElementAssemblyReader
+    {
+        private static InvalidOperationException NoHierarchy() => new("The model has no superelement hierarchy.");
+        public ISuperElementHierarchy Hierarchy => null;
+        public ResolvedFileSet ResolvedFiles => null;
+        public ResolvedFileSet ResolvedResultFiles => null;
+        public ISuperElementDataReader GetReader(int ihref) => throw NoHierarchy();
+        public ISuperElementDataReader GetReaderByType(int seltyp) => throw NoHierarchy();
+        public IReadOnlySet<int> PresentSuperElementTypes => new HashSet<int>();
+        public ISuperElementDataReader TopLevelReader => topLevelAdapter;
+        public ISifDataReader GetResultReader(int ihref) => throw NoHierarchy();
+        public ISifDataReader GetResultReaderByType(int seltyp) => throw NoHierarchy();
+        public IReadOnlyCollection<int> LoadedTypes => Array.Empty<int>();
+        public IReadOnlyList<(int, double, double, double)> GetTransformedNodes(int ihref) => throw NoHierarchy();
+        public void Dispose() => topLevelAdapter.Dispose();
+    }
+
+    /// <summary>
     ///     Creates the specified reader for the SIF data given as the model file.
     ///     The reader uses SIN file backing file for data retrieval if the model file
     ///     is not a SIN file and the size of the input file

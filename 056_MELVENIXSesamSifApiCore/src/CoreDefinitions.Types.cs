@@ -255,6 +255,7 @@ public partial class CoreDefinitions
         iShl4L = 1135,
         iShl6L = 1136,
         iShl8L = 1137,
+        BeamOrthotropicMaterial = 1138,
     }
 
     /// <summary>Structural dimension of an element type (see GetSesamFiniteElementTypeDimension).</summary>
@@ -835,6 +836,7 @@ public partial class CoreDefinitions
         _1_x_3_ = 17,
         _2_x_2_ = 18,
         _2_x_3_ = 19,
+        UsedParallelogramContourWithSecondOrderElements = 20,
     }
 
     /// <summary>Hot spot type.</summary>
@@ -858,6 +860,8 @@ public partial class CoreDefinitions
         ProtectAlways = 2,
         SIGM4341MARS = 3,
         Simple = 4,
+        SesamFatigueHotSpotInPlaneShearStress = 5,
+        SesamFatigueHotSpotMultiDeviationEquivalentStress = 6,
     }
 
     /// <summary>Hot spot effective stress method (S4341).</summary>

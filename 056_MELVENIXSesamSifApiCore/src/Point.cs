@@ -46,6 +46,26 @@ public class Point
 
     public void UpdatePointId(int id) => Id = id;
 
+    /// <summary>A copy of another point (id, coordinates and type).</summary>
+    public Point(Point other) : this(other.Id, other.X, other.Y, other.Z, other.Type) { }
+
+    public void UpdatePoint(int id, double x, double y, double z)
+    {
+        Id = id;
+        X = x;
+        Y = y;
+        Z = z;
+    }
+
+    public void UpdatePointWithIncrement(double dx, double dy, double dz) => AddToPoint(dx, dy, dz);
+
+    /// <summary>Turns the point half a turn about the y axis: (x, y, z) becomes (-x, y, -z).</summary>
+    public void RotatePointAroundYAxis180Degrees()
+    {
+        X = -X;
+        Z = -Z;
+    }
+
     /// <summary>Adds the coordinates to this point (e.g. to sum points before AveragePoint).</summary>
     public void AddToPoint(double x, double y, double z)
     {

@@ -29,6 +29,8 @@ public enum EntEntityType
 {
     Plate,
     Stiffener,
+    StiffenerGirder,
+    Group,
 }
 
 public enum EntCapacityModelType
@@ -41,6 +43,7 @@ public enum EntCapacityModelType
     GCM2,
     GCM3,
     GCM4,
+    Veer,
 }
 
 public enum EntStiffenerConnection

@@ -97,13 +97,14 @@ public static class CheckPointAnalysisDataFactory
         foreach (var cycleCount in rainflowCycleCounts[resultPointPosition])
         {
           var sourceCycles = cycleCount.Cycles;
-          // Copies the cycles, so the stored entry does not share the accumulator's list.
-          var cycles = new List<(double Start, double End)>(sourceCycles.Count);
-          cycles.AddRange(sourceCycles);
+          // Copies the cycles as (range, count), so the stored entry does not share the
+          // accumulator's list of (count, range).
+          var cycles = new List<(double Range, double Cycles)>(sourceCycles.Count);
+          cycles.AddRange(sourceCycles.Select(c => (c.Item2, c.Item1)));
           stressRanges.Add(new ResultPointStressRanges(
-            resultPointNumber: resultPointNumber,
-            cycle: cycleIndex,
-            cycles: cycles));
+            ResultPointNumber: resultPointNumber,
+            PrincipalStressComponent: cycleIndex + 1,
+            Cycles: cycles));
           cycleIndex++;
         }
       }

@@ -169,7 +169,7 @@ public class FatigueCheckPointElement : FatigueCheckPoint, IFatigueCheckPointEle
             List<(int,List<double>, List<FiniteElementResultDescription>)> hotSpotComponentStressResult = GetComponentStress(FiniteElementStressAdapter,transformedFiniteElementResult);
             for (int i = 0; i < hotSpotComponentStressResult.Count; i++)
             {
-                HotSpotFinalResult hotSpotFinalResult = new HotSpotFinalResult(hotSpotComponentStressResult[i].Item1, finiteElementResultCase.TimeInstant, new PairList<double>(hotSpotComponentStressResult[i].Item2.ToArray()), hotSpotComponentStressResult[i].Item3, _principalStressComputer, loggingEnabled: true);
+                HotSpotFinalResult hotSpotFinalResult = new HotSpotFinalResult(hotSpotComponentStressResult[i].Item1, finiteElementResultCase.TimeInstant, new PairList<double>(hotSpotComponentStressResult[i].Item2.ToArray()), hotSpotComponentStressResult[i].Item3, _principalStressComputer);
                 // Each result point gets one list, and it is filled in time-step order.
                 if (!hotSpotComponentStressResults.TryGetValue(hotSpotComponentStressResult[i].Item1, out List<HotSpotFinalResult>? hotSpotFinalResults))
                 {
@@ -398,6 +398,10 @@ public class FatigueCheckPointElement : FatigueCheckPoint, IFatigueCheckPointEle
     /// </summary>
     /// <param name="sesamCoreElementStressComputer"></param>
     /// <exception cref="ApplicationException"></exception>
+    /// <summary>Element types whose stresses the SesamCore element check handles: the membrane, shell and solid types legal for stress concentration factors.</summary>
+    private static bool IsLegalSesamCoreElement(SesamFiniteElementType elementType) =>
+        IsLegalElementForSCF(elementType) != ElementTypeForSCF.NotLegal;
+
     public override void SetResultAdapter(ISesamCoreElementStressComputer sesamCoreElementStressComputer, (List<IResultPointLayer>, List<IResultPointLayer>) standardResultPoints)
     {
         // In the SesamCore context an element type that is not legal returns without assigning

@@ -236,7 +236,7 @@ public class FatigueModelVerifier : IFatigueModelVerifier
                                                                          this.ElementNodeConnectivity,
                                                                          nodeAdjacency,
                                                                          nodeMarker,
-                                                                         ref this._breadthFirstLevels);
+                                                                         out this._breadthFirstLevels);
 
         // Disconnected start nodes do not stop processing; the result is only recorded as -4.
         this.Diagnostics.Add(("connectedComponent", (isConnectedGraph ? 0 : -4)));

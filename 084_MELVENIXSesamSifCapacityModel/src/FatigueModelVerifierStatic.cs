@@ -443,7 +443,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             var firstLayerList = new Dictionary<int, Point>();
             foreach (int node in startNodes)
             {
-                nodeMarker[node] = Colours.Gray;
+                nodeMarker[node] = Colours.Grey;
                 AddNodeAndCoordinates(node, firstLayerList, sortedListOfGcoord);
             }
 
@@ -565,9 +565,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                                         // Gray marks nodes already recorded in any earlier or
                                         // current level. This keeps AddNodeAndCoordinates from
                                         // adding a key twice, which Dictionary.Add would reject.
-                                        if (nodeMarker[neighbourNode] != Colours.Gray)
+                                        if (nodeMarker[neighbourNode] != Colours.Grey)
                                         {
-                                            nodeMarker[neighbourNode] = Colours.Gray;
+                                            nodeMarker[neighbourNode] = Colours.Grey;
                                             AddNodeAndCoordinates(neighbourNode, nodeWithPositionList, sortedListOfGcoord);
                                         }
                                     }
@@ -605,10 +605,10 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         {
                             // Only nodes not yet in the patch become candidates, so each node
                             // appears in one level only.
-                            if (nodeMarker[neighbourNode] != Colours.Gray)
+                            if (nodeMarker[neighbourNode] != Colours.Grey)
                             {
                                 nextLevelNodeCandidates.Add(neighbourNode);
-                                nodeMarker[neighbourNode] = Colours.Gray;
+                                nodeMarker[neighbourNode] = Colours.Grey;
                             }
                         }
                     }

@@ -30,9 +30,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 switch (dimension)
                 {
                     case CoreDefinitions.SesamFiniteElementTypeDimension.Dim2D:
-                        ResultPointInterpretation = Sif.FiniteElement.Model.FiniteElementResultPointInterpreter.ShellsAndSolids(_elementType: ElementType,
-                                                                                                                                elementFatigueCheck: elementCheck,
-                                                                                                                                fatigueCheckPointSide: fatigueCheckPointSide,
+                        ResultPointInterpretation = Sif.FiniteElement.Model.FiniteElementResultPointInterpreter.ShellsAndSolids(elementType: ElementType,
+                                                                                                                                elementCheck: elementCheck,
+                                                                                                                                checkPointSide: fatigueCheckPointSide,
                                                                                                                                 sesamCoreContext);
                         // The range test depends on the enum's declared order. Every check from
                         // ElementStress to WeldXCXC takes this branch, so a new member added
@@ -98,9 +98,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 switch (dimension)
                 {
                     case CoreDefinitions.SesamFiniteElementTypeDimension.Dim2D:
-                        ResultPointInterpretation = Sif.FiniteElement.Model.FiniteElementResultPointInterpreter.ShellsAndSolids(_elementType: finiteElementResultSpecification.Rdpoints.Ieltyp,
-                                                                                                                                elementFatigueCheck: elementCheck,
-                                                                                                                                fatigueCheckPointSide: fatigueCheckPointSide,
+                        ResultPointInterpretation = Sif.FiniteElement.Model.FiniteElementResultPointInterpreter.ShellsAndSolids(elementType: finiteElementResultSpecification.Rdpoints.Ieltyp,
+                                                                                                                                elementCheck: elementCheck,
+                                                                                                                                checkPointSide: fatigueCheckPointSide,
                                                                                                                                 sesamCoreContext);
                         ResultPoint = GetResultPointDim2D(elementType: finiteElementResultSpecification.Rdpoints.Ieltyp,
                                                                 finiteElementResultSpecification.Rdpoints.Nrp,
@@ -108,9 +108,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                                                                 fatigueCheckPointSide: fatigueCheckPointSide);
                         break;
                     case CoreDefinitions.SesamFiniteElementTypeDimension.Dim3D:
-                        ResultPointInterpretation = Sif.FiniteElement.Model.FiniteElementResultPointInterpreter.ShellsAndSolids(_elementType: finiteElementResultSpecification.Rdpoints.Ieltyp,
-                                                                                                                                elementFatigueCheck: elementCheck,
-                                                                                                                                fatigueCheckPointSide: fatigueCheckPointSide,
+                        ResultPointInterpretation = Sif.FiniteElement.Model.FiniteElementResultPointInterpreter.ShellsAndSolids(elementType: finiteElementResultSpecification.Rdpoints.Ieltyp,
+                                                                                                                                elementCheck: elementCheck,
+                                                                                                                                checkPointSide: fatigueCheckPointSide,
                                                                                                                                 sesamCoreContext);
                         // For Dim3D the interpretation is built first, then the constructor always
                         // throws.
@@ -120,9 +120,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         // instead of the shell one.
                         if (dimension == CoreDefinitions.SesamFiniteElementTypeDimension.Membrane2D)
                         {
-                            ResultPointInterpretation = Sif.FiniteElement.Model.FiniteElementResultPointInterpreter.Membranes(_elementType: finiteElementResultSpecification.Rdpoints.Ieltyp,
-                                                                                                                            elementFatigueCheck: elementCheck,
-                                                                                                                            fatigueCheckPointSide: fatigueCheckPointSide);
+                            ResultPointInterpretation = Sif.FiniteElement.Model.FiniteElementResultPointInterpreter.Membranes(elementType: finiteElementResultSpecification.Rdpoints.Ieltyp,
+                                                                                                                            elementCheck: elementCheck,
+                                                                                                                            checkPointSide: fatigueCheckPointSide);
                             ResultPoint = GetResultPointDim2D(elementType: finiteElementResultSpecification.Rdpoints.Ieltyp,
                                                                      finiteElementResultSpecification.Rdpoints.Nrp,
                                                                      elementCheck: elementCheck,
@@ -410,8 +410,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 }
             }
             CoreDefinitions.Method method = ResultPointInterpretation.Method;
-            return FiniteElementResultPointFactory.Create(resultPointIds: resultPointIds,
-                                                            indexForStressAtResultPoints: indexForStressAtResultPoints,
+            return FiniteElementResultPointFactory.Create(resultPointNumber: resultPointIds,
+                                                            resultPointIndex: indexForStressAtResultPoints,
                                                             method: method);
 
         }
@@ -442,8 +442,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             if (indexForStressAtResultPoints.Count > 0)
             {
                 CoreDefinitions.Method method = ResultPointInterpretation.Method;
-                return FiniteElementResultPointFactory.Create(resultPointIds: resultPointIds.ToList(),
-                                                                indexForStressAtResultPoints: indexForStressAtResultPoints.ToList(),
+                return FiniteElementResultPointFactory.Create(resultPointNumber: resultPointIds.ToList(),
+                                                                resultPointIndex: indexForStressAtResultPoints.ToList(),
                                                                 method: method);
             }
             else
@@ -480,8 +480,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             if (foundResultPointData == true)
             {
                 CoreDefinitions.Method method = ResultPointInterpretation.Method;
-                return FiniteElementResultPointFactory.Create(resultPointIds: resultPointIds.ToList(),
-                                                               indexForStressAtResultPoints: indexForStressAtResultPoints.ToList(),
+                return FiniteElementResultPointFactory.Create(resultPointNumber: resultPointIds.ToList(),
+                                                               resultPointIndex: indexForStressAtResultPoints.ToList(),
                                                                method: method);
             }
             else
@@ -527,8 +527,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             if (foundResultPointData == true)
             {
                 CoreDefinitions.Method method = ResultPointInterpretation.Method;
-                return FiniteElementResultPointFactory.Create(resultPointIds: resultPointIds.ToList(),
-                                                               indexForStressAtResultPoints: indexForStressAtResultPoints.ToList(),
+                return FiniteElementResultPointFactory.Create(resultPointNumber: resultPointIds.ToList(),
+                                                               resultPointIndex: indexForStressAtResultPoints.ToList(),
                                                                method: method);
             }
             else
@@ -565,8 +565,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             if (foundResultPointData == true)
             {
                 CoreDefinitions.Method method = ResultPointInterpretation.Method;
-                return FiniteElementResultPointFactory.Create(resultPointIds: resultPointIds.ToList(),
-                                                               indexForStressAtResultPoints: indexForStressAtResultPoints.ToList(),
+                return FiniteElementResultPointFactory.Create(resultPointNumber: resultPointIds.ToList(),
+                                                               resultPointIndex: indexForStressAtResultPoints.ToList(),
                                                                method: method);
             }
             else
@@ -614,8 +614,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                                                                         NonMandatoryResultPoints[1].ResultPoints[0].Id - 1 }; /* ---- Notice the -1 ---- */
 
             CoreDefinitions.Method method = ResultPointInterpretation.Method;
-            return FiniteElementResultPointFactory.Create(resultPointIds: resultPointIds,
-                                                            indexForStressAtResultPoints: indexForStressAtResultPoints,
+            return FiniteElementResultPointFactory.Create(resultPointNumber: resultPointIds,
+                                                            resultPointIndex: indexForStressAtResultPoints,
                                                             method: method);
         }
         private IFiniteElementResultPoint CreateResultPointsDim2DCentreStressPointsPositiveZSide()
@@ -630,8 +630,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             List<int> indexForStressAtResultPoints = new List<int>() { NonMandatoryResultPoints[1].ResultPoints[0].Id - 1 }; /* ---- Notice the -1 ---- */
 
             CoreDefinitions.Method method = ResultPointInterpretation.Method;
-            return FiniteElementResultPointFactory.Create(resultPointIds: resultPointIds,
-                                                            indexForStressAtResultPoints: indexForStressAtResultPoints,
+            return FiniteElementResultPointFactory.Create(resultPointNumber: resultPointIds,
+                                                            resultPointIndex: indexForStressAtResultPoints,
                                                             method: method);
         }
         private IFiniteElementResultPoint CreateResultPointsDim2DCentreStressPointsNegativeZSide()
@@ -646,8 +646,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             List<int> indexForStressAtResultPoints = new List<int>() { NonMandatoryResultPoints[0].ResultPoints[0].Id - 1 }; /* ---- Notice the -1 ---- */
 
             CoreDefinitions.Method method = ResultPointInterpretation.Method;
-            return FiniteElementResultPointFactory.Create(resultPointIds: resultPointIds,
-                                                            indexForStressAtResultPoints: indexForStressAtResultPoints,
+            return FiniteElementResultPointFactory.Create(resultPointNumber: resultPointIds,
+                                                            resultPointIndex: indexForStressAtResultPoints,
                                                             method: method);
         }
         private int GetNumberOfResultPoints()
@@ -676,8 +676,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     indexCounter++;
                 }
             }
-            return FiniteElementResultPointFactory.Create(resultPointIds: ids,
-                                                                indexForStressAtResultPoints: indexForStressAtResultPoints);
+            return FiniteElementResultPointFactory.Create(resultPointNumber: ids,
+                                                                resultPointIndex: indexForStressAtResultPoints);
         }
 
         [Obsolete("Not needed for SesamCore")]
@@ -696,8 +696,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             }
             
             CoreDefinitions.Method method = resultPointInterpretation.Method;
-            return FiniteElementResultPointFactory.Create(resultPointIds: ids,
-                                                                indexForStressAtResultPoints: indexForStressAtResultPoints,
+            return FiniteElementResultPointFactory.Create(resultPointNumber: ids,
+                                                                resultPointIndex: indexForStressAtResultPoints,
                                                                 method: method);
         }
 

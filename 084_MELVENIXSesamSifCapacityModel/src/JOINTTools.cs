@@ -1800,7 +1800,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 string Name = default;
                 for (int i = 1; i <= Num_of_TDSCONC; i++)
                 {
-                    model.ReadText("TDSCONC ", new long[] { i }, ref Name);
+                    model.ReadText("TDSCONC ", new long[] { i }, out Name);
                     if (!ConsNameToId.ContainsKey(Name))
                     {
                         ConsNameToId.Add(new KeyValuePair<string, int>(Name, i));
@@ -3818,7 +3818,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 int numTDSECT = (int)model.GetCount("TDSECT  ");
                 for (int i = 1; i <= numTDSECT; i++)
                 {
-                    model.ReadText("TDSECT  ", new long[] { i }, ref buff);
+                    model.ReadText("TDSECT  ", new long[] { i }, out buff);
                     var cards = model.ReadData("TDSECT  ", new long[] { i });
                     if (cards.Count > 0)
                     {

@@ -1,6 +1,5 @@
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.Core;
-//TMPusing MELVENIX.Sesam.SifApi.Core.Surface;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 
@@ -177,7 +176,7 @@ public static class LevelStressInterpolatedComputer {
 				// Transposition of stress-tensor.
 
 				// 3D SESAM to 2D surface+orthogonal.
-				SurfaceStress.ISurfaceStress alignedStress = weldNormalLineTransformation.GetTransformedWeldNormalLine(thisResult.ResultPointId);
+				double[] alignedStress = weldNormalLineTransformation.GetTransformedWeldNormalLine(thisResult.ResultPointId);
 				// Only the first stress component list (ListA) is taken into the 2D state.
 				double[] stressIn2d = StressAlignmentComputer.StressState2D(alignedStress, thisResult.StressComponents.ListA);
 

@@ -53,14 +53,14 @@ public sealed class PerCycleDirectionChangeCriterionStrategy : IDirectionChangeC
       // A point with no angles, no matching cycle list or no such counter gets NaN and fails.
       if (allAngles.Count == 0)
       {
-        result[resultPointId] = new DirectionChangeCriterionResult(double.NaN, passes: false);
+        result[resultPointId] = new DirectionChangeCriterionResult(double.NaN, SatisfiesCriterion: false);
         listIndex++;
         continue;
       }
 
       if (listIndex >= rainflowCycleCounts.Count)
       {
-        result[resultPointId] = new DirectionChangeCriterionResult(double.NaN, passes: false);
+        result[resultPointId] = new DirectionChangeCriterionResult(double.NaN, SatisfiesCriterion: false);
         listIndex++;
         continue;
       }
@@ -69,7 +69,7 @@ public sealed class PerCycleDirectionChangeCriterionStrategy : IDirectionChangeC
 
       if (_cycleCounterIndex >= cycleCountsForPoint.Count)
       {
-        result[resultPointId] = new DirectionChangeCriterionResult(double.NaN, passes: false);
+        result[resultPointId] = new DirectionChangeCriterionResult(double.NaN, SatisfiesCriterion: false);
         listIndex++;
         continue;
       }
@@ -96,7 +96,7 @@ public sealed class PerCycleDirectionChangeCriterionStrategy : IDirectionChangeC
     if (cycleIndices is null || cycleIndices.Count == 0)
     {
       // No cycles on this result point — nothing to test.
-      return new DirectionChangeCriterionResult(dcMax: 0.0, passes: true);
+      return new DirectionChangeCriterionResult(MaxExcursionDeg: 0.0, SatisfiesCriterion: true);
     }
 
     double dcMax = 0.0;

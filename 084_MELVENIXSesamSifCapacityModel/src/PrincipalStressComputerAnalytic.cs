@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.Core;
-//TMPusing MELVENIX.Sesam.SifApi.Core.Reporting;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 

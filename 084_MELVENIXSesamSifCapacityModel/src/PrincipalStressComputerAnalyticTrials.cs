@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-//TMPusing MELVENIX.Sesam.SifApi.Core.Reporting;
 using MELVENIX.Sesam.SifApi.DataTypes;
 
 

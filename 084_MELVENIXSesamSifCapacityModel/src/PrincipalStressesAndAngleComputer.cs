@@ -75,9 +75,9 @@ public sealed class PrincipalStressesAndAngleComputer
                 nameof(principalStresses));
         }
 
-        // Compute principal stresses with rotationCheck=false (no thickness correction at the reference ply).
+        // Compute principal stresses in the solver's own order (no algebraic reordering).
         PrincipalStressComputerAnalytic.ComputePrincipalStresses2D(
-            stressState, _principalStressesWork, rotationCheck: false);
+            stressState, _principalStressesWork, useAlgebraicOrder: false);
 
         // Copy the first two principal stresses to the output.
         principalStresses[0] = _principalStressesWork[0];

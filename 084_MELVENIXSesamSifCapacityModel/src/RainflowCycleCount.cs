@@ -47,7 +47,7 @@ public class RainflowCycleCount : IRainflowCycleCount
             {
                 // 4-point rainflow cycle counting
                 IRainflowCycleCounter counter = RainFlowCycleCountingBy4PointFactory.CreateCounter();
-                counter.Count(PeakAndValleyCompression.Compute(targetStressComponent, hotSpotFinalResults), patternDetection: false);
+                counter.Count(PeakAndValleyCompression.Compute(targetStressComponent, hotSpotFinalResults));
                 counter.CountFinal(halfCycleStrategy);
                 // If the counter does not implement IRainflowCycleCount, NumberOfCycles stays 0
                 // and the other properties become null.

@@ -19,22 +19,19 @@ public static class RainflowCycleCountFactory
         switch (method)
         {
             case RainflowCycleCount.Method3Point:
-                // For the 3-point method, only AddResiduumToAstmFiniteCycles changes behaviour;
-                // every other strategy maps to residualToAstmFiniteCycles false.
+                // The 3-point count always adds the residue (repeated once) as full cycles.
                 return residualStrategy == ResidualStrategy.AddResiduumToAstmFiniteCycles
-                    ? new RainflowCycleCount(timeSeries, ignoreTheResidual: false, residualToAstmFiniteCycles: true)
-                    : new RainflowCycleCount(timeSeries, ignoreTheResidual: false,
-                        residualToAstmFiniteCycles: false);
+                    ? new RainflowCycleCount(timeSeries, ignoreTheResidual: false)
+                    : new RainflowCycleCount(timeSeries, ignoreTheResidual: false);
             case RainflowCycleCount.Method4Point:
                 // Only the 4-point method uses addFirstPoint and passes the residual strategy
                 // through unchanged.
                 return new RainFlowCycleCountingBy4Point(timeSeries, addFirstPoint,
-                    halfCycleStrategy: residualStrategy);
+                    residualStrategy: residualStrategy);
             default:
                 return residualStrategy == ResidualStrategy.AddResiduumToAstmFiniteCycles
-                    ? new RainflowCycleCount(timeSeries, ignoreTheResidual: false, residualToAstmFiniteCycles: true)
-                    : new RainflowCycleCount(timeSeries, ignoreTheResidual: false,
-                        residualToAstmFiniteCycles: false);
+                    ? new RainflowCycleCount(timeSeries, ignoreTheResidual: false)
+                    : new RainflowCycleCount(timeSeries, ignoreTheResidual: false);
         }
     }
 

@@ -21,4 +21,19 @@ public class SesamCoreUlsWarning
     }
 
     public int PlaneStressStateWarningCount { get; private set; }
+
+    public bool HasPlaneStressStateWarningWarning() => _planeStressStateWarnings.Count > 0;
+
+    public string PlaneStressStateWarningMessage => string.Join(Environment.NewLine, _planeStressStateWarnings);
+
+    /// <summary>Appends a beta (stress line angle) warning; empty messages are ignored.</summary>
+    public void UpdateBetaWarningMessage(string message)
+    {
+        if (!string.IsNullOrEmpty(message))
+            BetaWarningMessage += message;
+    }
+
+    public bool HasBetaWarning() => !string.IsNullOrEmpty(BetaWarningMessage);
+
+    public string BetaWarningMessage { get; private set; } = string.Empty;
 }

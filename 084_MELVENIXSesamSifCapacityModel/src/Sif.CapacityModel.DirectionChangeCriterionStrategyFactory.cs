@@ -36,7 +36,7 @@ public static class DirectionChangeCriterionStrategyFactory
                 new TimeSeriesDirectionChangeCriterionStrategy(),
 
             DirectionChangeCriterionMethod.PerCycle =>
-                new PerCycleDirectionChangeCriterionStrategy(intervalLength: 0, angleLimit: 10.0),
+                new PerCycleDirectionChangeCriterionStrategy(halfBandDeg: 10.0),
 
             _ => throw new ArgumentOutOfRangeException(nameof(method), method,
                 "Unknown direction change criterion method.")

@@ -13,15 +13,11 @@ internal sealed class SimplifiedDirectionStatisticsAccumulator : IDirectionStati
 
     public SimplifiedDirectionStatisticsAccumulator(double[] referenceVector)
     {
-        // Fixed settings for the simplified method: 9 buckets per magnitude and 20 degree
-        // orientation accuracy, with planar and line dominance disabled.
+        // Fixed settings for the simplified method: 9 buckets of 20 degrees.
         _monitor = PrincipalStressAngleFactory.Create(
             referenceVector,
-            canBePlanarDominant: false,
-            canBeLineDominant: false,
-            bucketsPerMagnitude: 9,
-            orientationAngleAccuracyDeg: 20.0,
-            canBeHighStressCorner: true);
+            numberOfBuckets: 9,
+            sizeOfBucket: 20.0);
     }
 
     public DirectionStatisticsMethod Method => DirectionStatisticsMethod.Simplified;
@@ -49,7 +45,7 @@ internal sealed class SimplifiedDirectionStatisticsAccumulator : IDirectionStati
 
     public string GetSummary() =>
         $"DirectionStatisticsMethod: {Method}{Environment.NewLine}" +
-        PrincipalStressAngle.GetMonitoringSummary(_monitor, writeToCWD: false, angleAnalysis: null);
+        PrincipalStressAngle.GetMonitoringSummary(_monitor);
 
     public IPrincipalStressAngle? SimplifiedResult => _monitor;
 

@@ -207,7 +207,7 @@ public static class UlsFeAdjacencyDataAlgorithms
     /// </summary>
     /// <param name="adjacencyData"></param>
     /// <returns></returns>
-    public static int[] GetNodesAtEntitySorted(UlsFeAdjacencyData adjacencyData)
+    public static int[] GetNodesAtEntitySorted(this UlsFeAdjacencyData adjacencyData)
     {
         var temp = new List<int>();
         foreach (var element in adjacencyData.ElementNodeConnectivity)

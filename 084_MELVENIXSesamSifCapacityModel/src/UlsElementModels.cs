@@ -1,5 +1,6 @@
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
+using DataTypes = MELVENIX.Sesam.SifApi.DataTypes;
 
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 

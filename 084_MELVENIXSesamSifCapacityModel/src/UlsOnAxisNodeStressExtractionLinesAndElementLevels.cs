@@ -194,7 +194,7 @@ public static class UlsOnAxisNodeStressExtractionLinesAndElementLevels
 					var errorString = "Error: The stiffener end and connected panel edge are not normal to each other at node " + internalExternalNodeMap[currentNodeId] + ". The deviation is more than " + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0}", tolerances.Beta) + " degrees. Calculation is aborted.";
 					// The beta error is only logged, and the walk continues, when errors are set
 					// not to throw or when beta errors are ignored.
-					if (controlOptionSettings.ThrowForErrors == UlsThisModelEnums.UlsThrowExceptionForError.No || controlOptionSettings.IgnoreBetaError == UlsThisModelEnums.UlsIgnoreBetaError.Yes)
+					if (controlOptionSettings.ThrowForErrors == UlsThisModelEnums.UlsThrowForErrors.No || controlOptionSettings.IgnoreBetaError == UlsThisModelEnums.UlsIgnoreBetaError.Yes)
 						logString += errorString + Environment.NewLine;
 					else
 						throw new SesamCoreUlsBetaLimitExceededException(errorString);
@@ -409,7 +409,7 @@ public static class UlsOnAxisNodeStressExtractionLinesAndElementLevels
 
 			// Each element node offset from the previous node is expressed in the frame built
 			// above.
-			var (computedGlobalNodeDelta, _) = CapacityModelHelpers.ComputeElementNodeDelta(delta, localDirectionOfLocalAxis, tolerance);
+			var (computedGlobalNodeDelta, _, _) = CapacityModelHelpers.ComputeElementNodeDelta(delta, localDirectionOfLocalAxis, tolerance);
 			elementNodeDelta.Add(new Point(delta.Id,
 				computedGlobalNodeDelta[0], computedGlobalNodeDelta[1], computedGlobalNodeDelta[2], Point.PointType.Delta));
 			

@@ -379,7 +379,7 @@ public static class UlsResultPoints
     {
         // The element line's first local node is 1-based, so 1 is subtracted to index Nodin, which
         // holds internal node ids.
-        var (node1, _)             = Gelmnt1.GetElementNodes(elementInformation.ElementType, elementInformation.ElementLine, isAlsoFlipped:true);
+        var (node1, _, _)          = Gelmnt1.GetElementNodes(elementInformation.ElementType, elementInformation.ElementLine, ulsUsage: true);
         var elementNodesInternal   = elementSpec.Nodin;
         var node1InternalId        = elementNodesInternal[node1 - 1];
         return node1InternalId;

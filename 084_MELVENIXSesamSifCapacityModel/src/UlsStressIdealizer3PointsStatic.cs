@@ -102,7 +102,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             // Complex flag, components and node ends are taken from the first element, so all
             // elements in the level are assumed to share them.
             UlsElementLineStresses firstElementStresses = elementsInThisLevel.First();
-            IElementStress firstStress = firstElementStresses.Stresses[0];
+            IElementStressAndForce firstStress = firstElementStresses.Stresses[0];
             bool isComplex = firstStress.Complex;
             RdstressCompRef[] stressComponents = firstStress.StressComponents;
             List<IElementStressAndForce> idealizedStresses = new List<IElementStressAndForce>();

@@ -69,7 +69,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             // length.
             for(int i = 0; i < connection.Entities.Count; i++)
             {
-                if(connection.EntityTypes[i] == EntEntityType.PLATE)
+                if(connection.EntityTypes[i] == EntEntityType.Plate)
                 {
                     int plateId = connection.Entities[i];
                     // Throws if the plate has no adjacency data or geometry entry.
@@ -94,7 +94,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                                 onAxisNodeMarker, tolerances, storeDataInString);
                     }
                 }
-                else if(connection.EntityTypes[i] == EntEntityType.STIFFENER)
+                else if(connection.EntityTypes[i] == EntEntityType.Stiffener)
                 {
                     // Stiffeners whose elements fail the beam-only check are skipped instead of
                     // aborting the whole connection.

@@ -1106,7 +1106,7 @@ public static class UlsThisModelStatic
                 // reuses the direction of the final segment, because position stops at the last
                 // index. For nodes A, B and C with segments AB and BC, A gets AB while B and C
                 // both get BC.
-                updatedNodeDistancesWithCoordinateSystem.Add(new OnAxisInformation(item.OnAxisNodeId, item.DistanceToPreviousNode, item.DistanceToTheStartOfTheAxis, beamProperties: item.BeamInformation, coordinateSystemOfSegment: coordinateSystems[position], inPieceWithB31: boolAboutBeams[position].Item1, activeB31Beam: boolAboutBeams[position].Item2));
+                updatedNodeDistancesWithCoordinateSystem.Add(new OnAxisInformation(item.OnAxisNodeId, item.DistanceToPreviousNode, item.DistanceToTheStartOfTheAxis, beamInformation: item.BeamInformation, segmentAxisDirection: coordinateSystems[position], hasBeamOnAxis: boolAboutBeams[position].Item1, beamIsOnAxisAligned: boolAboutBeams[position].Item2));
                 if (position < coordinateSystems.Count - 1)
                 {
                     position++;
@@ -1178,7 +1178,7 @@ public static class UlsThisModelStatic
         {
             errorString += "Error: Nodal transformation seems to be in the opposite direction compared to the stiffener/girder axis." + Environment.NewLine + "List of transformation nodes: ";
             errorString += internalExternalNodeMap[onAxisNode].ToString(CultureInfo.InvariantCulture);
-            if (controlOptionSettings.IgnoreAlphaError == NotYesNoAnswer.NO)
+            if (controlOptionSettings.IgnoreAlphaError == UlsThisModelEnums.UlsIgnoreAlphaError.No)
             {
                 throw new SesamCoreUlsAlphaLimitExceededException(errorString);
             }
@@ -1214,7 +1214,7 @@ public static class UlsThisModelStatic
             else
             {
                 errorString += "Error: The stiffener segments are not parallel. The deviation is more than " + string.Format(CultureInfo.InvariantCulture, "{0:0.0}", tolerances.Alpha) + " degrees. Calculation is aborted.";
-                if (controlOptionSettings.IgnoreAlphaError == NotYesNoAnswer.NO)
+                if (controlOptionSettings.IgnoreAlphaError == UlsThisModelEnums.UlsIgnoreAlphaError.No)
                 {
                     throw new SesamCoreUlsAlphaLimitExceededException(errorString);
                 }

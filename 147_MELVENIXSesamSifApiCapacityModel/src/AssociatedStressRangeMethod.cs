@@ -28,6 +28,11 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// Look-ahead proportional: scale S_2 by the upcoming (nearest future)
         /// S_4/S_4ref ratio at the appearance of S_4ref.
         /// </summary>
-        LookAhead
+        LookAhead,
+        // the names the 4-point counters use
+        Period,
+        InPeriodAndLookAhead,
+        BothPrincipalStressDirections,
+        FlipFlop
     }
 }

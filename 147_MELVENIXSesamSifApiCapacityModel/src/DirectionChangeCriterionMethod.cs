@@ -20,6 +20,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// is the larger of |T4_A| and |T4_B|. Saves are scaled only when that cycle's direction
         /// exceeds the angle band.
         /// </summary>
-        PerCycle
+        PerCycle,
+        HighTimeResolution
     }
 }

@@ -27,6 +27,12 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         /// not computed against the reference vector but against a reference vector rotated
         /// by +90° in the global XY plane. Note that the original is @ -90.
         /// </summary>
-        AngleAnalysisFlip
+        AngleAnalysisFlip,
+        // the names the accumulator factory and accumulators use
+        DefaultMethod,
+        Angle9Method,
+        Angle9MethodFlipAlpha,
+        AngleAnalysisFlipDirection,
+        Miner
     }
 }

@@ -9,6 +9,37 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel;
 /// </summary>
 public readonly struct HotSpotResult
 {
+   /// <summary>
+   /// The stress of a result point with its principal stresses: the principal stresses are
+   /// written to <paramref name="principalStresses"/> and their direction vectors (three entries
+   /// each) to <paramref name="principalStressDirectionVectors"/>, both work buffers of the
+   /// caller; <see cref="Direction"/> holds the direction vectors, ordered by ascending principal
+   /// stress amplitude when asked.
+   /// </summary>
+   public HotSpotResult(int id, PairList<double> stressComponents, List<FiniteElementResultDescription> components, IPrincipalStressComputer principalStressComputer, double[] principalStresses, double[] principalStressDirectionVectors, bool ascendingAmplitudeOrder)
+   {
+      ResultPointId = id;
+      StressComponents = stressComponents;
+      StressComponentTypes = new List<FiniteElementResultDescription>(components);
+      StressComponentIndex = new SortedDictionary<int, int>();
+      for (int i = 0; i < components.Count; i++)
+         StressComponentIndex[components[i].ComponentNumber] = i;
+
+      principalStressComputer.ComputePrincipalStresses(stressComponents.ListA, components, principalStresses);
+      var values = principalStressComputer.PrincipalStresses;
+      var order = Enumerable.Range(0, values.Count).ToList();
+      if (ascendingAmplitudeOrder)
+         order = order.OrderBy(i => Math.Abs(values[i])).ToList();
+      Direction = new List<double[]>();
+      foreach (int i in order)
+      {
+         var vector = principalStressComputer.DirectionVectors[i];
+         Direction.Add((double[])vector.Clone());
+         for (int k = 0; k < vector.Length && 3 * i + k < principalStressDirectionVectors.Length; k++)
+            principalStressDirectionVectors[3 * i + k] = vector[k];
+      }
+   }
+
    public int ResultPointId { get; }
    public PairList<double> StressComponents { get; }
    public List<FiniteElementResultDescription> StressComponentTypes { get; }

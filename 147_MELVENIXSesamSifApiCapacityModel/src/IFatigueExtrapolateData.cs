@@ -10,15 +10,15 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
     /// </summary>
     public interface IFatigueExtrapolateData
     {
-        double ElementThicknessAtHotSpot { get; }
+        double ElementThicknessAtHotSpot { get; set; }
         CoreDefinitions.SesamFatigueHotSpotType SesamFatigueHotSpotActionType { get; }
         CoreDefinitions.SesamFatigueHotSpotEffectiveStressMethodS4341 SesamFatigueHotSpotEffectiveStressRpc203MethodS4341 { get; }
-        Point WeldNormalLineXDirection { get; }
-        Point WeldNormalLineYDirection { get; }
-        Point WeldNormalLineZDirection { get; }
-        IFatigueCurveFit CurveOnTheWeldNormalLine { get; }
-        IFatigueArcLengthComputer ForCurveOnTheWeldNormalLine { get; }
-        List<FatigueExtrapolateDimension> Dimensions { get; }
+        Point WeldNormalLineXDirection { get; set; }
+        Point WeldNormalLineYDirection { get; set; }
+        Point WeldNormalLineZDirection { get; set; }
+        IFatigueCurveFit CurveOnTheWeldNormalLine { get; set; }
+        IFatigueArcLengthComputer ForCurveOnTheWeldNormalLine { get; set; }
+        List<FatigueExtrapolateDimension> Dimensions { get; set; }
         IFatigueCheckPointHotSpotGeometryOptions FatigueCheckPointHotSpotGeometryOptions { get; }
     }
 }

@@ -13,9 +13,9 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
     {
         CoreDefinitions.SesamFiniteElementType ElementType { get; }
         IFiniteElementResultPointInterpretation ResultPointInterpretation { get; }
-        List<IResultPointLayer> ResultPoints { get; }
+        List<IResultPointLayer> ResultPoints { get; set; }
         List<IResultPointLayer> MandatoryResultPoints { get; }
         List<IResultPointLayer> NonMandatoryResultPoints { get; }
-        IFiniteElementResultPoint ResultPoint { get; }
+        IFiniteElementResultPoint ResultPoint { get; set; }
     }
 }

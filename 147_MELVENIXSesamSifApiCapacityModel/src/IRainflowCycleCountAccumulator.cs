@@ -14,5 +14,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
         void AccumulateAndStoreTurningPoints(SortedDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults, bool addFirstPoint = false, bool isNotFirstSequence = false);
         List<IPeakAndValleyData> GetTurningPoints();
         List<IRainflowCycleCounter> RainflowCycleCounters { get; }
+        List<List<IRainflowCycleCount>> RainflowCycleCounts { get; }
+        void Complete(ResidualStrategy halfCycleStrategy);
     }
 }

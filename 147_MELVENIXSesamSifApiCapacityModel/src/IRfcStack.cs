@@ -8,7 +8,7 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
     /// <summary>
     /// Stack of turning points used by the rain-flow counters: peeks and pops at both ends.
     /// </summary>
-    public interface IRfcStack<T>
+    public interface IRfcStack<T> : IEnumerable<T>
     {
         void Peek(out T x1, out T x2, out T x3, out T x4);
         void PeekThree(out T x2, out T x3, out T x4);

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace MELVENIX.Sesam.SifApi.CapacityModel
 {
     /// <summary>
@@ -6,5 +8,10 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
     /// </summary>
     public interface ISnCurveSpecificationStringCreator
     {
+        /// <summary>"Institution-Name": the block name of the file, a hyphen and the line's name.</summary>
+        string SnCurveName { get; }
+
+        /// <summary>The line's 15 values in invariant format; a field that is no number is "NaN".</summary>
+        IReadOnlyList<string> SnCurveValues { get; }
     }
 }

@@ -7,5 +7,10 @@ public enum ProportionalityRiskLevel
 {
     Green, // Valid
     Yellow, // Proxy
-    Red // Poor
+    Red, // Poor
+    // the levels of the proportionality index calculator
+    Proportional,
+    MinorDeviation,
+    SignificantDeviation,
+    Inconclusive
 }

@@ -198,6 +198,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         void ComputeTex(double[] ipoint);
         void ComputeTexMex();
         bool ElementSupportExtrapolationToNodes();
+        (List<IResultPointLayer>, List<IResultPointLayer>) ComputeMandatoryAndNonMandatoryResultPointLayers(CoreDefinitions.SesamFiniteElementType elementType, double[] ipoint, CoreDefinitions.SesamCoreContext sesamCoreContext = CoreDefinitions.SesamCoreContext.SesamCore);
     }
 
     /// <summary>An element's result points (RDPOINTS) with their coordinates (RDIELCOR).</summary>
