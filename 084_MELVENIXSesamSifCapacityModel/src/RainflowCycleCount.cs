@@ -127,11 +127,12 @@ public class RainflowCycleCount : IRainflowCycleCount
                 // Closed cycles of the series
                 while (true)
                 {
-                    double temp = x[i];
-                    if (i == j)
+                    // i is the next unread point; the loop ends once the last one (j) is read.
+                    if (i > j)
                     {
                         break;
                     }
+                    double temp = x[i];
                     i++;
                     n++;
                     sign = -sign;

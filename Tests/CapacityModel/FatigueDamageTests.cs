@@ -1,0 +1,78 @@
+using MELVENIX.Sesam.Sif.CapacityModel;
+using MELVENIX.Sesam.SifApi.CapacityModel;
+using MELVENIX.Sesam.SifApi.Core;
+
+namespace Tests.CapacityModel;
+
+/// <summary>
+/// Element fatigue as the fatigue verb runs it: the engine's S-N curves read from beside the
+/// assembly in SI units, a stress history compressed to its turning points, rain-flow counted
+/// and summed by Miner's rule.
+/// </summary>
+public class FatigueDamageTests
+{
+    private const double MPa = 1.0e6;
+
+    private static ISnCurveSpecification CurveD() =>
+        SnCurveLibraryFactory.Create(AppContext.BaseDirectory, UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create()))
+            .GetSnCurveSpecification("DEFAULT_REGULAR", "D");
+
+    [Fact]
+    public void StressHistoryDamageIsMinersSumOverItsRainflowCyclesOnTheCurve()
+    {
+        // Turning points 100, 20, 80, -100: the inner 20-80 cycle closes; the residue 100/-100 is one 200 cycle.
+        var cycles = RainflowCycleCountFactory.Create([0, 100 * MPa, 20 * MPa, 80 * MPa, -100 * MPa, 0]);
+        Assert.Equal([60 * MPa, 200 * MPa], cycles.Cycles.Select(c => c.Item2).Order());
+
+        double damage = FatigueDamageComputerFactory.Create(CurveD(), 1.0, 1.0).FatigueDamage(cycles.Cycles);
+
+        // Both ranges lie above the knee (52.6 MPa): N = 10^12.164 / S^3 with S in MPa.
+        Assert.Equal((Math.Pow(60, 3) + Math.Pow(200, 3)) / Math.Pow(10, 12.164), damage, 12);
+    }
+
+    [Fact]
+    public void RangesBelowTheKneeUseTheSecondSlope()
+    {
+        var curve = CurveD();
+        var damage = FatigueDamageComputerFactory.Create(curve, 1.0, 1.0);
+
+        Assert.Equal(1000 * Math.Pow(40, 5) / Math.Pow(10, 15.606), damage.FatigueDamage([(1000.0, 40 * MPa)]), 12);
+        // The segments meet where the two lines cross: 10^((15.606 - 12.164) / 2) MPa.
+        Assert.Equal(Math.Pow(10, (15.606 - 12.164) / 2) * MPa, ((ISnCurveComputeSpecification)curve).CS0, 1);
+    }
+
+    [Fact]
+    public void PeaksAndValleysKeepOnlyTheTurningPoints()
+    {
+        // Rising 0-2, falling to 1, rising to the plateau 3,3, falling to 0: the plateau is one peak.
+        Assert.Equal([2.0, 1, 3], PeakAndValleyCompression.ComputeEflib([0, 1, 2, 1, 3, 3, 0]).PeaksAndValleys);
+        Assert.Equal([0.0, 2, 1, 3], PeakAndValleyCompression.ComputeEflib([0, 1, 2, 1, 3, 3, 0], addFirstPoint: true).PeaksAndValleys);
+    }
+
+    [Fact]
+    public void ThicknessAboveTheReferenceRaisesTheStressByTheCurvesExponent()
+    {
+        var data = ThicknessCorrectionDataFactory.Create(CurveD());
+
+        Assert.Equal(Math.Pow(50.0 / 25.0, 0.20), new ThicknessCorrectionComputer(0.050, data, CoreDefinitions.SesamCoreContext.SesamCore).ThicknessCorrectionFactors[0], 12);
+        Assert.Equal(1.0, new ThicknessCorrectionComputer(0.020, data, CoreDefinitions.SesamCoreContext.SesamCore).ThicknessCorrectionFactors[0]);
+    }
+
+    [Fact]
+    public void UnknownCurveNamesAndMalformedCurveLinesAreRefused()
+    {
+        var library = SnCurveLibraryFactory.Create(AppContext.BaseDirectory, UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create()));
+        Assert.Contains("Not valid SN-Curve name", Assert.Throws<ApplicationException>(() => library.GetSnCurveSpecification("DEFAULT_REGULAR", "Z")).Message);
+
+        var file = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllText(file, "\\BEGINSNSPEC{USER}\nD & 3.0 & 12.164 \\\\\n\\ENDSNSPEC\n");
+            Assert.Throws<ApplicationException>(() => SnCurveLibraryFactory.Create([file], UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create())));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+}
