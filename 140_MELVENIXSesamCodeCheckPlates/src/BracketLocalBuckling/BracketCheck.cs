@@ -1,3 +1,4 @@
+using MELVENIX.Sesam.CodeCheck.Core;
 using MELVENIX.Sesam.CodeCheck.Core.RuleModel;
 using MELVENIX.Sesam.CodeCheck.Plates.BracketLocalBuckling.Criteria;
 

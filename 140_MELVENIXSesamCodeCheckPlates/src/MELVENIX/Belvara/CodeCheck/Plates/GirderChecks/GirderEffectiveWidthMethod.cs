@@ -1,4 +1,4 @@
-namespace MELVENIX.Belvara.CodeCheck.Plates.GirderChecks
+namespace MELVENIX.Sesam.CodeCheck.Plates.GirderChecks
 {
     /// <summary>
     /// Picks which of the two ways a girder's effective width is worked out.

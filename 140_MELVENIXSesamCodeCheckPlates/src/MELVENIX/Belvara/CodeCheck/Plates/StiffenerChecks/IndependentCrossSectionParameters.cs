@@ -1,8 +1,8 @@
-using MELVENIX.Belvara.Sif.Json;
+using MELVENIX.Sesam.Sif.Json;
 
 #nullable enable
 
-namespace MELVENIX.Belvara.CodeCheck.Plates.StiffenerChecks;
+namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
 
 /// <summary>
 /// Cross-section data for one stiffener. Areas, thickness and geometry setters stay writable so

@@ -1,6 +1,6 @@
 #nullable enable
 
-namespace MELVENIX.Belvara.CodeCheck.Plates.StiffenerChecks;
+namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
 
 /// <summary>
 /// Shear resistance results for a stiffened panel, held as four immutable values set once at

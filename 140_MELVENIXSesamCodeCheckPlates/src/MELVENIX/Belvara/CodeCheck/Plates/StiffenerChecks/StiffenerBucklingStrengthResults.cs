@@ -1,6 +1,6 @@
 #nullable enable
 
-namespace MELVENIX.Belvara.CodeCheck.Plates.StiffenerChecks;
+namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
 
 /// <summary>
 /// Characteristic (fk) and yield-based (fr) strengths, each for the plate side and the stiffener

@@ -1,6 +1,6 @@
 #nullable enable
 
-namespace MELVENIX.Belvara.CodeCheck.Plates.StiffenerChecks;
+namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
 
 public static class StiffenerCharacteristicBucklingStrength
 {

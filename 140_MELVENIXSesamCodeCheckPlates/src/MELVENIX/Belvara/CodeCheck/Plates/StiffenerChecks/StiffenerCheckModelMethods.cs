@@ -1,6 +1,6 @@
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.CodeCheck.Plates.StiffenerChecks;
+namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
 
 public static class StiffenerCheckModelMethods
 {
@@ -97,13 +97,13 @@ public static class StiffenerCheckModelMethods
             // become infinite.
             if (double.IsNaN(invLen) || double.IsInfinity(invLen))
             {
-                throw new BelvaraCoreUlsCapacityModelException("StiffenerCheckModelMethods.Normalize2 - Illegal floating point operations resulted in 1.0/lengthOfVector that was NaN or Infinity for the current vector.");
+                throw new SesamCoreUlsCapacityModelException("StiffenerCheckModelMethods.Normalize2 - Illegal floating point operations resulted in 1.0/lengthOfVector that was NaN or Infinity for the current vector.");
             }
 
             return [vec[1] * invLen, vec[2] * invLen];
         }
 
-        throw new BelvaraCoreUlsCapacityModelException("StiffenerCheckModelMethods.Normalize2 - The vector is degenerated (it is an origin). Length = " +
+        throw new SesamCoreUlsCapacityModelException("StiffenerCheckModelMethods.Normalize2 - The vector is degenerated (it is an origin). Length = " +
             lengthOfVector.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 

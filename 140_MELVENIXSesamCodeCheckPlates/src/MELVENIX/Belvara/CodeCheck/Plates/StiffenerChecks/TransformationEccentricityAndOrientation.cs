@@ -1,8 +1,8 @@
 #nullable enable
 using System.Linq;
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.CodeCheck.Plates.StiffenerChecks;
+namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
 
 /// <summary>
 /// ThePlateSitsAtTheTop is always true from both builders in StiffenerCheckModelMethods;

@@ -1,6 +1,6 @@
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.CodeCheck.Plates.StiffenerChecks.Criteria
+namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.Criteria
 {
     public class ContinuousStiffenerCheckSubCriterion9 : StiffenerCheck.StiffenerCheckEulerCriterion
     {
