@@ -59,6 +59,33 @@ public class FatigueDamageTests
     }
 
     [Fact]
+    public void UserCurveWithThreeSegmentsAndAFatigueLimitFromItsOwnFile()
+    {
+        var file = Path.GetTempFileName();
+        try
+        {
+            // The name keeps its hyphens after the first one, as the analysis splits "Collection-Id".
+            File.WriteAllText(file, "\\BEGINSNSPEC{USER}\nC203-2016_X & 3 & 12 & 5 & 15 & 7 & 17 & 8 & 25 & 0 & 0.25 & NaN & NaN & NaN & NaN & NaN \\\\\n\\ENDSNSPEC\n");
+            var library = SnCurveLibraryFactory.Create([file], UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create()));
+            var curve = library.GetSnCurveSpecification("USER", "C203-2016_X");
+            var compute = (ISnCurveComputeSpecification)curve;
+
+            Assert.Equal(3, curve.SnCurveType);
+            Assert.Equal(Math.Pow(10, 1.5) * MPa, compute.CS0, 1);
+            Assert.Equal(10 * MPa, compute.CS1, 1);
+            // Each range takes the segment it falls in; below the 8 MPa limit a cycle adds nothing.
+            var damage = FatigueDamageComputerFactory.Create(curve, 1.0, 1.0);
+            Assert.Equal(Math.Pow(25, 5) / 1e15, damage.FatigueDamage([(1.0, 25 * MPa)]), 15);
+            Assert.Equal(Math.Pow(9, 7) / 1e17, damage.FatigueDamage([(1.0, 9 * MPa)]), 15);
+            Assert.Equal(0.0, damage.FatigueDamage([(1.0e6, 7 * MPa)]));
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void UnknownCurveNamesAndMalformedCurveLinesAreRefused()
     {
         var library = SnCurveLibraryFactory.Create(AppContext.BaseDirectory, UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create()));
