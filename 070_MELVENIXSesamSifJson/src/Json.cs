@@ -23,6 +23,7 @@ public enum EntSectionTypes
     L,
     Pipe,
     UnsymmetricalIorH,
+    HP,
 }
 
 public enum EntEntityType

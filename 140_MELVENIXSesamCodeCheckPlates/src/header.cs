@@ -1,7 +1,3 @@
-global using global::MELVENIX.Sesam.Sif.Json;
-global using global::MELVENIX.Sesam.SifApi.Core;
-global using global::MELVENIX.Sesam.SifApi.DataTypes;
-global using global::MELVENIX.Sesam.Sections;
 global using System;
 global using System.Collections.Generic;
 global using System.Globalization;

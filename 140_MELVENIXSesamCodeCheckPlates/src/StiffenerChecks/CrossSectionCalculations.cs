@@ -55,7 +55,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks
             var sectionType = stiffenerCheckModel.SectionType;
             // Range test on the enum order: every value from FlatBar to LType counts as supported,
             // so inserting a new enum value between them silently admits it here.
-            if ((sectionType >= Sif.Json.EntSectionTypes.FlatBar && sectionType <= Sif.Json.EntSectionTypes.LType) ||
+            if ((sectionType >= Sif.Json.EntSectionTypes.Bar && sectionType <= Sif.Json.EntSectionTypes.L) ||
                 sectionType == Sif.Json.EntSectionTypes.HP)
             {
                 return ComputeIndependentCrossSectionParameters(stiffenerCheckModel, section, generalSection);
@@ -214,19 +214,19 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks
             // Copy of the section type; only the copy is changed, to choose a formula, and the
             // caller's value is kept.
             var section = crossSection;
-            if ((crossSection == Sif.Json.EntSectionTypes.IType || crossSection == Sif.Json.EntSectionTypes.HP) &&
+            if ((crossSection == Sif.Json.EntSectionTypes.IorH || crossSection == Sif.Json.EntSectionTypes.HP) &&
                 (iOrHSectionType == CommonMethods.IorHSectionType.Hp || iOrHSectionType == CommonMethods.IorHSectionType.I))
             {
-                section = Sif.Json.EntSectionTypes.LType;
+                section = Sif.Json.EntSectionTypes.L;
             }
             switch (section)
             {
-                case Sif.Json.EntSectionTypes.FlatBar:
+                case Sif.Json.EntSectionTypes.Bar:
                     // Flat bar: (beta + 2(hw/lt)^2) G (tw/hw)^2. Example: beta 1, hw 200, lt 800,
                     // tw 10, G 80000 gives (1 + 0.125) * 80000 * 0.0025 = 225 N/mm2. lt must be
                     // non-zero.
                     return (beta + 2 *  Math.Pow(hw / checkLt, 2)) * G * Math.Pow(tw / hw, 2);
-                case Sif.Json.EntSectionTypes.LType:
+                case Sif.Json.EntSectionTypes.L:
                     // The first term is the torsional part, weighted by web and flange areas; the
                     // second is the Euler-type lateral flange term over (Aw/3 + Af) lt^2.
                     return beta * (Aw + Math.Pow(tf / tw, 2) * Af) / (Aw + 3 * Af) * G * Math.Pow(tw / hw, 2)
@@ -248,19 +248,19 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks
         {
             switch (sectionType)
             {
-                case Sif.Json.EntSectionTypes.IType: // Compute as T-section
+                case Sif.Json.EntSectionTypes.IorH: // Compute as T-section
                 case Sif.Json.EntSectionTypes.HP:
                     // A zero thickness also passes this test, so a section without a bottom flange
                     // still goes through this branch with tf = 0.
                     if (section.FlangeThicknessBottom >= 0)
                     {
-                        return IndependentCrossSectionPropertiesCalculationsOld(t1, t2, s1, s2, Sif.Json.EntSectionTypes.IType,
+                        return IndependentCrossSectionPropertiesCalculationsOld(t1, t2, s1, s2, Sif.Json.EntSectionTypes.IorH,
                             section.Height - section.FlangeThicknessTop - section.FlangeThicknessBottom, section.WebThickness,
                             section.FlangeThicknessBottom, section.FlangeWidthBottom, 0, generalSection, (section.FlangeWidthBottom - section.WebThickness) / 2);
                     }
                     else if (section.FlangeThicknessTop >= 0)
                     {
-                        return IndependentCrossSectionPropertiesCalculationsOld(t1, t2, s1, s2, Sif.Json.EntSectionTypes.IType,
+                        return IndependentCrossSectionPropertiesCalculationsOld(t1, t2, s1, s2, Sif.Json.EntSectionTypes.IorH,
                             section.Height - section.FlangeThicknessTop - section.FlangeThicknessBottom, section.WebThickness,
                             section.FlangeThicknessTop, section.FlangeWidthTop, 0, generalSection, (section.FlangeWidthTop - section.WebThickness) / 2);
                     }
@@ -269,11 +269,11 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks
                         throw new SifApi.Core.SesamCoreUlsCapacityModelException("CrossSectionCalculations.IndependentCrossSectionPropertiesCalculationsFromJsonRepresentation -- " +
                             "Not a properly defined T-section.");
                     }
-                case Sif.Json.EntSectionTypes.FlatBar:
-                    return IndependentCrossSectionPropertiesCalculationsOld(t1, t2, s1, s2, Sif.Json.EntSectionTypes.FlatBar,
+                case Sif.Json.EntSectionTypes.Bar:
+                    return IndependentCrossSectionPropertiesCalculationsOld(t1, t2, s1, s2, Sif.Json.EntSectionTypes.Bar,
                         section.Height, section.Width, 0, 0, 0, generalSection, 0);
-                case Sif.Json.EntSectionTypes.LType:
-                    return IndependentCrossSectionPropertiesCalculationsOld(t1, t2, s1, s2, Sif.Json.EntSectionTypes.LType,
+                case Sif.Json.EntSectionTypes.L:
+                    return IndependentCrossSectionPropertiesCalculationsOld(t1, t2, s1, s2, Sif.Json.EntSectionTypes.L,
                         section.Height - section.FlangeThickness,
                         section.WebThickness, section.FlangeThickness, section.FlangeWidth, section.FlangeWidthBottomOffset,
                         generalSection, section.FlangeWidth - section.WebThickness);
@@ -358,7 +358,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks
                     hw,
                     tf,
                     tw,
-                    Sif.Json.EntSectionTypes.FlatBar,
+                    Sif.Json.EntSectionTypes.Bar,
                     outstandingFlange,
                     distanceFromStiffenerToeToTheShearCentre,
                     CommonMethods.IorHSectionType.NotAnIorHSection

@@ -1,5 +1,4 @@
 using MELVENIX.Sesam.CodeCheck.Core;
-using MELVENIX.Sesam.CodeCheck.Plates.PlateChecks;
 
 namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.Criteria;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MELVENIX.Sesam.CodeCheck.Core;
 using MELVENIX.Sesam.CodeCheck.Core.RuleModel;
-using MELVENIX.Sesam.CodeCheck.Plates.PlateResistance;
 using MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection;
 using MELVENIX.Sesam.CodeCheck.Plates.StiffenerGirderLocalBuckling;
 using MELVENIX.Sesam.SifApi.Core;
@@ -401,9 +400,9 @@ public class StiffenerLocalBucklingCriterionSubCriterion1 : CriterionDefinition<
         // other type reports zero usage against a limit of 1, so it always passes this check.
         switch (sectionType)
         {
-            case Sesam.Sif.Json.EntSectionTypes.TEE_SECT:
-            case Sesam.Sif.Json.EntSectionTypes.BAR_SECT:
-            case Sesam.Sif.Json.EntSectionTypes.FLATSIDE_SECT:
+            case Sesam.Sif.Json.EntSectionTypes.IorH:
+            case Sesam.Sif.Json.EntSectionTypes.Bar:
+            case Sesam.Sif.Json.EntSectionTypes.L:
                 // Usage is the flange outstand divided by the permitted limit from Formula, not a
                 // ratio of stresses.
                 uti = new Utilization(cs, formula, this, c.Model.CapacityModelId);

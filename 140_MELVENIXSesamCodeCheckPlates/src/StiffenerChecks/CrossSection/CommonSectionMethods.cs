@@ -1,3 +1,7 @@
+using MELVENIX.Sesam.Sif.Json;
+using MELVENIX.Sesam.SifApi.Core;
+using MELVENIX.Sesam.SifApi.DataTypes;
+using MELVENIX.Sesam.Sections;
 namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 {
     /// <summary>
@@ -31,9 +35,9 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 
             // Only the equal and unequal I/H types are classified; every other section type
             // reports NotAnIorHSection.
-            if (sectionType == EntSectionTypes.IOrHSection)
+            if (sectionType == EntSectionTypes.IorH)
                 retVal = MethodsIorH.GetIorHSectionType(spi);
-            else if (sectionType == EntSectionTypes.UnequalIOrHSection)
+            else if (sectionType == EntSectionTypes.UnsymmetricalIorH)
                 retVal = MethodsUnsymmetricalIorH.GetIorHSectionType(spi);
 
             return retVal;
@@ -47,14 +51,14 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             // ComputeGeneralSectionParameters.
             switch (sectionType)
             {
-                case EntSectionTypes.BarSection:              return MethodsBar.GetFlangeThickness(spi);
-                case EntSectionTypes.BoxSection:              return MethodsBox.GetFlangeThickness(spi);
-                case EntSectionTypes.BoxPlateGirderSection:   return MethodsBoxedPlateGirder.GetFlangeThickness(spi);
-                case EntSectionTypes.ChannelSection:          return MethodsChannel.GetFlangeThickness(spi);
+                case EntSectionTypes.Bar:              return MethodsBar.GetFlangeThickness(spi);
+                case EntSectionTypes.Box:              return MethodsBox.GetFlangeThickness(spi);
+                case EntSectionTypes.BoxedPlateGirder:   return MethodsBoxedPlateGirder.GetFlangeThickness(spi);
+                case EntSectionTypes.Channel:          return MethodsChannel.GetFlangeThickness(spi);
                 case EntSectionTypes.DoubleWebPlateGirder:    return MethodsDoubleWebPlateGirder.GetFlangeThickness(spi);
-                case EntSectionTypes.IOrHSection:             return MethodsIorH.GetFlangeThickness(spi);
-                case EntSectionTypes.LSection:                return MethodsL.GetFlangeThickness(spi);
-                case EntSectionTypes.UnequalIOrHSection:      return MethodsUnsymmetricalIorH.GetFlangeThickness(spi);
+                case EntSectionTypes.IorH:             return MethodsIorH.GetFlangeThickness(spi);
+                case EntSectionTypes.L:                return MethodsL.GetFlangeThickness(spi);
+                case EntSectionTypes.UnsymmetricalIorH:      return MethodsUnsymmetricalIorH.GetFlangeThickness(spi);
                 // Any type outside the listed cases, including types added later to
                 // EntSectionTypes, ends here rather than returning a value.
                 default: throw new SesamCoreUlsCapacityModelException("CommonSectionMethods.GetFlangeThickness -- Unsupported section type, the cross-section type = " + sectionType.ToString());
@@ -66,14 +70,14 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
         {
             switch (sectionType)
             {
-                case EntSectionTypes.BarSection:            return MethodsBar.GetFlangeWidth(spi);
-                case EntSectionTypes.BoxSection:            return MethodsBox.GetFlangeWidth(spi);
-                case EntSectionTypes.BoxPlateGirderSection: return MethodsBoxedPlateGirder.GetFlangeWidth(spi);
-                case EntSectionTypes.ChannelSection:        return MethodsChannel.GetFlangeWidth(spi);
+                case EntSectionTypes.Bar:            return MethodsBar.GetFlangeWidth(spi);
+                case EntSectionTypes.Box:            return MethodsBox.GetFlangeWidth(spi);
+                case EntSectionTypes.BoxedPlateGirder: return MethodsBoxedPlateGirder.GetFlangeWidth(spi);
+                case EntSectionTypes.Channel:        return MethodsChannel.GetFlangeWidth(spi);
                 case EntSectionTypes.DoubleWebPlateGirder:  return MethodsDoubleWebPlateGirder.GetFlangeWidth(spi);
-                case EntSectionTypes.IOrHSection:           return MethodsIorH.GetFlangeWidth(spi);
-                case EntSectionTypes.LSection:              return MethodsL.GetFlangeWidth(spi);
-                case EntSectionTypes.UnequalIOrHSection:    return MethodsUnsymmetricalIorH.GetFlangeWidth(spi);
+                case EntSectionTypes.IorH:           return MethodsIorH.GetFlangeWidth(spi);
+                case EntSectionTypes.L:              return MethodsL.GetFlangeWidth(spi);
+                case EntSectionTypes.UnsymmetricalIorH:    return MethodsUnsymmetricalIorH.GetFlangeWidth(spi);
                 default: throw new SesamCoreUlsCapacityModelException("CommonSectionMethods.GetFlangeWidth -- Unsupported section type, the cross-section type = " + sectionType.ToString());
             }
         }
@@ -83,14 +87,14 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
         {
             switch (sectionType)
             {
-                case EntSectionTypes.BarSection:            return MethodsBar.GetWebHeight(spi);
-                case EntSectionTypes.BoxSection:            return MethodsBox.GetWebHeight(spi);
-                case EntSectionTypes.BoxPlateGirderSection: return MethodsBoxedPlateGirder.GetWebHeight(spi);
-                case EntSectionTypes.ChannelSection:        return MethodsChannel.GetWebHeight(spi);
+                case EntSectionTypes.Bar:            return MethodsBar.GetWebHeight(spi);
+                case EntSectionTypes.Box:            return MethodsBox.GetWebHeight(spi);
+                case EntSectionTypes.BoxedPlateGirder: return MethodsBoxedPlateGirder.GetWebHeight(spi);
+                case EntSectionTypes.Channel:        return MethodsChannel.GetWebHeight(spi);
                 case EntSectionTypes.DoubleWebPlateGirder:  return MethodsDoubleWebPlateGirder.GetWebHeight(spi);
-                case EntSectionTypes.IOrHSection:           return MethodsIorH.GetWebHeight(spi);
-                case EntSectionTypes.LSection:              return MethodsL.GetWebHeight(spi);
-                case EntSectionTypes.UnequalIOrHSection:    return MethodsUnsymmetricalIorH.GetWebHeight(spi);
+                case EntSectionTypes.IorH:           return MethodsIorH.GetWebHeight(spi);
+                case EntSectionTypes.L:              return MethodsL.GetWebHeight(spi);
+                case EntSectionTypes.UnsymmetricalIorH:    return MethodsUnsymmetricalIorH.GetWebHeight(spi);
                 default: throw new SesamCoreUlsCapacityModelException("CommonSectionMethods.GetWebHeight -- Unsupported section type, the cross-section type = " + sectionType.ToString());
             }
         }
@@ -101,14 +105,14 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             switch (sectionType)
             {
                 // The bar variant alone takes an extra argument, the name of this operation.
-                case EntSectionTypes.BarSection:            return MethodsBar.GetWebThickness(spi, "GetWebThickness");
-                case EntSectionTypes.BoxSection:            return MethodsBox.GetWebThickness(spi);
-                case EntSectionTypes.BoxPlateGirderSection: return MethodsBoxedPlateGirder.GetWebThickness(spi);
-                case EntSectionTypes.ChannelSection:        return MethodsChannel.GetWebThickness(spi);
+                case EntSectionTypes.Bar:            return MethodsBar.GetWebThickness(spi, "GetWebThickness");
+                case EntSectionTypes.Box:            return MethodsBox.GetWebThickness(spi);
+                case EntSectionTypes.BoxedPlateGirder: return MethodsBoxedPlateGirder.GetWebThickness(spi);
+                case EntSectionTypes.Channel:        return MethodsChannel.GetWebThickness(spi);
                 case EntSectionTypes.DoubleWebPlateGirder:  return MethodsDoubleWebPlateGirder.GetWebThickness(spi);
-                case EntSectionTypes.IOrHSection:           return MethodsIorH.GetWebThickness(spi);
-                case EntSectionTypes.LSection:              return MethodsL.GetWebThickness(spi);
-                case EntSectionTypes.UnequalIOrHSection:    return MethodsUnsymmetricalIorH.GetWebThickness(spi);
+                case EntSectionTypes.IorH:           return MethodsIorH.GetWebThickness(spi);
+                case EntSectionTypes.L:              return MethodsL.GetWebThickness(spi);
+                case EntSectionTypes.UnsymmetricalIorH:    return MethodsUnsymmetricalIorH.GetWebThickness(spi);
                 default: throw new SesamCoreUlsCapacityModelException("CommonSectionMethods.GetWebThickness -- Unsupported section type, the cross-section type = " + sectionType.ToString());
             }
         }
@@ -118,14 +122,14 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
         {
             switch (sectionType)
             {
-                case EntSectionTypes.BarSection:            return MethodsBar.GetPlateOutstand(spi);
-                case EntSectionTypes.BoxSection:            return MethodsBox.GetPlateOutstand(spi);
-                case EntSectionTypes.BoxPlateGirderSection: return MethodsBoxedPlateGirder.GetPlateOutstand(spi);
-                case EntSectionTypes.ChannelSection:        return MethodsChannel.GetPlateOutstand(spi);
+                case EntSectionTypes.Bar:            return MethodsBar.GetPlateOutstand(spi);
+                case EntSectionTypes.Box:            return MethodsBox.GetPlateOutstand(spi);
+                case EntSectionTypes.BoxedPlateGirder: return MethodsBoxedPlateGirder.GetPlateOutstand(spi);
+                case EntSectionTypes.Channel:        return MethodsChannel.GetPlateOutstand(spi);
                 case EntSectionTypes.DoubleWebPlateGirder:  return MethodsDoubleWebPlateGirder.GetPlateOutstand(spi);
-                case EntSectionTypes.IOrHSection:           return MethodsIorH.GetPlateOutstand(spi);
-                case EntSectionTypes.LSection:              return MethodsL.GetPlateOutstand(spi);
-                case EntSectionTypes.UnequalIOrHSection:    return MethodsUnsymmetricalIorH.GetPlateOutstand(spi);
+                case EntSectionTypes.IorH:           return MethodsIorH.GetPlateOutstand(spi);
+                case EntSectionTypes.L:              return MethodsL.GetPlateOutstand(spi);
+                case EntSectionTypes.UnsymmetricalIorH:    return MethodsUnsymmetricalIorH.GetPlateOutstand(spi);
                 default: throw new SesamCoreUlsCapacityModelException("CommonSectionMethods.GetPlateOutstand -- Unsupported section type, the cross-section type = " + sectionType.ToString());
             }
         }
@@ -264,23 +268,23 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             // Unlike the flange and web dispatchers, this one also accepts PipeSection.
             switch (sectionType)
             {
-                case EntSectionTypes.BarSection:                
+                case EntSectionTypes.Bar:                
                     return MethodsBar.ComputeSectionModuli(spi);
-                case EntSectionTypes.BoxSection:
+                case EntSectionTypes.Box:
                     return MethodsBox.ComputeSectionModuli(spi);
-                case EntSectionTypes.BoxPlateGirderSection:     
+                case EntSectionTypes.BoxedPlateGirder:     
                     return MethodsBoxedPlateGirder.ComputeSectionModuli(spi);
-                case EntSectionTypes.ChannelSection:
+                case EntSectionTypes.Channel:
                     return MethodsChannel.ComputeSectionModuli(spi);
                 case EntSectionTypes.DoubleWebPlateGirder:
                     return MethodsDoubleWebPlateGirder.ComputeSectionModuli(spi);
-                case EntSectionTypes.IOrHSection:               
+                case EntSectionTypes.IorH:               
                     return MethodsIorH.ComputeSectionModuli(spi);
-                case EntSectionTypes.LSection:      
+                case EntSectionTypes.L:      
                     return MethodsL.ComputeSectionModuli(spi);
-                case EntSectionTypes.PipeSection:               
+                case EntSectionTypes.Pipe:               
                     return MethodsPipe.ComputeSectionModuli(spi);
-                case EntSectionTypes.UnequalIOrHSection:      
+                case EntSectionTypes.UnsymmetricalIorH:      
                     return MethodsUnsymmetricalIorH.ComputeSectionModuli(spi);
                 default: throw new SesamCoreUlsCapacityModelException("CommonSectionMethods.ComputeSectionModuli -- Unsupported section type, the cross-section type = " + sectionType.ToString());
             }
@@ -295,15 +299,15 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             // of the other dispatchers.
             switch (sectionType)
             {
-                case EntSectionTypes.BarSection:            return MethodsBar.ComputeGeneralSection(spi);
-                case EntSectionTypes.BoxSection:            return MethodsBox.ComputeGeneralSection(spi);
-                case EntSectionTypes.BoxPlateGirderSection: return MethodsBoxedPlateGirder.ComputeGeneralSection(spi);
-                case EntSectionTypes.ChannelSection:        return MethodsChannel.ComputeGeneralSection(spi);
+                case EntSectionTypes.Bar:            return MethodsBar.ComputeGeneralSection(spi);
+                case EntSectionTypes.Box:            return MethodsBox.ComputeGeneralSection(spi);
+                case EntSectionTypes.BoxedPlateGirder: return MethodsBoxedPlateGirder.ComputeGeneralSection(spi);
+                case EntSectionTypes.Channel:        return MethodsChannel.ComputeGeneralSection(spi);
                 case EntSectionTypes.DoubleWebPlateGirder:  return MethodsDoubleWebPlateGirder.ComputeGeneralSection(spi);
-                case EntSectionTypes.IOrHSection:           return MethodsIorH.ComputeGeneralSection(spi);
-                case EntSectionTypes.LSection:              return MethodsL.ComputeGeneralSection(spi);
-                case EntSectionTypes.PipeSection:           return MethodsPipe.ComputeGeneralSection(spi);
-                case EntSectionTypes.UnequalIOrHSection:    return MethodsUnsymmetricalIorH.ComputeGeneralSection(spi);
+                case EntSectionTypes.IorH:           return MethodsIorH.ComputeGeneralSection(spi);
+                case EntSectionTypes.L:              return MethodsL.ComputeGeneralSection(spi);
+                case EntSectionTypes.Pipe:           return MethodsPipe.ComputeGeneralSection(spi);
+                case EntSectionTypes.UnsymmetricalIorH:    return MethodsUnsymmetricalIorH.ComputeGeneralSection(spi);
                 default:                                    throw new SesamCoreUlsCapacityModelException(
                     "CommonSectionMethods.ComputeGeneralSectionParameters -- Unsupported section type, the cross-section type = " + sectionType.ToString());
             }

@@ -149,7 +149,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
         {
             if (spi != null && spi.Height > 0.0 && spi.WebThickness > 0.0 && spi.FlangeWidth > 0.0
                 && spi.FlangeThickness > 0.0
-                && (spi.WebOrientation == WebOrientation.toes || spi.WebOrientation == WebOrientation.heels))
+                && (spi.WebOrientation == WebOrientation.Positive || spi.WebOrientation == WebOrientation.Negative))
                 return true;
             else
                 return false;
@@ -209,7 +209,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             double z = y_c;
             // For toes orientation the two lateral extreme distances are swapped, so the sign
             // convention follows the flange tip side.
-            if (webOrientation == WebOrientation.toes)
+            if (webOrientation == WebOrientation.Positive)
             {
                 var _temp = z;
                 z = y;
@@ -227,7 +227,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             double z_n = y_c;
             // For heels orientation the web-side offset is negated so the eccentricity points to
             // the opposite side.
-            if (webOrientation == WebOrientation.heels)
+            if (webOrientation == WebOrientation.Negative)
                 z_n = -z_n;
             // The offset is measured from the web mid-plane instead of the outer face, so half the
             // web thickness is taken off in the direction of its sign.

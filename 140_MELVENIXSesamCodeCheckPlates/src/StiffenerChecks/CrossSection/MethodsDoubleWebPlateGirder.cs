@@ -24,7 +24,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 				return section.GetGeneralSection();
 			}
 
-			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.ComputeGeneralSection -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DblWebPlateGirder);
+			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.ComputeGeneralSection -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DoubleWebPlateGirder);
 		}
 
 		/// <summary> Computes the section moduli. </summary>
@@ -37,7 +37,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 				return ComputeSectionModuliSectionDoubleWebPlateGirder(spi.FlangeWidth, spi.FlangeThickness, spi.Height, spi.WebThickness, CommonSectionMethods.GetFilletRadius(spi), CommonSectionMethods.GetFilletRadiusInner(spi), spi.WebSpacing);
 			}
 
-			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.ComputeSectionModuli -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DblWebPlateGirder);
+			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.ComputeSectionModuli -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DoubleWebPlateGirder);
 		}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 				return spi.Height - 2.0 * spi.FlangeThickness;
 			}
 
-			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetWebHeight -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DblWebPlateGirder);
+			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetWebHeight -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DoubleWebPlateGirder);
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 				return 2.0 * spi.WebThickness;
 			}
 
-			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetWebThickness -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DblWebPlateGirder);
+			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetWebThickness -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DoubleWebPlateGirder);
 		}
 
 		/// <summary>
@@ -89,7 +89,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 				return Math.Max(0.0, 0.5 * (spi.FlangeWidth - spi.WebSpacing - spi.WebThickness));
 			}
 
-			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetPlateOutstand -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DblWebPlateGirder);
+			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetPlateOutstand -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DoubleWebPlateGirder);
 		}
 
 		/// <summary>
@@ -104,7 +104,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 				return spi.FlangeWidth;
 			}
 
-			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetFlangeWidth -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DblWebPlateGirder);
+			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetFlangeWidth -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DoubleWebPlateGirder);
 		}
 
 		/// <summary>
@@ -119,7 +119,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 				return spi.FlangeThickness;
 			}
 
-			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetFlangeThickness -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DblWebPlateGirder);
+			throw new SesamCoreUlsCapacityModelException("MethodsDoubleWebPlateGirder.GetFlangeThickness -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.DoubleWebPlateGirder);
 		}
 
 		/// <summary> Check section double web plate girder input. </summary>

@@ -139,7 +139,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 		private static bool CheckLSectionLInput(SectionParametersIndependent spi)
 		{
 #pragma warning disable MA0015 // Specify the parameter name in ArgumentException
-			if (spi is not null && spi.Height > 0 && spi.WebThickness > 0 && spi.FlangeWidth > 0 && spi.FlangeThickness > 0 && (spi.WebOrientation == WebOrientation.WebWindage || spi.WebOrientation == WebOrientation.WebFlush))
+			if (spi is not null && spi.Height > 0 && spi.WebThickness > 0 && spi.FlangeWidth > 0 && spi.FlangeThickness > 0 && (spi.WebOrientation == WebOrientation.Positive || spi.WebOrientation == WebOrientation.Negative))
 			{
 				return true;
 			}
@@ -190,7 +190,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 
 			// For windage the y and z fibre distances are exchanged, top with right and bottom
 			// with left, with signs flipped to suit.
-			if (webOrientation == WebOrientation.WebWindage)
+			if (webOrientation == WebOrientation.Positive)
 			{
 				// swap Wx to Wy
 				var temp = dfTop;
@@ -209,7 +209,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 
 			// axis shift in y
 			var axisShiftInYAboutZ = totPlateYCog;
-			if (webOrientation == WebOrientation.WebFlush)
+			if (webOrientation == WebOrientation.Negative)
 			{
 				// Flush orientation puts the shift on the negative side.
 				axisShiftInYAboutZ = -axisShiftInYAboutZ;

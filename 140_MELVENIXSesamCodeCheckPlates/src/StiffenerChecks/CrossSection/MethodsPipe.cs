@@ -29,7 +29,7 @@ public static class MethodsPipe
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsPipe.ComputeGeneralSection -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionPipe);
+                                                     "the cross-section type = " + EntSectionTypes.Pipe);
     }
 
     /// <summary>
@@ -50,7 +50,7 @@ public static class MethodsPipe
         }
         
         throw new SesamCoreUlsCapacityModelException("MethodsPipe.ComputeSectionModuli -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionPipe);
+                                                     "the cross-section type = " + EntSectionTypes.Pipe);
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ public static class MethodsUnsymmetricalIorH
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsUnsymmetricalIorH.ComputeGeneralSection -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionUnsymmetricalIorH);
+                                                     "the cross-section type = " + EntSectionTypes.UnsymmetricalIorH);
     }
 
     /// <summary>
@@ -57,7 +57,7 @@ public static class MethodsUnsymmetricalIorH
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsUnsymmetricalIorH.ComputeSectionModuli -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionUnsymmetricalIorH);
+                                                     "the cross-section type = " + EntSectionTypes.UnsymmetricalIorH);
     }
     
     /// <summary>
@@ -77,7 +77,7 @@ public static class MethodsUnsymmetricalIorH
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsUnsymmetricalIorH.GetWebHeight -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionUnsymmetricalIorH);
+                                                     "the cross-section type = " + EntSectionTypes.UnsymmetricalIorH);
     }
 
     /// <summary>
@@ -95,7 +95,7 @@ public static class MethodsUnsymmetricalIorH
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsUnsymmetricalIorH.GetWebThickness -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionUnsymmetricalIorH);
+                                                     "the cross-section type = " + EntSectionTypes.UnsymmetricalIorH);
     }
 
     /// <summary>
@@ -115,7 +115,7 @@ public static class MethodsUnsymmetricalIorH
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsUnsymmetricalIorH.GetPlateOutstand -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionUnsymmetricalIorH);
+                                                     "the cross-section type = " + EntSectionTypes.UnsymmetricalIorH);
     }
 
     /// <summary>
@@ -181,7 +181,7 @@ public static class MethodsUnsymmetricalIorH
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsUnsymmetricalIorH.GetFlangeWidth -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionUnsymmetricalIorH);
+                                                     "the cross-section type = " + EntSectionTypes.UnsymmetricalIorH);
     }
 
     /// <summary>
@@ -218,7 +218,7 @@ public static class MethodsUnsymmetricalIorH
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsUnsymmetricalIorH.GetIorHSectionType -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionUnsymmetricalIorH);
+                                                     "the cross-section type = " + EntSectionTypes.UnsymmetricalIorH);
     }
 
     /// <summary>
@@ -255,7 +255,7 @@ public static class MethodsUnsymmetricalIorH
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsUnsymmetricalIorH.GetFlangeThickness -- Unsupported independent parameters to section type, " +
-                                                     "the cross-section type = " + EntSectionTypes.SectionUnsymmetricalIorH);
+                                                     "the cross-section type = " + EntSectionTypes.UnsymmetricalIorH);
     }
 
     /// <summary>

@@ -174,15 +174,15 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             // offset 70.
             if (!stiffenerSectionOrientation.BeamIsOnAxisAligned)
             {
-                if (sectionParametersIndependent.WebOrientation == WebOrientation.Right)
+                if (sectionParametersIndependent.WebOrientation == WebOrientation.Positive)
                 {
-                    independentCrossSectionParameters.WebOrientation = WebOrientation.Left;
+                    independentCrossSectionParameters.WebOrientation = WebOrientation.Negative;
                 }
-                else if (sectionParametersIndependent.WebOrientation == WebOrientation.Left)
+                else if (sectionParametersIndependent.WebOrientation == WebOrientation.Negative)
                 {
-                    independentCrossSectionParameters.WebOrientation = WebOrientation.Right;
+                    independentCrossSectionParameters.WebOrientation = WebOrientation.Positive;
                 }
-                if (stiffenerCrossSectionType == EntSectionTypes.A)
+                if (stiffenerCrossSectionType == EntSectionTypes.UnsymmetricalIorH)
                 {
                     independentCrossSectionParameters.FlangeWidthTopOffset = 
                         sectionParametersIndependent.FlangeWidthTop - sectionParametersIndependent.FlangeWidthTopOffset;
