@@ -14,7 +14,8 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.GirderChecks
   {
     Tension,
     Zero,
-    Compression
+    Compression,
+    CompressionAndTension
   }
 }
 

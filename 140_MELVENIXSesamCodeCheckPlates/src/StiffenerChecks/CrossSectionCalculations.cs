@@ -215,7 +215,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks
             // caller's value is kept.
             var section = crossSection;
             if ((crossSection == Sif.Json.EntSectionTypes.IorH || crossSection == Sif.Json.EntSectionTypes.HP) &&
-                (iOrHSectionType == CommonMethods.IorHSectionType.Hp || iOrHSectionType == CommonMethods.IorHSectionType.I))
+                (iOrHSectionType == CommonMethods.IorHSectionType.NotAnIorHSection || iOrHSectionType == CommonMethods.IorHSectionType.SectionStandard))
             {
                 section = Sif.Json.EntSectionTypes.L;
             }

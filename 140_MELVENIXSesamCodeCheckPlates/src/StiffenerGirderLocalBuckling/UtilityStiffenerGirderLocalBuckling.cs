@@ -13,10 +13,10 @@ public class UtilityStiffenerGirderLocalBuckling
     public static double LocalBucklingStiffenerGirderFlangeLimitValue(double tf, double epsilon, SectionType fabricationOption)
     {
         // The limit scales with tf times epsilon. With tf = 10 and epsilon = 1, it is 150 for
-        // symmetric sections and 140 for all others.
+        // rolled sections and 140 for all others.
         double capLimit = tf * epsilon;
 
-        if (fabricationOption == SectionType.Symmetric)
+        if (fabricationOption == SectionType.Rolled)
         {
             return capLimit * 15;
         }

@@ -69,14 +69,23 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
             RelevantCriterionResults = relevantResults;
             ResultStatus = ResultStatus.Ok;
             Message = string.Empty;
-            if (andor == CriterionType.And)
+            if (andor is CriterionType.And or CriterionType.CriteriaSet)
             {
                 IsSatisfied = RelevantCriterionResults?.All(r => r.IsSatisfied) ?? throw new ArgumentNullException(nameof(relevantResults));
             }
-            else
+            else if (andor == CriterionType.Or)
             {
                 IsSatisfied = RelevantCriterionResults?.Any(r => r.IsSatisfied) ?? throw new ArgumentNullException(nameof(relevantResults));
             }
+            else
+            {
+                IsSatisfied = utilization.IsSatisfied();
+            }
+        }
+
+        public CriterionResult(CriterionType andor, ICriterionDefinition criterionDefinition, Utilization utilization, string entityReference, params CriterionResult[] relevantResults) : this(andor, criterionDefinition, utilization, relevantResults)
+        {
+            this.entityReference = entityReference;
         }
 
         /// <summary>

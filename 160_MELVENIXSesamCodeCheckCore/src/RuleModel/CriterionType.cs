@@ -7,6 +7,11 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
     public enum CriterionType
     {
         And,
-        Or
+        Or,
+        // the kinds the plate checks (140) give: satisfied by their own utilization, except a set, which needs every child
+        Capacity,
+        UserDefined,
+        Combining,
+        CriteriaSet
     }
 }

@@ -43,7 +43,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.GirderChecks.Criteria
 
       // CriteriaSet marks this result as a container whose utilizations come from the child
       // results.
-      return new CriterionResult(CriterionType.CriteriaSet, this, childResults: results);
+      return new CriterionResult(CriterionType.CriteriaSet, this, relevantResults: results);
     }
   }
 }

@@ -40,10 +40,10 @@ public class ContinuousStiffenerCheckCriterion : ContinuousStiffenerCheckCriteri
         {
             CriterionType criterionType = CriterionType.UserDefined;
             var criterion = this;
-            var utilization = new Utilization(0, 1, this, evaluationContext.Model.CapacityModelId);
+            var sniped = new Utilization(0, 1, this, evaluationContext.Model.CapacityModelId);
             var entityReference = evaluationContext.Model.EntityReference;
 
-            return new(criterionType, criterion, utilization, entityReference);
+            return new(criterionType, criterion, sniped, entityReference);
         }
         else if (evaluationContext.Model.FirstCrossSectionSupportType != evaluationContext.Model.ThirdCrossSectionSupportType)
         {
@@ -68,7 +68,7 @@ public class ContinuousStiffenerCheckCriterion : ContinuousStiffenerCheckCriteri
         {
             // This records z* as it stands before optimisation, and GetCriteriaResult may then
             // overwrite its third component in place.
-            evaluationContext.RecordVariableValue(VariableDefinition.DefineTypedVariable<double[]>(nameof(CrossSectionDistanceZStar), "The distance from the neutral axis of the combined cross-section to the working point of the axial force"), [evaluationContext.Loads.CrossSectionDistanceXyzStar[0], evaluationContext.Loads.CrossSectionDistanceXyzStar[1], evaluationContext.Loads.CrossSectionDistanceXyzStar[2]]);
+            evaluationContext.RecordVariableValue(VariableDefinition.DefineTypedVariable<double[]>("CrossSectionDistanceZStar", "The distance from the neutral axis of the combined cross-section to the working point of the axial force"), (double[])[evaluationContext.Loads.CrossSectionDistanceXyzStar[0], evaluationContext.Loads.CrossSectionDistanceXyzStar[1], evaluationContext.Loads.CrossSectionDistanceXyzStar[2]]);
         }
 
         Dictionary<string, CriterionResult> criteriaResults;
@@ -300,7 +300,7 @@ public class ContinuousStiffenerCheckCriterion : ContinuousStiffenerCheckCriteri
                 // This writes the optimised z* into the shared loads, so the sub-checks below use
                 // it. When both sides are checked, the stiffener side overwrites it later.
                 evaluationContext.Loads.CrossSectionDistanceXyzStar[2] = ComputeZStarOptimal(evaluationContext, true);
-                evaluationContext.RecordVariableValue(VariableDefinition.DefineTypedVariable<double[]>(nameof(OptimizedCrossSectionDistanceZStarPlateSide), "The optimized distance from the neutral axis of the combined cross-section to the working point of the axial force at the plate side"), [evaluationContext.Loads.CrossSectionDistanceXyzStar[0], evaluationContext.Loads.CrossSectionDistanceXyzStar[1], evaluationContext.Loads.CrossSectionDistanceXyzStar[2]]);
+                evaluationContext.RecordVariableValue(VariableDefinition.DefineTypedVariable<double[]>("OptimizedCrossSectionDistanceZStarPlateSide", "The optimized distance from the neutral axis of the combined cross-section to the working point of the axial force at the plate side"), (double[])[evaluationContext.Loads.CrossSectionDistanceXyzStar[0], evaluationContext.Loads.CrossSectionDistanceXyzStar[1], evaluationContext.Loads.CrossSectionDistanceXyzStar[2]]);
             }
             else // verify that z* is zero
             {
@@ -308,7 +308,7 @@ public class ContinuousStiffenerCheckCriterion : ContinuousStiffenerCheckCriteri
                 // value aborts the capacity model.
                 if (Math.Abs(evaluationContext.Loads.CrossSectionDistanceXyzStar[2]) > 0.000001)
                 {
-                    throw new SesamCoreUlsCapacityModelException($"{nameof(ContinuousStiffenerCheckCriterion)}.{nameof(GetCriteria)} -- z* is not zero, z* = " + evaluationContext.Loads.CrossSectionDistanceXyzStar[2].ToString(CultureInfo.InvariantCulture) + RPC201References.Messages.AbortsCurrentCapacityModelB);
+                    throw new SesamCoreUlsCapacityModelException($"{nameof(ContinuousStiffenerCheckCriterion)}.{nameof(GetCriteriaResult)} -- z* is not zero, z* = " + evaluationContext.Loads.CrossSectionDistanceXyzStar[2].ToString(CultureInfo.InvariantCulture) + RPC201References.Messages.AbortsCurrentCapacityModelB);
                 }
             }
 
@@ -331,13 +331,13 @@ public class ContinuousStiffenerCheckCriterion : ContinuousStiffenerCheckCriteri
                 // This overwrites any plate-side z*, so criteria 5 to 8 are evaluated at the
                 // stiffener-side optimum.
                 evaluationContext.Loads.CrossSectionDistanceXyzStar[2] = ComputeZStarOptimal(evaluationContext, false);
-                evaluationContext.RecordVariableValue(VariableDefinition.DefineTypedVariable<double[]>(nameof(OptimizedCrossSectionDistanceZStarStiffenerSide), "The optimized distance from the neutral axis of the combined cross-section to the working point of the axial force at the stiffener side"), [evaluationContext.Loads.CrossSectionDistanceXyzStar[0], evaluationContext.Loads.CrossSectionDistanceXyzStar[1], evaluationContext.Loads.CrossSectionDistanceXyzStar[2]]);
+                evaluationContext.RecordVariableValue(VariableDefinition.DefineTypedVariable<double[]>("OptimizedCrossSectionDistanceZStarStiffenerSide", "The optimized distance from the neutral axis of the combined cross-section to the working point of the axial force at the stiffener side"), (double[])[evaluationContext.Loads.CrossSectionDistanceXyzStar[0], evaluationContext.Loads.CrossSectionDistanceXyzStar[1], evaluationContext.Loads.CrossSectionDistanceXyzStar[2]]);
             }
             else // verify that z* is zero
             {
                 if (Math.Abs(evaluationContext.Loads.CrossSectionDistanceXyzStar[2]) > 0.000001)
                 {
-                    throw new SesamCoreUlsCapacityModelException($"{nameof(ContinuousStiffenerCheckCriterion)}.{nameof(GetCriteria)} -- z* is not zero, z* = " + evaluationContext.Loads.CrossSectionDistanceXyzStar[2].ToString(CultureInfo.InvariantCulture) + RPC201References.Messages.AbortsCurrentCapacityModelB);
+                    throw new SesamCoreUlsCapacityModelException($"{nameof(ContinuousStiffenerCheckCriterion)}.{nameof(GetCriteriaResult)} -- z* is not zero, z* = " + evaluationContext.Loads.CrossSectionDistanceXyzStar[2].ToString(CultureInfo.InvariantCulture) + RPC201References.Messages.AbortsCurrentCapacityModelB);
                 }
             }
 

@@ -374,7 +374,7 @@ public class StiffenerLocalBucklingCriterion : CriterionDefinition<StiffenerChec
             CriterionType.Combining,
             this,
             uti,
-            subResults: [res1, res2]);
+            relevantResults: [res1, res2]);
     }
 }
 
@@ -419,7 +419,7 @@ public class StiffenerLocalBucklingCriterionSubCriterion1 : CriterionDefinition<
     private static double Formula(EvaluationContext<StiffenerCheckModel, StiffenerLoads> c)
     {
         double t = CommonSectionMethods.GetFlangeThickness(c.Model.SectionType, c.Model.Section);
-        string fab = c.Model.SectionTypeFabrication;
+        var fab = c.Model.SectionTypeFabrication;
         double epsilon = c.Model.Epsilon;
         return UtilityStiffenerGirderLocalBuckling.LocalBucklingStiffenerGirderFlangeLimitValue(t, epsilon, fab);
 

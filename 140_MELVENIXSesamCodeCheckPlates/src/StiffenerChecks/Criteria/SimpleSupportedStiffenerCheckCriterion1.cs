@@ -38,7 +38,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.Criteria
 			// alone reaching 1.0 fails the field between stiffeners. Both sub-results are kept as
 			// children for reporting.
 			utilization = new Utilization(Math.Max(eq1Uf1, eq2Uf2), 1.0, this, evaluationContext.Model.CapacityModelId);
-			return new CriterionResult(CriterionType.Capacity, this, utilization, result1, result2);
+			return new CriterionResult(CriterionType.Capacity, this, utilization.Value, result1, result2);
 		}
 	}
 

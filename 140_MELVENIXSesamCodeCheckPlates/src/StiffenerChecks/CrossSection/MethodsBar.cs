@@ -193,7 +193,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 
             // Eccentricities give the top fibre as positive and the bottom fibre as negative,
             // relative to the centroid.
-            var eccentricity = new CommonSectionMethods.SectionEccentricity(y1R0: 0.0, z2R0: z_T, z2R1: -y_ET);
+            var eccentricity = new CommonSectionMethods.SectionEccentricity(eccentricityY: 0.0, eccentricityZt: z_T, eccentricityZb: -y_ET);
 
             bool isSymmetricAboutZ = false;
             // The tolerance scales with the largest dimension, so the symmetry test does not
@@ -222,21 +222,21 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             var simplifiedSection = new CommonSectionMethods.SimplifiedSection(isSlenderBarOrTSection, simplifiedSectionParameterIndepenent);
 
             return new CommonSectionMethods.SectionModuli(
-                    sectionModulusY_c: Section_modulus_z_top,
-                    sectionModulusY_t: Section_modulus_z_bot,
-                    sectionModulusZ_c: Sec_Mod_Y_bf,
-                    sectionModulusZ_t: Sec_Mod_Y_bf,
-                    sectionHalfWidth: Sec_Mod_Y_tf, 
-                    sectionHalfWidthBottom: Sec_Mod_Y_tf,
-                    sectionHalfHeight: z_T,
-                    sectionHalfHeightBottom: y_ET,
-                    z_extreme_ul: z_n,
-                    z_extreme_ll: -z_n,
-                    y_extreme_ul: z_nb,
-                    y_extreme_ll: -z_nb,
-                    at_LCS_location_of_MEP: eccentricity,
-                    section_symmetry_properties: symmetry,
-                    simplifiedSection: simplifiedSection);
+                    wyL: Section_modulus_z_top,
+                    wyR: Section_modulus_z_bot,
+                    wzt: Sec_Mod_Y_bf,
+                    wzb: Sec_Mod_Y_bf,
+                    yL: Sec_Mod_Y_tf, 
+                    yR: Sec_Mod_Y_tf,
+                    zt: z_T,
+                    zb: y_ET,
+                    yLt: z_n,
+                    yRt: -z_n,
+                    yLb: z_nb,
+                    yRb: -z_nb,
+                    engineeringSectionEccentricity: eccentricity,
+                    engineeringSectionSymmetry: symmetry,
+                    engineeringSimplifiedSection: simplifiedSection);
         }
         #endregion
     }

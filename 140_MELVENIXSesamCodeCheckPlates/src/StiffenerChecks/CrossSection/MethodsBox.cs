@@ -213,7 +213,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             double z_nt = 0.5 * width;
             double z_nb = 0.5 * width;
 
-            var eccentricity = new CommonSectionMethods.SectionEccentricity(y1R0: 0, z2R0: z_T, z2R1: -z_c);
+            var eccentricity = new CommonSectionMethods.SectionEccentricity(eccentricityY: 0, eccentricityZt: z_T, eccentricityZb: -z_c);
 
             bool isSymmetricAboutZ = false;
             // Only unequal flange thicknesses move the centroid off mid-height; the tolerance is
@@ -226,21 +226,21 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             var simplifiedSection = new CommonSectionMethods.SimplifiedSection(CommonSectionMethods.SlenderBarOrTSection.NotSlenderBarOrTSection, new SectionParametersIndependent());
 
             return new CommonSectionMethods.SectionModuli(
-                    sectionModulusY_c: Section_modulus_z_top,
-                    sectionModulusY_t: Section_modulus_z_bot,
-                    sectionModulusZ_c: Section_modulus_Y_tf,
-                    sectionModulusZ_t: Section_modulus_Y_tf,
-                    sectionHalfWidth: b_t, 
-                    sectionHalfWidthBottom: b_t,
-                    sectionHalfHeight: z_T,
-                    sectionHalfHeightBottom: z_c,
-                    z_extreme_ul: z_nt,
-                    z_extreme_ll: -z_nt,
-                    y_extreme_ul: z_nb,
-                    y_extreme_ll: -z_nb,
-                    at_LCS_location_of_MEP: eccentricity,
-                    section_symmetry_properties: symmetry,
-                    simplifiedSection: simplifiedSection);
+                    wyL: Section_modulus_z_top,
+                    wyR: Section_modulus_z_bot,
+                    wzt: Section_modulus_Y_tf,
+                    wzb: Section_modulus_Y_tf,
+                    yL: b_t, 
+                    yR: b_t,
+                    zt: z_T,
+                    zb: z_c,
+                    yLt: z_nt,
+                    yRt: -z_nt,
+                    yLb: z_nb,
+                    yRb: -z_nb,
+                    engineeringSectionEccentricity: eccentricity,
+                    engineeringSectionSymmetry: symmetry,
+                    engineeringSimplifiedSection: simplifiedSection);
         }
         #endregion
     }

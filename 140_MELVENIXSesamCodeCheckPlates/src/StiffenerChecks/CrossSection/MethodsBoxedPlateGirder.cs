@@ -221,26 +221,26 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 
             // The centroid is at mid-height, so the top and bottom eccentricities are equal and
             // opposite.
-            var eccentricity = new CommonSectionMethods.SectionEccentricity(y1R0: 0, z2R0: b_n, z2R1: -b_n);
+            var eccentricity = new CommonSectionMethods.SectionEccentricity(eccentricityY: 0, eccentricityZt: b_n, eccentricityZb: -b_n);
             var symmetry = new CommonSectionMethods.SectionSymmetry(isSymmetricAboutZ: true, isSymmetricAboutY: true);
             var simplifiedSection = new CommonSectionMethods.SimplifiedSection(CommonSectionMethods.SlenderBarOrTSection.NotSlenderBarOrTSection, new SectionParametersIndependent());
 
             return new CommonSectionMethods.SectionModuli(
-                    sectionModulusY_c: W_z,
-                    sectionModulusY_t: W_z,
-                    sectionModulusZ_c: W_y,
-                    sectionModulusZ_t: W_y,
-                    sectionHalfWidth: y_n, 
-                    sectionHalfWidthBottom: y_n,
-                    sectionHalfHeight: b_n,
-                    sectionHalfHeightBottom: b_n,
-                    z_extreme_ul: y_n,
-                    z_extreme_ll: -y_n,
-                    y_extreme_ul: y_n,
-                    y_extreme_ll: -y_n,
-                    at_LCS_location_of_MEP: eccentricity,
-                    section_symmetry_properties: symmetry,
-                    simplifiedSection: simplifiedSection);
+                    wyL: W_z,
+                    wyR: W_z,
+                    wzt: W_y,
+                    wzb: W_y,
+                    yL: y_n, 
+                    yR: y_n,
+                    zt: b_n,
+                    zb: b_n,
+                    yLt: y_n,
+                    yRt: -y_n,
+                    yLb: y_n,
+                    yRb: -y_n,
+                    engineeringSectionEccentricity: eccentricity,
+                    engineeringSectionSymmetry: symmetry,
+                    engineeringSimplifiedSection: simplifiedSection);
         }
         #endregion
     }

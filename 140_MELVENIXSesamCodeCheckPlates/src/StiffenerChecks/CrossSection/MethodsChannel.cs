@@ -236,7 +236,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             else
                 z_n += 0.5 * webThickness;
 
-            var eccentricity = new CommonSectionMethods.SectionEccentricity(y1R0: z_n, z2R0: r_y, z2R1: -r_y);
+            var eccentricity = new CommonSectionMethods.SectionEccentricity(eccentricityY: z_n, eccentricityZt: r_y, eccentricityZb: -r_y);
 
             bool isSymmetricAboutZ = false;
             // Lateral symmetry holds only when the centroid coincides with the web mid-plane, i.e.
@@ -265,21 +265,21 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             var simplifiedSection = new CommonSectionMethods.SimplifiedSection(isSlenderBarOrTSection, simplifiedSectionParameterIndepenent);
 
             return new CommonSectionMethods.SectionModuli(
-                    sectionModulusY_c: W_pl_z,
-                    sectionModulusY_t: W_pl_y,
-                    sectionModulusZ_c: W_el_z,
-                    sectionModulusZ_t: W_el_y,
-                    sectionHalfWidth: y, 
-                    sectionHalfWidthBottom: z,
-                    sectionHalfHeight: r_y,
-                    sectionHalfHeightBottom: r_y,
-                    z_extreme_ul: unsymmetry_y,
-                    z_extreme_ll: unsymmetry_z,
-                    y_extreme_ul: unsymmetry_y,
-                    y_extreme_ll: unsymmetry_z,
-                    at_LCS_location_of_MEP: eccentricity,
-                    section_symmetry_properties: symmetry,
-                    simplifiedSection: simplifiedSection);
+                    wyL: W_pl_z,
+                    wyR: W_pl_y,
+                    wzt: W_el_z,
+                    wzb: W_el_y,
+                    yL: y, 
+                    yR: z,
+                    zt: r_y,
+                    zb: r_y,
+                    yLt: unsymmetry_y,
+                    yRt: unsymmetry_z,
+                    yLb: unsymmetry_y,
+                    yRb: unsymmetry_z,
+                    engineeringSectionEccentricity: eccentricity,
+                    engineeringSectionSymmetry: symmetry,
+                    engineeringSimplifiedSection: simplifiedSection);
         }
         #endregion
     }

@@ -12,7 +12,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 {
     public static class CombinedCrossSectionComputer
     {
-        public static (double W1, double W2) GetSectionModuli(DependentCrossSectionParameters dependentCrossSectionParameters)
+        public static (double SectionModulusI, double SectionModulusAbsoluteI) GetSectionModuli(DependentCrossSectionParameters dependentCrossSectionParameters)
         {
             // When the stiffener side is the bottom, W1 and W2 are the top and bottom moduli.
             // Otherwise they are swapped so that W1 always refers to the plate side.
@@ -25,7 +25,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
                 return (dependentCrossSectionParameters.WeBY, dependentCrossSectionParameters.WeTY);
             }
         }
-        public static (double Z1, double Z2) GetSectionModuliDistances(DependentCrossSectionParameters dependentCrossSectionParameters)
+        public static (double EdgeModulusE1, double EdgeModulusE2) GetSectionModuliDistances(DependentCrossSectionParameters dependentCrossSectionParameters)
         {
             if (!dependentCrossSectionParameters.TopIsStiffenerSide)
             {

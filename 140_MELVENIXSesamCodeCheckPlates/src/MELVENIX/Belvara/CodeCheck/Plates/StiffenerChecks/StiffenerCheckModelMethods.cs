@@ -70,7 +70,7 @@ public static class StiffenerCheckModelMethods
         Point LocalY = new(-2, RotatedYVector[0], RotatedYVector[1], RotatedYVector[2]);
         Point LocalZ = new(-3, RotatedZVector[0], RotatedZVector[1], RotatedZVector[2]);
         // The axes are renormalized after the rotation.
-        ColumnOrientation rotatedLocalCoordinateSystem = new(LocalX.Normalize(), LocalY.Normalize(), LocalZ.Normalize(),
+        ColumnOrientation rotatedLocalCoordinateSystem = new(PointAlgorithms.Normalize(LocalX), PointAlgorithms.Normalize(LocalY), PointAlgorithms.Normalize(LocalZ),
             localCoordinateSystem.HasBeamOnAxis, localCoordinateSystem.BeamIsOnAxisAligned, CommonEnums.LocalSystemType.Reference);
 
         // The eccentricity goes through the same matrix so that it stays consistent with the
