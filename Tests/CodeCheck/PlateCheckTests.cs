@@ -1,0 +1,81 @@
+using MELVENIX.Sesam.CodeCheck.Core;
+using MELVENIX.Sesam.CodeCheck.Plates;
+using MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
+using MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.Criteria;
+using MELVENIX.Sesam.CodeCheck.Plates.UnstiffenedPlate;
+
+namespace Tests.CodeCheck;
+
+/// <summary>
+/// 140's plate code checks run through 160's rule framework: a plate field between stiffeners in
+/// buckling, and the stiffener's characteristic buckling strength, on hand-computed cases.
+/// </summary>
+public class PlateCheckTests
+{
+    private static UnstiffenedPlateModel Plate(double width, double thickness) => new()
+    {
+        PlateWidth = width,
+        PlateLength = 2.4,
+        Thickness = thickness,
+        Material = new Material(2.1e11, 355e6, 0.3),
+        CapacityModelId = "P1",
+    };
+
+    [Fact]
+    public void UnstiffenedPlateUnderUniformLongitudinalCompression_GivesItsBucklingUtilisation()
+    {
+        // b/t 80: λp = 0.525·80·√(355/210000) = 1.7268, Cx = (λp − 0.22)/λp² = 0.5053,
+        // fxRd = Cx·fy/1.15 = 155.99 MPa, so 100 MPa uses 0.641 of it.
+        var loads = new LoadsUnstiffenedPlate(100e6, 100e6, 0, 0, 0, 0);
+        var result = new UnstiffenedPlateCheck().Check(new EvaluationContext<UnstiffenedPlateModel, LoadsUnstiffenedPlate>(Plate(0.8, 0.01), loads));
+
+        var criterion = Assert.Single(result.CriteriaResults!);
+        Assert.Equal("RP-C201, Section 4.2", criterion.Reference);
+        Assert.Equal(0.64107, criterion.UsageFactor, 4);
+        Assert.True(result.IsSatisfied);
+
+        var overloaded = new UnstiffenedPlateCheck().Check(new EvaluationContext<UnstiffenedPlateModel, LoadsUnstiffenedPlate>(Plate(0.8, 0.01), new LoadsUnstiffenedPlate(170e6, 170e6, 0, 0, 0, 0)));
+        Assert.False(overloaded.IsSatisfied);
+    }
+
+    [Fact]
+    public void StockyPlateField_HasNoBucklingCriterion()
+    {
+        // b/t 30 is below 42ε = 34.2 for fy 355 MPa: the plate cannot buckle before it yields.
+        var loads = new LoadsUnstiffenedPlate(100e6, 100e6, 0, 0, 0, 0);
+        var result = new UnstiffenedPlateCheck().Check(new EvaluationContext<UnstiffenedPlateModel, LoadsUnstiffenedPlate>(Plate(0.3, 0.01), loads));
+
+        Assert.Null(result.CriteriaResults);
+        Assert.False(result.Checked);
+    }
+
+    [Fact]
+    public void StiffenerCharacteristicBucklingStrength_FollowsTheColumnCurve()
+    {
+        // fE = π²E(ie/lk)² = 575.73, λ̄ = √(355/fE) = 0.7852, μ = (0.34 + 0.08·100/50)(λ̄ − 0.2),
+        // fk = fr (1 + μ + λ̄² − √((1 + μ + λ̄²)² − 4λ̄²)) / 2λ̄² = 237.07 N/mm².
+        double fk = StiffenerCharacteristicBucklingStrength.ComputeLambdaAndFk(2.1e5, 355, 50, 100, 3000, out var barLambda);
+        Assert.Equal(0.78525, barLambda, 4);
+        Assert.Equal(237.067, fk, 2);
+
+        // A short column (λ̄ ≤ 0.2) keeps the full strength.
+        Assert.Equal(355, StiffenerCharacteristicBucklingStrength.ComputeLambdaAndFk(2.1e5, 355, 50, 100, 500, out barLambda));
+        Assert.True(barLambda <= 0.2);
+    }
+
+    [Fact]
+    public void ContinuousStiffenerCheck_WithBothEndsSniped_PassesWithZeroUsageForItsEntity()
+    {
+        var model = new StiffenerCheckModel
+        {
+            FirstCrossSectionSupportType = StiffenerCheckModel.StiffenerBoundaryConditionOption.Sniped,
+            ThirdCrossSectionSupportType = StiffenerCheckModel.StiffenerBoundaryConditionOption.Sniped,
+            EntityReference = "Stiffener 7",
+        };
+        var result = new ContinuousStiffenerCheckCriterion().Check(new EvaluationContext<StiffenerCheckModel, StiffenerLoads>(model, new StiffenerLoads()));
+
+        Assert.True(result.IsSatisfied);
+        Assert.Equal(0, result.UsageFactor);
+        Assert.Equal("Stiffener 7", result.EntityReference);
+    }
+}
