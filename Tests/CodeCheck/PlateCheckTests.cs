@@ -2,7 +2,9 @@ using MELVENIX.Sesam.CodeCheck.Core;
 using MELVENIX.Sesam.CodeCheck.Plates;
 using MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
 using MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.Criteria;
+using MELVENIX.Sesam.CodeCheck.Plates.StiffenerGirderLocalBuckling;
 using MELVENIX.Sesam.CodeCheck.Plates.UnstiffenedPlate;
+using SectionType = MELVENIX.Sesam.Sif.Json.SectionType;
 
 namespace Tests.CodeCheck;
 
@@ -77,5 +79,26 @@ public class PlateCheckTests
         Assert.True(result.IsSatisfied);
         Assert.Equal(0, result.UsageFactor);
         Assert.Equal("Stiffener 7", result.EntityReference);
+    }
+
+    [Theory]
+    [InlineData(SectionType.Rolled, true)]
+    [InlineData(SectionType.Welded, false)]
+    public void GirderFlangeOutstand_IsLimitedBy15EpsilonRolledAnd14EpsilonWelded(SectionType fabrication, bool flangeHolds)
+    {
+        // ε = √(235/355) = 0.8136, tf 10: the outstand limit is 122.0 rolled and 113.9 welded; c is 120.
+        var model = new StiffenerGirderModel
+        {
+            SectionType = fabrication, Tf = 10, C = 120, Tw = 10, Hw = 300,
+            Material = new Material(2.1e5, 355, 0.3), CapacityModelId = "G1",
+        };
+        var result = new StiffenerGirderCheckGeometric().Check(new EvaluationContext<StiffenerGirderModel>(model));
+
+        Assert.Equal(2, result.CriteriaResults!.Length);
+        var flange = result.CriteriaResults[0];
+        Assert.Equal("Equation 8.1", flange.Reference);
+        Assert.Equal(flangeHolds, flange.IsSatisfied);
+        Assert.Equal(flangeHolds, result.IsSatisfied);
+        Assert.True(result.CriteriaResults[1].IsSatisfied); // web: 300 ≤ 42·10·ε = 341.7
     }
 }
