@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using System;
 using System.IO;
 using System.Linq;
@@ -10,7 +11,6 @@ using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.InputCreator;
 using MELVENIX.Sesam.Wind.Logger;
 using MELVENIX.Sesam.Wind.NewDataMerger.Wind;
-using MELVENIX.Sesam.Wind.Prediction;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.Wind.Helpers.FEMFile;
 using GALDALOR.Sesam.Wind.ExecutionModel;
@@ -18,14 +18,10 @@ using GALDALOR.Sesam.Wind.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using GALDALOR.Sesam.Wind.ExecutionModel.Tasks;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using OBBEBEX.One.TaskExecution.TaskProcessing;
 using MELVENIX.Sesam.Sif.FatigueResultMapper;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.Wind.Helpers.Extensions;
-using MELVENIX.Sesam.Wind.Helpers.PathService;
 using MELVENIX.Sesam.Wind.DamageResults;
-using Simulation = GALDALOR.Sesam.Wind.ExecutionModel.SerializableData.Simulation;
-using TRANS = MELVENIX.Sesam.Wind.InputCreator.Transformations;
 
 
 namespace GALDALOR.Sesam.ExecutionModel

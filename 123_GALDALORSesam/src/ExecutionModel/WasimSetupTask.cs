@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,26 +9,19 @@ using System.Xml.Serialization;
 using MELVENIX.Sesam.Wind.Common;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Logger;
-using MELVENIX.Sesam.SifApi.CapacityModel.Messages;
 using MELVENIX.Sesam.SifApi.CapacityModel;
-using MELVENIX.Sesam.SifApi.CapacityModel.Results;
-using MELVENIX.Sesam.SifApi.Core.Context;
 using MELVENIX.Sesam.Wind.Helpers.FEMFile;
 using GALDALOR.Sesam.Wind.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Wind.ExecutionModel.Tasks;
 using GALDALOR.Sesam.Wind.ExecutionModel.Tasks.Wasim;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using OBBEBEX.One.TaskExecution.TaskProcessing;
 using MELVENIX.Sesam.Wind.Helpers.Extensions;
 using MELVENIX.Sesam.Wind.Entitlement;
 using MELVENIX.Sesam.Wind.Bladed.LoadFileConverter;
 using System.Threading;
-using Simulation = GALDALOR.Sesam.Wind.ExecutionModel.SerializableData.Simulation;
-using TRANS = MELVENIX.Sesam.Wind.InputCreator.Transformations;
 using MELVENIX.Sesam.Wind.InputCreator;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
-using MELVENIX.Sesam.Wind.Helpers.PathService;
 using MELVENIX.Sesam.Wind.ModifyInputFiles;
 
 

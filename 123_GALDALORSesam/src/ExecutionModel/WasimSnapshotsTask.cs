@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,8 +9,6 @@ using System.Xml.Serialization;
 using MELVENIX.Sesam.Wind.Common;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Logger;
-using MELVENIX.Sesam.Wind.NewDataMerger.Structure;
-using MELVENIX.Sesam.SifApi.Core.Context;
 using MELVENIX.Sesam.Wind.NewDataMerger.Wind;
 using GALDALOR.Sesam.Wind.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Contexts;
@@ -17,13 +16,9 @@ using GALDALOR.Sesam.Wind.ExecutionModel.Tasks;
 using GALDALOR.Sesam.Wind.ExecutionModel.Tasks.Wasim;
 using System.Threading.Tasks;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
-using OBBEBEX.One.TaskExecution.TaskProcessing;
 using System.Threading;
-using Simulation = GALDALOR.Sesam.Wind.ExecutionModel.SerializableData.Simulation;
 using MELVENIX.Sesam.Wind.InputCreator;
-using TRANS = MELVENIX.Sesam.Wind.InputCreator.Transformations;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
-using MELVENIX.Sesam.Wind.Helpers.PathService;
 
 
 namespace GALDALOR.Sesam.ExecutionModel

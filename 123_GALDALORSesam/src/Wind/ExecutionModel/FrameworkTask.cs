@@ -1,3 +1,8 @@
+using System.Reflection;
+using GALDALOR.Sesam.Commons.ExecutionModel;
+using MELVENIX.Sesam.Wind.Logger;
+using OBBEBEX.One.TaskExecution.ExecutionModel;
+
 namespace GALDALOR.Sesam.Wind.ExecutionModel;
 
 /// <summary>

@@ -10,6 +10,7 @@ using MELVENIX.Sesam.Wind.InputCreator.Sestra.InputFile;
 using MELVENIX.Sesam.Wind.Logger;
 using MELVENIX.Sesam.Wind.NewDataMerger.Wind;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@ using MELVENIX.Sesam.Wind.Converters.BHawCToWind;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Logger;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 

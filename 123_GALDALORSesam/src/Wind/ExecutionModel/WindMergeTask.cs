@@ -3,6 +3,7 @@ using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Logger;
 using MELVENIX.Sesam.Wind.NewDataMerger;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using System;

@@ -1,5 +1,4 @@
 using MELVENIX.Sesam.SifApi.Core;
-using MELVENIX.Sesam.SifApi.CapacityModel.Common;
 using MELVENIX.Sesam.Wind.Common;
 using MELVENIX.Sesam.Wind.DamageResults;
 using MELVENIX.Sesam.Wind.Helpers.Extensions;

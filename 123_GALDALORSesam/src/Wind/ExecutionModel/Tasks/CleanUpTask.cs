@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using OBBEBEX.One.TaskExecution.ExecutionModel;

@@ -10,7 +10,7 @@ namespace GALDALOR.Sesam.Commons.ExecutionModel;
 
     [XmlType]
     [Serializable]
-    public class SesamExecutableTask<TContext> : ExecutableTaskBase<TContext> where TContext : SesamExecutableContext
+    public partial class SesamExecutableTask<TContext> : ExecutableTaskBase<TContext> where TContext : SesamExecutableContext
     {
         #region Constructor
 

@@ -7,6 +7,7 @@ using System.Linq;
 using MELVENIX.Sesam.Core.Messages;
 using MELVENIX.Sesam.Wind.DamageResults;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using MELVENIX.Sesam.Wind.Helpers.File;

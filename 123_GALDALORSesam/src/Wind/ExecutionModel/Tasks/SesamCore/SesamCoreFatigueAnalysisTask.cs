@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;

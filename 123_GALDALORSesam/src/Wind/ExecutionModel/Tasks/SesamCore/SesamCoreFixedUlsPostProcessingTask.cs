@@ -16,6 +16,7 @@ using MELVENIX.Sesam.Wind.Logger;
 using MELVENIX.Sesam.Wind.InputCreator;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using Newtonsoft.Json;
 using SesamWindModel;
 

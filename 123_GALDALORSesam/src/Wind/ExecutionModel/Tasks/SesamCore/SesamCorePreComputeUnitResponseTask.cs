@@ -6,6 +6,7 @@ using GALDALOR.Sesam.Wind.ExecutionModel.Contexts;
 using MELVENIX.Sesam.Wind.Logger;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Helpers.String;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 
