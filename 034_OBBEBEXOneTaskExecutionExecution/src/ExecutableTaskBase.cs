@@ -242,6 +242,8 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
             // Runs the subclass work directly on the calling thread; PreExecute and PostExecute
             // are not called from here. The licences the task class requires are held meanwhile.
             EffectiveContext = context;
+            if (scope != null)
+                Scope.Current = scope;
             using (var licenses = new TaskLicenseChecker(this))
             {
                 licenses.CheckOutLicenses();

@@ -39,6 +39,11 @@ namespace OBBEBEX.One.TaskExecution.ExecutionModel
             EventBehaviour = parentScope?.EventBehaviour ?? EventTriggerBehaviour.TriggerAll;
         }
 
+        private static readonly AsyncLocal<IScope> current = new AsyncLocal<IScope>();
+
+        /// <summary>The scope of the task running on this flow of execution.</summary>
+        public static IScope Current { get => current.Value; internal set => current.Value = value; }
+
         public Guid JobId { get; }
 
         public IExecutableTask Task { get; set; }

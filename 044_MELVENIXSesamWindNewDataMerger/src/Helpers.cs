@@ -66,7 +66,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger
         }
 
         public static string UnzipIfTheFileIsZippedAndCopyItToTheWorkingFolder(string workingDirectoryPath,
-            string zipFilePath, string outputFileName, out string originalName)
+            string zipFilePath, string outputFileName, ref string originalName)
         {
             originalName = zipFilePath;
             // Only a .zip extension triggers extraction, and only the first entry is used; any

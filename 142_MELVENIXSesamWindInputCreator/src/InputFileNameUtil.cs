@@ -16,7 +16,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
         /// <summary>
         /// Changes Input.jnl -> Input1.jnl, Input.sif-> Input1.sif
         /// </summary>
-        public static string GenerateInputFileNameWithNumber(string inputFileName, int fileNumber,
+        public static string GenerateInputFileNameWithNumber(this string inputFileName, int fileNumber,
             bool prefixNumber = false)
         {
             if (prefixNumber)

@@ -34,6 +34,12 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Contexts
     {
         public SesamCoreCheckInput HotSpotCheckInput { get; set; }
         public SesamCoreCheckInput ScreeningCheckInput { get; set; }
+        public bool RunHotSpotsCheck => HotSpotCheckInput != null;
+        public bool RunScreeningCheck => ScreeningCheckInput != null;
+        /// <summary>SesamCore writes its debug output.</summary>
+        public bool Debug { get; set; }
+        /// <summary>Further SesamCore command-line arguments the user gives.</summary>
+        public string ExtraCmdLineArgs { get; set; }
     }
 
     /// <summary>The BHawC or VTS/Flex5 time series to convert to an interface file, and its channels when chosen by hand.</summary>

@@ -82,6 +82,15 @@ public partial class SesamWindFatigueResultsAnalysisInformation
     public SesamWindFatigueResultsAnalysisInformationMetaData MetaData { get; set; }
     public SesamWindFatigueResultsAnalysisInformationModelData ModelData { get; set; }
     public SesamWindFatigueResultsAnalysisInformationSelectedAnalysisStepsForTheRun SelectedAnalysisStepsForTheRun { get; set; }
+    public SesamWindFatigueResultsAnalysisInformationTiming Timing { get; set; }
+}
+
+public partial class SesamWindFatigueResultsAnalysisInformationTiming
+{
+    public double SimulationLength { get; set; }
+    public double TimeStep { get; set; }
+    public double TimeIncrement { get; set; }
+    public double OutputTimeIncrement { get; set; }
 }
 
 public partial class SesamWindFatigueResultsAnalysisInformationMetaData

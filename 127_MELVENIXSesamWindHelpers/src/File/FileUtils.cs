@@ -19,7 +19,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
         /// The full path of <paramref name="path"/> taken relative to <paramref name="root"/>; a path that
         /// leads out of the root folder is refused.
         /// </summary>
-        public static string GetValidatedPathUnderRoot(this string root, string path)
+        public static string GetValidatedPathUnderRoot(this string root, string path, bool forceLongPath = false)
         {
             var fullRoot = Path.GetFullPath(root);
             var fullPath = Path.GetFullPath(Path.Combine(fullRoot, path));
@@ -29,7 +29,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
                 throw new UnauthorizedAccessException($"The path '{path}' is not under '{root}'.");
             }
 
-            return fullPath;
+            return forceLongPath ? fullPath.GetLongPathIfNeeded(true) : fullPath;
         }
 
         public static string GetLongPathIfNeeded(this string path, bool forceLongPath = false)
@@ -105,7 +105,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
             System.IO.File.SetAttributes(destination, FileAttributes.Normal);
         }
 
-        public static void DeleteFileIfExists(string path)
+        public static void DeleteFileIfExists(this string path)
         {
             if (System.IO.File.Exists(path))
             {

@@ -16,7 +16,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.String
         /// Filter result: A-Za-z0-9-_ will be allowed
         /// </summary>
         /// <param name="name">String that should be filtered.</param>
-        public static string RemoveSpecialCharacterForFramework(string name)
+        public static string RemoveSpecialCharacterForFramework(this string name)
         {
             // A null name makes the loop throw, and the catch turns that into an empty string.
             StringBuilder returnValue;

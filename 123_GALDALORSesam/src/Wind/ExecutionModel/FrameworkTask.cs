@@ -1,3 +1,18 @@
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Text;
+using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
+using MELVENIX.Sesam.Wind.Common;
+using MELVENIX.Sesam.Wind.DamageResults;
+using MELVENIX.Sesam.Wind.Helpers;
+using MELVENIX.Sesam.Wind.Helpers.Extensions;
+using MELVENIX.Sesam.Wind.Helpers.File;
+using MELVENIX.Sesam.Wind.Helpers.Math;
+using MELVENIX.Sesam.Wind.Helpers.String;
+using MELVENIX.Sesam.Wind.InputCreator;
+using MELVENIX.Sesam.Wind.Helpers.FEMFile;
+using MELVENIX.Sesam.Wind.Helpers.FrameworkMlgReader;
+using SesamWindModel;
 using System.Reflection;
 using GALDALOR.Sesam.Commons.ExecutionModel;
 using MELVENIX.Sesam.Wind.Logger;
@@ -95,7 +110,8 @@ public class FrameworkTask : SesamExecutableTask<SesamWindLoadcase>
     {
         try
         {
-            if (FrameworkMlgReader.Parse.CheckFoldersForErrorInFrameworkMlgContent([lc.WorkingDirectory], out _) == false)
+            string failingFolder = null;
+            if (MELVENIX.Sesam.Wind.Helpers.FrameworkMlgReader.Parse.CheckFoldersForErrorInFrameworkMlgContent([lc.WorkingDirectory], ref failingFolder) == false)
             {
                 throw new WindDataException("Error in FRAMEWORK.MLG");
             }
@@ -153,7 +169,7 @@ public class FrameworkTask : SesamExecutableTask<SesamWindLoadcase>
                 var fEnvBuoyGravTuples = FindFolder.GetListOfPostProcessingSubFolders(lc.RunWillNotUseDirectResultInputFile(), lc.Combination.LoadFactorEnvironment, lc.Combination.LoadFactorGravity, lc.Combination.LoadFactorBuoyancy, lc.InitialWorkingDirectory, NumberOfFrameworkJnlFileToUse);
                 // A second permanent load run uses the last post-processing folder, and every
                 // other run uses the first one.
-                lc.WorkingDirectory = IsUlsRunWithSecondPermLoad ? fEnvBuoyGravTuples.Last().WorkingDir : fEnvBuoyGravTuples.FirstOrDefault().WorkingDir;
+                lc.WorkingDirectory = IsUlsRunWithSecondPermLoad ? fEnvBuoyGravTuples.Last().postProcessingSubFolder : fEnvBuoyGravTuples.FirstOrDefault().postProcessingSubFolder;
             }
 
             if (lc.Model.ProjectSettings.StructureType == StructureType.Monopile && lc.Model.ProjectSettings.WorkflowType == WorkflowType.Design)
@@ -475,7 +491,7 @@ public class FrameworkTask : SesamExecutableTask<SesamWindLoadcase>
         {
             // With a direct results file, the superelement number is taken from that file's name
             // rather than from the merge data.
-            superElementNumber = FileNames.GetSesamFilePrefixAndNumber(lc.Combination.ResultInputFile, FileSymbol.CardImageFile, ".SIN").number;
+            superElementNumber = FileNames.GetSesamFilePrefixAndNumber(lc.Combination.ResultInputFile, FileSymbol.CardImageFile, ".SIN").superelementNumber;
         }
 
         // An invalid superelement number falls back to 1, so the journal always receives a number.
@@ -714,7 +730,7 @@ public class FrameworkTask : SesamExecutableTask<SesamWindLoadcase>
             if (!lc.AddMarineGrowthWeightLoadCase && !lc.AddMarineGrowthWeightLoadCaseWasSetByStaticLoadCaseSestraTask)
             {
                 var r1SinFilePath = R1SinFilePath(lc);
-                var loadCaseNumberInR1Sin = FEMFile.Cards.HighestLoadCaseNumber(r1SinFilePath, lc.InitialWorkingDirectory);
+                var loadCaseNumberInR1Sin = MELVENIX.Sesam.Wind.Helpers.FEMFile.Cards.HighestLoadCaseNumber(r1SinFilePath, lc.InitialWorkingDirectory);
                 //Detect if this is run with Marine Growth or not based on R1 results
                 if (((double)loadCasesWithoutMarineGrowth).NearlyEqual(loadCaseNumberInR1Sin, 1e-13))
                 {

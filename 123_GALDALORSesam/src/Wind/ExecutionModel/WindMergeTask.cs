@@ -2,6 +2,7 @@ using MELVENIX.Sesam.Wind.Common;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Logger;
 using MELVENIX.Sesam.Wind.NewDataMerger;
+using MELVENIX.Sesam.Wind.NewDataMerger.Wind;
 using GALDALOR.Sesam.ExecutionModel;
 using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
@@ -149,7 +150,7 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel
                 try
                 {
                     // Unzip and use unzipped interface file
-                    interfaceFilePath = NewDataMerger.Helpers.UnzipIfTheFileIsZippedAndCopyItToTheWorkingFolder(lc.WorkingDirectory, interfaceFilePath, UnpackedInterfaceFile, ref unzippedFile);
+                    interfaceFilePath = MELVENIX.Sesam.Wind.NewDataMerger.Helpers.UnzipIfTheFileIsZippedAndCopyItToTheWorkingFolder(lc.WorkingDirectory, interfaceFilePath, UnpackedInterfaceFile, ref unzippedFile);
                     if (string.IsNullOrEmpty(unzippedFile))
                     {
                         throw new WindDataException("The zip-file is empty");

@@ -278,7 +278,10 @@ public class SestraInputFile
     public enum OutputModes
     {
         File = 1,
-        Stream = 2
+        Stream = 2,
+        // The names the floating (SesamCore) tasks use: force contributions to the results file, displacements to the stream file.
+        SaveForceContributionsToFileMode = File,
+        DisplacementsToFileMode = Stream
     }
 
     public OutputModes OutputMode { get; set; }

@@ -469,7 +469,7 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
         /// Returns true when the file cannot be opened exclusively. This includes a file that does
         /// not exist and an empty name, so a missing file counts as locked.
         /// </summary>
-        public static bool IsFileLocked(string fileName)
+        public static bool IsFileLocked(this string fileName)
         {
             if (string.IsNullOrEmpty(fileName))
             {
@@ -983,7 +983,7 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
             }
         }
 
-        public static SesamWindLoadcase GetLc(object context)
+        public static SesamWindLoadcase GetLc(this object context)
         {
             try
             {
@@ -1018,7 +1018,7 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
             // structure file prefix followed by "withWave_". forceLegacyPrefix forces that second
             // form.
             return lc.UseMultipleLoadsFiles && !forceLegacyPrefix
-                ? FilePrefix.X_.GetDescription()
+                ? MELVENIX.Sesam.Wind.Helpers.Extensions.EnumExtensions.GetDescription(FilePrefix.X_)
                 : $"{FileNames.GetStructureFilePrefix(lc.StructureFileName)}withWave_";
         }
 

@@ -18,6 +18,7 @@ using OBBEBEX.One.TaskExecution.ExecutionModel;
 using GALDALOR.Sesam.ExecutionModel;
 using GALDALOR.Sesam.Commons.ExecutionModel;
 using Newtonsoft.Json;
+using Formatting = Newtonsoft.Json.Formatting;
 using SesamWindModel;
 
 namespace GALDALOR.Sesam.Wind.ExecutionModel.Tasks.SesamCore;

@@ -10,6 +10,7 @@ using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Helpers.String;
+using Parse = MELVENIX.Sesam.Wind.Helpers.String.Parse;
 using SesamWindModel;
 using System.Text;
 namespace GALDALOR.Sesam.Wind.ExecutionModel.Tasks.SesamCore

@@ -90,9 +90,9 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Tasks.SesamCore
             // NB: The order of those unit response filenames matter! They must have the same order as
             // the input variables in the subsequent SesamCore task
             var (error, resultsDiffractionUnitResponsesFile, resultsNodalUnitResponsesFile, resultsDiffractionForceRaoFile, resultsRadiationTxUnitResponsesFile,
-                resultsRadiationTyUnitResponsesFile, resultsRadiationTzUnitResponsesFile, resultsRadiationRxUnitResponsesFile, resultsRadiationRyUnitResponsesFile,
-                    resultsRadiationRzUnitResponsesFile, _, _) =
-                MELVENIX.Sesam.Wind.Helpers.File.PrecomputeFiles.GetPrecomputedUnitResponseFilesAndMessages(loadcase.Model, loadcase.ProjectDirectory);
+                resultsRadiationTyUnitResponsesFile, resultsRadiationTzUnitResponsesFile, (resultsRadiationRxUnitResponsesFile, resultsRadiationRyUnitResponsesFile,
+                    resultsRadiationRzUnitResponsesFile, _, _)) =
+                MELVENIX.Sesam.Wind.Helpers.File.PrecomputeFiles.GetPrecomputedUnitResponseFilesAndMessages(loadcase.Model, loadcase.ProjectDirectory, string.Empty);
 
             // A non-empty message from the precompute lookup stops preparation before any path is
             // resolved.
