@@ -65,3 +65,11 @@ public partial class SesamWindExtensionSetUpWaveWindCombination
     public double GetFirstfBuo() => ModelFileAccess.GetListOfEntriesAsDouble(LoadFactorBuoyancy, 1).First();
     public double GetLastfBuo() => ModelFileAccess.GetListOfEntriesAsDouble(LoadFactorBuoyancy, 1).Last();
 }
+
+public partial class SesamWindExtensionSetUpProjectSettings
+{
+    /// <summary>The shortest wave period Wajac keeps in an irregular sea (TCUT).</summary>
+    public double SmallestWavePeriod { get; set; }
+    /// <summary>How far the structure reaches below the mudline.</summary>
+    public double HeightOfStructureBelowMudLine { get; set; }
+}
