@@ -8,7 +8,7 @@ namespace MELVENIX.Sesam.Wind.Manager;
 /// <summary>
 /// The start of the wind manager: takes the switches of <see cref="Args"/> and a workspace setup file,
 /// reads the workspace and checks the wind licence before any analysis step runs.
-/// Exit codes: 0 done, 1 unknown switch, 2 no readable workspace, 3 licence refused, 4 analysis steps
+/// Exit codes: 0 done, 1 unknown switch, 2 no readable workspace, 3 licence refused, 4 load-case task chains
 /// not in this build.
 /// </summary>
 internal static class Program
@@ -64,9 +64,9 @@ internal static class Program
             return 3;
         }
 
-        // Each selected load case's task chain comes from 145's TaskRepository on 123's tasks, which are
-        // not in this build.
-        Console.Error.WriteLine("The analysis steps (parts 123 and 145) are not in this build.");
+        // Each selected load case's task chain comes from 145's TaskRepository on 123's tasks; 145 is not
+        // in this build (its floating chains need 123's Wasim setup step, its Bladed chain the Bladed-to-SIN step).
+        Console.Error.WriteLine("The load-case task chains (part 145) are not in this build.");
         return 4;
     }
 

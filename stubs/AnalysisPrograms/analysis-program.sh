@@ -3,6 +3,7 @@
 # wasim_*, wajac, framework, GeniERuntime, sre of SIMA): engines, not rebuilt here. Each name in bin/ is
 # this script. It checks that the input the arguments name is in the working folder (exit 2 if not),
 # and writes a listing of its run (arguments, the folder's files) to <program>_output/<program>.lis,
+# also beside its input as <input>.lis (.LIS for an .INP input), as the programs name their listings,
 # and for SIMA sima.log; exit 0.
 program=$(basename "$0")
 input=""
@@ -19,5 +20,9 @@ fi
 echo "$program (stand-in) $*"
 mkdir -p "${program}_output"
 { echo "program: $program"; echo "arguments: $*"; echo "files:"; ls -1; } > "${program}_output/$program.lis"
+if [ -n "$input" ]; then
+  case "$input" in *.INP) listing="${input%.*}.LIS" ;; *) listing="${input%.*}.lis" ;; esac
+  cp "${program}_output/$program.lis" "$listing"
+fi
 [ "$program" = sre ] && echo "sre (stand-in) $*" > sima.log
 exit 0
