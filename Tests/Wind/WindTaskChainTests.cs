@@ -95,4 +95,58 @@ public class WindTaskChainTests : IDisposable
 
         Assert.Equal(new[] { "Jacket_R1.SIN", "keep.LIS" }, Directory.GetFiles(loadCase.WorkingDirectory).Select(Path.GetFileName).Order());
     }
+
+    [Fact]
+    public void TheWaveLoadsStepFillsTheSeaStateTemplateWithTheCombinationsWavesAndRunsWajac()
+    {
+        Environment.SetEnvironmentVariable("AZ_BATCH_APP_PACKAGE_WAJAC", Path.Combine(AnalysisProgramCommandTests.StandIns, "bin"));
+        try
+        {
+            var loadCase = LoadCase();
+            loadCase.UseMultipleLoadsFiles = true;
+            loadCase.Combination.SeaStateFileNumber = 1;
+            (loadCase.Combination.WaveHeight, loadCase.Combination.ZeroCrossingPeriod, loadCase.Combination.Gamma) = ("3.5", "8.25", "3.3");
+            (loadCase.Combination.WaveHeightEnabled, loadCase.Combination.WavePeriodEnabled, loadCase.Combination.PeakShapeEnabled) = (true, true, true);
+            (loadCase.Combination.SpectrumEnabled, loadCase.Combination.WaveSpectrum) = (true, 2);
+            loadCase.Model.ProjectSettings.Depth = 30;
+            File.WriteAllText(loadCase.StructureFilePath, "IDENT     1.00000000E+00  1.00000000E+00  3.00000000E+00  0.00000000E+00\n");
+            WajacInputFile.CopyTemplateWajacInpToFolder(project, "WAJAC_1.INP");
+
+            Run(new WajacTask(), loadCase);
+
+            var input = File.ReadAllText(Path.Combine(loadCase.WorkingDirectory, "WAJAC.INP"));
+            Assert.Contains("Jacket_", input);
+            Assert.Contains("3.5", input);
+            Assert.True(File.Exists(Path.Combine(loadCase.WorkingDirectory, "Jacket_T1.FEM")));
+            Assert.Contains("/input=WAJAC.INP", File.ReadAllText(Path.Combine(loadCase.WorkingDirectory, "WAJAC.LIS")));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("AZ_BATCH_APP_PACKAGE_WAJAC", null);
+        }
+    }
+
+    [Fact]
+    public void TheSolverStepWritesSestraInputForTheLoadsFilesOfTheLoadCaseAndRunsSestra()
+    {
+        Environment.SetEnvironmentVariable("AZ_BATCH_APP_PACKAGE_SESTRA", Path.Combine(AnalysisProgramCommandTests.StandIns, "bin"));
+        try
+        {
+            var loadCase = LoadCase();
+            loadCase.UseMultipleLoadsFiles = true;
+            File.WriteAllText(loadCase.StructureFilePath, "IDENT     1.00000000E+00  1.00000000E+00  3.00000000E+00  0.00000000E+00\n");
+
+            Run(new MLFSestraTask(), loadCase);
+
+            var input = File.ReadAllText(Path.Combine(loadCase.WorkingDirectory, "SESTRA.INP"));
+            Assert.Contains("Jacket_", input);
+            Assert.Contains("X_", input);
+            Assert.Contains("/input=SESTRA.INP", File.ReadAllText(Path.Combine(loadCase.WorkingDirectory, "SESTRA.LIS")));
+            Assert.Equal("Sestra", Assert.Single(XmlSerialization<WindResults>.Deserialize(Path.Combine(loadCase.WorkingDirectory, "ApplicationsUsed.xml")).ApplicationsUsed).Name);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("AZ_BATCH_APP_PACKAGE_SESTRA", null);
+        }
+    }
 }
