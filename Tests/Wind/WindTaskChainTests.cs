@@ -140,7 +140,7 @@ public class WindTaskChainTests : IDisposable
 
             var input = File.ReadAllText(Path.Combine(loadCase.WorkingDirectory, "SESTRA.INP"));
             Assert.Contains("Jacket_", input);
-            Assert.Contains("X_", input);
+            Assert.Contains("RNAM X_ NORSAM", input);
             Assert.Contains("/input=SESTRA.INP", File.ReadAllText(Path.Combine(loadCase.WorkingDirectory, "SESTRA.LIS")));
             Assert.Equal("Sestra", Assert.Single(XmlSerialization<WindResults>.Deserialize(Path.Combine(loadCase.WorkingDirectory, "ApplicationsUsed.xml")).ApplicationsUsed).Name);
         }
