@@ -16,7 +16,9 @@ using MELVENIX.Sesam.Wind.Logger;
 using MELVENIX.Sesam.Wind.InputCreator;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using Newtonsoft.Json;
+using Formatting = Newtonsoft.Json.Formatting;
 using SesamWindModel;
 
 namespace GALDALOR.Sesam.Wind.ExecutionModel.Tasks.SesamCore;
