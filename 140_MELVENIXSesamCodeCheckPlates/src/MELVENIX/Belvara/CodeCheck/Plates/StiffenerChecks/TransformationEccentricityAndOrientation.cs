@@ -48,7 +48,9 @@ public readonly struct CapacityModelPlateGeometry
     public enum PlateGeometryOptions
     {
         NotDefined = -1,
-        Average = 0
+        Average = 0,
+        // the option the ULS workflow (071) passes: spacings and thicknesses as given, the thickness reduced elsewhere
+        OverwriteReduceThicknessArea = 1
     }
     /// <summary>
     /// With Average, both spacings and both thicknesses are replaced by their means; any other
