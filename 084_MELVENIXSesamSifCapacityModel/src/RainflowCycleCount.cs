@@ -47,7 +47,7 @@ public class RainflowCycleCount : IRainflowCycleCount
             {
                 // 4-point rainflow cycle counting
                 IRainflowCycleCounter counter = RainFlowCycleCountingBy4PointFactory.CreateCounter();
-                counter.Count(PeakAndValleyCompression.Compute(targetStressComponent, hotSpotFinalResults), patternDetection: false);
+                counter.Count(PeakAndValleyCompression.Compute(targetStressComponent, hotSpotFinalResults));
                 counter.CountFinal(halfCycleStrategy);
                 // If the counter does not implement IRainflowCycleCount, NumberOfCycles stays 0
                 // and the other properties become null.
@@ -127,11 +127,12 @@ public class RainflowCycleCount : IRainflowCycleCount
                 // Closed cycles of the series
                 while (true)
                 {
-                    double temp = x[i];
-                    if (i == j)
+                    // i is the next unread point; the loop ends once the last one (j) is read.
+                    if (i > j)
                     {
                         break;
                     }
+                    double temp = x[i];
                     i++;
                     n++;
                     sign = -sign;

@@ -6,9 +6,11 @@ using GALDALOR.Sesam.Wind.ExecutionModel.Contexts;
 using MELVENIX.Sesam.Wind.Logger;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Helpers.String;
+using Parse = MELVENIX.Sesam.Wind.Helpers.String.Parse;
 using SesamWindModel;
 using System.Text;
 namespace GALDALOR.Sesam.Wind.ExecutionModel.Tasks.SesamCore

@@ -5,13 +5,13 @@ using System.Linq;
 using System.Text;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using GALDALOR.Sesam.ExecutionModel;
+using GALDALOR.Sesam.Commons.ExecutionModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MELVENIX.Sesam.RecTool.RecTool1;
 using MELVENIX.Sesam.SifApi.Core;
 using GALDALOR.Sesam.Wind.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
-using SesamWindModel.SesamWindSetup;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Logger;
 using MELVENIX.Sesam.Wind.ModifyInputFiles;
@@ -90,9 +90,9 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Tasks.SesamCore
             // NB: The order of those unit response filenames matter! They must have the same order as
             // the input variables in the subsequent SesamCore task
             var (error, resultsDiffractionUnitResponsesFile, resultsNodalUnitResponsesFile, resultsDiffractionForceRaoFile, resultsRadiationTxUnitResponsesFile,
-                resultsRadiationTyUnitResponsesFile, resultsRadiationTzUnitResponsesFile, resultsRadiationRxUnitResponsesFile, resultsRadiationRyUnitResponsesFile,
-                    resultsRadiationRzUnitResponsesFile, _, _) =
-                MELVENIX.Sesam.Wind.Helpers.File.PrecomputeFiles.GetPrecomputedUnitResponseFilesAndMessages(loadcase.Model, loadcase.ProjectDirectory);
+                resultsRadiationTyUnitResponsesFile, resultsRadiationTzUnitResponsesFile, (resultsRadiationRxUnitResponsesFile, resultsRadiationRyUnitResponsesFile,
+                    resultsRadiationRzUnitResponsesFile, _, _)) =
+                MELVENIX.Sesam.Wind.Helpers.File.PrecomputeFiles.GetPrecomputedUnitResponseFilesAndMessages(loadcase.Model, loadcase.ProjectDirectory, string.Empty);
 
             // A non-empty message from the precompute lookup stops preparation before any path is
             // resolved.
