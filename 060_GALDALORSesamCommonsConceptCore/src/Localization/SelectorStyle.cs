@@ -11,5 +11,7 @@ public enum SelectorStyle
     Auto,
     RadioButtons,
     ComboBox,
-    ListBox
+    ListBox,
+    ContextMenu,
+    VisualSelector
 }

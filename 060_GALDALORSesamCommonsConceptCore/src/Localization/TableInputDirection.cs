@@ -9,5 +9,6 @@ public enum TableInputDirection
     /// Horizontal is the default value, since it comes first.
     /// </summary>
     Horizontal,
-    Vertical
+    Vertical,
+    None
 }

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// Copies the channels one to one between the model colour and the WPF colour; anything else

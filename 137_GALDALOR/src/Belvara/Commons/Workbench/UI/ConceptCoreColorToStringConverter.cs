@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// Colour shown as a hex string. Blank or unparseable input gives UnsetValue, so the source keeps

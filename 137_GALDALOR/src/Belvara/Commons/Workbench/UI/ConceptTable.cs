@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using GALDALOR.Belvara.Commons.ConceptCore;
+using GALDALOR.Sesam.Commons.ConceptCore;
 using PropertyTools.Wpf;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI;
+namespace GALDALOR.Sesam.Commons.Workbench.UI;
 
 /// <summary>
 /// Data grid whose row insert and delete go through the workspace service, so model objects are

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using PropertyTools.Wpf;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// Property item that carries the header paths and header format strings for a table editor of a

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Windows.Data;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI;
+namespace GALDALOR.Sesam.Commons.Workbench.UI;
 
 /// <summary>
 /// Builds a List&lt;T&gt; by running each item through itemConverter. A null value gives an empty

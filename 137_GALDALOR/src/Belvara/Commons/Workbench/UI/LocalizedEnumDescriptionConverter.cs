@@ -1,9 +1,9 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using GALDALOR.Belvara.Commons.ApplicationCore;
+using GALDALOR.Sesam.Commons.ApplicationCore;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI;
+namespace GALDALOR.Sesam.Commons.Workbench.UI;
 
 /// <summary>
 /// Looks up localized text using the value's string form and its type. If no entry is found, the

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// A null value converts to null. A non-null parameter is used as a format string, wrapped as
@@ -26,7 +26,7 @@ namespace GALDALOR.Belvara.Commons.Workbench.UI
         formatString = "{0:" + formatString + "}";
         return string.Format(culture, formatString, vector);
       }
-      return vector.ToString(culture);
+      return vector.ToString(null, culture);
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

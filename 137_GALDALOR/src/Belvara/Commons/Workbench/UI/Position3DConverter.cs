@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// Same contract as the direction converter: text only in the culture given, and UnsetValue on

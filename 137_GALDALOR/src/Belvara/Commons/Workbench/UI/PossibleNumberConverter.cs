@@ -2,10 +2,10 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using GALDALOR.Belvara.Commons.ApplicationCore;
-using GALDALOR.Belvara.Commons.ConceptCore;
+using GALDALOR.Sesam.Commons.ApplicationCore;
+using GALDALOR.Sesam.Commons.ConceptCore;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI;
+namespace GALDALOR.Sesam.Commons.Workbench.UI;
 
 /// <summary>
 /// Formats quantities and doubles for display and parses doubles or nullable doubles back with

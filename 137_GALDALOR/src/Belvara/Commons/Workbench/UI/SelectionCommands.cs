@@ -1,6 +1,6 @@
 using System.Windows.Input;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// Routed selection commands with keyboard shortcuts; handling is left to whichever element binds

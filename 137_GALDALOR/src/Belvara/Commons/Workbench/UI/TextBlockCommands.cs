@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI;
+namespace GALDALOR.Sesam.Commons.Workbench.UI;
 
 /// <summary>
 /// Attached property that stores a command on any element. Nothing shown here executes it on click.

@@ -3,7 +3,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Microsoft.Xaml.Behaviors;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// Pushes the typed text to the bound source when Enter is pressed, so a binding that updates on

@@ -1,6 +1,6 @@
 using System.Windows.Input;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// Routed view commands: Alt+B toggles black-and-white and Ctrl+G grabs the screen.

@@ -1,6 +1,6 @@
 using System.Windows.Input;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// Routed visibility commands. Alt with S, Q, A or D mirrors the Ctrl selection letters.

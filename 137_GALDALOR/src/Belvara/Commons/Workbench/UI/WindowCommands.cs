@@ -1,6 +1,6 @@
 using System.Windows.Input;
 
-namespace GALDALOR.Belvara.Commons.Workbench.UI
+namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
   /// <summary>
   /// Window commands have no input gestures, so they fire only from explicit command sources such

@@ -1,5 +1,5 @@
 using MELVENIX.Sesam.Telemetry.Logger.Interfaces;
-using GALDALOR.Commons.PropertyGridCore;
+using System.ComponentModel;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;

@@ -1,6 +1,6 @@
 using System;
 using MELVENIX.Sesam.Telemetry.Logger.Interfaces;
-using GALDALOR.Commons.PropertyGridCore;
+using System.ComponentModel;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;

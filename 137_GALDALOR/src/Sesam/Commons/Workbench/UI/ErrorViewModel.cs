@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using GALDALOR.Sesam.Commons.ApplicationCore;
-using OBBEBEX.Sigma.ModelCore.Validation;
 using OBBEBEX.Sigma.ModelCore;
 
 
@@ -25,7 +24,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
       set
       {
         visibility = value;
-        RaisePropertyChanged();
+        RaisePropertyChanged(nameof(Visibility));
       }
     }
 
@@ -35,7 +34,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
       set
       {
         errorList = value;
-        RaisePropertyChanged();
+        RaisePropertyChanged(nameof(ErrorList));
       }
     }
 
@@ -71,7 +70,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
       if (!string.IsNullOrEmpty(error))
       {
         // IDataErrorInfo yields a single string, so it is wrapped as one entry.
-        ErrorList = CreateErrorInfo(new List<ErrorEntry> { new ErrorEntry(error) });
+        ErrorList = CreateErrorInfo(new List<ErrorEntry> { new ErrorEntry(Severity.Error, error) });
         Visibility = Visibility.Visible;
       }
       else

@@ -4,6 +4,7 @@ using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.Workbench.UI.Progress;
 using Microsoft.Xaml.Behaviors;
 using PropertyTools.Wpf;
+using DataGrid = System.Windows.Controls.DataGrid;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -40,13 +40,13 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
     /// <summary>
     /// Initializes the factory with converters based on digits.
     /// </summary>
-    public ExtendedDataGridColumnFactory(double? upperBound = null, double? lowerBound = null, int? digits = null)
+    public ExtendedDataGridColumnFactory(double? prependLargeValuesWithZeroAboveThreshold = null, double? appendSmallValuesWithZeroUnderThreshold = null, int? numberOfDigits = null)
     {
       editQuantityConverter = new QuantityConverter();
-      quantityConverter = new QuantityConverter { DoubleFormatter = new DoubleFormatter(upperBound, lowerBound, digits) };
+      quantityConverter = new QuantityConverter { DoubleFormatter = new DoubleFormatter(prependLargeValuesWithZeroAboveThreshold, appendSmallValuesWithZeroUnderThreshold, numberOfDigits) };
       numberConverter = new PossibleNumberConverter
       {
-        DoubleFormatter = new DoubleFormatter(upperBound, lowerBound, digits)
+        DoubleFormatter = new DoubleFormatter(prependLargeValuesWithZeroAboveThreshold, appendSmallValuesWithZeroUnderThreshold, numberOfDigits)
       };
       direction3DConverter = new Direction3DConverter();
       position3DConverter = new Position3DConverter();

@@ -17,7 +17,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
       return input;
     }
 
-    public static T FindVisualParent<T>(DependencyObject child)
+    public static T FindVisualParent<T>(this DependencyObject child)
       where T : DependencyObject
     {
       DependencyObject parent = child;
@@ -40,7 +40,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
       return null;
     }
 
-    public static T FindVisualChild<T>(DependencyObject parent)
+    public static T FindVisualChild<T>(this DependencyObject parent)
                     where T : DependencyObject
     {
       if (parent == null) return null;

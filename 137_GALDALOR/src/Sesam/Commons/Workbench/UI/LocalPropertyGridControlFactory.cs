@@ -949,8 +949,6 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
                 ColumnsContextMenu = null,
                 ControlFactory = this.dataGridControlFactory,
                 CellDefinitionFactory = this.dataGridCellDefinitionFactory,
-                DialogService = this.DialogService,
-                MessageBoxService = this.MessageBoxService,
                 IsEasyInsertByKeyboardEnabled = true,
                 IsEasyInsertByMouseEnabled = false,
                 HorizontalAlignment = propertyItem.FillTab ? HorizontalAlignment.Stretch : HorizontalAlignment.Left,
@@ -1039,7 +1037,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             };
             // The command is wrapped so each click is logged under the property's command name;
             // the logger may be null.
-            button.Command = new DelegateCommand(action).WithTelemetry(property.CommandName, this.telemetryLogger);
+            button.Command = new DelegateCommand(action).WithTelemetry(property.CommandName, this.telemetryLogger, TelemetryEventSources.PropertyGrid);
 
             return button;
         }

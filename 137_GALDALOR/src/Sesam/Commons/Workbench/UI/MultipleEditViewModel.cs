@@ -59,7 +59,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
       this.DialogCommands.Clear();
 
       var title = this.GetLocalizedString<MultipleEditViewModel>(LocalizationKeys.SaveAndClose);
-      this.AddDialogCommand(LocalizationKeys.SaveAndClose, new DialogCommand(title, this.SaveAndClose, this.CanSaveAndClose));
+      this.AddDialogCommand(LocalizationKeys.SaveAndClose, new DialogCommand(title, this.SaveAndClose, this.CanSaveAndClose, true, false));
       this.AddDialogCommand(LocalizationKeys.Save, this.Save, this.CanSave);
 
       this.AddCancelCommand(this.Cancel, this.CanCancel);

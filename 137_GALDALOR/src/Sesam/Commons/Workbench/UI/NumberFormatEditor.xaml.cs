@@ -68,8 +68,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
     private void EditFormat()
     {
       var vm = this.dialogService.ShowDialog<NumberFormatViewModel>(v => v.Initialize(this.Text));
-      // Only OptionButton1 copies the result back. An empty Format (option None) clears Text.
-      if (vm.DialogResult == DialogResult.OptionButton1)
+      // Only OK copies the result back. An empty Format (option None) clears Text.
+      if (vm.DialogResult == DialogResult.OK)
       {
         this.Text = vm.Format;
       }

@@ -8,7 +8,6 @@ using OBBEBEX.Sigma.ApplicationCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;
-using GALDALOR.Sesam.Commons.PresentationCore.PropertyGrid;
 using ILocalizable = GALDALOR.Sesam.Commons.ApplicationCore.ILocalizable;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI
@@ -105,7 +104,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
 			foreach ( var vm in PreferenceModels )
 				vm.ErrorsChanged += RaiseCanExecuteChanged;
 
-			AddDialogCommand( LocalizationKeys.Reset, Reset );
+			AddDialogCommand( LocalizationKeys.Reset, Reset, null );
 		}
 
         #endregion

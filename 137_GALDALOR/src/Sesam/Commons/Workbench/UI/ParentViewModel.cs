@@ -74,7 +74,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
         /// </summary>
         public void Filter(Type type)
         {
-            IsValidParent = Concept.CanAdd(type, skipThrowsException: true);
+            IsValidParent = Concept.CanAdd(type, throwException: false);
             if (ValidParent != null)
             {
                 // Restricts the valid nodes to those under the required parent.

@@ -2,7 +2,6 @@ using MELVENIX.Sesam.Telemetry.Logger.Interfaces;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;
-using GALDALOR.Sesam.Commons.PresentationCore.PropertyGrid;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI
 {

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using OBBEBEX.One.Geometry;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sesam.Commons.ModelCore;
-using Point = OBBEBEX.One.Geometry.Point;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Handlers
 {

@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using GALDALOR.Sesam.Commons.Workbench.UI.Controls;
 using PropertyTools.Wpf;
 using PropertyItem = PropertyTools.Wpf.PropertyItem;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;
-using Point = OBBEBEX.One.Geometry.Point;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Handlers
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Globalization;
 using OBBEBEX.Sigma.ConceptCore.DataAnnotations;
-using OBBEBEX.Sigma.ModelCore.Utilities;
 using GALDALOR.Sesam.Commons.PresentationCore;
 using GALDALOR.Sesam.Commons.Quantities;
 using GALDALOR.Sesam.Commons.ConceptCore;

@@ -20,7 +20,7 @@ public class PropertyGridNumberFormatHandler : INumberFormatHandler
     {
         // Only opening a workspace sets the format. Closing one or other actions leave the last
         // formatter in place.
-        if (message.Action != WorkspaceChangeAction.Open)
+        if (message.Action != WorkspaceChangeAction.Opened)
         {
             return;
         }
