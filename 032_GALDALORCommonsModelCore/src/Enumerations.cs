@@ -47,7 +47,9 @@ namespace GALDALOR.Commons.ModelCore
 
         SkipHistoryChanges = 512,
 
-        NotifyAfterValueChanged = 1024
+        NotifyAfterValueChanged = 1024,
+
+        Meaning = 2048
     }
 
     public enum ScriptableMode

@@ -385,7 +385,7 @@ public class OptionsModel : PreferenceModel
         this.ZoomAroundPoint = false;
         this.IsInertiaEnabled = false;
         this.CsvCultureLocal = Culture.Invariant;
-        this.ClipboardSerializationFormat = SerializationFormat.Text;
+        this.ClipboardSerializationFormat = SerializationFormat.XML;
         this.NumberOfLocalExecutionThreads = PreferenceDefaults.NumberOfLocalExecutionThreads;
         this.BrowserIndentation = 16.0;
         this.ConceptMenuMaximumAddConceptItems = 6;
@@ -406,7 +406,7 @@ public class OptionsModel : PreferenceModel
         base.Set(PreferenceKeys.SharedTemplatesFolder, this.SharedTemplatesFolder);
         base.Set(PreferenceKeys.UserTemplatesFolder, this.UserTemplatesFolder);
         base.Set(PreferenceKeys.DefaultReportTemplateFile, this.DefaultReportTemplateFile);
-        base.Set(PreferenceKeys.AppStartupAction, this.StartupAction);
+        base.Set(PreferenceKeys.StartupAction, this.StartupAction);
         // The page edits the scale as a percentage while the store keeps a factor, so 150 is saved
         // as 1.5; the factor is clamped to 0.5..4.0, matching the [Range(50, 400)] on the
         // property.
@@ -422,11 +422,11 @@ public class OptionsModel : PreferenceModel
         base.Set(PreferenceKeys.ShellWindowScale, num);
         base.Set(PreferenceKeys.BrowserIndentation, this.BrowserIndentation);
         base.Set(PreferenceKeys.ShowOutputViewWhenUpdated, this.ShowOutputViewWhenUpdated);
-        base.Set(PreferenceKeys.CsvCulture, this.CsvCultureLocal);
+        base.Set(PreferenceKeys.CsvCultureLocal, this.CsvCultureLocal);
         base.Set(PreferenceKeys.ClipboardSerializationFormat, this.ClipboardSerializationFormat);
         base.Set(PreferenceKeys.RotationMode, this.RotationMode);
         base.Set(PreferenceKeys.RotateAroundPoint, this.RotateAroundPoint);
-        base.Set(PreferenceKeys.InertiaEnabled, this.IsInertiaEnabled);
+        base.Set(PreferenceKeys.IsInertiaEnabled, this.IsInertiaEnabled);
         base.Set(PreferenceKeys.ZoomAroundPoint, this.ZoomAroundPoint);
         base.Set(PreferenceKeys.Default3DView, this.Default3DView);
         base.Set(PreferenceKeys.NumberOfLocalExecutionThreads, this.NumberOfLocalExecutionThreads);
@@ -451,17 +451,17 @@ public class OptionsModel : PreferenceModel
         this.SharedTemplatesFolder = base.Get<string>(PreferenceKeys.SharedTemplatesFolder, string.Empty);
         this.UserTemplatesFolder = base.Get(PreferenceKeys.UserTemplatesFolder, WorkspaceHelper.GetDefaultUserTemplateFolder(this.applicationConstants));
         this.DefaultReportTemplateFile = base.Get(PreferenceKeys.DefaultReportTemplateFile, ReportTemplateUtilities.GetDefaultReportTemplateFile(base.PreferencesService, this.applicationConstants));
-        this.StartupAction = base.Get(PreferenceKeys.AppStartupAction, StartupAction.NoAction);
+        this.StartupAction = base.Get(PreferenceKeys.StartupAction, StartupAction.NoAction);
         // The stored value is a factor and the page shows a percentage, so a stored 1.25 becomes
         // 125; with nothing stored it defaults to 100.
         this.ShellWindowScale = base.Get(PreferenceKeys.ShellWindowScale, 1.0) * 100.0;
         this.ShowOutputViewWhenUpdated = base.Get(PreferenceKeys.ShowOutputViewWhenUpdated, PreferenceDefaults.ShowOutputViewWhenUpdated);
-        this.CsvCultureLocal = base.Get(PreferenceKeys.CsvCulture, Culture.Invariant);
-        this.ClipboardSerializationFormat = base.Get(PreferenceKeys.ClipboardSerializationFormat, SerializationFormat.Text);
+        this.CsvCultureLocal = base.Get(PreferenceKeys.CsvCultureLocal, Culture.Invariant);
+        this.ClipboardSerializationFormat = base.Get(PreferenceKeys.ClipboardSerializationFormat, SerializationFormat.XML);
         this.RotationMode = base.Get(PreferenceKeys.RotationMode, RotationMode.Turntable);
         this.RotateAroundPoint = base.Get(PreferenceKeys.RotateAroundPoint, defaultValue: false);
         this.ZoomAroundPoint = base.Get(PreferenceKeys.ZoomAroundPoint, defaultValue: false);
-        this.IsInertiaEnabled = base.Get(PreferenceKeys.InertiaEnabled, defaultValue: false);
+        this.IsInertiaEnabled = base.Get(PreferenceKeys.IsInertiaEnabled, defaultValue: false);
         // With no default view available from the service this becomes an empty id, which will not
         // match any entry in VisualizationViewTypes.
         string defaultValue = this.visualizationService.GetDefault()?.Id ?? string.Empty;

@@ -247,7 +247,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
 
             if (string.IsNullOrWhiteSpace(initialDirectory))
             {
-                initialDirectory = this.preferenceService.Get<string>(PreferenceKeys.UserFolder, null);
+                initialDirectory = this.preferenceService.Get<string>(PreferenceKeys.UserTemplatesFolder, null);
             }
 
             if (string.IsNullOrWhiteSpace(initialDirectory))
@@ -297,14 +297,14 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
         private IEnumerable<string> GetConceptTemplateFolders()
         {
             // A user-defined Templates folder within the user folder
-            string folder = this.preferenceService.GetUserFolder(PreferenceKeys.UserFolder, applicationConstants.UserFolder, "Templates");
+            string folder = this.preferenceService.GetUserFolder(PreferenceKeys.UserTemplatesFolder, applicationConstants.UserFolder, "Templates");
             if (!string.IsNullOrEmpty(folder))
             {
                 yield return folder;
             }
 
             // A user-specified Templates folder, such as a network share
-            string secondFolder = this.preferenceService.Get<string>(PreferenceKeys.ConceptTemplateFolder, null);
+            string secondFolder = this.preferenceService.Get<string>(PreferenceKeys.SharedTemplatesFolder, null);
             if (!string.IsNullOrEmpty(secondFolder))
             {
                 yield return secondFolder;
