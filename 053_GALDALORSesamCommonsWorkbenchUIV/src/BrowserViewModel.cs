@@ -7,15 +7,11 @@ using System.Reflection;
 using System.Windows.Input;
 using OBBEBEX.Sigma.ApplicationCore;
 using OBBEBEX.Sigma.ApplicationCore.Logging.Telemetry;
-using OBBEBEX.Sigma.ConceptCore.Reporting;
 using OBBEBEX.Sigma.ConceptCore.ViewSettings;
-using OBBEBEX.Sigma.Scripting.AutoCompletion;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;
-using GALDALOR.Sesam.Commons.Workbench.UI.Helpers;
-using GALDALOR.Sesam.CommonUI;
 using Localization = GALDALOR.Sesam.Commons.ConceptCore.Localization;
 using PropertyTools.Wpf;
 using GALDALOR.Sesam.Commons.ConceptCore.Localization;
@@ -443,7 +439,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
             // Rename needs exactly one selected view model and is controlled by a preference that
             // defaults to true.
-            if (preferencesService.Get<bool>(PreferenceKeys.AllowRenameConcept, true) &&
+            if (preferencesService.Get<bool>(PreferenceKeys.ShowConceptMenuRename, true) &&
                 selectedConceptViewModel != null)
             {
                 menu.TryAddSeparator();
@@ -823,7 +819,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             // When more concept types can be added than the preference threshold (6 by default),
             // they are moved into a submenu. For example, 7 types use a submenu and 6 are listed
             // inline.
-            var useSubMenusForConceptCreation = conceptsToCreate.Count > preferencesService.Get<int>(PreferenceKeys.AddChildConceptSubmenuThreshold, 6);
+            var useSubMenusForConceptCreation = conceptsToCreate.Count > preferencesService.Get<int>(PreferenceKeys.ConceptMenuMaximumAddConceptItems, 6);
 
             var menuToUse = useSubMenusForConceptCreation ? menu.Add(LocalizationKeys.AddConceptMenu) : menu;
 
@@ -878,7 +874,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
         private void CreateAddFilteringFoldersMenuItems(MenuItemViewModel menu)
         {
-            if (!preferencesService.Get<bool>(PreferenceKeys.AllowAddFilteringFolder))
+            if (!preferencesService.Get<bool>(PreferenceKeys.ShowAddFilteringFolder))
             {
                 return;
             }
@@ -1071,7 +1067,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
         private void CreateCutCopyPasteMenuItems(MenuItemViewModel parentMenu, Concept concept)
         {
-            if (preferencesService.Get<bool>(PreferenceKeys.AllowCutCopyPasteConcept, true))
+            if (preferencesService.Get<bool>(PreferenceKeys.ShowConceptMenuCutCopyPaste, true))
             {
                 parentMenu.TryAddSeparator();
                 // Cut, Copy and Delete are listed when any selected concept passes the cut rule;
@@ -1094,7 +1090,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
         private void CreateSelectionMenuItems(MenuItemViewModel parentMenu)
         {
-            if (!preferencesService.Get<bool>(PreferenceKeys.PreferCompactContextMenus, true))
+            if (preferencesService.Get<bool>(PreferenceKeys.ShowConceptMenuSelectionItems, false))
             {
                 parentMenu.TryAddSeparator();
                 var subMenu = parentMenu.Add(LocalizationKeys.Selection, null, null, Key.None, ModifierKeys.None, true, false);
@@ -1106,7 +1102,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
         private void CreateVisibleModelMenuItems(MenuItemViewModel parentMenu)
         {
-            if (preferencesService.Get<bool>(PreferenceKeys.AllowUseVisibilityCommands, true))
+            if (preferencesService.Get<bool>(PreferenceKeys.ShowConceptMenuVisibleModelItems, true))
             {
                 parentMenu.TryAddSeparator();
 
@@ -1176,10 +1172,10 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                 parentMenu.Add(
                     LocalizationKeys.ShowInExplorer,
                     ShowInExplorer,
-                    shortcutKey: Key.E,
-                    shortcutModifiers: ModifierKeys.Control);
+                    key: Key.E,
+                    modifierKeys: ModifierKeys.Control);
 
-                if (preferencesService.Get<bool>(PreferenceKeys.AddCommandShellToContextMenus, false))
+                if (preferencesService.Get<bool>(PreferenceKeys.ShowConceptMenuOpenCommandShell, false))
                 {
                     parentMenu.Add(LocalizationKeys.OpenInCommandShell, OpenCommandShell);
                 }
@@ -1323,7 +1319,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         {
             // On a new workspace the old view models are cleaned up and the selection is cleared
             // before the tree is replaced, so the old concepts do not stay selected.
-            if (msg != null && msg.Action == WorkspaceChangeAction.NewWorkspace)
+            if (msg != null && msg.Action == WorkspaceChangeAction.Opened)
             {
                 Children.ForEach(x => x.Cleanup());
                 CleanupContextMenu();
@@ -1645,7 +1641,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                 newConceptVm.IsSelected = true;
 
                 // Start editing name directly
-                if (preferencesService.Get(PreferenceKeys.RenameConceptAfterAddAction, false))
+                if (preferencesService.Get(PreferenceKeys.RenameNewConcepts, false))
                 {
                     newConceptVm.Rename();
                 }
@@ -1657,7 +1653,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         internal bool CanDelete()
         {
             return GetSelectedConcepts().Any() &&
-                   preferencesService.Get<bool>(PreferenceKeys.AllowCutCopyPasteConcept, true) &&
+                   preferencesService.Get<bool>(PreferenceKeys.ShowConceptMenuCutCopyPaste, true) &&
                    GetSelectedConcepts().All(CanCutPredicate()) &&
                    GetSelectedConcepts().All(c => c.CanDelete());
         }
@@ -1672,7 +1668,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                 // concept does not stay in the reported selection.
                 cvm.IsSelected = false;
                 scriptingEnvironment.Delete(cvm.Concept);
-                telemetryLogger?.LogConceptDeleted(cvm.Concept.GetType().Name, TelemetryEventSources.BrowserContextMenu);
+                telemetryLogger?.LogConceptDeleted(cvm.Concept.GetType().Name, TelemetryEventSources.ContextMenuItem);
             }
         }
 
@@ -1695,7 +1691,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         private bool CanCopy()
         {
             return CanCutOrCopySelectedConceptsPredicate() &&
-                   preferencesService.Get<bool>(PreferenceKeys.AllowCutCopyPasteConcept, true) &&
+                   preferencesService.Get<bool>(PreferenceKeys.ShowConceptMenuCutCopyPaste, true) &&
                    GetSelectedConcepts().All(CanCutPredicate());
         }
 
@@ -1704,7 +1700,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             // Cut also requires CanDelete, because Cut removes the concepts before it copies them
             // to the clipboard.
             return CanCutOrCopySelectedConceptsPredicate() &&
-                   preferencesService.Get<bool>(PreferenceKeys.AllowCutCopyPasteConcept, true) &&
+                   preferencesService.Get<bool>(PreferenceKeys.ShowConceptMenuCutCopyPaste, true) &&
                    GetSelectedConcepts().All(CanCutPredicate()) &&
                    CanDelete();
         }
@@ -1830,7 +1826,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             saveFileDialogService.Filter = string.Format(
                 this.GetLocalizedString(LocalizationKeys.TemplateFileFilter), extension);
             saveFileDialogService.InitialDirectory = preferencesService.Get<string>(
-                PreferenceKeys.InitialDirectory,
+                PreferenceKeys.UserTemplatesFolder,
                 Directory.GetCurrentDirectory());
 
             // ShowDialog returns bool?; only true counts as confirmed, so cancel and null both
@@ -1905,7 +1901,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             saveFileDialogService.Filter = string.Format(
                 this.GetLocalizedString(LocalizationKeys.TemplateFileFilter), extension);
             saveFileDialogService.InitialDirectory = preferencesService.Get<string>(
-                PreferenceKeys.InitialDirectory,
+                PreferenceKeys.UserTemplatesFolder,
                 Directory.GetCurrentDirectory());
 
             if (saveFileDialogService.ShowDialog() == true)

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using PropertyTools;
@@ -144,7 +145,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views {
                     MessageBoxService.Show(
                         this.FormatLocalizedString(LocalizationKeys.InvalidConceptName, it.Message),
                         this.GetLocalizedString(LocalizationKeys.ConceptRenameErrorTitle),
-                        MessageBoxButtons.Ok,
+                        MessageBoxButtons.OK,
                         MessageBoxIcon.Error
                     );
                 }
@@ -543,7 +544,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views {
             }
             
             Type conceptToAddType = conceptToAdd.GetType();
-            return parentConcept.CanAdd(conceptToAddType, checkMinimumMultiplicity: false) && conceptToAdd.CanBeAddedTo(parentConcept);
+            return parentConcept.CanAdd(conceptToAddType) && conceptToAdd.CanBeAddedTo(parentConcept);
         }
 
         /// <summary>
@@ -567,11 +568,11 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views {
                 return false;
             }
 
-            return this.Concept is CompositeConcept composite && composite.CanAdd(type, checkMinimumMultiplicity: false, includeMultiplicityCheck);
+            return this.Concept is CompositeConcept composite && composite.CanAdd(type, includeMultiplicityCheck: includeMultiplicityCheck);
         }
 
         public bool CanAddFolder(Type type) {
-            return this.Concept is CompositeConcept composite && composite.CanAdd(type, checkMinimumMultiplicity: false, true);
+            return this.Concept is CompositeConcept composite && composite.CanAdd(type, includeMultiplicityCheck: true);
         }
 
         public bool CanRename() => Concept.CanRename();
@@ -668,7 +669,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views {
 
                 // Copy is offered only if the target parent accepts every dragged type within its
                 // maximum multiplicity.
-                if (parent != null && itemsArray.All(item => parent.CanAdd(((ConceptViewModel)item).Concept.GetType(), checkMinimumMultiplicity: false, checkMaximumMultiplicity: true))) {
+                if (parent != null && itemsArray.All(item => parent.CanAdd(((ConceptViewModel)item).Concept.GetType(), includeMultiplicityCheck: true))) {
                     contextMenu.Items.Add(new MenuItem {
                         Header = this.GetLocalizedString(LocalizationKeys.CopyHere),
                         Command = new DelegateCommand(() => Drop(itemsArray, mode, DragDropEffect.Copy))

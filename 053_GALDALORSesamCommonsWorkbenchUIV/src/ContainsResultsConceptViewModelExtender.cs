@@ -3,6 +3,7 @@ using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using IExecutable = GALDALOR.Sesam.Commons.ConceptCore.IExecutable;
+using OBBEBEX.Sigma.ConceptCore.ConceptModel;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 {
@@ -103,9 +104,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                 // Executed or result state.
                 if (Concept is CompositeActivity)
                 {
-                    if (Concept is IExecutable compositeExecutable &&
+                    if (Concept is CompositeConcept compositeExecutable &&
                         compositeExecutable
-                        .GetChildren()
+                        .Children
                         .Where(p => p is IExecutable)
                         .Cast<IExecutable>()
                         .Any(c => c.Executed == false))

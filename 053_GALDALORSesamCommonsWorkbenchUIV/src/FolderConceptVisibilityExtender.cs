@@ -28,7 +28,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
       // Bursts of attach, detach and visibility messages collapse into one status update and one
       // IsVisible notification.
-      foldersVisibilityStateDebouncer = new Debouncer(ProcessFoldersVisibilityDebouncedChange);
+      foldersVisibilityStateDebouncer = new Debouncer(ProcessFoldersVisibilityDebouncedChange, 200);
 
       subscriptionTokens =
       [

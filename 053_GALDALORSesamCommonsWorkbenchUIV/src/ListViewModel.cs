@@ -144,7 +144,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         /// Color properties are drawn as a 12 x 12 swatch; other properties become text, with
         /// references converted for display.
         /// </summary>
-        private static FrameworkElementFactory CreateElementFactory(Type propertyType, TableColumn column)
+        private static FrameworkElementFactory CreateElementFactory(Type propertyType, ConceptCore.Localization.TableColumn column)
         {
             if (propertyType == typeof(Color))
             {
@@ -223,7 +223,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         {
             switch (msg.Action)
             {
-                case WorkspaceChangeAction.Reset:
+                case WorkspaceChangeAction.Closed:
                     SetItems(null);
                     break;
             }

@@ -3,9 +3,6 @@ using System.Windows.Controls;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;
-using GALDALOR.Sesam.Commons.Scripting;
-using GALDALOR.Sesam.Commons.Scripting.AutoCompletion;
-using PropertyEntry = PropertyTools.Wpf.Property;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 {

@@ -5,10 +5,7 @@ using MELVENIX.Sesam.Telemetry.Logger.Interfaces;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;
-using GALDALOR.Sesam.Commons.Scripting;
-using GALDALOR.Sesam.Commons.Scripting.AutoCompletion;
 using PropertyTools.Wpf;
-using Property = PropertyTools.Wpf.Property;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 {
@@ -46,7 +43,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             ForwardCommand = new DelegateCommand(Forward, conceptNavigator.CanForward);
 
             // The grid shows attribute-type properties through the local operator.
-            PropertyItemFactory = new LocalPropertyGridOperator(localizationService, workspaceService, PropertyViewType.Attribute);
+            PropertyItemFactory = new LocalPropertyGridOperator(localizationService, workspaceService, PropertyViewType.PropertiesView);
         }
 
         /// <summary>

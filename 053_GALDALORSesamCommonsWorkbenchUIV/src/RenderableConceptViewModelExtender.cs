@@ -58,8 +58,7 @@ public class RenderableConceptViewModelExtender : ConceptViewModelExtender
             return DetermineStandardConceptVisibility();
         }
 
-        // Setting null maps to Hidden and setting false maps to HiddenByUser, so null and false
-        // store different states.
+        // Setting null or false maps to Hidden (the built visibility has no separate user-hidden state).
         set
         {
             Visibility visibilityEnumValue = ConvertToVisibilityEnum(value);
@@ -68,7 +67,7 @@ public class RenderableConceptViewModelExtender : ConceptViewModelExtender
             if (visibilityEnumValue == Visibility.Hidden &&
                 Concept is CompositeConcept { Children.Count: 0 })
             {
-                visibilityEnumValue = Visibility.HiddenByUser;
+                visibilityEnumValue = Visibility.Hidden;
             }
 
             ApplyVisibilityChange(visibilityEnumValue);
@@ -114,7 +113,7 @@ public class RenderableConceptViewModelExtender : ConceptViewModelExtender
     }
 
     /// <summary>
-    /// Example: null gives Hidden, false gives HiddenByUser and true gives Shown.
+    /// Example: null and false give Hidden and true gives Visible.
     /// </summary>
     private static Visibility ConvertToVisibilityEnum(bool? value)
     {
@@ -122,9 +121,9 @@ public class RenderableConceptViewModelExtender : ConceptViewModelExtender
             return Visibility.Hidden;
 
         if (value.Value is false)
-            return Visibility.HiddenByUser;
+            return Visibility.Hidden;
 
-        return Visibility.Shown;
+        return Visibility.Visible;
     }
 
     /// <summary>

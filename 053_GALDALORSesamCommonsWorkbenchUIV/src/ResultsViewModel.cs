@@ -60,7 +60,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             PropertyItemFactory = new LocalPropertyGridOperator(
                 localizationService,
                 workspaceService,
-                PropertyViewType.ReadonlyResult);
+                PropertyViewType.ResultsView);
 
             GenerateTableCommand = new DelegateCommand(GenerateTables, CanGenerateTable);
 

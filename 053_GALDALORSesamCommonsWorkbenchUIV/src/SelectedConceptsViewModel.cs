@@ -231,8 +231,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 			{
 				// Clearing or resetting the workspace invalidates the selection; other actions
 				// keep it.
-				case WorkspaceChangeAction.Cleared:
-				case WorkspaceChangeAction.Reset:
+				case WorkspaceChangeAction.Closed:
 					this.SelectedConcepts = null;
 					break;
 			}

@@ -51,7 +51,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             this.BackCommand = new DelegateCommand(this.Back, conceptNavigator.CanBack);
             this.ForwardCommand = new DelegateCommand(this.Forward, conceptNavigator.CanForward);
 
-            this.PropertyItemFactory = new LocalPropertyGridOperator(localizationService, workspaceService, PropertyViewType.ToolWindow);
+            this.PropertyItemFactory = new LocalPropertyGridOperator(localizationService, workspaceService, PropertyViewType.ToolsView);
 
             // The window starts hidden and only appears once a selection has tool tabs.
             this.HideToolsWindow();

@@ -453,8 +453,8 @@ public class WizardViewModel : DialogViewModel
     /// <param name="message"></param>
     private void HandleWorkspaceChange(WorkspaceChangedMessage message)
     {
-        // Closes only on a full clear; other workspace changes leave the dialog open.
-        if (message.Action == WorkspaceChangeAction.Clear)
+        // Closes only when the workspace closes; other workspace changes leave the dialog open.
+        if (message.Action == WorkspaceChangeAction.Closed)
         {
             Close();
         }

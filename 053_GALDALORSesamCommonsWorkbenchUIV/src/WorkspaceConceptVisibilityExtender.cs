@@ -32,7 +32,7 @@ public class WorkspaceConceptVisibilityExtender : ConceptViewModelExtender
     {
         _eventAggregator = eventAggregator;
         _foldersVisibilityStateDebouncer = new Debouncer(ProcessFoldersVisibilityDebouncedChange, 200, 250);
-        _workspaceVisibilityStatusUpdateDebouncer = new Debouncer(ProcessWorkspaceVisibilityDebouncedChange);
+        _workspaceVisibilityStatusUpdateDebouncer = new Debouncer(ProcessWorkspaceVisibilityDebouncedChange, 200);
 
         _subscriptionTokens =
         [
