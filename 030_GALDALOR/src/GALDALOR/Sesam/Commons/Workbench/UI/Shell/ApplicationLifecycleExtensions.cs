@@ -4,21 +4,15 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using OBBEBEX.Commons.Assembly;
 using OBBEBEX.Sigma.ApplicationCore;
 using OBBEBEX.Sigma.ApplicationCore.Logging.Telemetry;
-using OBBEBEX.Sigma.Workbench.UI.Views;
 using MELVENIX.Sesam.Telemetry.PreferenceClient.DTO;
 using MELVENIX.Sesam.Telemetry.PreferenceClient.Interfaces;
-using OBBEBEX.Sigma.ConceptCore.Reporting;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sesam.Commons.Logging.Telemetry;
 using GALDALOR.Sesam.Commons.PresentationCore;
-using GALDALOR.Sesam.Commons.PresentationCore.DevelopmentSupport;
-using GALDALOR.Sesam.Commons.PresentationCore.WPF.WindowExtension;
-using GALDALOR.Sesam.Commons.Workbench.UI.Shell.Presentation;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 {

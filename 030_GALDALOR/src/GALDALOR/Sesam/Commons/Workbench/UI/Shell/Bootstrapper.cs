@@ -75,6 +75,15 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             Container.RunStartup(this);
         }
 
+        /// <summary>
+        /// Leases the given licences (the command line's, the saved or the chosen ones when none are given);
+        /// false when none could be leased.
+        /// </summary>
+        public virtual bool LeaseSelectedLicences(string[] licenseKeys = null)
+        {
+            return Container.LeaseSelectedLicences(licenseKeys, showWarningMessages: true);
+        }
+
         public virtual void Exit()
         {
             ExitCore();

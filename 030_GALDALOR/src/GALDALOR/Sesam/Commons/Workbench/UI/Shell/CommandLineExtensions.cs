@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using OBBEBEX.Commons.ApplicationEntitlement;
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using OBBEBEX.Sigma.ApplicationCore;
 using OBBEBEX.Sigma.IO;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sesam.Commons.PresentationCore.DevelopmentSupport;
-using GALDALOR.Sesam.Commons.Workbench.UI.Shell.Presentation;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 {

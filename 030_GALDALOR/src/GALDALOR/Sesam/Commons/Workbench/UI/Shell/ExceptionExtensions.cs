@@ -4,7 +4,6 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
     using OBBEBEX.Commons.CrashReporting.Wpf;
     using OBBEBEX.Sigma.ApplicationCore;
     using GALDALOR.Sesam.Commons.ApplicationCore;
-    using GALDALOR.Sesam.Commons.PresentationCore.WPF.WindowExtension;
 
     public static class ExceptionExtensions
     {

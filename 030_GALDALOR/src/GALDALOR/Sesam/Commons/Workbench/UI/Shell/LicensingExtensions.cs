@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using OBBEBEX.Sigma.ApplicationCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;
 using System.Windows;

@@ -12,7 +12,6 @@ using MELVENIX.Sesam.Telemetry.Logger.Interfaces;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using OBBEBEX.Sigma.ApplicationCore;
 using OBBEBEX.Sigma.ApplicationCore.Logging.Telemetry;
-using OBBEBEX.Sigma.ModelCore.Commands;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
@@ -1013,13 +1012,13 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
     /// "ArchiveWorkspace". Renaming one of these private methods therefore changes the event name
     /// that is recorded. Passing a lambda instead would record a generated name.
     /// </summary>
-    private ICommand CreateWrappedCommand(Action executeMethod, Func<bool> canExecuteMethod, TelemetryEventSources source = TelemetryEventSources.Default)
+    private ICommand CreateWrappedCommand(Action executeMethod, Func<bool> canExecuteMethod, TelemetryEventSources source = TelemetryEventSources.RibbonBar)
     {
       return new DelegateCommand(executeMethod, canExecuteMethod)
         .WithTelemetry(executeMethod.Method.Name, this.telemetryLogger, source);
     }
 
-    private ICommand CreateWrappedCommand(Action executeMethod, TelemetryEventSources source = TelemetryEventSources.Default)
+    private ICommand CreateWrappedCommand(Action executeMethod, TelemetryEventSources source = TelemetryEventSources.RibbonBar)
     {
       return new DelegateCommand(executeMethod)
         .WithTelemetry(executeMethod.Method.Name, this.telemetryLogger, source);

@@ -49,12 +49,12 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
         public Type[] ExcludedConcepts { get; set; }
 
         /// <summary>
-        /// A null key list is forwarded as is. Default licences are kept, and failures are shown in
+        /// A null key list is forwarded as is (saved or chosen licences are then leased), and failures are shown in
         /// message boxes.
         /// </summary>
         public bool LeaseSelectedLicences(string[] licenseKeys = null)
         {
-            return Container.LeaseSelectedLicences(licenseKeys, resetDefaultLicences: false, showFailureMessageBoxes:true);
+            return Container.LeaseSelectedLicences(licenseKeys, showWarningMessages: true, headlessMode: true);
         }
     }
 }
