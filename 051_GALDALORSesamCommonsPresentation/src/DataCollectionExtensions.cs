@@ -13,7 +13,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
         /// Fire and forget: callers cannot await this, and it returns to them at the first await.
         /// Exceptions never reach the caller.
         /// </summary>
-        public static async void OpenProductAnalyticsDialog(IApplicationConstants applicationConstants, IDialogService dialogService, IMessageBoxService messageBoxService)
+        public static async void OpenProductAnalyticsDialog(this IApplicationConstants applicationConstants, IDialogService dialogService, IMessageBoxService messageBoxService)
         {
             try
             {

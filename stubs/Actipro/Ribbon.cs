@@ -15,6 +15,7 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls.Primitives
     /// <summary>The properties every ribbon control carries.</summary>
     public class ControlBase : ContentControl
     {
+        public static readonly RoutedEvent ClickEvent = EventManager.RegisterRoutedEvent("Click", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ControlBase));
         public static readonly DependencyProperty IdProperty = DependencyProperty.Register("Id", typeof(string), typeof(ControlBase));
         public static readonly DependencyProperty LabelProperty = DependencyProperty.Register("Label", typeof(string), typeof(ControlBase),
             new PropertyMetadata(null, (d, e) => ((ControlBase)d).Content = e.NewValue));
@@ -53,6 +54,7 @@ namespace ActiproSoftware.Windows.Controls.Ribbon.Controls.Primitives
         {
             base.OnMouseLeftButtonUp(e);
             Click?.Invoke(this, new RoutedEventArgs());
+            RaiseEvent(new RoutedEventArgs(ClickEvent, this));
             if (Command is RoutedCommand routed)
             {
                 if (routed.CanExecute(CommandParameter, this)) routed.Execute(CommandParameter, this);

@@ -29,7 +29,7 @@ namespace OBBEBEX.Sigma.ApplicationCore {
         /// <summary>
         /// A null key means an unkeyed registration. A non-null key registers a named variant.
         /// </summary>
-        void RegisterType<TInterface, TImplementation> (ServiceLifetimeOption option, string key = null) where TImplementation : TInterface;
+        void RegisterType<TInterface, TImplementation> (ServiceLifetimeOption option = ServiceLifetimeOption.SingleInstance, string key = null) where TImplementation : TInterface;
 
         void RegisterType (Type interfaceType, Type implementationType, ServiceLifetimeOption option, string key = null);
 
@@ -38,7 +38,7 @@ namespace OBBEBEX.Sigma.ApplicationCore {
         /// </summary>
         void RegisterTypeIfMissing<TImplementation> (ServiceLifetimeOption option);
 
-        void RegisterTypeIfMissing<TInterface, TImplementation> (ServiceLifetimeOption option, string key = null) where TImplementation : TInterface;
+        void RegisterTypeIfMissing<TInterface, TImplementation> (ServiceLifetimeOption option = ServiceLifetimeOption.SingleInstance, string key = null) where TImplementation : TInterface;
 
         void RegisterTypeIfMissing (Type interfaceType, Type implementationType, ServiceLifetimeOption option);
         /// <summary>

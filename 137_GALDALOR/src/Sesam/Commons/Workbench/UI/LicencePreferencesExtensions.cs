@@ -11,9 +11,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI;
 /// Static helpers around the licence preferences; a null preferences service makes the getters
 /// return their defaults and the setters do nothing.
 /// </summary>
-public class LicencePreferencesExtensions
+public static class LicencePreferencesExtensions
 {
-    public static bool GetShowLicencesDialogOnStartup(IPreferencesService preferencesService)
+    public static bool GetShowLicencesDialogOnStartup(this IPreferencesService preferencesService)
     {
         if (preferencesService == null)
         {
@@ -22,7 +22,7 @@ public class LicencePreferencesExtensions
         return preferencesService.Get(PreferenceKeys.ShowLicencesDialogOnStartup, defaultValue: true);
     }
 
-    public static void SetShowLicencesDialogOnStartup(IPreferencesService preferencesService, bool doNotShowAgain)
+    public static void SetShowLicencesDialogOnStartup(this IPreferencesService preferencesService, bool doNotShowAgain)
     {
         if (preferencesService != null)
         {
@@ -36,7 +36,7 @@ public class LicencePreferencesExtensions
     /// Licences are stored as one semicolon-separated string; an empty value yields an empty list,
     /// and a failed read is traced and also gives an empty list.
     /// </summary>
-    public static List<string> GetUsedLicences(IPreferencesService preferencesService)
+    public static List<string> GetUsedLicences(this IPreferencesService preferencesService)
     {
         try
         {
@@ -50,7 +50,7 @@ public class LicencePreferencesExtensions
         }
     }
 
-    public static void SetUsedLicences(IPreferencesService preferencesService, List<string> usedLicences)
+    public static void SetUsedLicences(this IPreferencesService preferencesService, List<string> usedLicences)
     {
         // Names containing ';' would be split into several entries when read back.
         string value = string.Join(";", usedLicences);

@@ -129,7 +129,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             if (commandLineResult.RunsInBatchMode())
                 return false;
 
-            return telemetryPreferences == null || telemetryPreferences.TelemetryPreference ==TelemetryPreference.NotSelected;
+            return telemetryPreferences == null || telemetryPreferences.TelemetryPreference ==TelemetryPreference.Unset;
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             var entitlementService = containerAdapter.Resolve<IEntitlementService>();
             
             // Get licenses once and reuse to avoid duplicate API calls
-            var usedLicences = entitlementService?.GetOccupiedLicences(forceUpdate: true).ToList();
+            var usedLicences = entitlementService?.GetOccupiedLicences(includeSoftLicences: true).ToList();
             // The first occupied licence is treated as the primary one for enrichment; with no
             // licences it is null.
             var primaryLicence = usedLicences?.FirstOrDefault();
@@ -203,21 +203,21 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
                 return;
             }
 
-            switch (preferencesService.Get(PreferenceKeys.StartupAction, StartupAction.None))
+            switch (preferencesService.Get(PreferenceKeys.StartupAction, StartupAction.NoAction))
             {
-                case StartupAction.Create:
+                case StartupAction.NewWorkspace:
                     {
                         presentationWorkspaceService.Create();
                         break;
                     }
 
-                case StartupAction.Open:
+                case StartupAction.OpenWorkspace:
                     {
                         presentationWorkspaceService.Open();
                         break;
                     }
 
-                case StartupAction.OpenLastUsed:
+                case StartupAction.OpenRecentWorkspace:
                     {
                         // Picks the most recently opened entry; an empty list leaves no workspace
                         // open.
@@ -252,7 +252,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             if (result.ShowHelp)
             {
                 containerAdapter.Resolve<IMessageBoxService>()
-                    .Show(CommandLineExtensions.GetCommandLineArgumentUsage(), "Usage", MessageBoxButtons.Ok,
+                    .Show(CommandLineExtensions.GetCommandLineArgumentUsage(), "Usage", MessageBoxButtons.OK,
                         MessageBoxIcon.None, Application.Current?.MainWindow);
                 return;
             }
@@ -284,7 +284,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             {
                 // Exit is requested after the create or open above, so a given input file has
                 // already been passed on.
-                containerAdapter.Resolve<IApplicationService>().Exit();
+                containerAdapter.Resolve<IApplicationService>().Exit(0);
             }
 
             if (!result.DontLock)

@@ -67,7 +67,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
     /// </summary>
     public static IContainerAdapter AddScriptedModeServices(this IContainerAdapter containerAdapter, bool saveWorkspace)
     {
-      containerAdapter.AddServices(new SessionInfo(isScriptedMode: true, saveWorkspace));
+      containerAdapter.AddServices(new SessionInfo(scriptedMode: true, saveWorkspace));
       // Uses RegisterType rather than RegisterTypeIfMissing because AddPresentationServices has
       // already registered ApplicationConstants; this call must come after AddServices to take
       // effect.
@@ -180,7 +180,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
     {
       if (sessionInfo == null)
       {
-        sessionInfo = new SessionInfo(isScriptedMode: false);
+        sessionInfo = new SessionInfo(scriptedMode: false);
       }
 
       // The session is registered as one instance, so every consumer sees the same mode flags.

@@ -92,7 +92,7 @@ internal static class LicensingExtensions
             var messageBoxService = containerAdapter.Resolve<IMessageBoxService>();
             var productName = containerAdapter.Resolve<IApplicationConstants>().ProductFolderName + " - Licence Check";
             var owner = Application.Current?.MainWindow;
-            messageBoxService?.Show(message, productName, MessageBoxButtons.Close, icon, owner);
+            messageBoxService?.Show(message, productName, MessageBoxButtons.OK, icon, owner);
         }
 
         // Logging happens whether or not a message box was shown.
@@ -160,13 +160,13 @@ internal static class LicensingExtensions
             .ToList();
 
         var vm = dialogService?.ShowDialog<LicenceSelectionViewModel>(
-            modelInitialization: vm => vm.AddLicenses(licenceEntries));
+            viewModelInitializer: vm => vm.AddLicenses(licenceEntries));
         // Gives focus back to the main window once the modal dialog closes.
         Application.Current?.MainWindow?.Activate();
 
         var selectedLicences = vm?.SelectedLicenceKeys.ToList() ?? new List<string>();
         // Cancelling or selecting nothing returns an empty list, which makes the caller exit.
-        if (selectedLicences.Count == 0 || vm is not { DialogResult: DialogResult.Ok })
+        if (selectedLicences.Count == 0 || vm is not { DialogResult: DialogResult.OK })
         {
             preferencesService.SetShowLicencesDialogOnStartup(false);
             return new List<string>();

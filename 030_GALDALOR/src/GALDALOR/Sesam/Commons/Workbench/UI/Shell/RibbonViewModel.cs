@@ -203,8 +203,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
     private void CreateAddInsTab()
     {
       var addInDirectories = new List<string>();
-      var directoriesPaths = this.preferencesService.Get<string>(PreferenceKeys.AddInsDirectories);
-      var userDirectoryPath = this.preferencesService.GetUserFolder(PreferenceKeys.AddInsSearchFolder, this.applicationConstants.UserFolder, "AddIns");
+      var directoriesPaths = this.preferencesService.Get<string>(PreferenceKeys.SharedAddInsFolder);
+      var userDirectoryPath = this.preferencesService.GetUserFolder(PreferenceKeys.UserAddInsFolder, this.applicationConstants.UserFolder, "AddIns");
       
       if (!string.IsNullOrWhiteSpace(directoriesPaths))
       {
@@ -623,7 +623,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
         ScreenTipHeader = this.GetLocalizedString(RibbonViewModel.LocalizationKeys.ViewsScreenTipHeader)
       };
 
-      viewsPopupButton.Items.AddRange(viewItems);
+      foreach (var viewItem in viewItems) viewsPopupButton.Items.Add(viewItem);
 
       viewsGroup.Items.Add(viewsPopupButton);
 
@@ -971,7 +971,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
       ButtonViewModel saveButton = new ButtonViewModel("SaveButton")
       {
         Label = this.GetLocalizedString(RibbonViewModel.LocalizationKeys.Save),
-        Command = this.CreateWrappedCommand(this.Save, this.CanSave, TelemetryEventSources.Ribbon | TelemetryEventSources.ShortCut),
+        Command = this.CreateWrappedCommand(this.Save, this.CanSave, TelemetryEventSources.RibbonBar),
         ImageSourceLarge = IconProvider.GetIcon(this.assembly, "Save32"),
         ImageSourceSmall = IconProvider.GetIcon(this.assembly, "Save16"),
         ScreenTipHeader = this.GetLocalizedString(RibbonViewModel.LocalizationKeys.SaveScreenTipHeader),
@@ -1105,7 +1105,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
     private void ShowHomePage()
     {
       // Uses the HomepageUri preference, with a built-in address when the preference is not set.
-      this.processService.OpenBrowser(this.preferencesService.Get(PreferenceKeys.HomepageUri, "http://www.vendor.example/software"));
+      this.processService.OpenBrowser(this.preferencesService.Get(PreferenceKeys.HomePageUri, "http://www.vendor.example/software"));
     }
 
     private void ShowOptions()
@@ -1195,7 +1195,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
     private void HandleWorkspaceChanged(WorkspaceChangedMessage msg)
     {
       // Only a workspace close clears the contextual tabs. The selected tab is left as it is here.
-      if (msg.Action == WorkspaceChangeAction.Close)
+      if (msg.Action == WorkspaceChangeAction.Closed)
       {
         this.ContextualTabGroups.Clear();
       }

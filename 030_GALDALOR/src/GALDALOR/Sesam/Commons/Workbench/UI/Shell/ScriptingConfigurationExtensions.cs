@@ -128,9 +128,9 @@ internal static partial class ScriptingConfigurationExtensions
                 // A new formatter is built on every call; the limits apply to each finite value
                 // formatted.
                 var doubleFormatter = new DoubleFormatter(
-                    resolution: 100_000,
-                    lowerLimit: 0.1,
-                    significantDigits: 10);
+                    upperBound: 100_000,
+                    lowerBound: 0.1,
+                    numberOfDigits: 10);
 
                 return valueFormatter(doubleFormatter, quantity);
             }
@@ -149,6 +149,18 @@ internal static partial class ScriptingConfigurationExtensions
         // LengthAngle assembly.
         RegisterTypeFormatterForAssembly<IQuantity>(scriptBuilder, typeof(IQuantity).Assembly);
         RegisterTypeFormatterForAssembly<IQuantity>(scriptBuilder, typeof(LengthAngle).Assembly);
+    }
+
+    /// <summary>
+    /// Registers a formatter for every concrete quantity type of T that the assembly exports.
+    /// </summary>
+    private static void RegisterTypeFormatterForAssembly<T>(IScriptBuilder scriptBuilder, System.Reflection.Assembly assembly)
+        where T : IQuantity
+    {
+        foreach (var type in assembly.GetExportedTypes().Where(t => !t.IsAbstract && !t.IsInterface && t.Is<T>()))
+        {
+            scriptBuilder.RegisterTypeFormatter<T>(type);
+        }
     }
 
     private static void RegisterTypeFormatter<T>(this IScriptBuilder scriptBuilder, Type type)

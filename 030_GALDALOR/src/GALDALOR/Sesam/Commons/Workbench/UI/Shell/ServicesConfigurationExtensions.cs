@@ -121,7 +121,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             ConfigurePreferenceService(preferencesService, applicationConstants, inputUnitManager, templateManager);
 
             // Returns the stored culture name, or "en-GB" when none has been saved yet.
-            return preferencesService.Get(PreferenceKeys.CultureName, "en-GB");
+            return preferencesService.Get(PreferenceKeys.LocalizationCulture, "en-GB");
         }
 
         internal static void ConfigureTaskExecution(this IContainerAdapter containerAdapter)
@@ -167,7 +167,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 
         internal static void ConfigureUndoRedo(this IContainerAdapter containerAdapter)
         {
-            containerAdapter.Resolve<IUndoRedoService>().UndoCommandType = UndoCommandType.ExecuteDelegate;
+            containerAdapter.Resolve<IUndoRedoService>().UndoCommandType = UndoCommandType.AppendCommand;
         }
 
         internal static async void ConfigureTelemetry(this IContainerAdapter containerAdapter)
@@ -180,8 +180,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             // left as they were.
             if (userPreference == null) return;
 
-            preferencesService.Set(PreferenceKeys.TelemetryPreference, userPreference.TelemetryPreference.ToString());
-            preferencesService.Set(PreferenceKeys.TelemetryPreferenceTimestamp, userPreference.Timestamp.ToString());
+            preferencesService.Set(PreferenceKeys.DataCollectionPreference, userPreference.TelemetryPreference.ToString());
+            preferencesService.Set(PreferenceKeys.DataCollectionPreferenceTimestamp, userPreference.Timestamp.ToString());
         }
 
         internal static void ConfigureViewManager(this IContainerAdapter containerAdapter)
@@ -309,31 +309,31 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             var save = false;
 
             // A null, empty or whitespace value counts as unset and is replaced with the default.
-            if (string.IsNullOrWhiteSpace(preferencesService.Get<string>(PreferenceKeys.TemplateFile, null)))
+            if (string.IsNullOrWhiteSpace(preferencesService.Get<string>(PreferenceKeys.DefaultTemplate, null)))
             {
-                preferencesService.Set(PreferenceKeys.TemplateFile, templateManager.GetDefaultTemplate());
+                preferencesService.Set(PreferenceKeys.DefaultTemplate, templateManager.GetDefaultTemplate());
                 save = true;
             }
 
-            if (string.IsNullOrWhiteSpace(preferencesService.Get<string>(PreferenceKeys.InputUnitFile, null)))
+            if (string.IsNullOrWhiteSpace(preferencesService.Get<string>(PreferenceKeys.DefaultInputUnit, null)))
             {
-                preferencesService.Set(PreferenceKeys.InputUnitFile, inputUnitManager.GetDefaultInputUnitFile());
+                preferencesService.Set(PreferenceKeys.DefaultInputUnit, inputUnitManager.GetDefaultInputUnitFile());
                 save = true;
             }
 
-            if (string.IsNullOrWhiteSpace(preferencesService.Get<string>(PreferenceKeys.WorkingFolder, null)))
+            if (string.IsNullOrWhiteSpace(preferencesService.Get<string>(PreferenceKeys.WorkspaceFolder, null)))
             {
                 // The default working folder is the process's current directory at startup, not
                 // the executable's folder.
-                preferencesService.Set(PreferenceKeys.WorkingFolder, Directory.GetCurrentDirectory());
+                preferencesService.Set(PreferenceKeys.WorkspaceFolder, Directory.GetCurrentDirectory());
                 save = true;
             }
 
-            if (string.IsNullOrWhiteSpace(preferencesService.Get<string>(PreferenceKeys.UserTemplateFolder, null)))
+            if (string.IsNullOrWhiteSpace(preferencesService.Get<string>(PreferenceKeys.UserTemplatesFolder, null)))
             {
                 var userTemplatePath = WorkspaceHelper.GetDefaultUserTemplateFolder(applicationConstants);
 
-                preferencesService.Set(PreferenceKeys.UserTemplateFolder, userTemplatePath);
+                preferencesService.Set(PreferenceKeys.UserTemplatesFolder, userTemplatePath);
                 save = true;
             }
 

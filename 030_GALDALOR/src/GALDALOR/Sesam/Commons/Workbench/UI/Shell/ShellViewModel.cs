@@ -157,9 +157,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
                 if (value > 4) {
                     value = 4;
                 }
-                if (SetValue(ref windowScale, value, () => WindowScale)) {
+                if (SetValue(ref windowScale, value, nameof(WindowScale))) {
                     presentationPreferences.ShellWindowScale = windowScale;
-                    RaisePropertyChanged(() => LayoutTransform);
+                    RaisePropertyChanged(nameof(LayoutTransform));
                 }
             }
         }
@@ -167,25 +167,25 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
         public bool IsAlwaysOnTop
         {
             get { return isAlwaysOnTop; }
-            set { SetValue(ref isAlwaysOnTop, value, () => IsAlwaysOnTop); }
+            set { SetValue(ref isAlwaysOnTop, value, nameof(IsAlwaysOnTop)); }
         }
 
         public ResizeMode ResizeMode
         {
             get { return resizeMode; }
-            set { SetValue(ref resizeMode, value, () => ResizeMode); }
+            set { SetValue(ref resizeMode, value, nameof(ResizeMode)); }
         }
 
         public WindowState WindowState
         {
             get { return windowState; }
-            set { SetValue(ref windowState, value, () => WindowState); }
+            set { SetValue(ref windowState, value, nameof(WindowState)); }
         }
 
         public WindowStyle WindowStyle
         {
             get { return windowStyle; }
-            set { SetValue(ref windowStyle, value, () => WindowStyle); }
+            set { SetValue(ref windowStyle, value, nameof(WindowStyle)); }
         }
 
         public void AttachBindingUpdater(IBindingUpdater updater)
@@ -247,7 +247,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
         }
         private void ShowComplement()
         {
-            eventAggregator.Publish(new VisibilityMessage(VisibilityMessage.VisibilityAction.ShowComplement));
+            eventAggregator.Publish(new VisibilityMessage(VisibilityMessage.VisibilityAction.ToggleComplement));
         }
 
         public override void OnClosed()
@@ -287,6 +287,16 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
         private bool CanUndo()
         {
             return undoRedoService.CanUndo();
+        }
+
+        private void Redo()
+        {
+            undoRedoService.Redo();
+        }
+
+        private void Undo()
+        {
+            undoRedoService.Undo();
         }
 
         private void Drop(IDataObject arg)
@@ -330,9 +340,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 
                 // WindowState is stored as its enum name and parsed back with Enum.TryParse; a
                 // value that fails to parse keeps the current state.
-                preferencesService.Set(PreferenceKeys.MainWindowStateKey, WindowState.ToString());
-                preferencesService.Set(PreferenceKeys.MainWindowScaleKey, WindowScale);
-                preferencesService.Set(PreferenceKeys.MainWindowIsAlwaysOnTopKey, IsAlwaysOnTop);
+                preferencesService.Set(PreferenceKeys.ShellWindowState, WindowState.ToString());
+                preferencesService.Set(PreferenceKeys.ShellWindowScale, WindowScale);
+                preferencesService.Set(PreferenceKeys.ShellWindowIsAlwaysOnTop, IsAlwaysOnTop);
                
                 preferencesService.Save();
             }
@@ -345,13 +355,13 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
         {
             // Goes through the WindowScale setter, so a stored value outside 0.5 to 4 is clamped
             // and written back to the presentation preferences.
-            WindowScale = preferencesService.Get(PreferenceKeys.MainWindowScaleKey, 1.0);
-            IsAlwaysOnTop = preferencesService.Get(PreferenceKeys.MainWindowIsAlwaysOnTopKey, false);
+            WindowScale = preferencesService.Get(PreferenceKeys.ShellWindowScale, 1.0);
+            IsAlwaysOnTop = preferencesService.Get(PreferenceKeys.ShellWindowIsAlwaysOnTop, false);
             WindowState windowState;
-            if (Enum.TryParse(preferencesService.Get(PreferenceKeys.MainWindowStateKey, WindowState.Normal.ToString()), out windowState)) {
+            if (Enum.TryParse(preferencesService.Get(PreferenceKeys.ShellWindowState, WindowState.Normal.ToString()), out windowState)) {
                 WindowState = windowState;
             }
-            LocalizationService.CurrentCulture = preferencesService.Get(PreferenceKeys.LanguageCultureCodeKey, "en-GB");
+            LocalizationService.CurrentCulture = preferencesService.Get(PreferenceKeys.LocalizationCulture, "en-GB");
         }
         
         private void HandleUpdateModifiedState()
@@ -392,7 +402,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
                 // Only fresh content that explicitly asks for activation brings the output tool
                 // forward; cleared or partial updates, or messages that opt out, leave the current
                 // layout alone.
-                if (message.OutputChangeType != OutputChangeType.NewContent || !message.ActivateOutputView) {
+                if (message.OutputChangeType != OutputChangeType.Added || !message.ActivateOutputView) {
                     return;
                 }
 
@@ -444,14 +454,14 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 
         public string GetQuickAccessToolbarState()
         {
-            return preferencesService.Get(PreferenceKeys.RibbonShellQuickAccessToolbarStateKey, (string) null);
+            return preferencesService.Get(PreferenceKeys.RibbonQuickAccessToolbar, (string) null);
         }
 
         public void SetQuickAccessToolbarState(string state)
         {
             // Saved right away so the quick access toolbar state survives even if the application
             // does not exit cleanly.
-            preferencesService.Set(PreferenceKeys.RibbonShellQuickAccessToolbarStateKey, state);
+            preferencesService.Set(PreferenceKeys.RibbonQuickAccessToolbar, state);
             preferencesService.Save();
         }
 
@@ -510,7 +520,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
         {
             // This key is looked up as a string here, but written with the key itself in
             // SaveWindowLayout.
-            var layout = this.preferencesService.Get(PreferenceKeys.MainWindowLayoutKey.ToString(), null as string);
+            var layout = this.preferencesService.Get(PreferenceKeys.WindowLayout.ToString(), null as string);
 
             // An empty stored layout and one that fails to parse both fall back to the embedded
             // default, so a corrupt preference never leaves the docking site half restored.
@@ -526,7 +536,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
                 ViewManager.SaveLayout(stream);
 
                 var layout = Encoding.UTF8.GetString(stream.ToArray());
-                preferencesService.Set(PreferenceKeys.MainWindowLayoutKey, layout);
+                preferencesService.Set(PreferenceKeys.WindowLayout, layout);
                 preferencesService.Save();
             }
         }

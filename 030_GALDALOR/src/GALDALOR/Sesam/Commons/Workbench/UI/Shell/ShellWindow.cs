@@ -38,7 +38,7 @@ public partial class ShellWindow : IBindingUpdater
             {
                 // Logs the label, else the element name, else the control's type name.
                 var action = FirstNotWhiteSpace(button.Label, button.Name) ?? button.GetType().Name;
-                viewModel.TelemetryLogger?.LogButtonClicked(action, TelemetryEventSources.UI);
+                viewModel.TelemetryLogger?.LogButtonClicked(action, TelemetryEventSources.Shell);
             }
         }
     }
