@@ -1,6 +1,6 @@
-using MELVENIX.Belvara.SifApi.Core;
+using MELVENIX.Sesam.SifApi.Core;
 
-namespace MELVENIX.Belvara.CodeCheck.Plates.StiffenerChecks;
+namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
 
 public static class StiffenerCheckModelMethods
 {
@@ -70,7 +70,7 @@ public static class StiffenerCheckModelMethods
         Point LocalY = new(-2, RotatedYVector[0], RotatedYVector[1], RotatedYVector[2]);
         Point LocalZ = new(-3, RotatedZVector[0], RotatedZVector[1], RotatedZVector[2]);
         // The axes are renormalized after the rotation.
-        ColumnOrientation rotatedLocalCoordinateSystem = new(LocalX.Normalize(), LocalY.Normalize(), LocalZ.Normalize(),
+        ColumnOrientation rotatedLocalCoordinateSystem = new(PointAlgorithms.Normalize(LocalX), PointAlgorithms.Normalize(LocalY), PointAlgorithms.Normalize(LocalZ),
             localCoordinateSystem.HasBeamOnAxis, localCoordinateSystem.BeamIsOnAxisAligned, CommonEnums.LocalSystemType.Reference);
 
         // The eccentricity goes through the same matrix so that it stays consistent with the
@@ -97,13 +97,13 @@ public static class StiffenerCheckModelMethods
             // become infinite.
             if (double.IsNaN(invLen) || double.IsInfinity(invLen))
             {
-                throw new BelvaraCoreUlsCapacityModelException("StiffenerCheckModelMethods.Normalize2 - Illegal floating point operations resulted in 1.0/lengthOfVector that was NaN or Infinity for the current vector.");
+                throw new SesamCoreUlsCapacityModelException("StiffenerCheckModelMethods.Normalize2 - Illegal floating point operations resulted in 1.0/lengthOfVector that was NaN or Infinity for the current vector.");
             }
 
             return [vec[1] * invLen, vec[2] * invLen];
         }
 
-        throw new BelvaraCoreUlsCapacityModelException("StiffenerCheckModelMethods.Normalize2 - The vector is degenerated (it is an origin). Length = " +
+        throw new SesamCoreUlsCapacityModelException("StiffenerCheckModelMethods.Normalize2 - The vector is degenerated (it is an origin). Length = " +
             lengthOfVector.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 
