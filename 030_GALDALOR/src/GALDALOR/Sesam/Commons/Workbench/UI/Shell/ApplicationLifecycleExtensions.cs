@@ -4,21 +4,15 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using OBBEBEX.Commons.Assembly;
 using OBBEBEX.Sigma.ApplicationCore;
 using OBBEBEX.Sigma.ApplicationCore.Logging.Telemetry;
-using OBBEBEX.Sigma.Workbench.UI.Views;
 using MELVENIX.Sesam.Telemetry.PreferenceClient.DTO;
 using MELVENIX.Sesam.Telemetry.PreferenceClient.Interfaces;
-using OBBEBEX.Sigma.ConceptCore.Reporting;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using GALDALOR.Sesam.Commons.ConceptCore;
-using GALDALOR.Sesam.Commons.Logging.Telemetry;
 using GALDALOR.Sesam.Commons.PresentationCore;
-using GALDALOR.Sesam.Commons.PresentationCore.DevelopmentSupport;
-using GALDALOR.Sesam.Commons.PresentationCore.WPF.WindowExtension;
-using GALDALOR.Sesam.Commons.Workbench.UI.Shell.Presentation;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 {
@@ -135,7 +129,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             if (commandLineResult.RunsInBatchMode())
                 return false;
 
-            return telemetryPreferences == null || telemetryPreferences.TelemetryPreference ==TelemetryPreference.NotSelected;
+            return telemetryPreferences == null || telemetryPreferences.TelemetryPreference ==TelemetryPreference.Unset;
         }
 
         /// <summary>
@@ -147,7 +141,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             var entitlementService = containerAdapter.Resolve<IEntitlementService>();
             
             // Get licenses once and reuse to avoid duplicate API calls
-            var usedLicences = entitlementService?.GetOccupiedLicences(forceUpdate: true).ToList();
+            var usedLicences = entitlementService?.GetOccupiedLicences(includeSoftLicences: true).ToList();
             // The first occupied licence is treated as the primary one for enrichment; with no
             // licences it is null.
             var primaryLicence = usedLicences?.FirstOrDefault();
@@ -209,21 +203,21 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
                 return;
             }
 
-            switch (preferencesService.Get(PreferenceKeys.StartupAction, StartupAction.None))
+            switch (preferencesService.Get(PreferenceKeys.StartupAction, StartupAction.NoAction))
             {
-                case StartupAction.Create:
+                case StartupAction.NewWorkspace:
                     {
                         presentationWorkspaceService.Create();
                         break;
                     }
 
-                case StartupAction.Open:
+                case StartupAction.OpenWorkspace:
                     {
                         presentationWorkspaceService.Open();
                         break;
                     }
 
-                case StartupAction.OpenLastUsed:
+                case StartupAction.OpenRecentWorkspace:
                     {
                         // Picks the most recently opened entry; an empty list leaves no workspace
                         // open.
@@ -258,7 +252,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             if (result.ShowHelp)
             {
                 containerAdapter.Resolve<IMessageBoxService>()
-                    .Show(CommandLineExtensions.GetCommandLineArgumentUsage(), "Usage", MessageBoxButtons.Ok,
+                    .Show(CommandLineExtensions.GetCommandLineArgumentUsage(), "Usage", MessageBoxButtons.OK,
                         MessageBoxIcon.None, Application.Current?.MainWindow);
                 return;
             }
@@ -290,7 +284,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             {
                 // Exit is requested after the create or open above, so a given input file has
                 // already been passed on.
-                containerAdapter.Resolve<IApplicationService>().Exit();
+                containerAdapter.Resolve<IApplicationService>().Exit(0);
             }
 
             if (!result.DontLock)
