@@ -146,14 +146,15 @@ namespace MELVENIX.Sesam.Core.Sestra
             // Maps the capacity model type to the reinforcement kind; any other type throws.
             switch (type)
             {
-                case EntCapacityModelType.BucklingStiffenedPlateVonKarmanGreenWithBendingWithShear:
-                case EntCapacityModelType.BucklingStiffenedPlateVonKarmanSkjongstadWithBendingWithShear:
-                case EntCapacityModelType.BucklingPipeWithBendingWithShear:
+                case EntCapacityModelType.SCM1:
+                case EntCapacityModelType.SCM2:
+                case EntCapacityModelType.SCM3:
+                case EntCapacityModelType.SCM4:
                     return "stiffener";
-                case EntCapacityModelType.BucklingFixedUpperEndFreeLowerEndWithBendingWithShear:
-                case EntCapacityModelType.BucklingPinnedBeamWithBendingWithShear:
-                case EntCapacityModelType.BucklingFixedUpperEndPinnedLowerEndWithBendingWithShear:
-                case EntCapacityModelType.BucklingFixedBeamWithBendingWithShear:
+                case EntCapacityModelType.GCM1:
+                case EntCapacityModelType.GCM2:
+                case EntCapacityModelType.GCM3:
+                case EntCapacityModelType.GCM4:
                     return "girder";
                 default:
                     throw new Exception($"Invalid capacity model.");
