@@ -29,6 +29,33 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
 
         public double[] GetTransformedData() => GetData(FillDataArrayTransformed);
 
+        /// <summary>Lays out the RVSTRESS data array of one element for a result case: the header, then the stress components point by point (real and imaginary parts interleaved when complex).</summary>
+        public static void CreateRvstressArray(int ires, IElementStressResultSpecification resultSpecification, List<IElementStressAndForce> resultPointStresses, out double[] dataArray)
+        {
+            bool complex = resultPointStresses.Any(s => s.Complex);
+            int lenrec = resultSpecification.Rdstress.NumberOfStressComponents;
+            int factor = complex ? 2 : 1;
+            dataArray = new double[5 + resultPointStresses.Count * lenrec * factor];
+            dataArray[0] = dataArray.Length;
+            dataArray[1] = ires;
+            dataArray[2] = resultSpecification.Rdpoints.ElementNumber;
+            dataArray[3] = resultSpecification.Rdpoints.ResultPointAlternative;
+            dataArray[4] = resultSpecification.Rdstress.StressComponentDefinitionNumber;
+            for (int point = 0; point < resultPointStresses.Count; point++)
+            {
+                var stress = resultPointStresses[point];
+                for (int i = 0; i < Math.Min(lenrec, stress.StressReal.Length); i++)
+                {
+                    int position = 5 + (point * lenrec + i) * factor;
+                    dataArray[position] = stress.StressReal[i];
+                    if (complex && stress.StressImag?.Length > i)
+                    {
+                        dataArray[position + 1] = stress.StressImag[i];
+                    }
+                }
+            }
+        }
+
         private double[] GetData(Action<double[]> fill)
         {
             double[] dataArray = new double[Nfield];

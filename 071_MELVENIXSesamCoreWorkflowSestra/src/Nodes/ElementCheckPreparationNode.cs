@@ -286,8 +286,8 @@ public class ElementCheckPreparationNode : AnalysisNetworkNode
             }
 
             var elementCheck = new ElementCheck(
-                                               initState: screeningElement,
-                                               checkPointId: screeningElement.CheckPointId,
+                                               elementScreening: screeningElement,
+                                               checkPointNumber: screeningElement.CheckPointId,
                                                snCurveLibrary: this.snCurveLibrary,
                                                unitAdapter: this.unitAdapter,
                                                stressTypeKFactorsAssignments: this.stressTypeKFactorsAssignments,

@@ -365,7 +365,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             // Accumulation must be completed before the cycle counts are read by the observer or
             // by the damage computation below.
             rainflowCycleCountAccumulator.Accumulate(hotSpotFinalResults, true, false);
-            rainflowCycleCountAccumulator.Complete();
+            rainflowCycleCountAccumulator.Complete(ResidualStrategy.AstmHalfCycle);
 
             if (StressRangeObserver.IsRecording)
             {

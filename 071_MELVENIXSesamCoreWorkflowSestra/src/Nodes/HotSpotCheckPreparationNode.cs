@@ -474,7 +474,7 @@ public class HotSpotCheckPreparationNode : AnalysisNetworkNode
                         throw new ApplicationException($"{nameof(HotSpotCheckPreparationNode)}.CreateTheHotSpot: Unknown method.");
                 }
                 IFatigueCheckPointHotSpot fatigueCheckPoint = FatigueCheckPointFactory.CreateCheckPointHotSpot(
-                    checkPointSpecification, snCurveLibrary, unitAdapter, sesamCoreContext);
+                    checkPointSpecification, snCurveLibrary, unitAdapter, sesamCoreContext, SesamFatigueHotSpotPlateMultiDirEquivalentStressMethod.NotActive);
                 /*
                  * Set the stress result point specifications for the hot spot
                  */

@@ -368,7 +368,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             // The thickness correction must be added before ComputeDamage so the corrected S-N
             // curve is used.
             fatigueRunData.AddThicknessCorrection(hotspot.CheckPoint.Thickness, context.SnCurveLibrary);
-            var damageResult = fatigueCheckPoint.ComputeDamage(fatigueRunData, accumulator, hotspot.TimeStepInformation);
+            var damageResult = fatigueCheckPoint.ComputeDamage(fatigueRunData, accumulator, hotspot.TimeStepInformation, CoreDefinitions.SesamFatigueHotSpotEffectiveStressMethod.MaximumShearStress);
 
             evaluations.Add(new FatigueCheckPointResult.EvaluationResult
             {
@@ -437,7 +437,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             // The thickness correction must be added before ComputeDamage so the corrected S-N
             // curve is used.
             fatigueRunData.AddThicknessCorrection(hotspot.CheckPoint.Thickness, context.SnCurveLibrary);
-            var damageResult = fatigueCheckPoint.ComputeDamage(fatigueRunData, accumulator, hotspot.TimeStepInformation);
+            var damageResult = fatigueCheckPoint.ComputeDamage(fatigueRunData, accumulator, hotspot.TimeStepInformation, CoreDefinitions.SesamFatigueHotSpotEffectiveStressMethod.MaximumShearStress);
 
             evaluations.Add(new FatigueCheckPointResult.EvaluationResult
             {

@@ -125,8 +125,8 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                     // changed between steps.
                     var transformedResults = computeTransformedResults(context.HotspotResults, angle);
 
-                    ((IRainflowCycleCountAccumulatorAccumulate)accumulator).Accumulate(transformedResults, true, false);
-                    ((IRainflowCycleCountAccumulatorBase)accumulator).Complete(hotspot.ResidualStrategy);
+                    accumulator.Accumulate(transformedResults, true, false);
+                    accumulator.Complete(hotspot.ResidualStrategy);
 
                     // Run data is rebuilt per angle so the thickness correction below is applied
                     // once to fresh data.

@@ -17,7 +17,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
         /// </summary>
         /// <param name="stressTypeKFactorReference">Stress type k-factor specification.</param>
         /// <returns>A built <see cref="IStressTypeKFactor"/>.</returns>
-        public static IStressTypeKFactor GetStressTypeKFactors(StressTypeKFactorsSpecification stressTypeKFactorReference)
+        public static IStressTypeKFactor GetStressTypeKFactors(this StressTypeKFactorsSpecification stressTypeKFactorReference)
         {
             var (block1, block2, block3) = NodeHelpers.GetKFactors(stressTypeKFactorReference);
 
