@@ -8,7 +8,9 @@ using MELVENIX.Sesam.Sif.CapacityModel;
 using MELVENIX.Sesam.Sif.Json;
 using CommonEnums = MELVENIX.Sesam.CodeCheck.Plates.CommonEnums;
 using static MELVENIX.Sesam.CodeCheck.Plates.RPC201References;
+using static MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CapacityModelPlateGeometry;
 using MELVENIX.Sesam.CodeCheck.Core;
+using RPC201References = MELVENIX.Sesam.CodeCheck.Plates.RPC201References;
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Define;
 using System.Globalization;
@@ -56,18 +58,18 @@ public class UlsSgcmChecker
         // stay null, and BuildModel and Check throw for every connection.
         switch (model.CapacityModel.Type)
         {
-            case EntCapacityModelType.Scm1:
-            case EntCapacityModelType.Scm2:
-            case EntCapacityModelType.Scm3:
-            case EntCapacityModelType.Scm4:
+            case EntCapacityModelType.SCM1:
+            case EntCapacityModelType.SCM2:
+            case EntCapacityModelType.SCM3:
+            case EntCapacityModelType.SCM4:
                 // RuleDefinition and the specific check are the same instance. Exactly one of
                 // stiffenerCheck and girderCheck is set.
                 RuleDefinition = stiffenerCheck = new StiffenerCheck();
                 break;
-            case EntCapacityModelType.Gcm1:
-            case EntCapacityModelType.Gcm2:
-            case EntCapacityModelType.Gcm3:
-            case EntCapacityModelType.Gcm4:
+            case EntCapacityModelType.GCM1:
+            case EntCapacityModelType.GCM2:
+            case EntCapacityModelType.GCM3:
+            case EntCapacityModelType.GCM4:
                 RuleDefinition = girderCheck = new GirderCheck(runSimplifiedCheck: BucklingCheckInput.RunSimplifiedCheck);
                 break;
         }
@@ -528,8 +530,8 @@ public class UlsSgcmChecker
 
         switch (model.CapacityModel.Type)
         {
-            case EntCapacityModelType.Scm2:
-            case EntCapacityModelType.Scm4:
+            case EntCapacityModelType.SCM2:
+            case EntCapacityModelType.SCM4:
                 var material = GetMaterialForStiffenerModel(stiffenerAndPlates);
                 var effectiveWidthMethod = effectiveWidthMethodResolver.Resolve(workflowData);
 
@@ -741,7 +743,7 @@ public class UlsSgcmChecker
         // product may stray. That assumes the orientation vectors have unit length.
         var dblTol = model.Tolerances.Tolerance * 10;
 
-        if (model.CapacityModel.Type == EntCapacityModelType.Scm2)
+        if (model.CapacityModel.Type == EntCapacityModelType.SCM2)
         {
             var transformedEccentricityAndOrientationInZ
                 = GetTransformedEccentricityAndOrientationInZ(
@@ -821,7 +823,7 @@ public class UlsSgcmChecker
                 transformation,
                 CommonEnums.LocalSystemType.Cartesian);
         }
-        else if (model.CapacityModel.Type == EntCapacityModelType.Scm4)
+        else if (model.CapacityModel.Type == EntCapacityModelType.SCM4)
         {
             // SCM4 uses zero eccentricity and the global axes as the local frame.
             return new EccentricityAndOrientation(
@@ -942,7 +944,7 @@ public class UlsSgcmChecker
             }
         }
 
-        if (model.CapacityModel.Type == EntCapacityModelType.Scm4)
+        if (model.CapacityModel.Type == EntCapacityModelType.SCM4)
         {
             CheckBeamSegmentAndTransformationInformationForSCM4(
                 capacityModelId, capacityModelName, connectionKey,
@@ -1052,7 +1054,7 @@ public class UlsSgcmChecker
 
         var model2 = model.CapacityModel;
         // Only GCM3 builds a model. The other GCM types the constructor accepts are rejected here.
-        if (model2.Type == EntCapacityModelType.Gcm3)
+        if (model2.Type == EntCapacityModelType.GCM3)
         {
             // The material comes from the first plate, and the directive factor overrides its
             // gamma_M, as in the stiffener path.
