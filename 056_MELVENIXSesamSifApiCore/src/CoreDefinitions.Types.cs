@@ -249,12 +249,13 @@ public partial class CoreDefinitions
         Trts = 1129,
         Truss = 1130,
         Type15Line = 1131,
-        iBeam2L = 1132,
-        iMbq4L = 1133,
-        iShl3L = 1134,
-        iShl4L = 1135,
-        iShl6L = 1136,
-        iShl8L = 1137,
+        // The engine's names of the SIF element types it takes (GELMNT1 carries the SIF number).
+        iBeam2L = BEAS,
+        iMbq4L = LQUA,
+        iShl3L = FTRS,
+        iShl4L = FQUS,
+        iShl6L = SCTS,
+        iShl8L = SCQS,
         BeamOrthotropicMaterial = 1138,
     }
 
