@@ -1,12 +1,15 @@
 using System.Net;
 using System.Net.Sockets;
+using Grpc.Net.Client;
+using Grpc.Net.Client.Web;
+using MELVENIX.Sesam.Core.API.Fatigue.Grpc;
 using Tests.Host;
 
 namespace Tests.Verbs;
 
 /// <summary>
 /// The hidden `openapi` verb of `score`: composed like the other verbs, it starts the API web server
-/// on the URL it is given, with the application extensions that are in the build.
+/// on the URL it is given, with the application extensions that are in the build (the fatigue gRPC service).
 /// </summary>
 public class OpenApiVerbTests
 {
@@ -38,8 +41,17 @@ public class OpenApiVerbTests
 
             Assert.Contains("Starting Sesam Core API...", lines);
             Assert.Contains(lines, l => l.Contains($"Now listening on: {url}"));
-            using var client = new TcpClient();
-            client.Connect(IPAddress.Loopback, new Uri(url).Port);
+            // A gRPC client starts a fatigue run through the composed fatigue command; the run stops at the
+            // refused licence check before its analysis network exists, so there is no progress to report,
+            // and one run is all the service takes.
+            using var channel = GrpcChannel.ForAddress(url, new GrpcChannelOptions { HttpHandler = new GrpcWebHandler(new HttpClientHandler()) { HttpVersion = HttpVersion.Version11 } });
+            var client = new FatigueService.FatigueServiceClient(channel);
+            var input = new FatigueAnalysisInput { Options = new ExecutionOptions { WorkingDirectory = start.WorkingDirectory }, RunScreeningCheck = true };
+            var started = client.Run(input);
+            Assert.Equal("Fatigue analysis started.", started.Message);
+            Assert.True(Guid.TryParse(started.WorkId, out _));
+            Assert.Equal(-1, client.GetWorkStatus(new WorkStatusRequest { WorkId = started.WorkId }).StatusCode);
+            Assert.StartsWith("A run is in progress.", client.Run(input).Message);
         }
         finally
         {
