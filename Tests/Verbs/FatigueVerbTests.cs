@@ -38,4 +38,13 @@ public class FatigueVerbTests
             Assert.Contains("License check failed", File.ReadAllText(Path.Combine(folder, "SCORE.MLG")));
         }
     }
+    [Fact]
+    public void TheScreeningModelSchemaBesideScoreTakesAModelAndRejectsOneWithoutElements()
+    {
+        var schema = NJsonSchema.JsonSchema.FromFileAsync(Path.Combine(Path.GetDirectoryName(AppRunner.AppPath("score", "score.dll"))!, "SifScreeningModelJsonSchema.json")).Result;
+        const string header = "\"Header\": { \"TimeStamp\": \"2026-12-13\", \"Program\": \"test\", \"Workspace\": \"w\" }";
+
+        Assert.Empty(schema.Validate("{ " + header + ", \"ScreeningElements\": [ { \"CheckPointId\": 1, \"Element\": 7, \"Nodes\": [1, 2], \"WeldNormalLine\": { \"Vector\": { \"X\": 1, \"Y\": 0, \"Z\": 0 } } } ] }"));
+        Assert.Contains(schema.Validate("{ " + header + " }"), error => error.Property == "ScreeningElements");
+    }
 }
