@@ -38,6 +38,7 @@ public class FatigueVerbTests
             Assert.Contains("License check failed", File.ReadAllText(Path.Combine(folder, "SCORE.MLG")));
         }
     }
+
     [Fact]
     public void TheScreeningModelSchemaBesideScoreTakesAModelAndRejectsOneWithoutElements()
     {

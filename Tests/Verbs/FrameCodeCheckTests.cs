@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using MELVENIX.Sesam.Core;
 using MELVENIX.Sesam.Core.Actions;
 using MELVENIX.Sesam.Core.Jnl.Uls.Directives.Run;
 using MELVENIX.Sesam.Core.Messages;
@@ -21,7 +22,7 @@ public class FrameCodeCheckTests
     {
         var folder = Directory.CreateTempSubdirectory("frame-code-check-").FullName;
         var sinFile = Path.Combine(folder, "R1.SIN");
-        File.WriteAllText(sinFile, "");
+        System.IO.File.WriteAllText(sinFile, "");
         var testBin = new DirectoryInfo(AppContext.BaseDirectory);
         Environment.SetEnvironmentVariable("SESAM_CODECHECKTOOL_PATH", Path.Combine(testBin.Parent!.Parent!.Parent!.Parent!.FullName,
             "stubs", "CodeCheckTool", "bin", testBin.Parent.Name, testBin.Name, "CodeCheckTool"));

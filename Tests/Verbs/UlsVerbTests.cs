@@ -27,7 +27,7 @@ public class UlsVerbTests
 
         File.WriteAllText(spec, "{ \"ModelFile\": \"T1.FEM\", \"UlsCommandFile\": \"uls.jnl\" }");
         var (refused, _) = AppRunner.Run("score", "score.dll", folder, environment, "uls", "-i", spec, "-sp", sestra);
-        Assert.Equal(-200, (sbyte)refused);
+        Assert.True((-200 & 0xFF) == refused); // a process exit code keeps the low byte of -200
         Assert.Contains("License check failed", File.ReadAllText(Path.Combine(folder, "SCORE.MLG")));
     }
 }
