@@ -48,7 +48,7 @@ public class ResultsUploader : IClientAuthentication
     /// <param name="flsDamageResults"><see cref="FatDam"/></param>
     /// <param name="scope"><see cref="ResultExportScope"/></param>
     /// <returns>The same <see cref="ResultsUploader"/> instance</returns>
-    public ResultsUploader AttachFlsResults(List<FatDam> flsDamageResults, ResultExportScope scope = ResultExportScope.SesamWindDamageResultsCsvFile)
+    public ResultsUploader AttachFlsResults(List<FatDam> flsDamageResults, ResultExportScope scope = ResultExportScope.AccumulatedOnly)
     {
         FlsResults = flsDamageResults;
         ResultsScope = scope;
@@ -101,7 +101,7 @@ public class ResultsUploader : IClientAuthentication
     /// <summary>
     /// Exceptions are logged and rethrown unchanged so callers still see the failure.
     /// </summary>
-    private async Task IngestLocalResultsAsync(UploadTablesData tablesInfo, IEnumerable<FatDam> fatDamResults, ResultExportScope resultsScope = ResultExportScope.SesamWindDamageResultsCsvFile)
+    private async Task IngestLocalResultsAsync(UploadTablesData tablesInfo, IEnumerable<FatDam> fatDamResults, ResultExportScope resultsScope = ResultExportScope.AccumulatedOnly)
     {
         try
         {
