@@ -167,6 +167,25 @@ public sealed class InsightUploadTests : IDisposable
     }
 
     [Fact]
+    public async Task UltimateLimitStateResultsGoToTheirOwnTablesWithTheWorstRunOfEachBrace()
+    {
+        var runs = new List<UlsResultsSingleResult>
+        {
+            new() { Brace = "B1", RunId = "run-a", RunName = "A", UtilizationFactor = 0.4 },
+            new() { Brace = "B1", RunId = "run-b", RunName = "B", UtilizationFactor = 0.9 },
+        };
+        var uploader = new ResultsUploader().AttachUlsResults([new UlsResultsTableRow { Joint = "J1", AllResults = runs }]);
+        uploader.AuthenticateWith(configuration);
+
+        await uploader.UploadDamageResults(Guid.NewGuid());
+
+        Assert.DoesNotContain(tableNames.Values, name => name.StartsWith("FLS"));
+        var stored = tables.GetTableClient(tableNames.Values.Single(t => t.StartsWith("ULSResultSets"))).Query<Azure.Data.Tables.TableEntity>().Single();
+        Assert.Equal(("00000000-0000-0000-0000-000000000002", 0.9), (stored.PartitionKey, stored.GetDouble("Value")));
+        Assert.Single(tables.GetTableClient(tableNames.Values.Single(t => t.StartsWith("ULSMembers"))).Query<Azure.Data.Tables.TableEntity>(e => e.PartitionKey == "J1"));
+    }
+
+    [Fact]
     public async Task FilesGoToThePrivateContainerBeforeTheModelIsGenerated()
     {
         var file = Path.Combine(temp, "model.fem");
