@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Text.Json;
-using MELVENIX.Sesam.Insight.Integrator.HotSpotCheck.Extensions;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Logger;

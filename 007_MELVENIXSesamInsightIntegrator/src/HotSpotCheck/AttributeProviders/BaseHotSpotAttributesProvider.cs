@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using MELVENIX.Sesam.Sif.Json;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 using MELVENIX.Sesam.Wind.Helpers.Extensions;
-using Table = MELVENIX.Sesam.Insight.Integrator.Export.Table;
+using Table = MELVENIX.Sesam.Insight.Integrator.HotSpotCheck.Table;
 
 namespace MELVENIX.Sesam.Insight.Integrator.HotSpotCheck.AttributeProviders;
 
@@ -38,8 +38,8 @@ internal abstract class BaseHotSpotAttributesProvider : IHotSpotAttributeProvide
         Attributes = attributes;
     }
 
-    public abstract IList<MELVENIX.Sesam.Results.Floating.Attribute> GetHotSpotAttributes(SifHotSpotJson element);
-    public abstract (IList<MELVENIX.Sesam.Results.Floating.Attribute> Attributes, IList<AttributeValue> Values) GetHotSpotAttributesByRef(
+    public abstract IList<HotSpotCheck.Attribute> GetHotSpotAttributes(SifHotSpotJson element);
+    public abstract (IList<HotSpotCheck.Attribute> Attributes, IList<AttributeValue> Values) GetHotSpotAttributesByRef(
         SifHotSpotJson element, int index);
 
     /// <summary>
@@ -72,7 +72,7 @@ internal abstract class BaseHotSpotAttributesProvider : IHotSpotAttributeProvide
     /// <param name="attributeType">The hot spot attribute to create.</param>
     /// <param name="index">The index used to build the value identifier of the attribute.</param>
     /// <returns>The created attribute.</returns>
-    protected MELVENIX.Sesam.Results.Floating.Attribute GetHotSpotAttributeWithIndex(HotSpotAttribute attributeType, int index)
+    protected HotSpotCheck.Attribute GetHotSpotAttributeWithIndex(HotSpotAttribute attributeType, int index)
     {
         return new(attributeType.GetDescription(), null, GetSimpleHash(attributeType, index));
     }

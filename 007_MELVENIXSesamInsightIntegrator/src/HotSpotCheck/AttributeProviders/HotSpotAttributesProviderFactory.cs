@@ -20,8 +20,8 @@ internal class HotSpotAttributesProviderFactory
     {
         return reportType switch
         {
-            FloatingFlsReportType.Generic => new UniHotSpotAttributesProvider(hotSpotAttributes),
-            FloatingFlsReportType.MultiDirectional => new MultiDirHotSpotAttributesProvider(hotSpotAttributes),
+            FloatingFlsReportType.HotSpotPlate => new UniHotSpotAttributesProvider(hotSpotAttributes),
+            FloatingFlsReportType.HotSpotMultiDirectional => new MultiDirHotSpotAttributesProvider(hotSpotAttributes),
             _ => throw new ArgumentOutOfRangeException(nameof(reportType), reportType, "Invalid floating FLS hotspot method.")
         };
     }

@@ -11,7 +11,7 @@ namespace MELVENIX.Sesam.Insight.Integrator.HotSpotCheck.AttributeProviders
         /// The index selects which entry of the element's data the returned attributes and values
         /// refer to.
         /// </summary>
-        public (IList<Attribute> attributes, IList<AttributeValue> attributeValues) GetHotSpotAttributesByRef(SifHotSpotJson element,
+        public (IList<Attribute> Attributes, IList<AttributeValue> Values) GetHotSpotAttributesByRef(SifHotSpotJson element,
             int index);
     }
 }

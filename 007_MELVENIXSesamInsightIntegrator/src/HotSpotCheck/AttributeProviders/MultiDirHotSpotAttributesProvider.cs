@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.Wind.Helpers.Extensions;
-using Table = MELVENIX.Sesam.Insight.Integrator.Export.Table;
+using Table = MELVENIX.Sesam.Insight.Integrator.HotSpotCheck.Table;
 
 namespace MELVENIX.Sesam.Insight.Integrator.HotSpotCheck.AttributeProviders;
 
@@ -15,22 +15,22 @@ internal sealed class MultiDirHotSpotAttributesProvider : BaseHotSpotAttributesP
 {
     public MultiDirHotSpotAttributesProvider(IReadOnlyCollection<HotSpotAttribute> attributes):base(attributes) {}
 
-    public override IList<MELVENIX.Sesam.Results.Floating.Attribute> GetHotSpotAttributes(SifHotSpotJson element)
+    public override IList<HotSpotCheck.Attribute> GetHotSpotAttributes(SifHotSpotJson element)
     {
         // The S-N curve attribute takes a single space as its value and puts its content in the
         // table, which is null when the definition lists no curves.
         return [.. Attributes.Select(a => a == HotSpotAttribute.SnCurve
-        ? new(a.GetDescription(), " ", tables: GetSnCurvesTable(element))
-        : new MELVENIX.Sesam.Results.Floating.Attribute(a.GetDescription(), GetDataPoint(element, a) ))];
+        ? new(a.GetDescription(), " ", TableMetaData: GetSnCurvesTable(element))
+        : new HotSpotCheck.Attribute(a.GetDescription(), GetDataPoint(element, a) ))];
     }
 
     /// <summary>
     /// Retrieves attribute values for a hot spot based on the specified attributes and index, and outputs the
     /// corresponding attributes and values.
     /// </summary>
-    public override (IList<MELVENIX.Sesam.Results.Floating.Attribute> Attributes, IList<AttributeValue> Values) GetHotSpotAttributesByRef(SifHotSpotJson element, int index)
+    public override (IList<HotSpotCheck.Attribute> Attributes, IList<AttributeValue> Values) GetHotSpotAttributesByRef(SifHotSpotJson element, int index)
     {
-        var outAttributes = new List<MELVENIX.Sesam.Results.Floating.Attribute>();
+        var outAttributes = new List<HotSpotCheck.Attribute>();
         var outValues = new List<AttributeValue>();
         foreach (var attribute in Attributes)
         {
@@ -38,7 +38,7 @@ internal sealed class MultiDirHotSpotAttributesProvider : BaseHotSpotAttributesP
             // The value is keyed by the ValueId of the indexed attribute, which links each value
             // to the attribute added in the same step.
             var recordAttrValue = attribute == HotSpotAttribute.SnCurve
-                ? new AttributeValue(recordAttr.ValueId, " ", tables: GetSnCurvesTable(element))
+                ? new AttributeValue(recordAttr.ValueId, " ", TableMetaData: GetSnCurvesTable(element))
                 : new AttributeValue(recordAttr.ValueId, GetDataPoint(element, attribute) );
             outAttributes.Add(recordAttr);
             outValues.Add(recordAttrValue);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.Wind.Helpers.Extensions;
-using Table = MELVENIX.Sesam.Insight.Integrator.Export.Table;
+using Table = MELVENIX.Sesam.Insight.Integrator.HotSpotCheck.Table;
 
 namespace MELVENIX.Sesam.Insight.Integrator.HotSpotCheck.AttributeProviders;
 
@@ -15,20 +15,20 @@ internal sealed class UniHotSpotAttributesProvider : BaseHotSpotAttributesProvid
 {
     public UniHotSpotAttributesProvider(IReadOnlyCollection<HotSpotAttribute> attributes):base(attributes) {}
 
-    public override IList<MELVENIX.Sesam.Results.Floating.Attribute> GetHotSpotAttributes(SifHotSpotJson element)
+    public override IList<HotSpotCheck.Attribute> GetHotSpotAttributes(SifHotSpotJson element)
     {
         // Here the S-N curve is read from the single curve of the definition, shown as the
         // institution and the name.
-        return [.. Attributes.Select(a => new MELVENIX.Sesam.Results.Floating.Attribute(a.GetDescription(), GetDataPoint(element, a) ))];
+        return [.. Attributes.Select(a => new HotSpotCheck.Attribute(a.GetDescription(), GetDataPoint(element, a) ))];
     }
 
     /// <summary>
     /// Retrieves attribute values for a hot spot based on the specified attributes and index, and outputs the
     /// corresponding attributes and values.
     /// </summary>
-    public override (IList<MELVENIX.Sesam.Results.Floating.Attribute> Attributes, IList<AttributeValue> Values) GetHotSpotAttributesByRef(SifHotSpotJson element, int index)
+    public override (IList<HotSpotCheck.Attribute> Attributes, IList<AttributeValue> Values) GetHotSpotAttributesByRef(SifHotSpotJson element, int index)
     {
-        var outAttributes = new List<MELVENIX.Sesam.Results.Floating.Attribute>();
+        var outAttributes = new List<HotSpotCheck.Attribute>();
         var outValues = new List<AttributeValue>();
         foreach (var attribute in Attributes)
         {
