@@ -249,12 +249,14 @@ public partial class CoreDefinitions
         Trts = 1129,
         Truss = 1130,
         Type15Line = 1131,
-        iBeam2L = 1132,
-        iMbq4L = 1133,
-        iShl3L = 1134,
-        iShl4L = 1135,
-        iShl6L = 1136,
-        iShl8L = 1137,
+        // The engine's names of the SIF element types it takes (GELMNT1 carries the SIF number).
+        iBeam2L = BEAS,
+        iMbq4L = LQUA,
+        iShl3L = FTRS,
+        iShl4L = FQUS,
+        iShl6L = SCTS,
+        iShl8L = SCQS,
+        BeamOrthotropicMaterial = 1138,
     }
 
     /// <summary>Structural dimension of an element type (see GetSesamFiniteElementTypeDimension).</summary>
@@ -835,6 +837,7 @@ public partial class CoreDefinitions
         _1_x_3_ = 17,
         _2_x_2_ = 18,
         _2_x_3_ = 19,
+        UsedParallelogramContourWithSecondOrderElements = 20,
     }
 
     /// <summary>Hot spot type.</summary>
@@ -858,6 +861,8 @@ public partial class CoreDefinitions
         ProtectAlways = 2,
         SIGM4341MARS = 3,
         Simple = 4,
+        SesamFatigueHotSpotInPlaneShearStress = 5,
+        SesamFatigueHotSpotMultiDeviationEquivalentStress = 6,
     }
 
     /// <summary>Hot spot effective stress method (S4341).</summary>

@@ -23,12 +23,15 @@ public enum EntSectionTypes
     L,
     Pipe,
     UnsymmetricalIorH,
+    HP,
 }
 
 public enum EntEntityType
 {
     Plate,
     Stiffener,
+    StiffenerGirder,
+    Group,
 }
 
 public enum EntCapacityModelType
@@ -41,6 +44,7 @@ public enum EntCapacityModelType
     GCM2,
     GCM3,
     GCM4,
+    Veer,
 }
 
 public enum EntStiffenerConnection

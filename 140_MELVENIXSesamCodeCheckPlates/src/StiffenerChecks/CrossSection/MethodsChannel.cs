@@ -149,7 +149,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
         {
             if (spi != null && spi.Height > 0.0 && spi.WebThickness > 0.0 && spi.FlangeWidth > 0.0
                 && spi.FlangeThickness > 0.0
-                && (spi.WebOrientation == WebOrientation.toes || spi.WebOrientation == WebOrientation.heels))
+                && (spi.WebOrientation == WebOrientation.Positive || spi.WebOrientation == WebOrientation.Negative))
                 return true;
             else
                 return false;
@@ -209,7 +209,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             double z = y_c;
             // For toes orientation the two lateral extreme distances are swapped, so the sign
             // convention follows the flange tip side.
-            if (webOrientation == WebOrientation.toes)
+            if (webOrientation == WebOrientation.Positive)
             {
                 var _temp = z;
                 z = y;
@@ -227,7 +227,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             double z_n = y_c;
             // For heels orientation the web-side offset is negated so the eccentricity points to
             // the opposite side.
-            if (webOrientation == WebOrientation.heels)
+            if (webOrientation == WebOrientation.Negative)
                 z_n = -z_n;
             // The offset is measured from the web mid-plane instead of the outer face, so half the
             // web thickness is taken off in the direction of its sign.
@@ -236,7 +236,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             else
                 z_n += 0.5 * webThickness;
 
-            var eccentricity = new CommonSectionMethods.SectionEccentricity(y1R0: z_n, z2R0: r_y, z2R1: -r_y);
+            var eccentricity = new CommonSectionMethods.SectionEccentricity(eccentricityY: z_n, eccentricityZt: r_y, eccentricityZb: -r_y);
 
             bool isSymmetricAboutZ = false;
             // Lateral symmetry holds only when the centroid coincides with the web mid-plane, i.e.
@@ -265,21 +265,21 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             var simplifiedSection = new CommonSectionMethods.SimplifiedSection(isSlenderBarOrTSection, simplifiedSectionParameterIndepenent);
 
             return new CommonSectionMethods.SectionModuli(
-                    sectionModulusY_c: W_pl_z,
-                    sectionModulusY_t: W_pl_y,
-                    sectionModulusZ_c: W_el_z,
-                    sectionModulusZ_t: W_el_y,
-                    sectionHalfWidth: y, 
-                    sectionHalfWidthBottom: z,
-                    sectionHalfHeight: r_y,
-                    sectionHalfHeightBottom: r_y,
-                    z_extreme_ul: unsymmetry_y,
-                    z_extreme_ll: unsymmetry_z,
-                    y_extreme_ul: unsymmetry_y,
-                    y_extreme_ll: unsymmetry_z,
-                    at_LCS_location_of_MEP: eccentricity,
-                    section_symmetry_properties: symmetry,
-                    simplifiedSection: simplifiedSection);
+                    wyL: W_pl_z,
+                    wyR: W_pl_y,
+                    wzt: W_el_z,
+                    wzb: W_el_y,
+                    yL: y, 
+                    yR: z,
+                    zt: r_y,
+                    zb: r_y,
+                    yLt: unsymmetry_y,
+                    yRt: unsymmetry_z,
+                    yLb: unsymmetry_y,
+                    yRb: unsymmetry_z,
+                    engineeringSectionEccentricity: eccentricity,
+                    engineeringSectionSymmetry: symmetry,
+                    engineeringSimplifiedSection: simplifiedSection);
         }
         #endregion
     }
