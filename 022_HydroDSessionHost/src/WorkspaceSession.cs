@@ -106,7 +106,7 @@ namespace HydroD.SessionHost
 
         public Workspace CreateWorkspace(string directory, string workspaceName, string template = null)
         {
-            workspaceService.Create(typeof(Workspace), directory, workspaceName, workspaceName, template, fileLockSuffix: workspaceFileExtension);
+            workspaceService.Create(typeof(Workspace), directory, workspaceName, workspaceName, template, workspaceExtension: workspaceFileExtension);
             return workspaceService.GetCurrentWorkspace() as Workspace;
         }
 
