@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using GALDALOR.Sesam.Commons.ApplicationCore;
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using TWrite = System.Diagnostics.Trace;
 
