@@ -8,7 +8,7 @@ namespace OBBEBEX.One.Graphics
     public abstract partial class Model
     {
         /// <summary>The composite that holds this model; set by CompositeModel.Add and Remove.</summary>
-        public CompositeModel Parent { get; internal set; }
+        public Model Parent { get; internal set; }
 
         /// <summary>Local to parent transform.</summary>
         public Matrix3D Transform { get; set; } = Matrix3D.Identity;
@@ -170,16 +170,14 @@ namespace OBBEBEX.One.Graphics
     }
 
     /// <summary>The first models under a screen position, nearest first.</summary>
-    public class PointHitTestResult
+    public partial class PointHitTestResult
     {
-        public Model Model { get; set; }
         public Point3D Position { get; set; }
         public double Distance { get; set; }
     }
 
-    public class PartHitTestResult
+    public partial class PartHitTestResult
     {
-        public Model Model { get; set; }
     }
 
     public enum SelectionModifier
@@ -202,10 +200,13 @@ namespace OBBEBEX.One.Graphics
 
     public interface IPartSelection
     {
+        object GetSelectedInformation();
     }
 
     public interface IPointSelection
     {
+        Point3D GetSelectedPoint();
+        object GetSelectedInformation();
         void ClearPreviewSelection();
     }
 
@@ -236,7 +237,7 @@ namespace OBBEBEX.One.Graphics
     }
 
     /// <summary>A 3D view: shows a model through a camera and reports what lies under a screen position.</summary>
-    public interface IVisualizationView
+    public partial interface IVisualizationView
     {
         IGraphicsFactory Factory { get; }
         Model Model { get; }
@@ -253,9 +254,9 @@ namespace OBBEBEX.One.Graphics
     }
 
     /// <summary>Follows a drag (or plain move) over the view.</summary>
-    public class DragGestureHandler
+    public partial class DragGestureHandler
     {
-        public class Args
+        public partial class Args
         {
             public Point Position { get; set; }
             public Point StartPosition { get; set; }

@@ -1,4 +1,5 @@
 using OBBEBEX.One.Geometry;
+using GALDALOR.Sesam.Commons.Workbench.UI.Visualization;
 
 namespace GALDALOR.Belvara.Commons.Workbench.UI.Visualization
 {

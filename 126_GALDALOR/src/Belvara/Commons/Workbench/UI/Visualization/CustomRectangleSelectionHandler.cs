@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OBBEBEX.One.Geometry;
+using GALDALOR.Sesam.Commons.Workbench.UI.Visualization;
 using OBBEBEX.One.Graphics;
 
 namespace GALDALOR.Belvara.Commons.Workbench.UI.Visualization

@@ -3,13 +3,13 @@ using OBBEBEX.One.Graphics;
 
 namespace GALDALOR.Belvara.Commons.Workbench.UI.Visualization
 {
-  internal static class GestureHandlerHelper
+  public static class GestureHandlerHelper
   {
     /// <summary>
     /// Walks up from the model itself and returns the nearest selection host. Returns null if none
     /// is found.
     /// </summary>
-    internal static ISelectionHost GetPartModelHost(Model model)
+    public static ISelectionHost GetPartModelHost(Model model)
     {
       while (model != null)
       {

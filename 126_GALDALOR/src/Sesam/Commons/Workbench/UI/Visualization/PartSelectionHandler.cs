@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using OBBEBEX.One.Geometry;
 using OBBEBEX.One.Graphics;
+using GALDALOR.Belvara.Commons.Workbench.UI.Visualization;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.PresentationCore;
 using GALDALOR.Sesam.Commons.Quantities;

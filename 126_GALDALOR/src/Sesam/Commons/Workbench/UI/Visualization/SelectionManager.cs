@@ -1,4 +1,5 @@
 using OBBEBEX.One.Graphics;
+using GALDALOR.Belvara.Commons.Workbench.UI.Visualization;
 
 #nullable enable
 

@@ -1,4 +1,5 @@
 using OBBEBEX.One.Geometry;
+using GALDALOR.Belvara.Commons.Workbench.UI.Visualization;
 using OBBEBEX.One.Graphics;
 using GALDALOR.Commons.ModelCore;
 using GALDALOR.Sesam.Commons.ApplicationCore;

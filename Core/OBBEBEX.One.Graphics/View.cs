@@ -1,0 +1,280 @@
+// Missing own code of namespace OBBEBEX.One.Graphics (no part holds it), written from its callers
+// (126 VisualizationViewModel and its gesture and selection handlers): the camera, the gesture and
+// selection managers of a 3D view. A plain stand-in: the renderer that moves the camera, hit-tests
+// and draws is not part of this tree; these types only carry what the view models set and read.
+using OBBEBEX.One.Geometry;
+using OBBEBEX.One.Graphics.GestureManager;
+
+namespace OBBEBEX.One.Graphics
+{
+    public class HitTestResult
+    {
+        public Model Model { get; set; }
+    }
+
+    public partial class PointHitTestResult : HitTestResult
+    {
+    }
+
+    public partial class PartHitTestResult : HitTestResult
+    {
+        /// <summary>The vertices of the hit model inside the rectangle.</summary>
+        public int[] VertexIndices { get; set; }
+    }
+
+    public enum RectangleHitMode
+    {
+        ContainsMeshes,
+        TouchesMeshes,
+    }
+
+    public class HitTestOptions
+    {
+        public RectangleHitMode RectangleHitMode { get; set; }
+        public int MaximumRectangleHits { get; set; } = int.MaxValue;
+    }
+
+    public static class SelectionUtils
+    {
+        /// <summary>Control toggles, Shift adds; no key replaces the selection.</summary>
+        public static SelectionModifier GetModifier(ModifierKeys keys) =>
+            keys.HasFlag(ModifierKeys.Control) ? SelectionModifier.Control : keys.HasFlag(ModifierKeys.Shift) ? SelectionModifier.Shift : SelectionModifier.None;
+
+        public static RectangleHitMode GetHitMode(RectangleSelectionMode mode, Point start, Point end) =>
+            mode == RectangleSelectionMode.Intersecting ? RectangleHitMode.TouchesMeshes : RectangleHitMode.ContainsMeshes;
+    }
+
+    public partial class DragGestureHandler
+    {
+        public partial class Args
+        {
+            public ModifierKeys Modifiers { get; set; }
+        }
+
+        public Point StartPosition { get; private set; }
+
+        public event EventHandler GestureCompleted;
+
+        public virtual void Starting(IVisualizationView sender, Args args) => StartPosition = args.Position;
+
+        public virtual void Completed(IVisualizationView sender, Args args) => GestureCompleted?.Invoke(this, EventArgs.Empty);
+    }
+
+    /// <summary>Acts on a click on the view.</summary>
+    public class ClickGestureHandler
+    {
+        public class Args
+        {
+            public Point Position { get; set; }
+            public ModifierKeys Modifiers { get; set; }
+        }
+
+        public virtual void Completed(IVisualizationView sender, Args args)
+        {
+        }
+    }
+
+    /// <summary>Selects the parts a click hits.</summary>
+    public class ClickSelectionHandler : ClickGestureHandler
+    {
+    }
+
+    /// <summary>Selects the parts inside a dragged rectangle.</summary>
+    public class RectangleSelectionHandler : DragGestureHandler
+    {
+    }
+
+    /// <summary>Zooms to a dragged rectangle.</summary>
+    public class ZoomRectangleGestureHandler : DragGestureHandler
+    {
+    }
+
+    public enum RectangleSelectionMode
+    {
+        CompletelyContained,
+        Intersecting,
+    }
+
+    public enum CameraManipulationMode
+    {
+        Orbit,
+        Pan,
+        Zoom,
+        ZoomRectangle,
+        SetTarget,
+    }
+
+    /// <summary>A screen rectangle from its left, top, right and bottom edges.</summary>
+    public readonly record struct Rectangle(double Left, double Top, double Right, double Bottom)
+    {
+        public double Width => Right - Left;
+
+        public double Height => Bottom - Top;
+    }
+
+    /// <summary>Hands clicks to a click handler.</summary>
+    public class MouseClickGestureRecognizer
+    {
+        public ClickGestureHandler Handler { get; set; }
+    }
+
+    /// <summary>Hands drags to a drag handler.</summary>
+    public class MouseDragGestureRecognizer
+    {
+        public DragGestureHandler Handler { get; set; }
+    }
+
+    /// <summary>Hands mouse moves with no button down to a drag handler.</summary>
+    public class MouseHoverGestureRecognizer : GestureRecognizer
+    {
+        public DragGestureHandler Handler { get; set; }
+
+        public override bool Handle(IVisualizationView sender, GestureManager.InputEventArgs args) => false;
+    }
+
+    /// <summary>The recognizers and handlers a view starts with; the view runs them.</summary>
+    public class DefaultGestureManager
+    {
+        public DefaultGestureManager(bool enableDefaultGestures)
+        {
+        }
+
+        public class UpdateOptions
+        {
+            public bool IsInertiaEnabled { get; set; }
+            public Vector3D RotationAxis { get; set; }
+            public CameraManipulationMode PrimaryCameraManipulationMode { get; set; } = CameraManipulationMode.Orbit;
+        }
+
+        public UpdateOptions Options { get; private set; } = new UpdateOptions();
+
+        public IList<GestureRecognizer> Recognizers { get; } = new List<GestureRecognizer>();
+
+        public ZoomRectangleGestureHandler ZoomRectangleGestureHandler { get; } = new ZoomRectangleGestureHandler();
+
+        public ClickSelectionHandler ClickSelectionHandler { get; } = new ClickSelectionHandler();
+
+        public MouseClickGestureRecognizer MouseClickRecognizer { get; } = new MouseClickGestureRecognizer();
+        public MouseClickGestureRecognizer ShiftMouseClickRecognizer { get; } = new MouseClickGestureRecognizer();
+        public MouseClickGestureRecognizer ControlMouseClickRecognizer { get; } = new MouseClickGestureRecognizer();
+        public MouseClickGestureRecognizer AltMouseClickRecognizer { get; } = new MouseClickGestureRecognizer();
+        public MouseDragGestureRecognizer LeftMouseButtonDragRecognizer { get; } = new MouseDragGestureRecognizer();
+        public MouseDragGestureRecognizer ShiftLeftMouseButtonDragRecognizer { get; } = new MouseDragGestureRecognizer();
+
+        public void Update(UpdateOptions options) => Options = options;
+    }
+
+    public class SelectionChangedEventArgs : EventArgs
+    {
+        public IList<Model> AddedToSelection { get; set; }
+        public IList<Model> RemovedFromSelection { get; set; }
+        public bool ClearAllSelections { get; set; }
+    }
+
+    /// <summary>Keeps the selected models of a view.</summary>
+    public class DefaultSelectionManager : ISelectionManager
+    {
+        private readonly List<Model> selected = new List<Model>();
+
+        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
+
+        public IReadOnlyList<Model> SelectedModels => selected;
+
+        public bool IsSelected(Model model) => selected.Contains(model);
+
+        public void Select(Model model) => Select(new[] { model });
+
+        public void DeSelect(Model model) => DeSelect(new[] { model });
+
+        public void Select(IEnumerable<Model> models)
+        {
+            var added = models.Where(m => !selected.Contains(m)).ToList();
+            selected.AddRange(added);
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs { AddedToSelection = added });
+        }
+
+        public void DeSelect(IEnumerable<Model> models)
+        {
+            var removed = models.Where(selected.Remove).ToList();
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs { RemovedFromSelection = removed });
+        }
+
+        public void ClearSelection()
+        {
+            selected.Clear();
+            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs { ClearAllSelections = true });
+        }
+    }
+
+    public class CameraViewChangedEventArgs : EventArgs
+    {
+    }
+
+    public class CameraProjectionChangedEventArgs : EventArgs
+    {
+    }
+
+    /// <summary>Where the eye stands and how it projects; the view's renderer moves it.</summary>
+    public class Camera : ICamera
+    {
+        private Point3D position;
+        private Vector3D lookDirection = new Vector3D(0, 0, -1);
+        private Vector3D upDirection = Vector3D.UnitZ;
+
+        public Camera(IGraphicsFactory factory)
+        {
+        }
+
+        public event EventHandler<CameraViewChangedEventArgs> ViewChanged;
+
+        public event EventHandler<CameraProjectionChangedEventArgs> ProjectionChanged;
+
+        public Point3D Position { get => position; set { position = value; ViewChanged?.Invoke(this, new CameraViewChangedEventArgs()); } }
+
+        public Vector3D LookDirection { get => lookDirection; set { lookDirection = value; ViewChanged?.Invoke(this, new CameraViewChangedEventArgs()); } }
+
+        public Vector3D UpDirection { get => upDirection; set { upDirection = value; ViewChanged?.Invoke(this, new CameraViewChangedEventArgs()); } }
+
+        public double FieldOfView { get; set; } = 45;
+
+        public double Width { get; set; } = 100;
+
+        public double NearPlaneDistance { get; set; } = 0.1;
+
+        public double FarPlaneDistance { get; set; } = double.PositiveInfinity;
+
+        public bool IsPerspective { get; set; } = true;
+
+        /// <summary>The projection changed (perspective, field of view, width, clip planes).</summary>
+        public void NotifyProjectionChanged() => ProjectionChanged?.Invoke(this, new CameraProjectionChangedEventArgs());
+
+        /// <summary>The ray through the view's centre; screen projection belongs to the renderer.</summary>
+        public Ray3D GetRay(IVisualizationView view, Point position) => new Ray3D(Position, LookDirection);
+    }
+
+    /// <summary>Which coordinate overlays a view draws.</summary>
+    public class CoordinateOverlayOptions
+    {
+        public static CoordinateOverlayOptions Default => new CoordinateOverlayOptions();
+    }
+
+    /// <summary>A view that reports coordinates under the cursor.</summary>
+    public interface ICoordinateInspector
+    {
+        CoordinateOverlayOptions OverlayOptions { get; set; }
+    }
+
+    public partial interface IVisualizationView
+    {
+        // What only a renderer does; a view that draws (031) gives these their work.
+        IEnumerable<PartHitTestResult> PartHitTest(Rectangle rectangle, HitTestOptions options = null) => Array.Empty<PartHitTestResult>();
+
+        void ShowRectangle(Rectangle rectangle)
+        {
+        }
+
+        void HideRectangle()
+        {
+        }
+    }
+}
