@@ -14,6 +14,8 @@ namespace OBBEBEX.One.Graphics
         public Matrix3D Transform { get; set; } = Matrix3D.Identity;
 
         public object Tag { get; set; }
+
+        public bool IsVisible { get; set; } = true;
     }
 
     /// <summary>A model holding child models.</summary>

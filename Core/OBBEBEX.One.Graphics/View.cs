@@ -178,7 +178,11 @@ namespace OBBEBEX.One.Graphics
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
-        public IReadOnlyList<Model> SelectedModels => selected;
+        public ColorMaterial SelectionMaterial { get; set; }
+
+        public Color SelectionColor { get; set; }
+
+        public IReadOnlyList<Model> GetSelectedModels() => selected.ToList();
 
         public bool IsSelected(Model model) => selected.Contains(model);
 
@@ -245,6 +249,13 @@ namespace OBBEBEX.One.Graphics
 
         public bool IsPerspective { get; set; } = true;
 
+        public void SetView(Point3D position, Vector3D lookDirection, Vector3D upDirection)
+        {
+            this.position = position;
+            this.lookDirection = lookDirection;
+            UpDirection = upDirection;
+        }
+
         /// <summary>The projection changed (perspective, field of view, width, clip planes).</summary>
         public void NotifyProjectionChanged() => ProjectionChanged?.Invoke(this, new CameraProjectionChangedEventArgs());
 
@@ -255,6 +266,9 @@ namespace OBBEBEX.One.Graphics
     /// <summary>Which coordinate overlays a view draws.</summary>
     public class CoordinateOverlayOptions
     {
+        /// <summary>The text a copied coordinate takes; {X}, {Y} and {Z} stand for the values.</summary>
+        public string CopyFormat { get; set; } = "{X}, {Y}, {Z}";
+
         public static CoordinateOverlayOptions Default => new CoordinateOverlayOptions();
     }
 
@@ -262,6 +276,60 @@ namespace OBBEBEX.One.Graphics
     public interface ICoordinateInspector
     {
         CoordinateOverlayOptions OverlayOptions { get; set; }
+
+        Point3D? GetCurrentMousePosition();
+
+        void SetSelectedPoint(Point3D? point);
+    }
+
+    /// <summary>A view that can show the mouse position over the scene.</summary>
+    public interface IAnnotatedVisualizationView : IVisualizationView
+    {
+        bool ShowMousePosition { get; set; }
+    }
+
+    /// <summary>A surface material of one colour.</summary>
+    public class ColorMaterial
+    {
+        public ColorMaterial(IGraphicsFactory factory, Color color) => Color = color;
+
+        public Color Color { get; }
+    }
+
+    /// <summary>The three labelled axes at the origin.</summary>
+    public class CoordinateSystemModel : Model
+    {
+        public CoordinateSystemModel(IGraphicsFactory factory)
+        {
+        }
+
+        public double Length { get; set; }
+        public double Diameter { get; set; }
+        public Color TextColor { get; set; }
+        public Color Background { get; set; }
+        public double TextSize { get; set; }
+        public string TextX { get; set; }
+        public string TextY { get; set; }
+        public string TextZ { get; set; }
+        public string Title { get; set; }
+    }
+
+    /// <summary>A plane grid of major and minor lines.</summary>
+    public class GridModel : Model
+    {
+        public GridModel(IGraphicsFactory factory)
+        {
+        }
+
+        public ColorMaterial Material { get; set; }
+        public ColorMaterial BackMaterial { get; set; }
+        public double Width { get; set; }
+        public double Length { get; set; }
+        public Vector3D LengthDirection { get; set; }
+        public Vector3D UpDirection { get; set; }
+        public double Thickness { get; set; }
+        public double MajorDistance { get; set; }
+        public double MinorDistance { get; set; }
     }
 
     public partial interface IVisualizationView
@@ -276,5 +344,28 @@ namespace OBBEBEX.One.Graphics
         void HideRectangle()
         {
         }
+
+        void SetView(Point3D position, Vector3D lookDirection, Vector3D upDirection, double animationTime)
+        {
+        }
+
+        void SetPerspectiveProjection(double fieldOfView, double nearPlaneDistance, double farPlaneDistance, double animationTime)
+        {
+        }
+
+        void SetOrthographicProjection(double width, double nearPlaneDistance, double farPlaneDistance, double animationTime)
+        {
+        }
+
+        void FitModelToView(double animationTime)
+        {
+        }
+
+        void FitModelToView(Vector3D lookDirection, Vector3D upDirection, double animationTime)
+        {
+        }
+
+        /// <summary>Writes the rendered picture to a file.</summary>
+        void Export(string fileName) => throw new NotSupportedException("This view does not render pictures.");
     }
 }

@@ -17,6 +17,12 @@ namespace OBBEBEX.Sigma.ConceptCore.ViewSettings.Messages {
             this.sender = sender;
         }
 
+        public ConceptVisibilityMessage(Concept concept, Visibility visibility, object target, object sender, bool shouldRequeue)
+            : this(concept, visibility, sender) {
+            this.Target = target;
+            this.shouldRequeue = shouldRequeue;
+        }
+
         public Concept Concept { get; }
 
         public Visibility Visibility { get; private set; }

@@ -75,7 +75,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
 
             commandBindings.Add(new DelegateCommandBinding(
                 VisibilityCommands.HideSelection,
-                () => ViewSettings.SetVisibility(GetSelectedConcepts(), ConceptVisibility.Hidden, validate: false),
+                () => ViewSettings.SetVisibility(GetSelectedConcepts(), ConceptVisibility.Hidden),
                 HasSelection));
 
             commandBindings.Add(new DelegateCommandBinding(
@@ -103,7 +103,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
             CommandBindings = commandBindings;
         }
 
-        public bool RotateAroundMouseDownPoint => PreferencesService.Get<bool>(PreferenceKeys.VisualizationControlRotation, false);
+        public bool RotateAroundMouseDownPoint => PreferencesService.Get<bool>(PreferenceKeys.RotateAroundPoint, false);
 
         public CommandBindingCollection CommandBindings { get; }
 
@@ -113,7 +113,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
         /// </summary>
         public IList<MenuItemViewModel> ContextMenuItems => CreateContextMenuItems();
 
-        public bool ZoomAroundMouseDownPoint => PreferencesService.Get<bool>(PreferenceKeys.VisualizationControlZoom, false);
+        public bool ZoomAroundMouseDownPoint => PreferencesService.Get<bool>(PreferenceKeys.ZoomAroundPoint, false);
 
         private bool autoAddRowAfterPointSelection;
         /// <summary>
@@ -532,8 +532,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
             // The setter ignores the toggle state. Clicking the checked button keeps its mode, so
             // the four buttons act as a radio group.
             var rotateButtonViewModel = new ToggleButtonViewModel(nameof(RightButtonMode.Rotate),
-                getIsChecked: () => this.RightButtonMode == RightButtonMode.Rotate,
-                setIsChecked: (_) => this.RightButtonMode = RightButtonMode.Rotate)
+                stateReader: () => this.RightButtonMode == RightButtonMode.Rotate,
+                stateWriter: (_) => this.RightButtonMode = RightButtonMode.Rotate)
             {
                 Label = LocalizationKeys.Rotate.GetLocalizedString(this),
                 Command = ApplicationCommands.NotACommand,
@@ -544,8 +544,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
             };
 
             var zoomButtonViewModel = new ToggleButtonViewModel(nameof(RightButtonMode.Zoom),
-                    getIsChecked: () => this.RightButtonMode == RightButtonMode.Zoom,
-                    setIsChecked: (_) => this.RightButtonMode = RightButtonMode.Zoom)
+                    stateReader: () => this.RightButtonMode == RightButtonMode.Zoom,
+                    stateWriter: (_) => this.RightButtonMode = RightButtonMode.Zoom)
             {
                 Label = LocalizationKeys.Zoom.GetLocalizedString(this),
                 Command = ApplicationCommands.NotACommand,
@@ -556,8 +556,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
             };
 
             var panButtonViewModel = new ToggleButtonViewModel(nameof(RightButtonMode.Pan),
-                    getIsChecked: () => this.RightButtonMode == RightButtonMode.Pan,
-                    setIsChecked: (_) => this.RightButtonMode = RightButtonMode.Pan)
+                    stateReader: () => this.RightButtonMode == RightButtonMode.Pan,
+                    stateWriter: (_) => this.RightButtonMode = RightButtonMode.Pan)
             {
                 Label = LocalizationKeys.Pan.GetLocalizedString(this),
                 Command = ApplicationCommands.NotACommand,
@@ -568,8 +568,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
             };
 
             var zoomRectButtonViewModel = new ToggleButtonViewModel(nameof(RightButtonMode.ZoomRectangle),
-                    getIsChecked: () => this.RightButtonMode == RightButtonMode.ZoomRectangle,
-                    setIsChecked: (_) => this.RightButtonMode = RightButtonMode.ZoomRectangle)
+                    stateReader: () => this.RightButtonMode == RightButtonMode.ZoomRectangle,
+                    stateWriter: (_) => this.RightButtonMode = RightButtonMode.ZoomRectangle)
             {
                 Label = LocalizationKeys.ZoomRectangle.GetLocalizedString(this),
                 Command = ApplicationCommands.NotACommand,
@@ -622,8 +622,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
             if (!ApplicationConstants.HideVisualizationViewRotationModes)
             {
                 var trackballViewModel = new ToggleButtonViewModel(nameof(LocalizationKeys.RotationModeTrackball),
-                getIsChecked: () => RotationMode == RotationMode.Trackball,
-                setIsChecked: (_) => RotationMode = RotationMode.Trackball)
+                stateReader: () => RotationMode == RotationMode.Trackball,
+                stateWriter: (_) => RotationMode = RotationMode.Trackball)
                  {
                      Label = LocalizationKeys.RotationModeTrackball.GetLocalizedString(this),
                      Command = ApplicationCommands.NotACommand,
@@ -634,8 +634,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
                  };
 
                 var turntableViewModel = new ToggleButtonViewModel(nameof(LocalizationKeys.RotationModeTurntable),
-                        getIsChecked: () => RotationMode == RotationMode.Turntable,
-                        setIsChecked: (_) => RotationMode = RotationMode.Turntable)
+                        stateReader: () => RotationMode == RotationMode.Turntable,
+                        stateWriter: (_) => RotationMode = RotationMode.Turntable)
                  {
                      Label = LocalizationKeys.RotationModeTurntable.GetLocalizedString(this),
                      Command = ApplicationCommands.NotACommand,
@@ -802,8 +802,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
 
             // As with the camera modes, each button only ever sets its own selection mode.
             var conceptSelectionViewModel = new ToggleButtonViewModel(nameof(SelectionMode.ConceptSelection),
-                getIsChecked: () => SelectionMode == SelectionMode.ConceptSelection,
-                setIsChecked: (_) => SelectionMode = SelectionMode.ConceptSelection)
+                stateReader: () => SelectionMode == SelectionMode.ConceptSelection,
+                stateWriter: (_) => SelectionMode = SelectionMode.ConceptSelection)
             {
                 Label = LocalizationKeys.ConceptSelection.GetLocalizedString(this),
                 Command = ApplicationCommands.NotACommand,
@@ -813,20 +813,20 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
                 ScreenTipDescription = LocalizationKeys.ConceptSelectionTipDescription.GetLocalizedString(this),
             };
 
-            var partSelectionViewModel = new ToggleButtonViewModel(nameof(SelectionMode.PartSelection),
-                    getIsChecked: () => SelectionMode == SelectionMode.PartSelection,
-                    setIsChecked: (_) => SelectionMode = SelectionMode.PartSelection)
+            var partSelectionViewModel = new ToggleButtonViewModel(nameof(SelectionMode.ElementSelection),
+                    stateReader: () => SelectionMode == SelectionMode.ElementSelection,
+                    stateWriter: (_) => SelectionMode = SelectionMode.ElementSelection)
             {
                 Label = LocalizationKeys.PartSelection.GetLocalizedString(this),
                 Command = ApplicationCommands.NotACommand,
-                ImageSourceLarge = IconProvider.GetIcon(iconAssembly, nameof(SelectionMode.PartSelection)),
-                ImageSourceSmall = IconProvider.GetIcon(iconAssembly, nameof(SelectionMode.PartSelection)),
+                ImageSourceLarge = IconProvider.GetIcon(iconAssembly, nameof(SelectionMode.ElementSelection)),
+                ImageSourceSmall = IconProvider.GetIcon(iconAssembly, nameof(SelectionMode.ElementSelection)),
                 ScreenTipHeader = LocalizationKeys.PartSelectionTipHeader.GetLocalizedString(this),
                 ScreenTipDescription = LocalizationKeys.PartSelectionTipDescription.GetLocalizedString(this),
             };
             var pointSelectionViewModel = new ToggleButtonViewModel(nameof(SelectionMode.PointSelection),
-                    getIsChecked: () => SelectionMode == SelectionMode.PointSelection,
-                    setIsChecked: (_) => SelectionMode = SelectionMode.PointSelection)
+                    stateReader: () => SelectionMode == SelectionMode.PointSelection,
+                    stateWriter: (_) => SelectionMode = SelectionMode.PointSelection)
             {
                 Label = LocalizationKeys.PointSelection.GetLocalizedString(this),
                 Command = ApplicationCommands.NotACommand,
@@ -965,7 +965,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
                     ModifierKeys.Control | ModifierKeys.Shift);
             }
 
-            if (PreferencesService.Get(PreferenceKeys.ViewSettingsVisibility, false))
+            if (PreferencesService.Get(PreferenceKeys.ShowVisualizationContextMenuVisibilityItems, false))
             {
                 menu.TryAddSeparator();
 
@@ -976,7 +976,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
                 menu.Add(LocalizationKeys.HideSelection, VisibilityCommands.HideSelection, Key.None, ModifierKeys.None, true, true);
             }
 
-            if (PreferencesService.Get(PreferenceKeys.ViewSettingsSelection, false))
+            if (PreferencesService.Get(PreferenceKeys.ShowVisualizationContextMenuSelectionItems, false))
             {
                 menu.TryAddSeparator();
 

@@ -213,10 +213,10 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
 
     public bool IsInertiaEnabled
     {
-        get => this.PreferencesService.Get(PreferenceKeys.GestureInertiaEnabled, false);
+        get => this.PreferencesService.Get(PreferenceKeys.IsInertiaEnabled, false);
         set
         {
-            this.PreferencesService.Set(PreferenceKeys.GestureInertiaEnabled, value);
+            this.PreferencesService.Set(PreferenceKeys.IsInertiaEnabled, value);
             this.RaisePropertyChanged(nameof(IsInertiaEnabled));
             UpdateGestureManager();
         }
@@ -233,8 +233,8 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
         // When rotation modes are hidden, the getter always returns Arcball, whatever preference
         // is stored.
         get => this.ApplicationConstants.HideVisualizationViewRotationModes 
-            ? RotationMode.Arcball 
-            : this.PreferencesService.Get(PreferenceKeys.RotationMode, RotationMode.InputZUp);
+            ? RotationMode.Trackball 
+            : this.PreferencesService.Get(PreferenceKeys.RotationMode, RotationMode.Turntable);
         set
         {
             if (this.RotationMode != value)
@@ -244,7 +244,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
                 UpdateGestureManager();
                 // Switching to InputZUp rotates the camera's up vector to +Z over 200 ms to match
                 // the Z-axis rotation constraint.
-                if (value == RotationMode.InputZUp) // Make sure up vector is Z if necessary
+                if (value == RotationMode.Turntable) // Make sure up vector is Z if necessary
                 {
                     MakeSureUpVectorIsZ();
                 }
@@ -260,7 +260,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
     /// </summary>
     public SelectionMode SelectionMode
     {
-        get => this.PreferencesService.Get(PreferenceKeys.SelectionMode, SelectionMode.EntireStructure);
+        get => this.PreferencesService.Get(PreferenceKeys.SelectionMode, SelectionMode.ConceptSelection);
         set
         {
             // Changing mode clears the selection first, since selection made in one mode has no
@@ -273,7 +273,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
 
                 // Deactivate measurement only when leaving the Points mode (where it is functional).
                 // The measurement toolbar can be present (disabled) in other modes.
-                if (value != SelectionMode.Points && this.activeMeasurementToolType != MeasurementToolType.None)
+                if (value != SelectionMode.PointSelection && this.activeMeasurementToolType != MeasurementToolType.None)
                 {
                     DeactivateMeasurementTool(clearMeasurements: true);
                     this.RaisePropertyChanged(nameof(IsMeasurementToolActive));
@@ -993,12 +993,12 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
 
         switch (message.Action)
         {
-            case WorkspaceChangeAction.None:
+            case WorkspaceChangeAction.Opened:
                 {
                     break;
                 }
 
-            case WorkspaceChangeAction.Close:
+            case WorkspaceChangeAction.Closed:
                 {
                     Cleanup();
                     break;
@@ -2048,7 +2048,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
                 return;
             }
 
-            pictureConcept.PictureSource = PictureSource.FromFile;
+            pictureConcept.PictureSource = PictureSource.UserSpecified;
             pictureConcept.Caption = "HydroDSnapShot";
             pictureConcept.FileName = pictureFileFullPath;
         }
@@ -2105,7 +2105,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
 
         switch (this.SelectionMode)
         {
-            case SelectionMode.EntireStructure:
+            case SelectionMode.ConceptSelection:
                 this.GestureManager.MouseClickRecognizer.Handler = this.GestureManager.ClickSelectionHandler;
                 this.GestureManager.ShiftMouseClickRecognizer.Handler = this.GestureManager.ClickSelectionHandler;
                 this.GestureManager.ControlMouseClickRecognizer.Handler = this.GestureManager.ClickSelectionHandler;
@@ -2114,7 +2114,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
                 this.GestureManager.LeftMouseButtonDragRecognizer.Handler = new RectangleSelectionHandler();
                 break;
 
-            case SelectionMode.SelectedParts:
+            case SelectionMode.ElementSelection:
                 var partHandler = new PartSelectionHandler(eventAggregator, this);
                 this.GestureManager.MouseClickRecognizer.Handler = partHandler;
                 this.GestureManager.ShiftMouseClickRecognizer.Handler = partHandler;
@@ -2125,7 +2125,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
                 this.GestureManager.ShiftLeftMouseButtonDragRecognizer.Handler = new CustomRectangleSelectionHandler(this);
                 break;
 
-            case SelectionMode.Points:
+            case SelectionMode.PointSelection:
                 var pointHandler = new PointSelectionHandler(eventAggregator, this);
                 this.GestureManager.MouseClickRecognizer.Handler = pointHandler;
                 this.GestureManager.ShiftMouseClickRecognizer.Handler = pointHandler;
@@ -2136,7 +2136,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
         }
 
         // InputZUp pins rotation about +Z; Undefined leaves rotation free for Arcball.
-        var rotationAxis = this.RotationMode == RotationMode.InputZUp ? Vector3D.UnitZ : Vector3D.Undefined;
+        var rotationAxis = this.RotationMode == RotationMode.Turntable ? Vector3D.UnitZ : Vector3D.Undefined;
 
         var options = new DefaultGestureManager.UpdateOptions
         {
@@ -2206,8 +2206,8 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
         this.activeMeasurementToolType = toolType;
 
         // Ensure Points selection mode is active when measurement tools are used
-        if (this.SelectionMode != SelectionMode.Points)
-            this.SelectionMode = SelectionMode.Points;
+        if (this.SelectionMode != SelectionMode.PointSelection)
+            this.SelectionMode = SelectionMode.PointSelection;
     }
 
     /// <summary>
