@@ -33,7 +33,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.C3DC
 
             // Makes "open in Ceetron" the default action for every ViewSetting, because the
             // predicate always returns true.
-            ConceptAction.Register<ViewSetting>(typeof(ExtensionBootstrapper), LocalizationKeys.OpenCeetron, this.Open, _ => true, isDefault: true);
+            ConceptAction.Register<ViewSetting>(typeof(ExtensionBootstrapper), LocalizationKeys.OpenCeetron, this.Open, _ => true);
 
             // The description is localized at registration time, so a later change of language
             // does not update it.

@@ -77,7 +77,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.C3DC
             else
             {
                 camera.SetPerspectiveProjection(
-                    viewSettings.FieldOfView.ToDegrees(),
+                    viewSettings.FieldOfView.ConvertTo(global::QuantityTypes.Angle.Degree),
                     viewSettings.NearPlaneDistance.Value,
                     viewSettings.FarPlaneDistance.Value);
             }

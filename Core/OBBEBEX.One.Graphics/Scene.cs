@@ -16,6 +16,9 @@ namespace OBBEBEX.One.Graphics
         public object Tag { get; set; }
 
         public bool IsVisible { get; set; } = true;
+
+        /// <summary>The renderer's counterpart of this model, made by the renderer's graphics factory.</summary>
+        public object Implementor { get; set; }
     }
 
     /// <summary>A model holding child models.</summary>

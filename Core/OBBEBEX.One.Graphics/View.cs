@@ -249,6 +249,18 @@ namespace OBBEBEX.One.Graphics
 
         public bool IsPerspective { get; set; } = true;
 
+        public void SetPerspectiveProjection(double fieldOfView, double nearPlaneDistance, double farPlaneDistance)
+        {
+            (IsPerspective, FieldOfView, NearPlaneDistance, FarPlaneDistance) = (true, fieldOfView, nearPlaneDistance, farPlaneDistance);
+            NotifyProjectionChanged();
+        }
+
+        public void SetOrthographicProjection(double width, double nearPlaneDistance, double farPlaneDistance)
+        {
+            (IsPerspective, Width, NearPlaneDistance, FarPlaneDistance) = (false, width, nearPlaneDistance, farPlaneDistance);
+            NotifyProjectionChanged();
+        }
+
         public void SetView(Point3D position, Vector3D lookDirection, Vector3D upDirection)
         {
             this.position = position;
@@ -288,8 +300,13 @@ namespace OBBEBEX.One.Graphics
         bool ShowMousePosition { get; set; }
     }
 
+    /// <summary>A surface material.</summary>
+    public abstract class Material
+    {
+    }
+
     /// <summary>A surface material of one colour.</summary>
-    public class ColorMaterial
+    public class ColorMaterial : Material
     {
         public ColorMaterial(IGraphicsFactory factory, Color color) => Color = color;
 
