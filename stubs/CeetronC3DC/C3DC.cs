@@ -24,8 +24,19 @@ namespace OBBEBEX.One.Graphics.Desktop.C3DC
     }
 
     /// <summary>The C3DC 3D view control.</summary>
-    public class VisualizationView : Control, IVisualizationView, IDisposable
+    public class VisualizationView : Control, IAnnotatedVisualizationView, ICoordinateInspector, IDisposable
     {
+        public bool ShowMousePosition { get; set; }
+
+        public CoordinateOverlayOptions OverlayOptions { get; set; } = CoordinateOverlayOptions.Default;
+
+        /// <summary>Where the mouse points into the scene; the renderer picks it, so none here.</summary>
+        public Point3D? GetCurrentMousePosition() => null;
+
+        public void SetSelectedPoint(Point3D? point)
+        {
+        }
+
         public Color BackgroundTopColor { get; set; }
 
         public Color BackgroundBottomColor { get; set; }
