@@ -224,10 +224,10 @@ public partial class CoreDefinitions
         SPRING_ELEMENT = 1104,
         SQUS = 1105,
         SSBEAM = 1106,
-        Shell3 = 1107,
-        Shell4 = 1108,
-        Shell6 = 1109,
-        Shell8 = 1110,
+        Shell3 = FTRS,
+        Shell4 = FQUS,
+        Shell6 = SCTS,
+        Shell8 = SCQS,
         TEN4DL = 1111,
         TEN4DQ = 1112,
         TETRA = 1113,
@@ -625,7 +625,7 @@ public partial class CoreDefinitions
         ULS = 16,
         Unconstrained = 17,
         UnitDomainA = 18,
-        Sestra = 19,
+        Sestra = SesamCore,
     }
 
     /// <summary>Options of core computations.</summary>

@@ -61,7 +61,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
                     throw new Exception($"No IDENT records found in FEM file {femFilePath}");
                 }
 
-                Ident ident = new(identList.First().Data);
+                Ident ident = new(identList.First().Data, false);
                 SuperElementNumber = ident.Seltyp;
 
                 IDictionary<int, Material> materialById = ReadAllMaterials(reader);
@@ -332,7 +332,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
             var misoSelData = reader.ReadAll("MISOSEL ");
             foreach (ISifData misoSelSifData in misoSelData)
             {
-                Misosel misoSel = new(misoSelSifData.Data);
+                Misosel misoSel = new(misoSelSifData.Data, false);
                 // The shear modulus comes from the isotropic relation G = E / (2(1 + ν)); for
                 // example E = 210000 and ν = 0.3 give G ≈ 80769.
                 Material material = new()
@@ -358,7 +358,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
             var gnodes = reader.ReadAll("GNODE   ");
             foreach (ISifData t in gnodes)
             {
-                yield return new Gnode(t.Data);
+                yield return new Gnode(t.Data, false);
             }
         }
 
@@ -382,12 +382,12 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
 
             foreach (ISifData elmnt1SifData in gelmnt1s)
             {
-                Gelmnt1 gelmnt1 = new(elmnt1SifData.Data);
+                Gelmnt1 gelmnt1 = new(elmnt1SifData.Data, false);
                 if (gelrefByElementNumber.TryGetValue(gelmnt1.Elno, out double[] gelref))
                 {
                     // The Gelref1 is built from the element's type and node count, because the
                     // layout of the raw record depends on them.
-                    yield return (gelmnt1, new Gelref1(gelmnt1.Eltyp, gelmnt1.Nodin.Length, gelref));
+                    yield return (gelmnt1, new Gelref1(gelmnt1.Eltyp, gelmnt1.Nodin.Length, gelref, false));
                 }
             }
         }
