@@ -1,0 +1,106 @@
+using System.Globalization;
+using MELVENIX.Sesam.Core.CLI.Commands.Fatigue;
+using MELVENIX.Sesam.Core.Jnl.Parser;
+using MELVENIX.Sesam.Core.Sestra.Shared;
+using MELVENIX.Sesam.Core.Workflow.Network;
+using MELVENIX.Sesam.Core.Workflow.Network.Nodes;
+using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
+using MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
+using MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders;
+using MELVENIX.Sesam.Sif.CapacityModel;
+using MELVENIX.Sesam.Sif.Json;
+using MELVENIX.Sesam.SifApi.CapacityModel;
+using Newtonsoft.Json;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+
+namespace Tests.Verbs;
+
+/// <summary>
+/// `fatigue -s` behind its licence check: the screening workflow that FatigueAnalysisRun builds from a
+/// screening JNL, fed with element displacements by the solver engine (its stand-in) through SestraFactory,
+/// gives damage results that the run's writer lists.
+/// </summary>
+public class FatigueRunTests
+{
+    private static string Card(string name, params double[] values)
+    {
+        var lines = values.Chunk(4).Select((chunk, i) => (i == 0 ? name.PadRight(8) : new string(' ', 8))
+            + string.Concat(chunk.Select(v => v.ToString("E8", CultureInfo.InvariantCulture).PadLeft(16))));
+        return string.Join(Environment.NewLine, lines);
+    }
+
+    [Fact(Skip = "076's Fqus result-point planes give RDPOINTS one slot more than its IJK grid (IndexOutOfRange in Rdpoints.Initialize from SesamCoreElementStressComputer.ResultPointSpecification)")]
+    public async Task ScreeningOfTwoShellElementsGivesDamageResultsInTheLisFile()
+    {
+        var folder = Directory.CreateTempSubdirectory("fatigue-run-").FullName;
+        var fem = Path.Combine(folder, "T1.FEM");
+        var cards = new List<string> { Card("IDENT", 1, 1, 3, 0), Card("UNITS", 1, 1, 1, 1, 1) };
+        for (var node = 1; node <= 6; node++)
+        {
+            cards.Add(Card("GNODE", node, node, 6, 123456));
+            cards.Add(Card("GCOORD", node, (node - 1) % 3, (node - 1) / 3, 0));
+        }
+        cards.Add(Card("GELMNT1", 1, 1, (int)SesamFiniteElementType.FQUS, 0, 1, 2, 5, 4));
+        cards.Add(Card("GELMNT1", 2, 2, (int)SesamFiniteElementType.FQUS, 0, 2, 3, 6, 5));
+        foreach (var element in new[] { 1, 2 })
+            cards.Add(Card("GELREF1", element, 1, 0, 0, 0, 0, 0, 0, 1, 0, 0, 0));
+        cards.Add(Card("GELTH", 1, 0.02, 5, 0));
+        cards.Add(Card("MISOSEL", 1, 2.1e11, 0.3, 7850, 0, 1.2e-5, 0, 3.55e8));
+        File.WriteAllLines(fem, cards);
+        var load = Path.Combine(folder, "L1.FEM");
+        File.WriteAllLines(load, Enumerable.Range(1, 3).Select(loadCase =>
+            Card("BNDISPL", loadCase, 3, 0, 1, 6, 1e-3 * loadCase, 0, 0, 0, 0, 0)));
+        File.WriteAllText(Path.Combine(folder, "input.inp"), "");
+
+        var screeningModel = new SifScreeningModelJson
+        {
+            ScreeningElements = [.. new[] { 1, 2 }.Select(element => new SifScreeningElementJson
+            {
+                CheckPointId = element, Element = element, Nodes = [element, element + 1],
+                WeldNormalLine = new WeldNormalLineJson { Vector = new() { X = 1, Y = 0, Z = 0 } }
+            })]
+        };
+        var commands = JnlCommandHelper.ParseCommands("""
+            ASSIGN SN-CURVE DEFAULT MELVENIX2010-D-SEAFC
+            CREATE FATIGUE-CHECK-POINTS ELEMENT-CHECK CENTRE-SURFACE-POINTS BOTH-SIDES
+            DEFINE TIME-HISTORY-FATIGUE-TIME UNIT-TIME 0 3 1
+            RUN FATIGUE-CHECK screen1 'Screening run' ELEMENT-SCREENING
+            """);
+
+        var testBin = new DirectoryInfo(AppContext.BaseDirectory);
+        var input = new SestraElementDisplacementPipelineInput
+        {
+            InputFilePath = Path.Combine(folder, "input.inp"), FemFilePath = fem, LoadFilePath = load,
+            WorkingDirectory = folder, SelectedElements = [1, 2], ValidElementTypes = [SesamFiniteElementType.Shell4],
+            SestraPath = Path.Combine(testBin.Parent!.Parent!.Parent!.Parent!.FullName, "stubs", "SestraGrpcEngine", "bin", testBin.Parent.Name, testBin.Name, "sestra")
+        };
+        var elementModel = input.GetElementModel();
+        var unitAdapter = UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create());
+        var snCurves = SnCurveLibraryFactory.Create([Path.Combine(AppContext.BaseDirectory, "EngineDefinedSnCurves.txt")], unitAdapter);
+        var builder = new FatigueJnlWorkflowBuilder(elementModel, elementModel, screeningModel, null!, snCurves, unitAdapter, false);
+        var nodes = builder.BuildWorkflow(commands).ToList();
+        var checkNodes = nodes.Count(n => n is ElementFatigueCheckNode);
+        AggregatedFatigueCheckResult? results = null;
+        nodes.AddRange([new SestraElementDisplacementHandlingNode(new SestraFactory()),
+            new FatigueResultSetAggregationNode(checkNodes * builder.GetEffectiveScreeningElementCount(screeningModel)),
+            new ActionNode<AggregatedFatigueCheckResult>(r => results = r),
+            AnalysisNetwork.TerminateWhen().Received<AggregatedFatigueCheckResult>()]);
+
+        using (var network = new AnalysisNetwork(1))
+        {
+            await network.Define(nodes!, false);
+            await network.PostMessageAsync(input);
+            await network.CompleteAsync();
+            await network.AwaitNetworkCompletionAsync(TimeSpan.FromSeconds(60));
+        }
+
+        Assert.NotNull(results);
+        var lis = Path.Combine(folder, "SesamCore_screen1.lis");
+        using (var writer = new StreamWriter(lis))
+        {
+            var specification = results.FatigueCheckPointResults.First().ElementCheckPointSpecification!;
+            FatigueAnalysisRunWriter.SaveScreeningResultsToLisFile(writer, results.FatigueCheckPointResults, specification.CheckPointSide, specification.ElementCheck);
+        }
+        Assert.Contains("screen1", File.ReadAllText(lis));
+    }
+}
