@@ -5,7 +5,8 @@ namespace MELVENIX.Sesam.CodeCheck.Plates
     public enum BucklingType
     {
       Plate,
-      Column
+      Column,
+      FourWayInterpolation
     }
 
     public enum EffectiveWidthMethod

@@ -22,8 +22,8 @@ public class UlsVerbTests
         var spec = Path.Combine(folder, "spec.json");
         var sestra = Path.Combine(folder, "sestra");
 
-        var (missingInput, _) = AppRunner.Run("score", "score.dll", folder, environment, "uls", "-i", spec, "-sp", sestra);
-        Assert.Equal(-100, (sbyte)missingInput);
+        var (noInput, _) = AppRunner.Run("score", "score.dll", folder, environment, "uls", "-sp", sestra);
+        Assert.Equal(-100, (sbyte)noInput);
 
         File.WriteAllText(spec, "{ \"ModelFile\": \"T1.FEM\", \"UlsCommandFile\": \"uls.jnl\" }");
         var (refused, _) = AppRunner.Run("score", "score.dll", folder, environment, "uls", "-i", spec, "-sp", sestra);

@@ -15,6 +15,6 @@ internal class EffectiveWidthMethodResolver : IEffectiveWidthMethodResolver
         // value; otherwise the cast gives a value with no named member.
         return workflowData.EffectiveWidthMethodDirectiveIsAssigned ?
                 (CommonEnums.EffectiveWidthMethod)workflowData.EffectiveWidthMethod.Method
-                : CommonEnums.EffectiveWidthMethod.MELVENIX_RP_C201_3_1_009;
+                : CommonEnums.EffectiveWidthMethod.Method1;
     }
 }

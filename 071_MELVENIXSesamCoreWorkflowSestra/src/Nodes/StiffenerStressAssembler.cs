@@ -17,7 +17,7 @@ internal class StiffenerStressAssembler : IStiffenerStressAssembler
     {
         // With the utilization method the transverse stresses are zeroed in place, so the caller's
         // list is changed and the returned record carries the zeros.
-        if (effectiveWidthMethod == EffectiveWidthMethod.Utilization)
+        if (effectiveWidthMethod == EffectiveWidthMethod.Method2)
         {
             for (var i=0; i < averageTransverseMembraneStresses.Count; i++)
             {

@@ -70,7 +70,7 @@ public class UlsSgcmChecker
             case EntCapacityModelType.GCM2:
             case EntCapacityModelType.GCM3:
             case EntCapacityModelType.GCM4:
-                RuleDefinition = girderCheck = new GirderCheck(runSimplifiedCheck: BucklingCheckInput.RunSimplifiedCheck);
+                RuleDefinition = girderCheck = new GirderCheck(simplifiedCheck: BucklingCheckInput.RunSimplifiedCheck);
                 break;
         }
         // The connection map is built here, so BuildModel can look up any connection ID from the
@@ -548,11 +548,11 @@ public class UlsSgcmChecker
                 }
 
                 var recToolMaterial = new CodeCheck.Plates.Material(
-                    elasticityModulus: material.E,
-                    shearModulus: material.G,
-                    yieldStress: material.fy,
-                    materialFactor: materialFactor,
-                    PoissonRatio: material.PoissonRatio);
+                    eModulus: material.E,
+                    gModulus: material.G,
+                    fy: material.fy,
+                    gammaM: materialFactor,
+                    poissonRatio: material.PoissonRatio);
 
                 var stiffenerLength = UlsSgcmGeometry.GetConnectionLength(model, connectionKey);
                 UlsSgcmGeometry.WarnIfPlateLengthsDiffer(stiffenerAndPlates, stiffenerLength, connectionKey);
@@ -597,7 +597,7 @@ public class UlsSgcmChecker
                             plates.Last().Geometry.Thickness,
                             engineeringPlateGeometryOption
                         ),
-                        WebShearCorrection = StiffenerCheckModel.WebShearCorrectionOption.ForCalculatingTauArb1,
+                        WebShearCorrection = StiffenerCheckModel.WebShearCorrectionOption.On,
                         StaticPressuresLoads = staticPressuresLoads,
                         Section = section.SectionParameters,
                         GeneralSection = section.SectionGeneral,
@@ -607,7 +607,7 @@ public class UlsSgcmChecker
                         FirstCrossSectionSupportType = GetSupportType(stiffenerAndPlates.Stiffener.SupportAtFirstCrossSection),
                         ThirdCrossSectionSupportType = GetSupportType(stiffenerAndPlates.Stiffener.SupportAtSecondCrossSection),
                         TensionField = StiffenerCheckModel.TensionFieldOption.NoTensionField, // Not yet supported in SCM2/SCM4
-                        OptimizeZStar = StiffenerCheckModel.OptimizeZStarOption.DoNotOptimizeZStar,
+                        OptimizeZStar = StiffenerCheckModel.OptimizeZStarOption.Off,
                         EffectiveWidthMethod = effectiveWidthMethod,
                     };
 
@@ -816,12 +816,12 @@ public class UlsSgcmChecker
                 PointAlgorithms.Normalize(transZCp),
                 PointAlgorithms.Normalize(orPoint),
                 hasBeamOnAxis, beamAligned,
-                CommonEnums.LocalSystemType.Cartesian);
+                CommonEnums.LocalSystemType.Reference);
 
             return new EccentricityAndOrientation(
                 tsectionCoordinates,
                 transformation,
-                CommonEnums.LocalSystemType.Cartesian);
+                CommonEnums.LocalSystemType.Reference);
         }
         else if (model.CapacityModel.Type == EntCapacityModelType.SCM4)
         {
@@ -834,8 +834,8 @@ public class UlsSgcmChecker
                     new Point(-3, 0, 0, 1, Point.PointType.Any),
                     false,
                     false,
-                    CommonEnums.LocalSystemType.Cartesian),
-                CommonEnums.LocalSystemType.Cartesian);
+                    CommonEnums.LocalSystemType.Reference),
+                CommonEnums.LocalSystemType.Reference);
         }
         else
         {
@@ -1065,11 +1065,11 @@ public class UlsSgcmChecker
             // NOTE: It seems per 2025-09-22 to be allowed to have different material in stiffener and plates.
             // Check for the same values have been removed.
             var recToolMaterial = new CodeCheck.Plates.Material(
-                elasticityModulus: stiffenerAndPlates.Plates.First().Material.E,
-                shearModulus: stiffenerAndPlates.Plates.First().Material.G,
-                yieldStress: stiffenerAndPlates.Plates.First().Material.fy,
-                materialFactor: materialFactor,
-                PoissonRatio: stiffenerAndPlates.Plates.First().Material.PoissonRatio);
+                eModulus: stiffenerAndPlates.Plates.First().Material.E,
+                gModulus: stiffenerAndPlates.Plates.First().Material.G,
+                fy: stiffenerAndPlates.Plates.First().Material.fy,
+                gammaM: materialFactor,
+                poissonRatio: stiffenerAndPlates.Plates.First().Material.PoissonRatio);
 
             var section = stiffenerAndPlates.Stiffener.Sections.Find(x =>
                     x.SectionId == stiffenerAndPlates.Stiffener.StiffenerSections.First().ConnectedSections.First().SectionId);
@@ -1091,7 +1091,7 @@ public class UlsSgcmChecker
                         stiffenerAndPlates.Plates.Last().Geometry.Thickness,
                         engineeringPlateGeometryOption
                     ),
-                    WebShearCorrection = StiffenerCheckModel.WebShearCorrectionOption.ForCalculatingTauArb1,
+                    WebShearCorrection = StiffenerCheckModel.WebShearCorrectionOption.On,
                     Section = section.SectionParameters,
                     GeneralSection = section.SectionGeneral,
                     SectionType = section.SectionType,
@@ -1135,28 +1135,27 @@ public class UlsSgcmChecker
         {
             switch (option)
             {
-                case BucklingSupportTypeOptions.TypeA:
-                    return StiffenerCheckModel.StiffenerBoundaryConditionOption.Simply;
-                case BucklingSupportTypeOptions.TypeB:
-                    return StiffenerCheckModel.StiffenerBoundaryConditionOption.Fixed;
+                case BucklingSupportTypeOptions.Sniped:
+                    return StiffenerCheckModel.StiffenerBoundaryConditionOption.Sniped;
+                case BucklingSupportTypeOptions.Continuous:
+                    return StiffenerCheckModel.StiffenerBoundaryConditionOption.Continuous;
             }
         }
-        // Any option other than TypeA or TypeB also lands here. The per-end support types from the
-        // capacity model then decide.
-        return StiffenerCheckModel.StiffenerBoundaryConditionOption.NoPreferenceConservative;
+        // Without the directive the per-end support types from the capacity model decide.
+        return StiffenerCheckModel.StiffenerBoundaryConditionOption.Undefined;
     }
 
     private StiffenerCheckModel.StiffenerBoundaryConditionOption GetSupportType(EntSupportType supportTypeFromCapacityModel)
     {
         // A support type from the directive applies to both ends and overrides the capacity
         // model's own support types.
-        if (supportType != StiffenerCheckModel.StiffenerBoundaryConditionOption.NoPreferenceConservative)
+        if (supportType != StiffenerCheckModel.StiffenerBoundaryConditionOption.Undefined)
         {
             return supportType;
         }
-        // Only a free end maps to simply supported. Every other support type counts as fixed.
-        return supportTypeFromCapacityModel == EntSupportType.Free
-            ? StiffenerCheckModel.StiffenerBoundaryConditionOption.Simply
-            : StiffenerCheckModel.StiffenerBoundaryConditionOption.Fixed;
+        // A sniped end stays sniped. Every other support type counts as continuous.
+        return supportTypeFromCapacityModel == EntSupportType.Sniped
+            ? StiffenerCheckModel.StiffenerBoundaryConditionOption.Sniped
+            : StiffenerCheckModel.StiffenerBoundaryConditionOption.Continuous;
     }
 }

@@ -34,4 +34,25 @@ public static class StiffenerStresses
         double kl = l >= s ? 5.34 + 4 * Math.Pow(s / l, 2) : 5.34 * Math.Pow(s / l, 2) + 4;
         return kl * 0.904 * model.Material.E * Math.Pow(t / s, 2);
     }
+    /// <summary>
+    /// Equivalent axial stress of the design axial force over the plate and stiffener area, at
+    /// both ends: σx,Sd = NSd / (As + s t).
+    /// </summary>
+    public static double[] EquivalentAxialStress(StiffenerCheckModel model, double NxSd)
+    {
+        double sigma = NxSd / (model.PlateGeometry.Area + model.GeneralSection.Area);
+        return [sigma, sigma];
+    }
+
+    /// <summary>
+    /// Axial force induced by a tension field in the plate, τtf s t with τtf = τSd − τcrl when
+    /// a tension field is allowed and τSd exceeds τcrl; else 0.
+    /// </summary>
+    public static double GetTautfInducedForce(StiffenerCheckModel model, double tauSd, StiffenerCheckModel.TensionFieldOption tensionField)
+    {
+        if (tensionField == StiffenerCheckModel.TensionFieldOption.NoTensionField)
+            return 0;
+        double tauTf = tauSd - CriticalShearStressPlatePanelBetweenStiffeners(model);
+        return tauTf > 0 ? tauTf * model.PlateGeometry.Area : 0;
+    }
 }

@@ -198,7 +198,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
         /// t1 and whose lower half width is 0.5*se2 with thickness t2, measured from the stiffener
         /// line. For example, with se1 = se2 = 2 and t1 = t2 = 1, area 2 gives (1*3 + 1)/4 - 1 = 0.
         /// </summary>
-        private static double ComputeAreaCentreOfPlate(double area, double se1, double se2, double t1, double t2)
+        internal static double ComputeAreaCentreOfPlate(double area, double se1, double se2, double t1, double t2)
         {
             double bU = 0.5 * se1;
             double bL = 0.5 * se2;
