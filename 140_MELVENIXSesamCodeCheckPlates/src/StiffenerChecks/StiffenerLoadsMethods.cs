@@ -35,13 +35,14 @@ public static class StiffenerLoadsMethods
 
     /// <summary>
     /// Distance from the neutral axis of the combined section to the working point of the axial
-    /// force, z*. The membrane force acts in the plate mid-plane, so z* is the neutral axis
-    /// offset from it; z* is not optimised here.
+    /// force, z*. The membrane force acts in the plate mid-plane, so z* runs from the neutral axis
+    /// to it; with the plate at the top (the stiffener below, at negative z) z* is positive. z* is
+    /// not optimised here.
     /// </summary>
     public static double[] ComputeCrossSectionDistanceXyzStar(StiffenerCheckModel.StiffenerBoundaryConditionOption supportType,
         CommonEnums.BucklingType bucklingType, double[] neutralAxisOffsets)
     {
-        return (double[])neutralAxisOffsets.Clone();
+        return [-neutralAxisOffsets[0], -neutralAxisOffsets[1], ColumnModelDefinitions.ZPlate - neutralAxisOffsets[2]];
     }
 
     /// <summary>
