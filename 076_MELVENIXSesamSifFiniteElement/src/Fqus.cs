@@ -520,8 +520,8 @@ public class Fqus : SesamCoreElementQuadWarp
   }
 
   /// <summary>
-  /// Five values per point: the 1-based Id, then X, Y, Z, then -1. The last point has no trailing
-  /// -1. Exactly ten transformed points are required.
+  /// Per point the 1-based Id, then X, Y, Z; a -1 fills each empty slot of the 3 x 3 grid of a
+  /// layer, so each five-point layer takes 9 slots. Exactly ten transformed points are required.
   /// </summary>
   private static List<double> SetUpTheRegularIjkPlanes(List<Point> theTransformedResultPointCoordinates)
   {
@@ -551,7 +551,6 @@ public class Fqus : SesamCoreElementQuadWarp
       theTransformedResultPointCoordinates[4].X,
       theTransformedResultPointCoordinates[4].Y,
       theTransformedResultPointCoordinates[4].Z,
-      -1.0,
       6.0,
       theTransformedResultPointCoordinates[5].X,
       theTransformedResultPointCoordinates[5].Y,
