@@ -26,12 +26,11 @@ namespace Tests.Insight;
 /// </summary>
 public sealed class InsightUploadTests : IDisposable
 {
-    // The emulator's documented development account.
-    private const string Account = "devstoreaccount1";
-    private const string AccountKey = "Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==";
+    private const string Account = AzuriteEmulator.Account;
+    private const string AccountKey = AzuriteEmulator.AccountKey;
     private static readonly JsonSerializerOptions Json = new(JsonSerializerDefaults.Web);
 
-    private readonly List<Process> emulators = new();
+    private readonly List<AzuriteEmulator> emulators = new();
     private readonly TableServiceClient tables;
     private readonly BlobServiceClient blobs;
     private readonly HttpListener listener = new();
@@ -57,7 +56,6 @@ public sealed class InsightUploadTests : IDisposable
         listener.Close();
         foreach (var emulator in emulators)
         {
-            emulator.Kill(true);
             emulator.Dispose();
         }
         Directory.Delete(temp, true);
@@ -74,18 +72,9 @@ public sealed class InsightUploadTests : IDisposable
 
     private Uri StartEmulator(string service)
     {
-        var port = FreePort();
-        var emulator = Process.Start(new ProcessStartInfo($"azurite-{service}", $"--{service}Host {IPAddress.Loopback} --{service}Port {port} --inMemoryPersistence --skipApiVersionCheck")
-        {
-            RedirectStandardOutput = true,
-            UseShellExecute = false,
-            WorkingDirectory = Path.GetTempPath(),
-        }) ?? throw new InvalidOperationException($"azurite-{service} did not start");
+        var emulator = new AzuriteEmulator(service);
         emulators.Add(emulator);
-        while (!(emulator.StandardOutput.ReadLine() ?? throw new InvalidOperationException($"azurite-{service} stopped")).Contains("successfully "))
-        {
-        }
-        return new Uri($"http://{IPAddress.Loopback}:{port}/{Account}");
+        return emulator.Uri;
     }
 
     // The web API's part in an upload: it names and makes the tables and containers and hands out write addresses.

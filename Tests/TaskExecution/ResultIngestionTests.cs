@@ -1,6 +1,4 @@
-using System.Diagnostics;
 using System.Net;
-using System.Net.Sockets;
 using Azure.Data.Tables;
 using Azure.Data.Tables.Sas;
 using MELVENIX.Sesam.Results.Services;
@@ -11,49 +9,19 @@ using Xunit;
 namespace Tests.TaskExecution;
 
 /// <summary>
-/// Runs against the Azurite table emulator (npm package azurite, command azurite-table), started
-/// here on a free port of this machine's loopback address (an address, so that the table client
-/// reads the account from the path).
+/// Runs against the Azurite table emulator (<see cref="AzuriteEmulator"/>).
 /// </summary>
 public sealed class ResultIngestionTests : IDisposable
 {
-    // The emulator's documented development account.
-    private const string Account = "devstoreaccount1";
-    private const string AccountKey = "Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==";
-
-    private readonly Process emulator;
+    private readonly AzuriteEmulator emulator = new("table");
     private readonly TableServiceClient service;
 
     public ResultIngestionTests()
     {
-        var socket = new TcpListener(IPAddress.Loopback, 0);
-        socket.Start();
-        var port = ((IPEndPoint)socket.LocalEndpoint).Port;
-        socket.Stop();
-        try
-        {
-            emulator = Process.Start(new ProcessStartInfo("azurite-table", $"--tableHost {IPAddress.Loopback} --tablePort {port} --inMemoryPersistence --skipApiVersionCheck")
-            {
-                RedirectStandardOutput = true,
-                UseShellExecute = false,
-                WorkingDirectory = Path.GetTempPath(),
-            }) ?? throw new InvalidOperationException("azurite-table did not start");
-        }
-        catch (System.ComponentModel.Win32Exception e)
-        {
-            throw new InvalidOperationException("The table emulator azurite-table is not installed (npm install -g azurite@3.37.0).", e);
-        }
-        while (!(emulator.StandardOutput.ReadLine() ?? throw new InvalidOperationException("azurite-table stopped")).Contains("successfully started"))
-        {
-        }
-        service = new TableServiceClient(new Uri($"http://{IPAddress.Loopback}:{port}/{Account}"), new TableSharedKeyCredential(Account, AccountKey));
+        service = new TableServiceClient(emulator.Uri, new TableSharedKeyCredential(AzuriteEmulator.Account, AzuriteEmulator.AccountKey));
     }
 
-    public void Dispose()
-    {
-        emulator.Kill(true);
-        emulator.Dispose();
-    }
+    public void Dispose() => emulator.Dispose();
 
     private Uri CreateTable(string name)
     {
