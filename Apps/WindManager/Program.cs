@@ -1,15 +1,21 @@
+using GALDALOR.Sesam.Wind.ExecutionModel;
 using MELVENIX.Sesam.Wind.Entitlement;
 using MELVENIX.Sesam.Wind.Helpers.CmdLine;
 using MELVENIX.Sesam.Wind.Helpers.Model;
+using MELVENIX.Sesam.Wind.Helpers.Feature;
+using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Logger;
+using MELVENIX.Sesam.Wind.Workflow;
+using OBBEBEX.One.TaskExecution.ExecutionModel;
+using SesamWindModel;
 
 namespace MELVENIX.Sesam.Wind.Manager;
 
 /// <summary>
 /// The start of the wind manager: takes the switches of <see cref="Args"/> and a workspace setup file,
 /// reads the workspace and checks the wind licence before any analysis step runs.
-/// Exit codes: 0 done, 1 unknown switch, 2 no readable workspace, 3 licence refused, 4 load-case task chains
-/// not in this build.
+/// Past the licence check, each selected load case runs its task chain (145's TaskRepository).
+/// Exit codes: 0 done, 1 unknown switch, 2 no readable workspace, 3 licence refused, 4 a load case's chain failed.
 /// </summary>
 internal static class Program
 {
@@ -64,10 +70,62 @@ internal static class Program
             return 3;
         }
 
-        // Each selected load case's task chain comes from 145's TaskRepository on 123's tasks; 145 is not
-        // in this build (its floating chains need 123's Wasim setup step, its Bladed chain the Bladed-to-SIN step).
-        Console.Error.WriteLine("The load-case task chains (part 145) are not in this build.");
-        return 4;
+        // Each selected load case runs its chain of 145's TaskRepository in its own folder under the workspace.
+        var projectDirectory = Path.GetDirectoryName(Path.GetFullPath(workspaceFile));
+        var failed = 0;
+        bool Has(params string[] switches) => args.Any(a => switches.Contains(a, StringComparer.OrdinalIgnoreCase));
+        foreach (var combination in setUp.WaveWindCombination?.Where(c => c.Selected) ?? [])
+        {
+            var loadCase = CreateLoadCase(setUp, combination, projectDirectory, Has);
+            var task = TaskRepository.GetTaskDefinition(TaskDefinitionId(setUp, Has), setUp.ProjectSettings.GetNumberOfAdditionalPostProcessingFiles()).CreateTask();
+            try
+            {
+                task.Execute(new Scope(task, loadCase), loadCase);
+                Log.Info($"{combination.Name}: done");
+            }
+            catch (Exception exception)
+            {
+                failed++;
+                Log.Error($"{combination.Name}: {exception.Message}");
+                Console.Error.WriteLine($"{combination.Name}: {exception.Message}");
+            }
+        }
+
+        return failed == 0 ? 0 : 4;
+    }
+
+    /// <summary>The load case of a combination, with the steps the switches ask for.</summary>
+    private static SesamWindLoadcase CreateLoadCase(SesamWindExtensionSetUp setUp, SesamWindExtensionSetUpWaveWindCombination combination, string projectDirectory, Func<string[], bool> has)
+    {
+        var folder = Directory.CreateDirectory(DamageResults.Helpers.GeneratePathForWaveWindCombinationOrTakeExistingIfExists(projectDirectory, combination)).FullName;
+        return new SesamWindLoadcase
+        {
+            Model = setUp,
+            Combination = combination,
+            ProjectDirectory = projectDirectory,
+            InitialWorkingDirectory = folder,
+            WorkingDirectory = folder,
+            StructureFilePath = FileUtils.GetValidatedPathUnderRoot(projectDirectory, setUp.ProjectSettings.StructureFile),
+            UseMultipleLoadsFiles = Features.MultipleLoadFilesSupport,
+            RunWajac = has([Args.WaveLoads, Args.WaveLoadsShort]),
+            RunMerger = has([Args.InterfaceLoads, Args.InterfaceLoadsShort]),
+            RunSestra = has([Args.StructuralAnalysis, Args.StructuralAnalysisShort]),
+            RunPostProcessing = has([Args.PostProcessing, Args.PostProcessingShort]),
+            RunFloatingWasimSetup = has([Args.WasimSetup]),
+            RunFloatingWasimSolve = has([Args.WasimSolve]),
+            RunFloatingWasimSnapshots = has([Args.WasimSnapshots]),
+            RunFloatingWasimStru = has([Args.WasimStru]),
+        };
+    }
+
+    /// <summary>Floating structures run the Wasim chains, fixed ones the wave-wind chain (with load factors for /ULS).</summary>
+    private static string TaskDefinitionId(SesamWindExtensionSetUp setUp, Func<string[], bool> has)
+    {
+        if (setUp.ProjectSettings.StructureType == StructureType.Floating)
+            return has([Args.PreComputeUnitResponse, Args.PreComputeUnitResponseShort]) ? TaskRepository.FloatingPrecomputeUnitResponseTask
+                : has([Args.ResponseReconstruction, Args.ResponseReconstructionShort]) ? TaskRepository.FloatingAnalysisResponseReconstructionTask
+                : TaskRepository.FloatingAnalysisTask;
+        return has([Args.Uls]) ? TaskRepository.WaveWindLoadCaseLoadFactorsAnalysisTask : TaskRepository.WaveWindLoadCaseAnalysisTask;
     }
 
     /// <summary>

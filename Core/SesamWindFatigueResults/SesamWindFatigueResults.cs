@@ -98,6 +98,8 @@ public partial class SesamWindFatigueResultsAnalysisInformationMetaData
     public SesamWindFatigueResultsAnalysisInformationMetaDataProjectSettings ProjectSettings { get; set; }
     public bool SpatialConvergence { get; set; }
     public bool SuperElementCreation { get; set; }
+    public bool HasWaveData { get; set; }
+    public bool HasCurrentData { get; set; }
 }
 
 public partial class SesamWindFatigueResultsAnalysisInformationMetaDataProjectSettings
@@ -111,6 +113,7 @@ public partial class SesamWindFatigueResultsAnalysisInformationModelData
     public int NumberOfNodes { get; set; }
     public int NumberOfElements { get; set; }
     public int ElementsBetweenSeaLevelAndMudLine { get; set; }
+    public string NumberOfWaveComponents { get; set; }
 }
 
 public partial class SesamWindFatigueResultsAnalysisInformationSelectedAnalysisStepsForTheRun

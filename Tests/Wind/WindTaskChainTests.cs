@@ -4,6 +4,7 @@ using GALDALOR.Sesam.Wind.ExecutionModel.Contexts;
 using GALDALOR.Sesam.Wind.ExecutionModel.Tasks;
 using MELVENIX.Sesam.Wind.Helpers.Core;
 using MELVENIX.Sesam.Wind.InputCreator;
+using MELVENIX.Sesam.Wind.Workflow;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using SesamWindModel;
 using Tests.Workflows;
@@ -149,4 +150,70 @@ public class WindTaskChainTests : IDisposable
             Environment.SetEnvironmentVariable("AZ_BATCH_APP_PACKAGE_SESTRA", null);
         }
     }
+
+    private static void WithStandIns(Action run, params string[] programs)
+    {
+        foreach (var program in programs)
+            Environment.SetEnvironmentVariable("AZ_BATCH_APP_PACKAGE_" + program, Path.Combine(AnalysisProgramCommandTests.StandIns, "bin"));
+        try
+        {
+            run();
+        }
+        finally
+        {
+            foreach (var program in programs)
+                Environment.SetEnvironmentVariable("AZ_BATCH_APP_PACKAGE_" + program, null);
+        }
+    }
+
+    private static string[] ProgramsRun(SesamWindLoadcase loadCase)
+        => XmlSerialization<WindResults>.Deserialize(Path.Combine(loadCase.InitialWorkingDirectory, "ApplicationsUsed.xml")).ApplicationsUsed.Select(a => a.Name).ToArray();
+
+    [Fact]
+    public void TheWaveWindChainOfTheWorkflowRunsWaveLoadsAndTheSolverInTheLoadCaseFolder() => WithStandIns(() =>
+    {
+        var loadCase = LoadCase();
+        (loadCase.RunWajac, loadCase.RunSestra, loadCase.UseMultipleLoadsFiles) = (true, true, true);
+        loadCase.Combination.SeaStateFileNumber = 1;
+        (loadCase.Combination.WaveHeight, loadCase.Combination.ZeroCrossingPeriod, loadCase.Combination.WaveHeightEnabled, loadCase.Combination.WavePeriodEnabled) = ("3.5", "8.25", true, true);
+        loadCase.Model.ProjectSettings.Depth = 30;
+        File.WriteAllText(loadCase.StructureFilePath, "IDENT     1.00000000E+00  1.00000000E+00  3.00000000E+00  0.00000000E+00\n");
+        WajacInputFile.CopyTemplateWajacInpToFolder(project, "WAJAC_1.INP");
+
+        Run(TaskRepository.GetTaskDefinition(TaskRepository.WaveWindLoadCaseAnalysisTask).CreateTask(), loadCase);
+
+        foreach (var file in new[] { "WAJAC.INP", "WAJAC.LIS", "SESTRA.INP", "SESTRA.LIS", "X_R_1.SIN" })
+            Assert.True(File.Exists(Path.Combine(loadCase.InitialWorkingDirectory, file)), file);
+        Assert.Equal(["Wajac", "Sestra"], ProgramsRun(loadCase));
+    }, "WAJAC", "SESTRA");
+
+    [Fact]
+    public void TheFloatingChainOfTheWorkflowSetsUpWasimOnTheModelAndTheCoupledWavesAndRunsItsSteps() => WithStandIns(() =>
+    {
+        var loadCase = LoadCase();
+        (loadCase.RunFloatingWasimSetup, loadCase.RunFloatingWasimSolve, loadCase.RunFloatingWasimSnapshots) = (true, true, false);
+        var settings = loadCase.Model.ProjectSettings;
+        (settings.StructureType, settings.CoupledAnalysisType, settings.WasimSsgFile, settings.Depth) = (StructureType.Floating, CoupledAnalysisType.SIMA, "hull.ssg", 100);
+        (loadCase.Combination.SimaOutputFilesFolder, loadCase.Combination.SimaOutputFilesName) = ("sima", "run1");
+        File.WriteAllText(Path.Combine(project, "hull.ssg"), "");
+        Directory.CreateDirectory(Path.Combine(project, "sima"));
+        File.WriteAllLines(Path.Combine(project, "sima", "run1.wavecomponents"), ["h1", "h2", "h3", "0.1 1.0 0", "0.2 0.5 0"]);
+        static string Card(string name, params double[] values)
+            => name.PadRight(8) + string.Join("\n" + new string(' ', 8), values.Chunk(4).Select(line => string.Concat(line.Select(v => v.ToString("E8", System.Globalization.CultureInfo.InvariantCulture).PadLeft(16))))) + "\n";
+        File.WriteAllText(loadCase.StructureFilePath, Card("IDENT", 1, 1, 3) + Card("GNODE", 1, 1, 6, 123456) + Card("GNODE", 2, 2, 6, 123456)
+            + Card("GCOORD", 1, 0, 0, 0) + Card("GCOORD", 2, 0, 0, 5) + Card("GELMNT1", 1, 1, 15, 0, 1, 2));
+        WasimInputFile.CopyTemplateWasimInpToFolder(project, "Wasim_setup.inp");
+        WasimInputFile.CopyTemplateWasimInpToFolder(project, WasimSolveTask.InputFileName);
+
+        Run(TaskRepository.GetTaskDefinition(TaskRepository.FloatingAnalysisTask).CreateTask(), loadCase);
+
+        var setup = File.ReadAllText(Path.Combine(loadCase.WorkingDirectory, "Wasim_setup.inp"));
+        Assert.Contains("'hull.ssg'", setup);
+        Assert.Contains("100", setup);
+        Assert.True(File.Exists(Path.Combine(loadCase.WorkingDirectory, "hull.ssg")));
+        Assert.True(File.Exists(Path.Combine(loadCase.WorkingDirectory, "Wasim_solve.lis")));
+        Assert.Equal(["Wasim_Setup", "Wasim_Solve"], ProgramsRun(loadCase));
+        var model = XmlSerialization<WindResults>.Deserialize(Path.Combine(loadCase.WorkingDirectory, "ApplicationsUsed.xml")).AnalysisInformation.ModelData;
+        Assert.Equal((2, 1, "2"), (model.NumberOfNodes, model.NumberOfElements, model.NumberOfWaveComponents));
+    }, "WASIM");
 }

@@ -44,7 +44,7 @@ namespace GALDALOR.Sesam.ExecutionModel
             ExpectedReturnCode = 0;
             Name = "Run Wasim_Setup";
             // The setup listing must exist after the run for the task to be verified.
-            postExecuteVerificationFiles = new List<string> { "Wasim_setup.LIS" };
+            postExecuteVerificationFiles = new List<string> { "Wasim_setup.lis" };
             // Patterns for files the setup run produces; they are deleted before each run along
             // with the listing file.
             filePatternsOfOutputFilesOfThisTask = new List<string>
@@ -79,7 +79,7 @@ namespace GALDALOR.Sesam.ExecutionModel
                     var ssgInputFile = FileUtils.GetValidatedPathUnderRoot(lc.ProjectDirectory, lc.Model.ProjectSettings.WasimSsgFile);
                     // A copy is accepted even if the file's hash differs from one already present;
                     // only a failed copy stops the run.
-                    if (!ExecutionFileHelper.CopyFileToWaveWindCombinationDirectory(ssgInputFile, lc.WorkingDirectory, allowFilesWithDifferentHash: true))
+                    if (!ExecutionFileHelper.CopyFileToWaveWindCombinationDirectory(ssgInputFile, lc.WorkingDirectory, overwrite: true))
                     {
                         LogAndThrowException($"Unable to copy '{ssgInputFile}' to {lc.WorkingDirectory ?? "null"}",
                                              workingDirectory: lc.WorkingDirectory,
@@ -191,7 +191,7 @@ namespace GALDALOR.Sesam.ExecutionModel
                 {
                     List<string> filesToDelete = new List<string>();
                     // Use ToList to materialize the results and relinquish the file handle.
-                    filesToDelete.AddRange(Directory.GetFiles(lc.WorkingDirectory, "Wasim_setup.LIS").ToList());
+                    filesToDelete.AddRange(Directory.GetFiles(lc.WorkingDirectory, "Wasim_setup.lis").ToList());
                     foreach (var f in filePatternsOfOutputFilesOfThisTask)
                     {
                         filesToDelete.AddRange(Directory.GetFiles(lc.WorkingDirectory, f).ToList());

@@ -115,18 +115,30 @@ public partial class SesamExecutableTask<TContext>
                 application.Version = RequiredVersion;
         });
 
-    /// <summary>The kind of structure and workflow the run was made for.</summary>
-    protected static void WriteMetaDataToDisk(SesamWindLoadcase lc, bool includeIterationInformation, bool writeDataForMultiStartIteration = false, bool onlySubstitutingVariables = false)
+    /// <summary>The kind of structure and workflow the run was made for, and whether it has wave and current data.</summary>
+    protected static void WriteMetaDataToDisk(SesamWindLoadcase lc, bool includeIterationInformation, bool writeDataForMultiStartIteration = false, bool onlySubstitutingVariables = false, bool hasWaveData = true, bool hasCurrentData = true)
         => UpdateRunRecord(lc.WorkingDirectory, results =>
         {
             var information = results.AnalysisInformation ??= new SesamWindFatigueResultsAnalysisInformation();
             information.MetaData ??= new SesamWindFatigueResultsAnalysisInformationMetaData();
+            (information.MetaData.HasWaveData, information.MetaData.HasCurrentData) = (hasWaveData, hasCurrentData);
             information.MetaData.ProjectSettings = new SesamWindFatigueResultsAnalysisInformationMetaDataProjectSettings
             {
                 StructureType = lc.Model.ProjectSettings.StructureType.ToString(),
                 WorkflowType = lc.Model.ProjectSettings.WorkflowType.ToString()
             };
         });
+
+    /// <summary>The size of the model the run analyses (read by 141 for the results summary).</summary>
+    protected static void WriteModelDataToDisk(SesamWindLoadcase lc, int numberOfNodes, int numberOfElements, int elementsBetweenSeaLevelAndMudLine, string numberOfWaveComponents)
+        => UpdateRunRecord(lc.WorkingDirectory, results => (results.AnalysisInformation ??= new SesamWindFatigueResultsAnalysisInformation()).ModelData =
+            new SesamWindFatigueResultsAnalysisInformationModelData
+            {
+                NumberOfNodes = numberOfNodes,
+                NumberOfElements = numberOfElements,
+                ElementsBetweenSeaLevelAndMudLine = elementsBetweenSeaLevelAndMudLine,
+                NumberOfWaveComponents = numberOfWaveComponents
+            });
 
     /// <summary>The time stepping of the run.</summary>
     protected static void WriteTimingToDisk(SesamWindLoadcase lc, double simulationLength, double timeStep, double timeIncrement, double outputTimeIncrement)
