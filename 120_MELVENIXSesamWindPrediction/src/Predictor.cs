@@ -1,6 +1,7 @@
 using MELVENIX.Sesam.Wind.Helpers;
 using MELVENIX.Sesam.Wind.Helpers.File;
 using MELVENIX.Sesam.Wind.Helpers.FEMFile;
+using FEMFile = MELVENIX.Sesam.Wind.Helpers.FEMFile;
 using Microsoft.ML.OnnxRuntime;
 using SesamWindModel;
 
