@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Managed wrapper over a native results group. The wrapper holds only a pointer, and every member

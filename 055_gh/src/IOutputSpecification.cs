@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Base wrapper for output settings. The owner flag is protected so derived wrappers can share one

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Managed wrapper over a native independent-axis object. It frees the native object only when it

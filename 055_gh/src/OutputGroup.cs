@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Keeps its own handle to the derived native type, while the base class gets the upcast pointer.

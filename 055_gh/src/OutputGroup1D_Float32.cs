@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Single-precision group. Data vectors must be VectorOfFloat to match the native element type.

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Double-precision counterpart of the Float32 group. Data vectors must be VectorOfDouble.

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Wraps one native run object; every member forwards to the native library through its pointer, so

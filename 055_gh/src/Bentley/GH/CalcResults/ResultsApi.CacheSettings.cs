@@ -1,6 +1,7 @@
 namespace Bentley.GH.CalcResults {
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Wrapper for native read-cache settings; all properties are static and global, so one change

@@ -1,6 +1,7 @@
 namespace Bentley.GH.CalcResults {
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Wrapper for native search filters; all properties are static, so they act globally on every

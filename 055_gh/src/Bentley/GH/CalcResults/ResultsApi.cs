@@ -1,6 +1,7 @@
 namespace Bentley.GH.CalcResults {
 using System;
 using System.Runtime.InteropServices;
+using gh.CalcResults;
 
 /// <summary>
 /// Managed handle over a native results object; exposes only static calls, so instances matter only
