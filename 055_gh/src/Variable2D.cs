@@ -34,9 +34,9 @@ public class Variable2D_Float32 : Variable {
     return ret;
   }
 
-  /// <summary>The primary axis.</summary>
-  public IndependentVariable GetIndependentVariable() {
-    IntPtr cPtr = GHSwigDllWrapperPINVOKE.Variable2D_Float32_GetIndependentVariable(swigCPtr);
+  /// <summary>The primary (time) axis, or the secondary one.</summary>
+  public IndependentVariable GetIndependentVariable(IndependentVariableId independentVariableId = IndependentVariableId.Primary) {
+    IntPtr cPtr = GHSwigDllWrapperPINVOKE.Variable2D_Float32_GetIndependentVariable(swigCPtr, (int)independentVariableId);
     IndependentVariable ret = (cPtr == IntPtr.Zero) ? null : new IndependentVariable(cPtr, true);
     if (GHSwigDllWrapperPINVOKE.SWIGPendingException.Pending) throw GHSwigDllWrapperPINVOKE.SWIGPendingException.Retrieve();
     return ret;

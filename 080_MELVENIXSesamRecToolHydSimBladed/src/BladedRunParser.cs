@@ -1,4 +1,7 @@
-using MELVENIX.Sesam.RecTool.Core.BaseForFilesAndPaths;
+extern alias calcresults;
+using calcresults::Bentley.GH.CalcResults;
+using Run = calcresults::Run;
+using VectorOfRun = calcresults::VectorOfRun;
 using Microsoft.Extensions.Logging;
 
 namespace MELVENIX.Sesam.RecTool.HydSim.Bladed;
@@ -30,7 +33,7 @@ public static class BladedRunParser
         if (posFile != null)
         {
             var parsedPosFile = PosParser.ParseFile (posFile);
-            return new ResultsFromRun (firstRun, parsedPosFile.posData, parsedPosFile.timeStep, logger);
+            return new ResultsFromRun (firstRun, parsedPosFile.Data, parsedPosFile.StartTime, logger);
         }
         return new ResultsFromRun (firstRun, null, null, logger);
     }

@@ -1,3 +1,6 @@
+extern alias calcresults;
+using Run = calcresults::Run;
+using Variable1D_Float32 = calcresults::Variable1D_Float32;
 using MELVENIX.Sesam.RecTool.Core;
 using MELVENIX.Sesam.RecTool.Parsers;
 using Microsoft.Extensions.Logging;

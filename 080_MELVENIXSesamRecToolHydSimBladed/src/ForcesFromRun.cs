@@ -1,3 +1,6 @@
+extern alias calcresults;
+using Run = calcresults::Run;
+using Variable2D_Float32 = calcresults::Variable2D_Float32;
 using MELVENIX.Sesam.RecTool.Parsers;
 using MELVENIX.Sesam.RecTool.Sif;
 

@@ -1,3 +1,7 @@
+extern alias calcresults;
+using Run = calcresults::Run;
+using Variable2D_Float32 = calcresults::Variable2D_Float32;
+using IndependentVariableId = calcresults::gh.CalcResults.IndependentVariableId;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +82,7 @@ namespace MELVENIX.Sesam.RecTool.HydSim.Bladed
             Variable2D_Float32 var = xPosVar;
             // Assumes the run has at least two time points; with fewer, indexing the second value
             // fails.
-            VectorOfDouble xValues = var.GetIndependentVariable(IndependentVariableId.Time).GetValuesAsNumber();
+            VectorOfDouble xValues = var.GetIndependentVariable(IndependentVariableId.Primary).GetValuesAsNumber();
 
             numOfPointsInRun = (int)var.DataPointCount;
             startTimeInRun = xValues.First();
@@ -154,12 +158,12 @@ namespace MELVENIX.Sesam.RecTool.HydSim.Bladed
             // The same index list feeds every dof and the times, so all seven arrays stay equal in
             // length and aligned.
             filteredTimes = indexValues.Select(i => startTimeInRun + (i * stepValue)).ToArray();
-            displacements[0] = indexValues.Select(i => allX[0][i]).ToArray();
-            displacements[1] = indexValues.Select(i => allY[0][i]).ToArray();
-            displacements[2] = indexValues.Select(i => allZ[0][i]).ToArray();
-            displacements[3] = indexValues.Select(i => allRX[0][i]).ToArray();
-            displacements[4] = indexValues.Select(i => allRY[0][i]).ToArray();
-            displacements[5] = indexValues.Select(i => allRZ[0][i]).ToArray();
+            displacements[0] = indexValues.Select(i => (double)allX[0][i]).ToArray();
+            displacements[1] = indexValues.Select(i => (double)allY[0][i]).ToArray();
+            displacements[2] = indexValues.Select(i => (double)allZ[0][i]).ToArray();
+            displacements[3] = indexValues.Select(i => (double)allRX[0][i]).ToArray();
+            displacements[4] = indexValues.Select(i => (double)allRY[0][i]).ToArray();
+            displacements[5] = indexValues.Select(i => (double)allRZ[0][i]).ToArray();
         }
 
         /// <summary>

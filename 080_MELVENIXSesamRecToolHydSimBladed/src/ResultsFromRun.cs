@@ -1,3 +1,5 @@
+extern alias calcresults;
+using Run = calcresults::Run;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -87,7 +87,7 @@ namespace MELVENIX.Sesam.RecTool.HydSim.Bladed
             }
 
             waveComponentData.WaveComponentSets.Add(new WaveComponentSet() { HeadingDeg = headings.ToArray(), Coefficients = complexWaveAmplitudes.ToArray(), FrequenciesHz = angularFrequencies.ToArray(),
-                                                                                IsHeadingConstant = WaveComponentSet.AreHeadingsEqual(headings, tolerance: 0.01)});
+                                                                                IsHeadingConstant = WaveComponentSet.AreHeadingsEqual(headings, headingTolerance: 0.01)});
             waveComponentData.Duration = this.Duration;
 
             return waveComponentData;

@@ -327,7 +327,7 @@ public static class GHSwigDllWrapperPINVOKE
     V(h).HasCachedData = true;
     return New(V(h).Data.Select(row => row.Select(x => (float)x).ToList()).ToList());
   }
-  public static IntPtr Variable2D_Float32_GetIndependentVariable(HandleRef h) => New(V(h).Group.Primary);
+  public static IntPtr Variable2D_Float32_GetIndependentVariable(HandleRef h, int id) => New(V(h).Group.Axes.ElementAtOrDefault(id));
   public static IntPtr Variable2D_Float64_SWIGSmartPtrUpcast(IntPtr p) => New(Of<object>(p));
   public static void delete_Variable2D_Float64(HandleRef h) => Delete(h);
   public static IntPtr Variable2D_Int32_SWIGSmartPtrUpcast(IntPtr p) => New(Of<object>(p));
