@@ -22,7 +22,8 @@
 // The first axis is the primary (time) axis, a second one makes the group two-dimensional. A variable's
 // data holds one row of primary-axis values per value of the secondary axis (one row in a 1-D group).
 // An interval axis has as many values as the longest row. Each native object is a managed object behind
-// a GCHandle; every pointer handed out is a fresh handle that its wrapper frees on Dispose.
+// a GCHandle; every pointer handed out is a fresh handle, freed by the wrapper that owns it on Dispose
+// (the lists a run or group hands out without ownership keep theirs).
 using System.Runtime.InteropServices;
 using System.Text.Json;
 using System.Text.Json.Serialization;
