@@ -137,10 +137,10 @@ public partial class CoreDefinitions
         Bar1N = 1017,
         Bar2 = 1018,
         Beam = 1019,
-        BeamAxisymetric = 1020,
-        BeamStructuralSolidShell = 1021,
+        BeamAxisymetric = BEAS, // 076 computes a BEAS beam through its beam class as a stand-in (Btsm)
+        BeamStructuralSolidShell = BTSS, // the element type of 076's beam class (unit domain of BTSS)
         BiLinearShell3d = 1022,
-        Btsm = 1023,
+        Btsm = BEAS,
         CBUSH_ELEMENT = 1024,
         CHEXA = 1025,
         CPENTA = 1026,
