@@ -1,5 +1,7 @@
 using MELVENIX.Sesam.Sif.Engineering;
+using MELVENIX.Sesam.SifApi.AnalysisModel;
 using MELVENIX.Sesam.SifApi.Core;
+using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace Tests.FiniteElement;
 
@@ -33,5 +35,31 @@ public class EngineeringTests
     {
         Assert.Throws<ArgumentException>(() => ShearCentreComputer.ComputeShearCenterUnified(new PolygonGraph(),
             out _, out _, out _, out _, out _, out _));
+    }
+
+    [Fact]
+    public void ShellStressesAreAdaptedToTheElementCheck()
+    {
+        // Two result points on the lower surface, then the same two on the upper one: sx, sy, txy, txz, tyz.
+        IEngineeringAdaptor Adaptor() => EngineeringAdaptorFactory.Create(SesamFiniteElementType.FQUS,
+            [new([10, 1, 2, 4, 8]), new([20, 2, 3, 6, 10]), new([-10, -1, -2, 6, 12]), new([-20, -2, -3, 2, 2])],
+            [new(RdstressCompRef.Sigxx), new(RdstressCompRef.Sigyy), new(RdstressCompRef.Tauxy), new(RdstressCompRef.Tauxz), new(RdstressCompRef.Tauyz)]);
+
+        // Shear checks: both surfaces carry the mean transverse shear of their pair (the parabolic peak lies between them).
+        var shear = Adaptor();
+        shear.DoEngineeringAdaption(SesamFatigueElementCheck.MaxShear, SesamFatigueCheckPointSide.Lower, EngineeringAdaptions.CreateElementChecks);
+        var results = ((IFiniteElementResultBase)shear).Results;
+        Assert.Equal([10.0, 1, 2, 5, 10], results[0].ListA);
+        Assert.Equal([-10.0, -1, -2, 5, 10], results[2].ListA);
+        Assert.Equal([-20.0, -2, -3, 4, 6], results[3].ListA);
+
+        // Normal-stress checks keep the plane stress state only.
+        var plane = Adaptor();
+        plane.DoEngineeringAdaption(SesamFatigueElementCheck.Biaxial, SesamFatigueCheckPointSide.Lower, EngineeringAdaptions.CreateElementChecks);
+        Assert.All(((IFiniteElementResultBase)plane).Results, r => Assert.Equal(3, r.ListA.Length));
+        Assert.Equal(3, ((IFiniteElementResultBase)plane).Components.Count);
+
+        Assert.Throws<NotImplementedException>(() => Adaptor().DoEngineeringAdaption(SesamFatigueElementCheck.ShearXy,
+            SesamFatigueCheckPointSide.Lower, EngineeringAdaptions.CreateElementChecks));
     }
 }

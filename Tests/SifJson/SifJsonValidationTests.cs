@@ -1,3 +1,5 @@
+using System.Text.Json;
+using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Sif.Json;
 using PlateGeometry = MELVENIX.Sesam.Sif.Json.Geometry;
 
@@ -31,6 +33,41 @@ public class SifJsonValidationTests
         finally
         {
             Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public void CapacityModelWrittenAsJsonIsReadBackByTheUlsLoader()
+    {
+        var model = new EntSGCMn
+        {
+            Id = 7, Name = "Deck panel", Type = EntCapacityModelType.SCM2, SimplifiedCheck = false,
+            Plates =
+            [
+                new EntPlate { Id = 1, Name = "P1", Type = EntEntityType.Plate, PDir = 2e4, FiniteElements = [11, 12],
+                    Material = new Material { E = 2.1e11, fy = 355e6, GammaM = 1.15, PoissonRatio = 0.3 },
+                    Geometry = new PlateGeometry { Thickness = 0.012, Length = 3.0, Width = 0.8 } },
+                new EntPlate { Id = 2, Name = "P2", Type = EntEntityType.Plate, FiniteElements = [12, 13],
+                    Material = new Material { E = 2.1e11, fy = 355e6, GammaM = 1.15, PoissonRatio = 0.3 },
+                    Geometry = new PlateGeometry { Thickness = 0.010, Length = 3.0, Width = 0.8 } },
+            ],
+            Stiffeners = [], Connections = [],
+        };
+        var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "scm.json");
+        try
+        {
+            File.WriteAllText(file, JsonSerializer.Serialize(model));
+
+            var (read, error) = UlsCapacityModelHelper.LoadUlsCapacityModel(file);
+
+            Assert.Equal(string.Empty, error);
+            Assert.Equal(model, read);
+            Assert.Equal(0.012, read.Plates[0].Geometry.Thickness);
+            Assert.Equal([11, 12, 13], read.GetExternalElements());
+        }
+        finally
+        {
+            Directory.Delete(Path.GetDirectoryName(file)!, true);
         }
     }
 }
