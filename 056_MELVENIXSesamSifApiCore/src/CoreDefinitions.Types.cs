@@ -388,9 +388,9 @@ public partial class CoreDefinitions
         PSTFJ = 1005,
         PSTSJ = 1006,
         PSTTJ = 1007,
-        PlaneStress_General_1 = 1008,
-        PlaneStress_General_12 = 1009,
-        PlaneStress_General_2 = 1010,
+        PlaneStress_General_1 = Sigxx, // the plane stresses of 076's flat elements are the RDSTRESS components
+        PlaneStress_General_12 = Tauxy,
+        PlaneStress_General_2 = Sigyy,
         PrincipalStress1 = 1011,
         PrincipalStress2 = 1012,
         RBXBYBZ = 1013,
