@@ -418,7 +418,7 @@ public partial class CoreDefinitions
         Sig_xx_sig_yy_MEMBRANE = 1035,
         Sig_xx_sig_yy_MEMBRANE_PLUS_BENDING_PLUS = 1036,
         Sigxy = 1037,
-        SxAtXWith0Tx = 1038,
+        SxAtXWith0Tx = BeamCurved_planeStressInPlaneBend, // the axial stress that 076's beam class gives first (084 turns it into the beam force)
         SxAtXWithTx = 1039,
         SxAtXWithTy = 1040,
         TAU34 = 1041,
