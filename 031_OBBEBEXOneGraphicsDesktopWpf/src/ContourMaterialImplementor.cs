@@ -20,7 +20,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
         {
             set
             {
-                var gb = new LinearGradientBrush { StartPoint = new Point(0, 0), EndPoint = new Point(1, 0) };
+                var gb = new LinearGradientBrush { StartPoint = new System.Windows.Point(0, 0), EndPoint = new System.Windows.Point(1, 0) };
                 gb.MappingMode = BrushMappingMode.Absolute;
 
                 GradientStop last = null;

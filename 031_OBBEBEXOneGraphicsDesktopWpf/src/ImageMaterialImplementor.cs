@@ -47,7 +47,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
                 {
                     var diffuseMaterial = new DiffuseMaterial(imageBrush)
                     {
-                        Color = Colors.White
+                        Color = System.Windows.Media.Colors.White
                     };
                     diffuseMaterial.Freeze();
 

@@ -13,7 +13,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
         {
         }
 
-        public Material Material { get; set; }
+        public System.Windows.Media.Media3D.Material Material { get; set; }
 
         /// <summary>
         /// Subclasses whose color may carry alpha override this.

@@ -12,7 +12,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
     /// </summary>
     public class MeshGeometryModelImplementor : ModelImplementor, IMeshGeometryModelImplementor
     {
-        private static readonly Material defaultMaterial = MaterialBuilder.CreateMaterial(Brushes.Cyan, 100, 255, isDoubleSided: true);
+        private static readonly System.Windows.Media.Media3D.Material defaultMaterial = MaterialBuilder.CreateMaterial(Brushes.Cyan, 100, 255, isDoubleSided: true);
         private GeometryModel3D modelElement;
         /// <summary>
         /// True only while an explicit back material is assigned. While false, the Material setter

@@ -12,7 +12,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
     /// </summary>
     public abstract class MeshModelImplementor : ModelImplementor
     {
-        static readonly Material defaultMaterial = MaterialBuilder.CreateMaterial(Brushes.Magenta, 100, 255, isDoubleSided: true);
+        static readonly System.Windows.Media.Media3D.Material defaultMaterial = MaterialBuilder.CreateMaterial(Brushes.Magenta, 100, 255, isDoubleSided: true);
 
         MaterialImplementor materialImplementor;
         private GeometryModel3D modelElement;

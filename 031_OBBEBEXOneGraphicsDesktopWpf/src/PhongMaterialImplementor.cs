@@ -28,7 +28,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
             set
             {
                 // Black ambient means only directional lighting colors the diffuse part.
-                DiffuseMaterial = new DiffuseMaterial(new SolidColorBrush(value.ToMediaColor())){ AmbientColor = Colors.Black  };
+                DiffuseMaterial = new DiffuseMaterial(new SolidColorBrush(value.ToMediaColor())){ AmbientColor = System.Windows.Media.Colors.Black  };
                 UpdateMaterial();
             }
         }

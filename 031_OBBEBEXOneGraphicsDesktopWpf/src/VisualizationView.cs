@@ -15,6 +15,9 @@ using OBBEBEX.One.Graphics.Desktop.Wpf.AttachedProperties;
 using Point = OBBEBEX.One.Geometry.Point;
 using Point3D = System.Windows.Media.Media3D.Point3D;
 using Rectangle = OBBEBEX.One.Geometry.Rectangle;
+using GestureKey = OBBEBEX.One.Graphics.GestureManager.GestureKey;
+using ModifierKeys = OBBEBEX.One.Graphics.GestureManager.ModifierKeys;
+using MouseButton = OBBEBEX.One.Graphics.GestureManager.MouseButton;
 
 namespace OBBEBEX.One.Graphics.Desktop.Wpf
 {
@@ -76,9 +79,9 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
         /// <summary>Identifies the GestureManagerProperty dependency property.</summary>
         public static readonly DependencyProperty GestureManagerProperty = DependencyProperty.Register(
             "GestureManager",
-            typeof(GestureManager),
+            typeof(GestureManager.GestureManager),
             typeof(VisualizationView),
-            new FrameworkPropertyMetadata((GestureManager)null));
+            new FrameworkPropertyMetadata((GestureManager.GestureManager)null));
         
         /// <summary>
         /// Identifies the Camera dependency property.
@@ -960,11 +963,11 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
         /// <summary>
         /// Gets or sets the gesture manager.
         /// </summary>
-        public GestureManager GestureManager
+        public GestureManager.GestureManager GestureManager
         {
             get
             {
-                return (GestureManager)this.GetValue(GestureManagerProperty);
+                return (GestureManager.GestureManager)this.GetValue(GestureManagerProperty);
             }
 
             set

@@ -23,6 +23,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.Wpf
     {
       this.eventAggregator = eventAggregator;
       LocalizationService = localizationService;
+      ConceptAction.Register<ViewSetting>(typeof(ExtensionBootstrapper), LocalizationKeys.OpenWpf, Open, _ => true);
+      visualizationService.RegisterView(ViewId, this.GetLocalizedString(LocalizationKeys.Description), typeof(WpfVisualizationViewModel));
       visualizationService.RegisterPictureExportService(ViewId, new PictureExportService());
     }
 

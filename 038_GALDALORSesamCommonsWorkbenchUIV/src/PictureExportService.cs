@@ -20,6 +20,7 @@ using QuantityTypes;
 using Point3D = OBBEBEX.One.Geometry.Point3D;
 using Vector3D = OBBEBEX.One.Geometry.Vector3D;
 using Color = System.Windows.Media.Color;
+using Colors = System.Windows.Media.Colors;
 using RenderOptions = GALDALOR.Sesam.Commons.ConceptCore.RenderOptions;
 
 namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.Wpf

@@ -143,6 +143,11 @@ namespace OBBEBEX.One.Geometry
         /// <summary>A vector is a direction: only the linear part acts on it.</summary>
         public Vector3D Transform(Vector3D v) => TransformDirection(v);
 
+        /// <summary>The axis-aligned box around the transformed corners of the box.</summary>
+        public Rect3D Transform(Rect3D r) => r.IsEmpty ? r : Rect3D.FromPoints(
+            Transform(r.FrontBottomLeft), Transform(r.FrontBottomRight), Transform(r.FrontTopLeft), Transform(r.FrontTopRight),
+            Transform(r.BackBottomLeft), Transform(r.BackBottomRight), Transform(r.BackTopLeft), Transform(r.BackTopRight));
+
         public Vector3D TransformDirection(Vector3D v) => new Vector3D(
             X00 * v.X + X01 * v.Y + X02 * v.Z,
             X10 * v.X + X11 * v.Y + X12 * v.Z,

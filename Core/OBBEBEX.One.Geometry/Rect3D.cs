@@ -132,6 +132,9 @@ namespace OBBEBEX.One.Geometry
 
         public static Rect3D Union(Rect3D a, Point3D p) => a.Include(p);
 
+        /// <summary>The smallest box holding all the points (Empty for none).</summary>
+        public static Rect3D Union(IEnumerable<Point3D> points) => FromPoints(points.ToArray());
+
         /// <summary>Grows this box to hold the point.</summary>
         public void Union(Point3D p) => this = Include(p);
 

@@ -41,6 +41,8 @@ namespace OBBEBEX.One.Geometry
 
         public double Length => Magnitude;
 
+        public double LengthSquared => MagnitudeSquared;
+
         public bool IsNaN() => double.IsNaN(X) || double.IsNaN(Y) || double.IsNaN(Z);
 
         /// <summary>This vector scaled to length one (NaN for the zero vector).</summary>

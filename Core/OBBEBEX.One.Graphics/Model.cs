@@ -9,7 +9,7 @@ namespace OBBEBEX.One.Graphics
     }
 
     /// <summary>Creates the scene models that renderable concepts add to a render context.</summary>
-    public interface IGraphicsFactory
+    public partial interface IGraphicsFactory
     {
     }
 }

@@ -10,15 +10,25 @@ namespace OBBEBEX.One.Graphics
         /// <summary>The composite that holds this model; set by CompositeModel.Add and Remove.</summary>
         public Model Parent { get; internal set; }
 
+        private Matrix3D transform = Matrix3D.Identity;
+        private bool isVisible = true;
+
         /// <summary>Local to parent transform.</summary>
-        public Matrix3D Transform { get; set; } = Matrix3D.Identity;
+        public Matrix3D Transform { get => transform; set { transform = value; (Implementor as IModelImplementor)?.Transform = value; } }
 
         public object Tag { get; set; }
 
-        public bool IsVisible { get; set; } = true;
+        public bool IsVisible { get => isVisible; set { isVisible = value; (Implementor as IModelImplementor)?.IsVisible = value; } }
 
         /// <summary>The renderer's counterpart of this model, made by the renderer's graphics factory.</summary>
         public object Implementor { get; set; }
+
+        /// <summary>Asks the renderer's factory for this model's implementor and ties the two together.</summary>
+        protected void CreateImplementor(IGraphicsFactory factory)
+        {
+            Implementor = factory?.CreateImplementor(this);
+            (Implementor as IModelImplementor)?.Model = this;
+        }
     }
 
     /// <summary>A model holding child models.</summary>
@@ -28,6 +38,7 @@ namespace OBBEBEX.One.Graphics
 
         public CompositeModel(IGraphicsFactory factory)
         {
+            CreateImplementor(factory);
         }
 
         public IReadOnlyList<Model> Children => children;
@@ -36,6 +47,10 @@ namespace OBBEBEX.One.Graphics
         {
             children.Add(model);
             model.Parent = this;
+            if (model.Implementor is IModelImplementor child)
+            {
+                (Implementor as ICompositeModelImplementor)?.Add(child);
+            }
         }
 
         public bool Remove(Model model)
@@ -44,6 +59,10 @@ namespace OBBEBEX.One.Graphics
             if (removed && model.Parent == this)
             {
                 model.Parent = null;
+            }
+            if (removed && model.Implementor is IModelImplementor child)
+            {
+                (Implementor as ICompositeModelImplementor)?.Remove(child);
             }
             return removed;
         }
@@ -55,6 +74,7 @@ namespace OBBEBEX.One.Graphics
                 child.Parent = null;
             }
             children.Clear();
+            (Implementor as ICompositeModelImplementor)?.Clear();
         }
     }
 
@@ -83,12 +103,17 @@ namespace OBBEBEX.One.Graphics
     {
         public LineGeometry(IReadOnlyList<IReadOnlyList<Point3D>> polylines) { Polylines = polylines; }
 
+        /// <summary>The renderer's segments of these polylines, two positions a segment.</summary>
+        public ILineGeometryImplementor Implementor { get; init; }
+
         public IReadOnlyList<IReadOnlyList<Point3D>> Polylines { get; }
     }
 
     public sealed class PointGeometry
     {
         public PointGeometry(IReadOnlyList<Point3D> positions) { Positions = positions; }
+
+        public IPointGeometryImplementor Implementor { get; init; }
 
         public IReadOnlyList<Point3D> Positions { get; }
     }
@@ -99,7 +124,12 @@ namespace OBBEBEX.One.Graphics
 
         public void AddPolyline(params Point3D[] points) => polylines.Add(points.ToArray());
 
-        public LineGeometry ToLineGeometry(IGraphicsFactory factory) => new LineGeometry(polylines.ToArray());
+        public LineGeometry ToLineGeometry(IGraphicsFactory factory)
+        {
+            var implementor = factory?.CreateImplementor(this) as ILineGeometryImplementor;
+            implementor?.Positions = polylines.SelectMany(p => p.Zip(p.Skip(1), (a, b) => new[] { a, b }).SelectMany(s => s)).ToList();
+            return new LineGeometry(polylines.ToArray()) { Implementor = implementor };
+        }
     }
 
     public sealed class PointGeometryBuilder
@@ -108,27 +138,44 @@ namespace OBBEBEX.One.Graphics
 
         public void Add(Point3D position) => positions.Add(position);
 
-        public PointGeometry ToPointGeometry(IGraphicsFactory factory) => new PointGeometry(positions.ToArray());
+        public PointGeometry ToPointGeometry(IGraphicsFactory factory)
+        {
+            var implementor = factory?.CreateImplementor(this) as IPointGeometryImplementor;
+            implementor?.Positions = positions.ToList();
+            return new PointGeometry(positions.ToArray()) { Implementor = implementor };
+        }
     }
 
     /// <summary>Lines drawn over the scene at a fixed screen thickness.</summary>
     public class AnnotationLineModel : Model
     {
-        public AnnotationLineModel(IGraphicsFactory factory) { }
+        private Color color;
+        private double thickness;
+        private LineGeometry geometry;
 
-        public Color Color { get; set; }
-        public double Thickness { get; set; }
-        public LineGeometry Geometry { get; set; }
+        public AnnotationLineModel(IGraphicsFactory factory) => CreateImplementor(factory);
+
+        private ILineModelImplementor Lines => Implementor as ILineModelImplementor;
+
+        public Color Color { get => color; set { color = value; Lines?.Color = value; } }
+        public double Thickness { get => thickness; set { thickness = value; Lines?.Thickness = value; } }
+        public LineGeometry Geometry { get => geometry; set { geometry = value; Lines?.Geometry = value?.Implementor; } }
     }
 
     /// <summary>Points drawn over the scene at a fixed screen size.</summary>
     public class AnnotationPointModel : Model
     {
-        public AnnotationPointModel(IGraphicsFactory factory) { }
+        private Color color;
+        private double size;
+        private PointGeometry geometry;
 
-        public Color Color { get; set; }
-        public double Size { get; set; }
-        public PointGeometry Geometry { get; set; }
+        public AnnotationPointModel(IGraphicsFactory factory) => CreateImplementor(factory);
+
+        private IPointModelImplementor Points => Implementor as IPointModelImplementor;
+
+        public Color Color { get => color; set { color = value; Points?.Color = value; } }
+        public double Size { get => size; set { size = value; Points?.Size = value; } }
+        public PointGeometry Geometry { get => geometry; set { geometry = value; Points?.Geometry = value?.Implementor; } }
     }
 
     /// <summary>A text at a 3D position, offset on screen.</summary>
@@ -146,32 +193,35 @@ namespace OBBEBEX.One.Graphics
         public Point3D Position { get; }
         public double OffsetX { get; }
         public double OffsetY { get; }
+
+        /// <summary>Screen depth offset that pulls the text in front of what it labels.</summary>
+        public double DepthOffset { get; set; }
+        public double WorldDepthOffset { get; set; }
+
+        /// <summary>-1 left, 0 centre, 1 right of the position.</summary>
+        public double HorizontalAlignment { get; set; }
+
+        /// <summary>-1 top, 0 centre, 1 bottom at the position.</summary>
+        public double VerticalAlignment { get; set; }
     }
 
     /// <summary>Texts that always face the camera.</summary>
     public class BillboardTextModel : Model
     {
-        public BillboardTextModel(IGraphicsFactory factory) { }
+        private Color foreground, background, borderColor;
+        private double padding, size;
+        private IList<BillboardTextItem> items = new List<BillboardTextItem>();
 
-        public Color Foreground { get; set; }
-        public Color Background { get; set; }
-        public Color BorderColor { get; set; }
-        public double Padding { get; set; }
-        public double Size { get; set; }
-        public IList<BillboardTextItem> Items { get; set; } = new List<BillboardTextItem>();
-    }
+        public BillboardTextModel(IGraphicsFactory factory) => CreateImplementor(factory);
 
-    /// <summary>A position on the view's surface, in pixels from its top left.</summary>
-    public struct Point
-    {
-        public Point(double x, double y)
-        {
-            X = x;
-            Y = y;
-        }
+        private IBillboardTextModelImplementor Texts => Implementor as IBillboardTextModelImplementor;
 
-        public double X { get; set; }
-        public double Y { get; set; }
+        public Color Foreground { get => foreground; set { foreground = value; Texts?.Foreground = value; } }
+        public Color Background { get => background; set { background = value; Texts?.Background = value; } }
+        public Color BorderColor { get => borderColor; set { borderColor = value; Texts?.BorderColor = value; } }
+        public double Padding { get => padding; set { padding = value; Texts?.Padding = value; } }
+        public double Size { get => size; set { size = value; Texts?.Size = value; } }
+        public IList<BillboardTextItem> Items { get => items; set { items = value; Texts?.Items = value; } }
     }
 
     /// <summary>The first models under a screen position, nearest first.</summary>
@@ -246,9 +296,9 @@ namespace OBBEBEX.One.Graphics
     {
         IGraphicsFactory Factory { get; }
         Model Model { get; }
-        ICamera Camera { get; }
+        Camera Camera { get; }
         ISelectionManager SelectionManager { get; }
-        IEnumerable<PointHitTestResult> HitTest(Point position);
+        IEnumerable<PointHitTestResult> HitTest(Point position, HitTestOptions options = null);
         void Invalidate();
     }
 
@@ -282,6 +332,7 @@ namespace OBBEBEX.One.Graphics.GestureManager
         Alt = 1,
         Control = 2,
         Shift = 4,
+        Windows = 8,
     }
 
     public enum MouseButton
@@ -289,6 +340,8 @@ namespace OBBEBEX.One.Graphics.GestureManager
         Left,
         Middle,
         Right,
+        XButton1,
+        XButton2,
     }
 
     public enum GestureKey
@@ -307,6 +360,12 @@ namespace OBBEBEX.One.Graphics.GestureManager
 
     public class KeyDownArgs : InputEventArgs
     {
+        public KeyDownArgs()
+        {
+        }
+
+        public KeyDownArgs(GestureKey key) => Key = key;
+
         public GestureKey Key { get; set; }
     }
 
@@ -317,15 +376,73 @@ namespace OBBEBEX.One.Graphics.GestureManager
 
     public class MouseDownArgs : MouseArgs
     {
+        public MouseDownArgs()
+        {
+        }
+
+        public MouseDownArgs(MouseButton button, Point position, ModifierKeys modifierKeys, int clickCount) =>
+            (Button, Position, ModifierKeys, ClickCount) = (button, position, modifierKeys, clickCount);
+
         public MouseButton Button { get; set; }
+        public int ClickCount { get; set; } = 1;
     }
 
     public class MouseUpArgs : MouseArgs
     {
+        public MouseUpArgs()
+        {
+        }
+
+        public MouseUpArgs(MouseButton button, Point position, ModifierKeys modifierKeys) => (Button, Position, ModifierKeys) = (button, position, modifierKeys);
+
         public MouseButton Button { get; set; }
     }
 
     public class MouseMoveArgs : MouseArgs
     {
+        public MouseMoveArgs()
+        {
+        }
+
+        public MouseMoveArgs(Point position, ModifierKeys modifierKeys) => (Position, ModifierKeys) = (position, modifierKeys);
+    }
+
+    public class MouseWheelArgs : MouseArgs
+    {
+        public MouseWheelArgs(Point position, int delta, ModifierKeys modifierKeys) => (Position, Delta, ModifierKeys) = (position, delta, modifierKeys);
+
+        public int Delta { get; }
+    }
+
+    public class MouseEnterArgs : InputEventArgs
+    {
+    }
+
+    public class MouseLeaveArgs : InputEventArgs
+    {
+    }
+
+    /// <summary>Hands a view's input events to its recognizers in turn, until one acts on it.</summary>
+    public class GestureManager
+    {
+        public IList<GestureRecognizer> Recognizers { get; } = new List<GestureRecognizer>();
+
+        public bool HandleEvent(IVisualizationView view, InputEventArgs args)
+        {
+            foreach (var recognizer in Recognizers.ToList())
+            {
+                if (recognizer.Handle(view, args))
+                {
+                    args.Handled = true;
+                    break;
+                }
+            }
+            return args.Handled;
+        }
+
+        /// <summary>Called once a rendered frame; camera inertia belongs to the renderer, so nothing moves here.</summary>
+        public virtual void OnFrame(IVisualizationView view)
+        {
+        }
     }
 }

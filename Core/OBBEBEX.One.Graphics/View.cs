@@ -10,6 +10,9 @@ namespace OBBEBEX.One.Graphics
     public class HitTestResult
     {
         public Model Model { get; set; }
+
+        /// <summary>The vertices of the hit model that were hit (the triangle's, or those inside the rectangle).</summary>
+        public int[] VertexIndices { get; set; }
     }
 
     public partial class PointHitTestResult : HitTestResult
@@ -18,8 +21,6 @@ namespace OBBEBEX.One.Graphics
 
     public partial class PartHitTestResult : HitTestResult
     {
-        /// <summary>The vertices of the hit model inside the rectangle.</summary>
-        public int[] VertexIndices { get; set; }
     }
 
     public enum RectangleHitMode
@@ -104,14 +105,6 @@ namespace OBBEBEX.One.Graphics
         SetTarget,
     }
 
-    /// <summary>A screen rectangle from its left, top, right and bottom edges.</summary>
-    public readonly record struct Rectangle(double Left, double Top, double Right, double Bottom)
-    {
-        public double Width => Right - Left;
-
-        public double Height => Bottom - Top;
-    }
-
     /// <summary>Hands clicks to a click handler.</summary>
     public class MouseClickGestureRecognizer
     {
@@ -133,7 +126,7 @@ namespace OBBEBEX.One.Graphics
     }
 
     /// <summary>The recognizers and handlers a view starts with; the view runs them.</summary>
-    public class DefaultGestureManager
+    public class DefaultGestureManager : GestureManager.GestureManager
     {
         public DefaultGestureManager(bool enableDefaultGestures)
         {
@@ -147,8 +140,6 @@ namespace OBBEBEX.One.Graphics
         }
 
         public UpdateOptions Options { get; private set; } = new UpdateOptions();
-
-        public IList<GestureRecognizer> Recognizers { get; } = new List<GestureRecognizer>();
 
         public ZoomRectangleGestureHandler ZoomRectangleGestureHandler { get; } = new ZoomRectangleGestureHandler();
 
@@ -175,6 +166,16 @@ namespace OBBEBEX.One.Graphics
     public class DefaultSelectionManager : ISelectionManager
     {
         private readonly List<Model> selected = new List<Model>();
+
+        public DefaultSelectionManager()
+        {
+        }
+
+        public DefaultSelectionManager(IGraphicsFactory factory, Color selectionColor)
+        {
+            SelectionColor = selectionColor;
+            SelectionMaterial = new ColorMaterial(factory, selectionColor);
+        }
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
@@ -225,19 +226,26 @@ namespace OBBEBEX.One.Graphics
         private Vector3D lookDirection = new Vector3D(0, 0, -1);
         private Vector3D upDirection = Vector3D.UnitZ;
 
-        public Camera(IGraphicsFactory factory)
-        {
-        }
+        public Camera(IGraphicsFactory factory) => Implementor = factory?.CreateImplementor(this) as ICameraImplementor;
+
+        /// <summary>The renderer's camera, made by the renderer's graphics factory.</summary>
+        public ICameraImplementor Implementor { get; }
 
         public event EventHandler<CameraViewChangedEventArgs> ViewChanged;
 
         public event EventHandler<CameraProjectionChangedEventArgs> ProjectionChanged;
 
-        public Point3D Position { get => position; set { position = value; ViewChanged?.Invoke(this, new CameraViewChangedEventArgs()); } }
+        public Point3D Position { get => position; set { position = value; OnViewChanged(); } }
 
-        public Vector3D LookDirection { get => lookDirection; set { lookDirection = value; ViewChanged?.Invoke(this, new CameraViewChangedEventArgs()); } }
+        public Vector3D LookDirection { get => lookDirection; set { lookDirection = value; OnViewChanged(); } }
 
-        public Vector3D UpDirection { get => upDirection; set { upDirection = value; ViewChanged?.Invoke(this, new CameraViewChangedEventArgs()); } }
+        public Vector3D UpDirection { get => upDirection; set { upDirection = value; OnViewChanged(); } }
+
+        private void OnViewChanged()
+        {
+            Implementor?.SetView(position, lookDirection, upDirection);
+            ViewChanged?.Invoke(this, new CameraViewChangedEventArgs());
+        }
 
         public double FieldOfView { get; set; } = 45;
 
@@ -252,12 +260,14 @@ namespace OBBEBEX.One.Graphics
         public void SetPerspectiveProjection(double fieldOfView, double nearPlaneDistance, double farPlaneDistance)
         {
             (IsPerspective, FieldOfView, NearPlaneDistance, FarPlaneDistance) = (true, fieldOfView, nearPlaneDistance, farPlaneDistance);
+            Implementor?.SetPerspectiveProjection(fieldOfView, nearPlaneDistance, farPlaneDistance);
             NotifyProjectionChanged();
         }
 
         public void SetOrthographicProjection(double width, double nearPlaneDistance, double farPlaneDistance)
         {
             (IsPerspective, Width, NearPlaneDistance, FarPlaneDistance) = (false, width, nearPlaneDistance, farPlaneDistance);
+            Implementor?.SetOrthographicProjection(width, nearPlaneDistance, farPlaneDistance);
             NotifyProjectionChanged();
         }
 
@@ -303,12 +313,19 @@ namespace OBBEBEX.One.Graphics
     /// <summary>A surface material.</summary>
     public abstract class Material
     {
+        /// <summary>The renderer's counterpart of this material, made by the renderer's graphics factory.</summary>
+        public object Implementor { get; protected set; }
     }
 
     /// <summary>A surface material of one colour.</summary>
     public class ColorMaterial : Material
     {
-        public ColorMaterial(IGraphicsFactory factory, Color color) => Color = color;
+        public ColorMaterial(IGraphicsFactory factory, Color color)
+        {
+            Color = color;
+            Implementor = factory?.CreateImplementor(this);
+            (Implementor as IColorMaterialImplementor)?.Color = color;
+        }
 
         public Color Color { get; }
     }

@@ -2,7 +2,7 @@ using GALDALOR.Sesam.Commons.Workbench.UI.Visualization.Measurement;
 using OBBEBEX.One.Geometry;
 using OBBEBEX.One.Graphics;
 using OBBEBEX.One.Graphics.GestureManager;
-using Point = OBBEBEX.One.Graphics.Point;
+using Point = OBBEBEX.One.Geometry.Point;
 
 namespace Tests.Workbench
 {
@@ -25,11 +25,11 @@ namespace Tests.Workbench
 
             public IGraphicsFactory Factory => null;
             public Model Model => Root;
-            public ICamera Camera => null;
+            public Camera Camera => null;
             public ISelectionManager SelectionManager => null;
             public int Invalidated { get; private set; }
 
-            public IEnumerable<PointHitTestResult> HitTest(Point position) =>
+            public IEnumerable<PointHitTestResult> HitTest(Point position, HitTestOptions options = null) =>
                 HitsByScreenX.TryGetValue(position.X, out var hit)
                     ? new[] { new PointHitTestResult { Model = Polygon, Position = hit } }
                     : Array.Empty<PointHitTestResult>();

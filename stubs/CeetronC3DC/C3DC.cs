@@ -5,7 +5,7 @@ using System.IO;
 using System.Windows.Controls;
 using OBBEBEX.One.Geometry;
 using OBBEBEX.One.Graphics.Shared.C3DC;
-using Point = OBBEBEX.One.Graphics.Point;
+using Point = OBBEBEX.One.Geometry.Point;
 
 namespace OBBEBEX.One.Graphics.Shared.C3DC
 {
@@ -62,9 +62,7 @@ namespace OBBEBEX.One.Graphics.Desktop.C3DC
 
         One.Graphics.Model IVisualizationView.Model => null;
 
-        ICamera IVisualizationView.Camera => Camera;
-
-        public IEnumerable<PointHitTestResult> HitTest(Point position) => Array.Empty<PointHitTestResult>();
+        public IEnumerable<PointHitTestResult> HitTest(Point position, HitTestOptions options = null) => Array.Empty<PointHitTestResult>();
 
         public void Invalidate() => InvalidateVisual();
 
