@@ -128,6 +128,7 @@ public partial class ShellWindow : IBindingUpdater
         var viewModel = (ShellViewModel)e.NewValue;
         viewModel.Attach(DockSite);
         viewModel.AttachBindingUpdater(this);
+        CommandBindings.AddRange(viewModel.CommandBindings);
 
         // The window size is taken from the view model on every DataContext change.
         Width = viewModel.Width;
