@@ -18,7 +18,19 @@ namespace OBBEBEX.One.Graphics
 
         public object Tag { get; set; }
 
-        public bool IsVisible { get => isVisible; set { isVisible = value; (Implementor as IModelImplementor)?.IsVisible = value; } }
+        /// <summary>A change (only) is handed to the renderer, which detaches a hidden model's visual and attaches it again.</summary>
+        public bool IsVisible
+        {
+            get => isVisible;
+            set
+            {
+                if (isVisible != value)
+                {
+                    isVisible = value;
+                    (Implementor as IModelImplementor)?.IsVisible = value;
+                }
+            }
+        }
 
         /// <summary>The renderer's counterpart of this model, made by the renderer's graphics factory.</summary>
         public object Implementor { get; set; }

@@ -226,7 +226,12 @@ namespace OBBEBEX.One.Graphics
         private Vector3D lookDirection = new Vector3D(0, 0, -1);
         private Vector3D upDirection = Vector3D.UnitZ;
 
-        public Camera(IGraphicsFactory factory) => Implementor = factory?.CreateImplementor(this) as ICameraImplementor;
+        /// <summary>A new camera projects in perspective (its defaults) until told otherwise.</summary>
+        public Camera(IGraphicsFactory factory)
+        {
+            Implementor = factory?.CreateImplementor(this) as ICameraImplementor;
+            Implementor?.SetPerspectiveProjection(FieldOfView, NearPlaneDistance, FarPlaneDistance);
+        }
 
         /// <summary>The renderer's camera, made by the renderer's graphics factory.</summary>
         public ICameraImplementor Implementor { get; }
