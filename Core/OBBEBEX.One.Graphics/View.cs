@@ -384,24 +384,63 @@ namespace OBBEBEX.One.Graphics
         {
         }
 
-        void SetView(Point3D position, Vector3D lookDirection, Vector3D upDirection, double animationTime)
-        {
-        }
+        // The camera moves at once: animating it is the renderer's.
+        void SetView(Point3D position, Vector3D lookDirection, Vector3D upDirection, double animationTime) =>
+            Camera?.SetView(position, lookDirection, upDirection);
 
-        void SetPerspectiveProjection(double fieldOfView, double nearPlaneDistance, double farPlaneDistance, double animationTime)
-        {
-        }
+        void SetPerspectiveProjection(double fieldOfView, double nearPlaneDistance, double farPlaneDistance, double animationTime) =>
+            Camera?.SetPerspectiveProjection(fieldOfView, nearPlaneDistance, farPlaneDistance);
 
-        void SetOrthographicProjection(double width, double nearPlaneDistance, double farPlaneDistance, double animationTime)
-        {
-        }
+        void SetOrthographicProjection(double width, double nearPlaneDistance, double farPlaneDistance, double animationTime) =>
+            Camera?.SetOrthographicProjection(width, nearPlaneDistance, farPlaneDistance);
 
         void FitModelToView(double animationTime)
         {
+            if (Camera != null)
+            {
+                FitModelToView(Camera.LookDirection, Camera.UpDirection, animationTime);
+            }
         }
 
+        /// <summary>Looks along the direction at the centre of the visible models, from where their bounding sphere fills the view.</summary>
         void FitModelToView(Vector3D lookDirection, Vector3D upDirection, double animationTime)
         {
+            var bounds = Model == null ? Rect3D.Empty : GetBounds(Model);
+            if (Camera == null || bounds.IsEmpty || lookDirection.LengthSquared == 0)
+            {
+                return;
+            }
+
+            var radius = Math.Max(new Vector3D(bounds.SizeX, bounds.SizeY, bounds.SizeZ).Length / 2, 1e-6);
+            var distance = Camera.IsPerspective ? radius / Math.Sin(Camera.FieldOfView * Math.PI / 360) : radius * 2;
+            var direction = lookDirection.Normalized() * distance;
+            Camera.SetView(bounds.Center - direction, direction, upDirection);
+            if (!Camera.IsPerspective)
+            {
+                Camera.SetOrthographicProjection(radius * 2, Camera.NearPlaneDistance, Camera.FarPlaneDistance);
+            }
+        }
+
+        /// <summary>The box around a model's visible parts, as the renderer measures them, in its parent's coordinates.</summary>
+        private static Rect3D GetBounds(Model model)
+        {
+            if (!model.IsVisible)
+            {
+                return Rect3D.Empty;
+            }
+            var bounds = Rect3D.Empty;
+            if (model is CompositeModel composite)
+            {
+                foreach (var child in composite.Children)
+                {
+                    bounds.Join(GetBounds(child));
+                }
+            }
+            else if (model.Implementor is IModelImplementor implementor)
+            {
+                bounds = implementor.GetBounds();
+            }
+            return model.Transform.Transform(bounds);
         }
 
         /// <summary>Writes the rendered picture to a file.</summary>
