@@ -44,6 +44,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.Wpf
       if(visualizationViewModel != null)
       {
         visualizationViewModel.VisualizationControl = VisualizationControl1;
+        CommandBindings.AddRange(visualizationViewModel.CommandBindings);
       }
     }
 

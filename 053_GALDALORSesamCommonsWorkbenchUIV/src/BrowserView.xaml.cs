@@ -22,6 +22,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             TreeControl1.PreviewMouseDoubleClick += TreeListBoxMouseDoubleClick;
             TreeControl1.Drop += TreeListBoxDrop;
             TreeControl1.ContextMenuOpening += TreeListBoxContextMenuOpening;
+            // The view model's cut, copy, paste, delete, selection and visibility commands, for the
+            // ribbon and the context menu.
+            DataContextChanged += (_, e) => { if (e.NewValue is BrowserViewModel vm) CommandBindings.AddRange(vm.CommandBindings); };
         }
 
         [SuppressMessage("Design", "RCS1163:Unused parameter.", Justification = "<Pending>")]
