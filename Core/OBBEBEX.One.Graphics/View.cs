@@ -10,6 +10,9 @@ namespace OBBEBEX.One.Graphics
     public class HitTestResult
     {
         public Model Model { get; set; }
+
+        /// <summary>The vertices of the hit model that were hit (the triangle's, or those inside the rectangle).</summary>
+        public int[] VertexIndices { get; set; }
     }
 
     public partial class PointHitTestResult : HitTestResult
@@ -18,8 +21,6 @@ namespace OBBEBEX.One.Graphics
 
     public partial class PartHitTestResult : HitTestResult
     {
-        /// <summary>The vertices of the hit model inside the rectangle.</summary>
-        public int[] VertexIndices { get; set; }
     }
 
     public enum RectangleHitMode
@@ -104,14 +105,6 @@ namespace OBBEBEX.One.Graphics
         SetTarget,
     }
 
-    /// <summary>A screen rectangle from its left, top, right and bottom edges.</summary>
-    public readonly record struct Rectangle(double Left, double Top, double Right, double Bottom)
-    {
-        public double Width => Right - Left;
-
-        public double Height => Bottom - Top;
-    }
-
     /// <summary>Hands clicks to a click handler.</summary>
     public class MouseClickGestureRecognizer
     {
@@ -133,7 +126,7 @@ namespace OBBEBEX.One.Graphics
     }
 
     /// <summary>The recognizers and handlers a view starts with; the view runs them.</summary>
-    public class DefaultGestureManager
+    public class DefaultGestureManager : GestureManager.GestureManager
     {
         public DefaultGestureManager(bool enableDefaultGestures)
         {
@@ -147,8 +140,6 @@ namespace OBBEBEX.One.Graphics
         }
 
         public UpdateOptions Options { get; private set; } = new UpdateOptions();
-
-        public IList<GestureRecognizer> Recognizers { get; } = new List<GestureRecognizer>();
 
         public ZoomRectangleGestureHandler ZoomRectangleGestureHandler { get; } = new ZoomRectangleGestureHandler();
 
@@ -175,6 +166,16 @@ namespace OBBEBEX.One.Graphics
     public class DefaultSelectionManager : ISelectionManager
     {
         private readonly List<Model> selected = new List<Model>();
+
+        public DefaultSelectionManager()
+        {
+        }
+
+        public DefaultSelectionManager(IGraphicsFactory factory, Color selectionColor)
+        {
+            SelectionColor = selectionColor;
+            SelectionMaterial = new ColorMaterial(factory, selectionColor);
+        }
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
@@ -225,19 +226,31 @@ namespace OBBEBEX.One.Graphics
         private Vector3D lookDirection = new Vector3D(0, 0, -1);
         private Vector3D upDirection = Vector3D.UnitZ;
 
+        /// <summary>A new camera projects in perspective (its defaults) until told otherwise.</summary>
         public Camera(IGraphicsFactory factory)
         {
+            Implementor = factory?.CreateImplementor(this) as ICameraImplementor;
+            Implementor?.SetPerspectiveProjection(FieldOfView, NearPlaneDistance, FarPlaneDistance);
         }
+
+        /// <summary>The renderer's camera, made by the renderer's graphics factory.</summary>
+        public ICameraImplementor Implementor { get; }
 
         public event EventHandler<CameraViewChangedEventArgs> ViewChanged;
 
         public event EventHandler<CameraProjectionChangedEventArgs> ProjectionChanged;
 
-        public Point3D Position { get => position; set { position = value; ViewChanged?.Invoke(this, new CameraViewChangedEventArgs()); } }
+        public Point3D Position { get => position; set { position = value; OnViewChanged(); } }
 
-        public Vector3D LookDirection { get => lookDirection; set { lookDirection = value; ViewChanged?.Invoke(this, new CameraViewChangedEventArgs()); } }
+        public Vector3D LookDirection { get => lookDirection; set { lookDirection = value; OnViewChanged(); } }
 
-        public Vector3D UpDirection { get => upDirection; set { upDirection = value; ViewChanged?.Invoke(this, new CameraViewChangedEventArgs()); } }
+        public Vector3D UpDirection { get => upDirection; set { upDirection = value; OnViewChanged(); } }
+
+        private void OnViewChanged()
+        {
+            Implementor?.SetView(position, lookDirection, upDirection);
+            ViewChanged?.Invoke(this, new CameraViewChangedEventArgs());
+        }
 
         public double FieldOfView { get; set; } = 45;
 
@@ -252,12 +265,14 @@ namespace OBBEBEX.One.Graphics
         public void SetPerspectiveProjection(double fieldOfView, double nearPlaneDistance, double farPlaneDistance)
         {
             (IsPerspective, FieldOfView, NearPlaneDistance, FarPlaneDistance) = (true, fieldOfView, nearPlaneDistance, farPlaneDistance);
+            Implementor?.SetPerspectiveProjection(fieldOfView, nearPlaneDistance, farPlaneDistance);
             NotifyProjectionChanged();
         }
 
         public void SetOrthographicProjection(double width, double nearPlaneDistance, double farPlaneDistance)
         {
             (IsPerspective, Width, NearPlaneDistance, FarPlaneDistance) = (false, width, nearPlaneDistance, farPlaneDistance);
+            Implementor?.SetOrthographicProjection(width, nearPlaneDistance, farPlaneDistance);
             NotifyProjectionChanged();
         }
 
@@ -303,12 +318,19 @@ namespace OBBEBEX.One.Graphics
     /// <summary>A surface material.</summary>
     public abstract class Material
     {
+        /// <summary>The renderer's counterpart of this material, made by the renderer's graphics factory.</summary>
+        public object Implementor { get; protected set; }
     }
 
     /// <summary>A surface material of one colour.</summary>
     public class ColorMaterial : Material
     {
-        public ColorMaterial(IGraphicsFactory factory, Color color) => Color = color;
+        public ColorMaterial(IGraphicsFactory factory, Color color)
+        {
+            Color = color;
+            Implementor = factory?.CreateImplementor(this);
+            (Implementor as IColorMaterialImplementor)?.Color = color;
+        }
 
         public Color Color { get; }
     }
@@ -362,24 +384,63 @@ namespace OBBEBEX.One.Graphics
         {
         }
 
-        void SetView(Point3D position, Vector3D lookDirection, Vector3D upDirection, double animationTime)
-        {
-        }
+        // The camera moves at once: animating it is the renderer's.
+        void SetView(Point3D position, Vector3D lookDirection, Vector3D upDirection, double animationTime) =>
+            Camera?.SetView(position, lookDirection, upDirection);
 
-        void SetPerspectiveProjection(double fieldOfView, double nearPlaneDistance, double farPlaneDistance, double animationTime)
-        {
-        }
+        void SetPerspectiveProjection(double fieldOfView, double nearPlaneDistance, double farPlaneDistance, double animationTime) =>
+            Camera?.SetPerspectiveProjection(fieldOfView, nearPlaneDistance, farPlaneDistance);
 
-        void SetOrthographicProjection(double width, double nearPlaneDistance, double farPlaneDistance, double animationTime)
-        {
-        }
+        void SetOrthographicProjection(double width, double nearPlaneDistance, double farPlaneDistance, double animationTime) =>
+            Camera?.SetOrthographicProjection(width, nearPlaneDistance, farPlaneDistance);
 
         void FitModelToView(double animationTime)
         {
+            if (Camera != null)
+            {
+                FitModelToView(Camera.LookDirection, Camera.UpDirection, animationTime);
+            }
         }
 
+        /// <summary>Looks along the direction at the centre of the visible models, from where their bounding sphere fills the view.</summary>
         void FitModelToView(Vector3D lookDirection, Vector3D upDirection, double animationTime)
         {
+            var bounds = Model == null ? Rect3D.Empty : GetBounds(Model);
+            if (Camera == null || bounds.IsEmpty || lookDirection.LengthSquared == 0)
+            {
+                return;
+            }
+
+            var radius = Math.Max(new Vector3D(bounds.SizeX, bounds.SizeY, bounds.SizeZ).Length / 2, 1e-6);
+            var distance = Camera.IsPerspective ? radius / Math.Sin(Camera.FieldOfView * Math.PI / 360) : radius * 2;
+            var direction = lookDirection.Normalized() * distance;
+            Camera.SetView(bounds.Center - direction, direction, upDirection);
+            if (!Camera.IsPerspective)
+            {
+                Camera.SetOrthographicProjection(radius * 2, Camera.NearPlaneDistance, Camera.FarPlaneDistance);
+            }
+        }
+
+        /// <summary>The box around a model's visible parts, as the renderer measures them, in its parent's coordinates.</summary>
+        private static Rect3D GetBounds(Model model)
+        {
+            if (!model.IsVisible)
+            {
+                return Rect3D.Empty;
+            }
+            var bounds = Rect3D.Empty;
+            if (model is CompositeModel composite)
+            {
+                foreach (var child in composite.Children)
+                {
+                    bounds.Join(GetBounds(child));
+                }
+            }
+            else if (model.Implementor is IModelImplementor implementor)
+            {
+                bounds = implementor.GetBounds();
+            }
+            return model.Transform.Transform(bounds);
         }
 
         /// <summary>Writes the rendered picture to a file.</summary>
