@@ -5,17 +5,23 @@ using MELVENIX.Sesam.SifApi.Core;
 namespace Tests.CapacityModel;
 
 /// <summary>
-/// Element fatigue as the fatigue verb runs it: the engine's S-N curves read from beside the
-/// assembly in SI units, a stress history compressed to its turning points, rain-flow counted
+/// Element fatigue as the fatigue verb runs it: an S-N curve library file read in SI units, a stress history compressed to its turning points, rain-flow counted
 /// and summed by Miner's rule.
 /// </summary>
 public class FatigueDamageTests
 {
     private const double MPa = 1.0e6;
 
-    private static ISnCurveSpecification CurveD() =>
-        SnCurveLibraryFactory.Create(AppContext.BaseDirectory, UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create()))
-            .GetSnCurveSpecification("DEFAULT_REGULAR", "D");
+    // A two-slope test curve of the engine library's layout: m 3, log a 12; m 5, log a 15; reference thickness 20 mm, exponent 0.25.
+    private static ISnCurveLibrary Library()
+    {
+        var folder = Directory.CreateTempSubdirectory("sn-curves-").FullName;
+        File.WriteAllText(Path.Combine(folder, "EngineDefinedSnCurves.txt"),
+            "\\BEGINSNSPEC{TEST}\nD & 3 & 12 & 5 & 15 & NaN & NaN & 0 & 20 & 0 & 0.25 & NaN & NaN & NaN & NaN & NaN \\\\\n\\ENDSNSPEC\n");
+        return SnCurveLibraryFactory.Create(folder, UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create()));
+    }
+
+    private static ISnCurveSpecification CurveD() => Library().GetSnCurveSpecification("TEST", "D");
 
     [Fact]
     public void StressHistoryDamageIsMinersSumOverItsRainflowCyclesOnTheCurve()
@@ -26,8 +32,8 @@ public class FatigueDamageTests
 
         double damage = FatigueDamageComputerFactory.Create(CurveD(), 1.0, 1.0).FatigueDamage(cycles.Cycles);
 
-        // Both ranges lie above the knee (52.6 MPa): N = 10^12.164 / S^3 with S in MPa.
-        Assert.Equal((Math.Pow(60, 3) + Math.Pow(200, 3)) / Math.Pow(10, 12.164), damage, 12);
+        // Both ranges lie above the knee (31.6 MPa): N = 10^12 / S^3 with S in MPa.
+        Assert.Equal((Math.Pow(60, 3) + Math.Pow(200, 3)) / Math.Pow(10, 12), damage, 12);
     }
 
     [Fact]
@@ -36,9 +42,9 @@ public class FatigueDamageTests
         var curve = CurveD();
         var damage = FatigueDamageComputerFactory.Create(curve, 1.0, 1.0);
 
-        Assert.Equal(1000 * Math.Pow(40, 5) / Math.Pow(10, 15.606), damage.FatigueDamage([(1000.0, 40 * MPa)]), 12);
-        // The segments meet where the two lines cross: 10^((15.606 - 12.164) / 2) MPa.
-        Assert.Equal(Math.Pow(10, (15.606 - 12.164) / 2) * MPa, ((ISnCurveComputeSpecification)curve).CS0, 1);
+        Assert.Equal(1000 * Math.Pow(20, 5) / Math.Pow(10, 15), damage.FatigueDamage([(1000.0, 20 * MPa)]), 12);
+        // The segments meet where the two lines cross: 10^((15 - 12) / 2) MPa.
+        Assert.Equal(Math.Pow(10, (15 - 12) / 2.0) * MPa, ((ISnCurveComputeSpecification)curve).CS0, 1);
     }
 
     [Fact]
@@ -54,8 +60,8 @@ public class FatigueDamageTests
     {
         var data = ThicknessCorrectionDataFactory.Create(CurveD());
 
-        Assert.Equal(Math.Pow(50.0 / 25.0, 0.20), new ThicknessCorrectionComputer(0.050, data, CoreDefinitions.SesamCoreContext.SesamCore).ThicknessCorrectionFactors[0], 12);
-        Assert.Equal(1.0, new ThicknessCorrectionComputer(0.020, data, CoreDefinitions.SesamCoreContext.SesamCore).ThicknessCorrectionFactors[0]);
+        Assert.Equal(Math.Pow(50.0 / 20.0, 0.25), new ThicknessCorrectionComputer(0.050, data, CoreDefinitions.SesamCoreContext.SesamCore).ThicknessCorrectionFactors[0], 12);
+        Assert.Equal(1.0, new ThicknessCorrectionComputer(0.015, data, CoreDefinitions.SesamCoreContext.SesamCore).ThicknessCorrectionFactors[0]);
     }
 
     [Fact]
@@ -88,13 +94,12 @@ public class FatigueDamageTests
     [Fact]
     public void UnknownCurveNamesAndMalformedCurveLinesAreRefused()
     {
-        var library = SnCurveLibraryFactory.Create(AppContext.BaseDirectory, UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create()));
-        Assert.Contains("Not valid SN-Curve name", Assert.Throws<ApplicationException>(() => library.GetSnCurveSpecification("DEFAULT_REGULAR", "Z")).Message);
+        Assert.Contains("Not valid SN-Curve name", Assert.Throws<ApplicationException>(() => Library().GetSnCurveSpecification("TEST", "Z")).Message);
 
         var file = Path.GetTempFileName();
         try
         {
-            File.WriteAllText(file, "\\BEGINSNSPEC{USER}\nD & 3.0 & 12.164 \\\\\n\\ENDSNSPEC\n");
+            File.WriteAllText(file, "\\BEGINSNSPEC{USER}\nD & 3.0 & 12.0 \\\\\n\\ENDSNSPEC\n");
             Assert.Throws<ApplicationException>(() => SnCurveLibraryFactory.Create([file], UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create())));
         }
         finally
