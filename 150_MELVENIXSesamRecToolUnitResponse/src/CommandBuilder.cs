@@ -1,6 +1,7 @@
 using MELVENIX.One.Workflow.CommandModel.ExecutableCommands;
 using MELVENIX.Sesam.RecTool.UnitResponseGenerator.Execution;
 using MELVENIX.Sesam.RecTool.UnitResponseGenerator.Execution.WadamHelperCommands;
+using MELVENIX.Sesam.Commons.HydroCommands.Wadam;
 using Microsoft.Extensions.Logging;
 using System;
 using System.ComponentModel.Composition;
@@ -28,7 +29,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
         }
         public IExecutableCommand CreateWadamCommand(string executionFolder)
         {
-            var command = new WadamCommand(logger)
+            var command = new WadamCommand()
             {
                 WorkingDirectory = executionFolder
             };

@@ -33,7 +33,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
                 {
                     // Only a task fault that fails the whole job cancels the run; other events are
                     // ignored.
-                    if (e.EventType != TaskExecutionEventType.TaskFault) return;
+                    if (e.EventType != TaskExecutionEventType.TaskFaulted) return;
                     if (!e.JobHasFailed) return;
                     failedExecutionEvent = e;
                     // Cancelling marks the failure, so the check after ExecuteAsync can tell a

@@ -38,7 +38,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
                 commandBuilder.CreateTemplateCommand(ctx, analysis.InputFolder),
                 commandBuilder.CreateSestraCommand(ctx.ExecutionFolder),
                 new MoveResultCommand(ctx, analysis.OutputFolder),})
-            { ContinueOnError = false, RunSequentially = true };
+            { ContinueOnError = false, FetchInput = true, RunSequentially = true };
 
             return lineLoadsCmd;
         }

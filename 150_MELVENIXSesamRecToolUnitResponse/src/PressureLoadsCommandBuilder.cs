@@ -49,7 +49,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
                     commandBuilder.CreateRestoreModelsAfterWadamCommand(ctx.ExecutionFolder,  ctx.Prefix, new Lazy<string[]>(() => (string[])modelsForWadamCommand.GetTaskResult(null))),
                     commandBuilder.CreateSestraCommand(ctx.ExecutionFolder),
                     new MoveResultCommand(ctx, analysis.OutputFolder),})
-                { ContinueOnError = false, RunSequentially = true });
+                { ContinueOnError = false, FetchInput = true, RunSequentially = true });
                 }
             }
             return commands;

@@ -67,7 +67,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
                 commandBuilder.CreateWadamCommand(executionFolder!),
                 new MoveWasimF2TAnalysisInputsToOutputCommand(ctx,    outputFolder)
                 }.ToArray())
-            { RunSequentially = true, ContinueOnError = false };
+            { RunSequentially = true, ContinueOnError = false, FetchInput = true };
 
             await ExecuteCommandRunner(command, logger!);
         }

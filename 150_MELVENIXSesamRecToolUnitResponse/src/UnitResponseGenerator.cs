@@ -81,7 +81,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
             {
                 RunSequentially = isSequential,
                 MaxDegreeOfParallelism = maxDegreeOfParallelism,
-                ContinueOnError = false,
+                ContinueOnError = false, FetchInput = true,
             };
             await ExecuteCommandRunner(command, logger);
 

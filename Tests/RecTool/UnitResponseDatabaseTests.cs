@@ -1,10 +1,11 @@
-using MELVENIX.Sesam.RecTool.MMF.Converter;
 using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
 using MELVENIX.Sesam.SifApi.IO;
+using Tests.Host;
 
 namespace Tests.RecTool;
 
-/// <summary>A unit-response SIN database turned into the memory-mapped .bin format and read back (issue 8, job 1).</summary>
+/// <summary>A unit-response SIN database turned into the memory-mapped .bin format by `score precompute convert` and read
+/// back (issue 8, job 1).</summary>
 public sealed class UnitResponseDatabaseTests : IDisposable
 {
     private readonly string folder = Directory.CreateTempSubdirectory("rectool-db").FullName;
@@ -45,9 +46,12 @@ public sealed class UnitResponseDatabaseTests : IDisposable
     public void SinDatabaseConvertedToBinaryReadsBackTheSameDisplacementsAndLoadSums()
     {
         var sin = WriteDatabase();
-        var bin = Path.Combine(folder, "L1.bin");
+        var output = Directory.CreateDirectory(Path.Combine(folder, "out")).FullName;
 
-        new MemoryMappedFileConverter().ConvertSinToBinary(sin, bin);
+        var (exitCode, _) = AppRunner.Run("score", "score.dll", folder, new Dictionary<string, string>(), "precompute", "convert", "-i", sin, "-o", output);
+
+        Assert.Equal(0, exitCode);
+        var bin = Path.Combine(output, "L1.bin");
 
         using var fromSin = new DataSourceSIN(sin);
         using var fromBin = new DataSourceMMF(bin);

@@ -36,7 +36,7 @@ public class SestraCommand : SesamWorkerCommand<SesamExecutableContext>
     private void Task_TaskStatusChanged(TaskStatusEvent obj)
     {
         // Only failures are logged; all other status changes are ignored.
-        if (obj.EventType != TaskProgressEventType.Failed) 
+        if (obj.EventType != TaskProgressEventType.TaskFaulted) 
             return;
 
         var stepContext = (SesamExecutableContext)obj.Context;
