@@ -7,8 +7,8 @@ using OBBEBEX.One.TaskExecution.ExecutionModel.Core;
 namespace MELVENIX.One.Workflow.CommandExecution
 {
     /// <summary>
-    /// Runs a command's task as one job on the task processors of 106 (as many as given), passing each job
-    /// event on and logging the job's failure; disposing it stops the processors.
+    /// Runs a command's task as one job on the task processors of 106 (as many as given) and passes each job event
+    /// on (a failure as the fault of a task, logged when nobody handles the events); disposing it stops the processors.
     /// </summary>
     public sealed class CommandRunner : IDisposable
     {
@@ -30,7 +30,13 @@ namespace MELVENIX.One.Workflow.CommandExecution
             var job = new TaskExecutionJob(command.GetExecutableTask(), command.GetTaskInput(input), TaskExecutionJob.DefaultPriority, false) { JobName = jobName };
             job.AddCallback(e =>
             {
-                if (e.EventType == TaskExecutionEventType.Failed) logger.LogError(e.Message);
+                if (e.JobHasFailed)
+                {
+                    // The job fails when one of the command's tasks faults: handed on as that fault, with its error.
+                    e = TaskExecutionEvent.New(e.JobId, TaskExecutionEventType.TaskFaulted, e.JobState, e.Message);
+                    e.ErrorInfo = job.CurrentErrorInfo;
+                    if (ExecutionEvent == null) logger.LogError(e.Message);
+                }
                 ExecutionEvent?.Invoke(e);
             });
             client.QueueJob(job, false);

@@ -70,7 +70,7 @@ public sealed class UnitResponseGeneratorTests : IDisposable
         var failures = new List<string>();
         using (var runner = new CommandRunner(1, new UnitResponseGeneratorLogger(NullLogger.Instance)))
         {
-            runner.ExecutionEvent += e => { if (e.EventType == TaskExecutionEventType.Failed) failures.Add(e.Message); };
+            runner.ExecutionEvent += e => { if (e.EventType == TaskExecutionEventType.TaskFaulted && e.JobHasFailed) failures.Add(e.ErrorInfo.Exception.Message); }; // as the generator watches it
             await runner.ExecuteAsync("diffraction", diffraction, null, CancellationToken.None);
             var wadamInput = WadamInputFileWriter.ReadCards(Path.Combine(execution, "WADAM1.FEM"));
             Assert.Equal("DATE", wadamInput[0].Ident.Trim());
