@@ -6,7 +6,8 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator.Execution;
 
 /// <summary>
 /// Moves the result file the solver wrote for the analysis, &lt;Prefix&gt;R&lt;SuperElementNumber&gt;.SIN (.SIF when
-/// formatted), from the execution folder to the output folder as &lt;OutputFileName&gt;.SIN (.SIF).
+/// formatted), from the execution folder to the output folder as &lt;Prefix&gt;&lt;OutputFileName&gt;R&lt;SuperElementNumber&gt;.SIN
+/// (.SIF), the names the precompute folder is searched for (e.g. DiR1.SIN, UnitNodalR1.SIN).
 /// </summary>
 public class MoveResultCommand(UnitResponseExecutionContext context, string outputFolder) : WorkerCommand
 {
@@ -24,7 +25,7 @@ public class MoveResultCommand(UnitResponseExecutionContext context, string outp
             {
                 throw new FileNotFoundException($"No results of the {context.OutputFileName} analysis: {result} was not written.", result);
             }
-            File.Move(result, Path.Combine(outputFolder, context.OutputFileName + extension), true);
+            File.Move(result, Path.Combine(outputFolder, context.Prefix + context.OutputFileName + "R" + context.SuperElementNumber + extension), true);
         }
     }
 }
