@@ -1,8 +1,6 @@
 using MELVENIX.Sesam.RecTool.UnitResponseGenerator.Execution;
 using MELVENIX.Sesam.RecTool.Sif;
-#if HYDSIM_BLADED
 using MELVENIX.Sesam.RecTool.HydSim.Bladed;
-#endif
 using MELVENIX.Sesam.SifApi.DataTypes;
 using MELVENIX.Sesam.SifApi.IO;
 using Microsoft.Extensions.Logging;
@@ -107,7 +105,6 @@ public class AnalysisWorkspace : IUnitResponseAnalysis
         }
         if (bladedPosPath != null)
         {
-#if HYDSIM_BLADED
             var loads = PosParser.ParseFile(bladedPosPath).Item1;
             var posForcesFromRun = loads[ForcesFromRun.TOWER_LOADS_POS].Concat(loads[ForcesFromRun.MOORINGS_POS]).ToList();
 
@@ -119,9 +116,6 @@ public class AnalysisWorkspace : IUnitResponseAnalysis
             // This replaces any nodes read from the SIMA force file, so when both paths are given
             // only the Bladed nodes are kept.
             nodeIdsFromSimaForce = [.. nodesIdsFromBladedPos];
-#else
-            throw new NotSupportedException("Bladed .pos files are read by part 080 (through 055's results library), which is not in this build.");
-#endif
         }
         if (crossSectionTypes?.Length > 0)
         {
