@@ -1,4 +1,5 @@
 using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
+using MELVENIX.Sesam.RecTool.UnitResponseGenerator;
 using MELVENIX.Sesam.SifApi.IO;
 using Tests.Host;
 
@@ -86,5 +87,18 @@ public sealed class UnitResponseDatabaseTests : IDisposable
             Assert.Equal(Displacement(1, 2).Concat(Displacement(2, 2)), block);
         }
         Assert.Equal(fromSin.GetAllResultCaseMetadata().Select(m => m.ResultCaseIdExternal), fromBin.GetAllResultCaseMetadata().Select(m => m.ResultCaseIdExternal));
+    }
+
+    [Fact]
+    public async Task ConvertExpandsAWildcardAndRefusesAMissingFile()
+    {
+        File.Copy(WriteDatabase(), Path.Combine(folder, "L2.SIN"));
+        var output = Path.Combine(folder, "out"); // created by the converter
+        var converter = new PrecomputeDatabaseConverter(new CommandBuilder());
+
+        await converter.Convert(Path.Combine(folder, "L*.SIN"), output, "MMF");
+
+        Assert.Equal(["L1.bin", "L2.bin"], Directory.GetFiles(output).Select(Path.GetFileName).Order());
+        await Assert.ThrowsAsync<FileNotFoundException>(() => converter.Convert(Path.Combine(folder, "L3.SIN"), output, "MMF"));
     }
 }
