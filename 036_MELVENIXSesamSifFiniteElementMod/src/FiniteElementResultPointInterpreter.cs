@@ -263,6 +263,25 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Model
                     side = ElementSide.ElementSideInBetween;
                     method = CoreDefinitions.Method.EXT;
                     break;
+                // The SesamCore checks: the element's stress computer gives the stresses at the check's
+                // result points themselves, so they pass untransformed.
+                case SesamFatigueElementCheck.ElementStress:
+                case SesamFatigueElementCheck.ElementSurfaceStress:
+                case SesamFatigueElementCheck.NodalElementStress:
+                case SesamFatigueElementCheck.CentreElementStress:
+                case SesamFatigueElementCheck.CentreElementSurfaceStress:
+                    area = Area.WholeSection;
+                    side = ElementSide.Both;
+                    method = CoreDefinitions.Method.NoAction;
+                    break;
+                case SesamFatigueElementCheck.MiddlePlaneElementStress:
+                case SesamFatigueElementCheck.MiddlePlaneElementSurfaceStress:
+                case SesamFatigueElementCheck.CentroidalElementStress:
+                case SesamFatigueElementCheck.CentroidalElementSurfaceStress:
+                    area = Area.Middle;
+                    side = ElementSide.ElementSideInBetween;
+                    method = CoreDefinitions.Method.NoAction;
+                    break;
                 default:
                     throw new ApplicationException("FiniteElementResultPointInterpreter.ShellsAndSolids - " +
                                                    "Illegal SesamFatigueElementCheck = " + elementCheck.ToString());

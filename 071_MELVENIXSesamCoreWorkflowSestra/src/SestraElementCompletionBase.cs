@@ -65,7 +65,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
             // e.g. N/mm² to N/m² with factors 1 and 0.001 gives a multiplier of 1,000,000.
             misoselSI[2] *= (conversionFactorForce / (conversionFactorLength * conversionFactorLength));
 
-            ISesamCoreMaterial material = SesamCoreMaterialFactory<IIsotropicMaterial>.Create(sesamElementType, misoselSI);
+            ISesamCoreMaterial material = SesamCoreMaterialFactory<IIsotropicMaterial>.Create(sesamElementType, misoselSI, false);
 
             List<Point> nodes = new List<Point>();
 

@@ -49,7 +49,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra
             // clone keeps the caller's array unchanged.
             misoselSI[2] *= (conversionFactorForce / (conversionFactorLength * conversionFactorLength));
 
-            ISesamCoreMaterial material = SesamCoreMaterialFactory<IIsotropicMaterial>.Create(sesamElementType, misoselSI);
+            ISesamCoreMaterial material = SesamCoreMaterialFactory<IIsotropicMaterial>.Create(sesamElementType, misoselSI, false);
 
             List<Point> nodes = [];
             List<double> elementThicknesses = [];

@@ -21,7 +21,7 @@ public class SesamCoreElement2DFlat : SesamCoreElement
   /// The same static array instance is returned on every call, so callers share it and a change to
   /// one element's result would be seen by all flat elements.
   /// </summary>
-  private static readonly RdstressCompRef[] StressComponentSpecification2DFlat = [RdstressCompRef.PlaneStress_General_1, RdstressCompRef.PlaneStress_General_2, RdstressCompRef.PlaneStress_General_12];
+  private static readonly RdstressCompRef[] StressComponentSpecification2DFlat = [RdstressCompRef.Sigxx, RdstressCompRef.Sigyy, RdstressCompRef.Tauxy];
 
   /// <summary>
   /// Initializes a new instance of the SesamCoreElement2DFlat class with the specified element type, node

@@ -112,7 +112,7 @@ public class FatigueCheckPointHotSpot : FatigueCheckPoint, IFatigueCheckPointHot
         IsTransformedWeldNormalLinesNotAssigned = true;
         _components = [ new FiniteElementResultDescription(RdstressCompRef.Sigxx),
                         new FiniteElementResultDescription(RdstressCompRef.Sigyy),
-                        new FiniteElementResultDescription(RdstressCompRef.Sigxy)];
+                        new FiniteElementResultDescription(RdstressCompRef.Tauxy)];
     
         // There are two angle statistics, one for each possible result point (Z1 and Z2).
         HotSpotPrincipalStressAngles = new SortedDictionary<int, IAngleAnalysis>{{0, new AngleAnalysis()},{1, new AngleAnalysis()}};

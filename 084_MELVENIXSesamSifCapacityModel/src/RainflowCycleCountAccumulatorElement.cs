@@ -225,7 +225,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
 
             {
                 IPeakAndValleyData peakAndValleyData1 = PeakAndValleyCompression.ComputeElement(
-                    RdstressCompRef.RPRINC1,
+                    RdstressCompRef.S_Principle,
                     principalStress1List,
                     addFirstPoint);
 
@@ -241,7 +241,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     }
 
                     IPeakAndValleyData peakAndValleyData2 = PeakAndValleyCompression.ComputeElement(
-                        RdstressCompRef.RPRINC2,
+                        RdstressCompRef.S_Principle,
                         principalStress2List,
                         addFirstPoint);
 

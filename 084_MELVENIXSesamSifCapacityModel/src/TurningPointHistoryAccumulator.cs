@@ -52,7 +52,7 @@ public sealed class TurningPointHistoryAccumulator : ITurningPointHistoryAccumul
             var principalStress1Values = hotSpotHistories.Select(r => r.PrincipalStress[0]).ToList();
 
             var principalStress1Data = PeakAndValleyCompression.ComputeElement(
-                CoreDefinitions.RdstressCompRef.PrincipalStress1,
+                CoreDefinitions.RdstressCompRef.S_Principle,
                 principalStress1Values, false, 0);
             Accumulate(resultPointIndex, 0, principalStress1Data.PeaksAndValleys);
 
@@ -61,7 +61,7 @@ public sealed class TurningPointHistoryAccumulator : ITurningPointHistoryAccumul
                 var principalStress2Values = hotSpotHistories.Select(r => r.PrincipalStress[1]).ToList();
 
                 var principalStress2Data = PeakAndValleyCompression.ComputeElement(
-                    CoreDefinitions.RdstressCompRef.PrincipalStress2,
+                    CoreDefinitions.RdstressCompRef.S_Principle,
                     principalStress2Values, false, 0);
                 Accumulate(resultPointIndex, 1, principalStress2Data.PeaksAndValleys);
             }

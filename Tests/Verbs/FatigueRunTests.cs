@@ -16,20 +16,21 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace Tests.Verbs;
 
 /// <summary>
-/// `fatigue -s` behind its licence check: the screening workflow that FatigueAnalysisRun builds from a
-/// screening JNL, fed with element displacements by the solver engine (its stand-in) through SestraFactory,
-/// gives damage results that the run's writer lists.
+/// `fatigue -s -dd -csv stresses` behind its licence check: the screening workflow that FatigueAnalysisRun
+/// builds from a screening JNL, fed with element displacements by the solver engine (its stand-in) through
+/// SestraFactory and the handling node's completion message, gives damage results that the run's writer
+/// lists, and the element stress histories in CSV.
 /// </summary>
 public class FatigueRunTests
 {
     private static string Card(string name, params double[] values)
     {
         var lines = values.Chunk(4).Select((chunk, i) => (i == 0 ? name.PadRight(8) : new string(' ', 8))
-            + string.Concat(chunk.Select(v => v.ToString("E8", CultureInfo.InvariantCulture).PadLeft(16))));
+            + string.Concat(chunk.Select(v => v.ToString("E7", CultureInfo.InvariantCulture).PadLeft(16))));
         return string.Join(Environment.NewLine, lines);
     }
 
-    [Fact(Skip = "076's Fqus result-point planes give RDPOINTS one slot more than its IJK grid (IndexOutOfRange in Rdpoints.Initialize from SesamCoreElementStressComputer.ResultPointSpecification)")]
+    [Fact]
     public async Task ScreeningOfTwoShellElementsGivesDamageResultsInTheLisFile()
     {
         var folder = Directory.CreateTempSubdirectory("fatigue-run-").FullName;
@@ -48,8 +49,8 @@ public class FatigueRunTests
         cards.Add(Card("MISOSEL", 1, 2.1e11, 0.3, 7850, 0, 1.2e-5, 0, 3.55e8));
         File.WriteAllLines(fem, cards);
         var load = Path.Combine(folder, "L1.FEM");
-        File.WriteAllLines(load, Enumerable.Range(1, 3).Select(loadCase =>
-            Card("BNDISPL", loadCase, 3, 0, 1, 6, 1e-3 * loadCase, 0, 0, 0, 0, 0)));
+        File.WriteAllLines(load, Enumerable.Range(1, 4).Select(loadCase =>
+            Card("BNDISPL", loadCase, 3, 0, 1, 6, loadCase % 2 == 0 ? -1e-3 : 1e-3, 0, 0, 0, 0, 0)));
         File.WriteAllText(Path.Combine(folder, "input.inp"), "");
 
         var screeningModel = new SifScreeningModelJson
@@ -61,8 +62,8 @@ public class FatigueRunTests
             })]
         };
         var commands = JnlCommandHelper.ParseCommands("""
-            ASSIGN SN-CURVE DEFAULT MELVENIX2010-D-SEAFC
-            CREATE FATIGUE-CHECK-POINTS ELEMENT-CHECK CENTRE-SURFACE-POINTS BOTH-SIDES
+            ASSIGN SN-CURVE DEFAULT DEFAULT_REGULAR-D
+            CREATE FATIGUE-CHECK-POINTS ELEMENT-CHECK ELEMENT-SURFACES BOTH-SIDES
             DEFINE TIME-HISTORY-FATIGUE-TIME UNIT-TIME 0 3 1
             RUN FATIGUE-CHECK screen1 'Screening run' ELEMENT-SCREENING
             """);
@@ -80,6 +81,9 @@ public class FatigueRunTests
         var builder = new FatigueJnlWorkflowBuilder(elementModel, elementModel, screeningModel, null!, snCurves, unitAdapter, false);
         var nodes = builder.BuildWorkflow(commands).ToList();
         var checkNodes = nodes.Count(n => n is ElementFatigueCheckNode);
+        // -csv stresses: the check nodes write each element's principal stress history to the working directory.
+        CsvWriterOptions.WriteToCsv = true;
+        foreach (var checkNode in nodes.OfType<ElementFatigueCheckNode>()) checkNode.WorkingDirectory = folder;
         AggregatedFatigueCheckResult? results = null;
         nodes.AddRange([new SestraElementDisplacementHandlingNode(new SestraFactory()),
             new FatigueResultSetAggregationNode(checkNodes * builder.GetEffectiveScreeningElementCount(screeningModel)),
@@ -93,14 +97,21 @@ public class FatigueRunTests
             await network.CompleteAsync();
             await network.AwaitNetworkCompletionAsync(TimeSpan.FromSeconds(60));
         }
+        CsvWriterOptions.WriteToCsv = false;
 
         Assert.NotNull(results);
+        // Only element 1 holds the node whose displacement alternates, so only its check point is damaged.
+        double Damage(int checkPoint) => results.FatigueCheckPointResults.Single(r => r.CheckPointId == checkPoint)
+            .ResultEvaluations.SelectMany(e => e.DamageResults).Max(d => d.Damage);
+        Assert.True(Damage(1) > 0);
+        Assert.Equal(0, Damage(2));
         var lis = Path.Combine(folder, "SesamCore_screen1.lis");
         using (var writer = new StreamWriter(lis))
         {
             var specification = results.FatigueCheckPointResults.First().ElementCheckPointSpecification!;
             FatigueAnalysisRunWriter.SaveScreeningResultsToLisFile(writer, results.FatigueCheckPointResults, specification.CheckPointSide, specification.ElementCheck);
         }
-        Assert.Contains("screen1", File.ReadAllText(lis));
+        Assert.Contains(Damage(1).ToString("G5", CultureInfo.InvariantCulture), File.ReadAllText(lis));
+        Assert.Equal(5, File.ReadAllLines(Path.Combine(folder, "ElementStresses_id_1.csv")).Length); // header and four time steps
     }
 }

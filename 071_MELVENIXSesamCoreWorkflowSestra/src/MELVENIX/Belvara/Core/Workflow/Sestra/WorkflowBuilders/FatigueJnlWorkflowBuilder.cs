@@ -103,7 +103,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders
 
         private FatigueCheckPointSpecificationSestra? currentElementCheckPointSpecification;
         private TimeHistoryFatigueTime? timeHistoryDirective;
-        private SesamFatigueCheckPointElementMethod elementScreeningMethod;
+        private SesamFatigueCheckPointElementMethod elementScreeningMethod = SesamFatigueCheckPointElementMethod.Screening2D;
         /// <summary>
         /// Stays Automatic unless the journal assigns a method, and the flag below records whether
         /// it did.
