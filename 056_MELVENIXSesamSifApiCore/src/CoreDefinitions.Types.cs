@@ -640,7 +640,7 @@ public partial class CoreDefinitions
     public enum SesamFatigueElementCheck
     {
         None = 0,
-        AnyPoint = 1,
+        AnyPoint = ElementStress, // the yield check's point definition (071): the element's stress points
         // 084's SesamCore check point names the element checks by these method names: the one-layer
         // checks (middle plane, centroid, beam, XC weld) and the two-layer ones (element, nodal, centre, notch welds).
         AtticeFatigueMaxStressRangeMethod = CentroidalElementStress,

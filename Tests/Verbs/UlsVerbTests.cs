@@ -26,8 +26,12 @@ public class UlsVerbTests
         Assert.Equal(-100, (sbyte)noInput);
 
         File.WriteAllText(spec, "{ \"ModelFile\": \"T1.FEM\", \"UlsCommandFile\": \"uls.jnl\" }");
-        var (refused, _) = AppRunner.Run("score", "score.dll", folder, environment, "uls", "-i", spec, "-sp", sestra);
+        var (refused, _) = AppRunner.Run("score", "score.dll", folder, environment, "uls", "-i", spec, "-sp", sestra, "-pr");
         Assert.True((-200 & 0xFF) == refused); // a process exit code keeps the low byte of -200
         Assert.Contains("License check failed", File.ReadAllText(Path.Combine(folder, "SCORE.MLG")));
+        // -pr: the run reports its progress from its start to its end, refused or not.
+        var progress = File.ReadAllLines(Path.Combine(folder, "progress.log.jsonl"));
+        Assert.Contains("Initializing", progress.First());
+        Assert.Contains("Done", progress.Last());
     }
 }
