@@ -26,6 +26,10 @@ public class FatigueVerbTests
         Assert.Equal(1, missingInput);
         Assert.Contains("does not exist", message);
 
+        File.WriteAllText(spec, "{ \"ModelFile\": [ }");
+        var (badInput, _) = AppRunner.Run("score", "score.dll", folder, environment, "fatigue", "-i", spec, "-s", "-sp", sestra);
+        Assert.Equal(-100, (sbyte)badInput); // an input file that is no specification stops before the licence check
+
         File.WriteAllText(spec, "{ \"ModelFile\": \"T1.FEM\", \"ScreeningCommandFile\": \"screen.jnl\", \"HotSpotCommandFile\": \"hotspot.jnl\" }");
         var (noCheck, _) = AppRunner.Run("score", "score.dll", folder, environment, "fatigue", "-i", spec, "-sp", sestra);
         Assert.Equal(-100, (sbyte)noCheck);
