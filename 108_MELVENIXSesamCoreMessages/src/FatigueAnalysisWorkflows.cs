@@ -25,17 +25,17 @@ public enum FatigueAnalysisWorkflows
     PostProcessingOnly,
 
     /// <summary>
-    /// Displacements from a displacement source (a Sestra run).
+    /// Displacements from a displacement source (a Sestra run): the run's name for the command's Full.
     /// </summary>
-    DisplacementSource,
+    DisplacementSource = Full,
 
     /// <summary>
-    /// Displacements from a response reconstruction.
+    /// Displacements read from a results file: the run's name for the command's PostProcessingOnly.
     /// </summary>
-    Reconstruction,
+    Reconstruction = PostProcessingOnly,
 
     /// <summary>
-    /// A fatigue analysis requested through the API service.
+    /// A fatigue analysis requested through the API service: a full run, as the command's Full.
     /// </summary>
-    FatigueAnalysis
+    FatigueAnalysis = Full
 }

@@ -32,7 +32,8 @@ public enum UlsAnalysisWorkflows
     PostProcessLocalDisplacementProvider,
 
     /// <summary>
-    /// A Sestra run first, then post-processing with a local displacement provider.
+    /// A Sestra run first, then post-processing with a local displacement provider: the run's name for
+    /// the command's CodeCheckWithSestraRun.
     /// </summary>
-    PreProcessWithSestraLocalDisplacementProvider
+    PreProcessWithSestraLocalDisplacementProvider = CodeCheckWithSestraRun
 }
