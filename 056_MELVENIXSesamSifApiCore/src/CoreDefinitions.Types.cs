@@ -617,7 +617,7 @@ public partial class CoreDefinitions
         Legacy = 6,
         LocalCore = SesamCore,
         ReferenceSesamCore = 8,
-        ScreeningDecimation_and_PostProcessing = 9,
+        ScreeningDecimation_and_PostProcessing = SesamCore, // the fatigue run's context for on-the-fly screening (049)
         SesamA = SesamCore,
         SesamAnalyzer = 11,
         SesamCore = 12,

@@ -4,6 +4,7 @@ using MELVENIX.Sesam.Core.Jnl.Parser;
 using MELVENIX.Sesam.Core.Sestra.Shared;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using MELVENIX.Sesam.Core.Workflow.Network.Nodes;
+using MELVENIX.Sesam.Core.Workflow.Sestra.Fatigue;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Messages;
 using MELVENIX.Sesam.Core.Workflow.Sestra.Nodes;
 using MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders;
@@ -16,10 +17,9 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace Tests.Verbs;
 
 /// <summary>
-/// `fatigue -s -dd -csv stresses` behind its licence check: the screening workflow that FatigueAnalysisRun
+/// `fatigue -s [-dd] -csv stresses` behind its licence check: the screening workflow that FatigueAnalysisRun
 /// builds from a screening JNL, fed with element displacements by the solver engine (its stand-in) through
-/// SestraFactory and the handling node's completion message, gives damage results that the run's writer
-/// lists, and the element stress histories in CSV.
+/// SestraFactory, gives damage results that the run's writer lists, and the element stress histories in CSV.
 /// </summary>
 public class FatigueRunTests
 {
@@ -30,8 +30,10 @@ public class FatigueRunTests
         return string.Join(Environment.NewLine, lines);
     }
 
-    [Fact]
-    public async Task ScreeningOfTwoShellElementsGivesDamageResultsInTheLisFile()
+    [Theory]
+    [InlineData(false)] // -s -dd: the check nodes read the displacements the engine's run left in its cache
+    [InlineData(true)] // -s: the displacement provider compresses each element's stresses to peaks and valleys as they come
+    public async Task ScreeningOfTwoShellElementsGivesDamageResultsInTheLisFile(bool peakAndValley)
     {
         var folder = Directory.CreateTempSubdirectory("fatigue-run-").FullName;
         var fem = Path.Combine(folder, "T1.FEM");
@@ -78,14 +80,27 @@ public class FatigueRunTests
         var elementModel = input.GetElementModel();
         var unitAdapter = UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create());
         var snCurves = SnCurveLibraryFactory.Create([Path.Combine(AppContext.BaseDirectory, "EngineDefinedSnCurves.txt")], unitAdapter);
-        var builder = new FatigueJnlWorkflowBuilder(elementModel, elementModel, screeningModel, null!, snCurves, unitAdapter, false);
+        var builder = new FatigueJnlWorkflowBuilder(elementModel, elementModel, screeningModel, null!, snCurves, unitAdapter, peakAndValley);
         var nodes = builder.BuildWorkflow(commands).ToList();
         var checkNodes = nodes.Count(n => n is ElementFatigueCheckNode);
         // -csv stresses: the check nodes write each element's principal stress history to the working directory.
         CsvWriterOptions.WriteToCsv = true;
         foreach (var checkNode in nodes.OfType<ElementFatigueCheckNode>()) checkNode.WorkingDirectory = folder;
         AggregatedFatigueCheckResult? results = null;
-        nodes.AddRange([new SestraElementDisplacementHandlingNode(new SestraFactory()),
+        IAnalysisNetworkNode provider = new SestraElementDisplacementHandlingNode(new SestraFactory());
+        if (peakAndValley)
+        {
+            var peakAndValleyProvider = new SestraPeakAndValleyMappingNode(new SestraFactory());
+            ((IFlsDisplacementProviderSettings)peakAndValleyProvider).SetProperties(builder.GetFatigueCheckPointSpecificationSestra(), [], null!, snCurves, unitAdapter,
+                SesamCoreContext.ScreeningDecimation_and_PostProcessing, 1, builder.GetElementScreeningMethod(), builder.GetSectorMethod(),
+                builder.GetTimeHistoryDirective(), folder, ScreeningWeldNormalLineHelper.BuildDictionary(screeningModel, builder.GetSectorMethod(),
+                    builder.GetElementScreeningMethod(), builder.GetUseWeldNormalLine(), builder.GetSectorAngleDegrees()));
+            peakAndValleyProvider.PrincipalStressHistoryObserver = new NullPrincipalStressHistoryObserver();
+            peakAndValleyProvider.CheckPointIdLookup = new CheckPointIdLookup(screeningModel.ScreeningElements.ToDictionary(
+                se => elementModel.ExternalToInternalElementIds[se.Element], se => (IReadOnlyList<int>)[se.CheckPointId]));
+            provider = peakAndValleyProvider;
+        }
+        nodes.AddRange([provider,
             new FatigueResultSetAggregationNode(checkNodes * builder.GetEffectiveScreeningElementCount(screeningModel)),
             new ActionNode<AggregatedFatigueCheckResult>(r => results = r),
             AnalysisNetwork.TerminateWhen().Received<AggregatedFatigueCheckResult>()]);
