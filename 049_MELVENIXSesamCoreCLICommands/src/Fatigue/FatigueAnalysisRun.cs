@@ -1025,6 +1025,19 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                         }
 
                         break;
+                    // The element checks that the screening JNL creates (FatigueJnlWorkflowBuilder): the
+                    // writer lists both surfaces or the one asked for.
+                    case SesamFatigueElementCheck.ElementStress:
+                    case SesamFatigueElementCheck.ElementSurfaceStress:
+                    case SesamFatigueElementCheck.NodalElementStress:
+                    case SesamFatigueElementCheck.CentreElementStress:
+                    case SesamFatigueElementCheck.CentreElementSurfaceStress:
+                    case SesamFatigueElementCheck.MiddlePlaneElementStress:
+                    case SesamFatigueElementCheck.MiddlePlaneElementSurfaceStress:
+                    case SesamFatigueElementCheck.CentroidalElementStress:
+                    case SesamFatigueElementCheck.CentroidalElementSurfaceStress:
+                        FatigueAnalysisRunWriter.SaveScreeningResultsToLisFile(fileWriter, results, checkPointSide, elementCheck);
+                        break;
                     default:
                         throw new ApplicationException($"The specified ElementCheck ({elementCheck}) is not supported.");
                 }
