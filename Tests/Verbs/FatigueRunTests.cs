@@ -69,6 +69,7 @@ public class FatigueRunTests
             DEFINE TIME-HISTORY-FATIGUE-TIME UNIT-TIME 0 3 1
             RUN FATIGUE-CHECK screen1 'Screening run' ELEMENT-SCREENING
             """);
+        Assert.True(MELVENIX.Sesam.Core.Workflow.Sestra.Jnl.FatigueJnlValidator.ValidateCommandSequence(true, false, commands).IsValid);
 
         var testBin = new DirectoryInfo(AppContext.BaseDirectory);
         var input = new SestraElementDisplacementPipelineInput
