@@ -1,6 +1,7 @@
 using System.Globalization;
 using MELVENIX.Sesam.Core.CLI.Commands.Fatigue;
 using MELVENIX.Sesam.Core.Jnl.Parser;
+using MELVENIX.Sesam.Core.Sestra;
 using MELVENIX.Sesam.Core.Sestra.Shared;
 using MELVENIX.Sesam.Core.Workflow.Network;
 using MELVENIX.Sesam.Core.Workflow.Network.Nodes;
@@ -11,15 +12,17 @@ using MELVENIX.Sesam.Core.Workflow.Sestra.WorkflowBuilders;
 using MELVENIX.Sesam.Sif.CapacityModel;
 using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.SifApi.CapacityModel;
+using MELVENIX.Sesam.SifApi.IO;
 using Newtonsoft.Json;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 
 namespace Tests.Verbs;
 
 /// <summary>
-/// `fatigue -s [-dd] -csv stresses` behind its licence check: the screening workflow that FatigueAnalysisRun
-/// builds from a screening JNL, fed with element displacements by the solver engine (its stand-in) through
-/// SestraFactory, gives damage results that the run's writer lists, and the element stress histories in CSV.
+/// `fatigue -s [-dd | -p] -csv stresses` behind its licence check: the screening workflow that FatigueAnalysisRun
+/// builds from a screening JNL, fed with element displacements by the solver engine (its stand-in) or from a
+/// results file through SestraFactory, gives damage results that the run's writer lists, and the element
+/// stress histories in CSV.
 /// </summary>
 public class FatigueRunTests
 {
@@ -31,13 +34,15 @@ public class FatigueRunTests
     }
 
     [Theory]
-    [InlineData(false)] // -s -dd: the check nodes read the displacements the engine's run left in its cache
-    [InlineData(true)] // -s: the displacement provider compresses each element's stresses to peaks and valleys as they come
-    public async Task ScreeningOfTwoShellElementsGivesDamageResultsInTheLisFile(bool peakAndValley)
+    [InlineData("-dd")] // the check nodes read the displacements the engine's run left in its cache
+    [InlineData("")] // the engine's displacement provider compresses each element's stresses to peaks and valleys as they come
+    [InlineData("-p")] // the same, with the displacements read from an existing results file instead of an engine run
+    public async Task ScreeningOfTwoShellElementsGivesDamageResultsInTheLisFile(string option)
     {
+        var peakAndValley = option != "-dd";
         var folder = Directory.CreateTempSubdirectory("fatigue-run-").FullName;
         var fem = Path.Combine(folder, "T1.FEM");
-        var cards = new List<string> { Card("IDENT", 1, 1, 3, 0), Card("UNITS", 1, 1, 1, 1, 1) };
+        var cards = new List<string> { Card("IDENT", 1, 1, 3, 0), Card("UNITS", 6, 1, 1, 1, 1, 1) };
         for (var node = 1; node <= 6; node++)
         {
             cards.Add(Card("GNODE", node, node, 6, 123456));
@@ -88,18 +93,45 @@ public class FatigueRunTests
         CsvWriterOptions.WriteToCsv = true;
         foreach (var checkNode in nodes.OfType<ElementFatigueCheckNode>()) checkNode.WorkingDirectory = folder;
         AggregatedFatigueCheckResult? results = null;
-        IAnalysisNetworkNode provider = new SestraElementDisplacementHandlingNode(new SestraFactory());
-        if (peakAndValley)
+        object analysisInput = input;
+        IAnalysisNetworkNode provider = option switch
         {
-            var peakAndValleyProvider = new SestraPeakAndValleyMappingNode(new SestraFactory());
-            ((IFlsDisplacementProviderSettings)peakAndValleyProvider).SetProperties(builder.GetFatigueCheckPointSpecificationSestra(), [], null!, snCurves, unitAdapter,
+            "-dd" => new SestraElementDisplacementHandlingNode(new SestraFactory()),
+            "" => new SestraPeakAndValleyMappingNode(new SestraFactory()),
+            _ => new FlsReconstructionNode(new SestraFactory())
+        };
+        if (provider is IFlsDisplacementProviderSettings settings)
+        {
+            settings.SetProperties(builder.GetFatigueCheckPointSpecificationSestra(), [], null!, snCurves, unitAdapter,
                 SesamCoreContext.ScreeningDecimation_and_PostProcessing, 1, builder.GetElementScreeningMethod(), builder.GetSectorMethod(),
                 builder.GetTimeHistoryDirective(), folder, ScreeningWeldNormalLineHelper.BuildDictionary(screeningModel, builder.GetSectorMethod(),
                     builder.GetElementScreeningMethod(), builder.GetUseWeldNormalLine(), builder.GetSectorAngleDegrees()));
-            peakAndValleyProvider.PrincipalStressHistoryObserver = new NullPrincipalStressHistoryObserver();
-            peakAndValleyProvider.CheckPointIdLookup = new CheckPointIdLookup(screeningModel.ScreeningElements.ToDictionary(
+            settings.PrincipalStressHistoryObserver = new NullPrincipalStressHistoryObserver();
+            settings.CheckPointIdLookup = new CheckPointIdLookup(screeningModel.ScreeningElements.ToDictionary(
                 se => elementModel.ExternalToInternalElementIds[se.Element], se => (IReadOnlyList<int>)[se.CheckPointId]));
-            provider = peakAndValleyProvider;
+        }
+        if (option == "-p")
+        {
+            // The results file of an earlier engine run: the same displacements, four result cases at times 0 to 3.
+            var resultsFile = Path.Combine(folder, "R1.SIN");
+            using (var writer = SesamDataFactory.CreateWriter(resultsFile))
+            {
+                writer.CreateTab("GNODE", [6], 6);
+                writer.CreateTab("RDRESREF", [4], 4);
+                writer.CreateTab("RVNODDIS", [4, 6], 24);
+                for (var node = 1; node <= 6; node++) writer.Write("GNODE", [5, node, node, 6, 123456]);
+                for (var resultCase = 1; resultCase <= 4; resultCase++)
+                {
+                    writer.Write("RDRESREF", [10, resultCase, resultCase, resultCase, 0, 0, 1, 2, 1, resultCase - 1]);
+                    for (var node = 1; node <= 6; node++)
+                        writer.Write("RVNODDIS", [11, resultCase, node, 0, 0, node == 1 ? (resultCase % 2 == 0 ? -1e-3 : 1e-3) : 0, 0, 0, 0, 0, 0]);
+                }
+            }
+            analysisInput = new FlsReconstructionInput
+            {
+                WorkingDirectory = folder, ModelFile = fem, SelectedElements = [1, 2], NumberOfReconstructionThreads = 1, NumberOfProcessingThreads = 1,
+                Screen = true, ScreeningElementIds = [1, 2], DisplacementResultFile = resultsFile, ReadDisplacementsFromFile = true
+            };
         }
         nodes.AddRange([provider,
             new FatigueResultSetAggregationNode(checkNodes * builder.GetEffectiveScreeningElementCount(screeningModel)),
@@ -109,7 +141,7 @@ public class FatigueRunTests
         using (var network = new AnalysisNetwork(1))
         {
             await network.Define(nodes!, false);
-            await network.PostMessageAsync(input);
+            await network.PostMessageAsync(analysisInput);
             await network.CompleteAsync();
             await network.AwaitNetworkCompletionAsync(TimeSpan.FromSeconds(60));
         }
