@@ -315,7 +315,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             {
                 switch (stressCompRef)
                 {
-                    case RdstressCompRef.SxAtXWith0Tx:
+                    case RdstressCompRef.BeamCurved_planeStressInPlaneBend:
                         forcesCompRef.Add(RdforcesCompRef.DistributedForceFx);
                         break;
                     case RdstressCompRef.SxAtXWithTx:

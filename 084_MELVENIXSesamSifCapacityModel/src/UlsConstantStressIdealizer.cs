@@ -659,7 +659,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                                         int componentIdx = 0;
                                         foreach (CoreDefinitions.RdstressCompRef item1 in stress.StressComponents)
                                         {
-                                            if (item1 == CoreDefinitions.RdstressCompRef.NormalX)
+                                            if (item1 == CoreDefinitions.RdstressCompRef.Sigxx)
                                             {
                                                 stressComponentPositions[0] = componentIdx;
                                                 // The counter only advances on a recognised
@@ -668,12 +668,12 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                                                 ++componentIdx;
 
                                             }
-                                            if (item1 == CoreDefinitions.RdstressCompRef.NormalY)
+                                            if (item1 == CoreDefinitions.RdstressCompRef.Sigyy)
                                             {
                                                 stressComponentPositions[1] = componentIdx;
                                                 ++componentIdx;
                                             }
-                                            if (item1 == CoreDefinitions.RdstressCompRef.Tau)
+                                            if (item1 == CoreDefinitions.RdstressCompRef.Tauxy)
                                             {
                                                 stressComponentPositions[2] = componentIdx;
                                                 ++componentIdx;

@@ -85,7 +85,10 @@ public class FatigueRunTests
         };
         var elementModel = input.GetElementModel();
         var unitAdapter = UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create());
-        var snCurves = SnCurveLibraryFactory.Create([Path.Combine(AppContext.BaseDirectory, "EngineDefinedSnCurves.txt")], unitAdapter);
+        // A two-slope test curve in the engine library's layout (the standards' curves are not in the tree).
+        var curveFile = Path.Combine(folder, "EngineDefinedSnCurves.txt");
+        File.WriteAllText(curveFile, "\\BEGINSNSPEC{DEFAULT_REGULAR}\nD & 3 & 12 & 5 & 15 & NaN & NaN & 0 & 20 & 0 & 0.25 & NaN & NaN & NaN & NaN & NaN \\\\\n\\ENDSNSPEC\n");
+        var snCurves = SnCurveLibraryFactory.Create([curveFile], unitAdapter);
         var builder = new FatigueJnlWorkflowBuilder(elementModel, elementModel, screeningModel, null!, snCurves, unitAdapter, peakAndValley);
         var nodes = builder.BuildWorkflow(commands).ToList();
         var checkNodes = nodes.Count(n => n is ElementFatigueCheckNode);
