@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
-using static GALDALOR.HydroD.HydroModeling.Contour;
 
 namespace GALDALOR.HydroD.HydroD4JsTranslate
 {

@@ -8,6 +8,7 @@ using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.Core;
 using GALDALOR.Sesam.Commons.Licensing;
 using GALDALOR.Sesam.Commons.Workbench.UI.Shell;
+using GALDALOR.Sesam.WorkspaceAdapters;
 
 namespace HydroD.SessionHost
 {
@@ -50,7 +51,7 @@ namespace HydroD.SessionHost
             // The save-on-exit flag is passed to the scripted mode services as well as being kept
             // for Dispose.
             bootstrapper.AddServices(container => container.AddScriptedModeServices(saveOnExit));
-            bootstrapper.ConfigureServices(container => container
+            bootstrapper.ConfigureServices(container => container.RegisterWorkspaceServiceAdapters()
                     .ConfigureSerialization()
                     .RegisterConceptTypes(typeof(PlotsFolder).Assembly));
             containerAdapter = bootstrapper.Run();

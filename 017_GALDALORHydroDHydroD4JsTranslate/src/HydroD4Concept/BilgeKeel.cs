@@ -1,3 +1,4 @@
+using GALDALOR.HydroD.HydroModeling;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

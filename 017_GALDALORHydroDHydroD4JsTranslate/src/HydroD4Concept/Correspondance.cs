@@ -1,3 +1,4 @@
+using GALDALOR.HydroD.Analysis.Wadam;
 using System;
 using System.Text;
 

@@ -4,7 +4,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using GALDALOR.HydroD.HydroModeling;
 using GALDALOR.Sesam.Commons.ElementModel;
-using GALDALOR.Sesam.Commons.Utility;
 
 namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
 {

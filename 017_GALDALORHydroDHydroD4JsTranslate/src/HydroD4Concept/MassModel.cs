@@ -1,6 +1,5 @@
 using GALDALOR.HydroD.HydroModeling;
 using GALDALOR.Sesam.Commons.ElementModel;
-using GALDALOR.Sesam.Commons.Utility;
 using System;
 using System.Text;
 

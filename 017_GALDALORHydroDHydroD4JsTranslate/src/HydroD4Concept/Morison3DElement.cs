@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Text;
-using GALDALOR.HydroD.Analysis.Exceptions;
 using GALDALOR.HydroD.Analysis.Wadam;
 using GALDALOR.HydroD.HydroModeling;
 using GALDALOR.Sesam.Commons.ElementModel;
-using GALDALOR.Sesam.Commons.Utility;
 
 namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
 {

@@ -1,7 +1,5 @@
 using GALDALOR.HydroD.HydroModeling;
 using GALDALOR.Sesam.Commons.ElementModel;
-using GALDALOR.Sesam.Commons.Utility;
-using GALDALOR.HydroD.Analysis.Exceptions;
 
 namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
 {

@@ -1,4 +1,3 @@
-using HydroD4JsTranslateApp;
 using System;
 
 namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept

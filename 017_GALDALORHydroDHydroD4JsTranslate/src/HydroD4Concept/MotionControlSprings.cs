@@ -1,4 +1,3 @@
-using HydroD4JsTranslateApp;
 using String=System.String;
 using System;
 using GALDALOR.HydroD.HydroModeling;

@@ -1,5 +1,4 @@
 using System.Text;
-using HydroD4JsTranslateApp;
 using String=System.String;
 using System;
 using System.Globalization;

@@ -1,5 +1,4 @@
 using System.Text;
-using GALDALOR.HydroD.HydroD4JsTranslate.Extensions;
 
 namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
 {

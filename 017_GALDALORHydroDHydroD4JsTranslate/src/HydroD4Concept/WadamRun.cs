@@ -1,3 +1,6 @@
+using GALDALOR.HydroD.Analysis.Wadam;
+using Prop = GALDALOR.HydroD.Analysis.Wadam.WadamAnalysis.Properties;
+using Type = GALDALOR.HydroD.Analysis.Wadam.WadamAnalysis.Types;
 using System.Text;
 
 namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept;

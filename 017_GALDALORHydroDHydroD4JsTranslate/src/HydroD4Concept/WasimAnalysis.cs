@@ -340,7 +340,7 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
                 // hash of the text "Infinite" that setExecutionAlgorithmInfiniteDepth writes.
                 if (infiniteDepth == "Infinite")
                 {
-                    var hash = infiniteDepth.GetHashCode(useInvariantForNumbers: true);
+                    var hash = infiniteDepth.GetHashCode(true);
                     translatedString.AppendLine(
                         $"{conceptName}.WaterDepthHashCodeUsedForRunGeneration = {hash.Int};"
                     );
@@ -438,7 +438,7 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
         private string TranslateProperty_setTimeStepTransientPeriod(string conceptName, string dataInfo, string cleanJsFilePath, string workspaceFolderPath)
         {
             var trimmedDataInfo = dataInfo.Trim();
-            var hash = trimmedDataInfo.GetHashCode(useInvariantForNumbers: true);
+            var hash = trimmedDataInfo.GetHashCode(true);
             var translatedString = new StringBuilder();
 
             translatedString.AppendLine($"{conceptName}.LengthOfTransient = {trimmedDataInfo};");
@@ -606,7 +606,7 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
         public string TranslateProperty_setSimulationVelocity(string conceptName, string dataInfo, string cleanJsFilePath, string workspaceFolderPath)
         {
             var trimmedDataInfo = dataInfo.Trim();
-            var hash = trimmedDataInfo.GetHashCode(useInvariantForNumbers: true);
+            var hash = trimmedDataInfo.GetHashCode(true);
             var translatedString = new StringBuilder();
             translatedString.AppendLine($"{conceptName}.SimulationVelocity = {trimmedDataInfo};");
             translatedString.AppendLine($"{conceptName}.SimulationVelocityHashCodeUsedForRunGeneration = {hash.Int};");
@@ -870,7 +870,7 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             // FinalizeTranslation writes for a generated setup.
             if (depthType == WasimAnalysisOptions.DepthType.Infinite)
             {
-                var hash = WasimAnalysisOptions.DepthType.Infinite.ToString().GetHashCode(useInvariantForNumbers: true);
+                var hash = WasimAnalysisOptions.DepthType.Infinite.ToString().GetHashCode(true);
                 translatedString.AppendLine($"{conceptName}.WaterDepthHashCodeUsedForRunGeneration = {hash.Int};");
             }
             return translatedString.ToString();             

@@ -1,4 +1,3 @@
-using GALDALOR.HydroD.Analysis.SourceAndOffbodyPoints;
 using GALDALOR.HydroD.Analysis.Wasim;
 using System;
 using System.Linq;
