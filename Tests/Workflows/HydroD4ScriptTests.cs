@@ -1,0 +1,104 @@
+using System.Reflection;
+using GALDALOR.Commons.ModelCore;
+using GALDALOR.Sesam.Commons.ApplicationCore;
+using GALDALOR.Sesam.Commons.ConceptCore;
+using GALDALOR.Sesam.WorkspaceAdapters;
+using OBBEBEX.Sigma.ApplicationCore;
+using OBBEBEX.Sigma.ApplicationCore.Autofac;
+using OBBEBEX.Sigma.Scripting.Core;
+
+namespace Tests.Workflows;
+
+/// <summary>
+/// A HydroD 4 clean js-file run as a workspace command file: the workspace service that 022's session composes
+/// (097's adapters registered over the scripted-mode services) translates it with 017 and runs the translation.
+/// </summary>
+public class HydroD4ScriptTests
+{
+    private const string Separator = "// ***********************************************************";
+
+    [Fact]
+    public void AHydroD410ScriptIsTranslatedBesideTheWorkspaceAndRun()
+    {
+        var (service, folder) = CreateWorkspace();
+        var script = WriteScript(folder, "D4.10-01",
+            "HydroModel1 = HydroModel(HydroModelFloating);",
+            "PanelModel1 = PanelModel(HydroModel1, ElementEnumsFEMFile, \"./T1.FEM\", false, true);",
+            "LoadingCondition1 = LoadingCondition(HydroModel1, 2.5, 0, 0);",
+            "WadamRun1 = WadamRun(Analyses);\nWadamRun1.setHydroModel(HydroModel1);\nWadamRun1.setLoadingCondition(LoadingCondition1);");
+
+        service.ExecuteCommandFile(script);
+
+        var translated = File.ReadAllText(Path.Combine(folder, "ws", "hydrod4_translated.js"));
+        Assert.Contains("PanelModel1 = new PanelModel(HydroModel1, \"PanelModel1\");", translated);
+        Assert.Contains("PanelModel1.SymmetryYZ = true;", translated);
+        Assert.Contains("LoadingCondition1 = new LoadingCondition(HydroModel1, \"LoadingCondition1\");", translated);
+        Assert.Contains("WadamRun1 = new WadamAnalysis(Analyses, \"WadamRun1\");", translated);
+        Assert.Contains("WadamRun1.HydroModel = HydroModel1;", translated);
+        Assert.Contains("WadamRun1.LoadingCondition = LoadingCondition1;", translated);
+    }
+
+    [Fact]
+    public void AHydroD49ScriptIsRefused()
+    {
+        var (service, folder) = CreateWorkspace();
+        var script = WriteScript(folder, "D4.9-01", "HydroModel1 = HydroModel(HydroModelFloating);");
+
+        var refused = Assert.Throws<InvalidOperationException>(() => service.ExecuteCommandFile(script));
+
+        Assert.Contains("must be created from version 4.10 or later", refused.Message);
+        Assert.False(File.Exists(Path.Combine(folder, "ws", "hydrod4_translated.js")));
+    }
+
+    private static string WriteScript(string folder, string version, params string[] blocks)
+    {
+        var path = Path.Combine(folder, "hydrod4.js");
+        File.WriteAllText(path, $"// Exported using: HydroD {version} started 08-Mar-2022 11:16:18\n" +
+                                string.Concat(blocks.Select(block => Separator + "\n" + block + "\n")));
+        return path;
+    }
+
+    /// <summary>
+    /// The workspace service as the scripted-mode session resolves it: the services it uses on this path are the
+    /// project's own, the rest (dialogs, views, rendering) are null objects; then 097's adapters as 022 registers them.
+    /// </summary>
+    private static (IWorkspaceService Service, string Folder) CreateWorkspace()
+    {
+        var container = new ServiceContainerAdapter();
+        container.RegisterInstance<IScriptableQuantityProvider>(new QuantityProvider());
+        container.RegisterType<IEventAggregator, EventAggregator>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterType<IScriptingService, ScriptingService>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterType<IScriptBuilder, JavaScriptBuilder>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterType<IJournalService, JournalService>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterType<IUndoRedoService, UndoRedoService>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterType<IChangeNotificationService, ChangeNotificationService>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterType<IExceptionService, ExceptionService>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterType<IExceptionHandler, TraceExceptionHandler>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterType<IObjectFactory, WorkspaceObjectFactory>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterType<IScriptExportService, JavaScriptExportService>(ServiceLifetimeOption.SingleInstance);
+        container.RegisterInstance<IContainerFacade>(container);
+        foreach (var parameter in (ParameterInfo[])[.. typeof(WorkspaceService).GetConstructors()[0].GetParameters(), .. typeof(LicenceReleaser).GetConstructors()[0].GetParameters()])
+        {
+            var nullObject = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!
+                .MakeGenericMethod(parameter.ParameterType, typeof(NullObject)).Invoke(null, null);
+            typeof(IContainerAdapter).GetMethod(nameof(IContainerAdapter.RegisterInstanceIfMissing))!
+                .MakeGenericMethod(parameter.ParameterType).Invoke(container, [nullObject]);
+        }
+        container.RegisterWorkspaceServiceAdapters();
+
+        var service = container.Resolve<IWorkspaceService>();
+        ((WorkspaceService)service).ThrowExceptions = true;
+        var folder = AnalysisProgramCommandTests.NewFolder();
+        service.Create(typeof(Workspace), folder, "ws", "ws", workspaceExtension: ".hydx");
+        return (service, folder);
+    }
+
+    public class NullObject : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) =>
+            targetMethod!.ReturnType == typeof(string) ? string.Empty
+            : targetMethod.ReturnType.IsGenericType && targetMethod.ReturnType.GetGenericTypeDefinition() == typeof(IEnumerable<>)
+                ? Array.CreateInstance(targetMethod.ReturnType.GetGenericArguments()[0], 0)
+            : targetMethod.ReturnType.IsValueType && targetMethod.ReturnType != typeof(void) ? Activator.CreateInstance(targetMethod.ReturnType) : null;
+    }
+}
