@@ -13,6 +13,7 @@ namespace Tests.Workflows;
 /// A HydroD 4 clean js-file run as a workspace command file: the workspace service that 022's session composes
 /// (097's adapters registered over the scripted-mode services) translates it with 017 and runs the translation.
 /// </summary>
+[Collection("UnitProvider.Default")]
 public class HydroD4ScriptTests
 {
     private const string Separator = "// ***********************************************************";
@@ -66,22 +67,33 @@ public class HydroD4ScriptTests
     {
         var container = new ServiceContainerAdapter();
         container.RegisterInstance<IScriptableQuantityProvider>(new QuantityProvider());
-        container.RegisterType<IEventAggregator, EventAggregator>(ServiceLifetimeOption.SingleInstance);
-        container.RegisterType<IScriptingService, ScriptingService>(ServiceLifetimeOption.SingleInstance);
-        container.RegisterType<IScriptBuilder, JavaScriptBuilder>(ServiceLifetimeOption.SingleInstance);
-        container.RegisterType<IJournalService, JournalService>(ServiceLifetimeOption.SingleInstance);
-        container.RegisterType<IUndoRedoService, UndoRedoService>(ServiceLifetimeOption.SingleInstance);
-        container.RegisterType<IChangeNotificationService, ChangeNotificationService>(ServiceLifetimeOption.SingleInstance);
-        container.RegisterType<IExceptionService, ExceptionService>(ServiceLifetimeOption.SingleInstance);
-        container.RegisterType<IExceptionHandler, TraceExceptionHandler>(ServiceLifetimeOption.SingleInstance);
-        container.RegisterType<IObjectFactory, WorkspaceObjectFactory>(ServiceLifetimeOption.SingleInstance);
-        container.RegisterType<IScriptExportService, JavaScriptExportService>(ServiceLifetimeOption.SingleInstance);
+        var services = new Dictionary<Type, Type>
+        {
+            [typeof(IEventAggregator)] = typeof(EventAggregator),
+            [typeof(IScriptingService)] = typeof(ScriptingService),
+            [typeof(IScriptBuilder)] = typeof(JavaScriptBuilder),
+            [typeof(IJournalService)] = typeof(JournalService),
+            [typeof(IUndoRedoService)] = typeof(UndoRedoService),
+            [typeof(IChangeNotificationService)] = typeof(ChangeNotificationService),
+            [typeof(IExceptionService)] = typeof(ExceptionService),
+            [typeof(IExceptionHandler)] = typeof(TraceExceptionHandler),
+            [typeof(IObjectFactory)] = typeof(WorkspaceObjectFactory),
+            [typeof(IScriptExportService)] = typeof(JavaScriptExportService),
+        };
+        foreach (var (contract, implementation) in services)
+        {
+            container.RegisterType(contract, implementation, ServiceLifetimeOption.SingleInstance);
+        }
         container.RegisterInstance<IContainerFacade>(container);
         foreach (var parameter in (ParameterInfo[])[.. typeof(WorkspaceService).GetConstructors()[0].GetParameters(), .. typeof(LicenceReleaser).GetConstructors()[0].GetParameters()])
         {
+            if (services.ContainsKey(parameter.ParameterType) || parameter.ParameterType == typeof(IContainerFacade))
+            {
+                continue;
+            }
             var nullObject = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create), 2, Type.EmptyTypes)!
                 .MakeGenericMethod(parameter.ParameterType, typeof(NullObject)).Invoke(null, null);
-            typeof(IContainerAdapter).GetMethod(nameof(IContainerAdapter.RegisterInstanceIfMissing))!
+            typeof(IContainerAdapter).GetMethod(nameof(IContainerAdapter.RegisterInstance))!
                 .MakeGenericMethod(parameter.ParameterType).Invoke(container, [nullObject]);
         }
         container.RegisterWorkspaceServiceAdapters();
