@@ -51,6 +51,20 @@ public class HydroD4ScriptTests
         Assert.False(File.Exists(Path.Combine(folder, "ws", "hydrod4_translated.js")));
     }
 
+    [Fact]
+    public void AScriptInUnsupportedInputUnitsIsTranslatedWithTheNoteThenRefused()
+    {
+        var (service, folder) = CreateWorkspace();
+        var script = WriteScript(folder, "D4.10-01", "Location1 = Location(Environment);\nLocation1.water().density = 1.025 g/cm^3;");
+
+        var refused = Assert.Throws<InvalidOperationException>(() => service.ExecuteCommandFile(script));
+
+        Assert.Equal("The HydroD 4 clean js-file is not supported.", refused.Message);
+        var translated = File.ReadAllText(Path.Combine(folder, "ws", "hydrod4_translated.js"));
+        Assert.Contains("Location1.WaterDensity = ", translated);
+        Assert.Contains("The specified combination of input units for Length,Force and Mass is not supported.", translated);
+    }
+
     private static string WriteScript(string folder, string version, params string[] blocks)
     {
         var path = Path.Combine(folder, "hydrod4.js");
