@@ -1,5 +1,7 @@
+using System.Text.Json;
 using MELVENIX.One.Workflow.CommandExecution;
 using MELVENIX.Sesam.RecTool.Sif;
+using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
 using MELVENIX.Sesam.RecTool.UnitResponseGenerator;
 using MELVENIX.Sesam.RecTool.UnitResponseGenerator.Execution;
 using MELVENIX.Sesam.RecTool.UnitResponseGenerator.Logging;
@@ -93,8 +95,18 @@ public sealed class UnitResponseGeneratorTests : IDisposable
         // Filled as 045 fills templates: a value keeps its placeholder's width.
         Assert.Equal(["model", "T", "1.FEM", "formatted", "0"], File.ReadAllText(Path.Combine(execution, "sestra.inp")).Split(' ', StringSplitOptions.RemoveEmptyEntries));
         Assert.True(File.Exists(Path.Combine(execution, "sestra_output", "sestra.lis")));
-        // The solver stand-in writes no results, so each chain ends at moving them.
-        Assert.Equal(2, failures.Count);
-        Assert.Contains("No results of the UnitNodal analysis", failures[1]);
+        Assert.Empty(failures); // the solver stand-in leaves its results, moved to the output folder as UnitNodalR1.SIN
+
+        // As the generator ends its run: ResponseDatabase.json, and the .bin databases converted from the results.
+        await File.WriteAllTextAsync(Path.Combine(output, UnitResponseGenerator.ResponseDatabaseFileName), JsonSerializer.Serialize(shared.ResponseDatabase));
+        await new PrecomputeDatabaseConverter(builder).Convert(Path.Combine(output, "*.SIN"), output, "MMF");
+        using var databases = new UnitResponseDatabases(false);
+        databases.SetUnitNodalResponse(Path.Combine(output, "UnitNodalR1.bin"));
+        Assert.Equal([2], databases.GetMetadata().InternalNodeNumbers);
+        var unitResponses = databases.GetUnitNodalResponse();
+        Assert.Equal((2, 6), (databases.NumberOfNodes, unitResponses.GetNumberOfResultCases()));
+        var block = new double[unitResponses.NodalDataBlockSize]; // node 12: six cases of six displacements, none prescribed
+        unitResponses.FillUnitDisplacementsForNodeIndex(1, block);
+        Assert.Equal(new double[36], block);
     }
 }

@@ -4,9 +4,10 @@
 # this script. It checks that the input the arguments name is in the working folder (exit 2 if not),
 # and writes a listing of its run (arguments, the folder's files) to <program>_output/<program>.lis,
 # also beside its input as <input>.lis (.LIS for an .INP input), as the programs name their listings,
-# for SIMA sima.log, and for sestra a results file (the listing) named as the wind tasks look for it:
-# the RNAM prefix of its input, R_, the structure file's superelement number, .SIN; for the Wasim
-# setup the journal its input names (<JOURNAL>.jou) and setup_nml.log; exit 0.
+# for SIMA sima.log, and for sestra (input sestra.inp when no /input= is given) a results file per
+# structure file <INAM>T<n>.FEM, written by ../SestraResults from it and the load file <INAM>L<n>.FEM:
+# named <RNAM>R_<n>.SIN as the wind tasks look for it, or <INAM>R<n>.SIN without RNAM as 150 looks for
+# it; for the Wasim setup the journal its input names (<JOURNAL>.jou) and setup_nml.log; exit 0.
 program=$(basename "$0")
 input=""
 for argument in "$@"; do
@@ -15,6 +16,7 @@ for argument in "$@"; do
   esac
 done
 [ "$program" = wadam ] && input=WADAM1.FEM
+[ "$program" = sestra ] && [ -z "$input" ] && input=sestra.inp
 if [ -n "$input" ] && [ ! -f "$input" ] && [ ! -f "$input.inp" ]; then
   echo "$program: input file $input not found in $(pwd)" >&2
   exit 2
@@ -34,11 +36,15 @@ case "$program" in
     cp "${program}_output/$program.lis" setup_nml.log ;;
 esac
 if [ "$program" = sestra ] && [ -f "$input" ]; then
+  prefix=$(awk '$1 == "INAM" { print $2 }' "$input")
   results=$(awk '$1 == "RNAM" { print $2 }' "$input")
-  for structure in "$(awk '$1 == "INAM" { print $2 }' "$input")"T*.FEM; do
+  writer=$(ls -t "$(dirname "$0")"/../../SestraResults/bin/*/net10.0/SestraResults.dll | head -n 1)
+  for structure in "$prefix"T*.FEM; do
     [ -f "$structure" ] || continue
     number=${structure##*T}
-    cp "${program}_output/$program.lis" "${results}R_${number%.FEM}.SIN"
+    number=${number%.FEM}
+    if [ -n "$results" ]; then name="${results}R_$number.SIN"; else name="${prefix}R$number.SIN"; fi
+    dotnet "$writer" "$structure" "${prefix}L$number.FEM" "$name" || exit 3
   done
 fi
 exit 0
