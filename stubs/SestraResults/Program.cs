@@ -2,7 +2,7 @@
 // ../AnalysisPrograms runs `SestraResults <T file> <L file> <results file>`. As ../SestraGrpcEngine does, it
 // solves nothing: it writes the model's nodes and elements and, for every load case of the load file (one
 // case when there is none), an RDRESREF card and an RVNODDIS card per node, whose displacement is the one
-// the load file prescribes for that node in that load case (BNDISPL), else zero. A .SIF name gets SIF text.
+// the load file prescribes for that node in that load case (BNDISPL), else zero.
 using MELVENIX.Sesam.Sif.Decoder;
 using MELVENIX.Sesam.SifApi.IO;
 
@@ -14,8 +14,7 @@ var prescribed = Named(loads, "BNDISPL").ToDictionary(c => ((int)c[0], (int)c[3]
 var loadCases = loads.Where(c => c.Name is "BNLOAD" or "BNDISPL" or "BELOAD1" or "BEUSLO")
     .Select(c => (int)c.Data[0]).Distinct().Order().DefaultIfEmpty(1).ToList();
 
-var sin = Path.ChangeExtension(args[2], ".SIN");
-using (var writer = SesamDataFactory.CreateWriter(sin))
+using (var writer = SesamDataFactory.CreateWriter(args[2]))
 {
     if (nodes.Count > 0) writer.CreateTab("GNODE", [nodes.Max(n => (long)n[1])], nodes.Count);
     if (elements.Count > 0) writer.CreateTab("GELMNT1", [elements.Max(e => (long)e[1])], elements.Count);
@@ -33,9 +32,7 @@ using (var writer = SesamDataFactory.CreateWriter(sin))
             writer.Write("RVNODDIS", [11, resultCase, node, 0, 0, .. displacement, .. new double[6 - displacement.Length]]);
         }
     }
-    if (Path.GetExtension(args[2]).Equals(".SIF", StringComparison.OrdinalIgnoreCase)) writer.WriteSifFile(args[2]);
 }
-if (Path.GetExtension(args[2]).Equals(".SIF", StringComparison.OrdinalIgnoreCase)) File.Delete(sin);
 
 static List<(string Name, double[] Data)> Cards(string path)
 {
