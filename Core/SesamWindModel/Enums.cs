@@ -10,6 +10,8 @@ public enum WorkspaceType
     PostProcessing,
     ComputingWorkspace,
     ResultsWorkspace,
+    FatigueHotSpotStress,
+    MaximumUtilization,
 }
 
 public enum AnalysisState

@@ -146,6 +146,9 @@ namespace MELVENIX.Sesam.Insight.Integrator.ElementScreeningCheck
                 var tempFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
                 Directory.CreateDirectory(tempFolder);
 
+                // The model (which writes the file) and the reader (which holds scratch files in the
+                // folder) are disposed at the end of this block, before the folder is cleaned up.
+                {
                 using var sifReader = SesamDataFactory.CreateReader(tempFolder, inputParameters.InputFemFullPath);
                 var readResult = sifReader.CreateModel();
                 // Any nonzero code counts as failure and is reported through the catch below.
@@ -174,6 +177,7 @@ namespace MELVENIX.Sesam.Insight.Integrator.ElementScreeningCheck
                     : "Ceetron license key found and applied.");
 
                 insertingDataStructuresMethod(vtfxModel);
+                }
                 // Cleanup runs only on success. If an exception is thrown, the temp folder is left
                 // behind.
                 SafelyCleanSifReaderTempFolder(tempFolder);

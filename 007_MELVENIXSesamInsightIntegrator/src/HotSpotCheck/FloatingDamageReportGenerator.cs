@@ -63,8 +63,8 @@ public sealed class FloatingDamageReportGenerator
 
         // Only the two supported types get through, so DefineResultSets and AddFatigueResults can
         // treat any non-unidirectional type as multidirectional.
-        if (floatingFlsReportData.FloatingFlsReportType != FloatingFlsReportType.Unidirectional &&
-            floatingFlsReportData.FloatingFlsReportType != FloatingFlsReportType.Multidirectional)
+        if (floatingFlsReportData.FloatingFlsReportType != FloatingFlsReportType.HotSpotPlate &&
+            floatingFlsReportData.FloatingFlsReportType != FloatingFlsReportType.HotSpotMultiDirectional)
         {
             throw new NotSupportedException($"Report type {floatingFlsReportData.FloatingFlsReportType} is not supported.");
         }
@@ -82,7 +82,7 @@ public sealed class FloatingDamageReportGenerator
     // Define the result sets used in the report and associate them with the corresponding result set types
     private FloatingDamageReportGenerator DefineResultSets()
     {
-        string resultSetTypeName = reportData.FloatingFlsReportType == FloatingFlsReportType.Unidirectional ? FloatingFlsReportType.Unidirectional.ToString() : FloatingFlsReportType.Multidirectional.ToString();
+        string resultSetTypeName = reportData.FloatingFlsReportType == FloatingFlsReportType.HotSpotPlate ? FloatingFlsReportType.HotSpotPlate.ToString() : FloatingFlsReportType.HotSpotMultiDirectional.ToString();
         const string resultSetType = "FLS";
         const string entity = "Plates";
         // The single result set uses the report data's Guid, and every Result points back to it by
@@ -186,7 +186,7 @@ public sealed class FloatingDamageReportGenerator
                 propertyMap[first.CheckpointId],
                 maximumDamage,
                 null,
-                reportData.FloatingFlsReportType == FloatingFlsReportType.Multidirectional ? GetExtendedDamageResultsTable(gridResults) : GetDamageResultsTable(gridResults)));
+                reportData.FloatingFlsReportType == FloatingFlsReportType.HotSpotMultiDirectional ? GetExtendedDamageResultsTable(gridResults) : GetDamageResultsTable(gridResults)));
         });
 
         return this;

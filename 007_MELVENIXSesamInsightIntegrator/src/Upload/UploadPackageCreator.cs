@@ -55,7 +55,7 @@ public class UploadPackageCreator
             FileCreationResult fileCreationResult;
             // A null report type also takes the zip branch, where the floating path later throws
             // on it in GenerateJsonReport.
-            if (input.FloatingFlsReportType != FloatingFlsReportType.DeltaFromLastRun)
+            if (input.FloatingFlsReportType != FloatingFlsReportType.ElementScreening)
             {
                 // HSA and COA result reports are packed into zip file
                 fileCreationResult = await PrepareZipWithMultipleFiles();
@@ -103,7 +103,7 @@ public class UploadPackageCreator
             // file must sit inside it to be zipped.
             File.Copy(femFileSourcePath, femFilePath, true);
 
-            if (input.StructureType == StructureType.FloatingWindTurbine)
+            if (input.StructureType == StructureType.Floating)
             {
                 // Floating workspace
                 GenerateMesh();

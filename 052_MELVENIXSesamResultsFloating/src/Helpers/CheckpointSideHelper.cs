@@ -18,15 +18,17 @@ public static class CheckpointSideHelper
     private const string PositiveZSide = "+z-side";
 
     /// <summary>
-    /// Any side value outside the four listed ones maps to an empty string, which
+    /// Any side value outside the four listed ones (and the names their callers give them: the
+    /// accumulation's Top, Upper and Bottom, the report's Both, UpperSide and LowerSide, the
+    /// viewer export's Positive and Negative) maps to an empty string, which
     /// GetFatigueCheckPointSideFromName rejects.
     /// </summary>
     public static string GetFatigueCheckPointSideName(SesamFatigueCheckPointSide side) => side switch
     {
-        SesamFatigueCheckPointSide.BothSides => BothSides,
-        SesamFatigueCheckPointSide.NegativeZSide => NegativeZSide,
+        SesamFatigueCheckPointSide.BothSides or SesamFatigueCheckPointSide.Both => BothSides,
+        SesamFatigueCheckPointSide.NegativeZSide or SesamFatigueCheckPointSide.Bottom or SesamFatigueCheckPointSide.LowerSide or SesamFatigueCheckPointSide.Negative => NegativeZSide,
         SesamFatigueCheckPointSide.MiddlePlane => MiddlePlane,
-        SesamFatigueCheckPointSide.PositiveZSide => PositiveZSide,
+        SesamFatigueCheckPointSide.PositiveZSide or SesamFatigueCheckPointSide.Top or SesamFatigueCheckPointSide.Upper or SesamFatigueCheckPointSide.UpperSide or SesamFatigueCheckPointSide.Positive => PositiveZSide,
         _ => ""
     };
 

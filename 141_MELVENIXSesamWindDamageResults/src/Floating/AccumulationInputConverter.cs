@@ -30,16 +30,16 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
                 ResultsFilePath = getLoadCaseResultFilePath(wwc)
             }).ToList();
 
-            // An unparseable or missing probability mode falls back to CaseDensity.
-            var probabilityMode = Enum.TryParse<ProbabilityMode>(swimModel.ProjectSettings.ProbabilityMode, out var p) ? p : ProbabilityMode.CaseDensity;
+            // An unparseable or missing probability mode falls back to AbsoluteOccurrence.
+            var probabilityMode = Enum.TryParse<ProbabilityMode>(swimModel.ProjectSettings.ProbabilityMode, out var p) ? p : ProbabilityMode.AbsoluteOccurrence;
 
             var input = new ResultsAccumulationInput<LoadCaseDefinition>
             {
                 LoadCases = loadCases,
                 FloatingFlsReportType = floatingFlsReportType,
                 ProbabilityMode = probabilityMode,
-                AccumulationTime = probabilityMode == ProbabilityMode.Uniform ? swimModel.ProjectSettings.AccumulationTime : null,
-                SumProbabilitiesForSelectedOnly = probabilityMode == ProbabilityMode.Uniform ? swimModel.ProjectSettings.SumProbabilitiesForSelectedOnly : null,
+                AccumulationTime = probabilityMode != ProbabilityMode.AbsoluteOccurrence ? swimModel.ProjectSettings.AccumulationTime : null,
+                SumProbabilitiesForSelectedOnly = probabilityMode != ProbabilityMode.AbsoluteOccurrence ? swimModel.ProjectSettings.SumProbabilitiesForSelectedOnly : null,
                 CapacityFilePath = capacityFilePath
             };
 

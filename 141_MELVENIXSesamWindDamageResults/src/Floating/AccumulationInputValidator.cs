@@ -6,7 +6,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
     {
         /// <summary>
         /// Report type is always required; an element screening model is required only for
-        /// TimeDomainAndAddedMasses, and whitespace does not count.
+        /// ElementScreening, and whitespace does not count.
         /// </summary>
         public static (bool isValid, string message) Validate(
             FloatingFlsReportType? resultsType,
@@ -16,7 +16,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
             {
                 return (false, ErrorMessages.FLSResultsReportTypeMustBeSpecified);
             }
-            if (resultsType == FloatingFlsReportType.TimeDomainAndAddedMasses && string.IsNullOrWhiteSpace(elementScreeningModel)) // Ensure that we have the Element Screening Model
+            if (resultsType == FloatingFlsReportType.ElementScreening && string.IsNullOrWhiteSpace(elementScreeningModel)) // Ensure that we have the Element Screening Model
             {
                 return (false, ErrorMessages.ElementScreeningModelMustBeSpecified);
             }

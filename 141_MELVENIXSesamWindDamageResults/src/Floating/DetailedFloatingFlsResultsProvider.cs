@@ -23,8 +23,8 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
             // which rows are picked.
             var results = allResults.Where(g => g.CheckpointId == checkpointId).ToList();
             // Multi-direction checkpoints choose between the normal and parallel maxima. Any
-            // dominating type other than Normal, including null, takes the parallel value.
-            if (floatingFlsReportType is FloatingFlsReportType.ScreeningCheckpoints)
+            // dominating type other than Perpendicular, including null, takes the parallel value.
+            if (floatingFlsReportType is FloatingFlsReportType.HotSpotMultiDirectional)
             {
                 return results.Select(d =>
                 {
@@ -32,9 +32,9 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
                     // keeps the Damage the row already had.
                     d.Damage = plateSide switch
                     {
-                        SesamFatigueCheckPointSide.Both => dominatingDamageType == DamageType.Normal ? d.MaxDamageNormalUpper : d.MaxDamageParallelUpper,
-                        SesamFatigueCheckPointSide.LowerSide => dominatingDamageType == DamageType.Normal ? d.MaxDamageNormalLower : d.MaxDamageParallelLower,
-                        SesamFatigueCheckPointSide.UpperSide => dominatingDamageType == DamageType.Normal ? d.MaxDamageNormalUpper : d.MaxDamageParallelUpper,
+                        SesamFatigueCheckPointSide.Both => dominatingDamageType == DamageType.Perpendicular ? d.MaxDamageNormalUpper : d.MaxDamageParallelUpper,
+                        SesamFatigueCheckPointSide.LowerSide => dominatingDamageType == DamageType.Perpendicular ? d.MaxDamageNormalLower : d.MaxDamageParallelLower,
+                        SesamFatigueCheckPointSide.UpperSide => dominatingDamageType == DamageType.Perpendicular ? d.MaxDamageNormalUpper : d.MaxDamageParallelUpper,
                         _ => d.Damage
                     };
                     d.PlateSide = CheckpointSideHelper.GetFatigueCheckPointSideName(plateSide);
@@ -47,7 +47,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
 
             // These report types always use the normal (perpendicular) damage and leave
             // DominatingDamageType as it was.
-            if (floatingFlsReportType is FloatingFlsReportType.Screening or FloatingFlsReportType.RegularCheckpoints)
+            if (floatingFlsReportType is FloatingFlsReportType.ElementScreening or FloatingFlsReportType.HotSpotPlate)
             {
                 return results.Select(d =>
                 {

@@ -3,7 +3,7 @@ using MELVENIX.Sesam.Results.Floating.Core;
 namespace MELVENIX.Sesam.Wind.DamageResults.Floating
 {
     /// <summary>
-    /// Maps a report type to the SIN results file name of a superelement. For example, Screening
+    /// Maps a report type to the SIN results file name of a superelement. For example, ElementScreening
     /// with 3 gives screeningrun1F3.SIN.
     /// </summary>
     public static class FloatingHelper
@@ -13,9 +13,9 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
             // An unknown report type gives an empty name, not an exception.
             return floatingFlsReportType switch
             {
-                FloatingFlsReportType.RegularCheckpoints => $"hotspotrun1F{superelementNumber}.SIN",
-                FloatingFlsReportType.ScreeningCheckpoints => $"hotspotMultiDirrun1F{superelementNumber}.SIN",
-                FloatingFlsReportType.Screening => $"screeningrun1F{superelementNumber}.SIN",
+                FloatingFlsReportType.HotSpotPlate => $"hotspotrun1F{superelementNumber}.SIN",
+                FloatingFlsReportType.HotSpotMultiDirectional => $"hotspotMultiDirrun1F{superelementNumber}.SIN",
+                FloatingFlsReportType.ElementScreening => $"screeningrun1F{superelementNumber}.SIN",
                 _ => string.Empty
             };
         }

@@ -34,7 +34,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
             {
                 streamWriter =
                     Helpers.StreamWriterWithRetry(
-                        reportFile);
+                        reportFile, false);
                 var description = "Floating OWT FLS Report: " + Helpers.GetDescription(floatingFlsReportType);
                 streamWriter.WriteLine(MetaDataInfo(description));
                 streamWriter.WriteLine(FloatingFlsResultsReportHeader(recordLoadCaseGuid, floatingFlsReportType,
@@ -90,14 +90,14 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
         internal static string FloatingFlsResultsReportHeader(bool recordLoadCaseGuid,
             FloatingFlsReportType? floatingFlsReportType, bool detailedReport)
         {
-            bool isMultiDirCheckpoints = floatingFlsReportType == FloatingFlsReportType.ScreeningCheckpoints;
+            bool isMultiDirCheckpoints = floatingFlsReportType == FloatingFlsReportType.HotSpotMultiDirectional;
             // The width is NameWidth, the length of a GUID string, which is 36.
             var loadCaseNameToReport = detailedReport
                 ? HeaderCell(nameof(FatigueDamageResultModel.LoadCaseName), NameWidth)
                 : HeaderCell("Load Case with most damage", NameWidth);
             // Screening reports identify rows by element number, and the other report types by hot
             // spot name.
-            var idString = floatingFlsReportType == FloatingFlsReportType.Screening
+            var idString = floatingFlsReportType == FloatingFlsReportType.ElementScreening
                 ? nameof(FatigueDamageResultModel.ElementId)
                 : nameof(FatigueDamageResultModel.HotspotName);
             return loadCaseNameToReport
@@ -119,7 +119,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
             bool recordLoadCaseGuid, FloatingFlsReportType? floatingFlsReportType, bool detailedReport)
         {
             var record = damageResult;
-            var multiDirCheckpoints = floatingFlsReportType == FloatingFlsReportType.ScreeningCheckpoints;
+            var multiDirCheckpoints = floatingFlsReportType == FloatingFlsReportType.HotSpotMultiDirectional;
             // Holds the enum name of the dominating damage type, or is empty when it has none.
             var checkpointSide = damageResult.DominatingDamageType.HasValue
                 ? damageResult.DominatingDamageType.ToString()!
@@ -136,7 +136,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults.Floating
                 ? record.LoadCaseId.PadRight(NameWidth + 1).Substring(0, NameWidth + 1) + " "
                 : string.Empty;
 
-            var id = floatingFlsReportType is FloatingFlsReportType.Screening
+            var id = floatingFlsReportType is FloatingFlsReportType.ElementScreening
                 ? TextCell(damageResult.ElementId.ToString())
                 : TextCell(damageResult.HotspotName);
 
