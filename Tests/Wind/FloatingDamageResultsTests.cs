@@ -1,7 +1,9 @@
+using System.IO.Compression;
 using System.Text.Json;
 using MELVENIX.Sesam.Insight.Integrator.Upload;
 using MELVENIX.Sesam.Results.Floating.Accumulation;
 using MELVENIX.Sesam.Results.Floating.Core;
+using MELVENIX.Sesam.Sif.Json;
 using MELVENIX.Sesam.SifApi.IO;
 using MELVENIX.Sesam.Wind.DamageResults.Floating;
 using SesamWindModel;
@@ -89,10 +91,9 @@ public class FloatingDamageResultsTests : IDisposable
         Assert.Equal((ProbabilityMode.AbsoluteOccurrence, (double?)null, (bool?)null), (absolute.ProbabilityMode, absolute.AccumulationTime, absolute.SumProbabilitiesForSelectedOnly));
     }
 
-    [Fact]
-    public async Task ElementScreeningDamageIsPackedAsAViewerFileOfTheModel()
+    // The structure file of the workspace: three nodes and a triangular shell, element 20.
+    private void WriteModel()
     {
-        // Three nodes and a triangular shell, element 20.
         (string Name, double[] Data)[] cards =
         [
             ("GNODE", [5, 1, 1, 6, 123456]), ("GNODE", [5, 2, 2, 6, 123456]), ("GNODE", [5, 3, 3, 6, 123456]),
@@ -106,6 +107,12 @@ public class FloatingDamageResultsTests : IDisposable
             foreach (var (name, data) in cards)
                 writer.Write(name, data, false);
         }
+    }
+
+    [Fact]
+    public async Task ElementScreeningDamageIsPackedAsAViewerFileOfTheModel()
+    {
+        WriteModel();
         var rows = new List<FatigueDamageResultModel>
         {
             new() { ElementId = 20, PlateSide = "+z-side", Damage = 0.2 },
@@ -135,5 +142,43 @@ public class FloatingDamageResultsTests : IDisposable
         }
         // The largest damage of each side, and the larger of the two.
         Assert.Equal((0.5f, 0.3f, 0.5f), (Damage("+Z-side Damage"), Damage("-Z-side Damage"), Damage("Max Damage")));
+    }
+
+    [Fact]
+    public async Task FloatingHotSpotDamageIsZippedWithTheModelItsMeshAndTheLargestDamageOfEachHotSpot()
+    {
+        WriteModel();
+        File.WriteAllText(Path.Combine(folder, "hotspots.json"), JsonSerializer.Serialize(new SifHotSpotModelJson
+        {
+            Header = new SifHeaderJson { Program = "tests" },
+            Hotspots = [new SifHotSpotJson { Name = "HS1", HotSpot = new HotSpotJson { CheckPointId = 1, Coordinates = new CoordinatesJson { X = 2 } } }],
+        }));
+        var rows = new List<FatigueDamageResultModel>
+        {
+            new() { CheckpointId = 1, HotspotName = "HS1", PlateSide = "-z-side", DominatingDamageType = DamageType.Parallel, Damage = 0.04 },
+            new() { CheckpointId = 1, HotspotName = "HS1", PlateSide = "+z-side", DominatingDamageType = DamageType.Perpendicular, Damage = 0.11 },
+        };
+
+        var result = await new UploadPackageCreator().PrepareUploadPackage(new PackageCreationInput
+        {
+            ProjectFolderPath = folder,
+            Model = new SesamWindExtensionSetUp { ProjectSettings = new() { StructureFile = "model.SIN", SesamCoreHotSpotModelFile = "hotspots.json" } },
+            StructureType = StructureType.Floating,
+            FloatingFlsReportType = FloatingFlsReportType.HotSpotMultiDirectional,
+            FloatingFlsResults = rows,
+            FloatingFlsDescription = "20 years",
+        });
+
+        Assert.True(result.IsSuccess, string.Join("; ", result.Messages));
+        using var zip = ZipFile.OpenRead(Path.Combine(folder, "SesamInsight.zip"));
+        var reportEntry = "properties-input/Hot-Spot-Plate-Multidirectional-Fatigue.json";
+        Assert.Equal(["model.SIN", "model_mesh.vtfx", reportEntry], zip.Entries.Select(e => e.FullName.Replace('\\', '/')).Order(StringComparer.Ordinal));
+        using var report = JsonDocument.Parse(zip.GetEntry(reportEntry)!.Open());
+        // One result per hot spot, valued by its largest damage, with the damage sector of each side in its table.
+        var hotSpot = Assert.Single(report.RootElement.GetProperty("results").EnumerateArray());
+        Assert.Equal(0.11, hotSpot.GetProperty("value").GetDouble());
+        Assert.Equal(["Plate Side", "Damage Sector", "Damage"], hotSpot.GetProperty("table").GetProperty("cols").EnumerateArray().Select(c => c.GetString()));
+        Assert.Equal(["-z-side Parallel 0.04", "+z-side Perpendicular 0.11"],
+            hotSpot.GetProperty("table").GetProperty("rows").EnumerateArray().Select(r => string.Join(" ", r.EnumerateArray().Select(v => v.ToString()))));
     }
 }
