@@ -1,10 +1,12 @@
-using MELVENIX.Sesam.RecTool.MMF.Converter;
 using MELVENIX.Sesam.RecTool.UnitResponseDatabase;
+using MELVENIX.Sesam.RecTool.UnitResponseGenerator;
 using MELVENIX.Sesam.SifApi.IO;
+using Tests.Host;
 
 namespace Tests.RecTool;
 
-/// <summary>A unit-response SIN database turned into the memory-mapped .bin format and read back (issue 8, job 1).</summary>
+/// <summary>A unit-response SIN database turned into the memory-mapped .bin format by `score precompute convert` and read
+/// back (issue 8, job 1).</summary>
 public sealed class UnitResponseDatabaseTests : IDisposable
 {
     private readonly string folder = Directory.CreateTempSubdirectory("rectool-db").FullName;
@@ -45,9 +47,12 @@ public sealed class UnitResponseDatabaseTests : IDisposable
     public void SinDatabaseConvertedToBinaryReadsBackTheSameDisplacementsAndLoadSums()
     {
         var sin = WriteDatabase();
-        var bin = Path.Combine(folder, "L1.bin");
+        var output = Directory.CreateDirectory(Path.Combine(folder, "out")).FullName;
 
-        new MemoryMappedFileConverter().ConvertSinToBinary(sin, bin);
+        var (exitCode, _) = AppRunner.Run("score", "score.dll", folder, new Dictionary<string, string>(), "precompute", "convert", "-i", sin, "-o", output);
+
+        Assert.Equal(0, exitCode);
+        var bin = Path.Combine(output, "L1.bin");
 
         using var fromSin = new DataSourceSIN(sin);
         using var fromBin = new DataSourceMMF(bin);
@@ -82,5 +87,18 @@ public sealed class UnitResponseDatabaseTests : IDisposable
             Assert.Equal(Displacement(1, 2).Concat(Displacement(2, 2)), block);
         }
         Assert.Equal(fromSin.GetAllResultCaseMetadata().Select(m => m.ResultCaseIdExternal), fromBin.GetAllResultCaseMetadata().Select(m => m.ResultCaseIdExternal));
+    }
+
+    [Fact]
+    public async Task ConvertExpandsAWildcardAndRefusesAMissingFile()
+    {
+        File.Copy(WriteDatabase(), Path.Combine(folder, "L2.SIN"));
+        var output = Path.Combine(folder, "out"); // created by the converter
+        var converter = new PrecomputeDatabaseConverter(new CommandBuilder());
+
+        await converter.Convert(Path.Combine(folder, "L*.SIN"), output, "MMF");
+
+        Assert.Equal(["L1.bin", "L2.bin"], Directory.GetFiles(output).Select(Path.GetFileName).Order());
+        await Assert.ThrowsAsync<FileNotFoundException>(() => converter.Convert(Path.Combine(folder, "L3.SIN"), output, "MMF"));
     }
 }
