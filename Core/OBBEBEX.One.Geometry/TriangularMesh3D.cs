@@ -13,6 +13,16 @@ namespace OBBEBEX.One.Geometry
 
         public static TriangularMesh3D Create() => new TriangularMesh3D([], []);
 
+        /// <summary>The triangles of a plate over its node positions (vertex i is the plate's node i).</summary>
+        public static TriangularMesh3D Create(GALDALOR.Sesam.Commons.ElementModel.Plate plate) => plate.CreateTriangulatedMesh(null);
+
+        /// <summary>The vertex (in a plate's mesh, the plate's node) at each corner of the triangle.</summary>
+        public TriangulationTriangleData TriangleData(int triangle)
+        {
+            var (a, b, c) = GetTriangleVertexIndices(triangle);
+            return new TriangulationTriangleData(a, b, c);
+        }
+
         public List<Point3D> Points { get; }
 
         protected List<int> Indices { get; }
@@ -92,6 +102,9 @@ namespace OBBEBEX.One.Geometry
 
         public double GetArea() => GetArea(out _);
     }
+
+    /// <summary>The corners of one triangle of a mesh.</summary>
+    public record TriangulationTriangleData(int P0, int P1, int P2);
 
     /// <summary>A mesh that the triangles of other meshes are added to (tags and name are not kept).</summary>
     public class TriangularMesh3DBuilder : TriangularMesh3D

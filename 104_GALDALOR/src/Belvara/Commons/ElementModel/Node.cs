@@ -33,6 +33,9 @@ namespace GALDALOR.Belvara.Commons.ElementModel
         /// <summary>The node's label: its external number.</summary>
         public string Name => ExternalNodeNumber.ToString();
 
+        /// <summary>A node stands for its external number where a node number is asked for.</summary>
+        public static implicit operator int(Node node) => node.ExternalNodeNumber;
+
         public override string ToString()
         {
             return $"Node number: {NodeNumber}, External number: {ExternalNodeNumber}";

@@ -1,3 +1,5 @@
+using QuantityTypes;
+
 namespace GALDALOR.Belvara.Commons.ElementModel
 {
     /// <summary>
@@ -19,6 +21,19 @@ namespace GALDALOR.Belvara.Commons.ElementModel
             Value = thickness;
             NumberOfIntegrationPoints = nint;
         }
+        /// <summary>
+        /// Constructs a thickness of the given value in the given unit, held in metres.
+        /// </summary>
+        public Thickness(double thickness, double nint, LengthUnit unit)
+            : this(thickness * unit.Factor, (int)nint)
+        {
+        }
+
+        /// <summary>
+        /// The thickness in metres (values are held in metres once a unit is given).
+        /// </summary>
+        public Thickness UnitValue => this;
+
         /// <summary>
         /// The number of integration points for this thickness.
         /// </summary>

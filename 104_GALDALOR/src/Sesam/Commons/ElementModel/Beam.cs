@@ -10,5 +10,12 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// <summary>Node index pairs of the beam's segments, end to end.</summary>
         public override int[] GetLines(int llc = 0) =>
             Enumerable.Range(0, System.Math.Max(0, NodeIndices.Length - 1)).SelectMany(i => new[] { i, i + 1 }).ToArray();
+
+        /// <summary>The hydro pressure of the beam by load case, as the list written with it.</summary>
+        public System.Collections.Generic.Dictionary<int, string> HydroPressures { get; } = new System.Collections.Generic.Dictionary<int, string>();
+
+        public bool HasHydro(int llc) => HydroPressures.ContainsKey(llc);
+
+        public string GetHydroPressureString(int llc) => HydroPressures[llc];
     }
 }

@@ -97,6 +97,18 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             Thickness = temporaryData.GetThickness(elref.GeometryNumber);
         }
 
+        /// <summary>
+        /// Writes the element (GELMNT1: ELNOX, ELNO, ELTYP, ELTYAD, its nodes; a plate of no type number by its node count)
+        /// and its references (GELREF1: ELNO, MATNO, ..., GEONO as the place of its thickness in the written thicknesses).
+        /// </summary>
+        public void Write(IO.SifWriter w, Material[] materials, Thickness[] thicknesses)
+        {
+            int type = ElementType != 0 ? ElementType : (int)(Nodes.Length == 3 ? ElementModel.ElementType.FTRS : ElementModel.ElementType.FQUS);
+            w.WriteCard("GELMNT1", new double[] { Number, InternalNumber, type, 0 }.Concat(Nodes.Select(n => (double)n.ExternalNodeNumber)));
+            int geometry = Thickness == null ? 0 : thicknesses.IndexOf(t => t.Value == Thickness.Value) + 1;
+            w.WriteCard("GELREF1", InternalNumber, Material?.MaterialNumber ?? 0, 0, 0, 0, 0, 0, 0, geometry, 0, 0, 0);
+        }
+
         public override string ToString() => $"Element {Number} (type {ElementType})";
     }
 

@@ -1,6 +1,7 @@
 namespace GALDALOR.Sesam.Commons.ElementModel {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using OBBEBEX.One.Geometry;
     using GALDALOR.Belvara.Commons.ElementModel;
     using GALDALOR.Sesam.Commons.Geometry.Evaluation;
@@ -140,13 +141,52 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
         /// [1] = T2: Corresponds to hard side (+).
         /// </value>
         public Thickness[] Thicknesses {
-            // Always returns null, so the T1 soft-side and T2 hard-side values are not available
-            // through this getter.
+            // Without node thicknesses of its own, the plate's element thickness stands at every node.
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return null; }
-            // The setter discards the array, so a later read still returns null.
+            get { return thicknesses ?? (Thickness == null ? Array.Empty<Thickness>() : Nodes.Select(n => Thickness).ToArray()); }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { }
+            set { thicknesses = value; }
+        }
+
+        private Thickness[] thicknesses;
+
+        /// <summary>
+        /// A plate of the element type number (0 for none) on the nodes of the given external numbers, with a
+        /// thickness at each node; the super element it is built into joins the numbers to its nodes.
+        /// </summary>
+        public Plate(int typeNumber, Material material, int[] nodes, bool[] separateSideMidpoints, Thickness[] thicknesses) {
+            ElementType = typeNumber;
+            Material = material;
+            Nodes = nodes.Select(n => new Node { ExternalNodeNumber = n }).ToArray();
+            SeparateSideMidpoints = separateSideMidpoints;
+            Thicknesses = thicknesses;
+            Thickness = thicknesses.FirstOrDefault();
+        }
+
+        /// <summary>The element type number (ELTYP).</summary>
+        public int TypeNumber => ElementType;
+
+        public ElementType Type => (ElementType)ElementType;
+
+        /// <summary>For each node, whether it is a side midpoint kept apart from its neighbours.</summary>
+        public bool[] SeparateSideMidpoints { get; set; }
+
+        /// <summary>Whether the hydro pressure is positive, by load case.</summary>
+        public Dictionary<int, bool> PositiveHydroPressureOnLLC => PositiveHydroPressure ??= new Dictionary<int, bool>();
+
+        public void SetHydroPressureOnLLC(int llc, bool positive) => PositiveHydroPressureOnLLC[llc] = positive;
+
+        /// <summary>
+        /// The thickness in millimetres (model lengths in metres) at node <paramref name="node"/>, moved the fraction
+        /// <paramref name="towardsNext"/> towards the next node, linearly between the node thicknesses.
+        /// </summary>
+        public (double value, int integrationPoints) GetInterpolatedThickness(double node, double towardsNext) {
+            Thickness[] t = Thicknesses;
+            if (t.Length == 0)
+                return (0, 0);
+            int i = (int)Math.Floor(node) % t.Length;
+            double f = node - Math.Floor(node) + towardsNext;
+            return (1000 * (t[i].Value + f * (t[(i + 1) % t.Length].Value - t[i].Value)), t[i].NumberOfIntegrationPoints);
         }
         #region Info
 

@@ -52,7 +52,70 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             TypeNumber = typeNumber;
         }
 
+        /// <summary>
+        /// A super element of the given nodes (positions and external numbers) and elements; the elements' nodes are
+        /// joined by their external numbers.
+        /// </summary>
+        public SuperElement(int typeNumber, Version sesamVersion, OrderedModelSize modelSize, Point3D[] nodePositions, int[] nodeNumbers,
+            List<Element> elements, int[] loadCaseNumbers, IEnumerable<Material> materialsOnElements, IEnumerable<double> thicknessValues)
+            : this(typeNumber)
+        {
+            SesamVersion = sesamVersion;
+            ModelSize = modelSize;
+            for (int i = 0; i < nodePositions.Length; i++)
+                Nodes.Add(new Node { ExternalNodeNumber = nodeNumbers[i], NodeNumber = i + 1, Position = nodePositions[i] });
+            var index = Enumerable.Range(0, Nodes.Count).ToDictionary(i => Nodes[i].ExternalNodeNumber);
+            foreach (var e in elements)
+            {
+                e.NodeIndices = e.Nodes.Select(n => index[n]).ToArray();
+                e.Nodes = e.NodeIndices.Select(i => Nodes[i]).ToArray();
+                e.Points = e.Nodes.Select(n => n.Position).ToArray();
+                e.InternalNumber = Elements.Count + 1;
+                if (e.Number == 0)
+                    e.Number = e.InternalNumber;
+                Elements.Add(e);
+            }
+
+            LoadCases.AddRange(loadCaseNumbers.Select(n => new LoadCase { LoadCaseNumber = n }));
+            Materials.AddRange(materialsOnElements);
+            Thicknesses.AddRange(thicknessValues.Select(t => new Thickness(t, 0)));
+        }
+
+        /// <summary>The same, cut from the super element of type <paramref name="sourceTypeNumber"/> and named.</summary>
+        public SuperElement(int sourceTypeNumber, string name, int typeNumber, Version sesamVersion, OrderedModelSize modelSize, Point3D[] nodePositions,
+            int[] nodeNumbers, List<Element> elements, int[] loadCaseNumbers, IEnumerable<Material> materialsOnElements, IEnumerable<double> thicknessValues)
+            : this(typeNumber, sesamVersion, modelSize, nodePositions, nodeNumbers, elements, loadCaseNumbers, materialsOnElements, thicknessValues)
+        {
+            SourceTypeNumber = sourceTypeNumber;
+            Name = name;
+        }
+
         public int TypeNumber { get; }
+
+        public int? SourceTypeNumber { get; }
+
+        public string Name { get; set; }
+
+        /// <summary>The version of the Sesam interface format the model follows.</summary>
+        public Version SesamVersion { get; } = GetSesamVersion(1);
+
+        public static Version GetSesamVersion(int major) => new Version(major, 0);
+
+        /// <summary>The units of the model's values.</summary>
+        public OrderedModelSize ModelSize { get; } = OrderedModelSize.Create();
+
+        public Point3D[] NodePositions => Nodes.Select(n => n.Position).ToArray();
+
+        public int[] NodeNumbers => Nodes.Select(n => n.ExternalNodeNumber).ToArray();
+
+        public Point3D[] GetNodePositions(IEnumerable<Node> nodes) => nodes.Select(n => n.Position).ToArray();
+
+        /// <summary>The materials that elements refer to, each once.</summary>
+        public IEnumerable<Material> MaterialsOnElements => Elements.Select(e => e.Material).Where(m => m != null).Distinct();
+
+        public IEnumerable<Thickness> ThicknessesOfElements => Thicknesses;
+
+        public int[] LoadCaseNumbers => LoadCases.Select(l => l.LoadCaseNumber).ToArray();
 
         public List<Node> Nodes { get; private set; } = new List<Node>();
 

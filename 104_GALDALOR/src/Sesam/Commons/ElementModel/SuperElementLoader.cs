@@ -101,7 +101,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             // MISOSEL: MATNO, YOUNG, POISS, RHO, DAMP, ALPHA, DUMMY, YIELD
             foreach (SifCard c in Cards(file, "MISOSEL"))
             {
-                var m = new Material { MaterialNumber = (int)c[0], YoungsModulus = c[1], PoissonsRatio = c[2], Density = c[3] };
+                var m = new Material { MaterialNumber = (int)c[0], YoungsModulus = c[1], PoissonsRatio = c[2], Density = c[3], ThermalExpansion = c.Length > 5 ? c[5] : 0 };
                 if (c.Length > 7)
                     m.YieldStrength = c[7];
                 materials[m.MaterialNumber] = m;

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using OBBEBEX.One.Geometry;
 using GALDALOR.Sesam.Commons.Geometry.Evaluation;
 using QuantityTypes;
+using GALDALOR.Belvara.Commons.ElementModel;
 
 namespace GALDALOR.Sesam.Commons.ElementModel {
   /// <summary>
@@ -631,7 +632,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static bool IsMeshUsable(TriangularMesh3D mesh) {
-      Point3D[] pts = mesh.Points;
+      Point3D[] pts = mesh.Nodes;
       int[] idxs = mesh.VertexIndices;
 
       return idxs.Length >= 3 && pts.Length >= 3;
@@ -700,7 +701,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static void ClassifyAndAppend(List<(TriangularMesh3D SubMesh, bool[] Sides)> result,
       TriangularMesh3D mesh, bool[] sides, Plane plane) {
-      Point3D[] points = mesh.Points;
+      Point3D[] points = mesh.Nodes;
       int[] indices = mesh.VertexIndices;
       var positiveIndices = new List<int>();
       var negativeIndices = new List<int>();

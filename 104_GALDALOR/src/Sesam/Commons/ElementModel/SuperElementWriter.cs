@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using GALDALOR.Sesam.Commons.IO;
 using OBBEBEX.One.Geometry;
 using QuantityTypes;
-using GALDALOR.Sesam.Commons.Collections;
+using GALDALOR.Belvara.Commons.ElementModel;
 
 namespace GALDALOR.Sesam.Commons.ElementModel {
   public static class SuperElementWriter {
