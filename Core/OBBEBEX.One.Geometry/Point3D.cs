@@ -33,6 +33,8 @@ namespace OBBEBEX.One.Geometry
 
         public double DistanceSquared(Point3D p) => (this - p).MagnitudeSquared;
 
+        public bool EqualsWithTolerance(Point3D p, double tolerance) => CompareWithTolerance(p, tolerance) == 0;
+
         /// <summary>0 when every coordinate is within the tolerance, else the sign of the first that differs.</summary>
         public int CompareWithTolerance(Point3D p, double tolerance)
         {

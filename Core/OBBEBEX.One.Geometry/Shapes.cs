@@ -145,4 +145,30 @@ namespace OBBEBEX.One.Geometry
                 : BoundingBoxPlaneRelation.Intersecting;
         }
     }
+
+    /// <summary>A four-noded quadrilateral with corners in 3D, in node order.</summary>
+    public class FourNodedQuadWith3D
+    {
+        public FourNodedQuadWith3D(Point3D p0, Point3D p1, Point3D p2, Point3D p3)
+        {
+            (P0, P1, P2, P3) = (p0, p1, p2, p3);
+        }
+
+        public Point3D P0 { get; }
+
+        public Point3D P1 { get; }
+
+        public Point3D P2 { get; }
+
+        public Point3D P3 { get; }
+
+        /// <summary>The area in the quad's own plane: half the cross product of its diagonals.</summary>
+        public double ComputeArea() => Vector3D.CrossProduct(P2 - P0, P3 - P1).Magnitude / 2;
+    }
+
+    public static class DoubleExtensions
+    {
+        /// <summary>Whether the two values are equal when rounded to six decimals.</summary>
+        public static bool RoundedEquals(this double a, double b) => Math.Round(a, 6) == Math.Round(b, 6);
+    }
 }

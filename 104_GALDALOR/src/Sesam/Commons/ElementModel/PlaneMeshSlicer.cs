@@ -9,9 +9,8 @@ using GALDALOR.Sesam.Commons.Geometry.Evaluation;
 namespace GALDALOR.Sesam.Commons.ElementModel
 {
     /// <summary>
-    /// A cut segment stored in the nearest grid. GetDistance returns 0 for any point that projects
-    /// within the segment, not the true distance. Outside it, it returns the squared distance to
-    /// the nearer end.
+    /// A cut segment stored in the nearest grid. GetDistance returns the squared distance from the
+    /// segment: from its line for a point that projects within it, else from the nearer end.
     /// </summary>
     public record IntersectionSegment(Point3D P0, Point3D P1) : INearestGrid3Element
     {
@@ -22,7 +21,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             var approximation = line.DeconstructPoint3D(point);
             var dist = approximation.LineLoc;
             if (dist >= 0.0 && dist <= 1.0)
-                return 0; // Inside line
+                return approximation.Distance * approximation.Distance; // Inside line
             if (dist <= 0.0)
                 return GeometryUtils.DistanceSquared(P0, point);
             return GeometryUtils.DistanceSquared(P1, point);
@@ -153,8 +152,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 
 
 
-                // Each quad is split into the triangles (P0,P1,P2) and (P0,P2,P3). Only the first
-                // triangle that intersects is used, so a quad adds at most one segment.
+                // Each quad is split into the triangles (P0,P1,P2) and (P0,P2,P3); each that
+                // intersects adds its segment.
                 if (FindIntersectionPoints(plane, new Triangle3D(q.P0, q.P1, q.P2), out p0,
                                                               out p1))
                 {
@@ -171,7 +170,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 
                     }
                 }
-                else if (FindIntersectionPoints(plane, new Triangle3D(q.P0, q.P2, q.P3), out p0,
+                if (FindIntersectionPoints(plane, new Triangle3D(q.P0, q.P2, q.P3), out p0,
                                                                    out p1))
                 {
                     // The order is important for getting the correct decomposition of the cross section.
@@ -236,12 +235,12 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 
 
                     usedLines.Remove(line);
-                    ContinueLineRecursivelyWithStrategy(usedLines, line, true, ng, result);
+                    ContinueLineRecursivelyWithStrategy(usedLines, line, !firstEnd, ng, result);
                     // After growing from one end, the new part is reversed so that growing from
                     // the other end appends in a consistent order.
                     result.Reverse(numberOfFirstLine0, result.Count - numberOfFirstLine0);
 
-                    ContinueLineRecursivelyWithStrategy(usedLines, line, false, ng, result);
+                    ContinueLineRecursivelyWithStrategy(usedLines, line, firstEnd, ng, result);
                 }
             }
 
@@ -272,18 +271,18 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 
                 if (edgeIndex == 0)
                 {
-                    pA = triangle.P0;
-                    pB = triangle.P1;
-                }
-                else if (edgeIndex == 1)
-                {
                     pA = triangle.P1;
                     pB = triangle.P2;
                 }
-                else
+                else if (edgeIndex == 1)
                 {
                     pA = triangle.P2;
-                    pB = triangle.P0;
+                    pB = triangle.P3;
+                }
+                else
+                {
+                    pA = triangle.P3;
+                    pB = triangle.P1;
                 }
 
                 double da = plane.Evaluate(pA);
@@ -297,11 +296,11 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                     {
                         // Snapping to the vertex removes floating error when the crossing lies at
                         // that vertex.
-                        if (intersection == plane.ClosestPointTo(pA))
+                        if (pA == plane.ClosestPointTo(pA))
                         {
                             intersection = pA;
                         }
-                        else if (intersection == plane.ClosestPointTo(pB))
+                        else if (pB == plane.ClosestPointTo(pB))
                         {
                             intersection = pB;
                         }
