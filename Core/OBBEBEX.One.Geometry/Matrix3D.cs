@@ -47,6 +47,13 @@ namespace OBBEBEX.One.Geometry
 
         public static Matrix3D Identity => new Matrix3D();
 
+        /// <summary>The heel, trim and z rotation of the transform, and its translation.</summary>
+        public static GALDALOR.Sesam.Commons.SpatialConfiguration ToSpatialConfiguration(Matrix3D m)
+        {
+            var d = GALDALOR.Sesam.Commons.TransformationHelper.GetTransformationDecomposition(m);
+            return new GALDALOR.Sesam.Commons.SpatialConfiguration(d.heel, d.trim, d.rotz, m.X03, m.X13, m.X23);
+        }
+
         // The same matrix in the row-vector layout of the 16-value constructor.
         public double M11 => X00;
 

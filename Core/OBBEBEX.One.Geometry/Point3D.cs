@@ -31,6 +31,9 @@ namespace OBBEBEX.One.Geometry
 
         public double DistanceTo(Point3D p) => (this - p).Magnitude;
 
+        /// <summary>The dot product of the position vector with the vector.</summary>
+        public double Dot(Vector3D v) => X * v.X + Y * v.Y + Z * v.Z;
+
         public double DistanceSquared(Point3D p) => (this - p).MagnitudeSquared;
 
         public bool EqualsWithTolerance(Point3D p, double tolerance) => CompareWithTolerance(p, tolerance) == 0;

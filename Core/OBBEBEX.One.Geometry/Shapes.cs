@@ -170,5 +170,8 @@ namespace OBBEBEX.One.Geometry
     {
         /// <summary>Whether the two values are equal when rounded to six decimals.</summary>
         public static bool RoundedEquals(this double a, double b) => Math.Round(a, 6) == Math.Round(b, 6);
+
+        /// <summary>0 when the values are within the tolerance, else the sign of their difference.</summary>
+        public static int CompareWithTolerance(this double a, double b, double tolerance) => Math.Abs(a - b) <= tolerance ? 0 : a < b ? -1 : 1;
     }
 }

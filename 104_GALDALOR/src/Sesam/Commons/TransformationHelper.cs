@@ -42,7 +42,7 @@ namespace GALDALOR.Sesam.Commons
             // relative to the input origin fixes the normal direction.
             Point3D inputPlaneNormal = inputToGlobalTransform.GetInverse().Transform(testPoint);
             Vector3D translationOfInputPlaneNormal = Point3D.Origin - inputPlaneNormal;
-            Vector3D normalNormalized = translationOfInputPlaneNormal.Normalized;
+            Vector3D normalNormalized = translationOfInputPlaneNormal.Normalized();
             Point3D pointNormal = normalNormalized.ToPoint3D();
             Point3D pointNormalTransformed = inputToGlobalTransform.Transform(pointNormal);
             // The point is subtracted as a position vector, so the dot product below measures the
