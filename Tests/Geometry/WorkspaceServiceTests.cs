@@ -1,0 +1,87 @@
+using System.Reflection;
+using GALDALOR.Commons.ModelCore;
+using GALDALOR.Sesam.Commons.ApplicationCore;
+using GALDALOR.Sesam.Commons.ApplicationCore.Licensing;
+using GALDALOR.Sesam.Commons.ConceptCore;
+using MELVENIX.Sesam.Telemetry.Logger.Interfaces;
+using OBBEBEX.Sigma.ApplicationCore;
+using Xunit;
+
+namespace Tests.Geometry;
+
+/// <summary>060's WorkspaceService over the services the application registers for it (issue 10, job 1).</summary>
+[Collection("UnitProvider.Default")]
+public sealed class WorkspaceServiceTests : IDisposable
+{
+    private readonly string _folder = Directory.CreateTempSubdirectory("workspace").FullName;
+
+    public void Dispose() => Directory.Delete(_folder, true);
+
+    [Fact]
+    public void CreatedWorkspaceSavesClosesAndReopensWithItsConceptsWhileChangesUndoAndRedo()
+    {
+        var service = CreateService();
+        service.Create(typeof(Workspace), _folder, "Ws", "Ws", workspaceExtension: ".hydx");
+        var plot = new Plot(service.GetCurrentWorkspace() as Workspace, "Rao") { Title = "Heave" };
+
+        plot.Title = "Pitch";
+        var undo = ((IWorkspace)service.GetCurrentWorkspace()).GetUndoRedoService();
+        undo.Undo();
+        var afterUndo = plot.Title;
+        undo.Redo();
+        Assert.Equal(("Heave", "Pitch"), (afterUndo, plot.Title));
+
+        service.Save();
+        service.Close();
+        Assert.Null(service.GetCurrentWorkspace());
+        service.Open(Path.Combine(_folder, "Ws", "Ws.hydx"));
+
+        var reopened = Assert.IsType<Plot>(Assert.Single(((Workspace)service.GetCurrentWorkspace()).Children));
+        Assert.Equal(("Rao", "Pitch"), (reopened.Name, reopened.Title));
+        // Saving also writes the workspace as a script beside it.
+        var script = File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(_folder, "Ws"), "Ws_clean_*.js")));
+        Assert.Contains("Rao.Title = \"Pitch\";", script);
+    }
+
+    private static WorkspaceService CreateService()
+    {
+        var events = new EventAggregator();
+        var localization = new XmlLocalizationService { LocalizationFolder = "Locale" };
+        var builder = new JavaScriptBuilder();
+        var scripting = new ScriptingService(new QuantityProvider());
+        var journal = new JournalService(events, builder);
+        var json = new JsonSerializer();
+        var factory = new ObjectFactory();
+        var serialization = new ConceptSerializationService(json, factory);
+        serialization.RegisterConceptTypes(typeof(Workspace).Assembly);
+        var exceptions = new ExceptionService(events);
+        var preferences = new PreferencesService();
+        var constants = DispatchProxy.Create<IApplicationConstants, Constants>();
+        return new WorkspaceService(None<IContainerFacade>(), None<IApplicationPreferences>(), None<ITaskExecutionService>(), None<IOpenFileDialogService>(),
+            builder, scripting, None<IBackgroundWorkerService>(), None<IPlotExportService>(), None<IVisualizationService>(), None<IRenderingService>(),
+            factory, serialization, journal, json, None<ISaveFileDialogService>(), None<IOutputService>(), new TraceExceptionHandler(localization), events,
+            new UndoRedoService(journal, scripting), new ChangeNotificationService(events), localization, preferences, constants,
+            None<IArchivingService>(), None<IProcessService>(), None<IMessageBoxService>(), None<IClipboardService>(), new RecentWorkspacesService(events, preferences),
+            new JavaScriptExportService(builder), new CompositionExtensionService(constants, null), new DependencyManager(localization, json, exceptions), None<IApplicationService>(),
+            exceptions, None<IEntitlementService>(), None<IWorkspaceScriptExecutor>(), None<ITelemetryLogger>())
+        {
+            ThrowExceptions = true
+        };
+    }
+
+    /// <summary>A service the jobs here do not use: every call does nothing and returns the default.</summary>
+    private static T None<T>() => DispatchProxy.Create<T, NoneProxy>();
+
+    /// <summary>Application constants of a test product: its workspace file extension and folder names.</summary>
+    public class Constants : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.Name == "get_WorkspaceExtension" ? ".hydx"
+            : targetMethod.Name is "get_CompanyFolderName" or "get_ProductFolderName" ? "Tests" + targetMethod.Name[4..] : null;
+    }
+
+    public class NoneProxy : DispatchProxy
+    {
+        protected override object Invoke(MethodInfo targetMethod, object[] args) =>
+            targetMethod.ReturnType.IsValueType && targetMethod.ReturnType != typeof(void) ? Activator.CreateInstance(targetMethod.ReturnType) : null;
+    }
+}
