@@ -3,6 +3,10 @@ namespace MELVENIX.Sesam.Wind.Common;
 /// <summary>
 /// The symbols of the Sesam file names (prefix + symbol + superelement number + extension, e.g.
 /// "Jacket_T1.FEM"); callers write the value into names, so each member's name is the symbol itself.
+/// The solver's results are "&lt;prefix&gt;R&lt;n&gt;.SIN" (as FindRSinFileName and the messages name them),
+/// Framework's "&lt;prefix&gt;F&lt;n&gt;.SIN", and Wajac's "X_S&lt;n&gt;.FEM" and "X_L&lt;n&gt;.FEM" (the names the wave-load
+/// lists and the seismic merge parse), so R_, F_, S_ and L_ and the symbols parsed out of those names print
+/// R, F, S and L.
 /// </summary>
 public enum FileSymbol
 {
@@ -10,15 +14,10 @@ public enum FileSymbol
     S,
     L,
     R,
-    F_,
-    R_,
-    S_,
-    L_,
+    F,
     L3_,
     S3_,
     _,
-    ParametersFile,
-    Logfile,
     BarToolPreprocessing,
 }
 
@@ -43,5 +42,11 @@ public static class FileSymbolNames
         public static FileSymbol ResultsInterface => FileSymbol.R;
         public static FileSymbol CardImageFile => FileSymbol.R;
         public static FileSymbol Underscore => FileSymbol._;
+        public static FileSymbol S_ => FileSymbol.S;
+        public static FileSymbol L_ => FileSymbol.L;
+        public static FileSymbol R_ => FileSymbol.R;
+        public static FileSymbol F_ => FileSymbol.F;
+        public static FileSymbol ParametersFile => FileSymbol.R;
+        public static FileSymbol Logfile => FileSymbol.F;
     }
 }

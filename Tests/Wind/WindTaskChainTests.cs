@@ -170,10 +170,10 @@ public class WindTaskChainTests : IDisposable
         => XmlSerialization<WindResults>.Deserialize(Path.Combine(loadCase.InitialWorkingDirectory, "ApplicationsUsed.xml")).ApplicationsUsed.Select(a => a.Name).ToArray();
 
     [Fact]
-    public void TheWaveWindChainOfTheWorkflowRunsWaveLoadsAndTheSolverInTheLoadCaseFolder() => WithStandIns(() =>
+    public void TheWaveWindChainOfTheWorkflowRunsWaveLoadsTheSolverAndThePostProcessingInTheLoadCaseFolder() => WithStandIns(() =>
     {
         var loadCase = LoadCase();
-        (loadCase.RunWajac, loadCase.RunSestra, loadCase.UseMultipleLoadsFiles) = (true, true, true);
+        (loadCase.RunWajac, loadCase.RunSestra, loadCase.RunPostProcessing, loadCase.UseMultipleLoadsFiles) = (true, true, true, true);
         loadCase.Combination.SeaStateFileNumber = 1;
         (loadCase.Combination.WaveHeight, loadCase.Combination.ZeroCrossingPeriod, loadCase.Combination.WaveHeightEnabled, loadCase.Combination.WavePeriodEnabled) = ("3.5", "8.25", true, true);
         loadCase.Model.ProjectSettings.Depth = 30;
@@ -182,10 +182,14 @@ public class WindTaskChainTests : IDisposable
 
         Run(TaskRepository.GetTaskDefinition(TaskRepository.WaveWindLoadCaseAnalysisTask).CreateTask(), loadCase);
 
-        foreach (var file in new[] { "WAJAC.INP", "WAJAC.LIS", "SESTRA.INP", "SESTRA.LIS", "X_R_1.SIN" })
+        foreach (var file in new[] { "WAJAC.INP", "WAJAC.LIS", "SESTRA.INP", "SESTRA.LIS", "X_R1.SIN" })
             Assert.True(File.Exists(Path.Combine(loadCase.InitialWorkingDirectory, file)), file);
-        Assert.Equal(["Wajac", "Sestra"], ProgramsRun(loadCase));
-    }, "WAJAC", "SESTRA");
+        Assert.Equal(["Wajac", "Sestra", "Framework"], ProgramsRun(loadCase));
+        // The post-processing runs Framework on the solver's results in its own folder, on the journal filled in for the load case.
+        var frameworkFolder = Assert.Single(Directory.GetDirectories(loadCase.InitialWorkingDirectory, "FW*"));
+        Assert.Contains("SELECT LOAD-CASE 21 TO 41", File.ReadAllText(Path.Combine(frameworkFolder, "Framework_const.jnl")));
+        Assert.Contains("/command=" + Path.Combine(frameworkFolder, "Framework_const.jnl"), File.ReadAllText(Path.Combine(frameworkFolder, "framework_output", "framework.lis")));
+    }, "WAJAC", "SESTRA", "FRAMEWORK");
 
     [Fact]
     public void TheFloatingChainOfTheWorkflowSetsUpWasimOnTheModelAndTheCoupledWavesAndRunsItsSteps() => WithStandIns(() =>

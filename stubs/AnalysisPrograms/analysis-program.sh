@@ -6,8 +6,8 @@
 # also beside its input as <input>.lis (.LIS for an .INP input), as the programs name their listings,
 # for SIMA sima.log, and for sestra (input sestra.inp when no /input= is given) a results file per
 # structure file <INAM>T<n>.FEM, written by ../SestraResults from it and the load file <INAM>L<n>.FEM:
-# named <RNAM>R_<n>.SIN as the wind tasks look for it, or <INAM>R<n>.SIN without RNAM as 150 looks for
-# it; for the Wasim setup the journal its input names (<JOURNAL>.jou) and setup_nml.log; exit 0.
+# named <RNAM>R<n>.SIN as the wind tasks look for it (<INAM>R<n>.SIN without RNAM, as 150 looks for
+# it); for the Wasim setup the journal its input names (<JOURNAL>.jou) and setup_nml.log; exit 0.
 program=$(basename "$0")
 input=""
 for argument in "$@"; do
@@ -43,7 +43,7 @@ if [ "$program" = sestra ] && [ -f "$input" ]; then
     [ -f "$structure" ] || continue
     number=${structure##*T}
     number=${number%.FEM}
-    if [ -n "$results" ]; then name="${results}R_$number.SIN"; else name="${prefix}R$number.SIN"; fi
+    name="${results:-$prefix}R$number.SIN"
     dotnet "$writer" "$structure" "${prefix}L$number.FEM" "$name" || exit 3
   done
 fi

@@ -35,6 +35,7 @@ public class FrameworkTask : SesamExecutableTask<SesamWindLoadcase>
     public FrameworkTask()
     {
         Application = "Framework";
+        DefaultExecutableName = "framework.exe";
         ExpectedReturnCode = 0;
         Name = "Run Framework";
     }
@@ -758,7 +759,7 @@ public class FrameworkTask : SesamExecutableTask<SesamWindLoadcase>
     {
         try
         {
-            string resultFileName = FileNames.GetSesamFileName(GetPrefix(lc, "Framework"), FileSymbol.CardImageFile, GetSuperElementNumber(lc));
+            string resultFileName = FileNames.GetSesamFileName(GetPrefix(lc, "Framework"), FileSymbol.CardImageFile, GetSuperElementNumber(lc), FileExtension.Sin);
             return Path.Combine(lc.InitialWorkingDirectory, resultFileName);
         }
         catch (Exception e)

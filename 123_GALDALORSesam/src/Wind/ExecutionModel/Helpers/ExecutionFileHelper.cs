@@ -1111,11 +1111,11 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
             }
 
             var sLFilePath = string.Empty;
-            if (sOrL is FileSymbol.L_ or FileSymbol.L3_)
+            if (sOrL == FileSymbol.L_ || sOrL == FileSymbol.L3_)
             {
                 sLFilePath = FileNames.GetWajacOutputL(structureFileName, superElement, isPermanentLoad);
             }
-            else if (sOrL is FileSymbol.S_ or FileSymbol.S3_)
+            else if (sOrL == FileSymbol.S_ || sOrL == FileSymbol.S3_)
             {
                 sLFilePath = FileNames.GetWajacOutputS(structureFileName, superElement, isPermanentLoad);
             }
