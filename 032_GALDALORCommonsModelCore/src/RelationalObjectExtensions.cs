@@ -16,8 +16,9 @@ namespace GALDALOR.Commons.ModelCore
             return o;
         }
 
-        /// <summary>The parents up to the root, nearest first.</summary>
-        public static IEnumerable<IRelationalObject> GetAncestors(this IRelationalObject o, bool includeSelf = false)
+        /// <summary>The object itself (unless includeSelf is false) and its parents up to the root, nearest first: a
+        /// top-level report section counts one section (heading 1), and the required parent of a new concept is itself a valid place.</summary>
+        public static IEnumerable<IRelationalObject> GetAncestors(this IRelationalObject o, bool includeSelf = true)
         {
             for (var current = includeSelf ? o : o.GetParent(); current != null; current = current.GetParent())
             {

@@ -131,8 +131,8 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 			{
 				// Only checking recursive entries here.
 				var ancestorCount = CountAncestorsOfType(GetType());
-				// Ancestors are counted by exact type, so Maximum 2 rejects adding once this item
-				// already has two ancestors of its own type.
+				// Ancestors are counted by exact type, this item included, so Maximum 2 rejects adding
+				// once this item and one ancestor are of its type.
 				if (ancestorCount >= hierarchyLevelAttribute.Maximum)
 				{
 					if (throwException)

@@ -43,8 +43,8 @@ public class Section:CompositeConcept
     public string GetHeader()=>this.Title??Name;
 
     /// <summary>
-    /// The style number equals the count of section ancestors, so for example a section under one
-    /// section gets "heading 1".
+    /// The style number equals the count of sections up to the report, this one included, so for
+    /// example a section under one section gets "heading 2".
     /// </summary>
     public string GetHeadingStyle()
     {

@@ -5,6 +5,8 @@ using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator;
 using OBBEBEX.Sigma.ApplicationCore;
 using Xunit;
+using Spreadsheet = DocumentFormat.OpenXml.Spreadsheet;
+using Wordprocessing = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Tests.Geometry;
 
@@ -12,22 +14,64 @@ namespace Tests.Geometry;
 public class WordReportTests
 {
     [Fact]
-    public void ReportWithTextGeneratesAWordDocumentFromTheDefaultTemplate()
+    public void ReportWithTextAndTableGeneratesAWordDocumentFromTheDefaultTemplate()
     {
-        var folder = Directory.CreateTempSubdirectory().FullName;
-        var workspace = new Workspace { Name = "Ws" };
-        ((IWorkspace)workspace).SetFileName(Path.Combine(folder, "Ws.hydx"));
+        var (workspace, workspaces, table) = CreateWorkspaceWithTable();
         var report = new Report { Name = "Summary" };
         workspace.Add(report);
         new Text(report, "Intro") { Content = "Heave stays below one metre." };
-        var workspaces = DispatchProxy.Create<IWorkspaceService, CurrentWorkspace>();
-        ((CurrentWorkspace)(object)workspaces).Workspace = workspace;
+        var section = new Section(report, "Results");
+        new TableReference(section, "Rao") { Reference = table };
 
         new WordReportGenerator(null, workspaces, new ExceptionService(new EventAggregator())).GenerateReport(report);
 
-        var file = Directory.GetFiles(folder, "*.docx", SearchOption.AllDirectories).Single();
+        var file = Directory.GetFiles(workspace.GetPhysicalPath(), "*.docx", SearchOption.AllDirectories).Single();
         using var document = WordprocessingDocument.Open(file, false);
-        Assert.Contains("Heave stays below one metre.", document.MainDocumentPart!.Document.Body!.InnerText);
+        var body = document.MainDocumentPart!.Document.Body!;
+        Assert.Contains("Heave stays below one metre.", body.InnerText);
+        // The section's heading (a generated "heading 1" style: the default template has none), then the table's title.
+        Assert.Contains("ResultsHeave RAO", body.InnerText);
+        var rows = body.Descendants<Wordprocessing.Table>().Single().Elements<Wordprocessing.TableRow>()
+            .Select(r => r.Elements<Wordprocessing.TableCell>().Select(c => c.InnerText).ToArray()).ToArray();
+        Assert.Equal(3, rows.Length);
+        Assert.Equal(["Amplitude", "Frequency"], rows[0]);
+        Assert.Equal(["1.2", "0.5"], rows[1]);
+    }
+
+    [Fact]
+    public void WorkspaceReportWritesATableAsASpreadsheet()
+    {
+        var (workspace, workspaces, table) = CreateWorkspaceWithTable();
+
+        // What the browser's export to Excel does (137 WorkspaceExportService.ExportToExcel).
+        var localization = new XmlLocalizationService { LocalizationFolder = "Localization" };
+        new WorkspaceReportGenerator(localization, workspaces, new ExceptionService(new EventAggregator()))
+            .GenerateReport(workspaces.GetCurrentWorkspace(), [table]);
+
+        using var spreadsheet = SpreadsheetDocument.Open(Path.Combine(workspace.GetPhysicalPath(), "Ws.xlsx"), false);
+        var sheet = spreadsheet.WorkbookPart!.Workbook.Descendants<Spreadsheet.Sheet>().Single();
+        Assert.Equal("RaoTable", sheet.Name!.Value);
+        var rows = ((WorksheetPart)spreadsheet.WorkbookPart.GetPartById(sheet.Id!)).Worksheet.Descendants<Spreadsheet.Row>()
+            .Select(r => r.Elements<Spreadsheet.Cell>().Select(c => c.InnerText).ToArray()).ToArray();
+        Assert.Equal(["Amplitude", "Frequency"], rows[0]);
+        Assert.Equal(["1.2", "0.5"], rows[1]);
+        Assert.Equal(["0.4", "1"], rows[2]);
+    }
+
+    /// <summary>A workspace saved to a temp folder with a table of a host concept's rows, and a workspace service that knows it.</summary>
+    private static (Workspace, IWorkspaceService, Table) CreateWorkspaceWithTable()
+    {
+        var workspace = new Workspace { Name = "Ws" };
+        ((IWorkspace)workspace).SetFileName(Path.Combine(Directory.CreateTempSubdirectory().FullName, "Ws.hydx"));
+        var rao = new HeaveRao { Name = "Rao" };
+        workspace.Add(rao);
+        var tables = new TablesFolder { Name = "Tables" };
+        workspace.Add(tables);
+        var table = new Table(tables, "RaoTable") { Source = rao, ItemsSource = "Rows", Title = "Heave RAO" };
+        table.GenerateAllColumns();
+        var workspaces = DispatchProxy.Create<IWorkspaceService, CurrentWorkspace>();
+        ((CurrentWorkspace)(object)workspaces).Workspace = workspace;
+        return (workspace, workspaces, table);
     }
 
     /// <summary>The workspace service of a test: it only knows the current workspace.</summary>
@@ -38,4 +82,13 @@ public class WordReportTests
         protected override object Invoke(MethodInfo targetMethod, object[] args) =>
             targetMethod.Name == nameof(IWorkspaceService.GetCurrentWorkspace) ? Workspace : null;
     }
+
+    /// <summary>A concept of the host application that offers its rows to tables, as its result concepts do.</summary>
+    public class HeaveRao : Concept, IDataSourceProvider
+    {
+        public IEnumerable<DataSource> GetDataSources() =>
+            [new DataSource { Name = "Rows", Items = new List<RaoRow> { new(0.5, 1.2), new(1.0, 0.4) } }];
+    }
+
+    public record RaoRow(double Frequency, double Amplitude);
 }
