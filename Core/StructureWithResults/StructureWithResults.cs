@@ -28,7 +28,7 @@ public partial class StructureWithResultsNode
 
 public partial class StructureWithResultsBeam
 {
-    public int BeamNumber { get; set; }
+    public double BeamNumber { get; set; }
     public int StartNode { get; set; }
     public int EndNode { get; set; }
     public StructureWithResultsBeamMaterial Material { get; set; }

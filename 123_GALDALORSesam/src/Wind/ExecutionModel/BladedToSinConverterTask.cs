@@ -1,16 +1,32 @@
+using System.IO;
 using GALDALOR.Sesam.Commons.ExecutionModel;
+using MELVENIX.Sesam.Wind.Bladed.BladedToSesamBackgroundWorkers;
+using MELVENIX.Sesam.Wind.Bladed.Reader;
+using MELVENIX.Sesam.Wind.Helpers.Feature;
+using MELVENIX.Sesam.Wind.Helpers.File;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 
 namespace GALDALOR.Sesam.Wind.ExecutionModel
 {
     /// <summary>
     /// Converts a load case's Bladed project and results to a SIN file (077's SinConverterThreadStarter
-    /// over 159's BladedDataReader). Both need BladedFile, the reader of Bladed results files, which is
-    /// in no part of this tree; so a load case that asks for the conversion stops here with that said.
+    /// over 159's BladedDataReader): the run of the combination's Bladed output folder and name, with its
+    /// project file beside it, becomes the load case's results file &lt;prefix&gt;R&lt;n&gt;.SIN in its folder.
     /// </summary>
     public class BladedToSinConverterTask : SesamExecutableTask<SesamWindLoadcase>
     {
         protected override void ExecuteTask(IScope scope, SesamWindLoadcase lc)
-            => LogAndThrowException("The Bladed results reader (BladedFile) is not in this build: no Bladed to SIN conversion.", lc.WorkingDirectory, Name, nameof(ExecuteTask));
+        {
+            var folder = FileUtils.GetValidatedPathUnderRoot(lc.ProjectDirectory, lc.Combination.BladedOutputFilesFolder);
+            var run = Path.Combine(folder, lc.Combination.BladedOutputFilesName);
+            var sinFile = Path.Combine(lc.WorkingDirectory, $"{lc.RootPrefix}R{lc.WindMergeData.FemFileNumber}.SIN");
+
+            var messages = SinConverterThreadStarter.ConvertToSinFile(
+                new BladedDataReaderSettings { BladedProjectFile = run + ".$PJ", BladedLoadFile = run }, sinFile, Features.IncludeBladedLineLoads);
+
+            if (!File.Exists(sinFile))
+                LogAndThrowException(string.Join(" ", messages), lc.WorkingDirectory, Name, nameof(ExecuteTask));
+            scope.Status = string.Join(" ", messages);
+        }
     }
 }
