@@ -115,12 +115,15 @@ internal static class Program
             RunFloatingWasimSolve = has([Args.WasimSolve]),
             RunFloatingWasimSnapshots = has([Args.WasimSnapshots]),
             RunFloatingWasimStru = has([Args.WasimStru]),
+            RunBladedToSinConverter = has([Args.Bladed]),
         };
     }
 
-    /// <summary>Floating structures run the Wasim chains, fixed ones the wave-wind chain (with load factors for /ULS).</summary>
+    /// <summary>/Bladed converts the coupled simulation's results to SIN; floating structures run the Wasim chains, fixed ones the wave-wind chain (with load factors for /ULS).</summary>
     private static string TaskDefinitionId(SesamWindExtensionSetUp setUp, Func<string[], bool> has)
     {
+        if (has([Args.Bladed]))
+            return TaskRepository.BladedToSinConverterTask;
         if (setUp.ProjectSettings.StructureType == StructureType.Floating)
             return has([Args.PreComputeUnitResponse, Args.PreComputeUnitResponseShort]) ? TaskRepository.FloatingPrecomputeUnitResponseTask
                 : has([Args.ResponseReconstruction, Args.ResponseReconstructionShort]) ? TaskRepository.FloatingAnalysisResponseReconstructionTask

@@ -2,6 +2,8 @@ using GALDALOR.Sesam.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel;
 using GALDALOR.Sesam.Wind.ExecutionModel.Helpers;
 using MELVENIX.Sesam.Sif.Decoder;
+using MELVENIX.Sesam.Wind.Bladed.BladedToSesamBackgroundWorkers;
+using MELVENIX.Sesam.Wind.Bladed.LoadFileConverter;
 using MELVENIX.Sesam.Wind.Workflow;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using SesamWindModel;
@@ -9,12 +11,13 @@ using SesamWindModel;
 namespace Tests.Wind;
 
 /// <summary>
-/// Job 4 of the wind back end: a load case's Bladed project file and run results (through the results
-/// library's stand-in) become its SIN results file, through 145's Bladed-to-SIN chain.
+/// Job 4 of the wind back end: a load case's simulation project file and run results (through the results
+/// library's stand-in) become its SIN results file, through 145's conversion chain; one member end's loads
+/// become an interface file.
 /// </summary>
-public class BladedToSinTests : IDisposable
+public class SimulationResultsToSinTests : IDisposable
 {
-    private readonly string project = Directory.CreateTempSubdirectory("wind-bladed").FullName;
+    private readonly string project = Directory.CreateTempSubdirectory("wind-simulation").FullName;
 
     public void Dispose() => Directory.Delete(project, true);
 
@@ -30,17 +33,23 @@ public class BladedToSinTests : IDisposable
     private const string ProjectFile = "TCLOCAL 0 0 0\n0 0 10\nELSTNS 1 2\nWALLTHICK 0.05 0.05\nTDIAM 5 5\nTZORNT 1 0 0\n"
         + "MATERIAL 'Steel' 'Steel'\nNOMATS 1\nSteel\t7850\t2.1E+11\t8.077E+10\t3.55E+08\n";
 
-    [Fact]
-    public void TheBladedChainConvertsTheRunOfTheCombinationToTheLoadCaseSinResultsFile()
+    private string SimulationRun()
     {
-        var bladed = Directory.CreateDirectory(Path.Combine(project, "bladed")).FullName;
-        File.WriteAllText(Path.Combine(bladed, "calcresults.json"), Results);
-        File.WriteAllText(Path.Combine(bladed, "run1.$PJ"), ProjectFile);
+        var simulation = Directory.CreateDirectory(Path.Combine(project, "simulation")).FullName;
+        File.WriteAllText(Path.Combine(simulation, "calcresults.json"), Results);
+        File.WriteAllText(Path.Combine(simulation, "run1.$PJ"), ProjectFile);
+        return Path.Combine(simulation, "run1");
+    }
+
+    [Fact]
+    public void TheConversionChainTurnsTheRunOfTheCombinationIntoTheLoadCaseSinResultsFile()
+    {
+        SimulationRun();
         var folder = Directory.CreateDirectory(Path.Combine(project, "DLC1")).FullName;
         var loadCase = new SesamWindLoadcase
         {
             Model = new SesamWindExtensionSetUp { ProjectSettings = new SesamWindExtensionSetUpProjectSettings { StructureFile = "Jacket_T1.FEM" } },
-            Combination = new SesamWindExtensionSetUpWaveWindCombination { Name = "DLC1", BladedOutputFilesFolder = "bladed", BladedOutputFilesName = "run1" },
+            Combination = new SesamWindExtensionSetUpWaveWindCombination { Name = "DLC1", BladedOutputFilesFolder = "simulation", BladedOutputFilesName = "run1" },
             ProjectDirectory = project, InitialWorkingDirectory = folder, WorkingDirectory = folder,
             StructureFilePath = Path.Combine(project, "Jacket_T1.FEM"),
             RunBladedToSinConverter = true,
@@ -57,5 +66,20 @@ public class BladedToSinTests : IDisposable
         reader.SetFirstTimeReadAll("RVFORCES");
         // the start end's Fx at each time step
         Assert.Equal([10.0, 30.0], reader.ReadAll("RVFORCES").Select(forces => forces[5]).Order());
+    }
+
+    [Fact]
+    public void OneMemberEndOfTheRunBecomesAnInterfaceFileAndAMemberEndNotInTheProjectIsNamed()
+    {
+        var run = SimulationRun();
+        var resultsFile = new BladedFile(run, run + ".$PJ");
+
+        var converted = Assert.Single(ConverterThreadStarter.ConvertToInterfaceFile(resultsFile, project, Tuple.Create(1, 2), run + ".$PJ"));
+        var missing = Assert.Single(ConverterThreadStarter.ConvertToInterfaceFile(resultsFile, project, Tuple.Create(2, 1), run + ".$PJ"));
+
+        var lines = File.ReadAllLines(Path.Combine(project, "run1.interface"));
+        Assert.StartsWith("Converted to: ", converted);
+        Assert.Equal([0.5, 40, 1, 2, 3, 4, 5], lines[1].Split('\t').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)));
+        Assert.Contains("node 2 on end 1 cannot be found", missing);
     }
 }
