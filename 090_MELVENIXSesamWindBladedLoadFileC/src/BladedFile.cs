@@ -37,8 +37,8 @@ public class BladedFile
     {
         var (times, loads) = ReadMemberLoads();
         var members = ReadInputFile.GetListOfDoubleTuples(bladedProjectFile, "ELSTNS", 2)?.Count ?? 0;
-        if (loads[0].Count < 2 * members)
-            throw new InvalidDataException($"{BladedResultFile}: member loads for {loads[0].Count} member ends, the project file has {members} members.");
+        if (loads[0].Length < 2 * members)
+            throw new InvalidDataException($"{BladedResultFile}: member loads for {loads[0].Length} member ends, the project file has {members} members.");
 
         return new StructureWithResultsResults
         {
@@ -66,7 +66,7 @@ public class BladedFile
         var (times, loads) = ReadMemberLoads();
         var members = ReadInputFile.GetListOfDoubleTuples(bladedProjectFile, "ELSTNS", 2)?.Count ?? 0;
         var position = 2 * (memberEnd.Item1 - 1) + memberEnd.Item2 - 1;
-        if (memberEnd.Item1 < 1 || memberEnd.Item1 > members || memberEnd.Item2 is not (1 or 2) || position >= loads[0].Count)
+        if (memberEnd.Item1 < 1 || memberEnd.Item1 > members || memberEnd.Item2 is not (1 or 2) || position >= loads[0].Length)
             return false;
 
         if (Directory.Exists(windFile))
@@ -74,25 +74,25 @@ public class BladedFile
         using var writer = new StreamWriter(new FileStream(windFile, overwrite ? FileMode.Create : FileMode.CreateNew));
         for (int t = 0; t < times.Length; t++)
         {
-            var values = loads.Select(component => (double)component[position][t]).Prepend(times[t]);
+            var values = loads.Select(component => component[position][t]).Prepend(times[t]);
             writer.WriteLine(string.Join("\t", values.Select(v => v.ToString("E8", CultureInfo.InvariantCulture))));
         }
 
         return true;
     }
 
-    /// <summary>The run's time axis and its six member-load series (member end, time) in Fx..Mz order.</summary>
-    private (double[] times, List<VectorOfVectorOfFloat> loads) ReadMemberLoads()
+    /// <summary>The run's time axis and its six member-load series (member end, time) in Fx..Mz order, read out before the run is closed.</summary>
+    private (double[] times, List<double[][]> loads) ReadMemberLoads()
     {
         using Run run = ResultsApi.GetRun(Path.GetDirectoryName(Path.GetFullPath(BladedResultFile)), Path.GetFileNameWithoutExtension(BladedResultFile))
                         ?? throw new FileNotFoundException($"No results of the run '{Path.GetFileNameWithoutExtension(BladedResultFile)}' beside {BladedResultFile}.");
         var variables = ForcesAndMoments.Select(name => run.GetVariable2DFromSpecificGroup_Float32(name, TowerMemberLoads)
                                                         ?? throw new InvalidDataException($"{BladedResultFile}: no '{name}' in '{TowerMemberLoads}'.")).ToList();
         var times = variables[0].GetIndependentVariable().GetValuesAsNumber().ToArray();
-        return (times, variables.Select(variable => variable.GetDataForAllIndependentVariableValues()).ToList());
+        return (times, variables.Select(variable => variable.GetDataForAllIndependentVariableValues().Select(end => end.Select(value => (double)value).ToArray()).ToArray()).ToList());
     }
 
-    private static StructureWithResultsResultsTimeStepsBeamResult LoadsAt(List<VectorOfVectorOfFloat> loads, int position, int time) => new()
+    private static StructureWithResultsResultsTimeStepsBeamResult LoadsAt(List<double[][]> loads, int position, int time) => new()
     {
         Fx = loads[0][position][time],
         Fy = loads[1][position][time],
