@@ -23,6 +23,18 @@ namespace MELVENIX.One.Compute.Core.FlowModel
 
         public WorkItem Work { get; set; }
 
+        /// <summary>
+        /// The client's name for the job (a wind job's time-stamped workspace).
+        /// </summary>
+        public string ClientReference { get; set; }
+
+        public SchedulingOptions SchedulingOptions { get; set; }
+
+        /// <summary>
+        /// The pool of machines to run on; null lets the service choose.
+        /// </summary>
+        public string PoolId { get; set; }
+
         public PropertyDictionary Properties { get; set; } = new PropertyDictionary();
 
         public class PropertyDictionary : Dictionary<string, string>
@@ -44,7 +56,24 @@ namespace MELVENIX.One.Compute.Core.Scheduling
         Running,
         Completed,
         Faulted,
-        Cancelled
+        Cancelled,
+        Canceled = Cancelled
+    }
+
+    public enum FailureStrategy
+    {
+        ContinueOnError,
+        StopAllUnscheduledWorkItems
+    }
+
+    /// <summary>
+    /// How the platform schedules the job's work items.
+    /// </summary>
+    public class SchedulingOptions
+    {
+        public FailureStrategy FailureStrategy { get; set; }
+
+        public int MaxTaskRetryCount { get; set; }
     }
 
     /// <summary>
@@ -53,19 +82,20 @@ namespace MELVENIX.One.Compute.Core.Scheduling
     public class JobInfo
     {
         public string JobId { get; set; }
+        public string ClientReference { get; set; }
         public JobStatus Status { get; set; }
         public double Progress { get; set; }
         public string Message { get; set; }
     }
 
     /// <summary>
-    /// The status of a work item of a job.
+    /// The status of a work item of a job (the job's statuses).
     /// </summary>
     public class WorkItemInfo
     {
         public string JobId { get; set; }
-        public string WorkItemId { get; set; }
-        public WorkStatus Status { get; set; }
+        public string Id { get; set; }
+        public JobStatus Status { get; set; }
         public double Progress { get; set; }
         public string Message { get; set; }
     }
@@ -86,6 +116,7 @@ namespace MELVENIX.One.Compute.Core.JobProperties
     {
         public string JobId { get; set; }
         public string ServiceName { get; set; }
+        public DateTime CreationTimestamp { get; set; }
         public Dictionary<string, string> Properties { get; set; }
     }
 
@@ -94,14 +125,21 @@ namespace MELVENIX.One.Compute.Core.JobProperties
     /// </summary>
     public class JobPropertiesSegment
     {
-        public List<JobProperties> JobProperties { get; set; }
+        public JobProperties[] JobProperties { get; set; }
         public string ContinuationToken { get; set; }
     }
 
-    public class WorkItemProperties
+    /// <summary>
+    /// What the platform keeps of a work item: its tag, parent, folder and result storage.
+    /// </summary>
+    public class WorkItemProperties : FlowModel.IFlowModelItem
     {
         public string JobId { get; set; }
-        public string WorkItemId { get; set; }
+        public string Id { get; set; }
+        public string Tag { get; set; }
+        public string ParentId { get; set; }
+        public string ResultStorageType { get; set; }
+        public string WorkItemDirectory { get; set; }
         public Dictionary<string, string> Properties { get; set; }
     }
 }

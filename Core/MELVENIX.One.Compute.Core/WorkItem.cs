@@ -6,9 +6,14 @@ namespace MELVENIX.One.Compute.Core.FlowModel
     /// <summary>
     /// A node of a compute flow model: a unit of work or a composition of work items.
     /// </summary>
-    public abstract class WorkItem
+    public abstract class WorkItem : IFlowModelItem
     {
         public string Id { get; set; } = Guid.NewGuid().ToString();
+
+        /// <summary>
+        /// The client's name for the item (a wind job's load-case folder).
+        /// </summary>
+        public string Tag { get; set; }
 
         /// <summary>
         /// The work items this one is composed of.
@@ -64,6 +69,15 @@ namespace MELVENIX.One.Compute.Core.FlowModel
         }
 
         public object Work { get; }
+
+        /// <summary>
+        /// The program the worker runs for the unit.
+        /// </summary>
+        public string Command { get; set; }
+
+        public DataTransfer.FileTransferSpecification[] InputFileSpecifications { get; set; }
+
+        public DataTransfer.FileTransferSpecification[] OutputFileSpecifications { get; set; }
 
         /// <summary>
         /// The work item to execute: the held work when it is one, else what the factory makes

@@ -49,6 +49,13 @@ public enum SuperelementFormatType
     Full_model,
 }
 
+public static class SuperelementFormatTypeExtensions
+{
+    /// <summary>The text and the format, for a status line (a blank when the format is None).</summary>
+    public static string GetTypeInfo(this SuperelementFormatType type, string text)
+        => type == SuperelementFormatType.None ? " " : $"{text}{type} ";
+}
+
 /// <summary>
 /// Where buoyancy and marine growth come from.
 /// </summary>

@@ -32,6 +32,11 @@ public static class TasksHelper
 public static class BackwardCompatibility
 {
     public const string DevelopmentBuildNo = "1.0.0.0";
+
+    /// <summary>The version of this program (its assembly's).</summary>
+    public static Version CurrentVersion => typeof(BackwardCompatibility).Assembly.GetName().Version;
+
+    public static bool IsDevelopmentBuild => CurrentVersion.ToString() == DevelopmentBuildNo;
 }
 
 /// <summary>Checks of values against what the Sesam files allow.</summary>

@@ -25,6 +25,9 @@ public partial class SesamWindExtensionSetUpWaveWindCombination
 
 public partial class SesamWindExtensionSetUp
 {
+    /// <summary>True for a floating offshore wind turbine structure.</summary>
+    public bool FloatingOwtStructureType() => ProjectSettings?.StructureType == StructureType.Floating;
+
     [XmlElement("AnalysisSpecification")]
     public SesamWindExtensionSetUpAnalysisSpecification[] AnalysisSpecification { get; set; }
 }

@@ -32,6 +32,15 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
             return forceLongPath ? fullPath.GetLongPathIfNeeded(true) : fullPath;
         }
 
+        /// <summary>
+        /// The message without the exception type names ("System.IO.IOException: ") that a run's
+        /// error text carries, for the status line.
+        /// </summary>
+        public static string RemoveKeywordsFromErrorMessage(string message)
+        {
+            return message == null ? null : System.Text.RegularExpressions.Regex.Replace(message, @"\b(\w+\.)*\w*Exception:\s*", string.Empty).Trim();
+        }
+
         public static string GetLongPathIfNeeded(this string path, bool forceLongPath = false)
         {
             if (string.IsNullOrEmpty(path))

@@ -29,6 +29,21 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel
 
         public string StructureFileName => Path.GetFileName(StructureFilePath);
 
+        /// <summary>For a cloud run: the load case's folder on the client, its folder in the user's blob container, the permanent-loads folder and the post-processing folders on the worker.</summary>
+        public string ClientWorkingDirectory { get; set; }
+        public string WorkingDirectoryBlob { get; set; }
+        public string StaticLoadCaseWorkingDirectory { get; set; }
+        public List<string> FrameworkWorkingDirectories { get; set; }
+
+        /// <summary>The analysis (submission) the load case's fatigue results belong to.</summary>
+        public string FatigueAnalysisId { get; set; }
+
+        /// <summary>Keep the input files in the load case's folder after the run.</summary>
+        public bool KeepLocalFiles { get; set; }
+
+        /// <summary>The Wajac input file of the sea state (numbered per sea state).</summary>
+        public string WajacInpAppendixFile { get; set; } = "WAJAC.INP";
+
         public string StructureFileNameInWorkingFolderFullPath => Path.Combine(WorkingDirectory, StructureFileName);
 
         /// <summary>The structure file prefix the result files of the load case are named after.</summary>

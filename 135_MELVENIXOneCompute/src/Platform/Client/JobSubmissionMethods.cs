@@ -16,6 +16,11 @@ namespace MELVENIX.One.Compute.Platform.Client
         /// reference to OneCompute service so that OneCompute node can download it from blob storage as needed.
         /// </summary>
         /// <remarks>This method is highly recommended as it reduces the size of each submission dramatically.</remarks>
-        SubmitJobByReference
+        SubmitJobByReference,
+
+        /// <summary>
+        /// Hand the job to the service's submission queue (the whole job in the request, as EmbedJobInSubmitRequest).
+        /// </summary>
+        Queue
     }
 }

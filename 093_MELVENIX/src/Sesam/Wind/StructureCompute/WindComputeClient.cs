@@ -39,6 +39,8 @@ using MELVENIX.One.Compute.Platform.Client.Exceptions;
 using MELVENIX.One.Compute.Platform.Client.Extensions;
 using Task = System.Threading.Tasks.Task;
 using TimeZone = MELVENIX.Sesam.Wind.Helpers.Date.TimeZone;
+using TaskExecutionJobState = MELVENIX.One.Compute.Core.Scheduling.JobStatus;
+using WorkStatus = MELVENIX.One.Compute.Core.Scheduling.JobStatus;
 
 namespace MELVENIX.Sesam.Wind.StructureCompute
 {
