@@ -1,8 +1,9 @@
 // Stand-in for the OneCompute platform web API, a cloud service that schedules jobs on other
 // machines; it is not rebuilt. Written from the calls of 135's OneComputePlatformClient: it keeps
 // the submitted jobs of the services it is given, answers their status, cancels and deletes them,
-// and refuses (403 with an error body) jobs of other services. It runs no work and has no storage
-// containers, so submitted jobs stay Pending until cancelled.
+// and refuses (403 with an error body) jobs of other services. It runs no work, so submitted jobs
+// stay Pending until cancelled; the user's one storage container ("user") is named by an address on
+// this stand-in and holds nothing.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Text;
@@ -14,6 +15,7 @@ namespace OneComputePlatformService;
 public sealed class OneComputePlatformStandIn : IDisposable
 {
     private readonly HttpListener listener = new();
+    private readonly string prefix;
     private readonly HashSet<string> services;
     private readonly ConcurrentDictionary<string, JObject> jobs = new();
 
@@ -23,6 +25,7 @@ public sealed class OneComputePlatformStandIn : IDisposable
     public OneComputePlatformStandIn(string prefix, params string[] serviceNames)
     {
         services = new HashSet<string>(serviceNames);
+        this.prefix = prefix;
         listener.Prefixes.Add(prefix);
         listener.Start();
         _ = Task.Run(ServeAsync);
@@ -91,7 +94,9 @@ public sealed class OneComputePlatformStandIn : IDisposable
             case ("POST", ["jobs", var jobId, "delete"]):
                 return jobs.TryRemove(jobId, out _) ? (HttpStatusCode.OK, null) : (HttpStatusCode.NotFound, null);
             case ("GET", ["containers"]):
-                return (HttpStatusCode.OK, Array.Empty<string>());
+                return (HttpStatusCode.OK, new[] { "user" });
+            case ("GET", ["containers", "user", ..]):
+                return (HttpStatusCode.OK, prefix + "blobs/user");
             default:
                 return (HttpStatusCode.NotFound, null);
         }
