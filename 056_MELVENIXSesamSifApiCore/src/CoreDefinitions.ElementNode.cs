@@ -2,18 +2,18 @@ namespace MELVENIX.Sesam.SifApi.Core;
 
 public partial class CoreDefinitions
 {
-    /// <summary>Corner or mid node of an element that a stress line starts or ends at; One..Three are the triangle's names for Node1..Node3.</summary>
+    /// <summary>Corner or mid node of an element that a stress line starts or ends at, numbered from 0 as Gelmnt1.GetLocalNodeIndex counts them; One..Three are the triangle's names for Node1..Node3.</summary>
     public enum ElementNode
     {
-        Node1 = 1,
-        Node2 = 2,
-        Node3 = 3,
-        Node4 = 4,
-        Node5 = 5,
-        Node6 = 6,
-        Node7 = 7,
-        Node8 = 8,
-        MidpointNode = 9,
+        Node1 = 0,
+        Node2 = 1,
+        Node3 = 2,
+        Node4 = 3,
+        Node5 = 4,
+        Node6 = 5,
+        Node7 = 6,
+        Node8 = 7,
+        MidpointNode = 8,
         One = Node1,
         Two = Node2,
         Three = Node3,

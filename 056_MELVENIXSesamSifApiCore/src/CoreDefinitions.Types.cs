@@ -136,7 +136,7 @@ public partial class CoreDefinitions
         BTSP = 1016,
         Bar1N = 1017,
         Bar2 = 1018,
-        Beam = 1019,
+        Beam = BEAS, // 084 marks an on-axis stiffener segment as a beam piece when its element is a GELMNT1 beam
         BeamAxisymetric = BEAS, // 076 computes a BEAS beam through its beam class as a stand-in (Btsm)
         BeamStructuralSolidShell = BTSS, // the element type of 076's beam class (unit domain of BTSS)
         BiLinearShell3d = 1022,
@@ -552,14 +552,6 @@ public partial class CoreDefinitions
         TriNodeSplit1 = 29,
         TriNodeSplit2 = 30,
         UpperTangent = 31,
-        t2tLine = 32,
-        tclcLine = 33,
-        tl2cLine = 34,
-        tlbeamLine = 35,
-        tldlLine = 36,
-        tledgeLine = 37,
-        tlladLine = 38,
-        tlpjLine = 39,
     }
 
     /// <summary>Where along an element line stresses are taken.</summary>

@@ -30,7 +30,6 @@ public enum EntEntityType
 {
     Plate,
     Stiffener,
-    StiffenerGirder,
     Group,
 }
 

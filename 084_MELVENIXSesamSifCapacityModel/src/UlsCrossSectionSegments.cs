@@ -710,10 +710,10 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     // Compute segment entries for inner segment involving elements connected to one node
                     UlsElementAtPoint stressPointElement = elementConnectionPoints[internalElementId][0];
 
-                    // These two line codes mark an element attached at a single node.
+                    // These line codes mark an element attached at a single node.
                     if (stressPointElement.ElementLineCode is
-                        CoreDefinitions.ElementLineCode.tl2cLine or
-                        CoreDefinitions.ElementLineCode.tlladLine)
+                        CoreDefinitions.ElementLineCode.ConnectedToLowerNode or CoreDefinitions.ElementLineCode.IJ or
+                        CoreDefinitions.ElementLineCode.ConnectedToUpperNode or CoreDefinitions.ElementLineCode.JI)
                     {
                         if (!segmentEntries.TryGetValue(UlsThisModelEnums.UlsElementStressExtractionSegment.ConnectedToOneNode,
                                                         out Dictionary<int, // 5. elementInternalElementId
@@ -737,8 +737,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         }
                     }
                     else if (stressPointElement.ElementLineCode is 
-                        CoreDefinitions.ElementLineCode.tledgeLine or 
-                        CoreDefinitions.ElementLineCode.tlbeamLine)
+                        CoreDefinitions.ElementLineCode.I25P75 or 
+                        CoreDefinitions.ElementLineCode.J25P75)
                     {
                         // Compute segment entries for the edge element; connected beam to both nodes in segment
                         // UlsElementStressExtractionSegment.ConnectedBetweenTwoNodes
@@ -797,15 +797,15 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
         {
 
             // First condition the body of the node
-            if (stressPointElement1.ElementLineCode == CoreDefinitions.ElementLineCode.t2tLine)
+            if (stressPointElement1.ElementLineCode == CoreDefinitions.ElementLineCode.ParallelElementDiagonal)
             {
                 // The pair is ordered (begin point, end point), so the code depends on direction.
-                // tl2c/tllad at begin with tclc/tldl at end gives NodeToDissectedLine, and the
-                // reverse gives DissectedLineToNode. tclc/tldl in either order gives
-                // DissectedLineToDissectedLine. Both t2t gives NodeToNodeDiagonalLine, and both
-                // tlpj gives OuterBoundaryLine. Every other combination throws. The entry is keyed
+                // A line connected to a node at begin with a dissected line at end gives NodeToDissectedLine, and the
+                // reverse gives DissectedLineToNode. Left and right dissected lines in either order give
+                // DissectedLineToDissectedLine. Both on a diagonal gives NodeToNodeDiagonalLine, and both
+                // on an element edge gives OuterBoundaryLine. Every other combination throws. The entry is keyed
                 // by the first point's ElementId and stores both points in begin-end order.
-                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.t2tLine)
+                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.ParallelElementDiagonal)
                 {
                     // Type (A): 6 - 6 -- UlsElementStressExtractionSegment.NodeToNodeDiagonalLine, (covers both inner and edge cases)
 
@@ -839,11 +839,11 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 }
 
             }
-            else if (stressPointElement1.ElementLineCode == CoreDefinitions.ElementLineCode.tclcLine) // Stiffening line
+            else if (stressPointElement1.ElementLineCode == CoreDefinitions.ElementLineCode.LeftDissectedElementLine)
             {
-                // tclc followed by another tclc is not accepted and falls through to the
+                // A left dissected line followed by another is not accepted and falls through to the
                 // illegal-code error.
-                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.tldlLine) // Shell line
+                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.RightDissectedElementLine)
                 {
                     // Type (B): 5 - 5, UlsElementStressExtractionSegment.DissectedLineToDissectedLine
                     if (!segmentEntries.TryGetValue(UlsThisModelEnums.UlsElementStressExtractionSegment.DissectedLineToDissectedLine,
@@ -869,8 +869,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     }
                 }
                 else if (stressPointElement2.ElementLineCode is // Stiffening line
-                    CoreDefinitions.ElementLineCode.tl2cLine or 
-                    CoreDefinitions.ElementLineCode.tlladLine)
+                    CoreDefinitions.ElementLineCode.ConnectedToLowerNode or CoreDefinitions.ElementLineCode.IJ or 
+                    CoreDefinitions.ElementLineCode.ConnectedToUpperNode or CoreDefinitions.ElementLineCode.JI)
                 {
                     // Type (B): 5 - 2/7, UlsElementStressExtractionSegment.DissectedLineToNode
                     if (!segmentEntries.TryGetValue(UlsThisModelEnums.UlsElementStressExtractionSegment.DissectedLineToNode,
@@ -902,11 +902,11 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 }
 
             }
-            else if (stressPointElement1.ElementLineCode == CoreDefinitions.ElementLineCode.tldlLine) // Shell line
+            else if (stressPointElement1.ElementLineCode == CoreDefinitions.ElementLineCode.RightDissectedElementLine)
             {
-                // tldl followed by another tldl is not accepted and falls through to the
+                // A right dissected line followed by another is not accepted and falls through to the
                 // illegal-code error.
-                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.tclcLine) // Stiffening line
+                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.LeftDissectedElementLine)
                 {
                     // Type (C): 5s - 5c, UlsElementStressExtractionSegment.DissectedLineToDissectedLine
                     if (!segmentEntries.TryGetValue(UlsThisModelEnums.UlsElementStressExtractionSegment.DissectedLineToDissectedLine,
@@ -933,8 +933,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
 
                 }
                 else if (stressPointElement2.ElementLineCode is 
-                    CoreDefinitions.ElementLineCode.tl2cLine or 
-                    CoreDefinitions.ElementLineCode.tlladLine)
+                    CoreDefinitions.ElementLineCode.ConnectedToLowerNode or CoreDefinitions.ElementLineCode.IJ or 
+                    CoreDefinitions.ElementLineCode.ConnectedToUpperNode or CoreDefinitions.ElementLineCode.JI)
                 {
                     // Type (C): 5 - 2c/5c, UlsElementStressExtractionSegment.DissectedLineToNode
                     if (!segmentEntries.TryGetValue(UlsThisModelEnums.UlsElementStressExtractionSegment.DissectedLineToNode,
@@ -968,11 +968,11 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             }
             // Beam ends -- "metallic" elements
             else if (stressPointElement1.ElementLineCode is 
-                CoreDefinitions.ElementLineCode.tl2cLine or         // Stiffening line
-                CoreDefinitions.ElementLineCode.tlladLine)          // Beam line
+                CoreDefinitions.ElementLineCode.ConnectedToLowerNode or CoreDefinitions.ElementLineCode.IJ or
+                CoreDefinitions.ElementLineCode.ConnectedToUpperNode or CoreDefinitions.ElementLineCode.JI)
             {
-                // Here tclc and tldl at the end point both give NodeToDissectedLine.
-                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.tclcLine) // Stiffening line
+                // Here a left or right dissected line at the end point gives NodeToDissectedLine.
+                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.LeftDissectedElementLine)
                 {
                     // Type (D): 7/2 - 5, UlsElementStressExtractionSegment.NodeToDissectedLine
                     if (!segmentEntries.TryGetValue(UlsThisModelEnums.UlsElementStressExtractionSegment.NodeToDissectedLine,
@@ -998,7 +998,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     }
 
                 }
-                else if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.tldlLine) // Shell line
+                else if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.RightDissectedElementLine)
                 {
                     // Type (D): 7/2 - 5, UlsElementStressExtractionSegment.NodeToDissectedLine
                     if (!segmentEntries.TryGetValue(UlsThisModelEnums.UlsElementStressExtractionSegment.NodeToDissectedLine,
@@ -1032,11 +1032,11 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
 
             }
             // Edge
-            else if (stressPointElement1.ElementLineCode == CoreDefinitions.ElementLineCode.tlpjLine) // Beam line
+            else if (stressPointElement1.ElementLineCode == CoreDefinitions.ElementLineCode.ParallelElementLine)
             {
                 // A boundary element must have the boundary line code at both ends. A mixed pair
                 // throws.
-                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.tlpjLine) // Beam line
+                if (stressPointElement2.ElementLineCode == CoreDefinitions.ElementLineCode.ParallelElementLine)
                 {
                     // Type (G): 7 - 7, UlsElementStressExtractionSegment.OuterBoundaryLine
                     if (!segmentEntries.TryGetValue(UlsThisModelEnums.UlsElementStressExtractionSegment.OuterBoundaryLine,

@@ -82,22 +82,22 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
         // the previous one ended.
         switch (elementInformation.ElementLine)
         {
-          case ElementLine.Line1:
+          case ElementLine.Line1 or ElementLine.Across1:
             point1A = new Point(1, -1, -1, 0, Point.PointType.FiniteElement);
             point1C = new Point(2,  0, -1, 0, Point.PointType.FiniteElement);
             point1B = new Point(3,  1, -1, 0, Point.PointType.FiniteElement);
             break;
-          case ElementLine.Line2:
+          case ElementLine.Line2 or ElementLine.Across2:
             point1A = new Point(1,  1, -1, 0, Point.PointType.FiniteElement);
             point1C = new Point(2,  1,  0, 0, Point.PointType.FiniteElement);
             point1B = new Point(3,  1,  1, 0, Point.PointType.FiniteElement);
             break;
-          case ElementLine.Line3:
+          case ElementLine.Line3 or ElementLine.Across3:
             point1A = new Point(1,  1,  1, 0, Point.PointType.FiniteElement);
             point1C = new Point(2,  0,  1, 0, Point.PointType.FiniteElement);
             point1B = new Point(3, -1,  1, 0, Point.PointType.FiniteElement);
             break;
-          case ElementLine.Line4:
+          case ElementLine.Line4 or ElementLine.Across4:
             point1A = new Point(1, -1,  1, 0, Point.PointType.FiniteElement);
             point1C = new Point(2, -1,  0, 0, Point.PointType.FiniteElement);
             point1B = new Point(3, -1, -1, 0, Point.PointType.FiniteElement);
@@ -184,24 +184,24 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
         // the edge endpoints in GetStandardLineResultPointsQuadrilateral.
         switch (elementInformation.ElementLine)
         {
-          case ElementLine.Line1:
+          case ElementLine.Line1 or ElementLine.Across1:
             y = -1;
             // When node1IsFirstAtLine is false the direction along the line is flipped, so 0
             // starts at the opposite end.
             if (node1IsFirstAtLine) x = unitDomainCoordinate - 1;
             else x = 1 - unitDomainCoordinate;
             return new Point(resultPointId, x, y, 0, Point.PointType.FiniteElement);
-          case ElementLine.Line2:
+          case ElementLine.Line2 or ElementLine.Across2:
             x = 1;
             if (node1IsFirstAtLine) y = unitDomainCoordinate - 1;
             else y = 1 - unitDomainCoordinate;
             return new Point(resultPointId, x, y, 0, Point.PointType.FiniteElement);
-          case ElementLine.Line3:
+          case ElementLine.Line3 or ElementLine.Across3:
             y = 1;
             if (node1IsFirstAtLine) x = 1 - unitDomainCoordinate;
             else x = unitDomainCoordinate - 1;
             return new Point(resultPointId, x, y, 0, Point.PointType.FiniteElement);
-          case ElementLine.Line4:
+          case ElementLine.Line4 or ElementLine.Across4:
             x = -1;
             if (node1IsFirstAtLine) y = 1 - unitDomainCoordinate;
             else y = unitDomainCoordinate - 1;

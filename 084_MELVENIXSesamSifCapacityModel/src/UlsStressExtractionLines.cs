@@ -257,12 +257,12 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     }
                 }
 
-                // Only Bow, Stern and Both are accepted as sides; any other value throws, and a
+                // Only Left, Right and OnAxis are accepted as sides; any other value throws, and a
                 // side repeated within one cross-section also throws because TryAdd refuses a
                 // second entry.
-                if (lineData.Key is  UlsThisModelEnums.UlsAxisSide.Bow  or
-                                     UlsThisModelEnums.UlsAxisSide.Stern or
-                                     UlsThisModelEnums.UlsAxisSide.Both)
+                if (lineData.Key is  UlsThisModelEnums.UlsAxisSide.Left  or
+                                     UlsThisModelEnums.UlsAxisSide.Right or
+                                     UlsThisModelEnums.UlsAxisSide.OnAxis)
                 {
                     if(!returnValue.TryAdd(lineData.Key, localConstructedLine))
                         throw new SesamCoreUlsCapacityModelException("UlsStressExtractionLines.ComputeCrossSectionSide -- For on-axis node: " + internalExternalNodeMap[crossSection.Key.SecndIndex].ToString() +
@@ -344,7 +344,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             // For the end-of-connection code the roles are swapped: the offset is measured from
             // the second node toward the first, and the second offset point supplies the delta.
             // For every other code, the first node and the first offset point are used.
-            if (dissection == CoreDefinitions.ElementLineCode.EndOfConnectionStress)
+            if (dissection is CoreDefinitions.ElementLineCode.EndOfConnectionStress or CoreDefinitions.ElementLineCode.J25P75)
             {
                 // Both offset points must exist, and their ids must be keys in the coordinate map,
                 // or the lookups throw.
@@ -428,7 +428,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 {
                     // These codes read stress at one point offset along the element line; the line
                     // ends are kept with the item so its later check and output can refer to them.
-                    case CoreDefinitions.ElementLineCode.Midline or CoreDefinitions.ElementLineCode.EndOfConnectionStress or CoreDefinitions.ElementLineCode.Retained05 or CoreDefinitions.ElementLineCode.Retained08:
+                    case CoreDefinitions.ElementLineCode.Midline or CoreDefinitions.ElementLineCode.EndOfConnectionStress or CoreDefinitions.ElementLineCode.Retained05 or CoreDefinitions.ElementLineCode.Retained08 or CoreDefinitions.ElementLineCode.LeftDissectedElementLine or CoreDefinitions.ElementLineCode.RightDissectedElementLine or CoreDefinitions.ElementLineCode.I25P75 or CoreDefinitions.ElementLineCode.J25P75:
                     {
                         List<Point> extractedPoints = GetDissectionPoint(requestedExtractionDirection,
                                                                          stressExtractionItem.ElementNodeDelta,
@@ -446,7 +446,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         break;
                     }
 
-                    case CoreDefinitions.ElementLineCode.BowToStern or CoreDefinitions.ElementLineCode.SternToBow:
+                    case CoreDefinitions.ElementLineCode.BowToStern or CoreDefinitions.ElementLineCode.SternToBow or CoreDefinitions.ElementLineCode.IJ or CoreDefinitions.ElementLineCode.JI or CoreDefinitions.ElementLineCode.ConnectedToLowerNode or CoreDefinitions.ElementLineCode.ConnectedToUpperNode:
                     {
                         List<Point> allPoints = GetGlobalCoordinates(stressExtractionItem.ElementNodeDelta, sortedNodeCoordinatesOnInternalIndex);
 
@@ -455,7 +455,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         // take the first node for both directions.
                         if (Gelmnt1.Is1DElement(element.ElementType))
                         {
-                            if (requestedExtractionDirection == CoreDefinitions.ElementLineCode.BowToStern)
+                            if (requestedExtractionDirection is CoreDefinitions.ElementLineCode.BowToStern or CoreDefinitions.ElementLineCode.IJ)
                             {
                                 returnValue.Add(new UlsElementStressExtractionInfoItem(
                                                                           element.ElementId,
@@ -496,7 +496,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     // A tangent line gives two extraction items, one at each of the first two
                     // nodes, so the element appears twice on the line. At least two delta points
                     // are required.
-                    case CoreDefinitions.ElementLineCode.UpperTangent:
+                    case CoreDefinitions.ElementLineCode.UpperTangent or CoreDefinitions.ElementLineCode.ParallelElementLine or CoreDefinitions.ElementLineCode.ParallelElementDiagonal:
                     {
                         List<Point> allPoints = GetGlobalCoordinates(stressExtractionItem.ElementNodeDelta, sortedNodeCoordinatesOnInternalIndex);
 

@@ -838,7 +838,7 @@ public class UlsThisModel : IUlsThisModel, IDisposable, IUlsThisModelDebugInfo
                     // Sharing the middle line with another element's results is allowed only for
                     // panel line A. Otherwise a second contribution at the mid distance is treated
                     // as an error.
-                    if (stressAndForceListB.Count > 1 && elementLineCodeA != CoreDefinitions.ElementLineCode.PanelLineA)
+                    if (stressAndForceListB.Count > 1 && elementLineCodeA is not (CoreDefinitions.ElementLineCode.PanelLineA or CoreDefinitions.ElementLineCode.ParallelElementLine))
                     {
                         // bug 45906
                         throw new SesamCoreUlsCapacityModelException("UlsThisModel.GetTransformedStresses -- Number of internal stress results contributions for element = " + InternalExternalElementMap[elementA].ToString(CultureInfo.InvariantCulture) + ", is illegal -- #results = " + stressAndForceListB.Count.ToString(CultureInfo.InvariantCulture));
@@ -1037,10 +1037,10 @@ public class UlsThisModel : IUlsThisModel, IDisposable, IUlsThisModelDebugInfo
         List<IElementStressAndForce> stressAndForce = 
             stressComputer.ResultPointStresses(
                 resultPoints, 
-                elementLineA, 
-                elementLineB, 
-                elementLineCodeA, 
-                elementLineCodeB,
+                ElementStressComputerLine(elementLineA), 
+                ElementStressComputerLine(elementLineB), 
+                ElementStressComputerLineCode(elementLineCodeA), 
+                ElementStressComputerLineCode(elementLineCodeB),
                 ElementSide,
                 displacements,
                 CoreDefinitions.ElementLineStressOption.StressForceDisplacementAndLoad
@@ -1131,6 +1131,24 @@ public class UlsThisModel : IUlsThisModel, IDisposable, IUlsThisModelDebugInfo
     /// This flag is used to make sure that it is an application error, if _connectionOnAxisSectionInformation is accessed by request before it has been properly updated.
     /// </summary>
     private bool _isConnectionOnAxisSectionInformationSet;
+
+    // The element stress computers name an element's edges Line1..Line4 where the element specification names them
+    // Across1..Across4, and a stress line along an edge or a diagonal Parallel and Diagonal.
+    private static CoreDefinitions.ElementLine ElementStressComputerLine(CoreDefinitions.ElementLine line) => line switch
+    {
+        CoreDefinitions.ElementLine.Across1 => CoreDefinitions.ElementLine.Line1,
+        CoreDefinitions.ElementLine.Across2 => CoreDefinitions.ElementLine.Line2,
+        CoreDefinitions.ElementLine.Across3 => CoreDefinitions.ElementLine.Line3,
+        CoreDefinitions.ElementLine.Across4 => CoreDefinitions.ElementLine.Line4,
+        _ => line,
+    };
+
+    private static CoreDefinitions.ElementLineCode ElementStressComputerLineCode(CoreDefinitions.ElementLineCode code) => code switch
+    {
+        CoreDefinitions.ElementLineCode.ParallelElementLine => CoreDefinitions.ElementLineCode.Parallel,
+        CoreDefinitions.ElementLineCode.ParallelElementDiagonal => CoreDefinitions.ElementLineCode.Diagonal,
+        _ => code,
+    };
 
     /// <summary>
     /// Information about the on axis collinear coplenar nodes, for each of the cutting sections. 

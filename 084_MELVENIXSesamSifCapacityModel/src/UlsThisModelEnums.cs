@@ -11,10 +11,6 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             NotDefined = -1,
             Left = 0,
             Right = 1,
-            // the sides of a cross-section line along a ship's axis
-            Bow = 2,
-            Stern = 3,
-            Both = 4,
             OnAxis = 2,
         };
 

@@ -63,7 +63,7 @@ public static class UlsThisModelStatic
                 {
                     CheckThatFiniteElementsAreUniqueInConnection(connection.Id, entityIdentifier, topologyStatus, uniqueElementIdentifiers, sortedListOfPlates);
                 }
-                else if (connection.EntityTypes[connection.Entities.IndexOf(entityIdentifier)] == EntEntityType.StiffenerGirder)
+                else if (connection.EntityTypes[connection.Entities.IndexOf(entityIdentifier)] == EntEntityType.Stiffener)
                 {
                     CheckThatFiniteElementsAreUniqueInConnection(connection.Id, entityIdentifier, topologyStatus, uniqueElementIdentifiers, sortedListOfStiffenerGirders);
                 }
@@ -219,7 +219,7 @@ public static class UlsThisModelStatic
                     case EntEntityType.Plate:
                         noOfPlates++;
                         break;
-                    case EntEntityType.StiffenerGirder:
+                    case EntEntityType.Stiffener:
                         noOfStiffenerGirders++;
                         break;
                     default:
@@ -270,7 +270,7 @@ public static class UlsThisModelStatic
                             var tords = VerifyEntity(listOfPlateAdjacencyLists, entityId, internalFeNodeIdentifier, externalFeNodeIdentifier, true);
                             AddStatusData(connection.Id, topologyStatus, tords);
                         }
-                        else if (connection.EntityTypes[i] == EntEntityType.StiffenerGirder)
+                        else if (connection.EntityTypes[i] == EntEntityType.Stiffener)
                         {
                             var tords = VerifyEntity(listOfStiffenerAdjacencyLists, entityId, internalFeNodeIdentifier, externalFeNodeIdentifier, false);
                             AddStatusData(connection.Id, topologyStatus, tords);
@@ -332,7 +332,7 @@ public static class UlsThisModelStatic
         {
             foreach (var entityId in value)
             {
-                if (entityId.EntityType == EntEntityType.StiffenerGirder)
+                if (entityId.EntityType == EntEntityType.Stiffener)
                 {
                     if (listOfStiffenerAdjacencyLists.TryGetValue(entityId.EntityIdentifier, out var list))
                     {
@@ -391,7 +391,7 @@ public static class UlsThisModelStatic
                     case EntEntityType.Plate:
                         plates.Add(entityId.EntityIdentifier);
                         break;
-                    case EntEntityType.StiffenerGirder:
+                    case EntEntityType.Stiffener:
                         stiffeners.Add(entityId.EntityIdentifier);
                         break;
                 }
@@ -701,7 +701,7 @@ public static class UlsThisModelStatic
 
             for (var i = 0; i < connection.Entities.Count; i++)
             {
-                if (connection.EntityTypes[i] == EntEntityType.StiffenerGirder)
+                if (connection.EntityTypes[i] == EntEntityType.Stiffener)
                 {
                     if (!stiffenerIdToIndexMap.ContainsKey(connection.Entities[i]))
                     {
@@ -1142,7 +1142,7 @@ public static class UlsThisModelStatic
     {
         for (var i = 0; i < connection.Entities.Count; i++)
         {
-            if (connection.EntityTypes[i] == EntEntityType.StiffenerGirder)
+            if (connection.EntityTypes[i] == EntEntityType.Stiffener)
             {
                 var stiffenerId = connection.Entities[i];
                 if (!sortedStiffenerAdjacencyOnStiffenerIndex.TryGetValue(stiffenerId, out var stiffenerAdjacencyList))

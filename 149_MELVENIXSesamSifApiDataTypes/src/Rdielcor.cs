@@ -659,7 +659,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
             {
                 foreach (var p in resultPointLayer)
                 {
-                    if (p.Type == Point.PointType.ElementCorner)
+                    if (p.Type is Point.PointType.ElementCorner or Point.PointType.FiniteElement) // the ULS model gives unit-domain points of quadrilaterals and beams
                     {
                         var a = new Point(p.Id, p.X, p.Y, 0.0, p.Type);
                         retval.Add(a);
