@@ -610,7 +610,7 @@ public partial class CoreDefinitions
     {
         UNDEFINED = 0,
         Assembly = UnitDomainA,
-        Constrained = 2,
+        Constrained = SesamCore, // the hot-spot preparation node's context (071)
         FinelBool = 3,
         FourNodeShell = 4,
         Global = SesamCore,
