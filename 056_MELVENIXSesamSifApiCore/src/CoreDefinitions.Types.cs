@@ -662,7 +662,7 @@ public partial class CoreDefinitions
         CleavageFatigueMaxStressIntensityMethod = MiddlePlaneElementStress,
         CleavageFatigueMinStressIntensityMethod = MiddlePlaneElementSurfaceStress,
         D2 = 19,
-        D4 = 20,
+        D4 = Type2, // a plate hot spot's check: lines of two surfaces (084's hot-spot statics) read at element stress points (084's level stresses)
         D5 = 21,
         Din108356Method = WeldNotchX,
         ELEMENT_MIDDLE_PLANE_SIDE1 = MiddlePlaneElementStress,
@@ -677,7 +677,7 @@ public partial class CoreDefinitions
         EurocodeMethod = CentreElementStress,
         FATIGUE_ELEMENT_CHECK_DEFAULT = 33,
         GermanischerLloydMethod = CentreElementSurfaceStress,
-        Havncond = 35,
+        Havncond = D4, // the plate hot spot's check as 071's preparation node names it
         IntersectionForcesHandbook = 36,
         IntersectionForcesModelLevel = 37,
         LineResultsHotspotStress = 38,
@@ -698,7 +698,7 @@ public partial class CoreDefinitions
         Q8 = 53,
         ReservedForFutureMethodEc1 = NodalElementStress,
         ReservedForFutureMethodEc5 = ElementSurfaceStress,
-        Rrncond = 56,
+        Rrncond = D2, // the round hot spot's check as 071's preparation node names it
         SESAM_FATIGUE_ELEMENT_CHECK_01_AUTOSTRESS_INPLANE = 57,
         SESAM_FATIGUE_ELEMENT_CHECK_02_AUTOSTRESS_INSIDE = 58,
         SESAM_FATIGUE_ELEMENT_CHECK_03_AUTOSTRESS_OUTSIDE = 59,
@@ -734,7 +734,7 @@ public partial class CoreDefinitions
         Type1Interpolated3dStressesShell3dCollOrxCtriangl = 89,
         Type1InterpolatedSeshydro = 90,
         Type1InterpolatedSoftware = 91,
-        Type2 = 92,
+        Type2 = ElementStress, // the element stress points of 084's level stresses: the SesamCore element check that reads them (036's result point interpreter)
         WarpingMethod = WeldXCXC,
         WeldNoXCNoX = 94,
         WeldNotchX = 95,
@@ -750,7 +750,7 @@ public partial class CoreDefinitions
     public enum SesamFatigueCheckPointSide
     {
         NotAssigned = 0,
-        A = 1,
+        A = Inside, // the plate hot spot's side as 071's preparation node names it
         BOTH = 2,
         BeamBottom = 3,
         BeamTop = 4,
@@ -785,7 +785,7 @@ public partial class CoreDefinitions
         Top = 33,
         Upper = 34,
         UpperSide = 35,
-        X = 36,
+        X = Outside, // the round hot spot's side as 071's preparation node names it
         Auto = 37,
     }
 
@@ -809,7 +809,7 @@ public partial class CoreDefinitions
         Undefined = 0,
         BendingType1 = 1,
         Default = 2,
-        FsMethod = 3,
+        FsMethod = Screening2D, // the hot spot's element check points (084's FatigueCheckPointHotSpot): the 2D principal stresses
         // Other names of the two screening methods (084 and 071's strategy factories name them so).
         MaxPrincipal = MaxPrincipalStress,
         MaxPrincipalStress = 5,

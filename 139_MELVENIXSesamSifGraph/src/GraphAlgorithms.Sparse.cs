@@ -329,15 +329,15 @@ public static class GraphAlgorithmsSparse {
 
         var queue = new Queue<int>();
         foreach (var startNode in startNodes) {
-            if (vertexColour[startNode] != Colours.White) continue;
+            // A start node the marker already holds (counted above) still seeds the search.
+            if (vertexColour[startNode] == Colours.Grey) continue;
+            if (vertexColour[startNode] == Colours.White) numberOfVisitedVertices++;
             vertexColour[startNode] = Colours.Grey;
             parentTable[startNode]  = 0;
             queue.Enqueue(startNode);
-            numberOfVisitedVertices++;
         }
 
-        // Level 0 is the given list itself, including start nodes that were skipped because they
-        // were not White.
+        // Level 0 is the given list itself.
         levels.Add(0, startNodes);
         while (queue.Count > 0) {
             var          u = queue.Peek(); // vertex in the queue that starts off BFS
