@@ -829,14 +829,14 @@ public partial class CoreDefinitions
         One_x_Two_And_A_Half_Type = 3,
         One_x_Two_Type = 4,
         Pipe = 5,
-        SURFACE_LINE = 6,
+        SURFACE_LINE = _1_x_2_, // a 1 x 2 patch of first-order shells (084's verifier): its stresses averaged along the line (084's stress computer)
         SURFACE_POINT = 7,
         Simplified = 8,
         Standard1x3 = 9,
         Two_x_One_Type = 10,
         Two_x_Two_Type = 11,
         UsedParallelogramContour = 12,
-        UsedRightAngledContour = 13,
+        UsedRightAngledContour = _1_x_2_, // ... extrapolated as a right-angled first-order contour (084's FatigueCheckPointHotSpot)
         UsedRightAngledContourWithSecondOrderElements = 14,
         WeldedJoint = 15,
         _1_x_2_ = 16,
@@ -863,7 +863,7 @@ public partial class CoreDefinitions
     public enum SesamFatigueHotSpotEffectiveStressMethod
     {
         CF12 = 0,
-        MaximumShearStress = 1,
+        MaximumShearStress = SIGM4341MARS, // the plate hot-spot run's method (071), counted by 084's S4341 accumulator
         ProtectAlways = 2,
         SIGM4341MARS = 3,
         Simple = 4,
@@ -892,7 +892,7 @@ public partial class CoreDefinitions
     {
         CONSTANT = 0,
         LINEAR = 1,
-        NangleInwardLinear = 2,
+        NangleInwardLinear = LINEAR, // the interpolation 071's hot-spot preparation node gives every patch
         order_2_ = 3,
         order_3__2_inDim_extrapolation = 4,
     }

@@ -216,21 +216,21 @@ namespace MELVENIX.Sesam.SifApi.CapacityModel
 
             if (principalStressReordered.Length != 0)
             {
-                StressComponentIndex[(int)RdstressCompRef.PSTFJ] = count++;
-                StressComponentTypes.Add(new FiniteElementResultDescription(RdstressCompRef.PSTFJ));
+                StressComponentIndex[(int)RdstressCompRef.PSig1] = count++;
+                StressComponentTypes.Add(new FiniteElementResultDescription(RdstressCompRef.PSig1));
             }
 
             if (principalStressReordered.Length > 1)
             {
-                StressComponentIndex[(int)RdstressCompRef.PSTSJ] = count++;
-                StressComponentTypes.Add(new FiniteElementResultDescription(RdstressCompRef.PSTSJ));
+                StressComponentIndex[(int)RdstressCompRef.PSig2] = count++;
+                StressComponentTypes.Add(new FiniteElementResultDescription(RdstressCompRef.PSig2));
             }
 
             if (principalStressReordered.Length > 2)
             {
                 // Last slot, so count needs no further increment.
-                StressComponentIndex[(int)RdstressCompRef.PSTTJ] = count;
-                StressComponentTypes.Add(new FiniteElementResultDescription(RdstressCompRef.PSTTJ));
+                StressComponentIndex[(int)RdstressCompRef.PSig3] = count;
+                StressComponentTypes.Add(new FiniteElementResultDescription(RdstressCompRef.PSig3));
             }
         }
     }

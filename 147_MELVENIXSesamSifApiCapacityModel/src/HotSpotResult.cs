@@ -25,8 +25,11 @@ public readonly struct HotSpotResult
       for (int i = 0; i < components.Count; i++)
          StressComponentIndex[components[i].ComponentNumber] = i;
 
-      principalStressComputer.ComputePrincipalStresses(stressComponents.ListA, components, principalStresses);
+      // The overload without an output buffer fills the computer's PrincipalStresses and DirectionVectors.
+      principalStressComputer.ComputePrincipalStresses(stressComponents.ListA, components);
       var values = principalStressComputer.PrincipalStresses;
+      for (int i = 0; i < values.Count && i < principalStresses.Length; i++)
+         principalStresses[i] = values[i];
       var order = Enumerable.Range(0, values.Count).ToList();
       if (ascendingAmplitudeOrder)
          order = order.OrderBy(i => Math.Abs(values[i])).ToList();
