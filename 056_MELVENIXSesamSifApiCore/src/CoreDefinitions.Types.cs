@@ -602,7 +602,7 @@ public partial class CoreDefinitions
     {
         UNDEFINED = 0,
         Assembly = UnitDomainA,
-        Constrained = 2,
+        Constrained = SesamCore, // the hot-spot preparation node's context (071)
         FinelBool = 3,
         FourNodeShell = 4,
         Global = SesamCore,
@@ -654,7 +654,7 @@ public partial class CoreDefinitions
         CleavageFatigueMaxStressIntensityMethod = MiddlePlaneElementStress,
         CleavageFatigueMinStressIntensityMethod = MiddlePlaneElementSurfaceStress,
         D2 = 19,
-        D4 = 20,
+        D4 = Type2, // a plate hot spot's check: lines of two surfaces (084's hot-spot statics) read at element stress points (084's level stresses)
         D5 = 21,
         Din108356Method = WeldNotchX,
         ELEMENT_MIDDLE_PLANE_SIDE1 = MiddlePlaneElementStress,
@@ -669,7 +669,7 @@ public partial class CoreDefinitions
         EurocodeMethod = CentreElementStress,
         FATIGUE_ELEMENT_CHECK_DEFAULT = 33,
         GermanischerLloydMethod = CentreElementSurfaceStress,
-        Havncond = 35,
+        Havncond = D4, // the plate hot spot's check as 071's preparation node names it
         IntersectionForcesHandbook = 36,
         IntersectionForcesModelLevel = 37,
         LineResultsHotspotStress = 38,
@@ -690,7 +690,7 @@ public partial class CoreDefinitions
         Q8 = 53,
         ReservedForFutureMethodEc1 = NodalElementStress,
         ReservedForFutureMethodEc5 = ElementSurfaceStress,
-        Rrncond = 56,
+        Rrncond = D2, // the round hot spot's check as 071's preparation node names it
         SESAM_FATIGUE_ELEMENT_CHECK_01_AUTOSTRESS_INPLANE = 57,
         SESAM_FATIGUE_ELEMENT_CHECK_02_AUTOSTRESS_INSIDE = 58,
         SESAM_FATIGUE_ELEMENT_CHECK_03_AUTOSTRESS_OUTSIDE = 59,
@@ -726,7 +726,7 @@ public partial class CoreDefinitions
         Type1Interpolated3dStressesShell3dCollOrxCtriangl = 89,
         Type1InterpolatedSeshydro = 90,
         Type1InterpolatedSoftware = 91,
-        Type2 = 92,
+        Type2 = ElementStress, // the element stress points of 084's level stresses: the SesamCore element check that reads them (036's result point interpreter)
         WarpingMethod = WeldXCXC,
         WeldNoXCNoX = 94,
         WeldNotchX = 95,
@@ -742,7 +742,7 @@ public partial class CoreDefinitions
     public enum SesamFatigueCheckPointSide
     {
         NotAssigned = 0,
-        A = 1,
+        A = Inside, // the plate hot spot's side as 071's preparation node names it
         BOTH = 2,
         BeamBottom = 3,
         BeamTop = 4,
@@ -777,7 +777,7 @@ public partial class CoreDefinitions
         Top = 33,
         Upper = 34,
         UpperSide = 35,
-        X = 36,
+        X = Outside, // the round hot spot's side as 071's preparation node names it
         Auto = 37,
     }
 
@@ -801,7 +801,7 @@ public partial class CoreDefinitions
         Undefined = 0,
         BendingType1 = 1,
         Default = 2,
-        FsMethod = 3,
+        FsMethod = Screening2D, // the hot spot's element check points (084's FatigueCheckPointHotSpot): the 2D principal stresses
         // Other names of the two screening methods (084 and 071's strategy factories name them so).
         MaxPrincipal = MaxPrincipalStress,
         MaxPrincipalStress = 5,
@@ -821,14 +821,14 @@ public partial class CoreDefinitions
         One_x_Two_And_A_Half_Type = 3,
         One_x_Two_Type = 4,
         Pipe = 5,
-        SURFACE_LINE = 6,
+        SURFACE_LINE = _1_x_2_, // a 1 x 2 patch of first-order shells (084's verifier): its stresses averaged along the line (084's stress computer)
         SURFACE_POINT = 7,
         Simplified = 8,
         Standard1x3 = 9,
         Two_x_One_Type = 10,
         Two_x_Two_Type = 11,
         UsedParallelogramContour = 12,
-        UsedRightAngledContour = 13,
+        UsedRightAngledContour = _1_x_2_, // ... extrapolated as a right-angled first-order contour (084's FatigueCheckPointHotSpot)
         UsedRightAngledContourWithSecondOrderElements = 14,
         WeldedJoint = 15,
         _1_x_2_ = 16,
@@ -855,7 +855,7 @@ public partial class CoreDefinitions
     public enum SesamFatigueHotSpotEffectiveStressMethod
     {
         CF12 = 0,
-        MaximumShearStress = 1,
+        MaximumShearStress = SIGM4341MARS, // the plate hot-spot run's method (071), counted by 084's S4341 accumulator
         ProtectAlways = 2,
         SIGM4341MARS = 3,
         Simple = 4,
@@ -884,7 +884,7 @@ public partial class CoreDefinitions
     {
         CONSTANT = 0,
         LINEAR = 1,
-        NangleInwardLinear = 2,
+        NangleInwardLinear = LINEAR, // the interpolation 071's hot-spot preparation node gives every patch
         order_2_ = 3,
         order_3__2_inDim_extrapolation = 4,
     }
