@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GALDALOR.Belvara.Commons.ElementModel;
+using GALDALOR.Sesam.Commons.ElementModel;
+using MELVENIX.Sesam.Wind.Converters.SuperElement.Helpers;
 
 namespace OBBEBEX.Belvara.ValviVex.BladedProjectFile
 {

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using GALDALOR.Belvara.Commons.ElementModel;
+using GALDALOR.Sesam.Commons.ElementModel;
+using MELVENIX.Sesam.Wind.Converters.SuperElement.Helpers;
 
 namespace OBBEBEX.Belvara.ValviVex.BladedProjectFile
 {

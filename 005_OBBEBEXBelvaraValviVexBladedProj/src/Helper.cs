@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using GALDALOR.Belvara.Commons.ElementModel;
+using GALDALOR.Sesam.Commons.ElementModel;
 
 namespace OBBEBEX.Belvara.ValviVex.BladedProjectFile
 {

@@ -17,5 +17,19 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         public bool HasHydro(int llc) => HydroPressures.ContainsKey(llc);
 
         public string GetHydroPressureString(int llc) => HydroPressures[llc];
+
+        /// <summary>The beam's section (GELREF1 GEONO: GPIPE, ...); null for a section the model does not hold.</summary>
+        public BeamSection Section { get; set; }
+
+        /// <summary>The local Z directions of the beam (GELREF1 TRANSNO: GUNIVEC); empty without one.</summary>
+        public System.Collections.Generic.List<OBBEBEX.One.Geometry.Vector3D> LocalZ { get; } = new System.Collections.Generic.List<OBBEBEX.One.Geometry.Vector3D>();
+
+        internal override void SetReferences(ElementDataReference elref, SuperElementLoader temporaryData)
+        {
+            base.SetReferences(elref, temporaryData);
+            Section = temporaryData.GetSection(elref.GeometryNumber);
+            if (temporaryData.GetUnitVector(elref.TransformationNumber) is { } z)
+                LocalZ.Add(z);
+        }
     }
 }

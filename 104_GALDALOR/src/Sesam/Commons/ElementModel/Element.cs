@@ -123,7 +123,10 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             ElementNumber = (int)card[0];
             MaterialNumber = (int)card[1];
             GeometryNumber = card.Length > 8 ? (int)card[8] : 0;
+            TransformationNumber = card.Length > 11 ? (int)card[11] : 0;
         }
+
+        public int TransformationNumber { get; }
 
         public int ElementNumber { get; }
 

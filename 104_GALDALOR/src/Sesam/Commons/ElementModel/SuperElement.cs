@@ -129,6 +129,16 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 
         public List<LoadCase> LoadCases { get; private set; } = new List<LoadCase>();
 
+        public IEnumerable<Beam> Beams => Elements.OfType<Beam>();
+
+        public IEnumerable<GroundSpring> GroundSprings => Elements.OfType<GroundSpring>();
+
+        /// <summary>The node masses (BNMASS) by node index; null for a node without one.</summary>
+        public List<double[]> NodeMasses => Nodes.Select(n => n.Mass).ToList();
+
+        /// <summary>The nodes' boundary conditions (BNBCD cards).</summary>
+        public List<NodeBoundaryCondition> BoundaryConditonNodes { get; private set; } = new List<NodeBoundaryCondition>();
+
         /// <summary>The super element's own coordinate system in global coordinates.</summary>
         public Matrix3D BaseCoordinateSystem { get; set; } = Matrix3D.Identity;
 
@@ -145,6 +155,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             clone.Thicknesses = new List<Thickness>(Thicknesses);
             clone.Sets = new List<Set>(Sets);
             clone.LoadCases = new List<LoadCase>(LoadCases);
+            clone.BoundaryConditonNodes = new List<NodeBoundaryCondition>(BoundaryConditonNodes);
             return clone;
         }
 

@@ -75,6 +75,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         private readonly SuperElementLoadingOptions options;
         private readonly Dictionary<int, Material> materials = new Dictionary<int, Material>();
         private readonly Dictionary<int, Thickness> thicknesses = new Dictionary<int, Thickness>();
+        private readonly Dictionary<int, BeamSection> sections = new Dictionary<int, BeamSection>();
+        private readonly Dictionary<int, Vector3D> unitVectors = new Dictionary<int, Vector3D>();
 
         public SuperElementLoader(SuperElementLoadingOptions options)
         {
@@ -84,6 +86,10 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         internal Material GetMaterial(int number) => materials.TryGetValue(number, out var m) ? m : null;
 
         internal Thickness GetThickness(int number) => thicknesses.TryGetValue(number, out var t) ? t : null;
+
+        internal BeamSection GetSection(int number) => sections.TryGetValue(number, out var s) ? s : null;
+
+        internal Vector3D? GetUnitVector(int number) => unitVectors.TryGetValue(number, out var v) ? v : null;
 
         internal SuperElement Build(int type, SifFile file)
         {
@@ -115,6 +121,26 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                 thicknesses[(int)c[0]] = t;
                 se.Thicknesses.Add(t);
             }
+
+            // TDMATER: NFIELD, IDENT (MATNO), CODNAM, CODTXT and the name
+            foreach (SifCard c in Cards(file, "TDMATER"))
+                if (materials.TryGetValue((int)c[1], out var m))
+                    m.Name = (c as SifTextCard)?.Text;
+
+            // GPIPE: GEONO, DI, DY, T, SFY, SFZ, NCIR, NRAD
+            foreach (SifCard c in Cards(file, "GPIPE"))
+                sections[(int)c[0]] = new PipeSection { InnerDiameter = c[1], OuterDiameter = c[2], Thickness = c[3], ShearFactorY = c[4], ShearFactorZ = c[5] };
+
+            // GUNIVEC: TRANSNO, UNIX, UNIY, UNIZ
+            foreach (SifCard c in Cards(file, "GUNIVEC"))
+                unitVectors[(int)c[0]] = new Vector3D(c[1], c[2], c[3]);
+
+            // BNMASS: NODENO, NDOF, M1, ..., MNDOF; BNBCD: NODENO, NDOF, FIX1, ..., FIXNDOF
+            foreach (SifCard c in Cards(file, "BNMASS"))
+                if (index.TryGetValue((int)c[0], out int i))
+                    se.Nodes[i].Mass = c.Data.Skip(2).Take((int)c[1]).ToArray();
+            foreach (SifCard c in Cards(file, "BNBCD"))
+                se.BoundaryConditonNodes.Add(new NodeBoundaryCondition { NodeNumber = (int)c[0], DegreesOfFreedom = (int)c[1], NodeBoundaryConditonCodes = c.Data.Skip(2).Take((int)c[1]).Select(d => (int)d).ToList() });
 
             // GELMNT1: ELNOX, ELNO, ELTYP, ELTYAD, NODIN1, NODIN2, ...
             var elements = new Dictionary<int, Element>();
@@ -169,6 +195,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         {
             ElementType.BEAS or ElementType.BTSS => new Beam(),
             ElementType.FQUS or ElementType.FTRS or ElementType.SCTS or ElementType.SCQS => new Plate(),
+            ElementType.GSPR => new GroundSpring(),
             _ => null,
         };
 
