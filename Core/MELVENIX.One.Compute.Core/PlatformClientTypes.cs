@@ -62,7 +62,6 @@ namespace MELVENIX.One.Compute.Core.Scheduling
 
     public enum FailureStrategy
     {
-        ContinueOnError,
         StopAllUnscheduledWorkItems
     }
 
