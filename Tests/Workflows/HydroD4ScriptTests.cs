@@ -81,6 +81,7 @@ public class HydroD4ScriptTests
     {
         var container = new ServiceContainerAdapter();
         container.RegisterInstance<IScriptableQuantityProvider>(new QuantityProvider());
+        container.RegisterInstance<ILocalizationService>(new XmlLocalizationService { LocalizationFolder = "Locale" });
         var services = new Dictionary<Type, Type>
         {
             [typeof(IEventAggregator)] = typeof(EventAggregator),
@@ -93,6 +94,7 @@ public class HydroD4ScriptTests
             [typeof(IExceptionHandler)] = typeof(TraceExceptionHandler),
             [typeof(IObjectFactory)] = typeof(WorkspaceObjectFactory),
             [typeof(IScriptExportService)] = typeof(JavaScriptExportService),
+            [typeof(IScriptingEnvironment)] = typeof(ScriptingEnvironment),
         };
         foreach (var (contract, implementation) in services)
         {
@@ -101,7 +103,7 @@ public class HydroD4ScriptTests
         container.RegisterInstance<IContainerFacade>(container);
         foreach (var parameter in (ParameterInfo[])[.. typeof(WorkspaceService).GetConstructors()[0].GetParameters(), .. typeof(LicenceReleaser).GetConstructors()[0].GetParameters()])
         {
-            if (services.ContainsKey(parameter.ParameterType) || parameter.ParameterType == typeof(IContainerFacade))
+            if (services.ContainsKey(parameter.ParameterType) || parameter.ParameterType == typeof(IContainerFacade) || parameter.ParameterType == typeof(ILocalizationService))
             {
                 continue;
             }
@@ -111,6 +113,7 @@ public class HydroD4ScriptTests
                 .MakeGenericMethod(parameter.ParameterType).Invoke(container, [nullObject]);
         }
         container.RegisterWorkspaceServiceAdapters();
+        container.Resolve<IScriptingService>().AddGlobalObject(container.Resolve<IScriptingEnvironment>());
 
         var service = container.Resolve<IWorkspaceService>();
         ((WorkspaceService)service).ThrowExceptions = true;

@@ -86,7 +86,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
         private MemberExpressionType _ExpressionType(bool isNameChain)
         {
             if (IsPrimary)
-                return _Bind(MemberName) != null ? MemberExpressionType.MemberIsType : MemberExpressionType.UnknownTarget;
+                return isNameChain && _Bind(MemberName) != null ? MemberExpressionType.MemberIsType : MemberExpressionType.UnknownTarget;
             if (isNameChain)
             {
                 if (_Bind(Expression) != null)
@@ -107,17 +107,26 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 
         public override object Evaluate(IContext context, object input)
         {
+            object target;
             if (IsPrimary)
-                return _primary.Evaluate(context, input);
-            if (_IsNameChain(context.HasVariable))
             {
-                var type = _Bind(Expression);
-                if (type != null)
-                    return new CLRType(type, _options);
+                // A name that is no variable may be a member of a global object ("Workspace", "Reference").
+                target = context.HasVariable(MemberName) ? null : _GlobalObject(MemberName);
+                if (target == null)
+                    return _primary.Evaluate(context, input);
             }
-            var target = _EvaluateTarget(context, input, out var targetType);
-            if (target == null)
-                return _GetStatic(targetType);
+            else
+            {
+                if (_IsNameChain(context.HasVariable))
+                {
+                    var type = _Bind(Expression);
+                    if (type != null)
+                        return new CLRType(type, _options);
+                }
+                target = _EvaluateTarget(context, input, out var targetType);
+                if (target == null)
+                    return _GetStatic(targetType);
+            }
             if (target is IDynamicObject d && d.HasProperty(MemberName))
                 return d.GetProperty(MemberName);
             var type2 = target.GetType();
@@ -207,14 +216,18 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
             return new DeferredMemberInvocation(null, MemberName, type);
         }
 
-        /// <summary>True for "a.b.c" whose first name is no variable (a namespace or a type).</summary>
+        /// <summary>True for "a.b.c" whose first name is no variable nor member of a global object (a namespace or a type).</summary>
         private bool _IsNameChain(Func<string, bool> isVariable)
         {
             JavaScriptElement e = this;
             while (e is MemberExpression m && !m.IsPrimary)
                 e = m.Target;
-            return e is MemberExpression root && !isVariable(root.MemberName);
+            return e is MemberExpression root && !isVariable(root.MemberName) && _GlobalObject(root.MemberName) == null;
         }
+
+        /// <summary>The first global object with a public instance member of this name.</summary>
+        private object _GlobalObject(string name) =>
+            GlobalObjects?.FirstOrDefault(o => o.GetType().GetMember(name, BindingFlags.Instance | BindingFlags.Public).Length > 0);
 
         private Type _Bind(string typeName) => Scope.TryBindType(_scope, typeName);
 
