@@ -10,7 +10,7 @@ namespace Tests.Scripting;
 
 /// <summary>
 /// A workspace script run by the scripting service with the scripting environment added as its global object, as the
-/// application's scripting configuration adds it: "Workspace" and "Reference(...)" are the environment's members.
+/// application's scripting configuration adds it: "Workspace" and "Reference(...)" are the environment's members; a bare name is assigned as the workspace records references ("x = Reference(path);").
 /// </summary>
 [Collection("UnitProvider.Default")]
 public class ScriptingEnvironmentTests
@@ -25,7 +25,7 @@ public class ScriptingEnvironmentTests
         var scripting = new ScriptingService(new QuantityProvider());
         scripting.AddGlobalObject(new ScriptingEnvironment(null, workspaces, null, null));
 
-        scripting.Execute("Workspace.Description = \"Heave\";\nvar rao = Reference(\"/Ws/Rao\");\nrao.Title = Workspace.Description;");
+        scripting.Execute("Workspace.Description = \"Heave\";\nrao = Reference(\"/Ws/Rao\");\nrao.Title = Workspace.Description;");
 
         Assert.Equal("Heave", workspace.Description);
         Assert.Equal("Heave", plot.Title);

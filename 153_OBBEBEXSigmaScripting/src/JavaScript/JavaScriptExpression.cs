@@ -335,7 +335,14 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 case (int)JavaScriptProductionRules.UnitConstant2: return new UnitConstantElement(token, _scope);
                 case 63:
                 case 64: return new QuantityElement(token, _scope);
-                case 71: return new AssignmentElement(token, ((AssignmentOperator)token.Tokens[1].UserObject).AssignmentType);
+                case 71:
+                    var assignment = new AssignmentElement(token, ((AssignmentOperator)token.Tokens[1].UserObject).AssignmentType);
+                    var names = new List<ScriptElement>();
+                    ((ScriptElement)token.Tokens[0].UserObject).FindElements(names, e => e is MemberExpression || e is PrimaryExpression, true);
+                    // A plain assignment to a bare name declares it: the workspace writes its scripts and journals so ("X = new T(parent, \"X\");").
+                    if (assignment.AssignmentType == AssignmentType.Equals && names.Count == 2 && names[1] is PrimaryExpression primary)
+                        primary.AllowImplicitVariableAssignement = true;
+                    return assignment;
                 case 73: return new AssignmentOperator(token, AssignmentType.Equals);
                 case 74: return new AssignmentOperator(token, AssignmentType.Plus_Equals);
                 case 75: return new AssignmentOperator(token, AssignmentType.Minus_Equals);
