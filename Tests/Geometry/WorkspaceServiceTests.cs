@@ -30,6 +30,8 @@ public sealed class WorkspaceServiceTests : IDisposable
         var afterUndo = plot.Title;
         undo.Redo();
         Assert.Equal(("Heave", "Pitch"), (afterUndo, plot.Title));
+        // A reserved word is refused as a name with the message of the English dictionary.
+        Assert.Equal("The name is a reserved word.", Assert.Throws<ConceptException>(() => plot.Name = "while").Message);
 
         service.Save();
         service.Close();
