@@ -1,10 +1,9 @@
-using System.Globalization;
-using System.Text;
 using GALDALOR.Sesam.Commons.ElementModel;
 using GALDALOR.Sesam.Commons.IO.NET;
 using MELVENIX.Sesam.Wind.Helpers.FEMFile;
 using OBBEBEX.One.Geometry;
 using Xunit;
+using static Tests.SifText;
 
 namespace Tests.ElementModel;
 
@@ -14,18 +13,6 @@ public sealed class ElementModelTests : IDisposable
     private readonly string _folder = Directory.CreateTempSubdirectory("elementmodel").FullName;
 
     public void Dispose() => Directory.Delete(_folder, true);
-
-    private static string Card(string name, params double[] values)
-    {
-        var sb = new StringBuilder(name.PadRight(8));
-        for (int i = 0; i < values.Length; i++)
-        {
-            if (i > 0 && i % 4 == 0)
-                sb.Append('\n').Append(' ', 8);
-            sb.Append(values[i].ToString("E8", CultureInfo.InvariantCulture).PadLeft(16));
-        }
-        return sb.Append('\n').ToString();
-    }
 
     private static double[] Translation(double x, double y, double z) => [1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, x, y, z, 1];
 

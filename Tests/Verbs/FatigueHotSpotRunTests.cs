@@ -16,6 +16,7 @@ using MELVENIX.Sesam.SifApi.CapacityModel;
 using Newtonsoft.Json;
 using NJsonSchema;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static Tests.SifText;
 
 namespace Tests.Verbs;
 
@@ -26,13 +27,6 @@ namespace Tests.Verbs;
 /// </summary>
 public class FatigueHotSpotRunTests
 {
-    private static string Card(string name, params double[] values)
-    {
-        var lines = values.Chunk(4).Select((chunk, i) => (i == 0 ? name.PadRight(8) : new string(' ', 8))
-            + string.Concat(chunk.Select(v => v.ToString("E7", CultureInfo.InvariantCulture).PadLeft(16))));
-        return string.Join(Environment.NewLine, lines);
-    }
-
     [Fact(Skip = "084's S4341 rainflow accumulator counts hot-spot series (Sig_xx_sig_yy_MEMBRANE_PLUS_BENDING_PLUS, _MEMBRANE, Sig_equiv_PLUS_BENDING_PLUS with the bending parts) that 147's HotSpotFinalResult does not hold (it holds the aligned Sigxx/Sigyy/Tauxy and the principal stresses), and PeakAndValleyCompression accepts neither set")]
     public async Task HotSpotAtTheEdgeOfTwoShellElementsGivesDamageInTheLisFile()
     {
@@ -50,10 +44,10 @@ public class FatigueHotSpotRunTests
             cards.Add(Card("GELREF1", element, 1, 0, 0, 0, 0, 0, 0, 1, 0, 0, 0));
         cards.Add(Card("GELTH", 1, 0.02, 5, 0));
         cards.Add(Card("MISOSEL", 1, 2.1e11, 0.3, 7850, 0, 1.2e-5, 0, 3.55e8));
-        File.WriteAllLines(fem, cards);
+        File.WriteAllText(fem, string.Concat(cards));
         var load = Path.Combine(folder, "L1.FEM");
-        File.WriteAllLines(load, Enumerable.Range(1, 4).Select(loadCase =>
-            Card("BNDISPL", loadCase, 3, 0, 1, 6, loadCase % 2 == 0 ? -1e-5 : 1e-5, 0, 0, 0, 0, 0)));
+        File.WriteAllText(load, string.Concat(Enumerable.Range(1, 4).Select(loadCase =>
+            Card("BNDISPL", loadCase, 3, 0, 1, 6, loadCase % 2 == 0 ? -1e-5 : 1e-5, 0, 0, 0, 0, 0))));
         File.WriteAllText(Path.Combine(folder, "input.inp"), "");
 
         // The hot spot at node 1 on the weld along y (nodes 1 and 4), its patch the two elements along x.

@@ -15,6 +15,7 @@ using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.IO;
 using Newtonsoft.Json;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
+using static Tests.SifText;
 
 namespace Tests.Verbs;
 
@@ -26,13 +27,6 @@ namespace Tests.Verbs;
 /// </summary>
 public class FatigueRunTests
 {
-    private static string Card(string name, params double[] values)
-    {
-        var lines = values.Chunk(4).Select((chunk, i) => (i == 0 ? name.PadRight(8) : new string(' ', 8))
-            + string.Concat(chunk.Select(v => v.ToString("E7", CultureInfo.InvariantCulture).PadLeft(16))));
-        return string.Join(Environment.NewLine, lines);
-    }
-
     [Theory]
     [InlineData("-dd")] // the check nodes read the displacements the engine's run left in its cache
     [InlineData("")] // the engine's displacement provider compresses each element's stresses to peaks and valleys as they come
@@ -54,10 +48,10 @@ public class FatigueRunTests
             cards.Add(Card("GELREF1", element, 1, 0, 0, 0, 0, 0, 0, 1, 0, 0, 0));
         cards.Add(Card("GELTH", 1, 0.02, 5, 0));
         cards.Add(Card("MISOSEL", 1, 2.1e11, 0.3, 7850, 0, 1.2e-5, 0, 3.55e8));
-        File.WriteAllLines(fem, cards);
+        File.WriteAllText(fem, string.Concat(cards));
         var load = Path.Combine(folder, "L1.FEM");
-        File.WriteAllLines(load, Enumerable.Range(1, 4).Select(loadCase =>
-            Card("BNDISPL", loadCase, 3, 0, 1, 6, loadCase % 2 == 0 ? -1e-3 : 1e-3, 0, 0, 0, 0, 0)));
+        File.WriteAllText(load, string.Concat(Enumerable.Range(1, 4).Select(loadCase =>
+            Card("BNDISPL", loadCase, 3, 0, 1, 6, loadCase % 2 == 0 ? -1e-3 : 1e-3, 0, 0, 0, 0, 0))));
         File.WriteAllText(Path.Combine(folder, "input.inp"), "");
 
         var screeningModel = new SifScreeningModelJson

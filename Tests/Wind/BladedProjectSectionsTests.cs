@@ -1,10 +1,9 @@
-using System.Globalization;
-using System.Text;
 using GALDALOR.Sesam.Commons.ElementModel;
 using GALDALOR.Sesam.Commons.IO.NET;
 using MELVENIX.Sesam.Wind.Bladed.LoadFileConverter;
 using OBBEBEX.Belvara.ValviVex.BladedProjectFile;
 using Xunit;
+using static Tests.SifText;
 
 namespace Tests.Wind;
 
@@ -17,18 +16,6 @@ public class BladedProjectSectionsTests : IDisposable
     private readonly string folder = Directory.CreateTempSubdirectory("bladedproject").FullName;
 
     public void Dispose() => Directory.Delete(folder, true);
-
-    private static string Card(string name, params double[] values)
-    {
-        var sb = new StringBuilder(name.PadRight(8));
-        for (int i = 0; i < values.Length; i++)
-        {
-            if (i > 0 && i % 4 == 0)
-                sb.Append('\n').Append(' ', 8);
-            sb.Append(values[i].ToString("E8", CultureInfo.InvariantCulture).PadLeft(16));
-        }
-        return sb.Append('\n').ToString();
-    }
 
     [Fact]
     public async Task PipeTowerOnAFixedAndASprungNodeGivesItsProjectSections()

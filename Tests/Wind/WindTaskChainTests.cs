@@ -9,6 +9,7 @@ using OBBEBEX.One.TaskExecution.ExecutionModel;
 using SesamWindModel;
 using Tests.Workflows;
 using WindResults = SesamWindFatigueResults.SesamWindFatigueResults;
+using static Tests.SifText;
 
 namespace Tests.Wind;
 
@@ -202,8 +203,6 @@ public class WindTaskChainTests : IDisposable
         File.WriteAllText(Path.Combine(project, "hull.ssg"), "");
         Directory.CreateDirectory(Path.Combine(project, "sima"));
         File.WriteAllLines(Path.Combine(project, "sima", "run1.wavecomponents"), ["h1", "h2", "h3", "0.1 1.0 0", "0.2 0.5 0"]);
-        static string Card(string name, params double[] values)
-            => name.PadRight(8) + string.Join("\n" + new string(' ', 8), values.Chunk(4).Select(line => string.Concat(line.Select(v => v.ToString("E8", System.Globalization.CultureInfo.InvariantCulture).PadLeft(16))))) + "\n";
         File.WriteAllText(loadCase.StructureFilePath, Card("IDENT", 1, 1, 3) + Card("GNODE", 1, 1, 6, 123456) + Card("GNODE", 2, 2, 6, 123456)
             + Card("GCOORD", 1, 0, 0, 0) + Card("GCOORD", 2, 0, 0, 5) + Card("GELMNT1", 1, 1, 15, 0, 1, 2));
         WasimInputFile.CopyTemplateWasimInpToFolder(project, "Wasim_setup.inp");
