@@ -36,7 +36,7 @@ public class BladedFile
     public StructureWithResultsResults GetLoadDataResultsTimeStepFromBladedLoadFile()
     {
         var (times, loads) = ReadMemberLoads();
-        var members = ReadInputFile.GetListOfDoubleTuples(bladedProjectFile, "ELSTNS", 2)?.Count ?? 0;
+        var members = MemberCount(bladedProjectFile);
         if (loads[0].Length < 2 * members)
             throw new InvalidDataException($"{BladedResultFile}: member loads for {loads[0].Length} member ends, the project file has {members} members.");
 
@@ -64,7 +64,7 @@ public class BladedFile
     public bool ConvertLoads(Tuple<int, int> memberEnd, ref string windFile, string bladedProjectFile, bool overwrite)
     {
         var (times, loads) = ReadMemberLoads();
-        var members = ReadInputFile.GetListOfDoubleTuples(bladedProjectFile, "ELSTNS", 2)?.Count ?? 0;
+        var members = MemberCount(bladedProjectFile);
         var position = 2 * (memberEnd.Item1 - 1) + memberEnd.Item2 - 1;
         if (memberEnd.Item1 < 1 || memberEnd.Item1 > members || memberEnd.Item2 is not (1 or 2) || position >= loads[0].Length)
             return false;
@@ -91,6 +91,9 @@ public class BladedFile
         var times = variables[0].GetIndependentVariable().GetValuesAsNumber().ToArray();
         return (times, variables.Select(variable => variable.GetDataForAllIndependentVariableValues().Select(end => end.Select(value => (double)value).ToArray()).ToArray()).ToList());
     }
+
+    /// <summary>The members of the project file: its ELSTNS rows.</summary>
+    private static int MemberCount(string bladedProjectFile) => ReadInputFile.GetListOfDoubleTuples(bladedProjectFile, "ELSTNS", 2)?.Count ?? 0;
 
     private static StructureWithResultsResultsTimeStepsBeamResult LoadsAt(List<double[][]> loads, int position, int time) => new()
     {
