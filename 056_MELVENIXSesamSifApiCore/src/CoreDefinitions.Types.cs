@@ -859,7 +859,7 @@ public partial class CoreDefinitions
         ProtectAlways = 2,
         SIGM4341MARS = 3,
         Simple = 4,
-        SesamFatigueHotSpotInPlaneShearStress = 5,
+        SesamFatigueHotSpotInPlaneShearStress = SIGM4341MARS, // 084's damage computer: the S4341 effective stress range of the S4341 accumulator's counts
         SesamFatigueHotSpotMultiDeviationEquivalentStress = 6,
     }
 

@@ -97,7 +97,7 @@ public static class CapacityModelHelpers
             DecoderExternalHelpers.GetCoordinatesThicknessAndMaterial(elementId, out elementType, out coordinates, out thicknesses, out youngsModulusPoissonsRatioInputData, sifDataReader);
             elementTypes.Add(elementType);
 
-            var sesamCoreMaterial = SesamCoreMaterialFactory<IIsotropicMaterial>.Create(elementType, youngsModulusPoissonsRatioInputData, isSifData: true);
+            var sesamCoreMaterial = SesamCoreMaterialFactory<IIsotropicMaterial>.Create(elementType, youngsModulusPoissonsRatioInputData, isSifData: false);
             var sesamCoreElement = SesamCoreElementFactory.CreateSpecific(
                    elementType,
                    coordinates, thicknesses, FiniteElementBeamPropertiesFactory.Create(), sesamCoreContext);

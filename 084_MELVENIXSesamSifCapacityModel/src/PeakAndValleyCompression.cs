@@ -312,8 +312,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel;
       // Only these five components are accepted. Any other throws before the results are touched.
       if
       (
-        targetStressComponent != CoreDefinitions.RdstressCompRef.tau_nstrss && targetStressComponent != CoreDefinitions.RdstressCompRef.tau_n2strss &&
-        targetStressComponent != CoreDefinitions.RdstressCompRef.tau_nthstrss && targetStressComponent != CoreDefinitions.RdstressCompRef.S_Principle &&
+        targetStressComponent != CoreDefinitions.RdstressCompRef.PSig1 && targetStressComponent != CoreDefinitions.RdstressCompRef.PSig2 &&
+        targetStressComponent != CoreDefinitions.RdstressCompRef.Sigxx && targetStressComponent != CoreDefinitions.RdstressCompRef.S_Principle &&
         targetStressComponent != CoreDefinitions.RdstressCompRef.S_VonMises)
       {
         throw new ApplicationException("PeakAndValleyCompression.Compute -- Unknown target stress component: " + targetStressComponent);

@@ -5,8 +5,8 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace MELVENIX.Sesam.Sif.CapacityModel;
 /// <summary>
 /// Accumulates rainflow counts per result point for the multidirectional check, using three 4-point
-/// counters per point: membrane plus bending, membrane only, and equivalent stress with two
-/// associated bending components.
+/// counters per point: the first and the second principal stress, and Sigxx (normal to the weld)
+/// with Sigyy and Tauxy as associated components, as their readers take them.
 /// </summary>
 public class RainflowCycleCountAccumulatorS4341 : IRainflowCycleCountAccumulator
 {
@@ -38,18 +38,18 @@ public class RainflowCycleCountAccumulatorS4341 : IRainflowCycleCountAccumulator
         // still reaches PeakAndValleyCompression.
         foreach (var hotSpotCalcInputs in hotSpotFinalResults)
         {
-            var pvd1 = PeakAndValleyCompression.Compute(RdstressCompRef.Sig_xx_sig_yy_MEMBRANE_PLUS_BENDING_PLUS, hotSpotCalcInputs.Value, addFirstPoint);
+            var pvd1 = PeakAndValleyCompression.Compute(RdstressCompRef.PSig1, hotSpotCalcInputs.Value, addFirstPoint);
             _rainFlowCycleCounters[index].RainFlowCycleCounter1.Count(pvd1, false);
 
-            var pvd2 = PeakAndValleyCompression.Compute(RdstressCompRef.Sig_xx_sig_yy_MEMBRANE, hotSpotCalcInputs.Value, addFirstPoint);
+            var pvd2 = PeakAndValleyCompression.Compute(RdstressCompRef.PSig2, hotSpotCalcInputs.Value, addFirstPoint);
             _rainFlowCycleCounters[index].RainFlowCycleCounter2.Count(pvd2, false);
 
-            var pvd3 = PeakAndValleyCompression.Compute(RdstressCompRef.Sig_equiv_PLUS_BENDING_PLUS, hotSpotCalcInputs.Value, addFirstPoint);
-            // The equivalent stress counter also receives the raw results so it can track ranges
-            // of the two bending components alongside each counted cycle.
+            var pvd3 = PeakAndValleyCompression.Compute(RdstressCompRef.Sigxx, hotSpotCalcInputs.Value, addFirstPoint);
+            // The Sigxx counter also receives the raw results so it can track ranges of the two
+            // associated components alongside each counted cycle.
             _rainFlowCycleCounters[index].RainFlowCycleCounter3.Count(pvd3,
-                                                                      RdstressCompRef.Sig_equiv_PLUS_BENDING_PLUS,
-                                                                      new List<RdstressCompRef>() { RdstressCompRef.Sig_xx_sig_yy_BENDING, RdstressCompRef.Sig_x_sig_y_BENDING},
+                                                                      RdstressCompRef.Sigxx,
+                                                                      new List<RdstressCompRef>() { RdstressCompRef.Sigyy, RdstressCompRef.Tauxy},
                                                                       hotSpotCalcInputs.Value);
 
             index++;
@@ -68,16 +68,16 @@ public class RainflowCycleCountAccumulatorS4341 : IRainflowCycleCountAccumulator
             // so later points keep their counter.
             if (hotSpotCalcInputs.Value.Count > 0)
             {
-                var pvd1 = PeakAndValleyCompression.Compute(RdstressCompRef.Sig_xx_sig_yy_MEMBRANE_PLUS_BENDING_PLUS, hotSpotCalcInputs.Value, addFirstPoint);
+                var pvd1 = PeakAndValleyCompression.Compute(RdstressCompRef.PSig1, hotSpotCalcInputs.Value, addFirstPoint);
                 _rainFlowCycleCounters[index].RainFlowCycleCounter1.Count(pvd1, false);
 
-                var pvd2 = PeakAndValleyCompression.Compute(RdstressCompRef.Sig_xx_sig_yy_MEMBRANE, hotSpotCalcInputs.Value, addFirstPoint);
+                var pvd2 = PeakAndValleyCompression.Compute(RdstressCompRef.PSig2, hotSpotCalcInputs.Value, addFirstPoint);
                 _rainFlowCycleCounters[index].RainFlowCycleCounter2.Count(pvd2, false);
 
-                var pvd3 = PeakAndValleyCompression.Compute(RdstressCompRef.Sig_equiv_PLUS_BENDING_PLUS, hotSpotCalcInputs.Value, addFirstPoint);
+                var pvd3 = PeakAndValleyCompression.Compute(RdstressCompRef.Sigxx, hotSpotCalcInputs.Value, addFirstPoint);
                 _rainFlowCycleCounters[index].RainFlowCycleCounter3.Count(pvd3,
-                                                                          RdstressCompRef.Sig_equiv_PLUS_BENDING_PLUS,
-                                                                          new List<RdstressCompRef>() { RdstressCompRef.Sig_xx_sig_yy_BENDING, RdstressCompRef.Sig_x_sig_y_BENDING},
+                                                                          RdstressCompRef.Sigxx,
+                                                                          new List<RdstressCompRef>() { RdstressCompRef.Sigyy, RdstressCompRef.Tauxy},
                                                                           hotSpotCalcInputs.Value);
 
             }
@@ -126,7 +126,7 @@ public class RainflowCycleCountAccumulatorS4341 : IRainflowCycleCountAccumulator
         {
             RainFlowCycleCounter1 = RainFlowCycleCountingBy4PointFactory.CreateCounter();
             RainFlowCycleCounter2 = RainFlowCycleCountingBy4PointFactory.CreateCounter();
-            // Only this counter tracks associated ranges; the count of 2 matches the two bending
+            // Only this counter tracks associated ranges; the count of 2 matches the two
             // components passed in the accumulate methods.
             RainFlowCycleCounter3 = RainFlowCycleCountingBy4PointFactory.CreateCounter(numberOfAssociatedStressComponents: 2, associatedStressRangeMethod);
         }

@@ -48,6 +48,34 @@ public class FatigueDamageTests
     }
 
     [Fact]
+    public void PlateHotSpotDamageCountsBothPrincipalStressesAndTheS4341RangeOfSigxxWithTauxy()
+    {
+        // One hot-spot point whose stresses (Sigxx, Sigyy, Tauxy, PSig1, PSig2, as HotSpotFinalResult holds them) flip sign
+        // each step: ranges 200, 60, 100, 240 and 40 MPa.
+        var index = new SortedDictionary<int, int> { [1] = 0, [2] = 1, [4] = 2, [27] = 3, [28] = 4 };
+        var history = new[] { -1.0, 1, -1, 1 }.Select((sign, step) => new HotSpotFinalResult(1, step,
+            new PairList<double>([.. new[] { 100.0, 30, 50, 120, 20 }.Select(s => sign * s * MPa)]), [], index, [1, 0, 0])).ToList();
+        var method = CoreDefinitions.SesamFatigueHotSpotEffectiveStressMethod.MaximumShearStress; // as 071's plate hot-spot run passes it
+        var accumulator = RainflowCycleCountAccumulatorFactory.Create(1, method, AssociatedStressRangeMethod.FlipFlop);
+        accumulator.Accumulate(new SortedDictionary<int, List<HotSpotFinalResult>> { [1] = history });
+        accumulator.Complete(ResidualStrategy.DeriveInterpolatedResult);
+        var computer = FatigueCheckPointHotSpotDamageComputerFactory.Create([0], CoreDefinitions.SesamFatigueHotSpotPlateMultiDirEquivalentStressMethod.Max);
+        computer.Method = CoreDefinitions.SesamFatigueHotSpotEffectiveStressMethodS4341.FourPointSPerSlideExtrapolation;
+        computer.Alpha = 1;
+        computer.SetHotSpotFinalResults(accumulator.RainflowCycleCounts, TimeStepInformationFactory.Create(0, 3));
+
+        computer.ComputeDamage(method, "TEST", "D", Library(), 1);
+
+        // One cycle each on curve D (N = 10^12 / S^3): PSig1 240, PSig2 40, and Sigxx 200 with Tauxy 100 as
+        // 1.12 sqrt(200^2 + 0.81 100^2) = 245.6 MPa.
+        var damage = computer.GetDamage().Select(d => d.Item2[0] * 1e12).ToArray();
+        Assert.Equal(3, damage.Length);
+        Assert.Equal(Math.Pow(240, 3), damage[0], 3);
+        Assert.Equal(Math.Pow(40, 3), damage[1], 3);
+        Assert.Equal(Math.Pow(1.12 * Math.Sqrt(200 * 200 + 0.81 * 100 * 100), 3), damage[2], 3);
+    }
+
+    [Fact]
     public void PeaksAndValleysKeepOnlyTheTurningPoints()
     {
         // Rising 0-2, falling to 1, rising to the plateau 3,3, falling to 0: the plateau is one peak.

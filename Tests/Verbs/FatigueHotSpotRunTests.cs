@@ -27,7 +27,7 @@ namespace Tests.Verbs;
 /// </summary>
 public class FatigueHotSpotRunTests
 {
-    [Fact(Skip = "084's S4341 rainflow accumulator counts hot-spot series (Sig_xx_sig_yy_MEMBRANE_PLUS_BENDING_PLUS, _MEMBRANE, Sig_equiv_PLUS_BENDING_PLUS with the bending parts) that 147's HotSpotFinalResult does not hold (it holds the aligned Sigxx/Sigyy/Tauxy and the principal stresses), and PeakAndValleyCompression accepts neither set")]
+    [Fact]
     public async Task HotSpotAtTheEdgeOfTwoShellElementsGivesDamageInTheLisFile()
     {
         var folder = Directory.CreateTempSubdirectory("fatigue-hs-").FullName;

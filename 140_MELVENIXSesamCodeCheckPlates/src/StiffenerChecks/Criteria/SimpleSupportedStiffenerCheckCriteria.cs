@@ -397,11 +397,11 @@ public class StiffenerLocalBucklingCriterionSubCriterion1 : CriterionDefinition<
 
         Utilization uti;
         // Only these section types have a flange outstand that Equation 8.1 applies to. Every
-        // other type reports zero usage against a limit of 1, so it always passes this check.
+        // other type, a flat bar among them (it carries no flange), reports zero usage against a
+        // limit of 1, so it always passes this check.
         switch (sectionType)
         {
             case Sesam.Sif.Json.EntSectionTypes.IorH:
-            case Sesam.Sif.Json.EntSectionTypes.Bar:
             case Sesam.Sif.Json.EntSectionTypes.L:
                 // Usage is the flange outstand divided by the permitted limit from Formula, not a
                 // ratio of stresses.
