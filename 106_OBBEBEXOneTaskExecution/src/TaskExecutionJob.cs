@@ -332,7 +332,7 @@ namespace OBBEBEX.One.TaskExecution
         {
             if (State != TaskExecutionJobState.Failed)
             {
-                _PostEvent(TaskExecutionEvent.New(JobId, TaskExecutionEventType.Failed, TaskExecutionJobState.Failed, message));
+                _PostEvent(new TaskExecutionEvent(JobId, TaskExecutionEventType.Failed, message) { JobState = TaskExecutionJobState.Failed, ErrorInfo = CurrentErrorInfo });
             }
         }
 

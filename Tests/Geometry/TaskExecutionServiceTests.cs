@@ -4,8 +4,12 @@ using Xunit;
 
 namespace Tests.Geometry;
 
-public class TaskExecutionServiceTests
+[Collection("TaskProcessor")]
+public class TaskExecutionServiceTests : IDisposable
 {
+    // The service ends its processors without waiting; the next test starts them afresh.
+    public void Dispose() => OBBEBEX.One.TaskExecution.TaskProcessor.TerminateAsync(false).Wait();
+
     [Fact]
     public void ActionRunsOnTheProcessorsAndCompletesItsActivity()
     {
@@ -19,5 +23,21 @@ public class TaskExecutionServiceTests
         Assert.True(completed.Wait(TimeSpan.FromSeconds(20)));
         Assert.Equal(["ran"], context);
         Assert.Contains(activity, service.GetActivities());
+    }
+
+    [Fact]
+    public void FailingActionFaultsItsActivityAndCallsTheFaultedAction()
+    {
+        var events = new EventAggregator();
+        using var service = new TaskExecutionService(null, events, new ExceptionService(events)) { NumberOfProcessors = 1 };
+        FaultedEventArgs fault = null;
+        var faulted = new ManualResetEventSlim();
+
+        var activity = service.ExecuteAction<List<string>>(this, (scope, c) => throw new InvalidDataException("no model"), [],
+            faultedAction: e => { fault = e; faulted.Set(); });
+
+        Assert.True(faulted.Wait(TimeSpan.FromSeconds(20)));
+        Assert.Equal("no model", fault.Exception.GetBaseException().Message);
+        Assert.Equal((ActivityStatus.Faulted, "no model"), (activity.Status, activity.Message));
     }
 }

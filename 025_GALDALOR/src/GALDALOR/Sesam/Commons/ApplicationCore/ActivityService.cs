@@ -333,6 +333,10 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
                         break;
                     }
 
+                // The job's own state changes (106 TaskExecutionJob) end the activity like the runner's.
+                case TaskExecutionEventType.Completed:
+                case TaskExecutionEventType.Failed:
+                case TaskExecutionEventType.Aborted:
                 case TaskExecutionEventType.EventFromRunnerStateChanged:
                     {
                         switch (e.JobState)
