@@ -29,7 +29,7 @@ public sealed class AccumulationTests : IDisposable
         return path;
     }
 
-    // Two load cases of 100 s, occurring 2 and 3 times.
+    // Two load cases of 100 s, occurring 2 and 3 times, and a third that is not selected.
     private ResultsAccumulationInput<LoadCaseDefinition> Input() => new()
     {
         FloatingFlsReportType = FloatingFlsReportType.HotSpotPlate,
@@ -38,6 +38,7 @@ public sealed class AccumulationTests : IDisposable
         [
             new() { IsSelected = true, Name = "LC1", EndTime = 100, SimulationLength = 100, NumberOfOccurrences = 2, ResultsFilePath = WriteHotSpotResults("lc1.SIN", 1e-4, 2e-4) },
             new() { IsSelected = true, Name = "LC2", EndTime = 100, SimulationLength = 100, NumberOfOccurrences = 3, ResultsFilePath = WriteHotSpotResults("lc2.SIN", 3e-4, 1e-4) },
+            new() { IsSelected = false, Name = "LC3", EndTime = 100, SimulationLength = 100, NumberOfOccurrences = 4, ResultsFilePath = WriteHotSpotResults("lc3.SIN", 9e-4, 9e-4) },
         ],
     };
 
@@ -97,6 +98,7 @@ public sealed class AccumulationTests : IDisposable
         var accumulated = new FloatingResultsProvider().AccumulateResultsAsync<LoadCaseDefinition>(results, FloatingFlsReportType.HotSpotPlate).Result;
 
         // Open side 1e-4 * 200 + 3e-4 * 300, other side 2e-4 * 200 + 1e-4 * 300; largest first, with the load case that adds most.
+        // LC3 is not selected, so neither its damage nor its name is in the sums.
         Assert.Equal([(0.11, "LC2"), (0.07, "LC1")], accumulated.Select(a => (Math.Round(a.Fatigue.Damage, 6), a.WorstLoadCase.Name)));
     }
 

@@ -203,8 +203,9 @@ namespace MELVENIX.Sesam.Results.Floating.Accumulation
             IEnumerable<IFatigueResult<TLoadCase>>? allFatigueResults,
             FloatingFlsReportType floatingFlsReportType) where TLoadCase : ILoadCase
         {
+            // Only selected load cases are accumulated (ILoadCase.IsSelected).
             var fatigueResultEachCheckpoint =
-                allFatigueResults?.GroupBy(model => model.CheckPoint.Id).Select(g => g.ToList()).ToList();
+                allFatigueResults?.Where(model => model.LoadCaseData.IsSelected).GroupBy(model => model.CheckPoint.Id).Select(g => g.ToList()).ToList();
 
             List<IAccumulatedResults<TLoadCase>> normalReport = new();
             switch (floatingFlsReportType)
