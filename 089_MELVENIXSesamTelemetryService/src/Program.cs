@@ -3,6 +3,7 @@ namespace MELVENIX.Sesam.TelemetryService
     using MELVENIX.ProductAnalytics;
     using MELVENIX.Sesam.Telemetry.Logger;
     using MELVENIX.Sesam.Telemetry.PreferenceClient;
+    using MELVENIX.Sesam.Telemetry.PreferenceClient.DTO;
     using MELVENIX.Sesam.Telemetry.PreferenceClient.Interfaces;
     using MELVENIX.Sesam.TelemetryService.ConsentMigrations;
     using MELVENIX.Sesam.TelemetryService.PolicyVersionProviders;
@@ -25,7 +26,9 @@ namespace MELVENIX.Sesam.TelemetryService
             builder.Services.AddSingleton(provider =>
             {
                 var settings = provider.GetRequiredService<IOptions<TelemetrySettings>>().Value;
-                TelemetrySenderFactory.InitializeDefaultServices(settings.SenderKey, settings.TelemetryEndpointBaseUrl);
+                // The sender starts with the consent stored by an earlier run.
+                var storedPreference = provider.GetRequiredService<IPreferenceHandler>().GetTelemetryPreference();
+                TelemetrySenderFactory.InitializeDefaultServices(settings.SenderKey, settings.TelemetryEndpointBaseUrl, storedPreference?.TelemetryPreference == TelemetryPreference.OptIn);
                 return TelemetrySenderFactory.CreateInstance();
             });
             builder.Services.AddSingleton<ITelemetryPolicyVersionProvider, StaticTelemetryPolicyVersionProvider>();

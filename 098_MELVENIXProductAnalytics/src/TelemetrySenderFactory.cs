@@ -14,12 +14,13 @@ public class TelemetrySenderFactory {
     /// </summary>
     /// <param name="accessKey">The function access key</param>
     /// <param name="baseUrl">The function app base URL</param>
-    public static void InitializeDefaultServices(string accessKey, string baseUrl = null) {
+    /// <param name="userOpt">The user's consent the sender starts with</param>
+    public static void InitializeDefaultServices(string accessKey, string baseUrl = null, bool userOpt = false) {
         var services = new ServiceCollection();
         // The factory lambda runs on the first resolve, so the network calls in the constructor
         // happen inside the first CreateInstance call and not during this method.
         services.AddSingleton<ITelemetrySender>(provider => {
-            return new TelemetrySender(accessKey, baseUrl: baseUrl);
+            return new TelemetrySender(accessKey, userOpt: userOpt, baseUrl: baseUrl);
         });
         // Calling this again replaces the provider, so instances returned earlier are not shared
         // with later calls.

@@ -69,6 +69,22 @@ public class TelemetryServiceTests
     }
 
     [Fact]
+    public void WorkerSendsAfterARestartWithTheOptInStoredByAnEarlierRun()
+    {
+        using var host = new TelemetryServiceHost(h =>
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(h.PreferencesFile));
+            File.WriteAllText(h.PreferencesFile, "{\"TelemetryPreference\":1,\"Timestamp\":\"2020-01-01T00:00:00Z\",\"TelemetryPolicyVersion\":\"1.0.0\"}");
+        });
+
+        var logger = new EventLogger("Sesam", "1.0", "session", host.LogDirectory);
+        logger.LogEvent("AfterRestart");
+        logger.Dispose();
+
+        TelemetryServiceHost.WaitFor(() => host.ReceivedEvents.Contains("AfterRestart"), "the event to be sent");
+    }
+
+    [Fact]
     public void WorkerDeletesTelemetryFilesWhenOptedOut()
     {
         using var host = new TelemetryServiceHost();
