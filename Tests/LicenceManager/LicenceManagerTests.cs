@@ -4,6 +4,7 @@ using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Avalonia.Markup.Xaml;
 using Avalonia.ReactiveUI;
 using MELVENIX.One.Licensing.Thales.Enums;
 using MELVENIX.One.Licensing.Thales.LicenseManager;
@@ -116,12 +117,18 @@ public class LicenceManagerTests(LicensingEnvironment environment) : IDisposable
         var desktop = await Start("--product", "LmLanguage");
         var viewModel = await MainWindowOf(desktop);
         var window = desktop.MainWindow!;
+        // Each language has a text for every English key.
+        static IEnumerable<object> Keys(string language) =>
+            ((ResourceDictionary)AvaloniaXamlLoader.Load(new Uri($"avares://MELVENIX.One.Licensing.Thales.LicenceManager/Lang/{language}.axaml"))).Keys;
+        Assert.Empty(Keys("en-GB").Except(Keys("es")));
+        Assert.Empty(Keys("en-GB").Except(Keys("zh-CHS")));
 
         try
         {
             viewModel.ChangeLanguageCommand.Execute("es").Subscribe();
             Assert.Equal("LmLanguage - Activación de licencia", window.Title);
             Assert.Equal("Activar", window.FindResource("Activate"));
+            Assert.Equal("Mostrar archivo de registro", viewModel.LinkToLogsText);
 
             viewModel.ChangeLanguageCommand.Execute("zh-CHS").Subscribe();
             Assert.Equal("LmLanguage - 许可证激活", window.Title);
