@@ -3,6 +3,9 @@ using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.Commons.PresentationCore;
 using System.ComponentModel.Composition;
 
+// The licence keys the work of the workbench asks for (the workflows' ExecutionRequiresLicence keys); the start leases them.
+[assembly: RequiredLicences(false, "HydroD", "WIND")]
+
 namespace GALDALOR.Sesam.Commons.Workbench.UI
 {
     /// <summary>
