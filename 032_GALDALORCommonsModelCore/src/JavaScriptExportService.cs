@@ -181,9 +181,13 @@ namespace GALDALOR.Commons.ModelCore
                     writer.AppendLine(line);
                 }
             }
+            else
+            {
+                // Root objects, which have no parent, get no create or add line: they are declared
+                // by their path, so that their property lines name them in any workspace.
+                writer.Append(scriptBuilder.BuildReferenceStatements(OBBEBEX.Sigma.ModelCore.ScriptingUtilities.GetReferenceNames(instance)));
+            }
 
-            // Root objects, which have no parent, get no create or add line; only their properties
-            // are written.
             WriteProperties(instance, writer, showVariableNames);
 
             // Mark this instance as exported

@@ -39,7 +39,8 @@ namespace GALDALOR.Commons.ModelCore
         }
 
         /// <summary>
-        /// Same rule as IsPropertyScriptable, but using ExportableToScript.
+        /// Same rule as IsPropertyScriptable, but using ExportableToScript. In ReadProperties mode
+        /// only properties marked scriptable and exportable are written: a script sets those again.
         /// </summary>
         public static bool IsPropertyExportableToScript(this IScriptableObject instance, string propertyName)
         {
@@ -58,7 +59,7 @@ namespace GALDALOR.Commons.ModelCore
                 case ScriptableMode.OptIn:
                     return scriptableAttribute != null && scriptableAttribute.ExportableToScript;
                 case ScriptableMode.ReadProperties:
-                    return IsPublic(instanceProperty) && !(scriptableAttribute != null && !scriptableAttribute.ExportableToScript);
+                    return scriptableAttribute != null && scriptableAttribute.IsScriptable && scriptableAttribute.ExportableToScript;
                 default:
                     return true;
             }

@@ -45,7 +45,25 @@ public sealed class WorkspaceServiceTests : IDisposable
         Assert.Contains("Rao.Title = \"Pitch\";", script);
     }
 
-    private static WorkspaceService CreateService()
+    [Fact]
+    public void WorkspaceSavedAsScriptRebuildsItsConceptsInANewWorkspace()
+    {
+        var service = CreateService();
+        service.Create(typeof(Workspace), _folder, "Hull", "Hull", workspaceExtension: ".hydx");
+        ((Workspace)service.GetCurrentWorkspace()).Description = "Barge";
+        new Plot(service.GetCurrentWorkspace() as Workspace, "HeavePlot") { Title = "Heave" };
+        service.SaveAsScript("export.js");
+        service.Close();
+
+        service.Create(typeof(Workspace), _folder, "Copy", "Copy", workspaceExtension: ".hydx");
+        service.ExecuteCommandFile(Path.Combine(_folder, "Hull", "export.js"));
+
+        var copy = (Workspace)service.GetCurrentWorkspace();
+        var plot = Assert.IsType<Plot>(Assert.Single(copy.Children));
+        Assert.Equal(("Barge", "HeavePlot", "Heave"), (copy.Description, plot.Name, plot.Title));
+    }
+
+    internal static WorkspaceService CreateService()
     {
         var events = new EventAggregator();
         var localization = new XmlLocalizationService { LocalizationFolder = "Locale" };
@@ -59,16 +77,26 @@ public sealed class WorkspaceServiceTests : IDisposable
         var exceptions = new ExceptionService(events);
         var preferences = new PreferencesService();
         var constants = DispatchProxy.Create<IApplicationConstants, Constants>();
-        return new WorkspaceService(None<IContainerFacade>(), None<IApplicationPreferences>(), None<ITaskExecutionService>(), None<IOpenFileDialogService>(),
+        var undoRedo = new UndoRedoService(journal, scripting);
+        var changes = new ChangeNotificationService(events);
+        var service = new WorkspaceService(None<IContainerFacade>(), None<IApplicationPreferences>(), None<ITaskExecutionService>(), None<IOpenFileDialogService>(),
             builder, scripting, None<IBackgroundWorkerService>(), None<IPlotExportService>(), None<IVisualizationService>(), None<IRenderingService>(),
             factory, serialization, journal, json, None<ISaveFileDialogService>(), None<IOutputService>(), new TraceExceptionHandler(localization), events,
-            new UndoRedoService(journal, scripting), new ChangeNotificationService(events), localization, preferences, constants,
+            undoRedo, changes, localization, preferences, constants,
             None<IArchivingService>(), None<IProcessService>(), None<IMessageBoxService>(), None<IClipboardService>(), new RecentWorkspacesService(events, preferences),
             new JavaScriptExportService(builder), new CompositionExtensionService(constants, null), new DependencyManager(localization, json, exceptions), None<IApplicationService>(),
-            exceptions, None<IEntitlementService>(), None<IWorkspaceScriptExecutor>(), None<ITelemetryLogger>())
+            exceptions, None<IEntitlementService>(), new WorkspaceScriptExecutor(scripting, exceptions, changes, journal, undoRedo, None<IRenderingService>()), None<ITelemetryLogger>())
         {
             ThrowExceptions = true
         };
+        // As the application configures scripting (030): the environment as global object, the concept types and enums known.
+        scripting.AddGlobalObject(new ScriptingEnvironment(localization, service, None<IApplicationService>(), constants));
+        foreach (var type in typeof(Workspace).Assembly.GetTypes().Where(t => (typeof(IScriptableObject).IsAssignableFrom(t) || t.IsEnum) && !t.IsAbstract && t.IsPublic))
+        {
+            scripting.AddKnownType(type);
+        }
+
+        return service;
     }
 
     /// <summary>A service the jobs here do not use: every call does nothing and returns the default.</summary>
