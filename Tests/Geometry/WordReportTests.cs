@@ -39,6 +39,24 @@ public class WordReportTests
     }
 
     [Fact]
+    public void ReportCreatedInTheWorkspaceFillsTheReportContentBookmarkOfTheShippedTemplate()
+    {
+        var service = WorkspaceServiceTests.CreateService();
+        service.Create(typeof(Workspace), Directory.CreateTempSubdirectory().FullName, "Ws", "Ws", workspaceExtension: ".hydx");
+        var workspace = (Workspace)service.GetCurrentWorkspace()!;
+        // The constructor the object factory calls: it sets the template to the default one copied out of the program.
+        var report = new Report(new ReportsFolder(workspace, "Reports"), "Summary");
+        new Text(new Section(report, "Results"), "Intro") { Content = "Heave stays below one metre." };
+
+        new WordReportGenerator(null, service, new ExceptionService(new EventAggregator())).GenerateReport(report);
+
+        using var document = WordprocessingDocument.Open(Directory.GetFiles(workspace.GetPhysicalPath(), "*.docx", SearchOption.AllDirectories).Single(), false);
+        var body = document.MainDocumentPart!.Document.Body!;
+        Assert.Equal("ResultsHeave stays below one metre.", body.InnerText);
+        Assert.DoesNotContain(body.Descendants<Wordprocessing.BookmarkStart>(), b => b.Name == "ReportContent");
+    }
+
+    [Fact]
     public void WorkspaceReportWritesATableAsASpreadsheet()
     {
         var (workspace, workspaces, table) = CreateWorkspaceWithTable();
