@@ -223,7 +223,7 @@ namespace OBBEBEX.Sigma.Scripting
 
         internal static bool IsAssignableOrConvertibleFrom(this Type destinationType, Type sourceType)
         {
-            if (destinationType.IsAssignableFrom(sourceType))
+            if (TypeExtensions.IsAssignableFrom(destinationType, sourceType))
                 return true;
             // An implicit conversion operator is looked up only on the destination type, taking
             // exactly the source type.

@@ -41,6 +41,12 @@ namespace Tests.Scripting
             var result = Run("var sb = new StringBuilder('a') => { Append('b'); }; sb.Append(Math.Max(2, 7)); sb.Append('!').ToString().Length + System.Math.Abs(-1)");
             Assert.Equal(5, result);
         }
+
+        [Fact]
+        public void StaticClrMethodOfDoublesTakesIntegerArguments()
+        {
+            Assert.Equal(5.0, Run("Math.Sqrt(25)"));
+        }
     }
 
     public class ScriptTextAndErrorTests
