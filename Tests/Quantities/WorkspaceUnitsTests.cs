@@ -1,3 +1,4 @@
+using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using QuantityTypes;
 using Xunit;
@@ -22,6 +23,17 @@ public class WorkspaceUnitsTests
         Assert.Equal(0.3048, Length.Parse("1 ft", units).Value, 12);
         Assert.Equal("1500 mm", new Length(1.5).ToString(null, units));
         Assert.Equal(1e6, Torque.Parse("1000 kN*m", units).Value, 6);
+    }
+
+    [Fact]
+    public void ScriptsMultiplyAndRaiseQuantitiesOfDifferentKinds()
+    {
+        var scripting = new ScriptingService(new QuantityProvider());
+
+        Assert.Equal(new Torque(6000), scripting.Execute("var F = 2 kN; var arm = 3 m; F * arm"));
+        Assert.Equal(new Area(4), scripting.Execute("4 m^2"));
+        // No unit "kN*m" is registered, so the units side by side are multiplied.
+        Assert.Equal(new Torque(5000), scripting.Execute("5 kN m"));
     }
 
     [Fact]

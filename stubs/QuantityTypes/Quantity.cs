@@ -47,4 +47,21 @@ public partial struct Length
 {
     /// <summary>The number of dots over this length.</summary>
     public static double operator *(Length x, TypographicResolution y) => x.value * y.Value;
+
+    /// <summary>The square of a length (a script's <c>m^2</c>).</summary>
+    public static Area operator *(Length x, Length y) => new Area(x.value * y.value);
+
+    public static Torque operator *(Length x, Force y) => new Torque(x.value * y.Value);
+}
+
+public partial struct Area
+{
+    /// <summary>The cube of a length (a script's <c>m^3</c>).</summary>
+    public static Volume operator *(Area x, Length y) => new Volume(x.Value * y.Value);
+}
+
+public partial struct Force
+{
+    /// <summary>The moment of a force about an arm.</summary>
+    public static Torque operator *(Force x, Length y) => new Torque(x.Value * y.Value);
 }

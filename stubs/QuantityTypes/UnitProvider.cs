@@ -148,7 +148,8 @@ public class UnitProvider : IUnitProvider
             }
         }
 
-        throw new InvalidOperationException($"The unit '{symbol}' is not registered.");
+        // An unknown symbol gives null: the scripts' unit lookups (153 through 025) test for it.
+        return null;
     }
 
     public bool TryGetUnit(Type type, string symbol, out IQuantity unit)
