@@ -335,11 +335,14 @@ namespace MELVENIX.Sesam.Wind.InputCreator
         }
 
         /// <summary>
-        /// Order matters: check the template exists, copy it to the working directory, read it,
-        /// delete the copy, apply the tag swaps, then write the result under the same name.
+        /// Order matters: restore a missing template in the project directory from the embedded one
+        /// (as the Wajac input does), check the template exists, copy it to the working directory,
+        /// read it, delete the copy, apply the tag swaps, then write the result under the same name.
         /// </summary>
         private void CreateInputFile(Func<string, string> replaceTagsFunc)
         {
+            if (!string.IsNullOrEmpty(ProjectDirectory))
+                CopyTemplateWasimInpToFolder(ProjectDirectory, InputFileName);
             TemplateInputFileGuard();
             FileUtils.CopyFileAndSetNormalAttributes(InputFileNameProjectDirectoryPath, InputFileNameWorkingDirectoryPath);
 

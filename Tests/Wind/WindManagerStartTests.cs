@@ -49,5 +49,7 @@ public class WindManagerStartTests : IDisposable
         File.WriteAllText(notAWorkspace, "<Other/>");
 
         Assert.Equal(2, Run("/W", notAWorkspace).ExitCode);
+        // A workspace that is missing, given by its absolute path (which starts with '/' here), is no switch either.
+        Assert.Equal(2, Run("/W", Path.Combine(folder, "missing.xml")).ExitCode);
     }
 }

@@ -5,8 +5,10 @@ using GALDALOR.Sesam.Wind.ExecutionModel.Tasks;
 using MELVENIX.Sesam.Wind.Helpers.Core;
 using MELVENIX.Sesam.Wind.InputCreator;
 using MELVENIX.Sesam.Wind.Workflow;
+using MELVENIX.Sesam.Results.Floating.Accumulation;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 using SesamWindModel;
+using System.Text.Json;
 using Tests.Workflows;
 using WindResults = SesamWindFatigueResults.SesamWindFatigueResults;
 using static Tests.SifText;
@@ -196,7 +198,7 @@ public class WindTaskChainTests : IDisposable
     public void TheFloatingChainOfTheWorkflowSetsUpWasimOnTheModelAndTheCoupledWavesAndRunsItsSteps() => WithStandIns(() =>
     {
         var loadCase = LoadCase();
-        (loadCase.RunFloatingWasimSetup, loadCase.RunFloatingWasimSolve, loadCase.RunFloatingWasimSnapshots) = (true, true, false);
+        (loadCase.RunFloatingWasimSetup, loadCase.RunFloatingWasimSolve, loadCase.RunFloatingWasimSnapshots, loadCase.RunFloatingWasimStru) = (true, true, false, true);
         var settings = loadCase.Model.ProjectSettings;
         (settings.StructureType, settings.CoupledAnalysisType, settings.WasimSsgFile, settings.Depth) = (StructureType.Floating, CoupledAnalysisType.SIMA, "hull.ssg", 100);
         (loadCase.Combination.SimaOutputFilesFolder, loadCase.Combination.SimaOutputFilesName) = ("sima", "run1");
@@ -205,18 +207,131 @@ public class WindTaskChainTests : IDisposable
         File.WriteAllLines(Path.Combine(project, "sima", "run1.wavecomponents"), ["h1", "h2", "h3", "0.1 1.0 0", "0.2 0.5 0"]);
         File.WriteAllText(loadCase.StructureFilePath, Card("IDENT", 1, 1, 3) + Card("GNODE", 1, 1, 6, 123456) + Card("GNODE", 2, 2, 6, 123456)
             + Card("GCOORD", 1, 0, 0, 0) + Card("GCOORD", 2, 0, 0, 5) + Card("GELMNT1", 1, 1, 15, 0, 1, 2));
-        WasimInputFile.CopyTemplateWasimInpToFolder(project, "Wasim_setup.inp");
-        WasimInputFile.CopyTemplateWasimInpToFolder(project, WasimSolveTask.InputFileName);
 
+        // The workspace holds no Wasim input: each step restores its template there.
         Run(TaskRepository.GetTaskDefinition(TaskRepository.FloatingAnalysisTask).CreateTask(), loadCase);
 
         var setup = File.ReadAllText(Path.Combine(loadCase.WorkingDirectory, "Wasim_setup.inp"));
         Assert.Contains("'hull.ssg'", setup);
         Assert.Contains("100", setup);
         Assert.True(File.Exists(Path.Combine(loadCase.WorkingDirectory, "hull.ssg")));
+        Assert.True(File.Exists(Path.Combine(project, WasimSolveTask.InputFileName)));
+        // Every setting of the solve input is filled in or, for the coupled program not used and the absent wave
+        // elevation file, commented out.
+        var solve = File.ReadAllLines(Path.Combine(loadCase.WorkingDirectory, WasimSolveTask.InputFileName)).Where(l => !l.StartsWith('!')).ToList();
+        Assert.DoesNotContain(solve, l => l.Contains('#') || !l.Contains('='));
+        Assert.Contains(solve, l => l.Contains("= '../sima/run1.wavecomponents'"));
         Assert.True(File.Exists(Path.Combine(loadCase.WorkingDirectory, "Wasim_solve.lis")));
-        Assert.Equal(["Wasim_Setup", "Wasim_Solve"], ProgramsRun(loadCase));
+        Assert.DoesNotContain('#', File.ReadAllText(Path.Combine(loadCase.WorkingDirectory, WasimStruTask.InputFileName)));
+        Assert.Equal(["Wasim_Setup", "Wasim_Solve", "Wasim_Stru"], ProgramsRun(loadCase));
         var model = XmlSerialization<WindResults>.Deserialize(Path.Combine(loadCase.WorkingDirectory, "ApplicationsUsed.xml")).AnalysisInformation.ModelData;
         Assert.Equal((2, 1, "2"), (model.NumberOfNodes, model.NumberOfElements, model.NumberOfWaveComponents));
     }, "WASIM");
+
+    // The switches and workspace handed to the start past its licence check: the project settings and the combination
+    // of LoadCase(), selected, whose chain runs in the folder DLC1-u1.
+    private int Start(SesamWindExtensionSetUp workspace, params string[] switches) => MELVENIX.Sesam.Wind.Manager.Program.Run(switches, workspace, project);
+
+    private SesamWindExtensionSetUp Workspace()
+    {
+        var loadCase = LoadCase();
+        loadCase.Combination.Selected = true;
+        loadCase.Model.WaveWindCombination = [loadCase.Combination];
+        return loadCase.Model;
+    }
+
+    private static double[] Values(string line) => line.Split('\t').Select(v => Math.Round(double.Parse(v, CultureInfo.InvariantCulture), 6)).ToArray();
+
+    [Fact]
+    public void TheVtsSwitchConvertsTheCombinationsTimeSeriesToAnInterfaceFileInTheWorkspace()
+    {
+        var workspace = Workspace();
+        workspace.WaveWindCombination[0].WindInputFile = "turbine.tff";
+        File.WriteAllLines(Path.Combine(project, "turbine.tff"), ["#DESCR, time, -- FX, -- FY, -- FZ, -- MX, -- MY, -- MZ", "#TIMVAL, 0.5, 1, 2, 3, 4, 5, 6"]);
+
+        Assert.Equal(0, Start(workspace, "/VTSFlex5"));
+
+        // In the model's axes the x and y components change sign.
+        Assert.Equal([0.5, -1, -2, 3, -4, -5, 6], Values(File.ReadAllLines(Path.Combine(project, "turbine.interface")).Single()));
+    }
+
+    [Fact]
+    public void TheBHawCSwitchConvertsTheCombinationsSeriesByItsChannelListAndACombinationWithoutOneFails()
+    {
+        var workspace = Workspace();
+        workspace.WaveWindCombination = [workspace.WaveWindCombination[0], new() { Name = "DLC2", UniqueId = "u2", Selected = true }];
+        workspace.WaveWindCombination[0].WindInputFile = "dlc.dat";
+        File.WriteAllLines(Path.Combine(project, "dlc.sel"), ["1 Time t", "2 Ft_x e.1n2", "3 Ft_y e.1n2", "4 Ft_z e.1n2", "5 Mt_x e.1n2", "6 Mt_y e.1n2", "7 Mt_z e.1n2"]);
+        File.WriteAllLines(Path.Combine(project, "dlc.dat"), ["0.0 1 2 3 4 5 6"]);
+
+        Assert.Equal(4, Start(workspace, "/BHawC"));
+
+        // kN to N, x and y swapped, z with the other sign.
+        Assert.Equal([0, 2000, 1000, -3000, 5000, 4000, -6000], Values(File.ReadAllLines(Path.Combine(project, "dlc.interface")).Single()));
+    }
+
+    [Fact]
+    public void AWorkspaceWithSplicesInputRunsGensodAndSpliceForTheStructuralAnalysis() => WithStandIns(() =>
+    {
+        var workspace = Workspace();
+        File.WriteAllText(Path.Combine(project, "Jacket_T1.FEM"), Card("IDENT", 1, 1, 3) + Card("GNODE", 1, 1, 6, 123456) + Card("GCOORD", 1, 0, 0, 0));
+        File.WriteAllText(Path.Combine(project, "splice.inp"), "pile-soil model\n");
+        File.WriteAllText(Path.Combine(project, "gensod.inp"), "soil data\n");
+        // What the wave loads step left in the load case's folder: loads at 0 ... 2 s, load cases 1 to 5.
+        var folder = Directory.CreateDirectory(Path.Combine(project, "DLC1-u1")).FullName;
+        File.WriteAllLines(Path.Combine(folder, "Jacket_withWave_S1.FEM"), ["TILO    1.        0.        2.        0.       0.5        2.", "LCOM    1.        0.        2.        1.        1.        5."]);
+        File.WriteAllText(Path.Combine(folder, "Jacket_withWave_L1.FEM"), "IEND\n");
+
+        Assert.Equal(0, Start(workspace, "/S"));
+
+        foreach (var file in new[] { "gensod.inp", "gensod_output/gensod.lis", "splice.inp", "SESTRA.INP", "Splice_output/Splice.lis" })
+            Assert.True(File.Exists(Path.Combine(folder, file)), file);
+        Assert.Equal(["Gensod", "Splice", "Sestra"], XmlSerialization<WindResults>.Deserialize(Path.Combine(folder, "ApplicationsUsed.xml")).ApplicationsUsed.Select(a => a.Name));
+    }, "SPLICE");
+
+    [Fact]
+    public void UnderUlsACombinationWhoseLoadFactorsDifferSolvesItsPermanentLoadsFirstAndTheirResultsAreMergedIn() => WithStandIns(() =>
+    {
+        var workspace = Workspace();
+        var combination = workspace.WaveWindCombination[0];
+        (combination.LoadFactorEnvironment, combination.LoadFactorGravity, combination.LoadFactorBuoyancy, combination.SeaStateFileNumber) = (1.35, "1.1", "0.9", 1);
+        (combination.WaveHeight, combination.ZeroCrossingPeriod, combination.WaveHeightEnabled, combination.WavePeriodEnabled) = ("3.5", "8.25", true, true);
+        workspace.ProjectSettings.Depth = 30;
+        File.WriteAllText(Path.Combine(project, "Jacket_T1.FEM"), Card("IDENT", 1, 1, 3) + Card("GNODE", 1, 1, 6, 123456) + Card("GCOORD", 1, 0, 0, 0));
+
+        Assert.Equal(0, Start(workspace, "/ULS", "/W", "/S"));
+
+        // The buoyancy loads (the sea state's template restored with the option the permanent loads set) solved in
+        // PermanentLoads, then the dynamic run, whose results take the permanent ones in.
+        var folder = Path.Combine(project, "DLC1-u1");
+        Assert.True(File.Exists(Path.Combine(folder, StaticLoadCaseSestraTask.PermanentLoadsFolder, "X_R1.SIN")));
+        Assert.True(File.Exists(Path.Combine(folder, "Jacket_withWave_new_R1.SIN")));
+        Assert.Equal(["Wajac", "Sestra", "SIN Merge"], XmlSerialization<WindResults>.Deserialize(Path.Combine(folder, "ApplicationsUsed.xml")).ApplicationsUsed.Select(a => a.Name));
+    }, "WAJAC", "SESTRA");
+
+    [Fact]
+    public void TheAccumulationSwitchesWriteTheAccumulationInputOfTheReportTypeAndRunNoLoadCase()
+    {
+        var workspace = Workspace();
+        workspace.ProjectSettings.StructureType = StructureType.Floating;
+        var error = new StringWriter();
+        var console = Console.Error;
+        Console.SetError(error);
+        try
+        {
+            Assert.Equal(4, Start(workspace, "/FlsResultAccumulationOnly", "/ReportFatigueHotspotPlate"));
+        }
+        finally
+        {
+            Console.SetError(console);
+        }
+
+        var input = JsonSerializer.Deserialize<ResultsAccumulationInput<LoadCaseDefinition>>(File.ReadAllText(Directory.GetFiles(project, "accumulation-input-HotSpotPlate-*.json").Single()));
+        Assert.Equal(Path.Combine(project, "DLC1-u1", "hotspotrun1F1.SIN"), input.LoadCases.Single().ResultsFilePath);
+        Assert.False(Directory.Exists(Path.Combine(project, "DLC1-u1")));
+        // 052's FLS licence check is in force here (only a process that is the wind manager, whose start has checked
+        // the wind licence, passes it): nothing is accumulated.
+        Assert.Matches("^FLS accumulation: .*(licence|SCORE_FLSACCUMULATION)", error.ToString());
+        Assert.Empty(Directory.GetFiles(project, "accumulation-results-*"));
+    }
 }

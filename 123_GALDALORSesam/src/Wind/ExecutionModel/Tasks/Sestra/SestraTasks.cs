@@ -123,7 +123,7 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel
         {
             var dynamicResults = Path.Combine(lc.InitialWorkingDirectory, ExecutionFileHelper.GetRSinFileName(lc));
             var staticFolder = Path.Combine(lc.InitialWorkingDirectory, StaticLoadCaseSestraTask.PermanentLoadsFolder);
-            var staticResults = Directory.Exists(staticFolder) ? Path.Combine(staticFolder, ExecutionFileHelper.GetRSinFileName(lc.StructureFileName, staticFolder)) : null;
+            var staticResults = Directory.Exists(staticFolder) ? Path.Combine(staticFolder, ExecutionFileHelper.GetRSinFileName(lc)) : null;
             if (staticResults == null || !File.Exists(staticResults))
                 return;
             WriteApplicationVersionUsedToDisk(lc, lc.InitialWorkingDirectory, ExplicitlyGivenApplicationName);
