@@ -542,7 +542,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             string header = null,
             bool canAddChildInstance = true)
         {
-            var menuItem = parent.Add(type.Name, type, AddChildConcept, _ => canAddChildInstance);
+            var menuItem = parent.Add(type.Name, type, AddChildConcept, _ => canAddChildInstance, localized: false);
             menuItem.Icon = IconProvider.GetConceptIcon(type);
             if (header != null)
             {
@@ -565,7 +565,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                 {
                     if (current.IsGenericType && current.GenericTypeArguments[0] == type)
                     {
-                        var menuItem = parent.Add(t.Name, t, AddChildConceptByReference);
+                        var menuItem = parent.Add(t.Name, t, AddChildConceptByReference, localized: false);
                         menuItem.Icon = IconProvider.GetConceptIcon(t);
                         if (header != null)
                         {
@@ -1144,7 +1144,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                             .Replace("_", "__");
 
                         var path = concept.GetFilePath(inputFile);
-                        var mi = subMenu.Add(escapedFileName, path, OpenFile, true, CanOpenFile);
+                        var mi = subMenu.Add(escapedFileName, path, OpenFile, true, CanOpenFile, localized: false);
                         mi.Icon = IconProvider.GetFileIcon(path);
                     }
                 }
@@ -1164,7 +1164,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                             .Replace("_", "__");
 
                         var path = concept.GetFilePath(outputFile);
-                        var mi = subMenu.Add(escapedFileName, path, OpenFile, true, CanOpenFile);
+                        var mi = subMenu.Add(escapedFileName, path, OpenFile, true, CanOpenFile, localized: false);
                         mi.Icon = IconProvider.GetFileIcon(path);
                     }
                 }
@@ -1878,7 +1878,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
         private void AddCreateConceptByTemplateItem(MenuItemViewModel parent, Type type, string header = null)
         {
-            var menuItem = parent.Add(type.Name, type, AddChildConceptByTemplate);
+            var menuItem = parent.Add(type.Name, type, AddChildConceptByTemplate, localized: false);
             menuItem.Icon = IconProvider.GetConceptIcon(type);
             if (header != null)
             {

@@ -58,6 +58,11 @@ namespace Tests.Workbench
                 }
             }
             Assert.Equal("No concepts selected.", localization.GetString("NoConceptsSelectedMessage", wpf.GetType(Views + "PropertiesViewModel")));
+            // The browser's "Add <concept>" and input/output file items format their headers with MenuItemViewModel's prefixes, looked up under the browser.
+            foreach (var key in Enum.GetNames(wpf.GetType("GALDALOR.Sesam.Commons.PresentationCore.MenuItemViewModel+LocalizationKeys", true)!))
+            {
+                Assert.Contains("{0}", localization.GetString(key, wpf.GetType(Views + "BrowserViewModel")));
+            }
 
             // RibbonViewModel's Refresh hands the ribbon control its texts.
             var localizer = Activator.CreateInstance(wpf.GetType("GALDALOR.Sesam.Commons.PresentationCore.Actipro.RibbonLocalizer", true)!, localization)!;

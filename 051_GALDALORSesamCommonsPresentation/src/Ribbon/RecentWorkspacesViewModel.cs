@@ -98,11 +98,11 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Ribbon
 
             //Pin/unpin
             string togglePinStatusKey = this.LocalizationService.GetString(this.SelectedItem.IsPinned ? LocalizationKeys.UnpinFromList : LocalizationKeys.PinToList, typeof(RecentWorkspacesViewModel));
-            contextMenu.Add(togglePinStatusKey, this.TogglePinStatusCommand).CommandParameter = this.SelectedItem;
+            contextMenu.Add(togglePinStatusKey, this.TogglePinStatusCommand, localized: false).CommandParameter = this.SelectedItem;
 
             //Remove from Recent list
             string removeRecentWorkspaceKey = this.LocalizationService.GetString(LocalizationKeys.RemoveFromList, typeof(RecentWorkspacesViewModel));
-            contextMenu.Add(removeRecentWorkspaceKey, this.RemoveWorkspaceCommand).CommandParameter = this.SelectedItem;
+            contextMenu.Add(removeRecentWorkspaceKey, this.RemoveWorkspaceCommand, localized: false).CommandParameter = this.SelectedItem;
 
             return contextMenu.Items;
         }

@@ -38,7 +38,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
 
         public static IEnumerable<TSource> Concat<TSource>(this IEnumerable<TSource> first, params TSource[] second)
         {
-            return first.Concat<TSource>(second);
+            return Enumerable.Concat(first, second);
         }
     }
 }

@@ -955,14 +955,16 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
                     CopyCoordinates,
                     HasMousePosition,
                     Key.C,
-                    ModifierKeys.Control);
+                    ModifierKeys.Control,
+                    false);
 
                 menu.Add(
                     LocalizationKeys.CopySelectedPosition.GetLocalizedString(this),
                     CopySelectedCoordinates,
                     HasSelectedPoint,
                     Key.C,
-                    ModifierKeys.Control | ModifierKeys.Shift);
+                    ModifierKeys.Control | ModifierKeys.Shift,
+                    false);
             }
 
             if (PreferencesService.Get(PreferenceKeys.ShowVisualizationContextMenuVisibilityItems, false))

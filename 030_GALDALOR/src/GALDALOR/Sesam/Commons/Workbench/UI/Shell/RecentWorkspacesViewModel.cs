@@ -45,7 +45,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             var openWorkspaceText = LocalizationService.GetString(LocalizationKeys.OpenWorkspace, typeof(RecentWorkspacesViewModel));
             // The command parameter is captured from SelectedItem when the menu is built, not when
             // it is clicked.
-            contextMenuItems.Add(openWorkspaceText, OpenWorkspaceCommand).CommandParameter = SelectedItem;
+            contextMenuItems.Add(openWorkspaceText, OpenWorkspaceCommand, localized: false).CommandParameter = SelectedItem;
 
             foreach (var menuItemViewModel in base.CreateContextMenuItems())
             {
