@@ -36,19 +36,7 @@ public class FatigueRunTests
         var peakAndValley = option != "-dd";
         var folder = Directory.CreateTempSubdirectory("fatigue-run-").FullName;
         var fem = Path.Combine(folder, "T1.FEM");
-        var cards = new List<string> { Card("IDENT", 1, 1, 3, 0), Card("UNITS", 6, 1, 1, 1, 1, 1) };
-        for (var node = 1; node <= 6; node++)
-        {
-            cards.Add(Card("GNODE", node, node, 6, 123456));
-            cards.Add(Card("GCOORD", node, (node - 1) % 3, (node - 1) / 3, 0));
-        }
-        cards.Add(Card("GELMNT1", 1, 1, (int)SesamFiniteElementType.FQUS, 0, 1, 2, 5, 4));
-        cards.Add(Card("GELMNT1", 2, 2, (int)SesamFiniteElementType.FQUS, 0, 2, 3, 6, 5));
-        foreach (var element in new[] { 1, 2 })
-            cards.Add(Card("GELREF1", element, 1, 0, 0, 0, 0, 0, 0, 1, 0, 0, 0));
-        cards.Add(Card("GELTH", 1, 0.02, 5, 0));
-        cards.Add(Card("MISOSEL", 1, 2.1e11, 0.3, 7850, 0, 1.2e-5, 0, 3.55e8));
-        File.WriteAllText(fem, string.Concat(cards));
+        File.WriteAllText(fem, TwoShellModel(1));
         var load = Path.Combine(folder, "L1.FEM");
         File.WriteAllText(load, string.Concat(Enumerable.Range(1, 4).Select(loadCase =>
             Card("BNDISPL", loadCase, 3, 0, 1, 6, loadCase % 2 == 0 ? -1e-3 : 1e-3, 0, 0, 0, 0, 0))));
@@ -70,12 +58,11 @@ public class FatigueRunTests
             """);
         Assert.True(MELVENIX.Sesam.Core.Workflow.Sestra.Jnl.FatigueJnlValidator.ValidateCommandSequence(true, false, commands).IsValid);
 
-        var testBin = new DirectoryInfo(AppContext.BaseDirectory);
         var input = new SestraElementDisplacementPipelineInput
         {
             InputFilePath = Path.Combine(folder, "input.inp"), FemFilePath = fem, LoadFilePath = load,
             WorkingDirectory = folder, SelectedElements = [1, 2], ValidElementTypes = [SesamFiniteElementType.Shell4],
-            SestraPath = Path.Combine(testBin.Parent!.Parent!.Parent!.Parent!.FullName, "stubs", "SestraGrpcEngine", "bin", testBin.Parent.Name, testBin.Name, "sestra")
+            SestraPath = SestraGrpcApiTests.EnginePath()
         };
         var elementModel = input.GetElementModel();
         var unitAdapter = UnitAdapterFactory.Create(SettingQuantityTypesFactory.Create());

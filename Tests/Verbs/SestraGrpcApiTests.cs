@@ -29,7 +29,8 @@ public class SestraGrpcApiTests
         public void SetStatus(string a) { }
     }
 
-    private static string EnginePath()
+    /// <summary>The solver engine stand-in built beside the tests (stubs/SestraGrpcEngine).</summary>
+    internal static string EnginePath()
     {
         var testBin = new DirectoryInfo(AppContext.BaseDirectory);
         return Path.Combine(testBin.Parent!.Parent!.Parent!.Parent!.FullName, "stubs", "SestraGrpcEngine", "bin", testBin.Parent.Name, testBin.Name, "sestra");
