@@ -26,8 +26,17 @@ namespace MELVENIX.Sesam.TelemetryService
             builder.Services.AddSingleton(provider =>
             {
                 var settings = provider.GetRequiredService<IOptions<TelemetrySettings>>().Value;
-                // The sender starts with the consent stored by an earlier run.
-                var storedPreference = provider.GetRequiredService<IPreferenceHandler>().GetTelemetryPreference();
+                // The sender starts with the consent stored by an earlier run; a preference file that can't be
+                // read starts it without consent, and /GetPreference reports the file.
+                UserTelemetryPreference storedPreference = null;
+                try
+                {
+                    storedPreference = provider.GetRequiredService<IPreferenceHandler>().GetTelemetryPreference();
+                }
+                catch (Exception)
+                {
+                }
+
                 TelemetrySenderFactory.InitializeDefaultServices(settings.SenderKey, settings.TelemetryEndpointBaseUrl, storedPreference?.TelemetryPreference == TelemetryPreference.OptIn);
                 return TelemetrySenderFactory.CreateInstance();
             });

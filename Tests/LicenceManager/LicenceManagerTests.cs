@@ -9,6 +9,7 @@ using Avalonia.ReactiveUI;
 using MELVENIX.One.Licensing.Thales.Enums;
 using MELVENIX.One.Licensing.Thales.LicenseManager;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Pages;
+using MELVENIX.One.Licensing.Thales.LicenseManager.Services;
 using MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels;
 using System.Reactive.Linq;
 using MELVENIX.One.Licensing.Thales.LicenseManager.Views;
@@ -240,6 +241,8 @@ public class LicenceManagerTests(LicensingEnvironment environment) : IDisposable
         var suite = (await MainWindowOf(desktop)).ProductSuite;
         await suite.DisplaySettingsCommand.Execute();
         Assert.IsType<SettingsPage>(suite.CurrentPage);
+        Assert.Equal("Debug (includes information, warnings and errors)", suite.Settings.LogLevels[0].Text);
+        Assert.Equal("Entitlement K1 was not found", TranslationManager.Translate("EntitlementNotFound", "K1"));
         suite.Settings.LoggingEnabled = true;
         suite.Settings.LogFilePath = logFile;
         suite.Settings.LogLevel = suite.Settings.LogLevels.Single(level => level.Value == "Warning");

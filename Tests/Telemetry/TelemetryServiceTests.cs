@@ -85,6 +85,20 @@ public class TelemetryServiceTests
     }
 
     [Fact]
+    public void ServiceStartsOnAnUnreadablePreferenceFileAndReportsIt()
+    {
+        using var host = new TelemetryServiceHost(h =>
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(h.PreferencesFile));
+            File.WriteAllText(h.PreferencesFile, "{\"TelemetryPreference\":1,\"Timesta");
+        });
+
+        var answer = host.Client.GetAsync("/GetPreference").Result;
+        Assert.Equal(HttpStatusCode.InternalServerError, answer.StatusCode);
+        Assert.Contains("Failed to read or create preference", answer.Content.ReadAsStringAsync().Result);
+    }
+
+    [Fact]
     public void WorkerDeletesTelemetryFilesWhenOptedOut()
     {
         using var host = new TelemetryServiceHost();
