@@ -67,13 +67,8 @@ namespace GALDALOR.Commons.ModelCore
             }
         }
 
-        /// <summary>The property path from the root, e.g. ".Children[2].Name".</summary>
+        /// <summary>The concept path below the root that IRelationalContainer.Find reads, e.g. "Plots/TensionPlot"; the root gives "".</summary>
         public static string GetPath(this IRelationalObject o) =>
-            string.Concat(o.GetAncestors(true).Reverse().Select(a => a.GetParentRelation() switch
-            {
-                ItemRelation item => $".{item.PropertyName}[{item.Index}]",
-                Relation relation => "." + relation.PropertyName,
-                _ => string.Empty,
-            }));
+            string.Join("/", o.GetAncestors(true).Reverse().Skip(1).Select(a => (a as GALDALOR.Sesam.Commons.ConceptCore.IConcept)?.Name));
     }
 }

@@ -52,6 +52,8 @@ public sealed class WorkspaceServiceTests : IDisposable
         service.Create(typeof(Workspace), _folder, "Hull", "Hull", workspaceExtension: ".hydx");
         ((Workspace)service.GetCurrentWorkspace()).Description = "Barge";
         new Plot(service.GetCurrentWorkspace() as Workspace, "HeavePlot") { Title = "Heave" };
+        // A concept below the root is referenced in the script by its concept path ("Plots/TensionPlot").
+        new Plot(new Folder(service.GetCurrentWorkspace() as Workspace, "Plots"), "TensionPlot") { Title = "Tension" };
         service.SaveAsScript("export.js");
         service.Close();
 
@@ -59,8 +61,9 @@ public sealed class WorkspaceServiceTests : IDisposable
         service.ExecuteCommandFile(Path.Combine(_folder, "Hull", "export.js"));
 
         var copy = (Workspace)service.GetCurrentWorkspace();
-        var plot = Assert.IsType<Plot>(Assert.Single(copy.Children));
+        var plot = Assert.IsType<Plot>(copy.Children[0]);
         Assert.Equal(("Barge", "HeavePlot", "Heave"), (copy.Description, plot.Name, plot.Title));
+        Assert.Equal("Tension", copy.Find<Plot>("Plots/TensionPlot")?.Title);
     }
 
     internal static WorkspaceService CreateService()
