@@ -189,8 +189,8 @@ internal static class Program
     /// The load case of a combination, with the steps the switches ask for: the structural analysis runs Sestra, or in
     /// the pile-soil chain Splice (and before it Gensod where the workspace holds its input); on a workspace that sets
     /// a seismic type the seismic merge runs with the load steps or /UpdateSeismicFiles; the static ULS
-    /// load case runs where the combination's load factors make it one; the converters take the combination's wind
-    /// input file.
+    /// load case runs where the combination's load factors make it one; the solver's input is by modal superposition
+    /// where the workspace asks for it; the converters take the combination's wind input file.
     /// </summary>
     private static SesamWindLoadcase CreateLoadCase(SesamWindExtensionSetUp setUp, SesamWindExtensionSetUpWaveWindCombination combination, string projectDirectory, Func<string[], bool> has)
     {
@@ -205,6 +205,7 @@ internal static class Program
             WorkingDirectory = folder,
             StructureFilePath = FileUtils.GetValidatedPathUnderRoot(projectDirectory, setUp.ProjectSettings.StructureFile),
             UseMultipleLoadsFiles = Features.MultipleLoadFilesSupport,
+            DoDynamicanalysisModelSuperPosition = setUp.ProjectSettings.DoDynamicAnalysisModalSuperposition,
             RunWajac = has([Args.WaveLoads, Args.WaveLoadsShort]),
             RunMerger = has([Args.InterfaceLoads, Args.InterfaceLoadsShort]),
             RunSeismicAccelerationMerger = (setUp.ProjectSettings.UseSameSeismicTypeForAllPrescribedNodes || setUp.ProjectSettings.UseDifferentSeismicTypePerPrescribedNode || setUp.ProjectSettings.UseSeismicApplicationPerZLevel)

@@ -310,6 +310,40 @@ public class WindTaskChainTests : IDisposable
     }, "WAJAC", "SESTRA");
 
     [Fact]
+    public void ASeismicSeriesWithoutNodesIsWrittenOnEachSupportOfTheModel() => WithStandIns(() =>
+    {
+        var workspace = Workspace();
+        (workspace.ProjectSettings.UseSameSeismicTypeForAllPrescribedNodes, workspace.ProjectSettings.SimulationLength, workspace.ProjectSettings.Depth) = (true, 1, 30);
+        (workspace.WaveWindCombination[0].SeismicDisplacementInputFile, workspace.WaveWindCombination[0].SeaStateFileNumber) = ("quake.quakeDisp", 1);
+        File.WriteAllLines(Path.Combine(project, "quake.quakeDisp"), ["0.0 0 0 0 0 0 0", "1.0 0.2 0 0 0 0 0"]);
+        File.WriteAllText(Path.Combine(project, "Jacket_T1.FEM"), Card("IDENT", 1, 1, 3) + string.Concat(Enumerable.Range(1, 4).Select(n => Card("GNODE", n, n, 6, 123456) + Card("GCOORD", n, n, 0, 0)))
+            + Card("BNBCD", 1, 6, 2, 2, 2, 2, 2, 2) + Card("BNBCD", 4, 6, 2, 2, 2, 2, 2, 2));
+
+        Assert.Equal(0, Start(workspace, "/W", "/S"));
+
+        // Each card's node is the first value of its second line.
+        var lines = File.ReadAllLines(Path.Combine(project, "DLC1-u1", MELVENIX.Sesam.Wind.InputCreator.Sestra.Seismic.SeismicDataGenerator.SeismicLoadsFileName));
+        var nodes = lines.Where((_, i) => i > 0 && lines[i - 1].StartsWith("BNDISPL")).Select(l => double.Parse(l.Split(' ', StringSplitOptions.RemoveEmptyEntries)[0], CultureInfo.InvariantCulture));
+        Assert.Equal([1.0, 4.0], nodes.Distinct().Order());
+    }, "WAJAC", "SESTRA");
+
+    [Fact]
+    public void AWorkspaceAskingForModalSuperpositionGetsTheSolverInputOfItsEigenvaluesAndDamping() => WithStandIns(() =>
+    {
+        var workspace = Workspace();
+        var settings = workspace.ProjectSettings;
+        (settings.DoDynamicAnalysisModalSuperposition, settings.NumberOfEigenvaluesUsedForModalSuperPosition, settings.RayleighDampingMassMatrixFactor, settings.RayleighDampingStiffnessMatrixFactor) = (true, 12, 0.05, 0.002);
+        File.WriteAllText(Path.Combine(project, "Jacket_T1.FEM"), Card("IDENT", 1, 1, 3) + Card("GNODE", 1, 1, 6, 123456) + Card("GCOORD", 1, 0, 0, 0));
+
+        Assert.Equal(0, Start(workspace, "/S"));
+
+        // The eigenvalues in a five-character field, the Rayleigh factors of the mass and stiffness matrices in two of ten.
+        var input = File.ReadAllLines(Path.Combine(project, "DLC1-u1", "SESTRA.INP"));
+        Assert.Contains("EIGL    12", input);
+        Assert.Contains("DYMA 0.050000000.00200000", input);
+    }, "SESTRA");
+
+    [Fact]
     public void TheAccumulationSwitchesWriteTheAccumulationInputOfTheReportTypeAndRunNoLoadCase()
     {
         var workspace = Workspace();

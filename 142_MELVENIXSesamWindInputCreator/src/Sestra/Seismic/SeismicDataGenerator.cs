@@ -25,12 +25,12 @@ public class SeismicDataGenerator : SeismicOperatorBase
                 throw new ArgumentException("No Seismic data files provided.");
 
             var (accelerationCards, displacementCards) = GetConvertedSeismicCards();
+            var cards = new SeismicMerger(Configuration).CheckAndInterpolateCards(accelerationCards, displacementCards);
             var loadsFile = Path.Combine(Configuration.LoadCaseWorkingDirectory, SeismicLoadsFileName);
             FileUtils.DeleteFileIfExists(loadsFile);
             using (var writer = FileUtils.StreamWriterWithRetry(loadsFile, false))
             {
-                foreach (var cards in accelerationCards.Values.Concat(displacementCards.Values))
-                    SeismicMerger.WriteSeismicAccelerationsToFile(writer, cards);
+                SeismicMerger.WriteSeismicAccelerationsToFile(writer, cards);
                 writer.WriteLine("IEND     0.00000000E+00  0.00000000E+00  0.00000000E+00  0.00000000E+00");
             }
             return (true, SeismicMerger.OkMessage);
