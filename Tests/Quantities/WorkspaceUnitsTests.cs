@@ -37,6 +37,20 @@ public class WorkspaceUnitsTests
     }
 
     [Fact]
+    public void ScriptsMultiplyInEitherOrderAndDivideQuantitiesOfDifferentKinds()
+    {
+        var scripting = new ScriptingService(new QuantityProvider());
+
+        Assert.Equal(new Volume(10), scripting.Execute("(2.5 m) * (4 m^2)"));
+        Assert.Equal(new Length(2), scripting.Execute("4 m^2 / (2 m)"));
+        Assert.Equal(new Force(2000), scripting.Execute("(6 kN m) / (3 m)"));
+        Assert.Equal(new Length(3), scripting.Execute("(6 kN m) / (2 kN)"));
+        Assert.Equal(new Area(5), scripting.Execute("(10 m^3) / (2 m)"));
+        Assert.Equal(new Length(2.5), scripting.Execute("(10 m^3) / (4 m^2)"));
+        Assert.Equal(1152.0, (double)scripting.Execute("(96 dpi) * (1 ft)"), 9);
+    }
+
+    [Fact]
     public void UnknownUnitSymbolIsRefusedAndKeepsTheDisplayUnit()
     {
         var workspace = new Workspace();

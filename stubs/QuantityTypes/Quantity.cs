@@ -1,6 +1,6 @@
 // Stand-in for the outside QuantityTypes library (no registry serves it), written from its callers:
 // the parse/format/XML steps that every quantity struct shares, and the products between quantity
-// types that callers use.
+// types that callers use, in either order, with the quotients that undo them.
 using System.Xml;
 
 namespace QuantityTypes;
@@ -52,16 +52,42 @@ public partial struct Length
     public static Area operator *(Length x, Length y) => new Area(x.value * y.value);
 
     public static Torque operator *(Length x, Force y) => new Torque(x.value * y.Value);
+
+    public static Volume operator *(Length x, Area y) => new Volume(x.value * y.Value);
 }
 
 public partial struct Area
 {
     /// <summary>The cube of a length (a script's <c>m^3</c>).</summary>
     public static Volume operator *(Area x, Length y) => new Volume(x.Value * y.Value);
+
+    public static Length operator /(Area x, Length y) => new Length(x.Value / y.Value);
+}
+
+public partial struct Volume
+{
+    public static Area operator /(Volume x, Length y) => new Area(x.Value / y.Value);
+
+    public static Length operator /(Volume x, Area y) => new Length(x.Value / y.Value);
 }
 
 public partial struct Force
 {
     /// <summary>The moment of a force about an arm.</summary>
     public static Torque operator *(Force x, Length y) => new Torque(x.Value * y.Value);
+}
+
+public partial struct Torque
+{
+    /// <summary>The force that gives this moment about an arm.</summary>
+    public static Force operator /(Torque x, Length y) => new Force(x.Value / y.Value);
+
+    /// <summary>The arm about which a force gives this moment.</summary>
+    public static Length operator /(Torque x, Force y) => new Length(x.Value / y.Value);
+}
+
+public partial struct TypographicResolution
+{
+    /// <summary>The number of dots over a length.</summary>
+    public static double operator *(TypographicResolution x, Length y) => x.Value * y.Value;
 }
