@@ -196,7 +196,7 @@ internal static class Program
     {
         var folder = Directory.CreateDirectory(DamageResults.Helpers.GeneratePathForWaveWindCombinationOrTakeExistingIfExists(projectDirectory, combination)).FullName;
         var structuralAnalysis = has([Args.StructuralAnalysis, Args.StructuralAnalysisShort]);
-        return new SesamWindLoadcase
+        var loadCase = new SesamWindLoadcase
         {
             Model = setUp,
             Combination = combination,
@@ -206,6 +206,8 @@ internal static class Program
             StructureFilePath = FileUtils.GetValidatedPathUnderRoot(projectDirectory, setUp.ProjectSettings.StructureFile),
             UseMultipleLoadsFiles = Features.MultipleLoadFilesSupport,
             DoDynamicanalysisModelSuperPosition = setUp.ProjectSettings.DoDynamicAnalysisModalSuperposition,
+            WindMergeData = new WindMergeData { TimeIncrement = setUp.ProjectSettings.TimeIncrement },
+            SeismicAccelerationMergeData = new SeismicAccelerationMergeData { TimeIncrement = setUp.ProjectSettings.TimeIncrement },
             RunWajac = has([Args.WaveLoads, Args.WaveLoadsShort]),
             RunMerger = has([Args.InterfaceLoads, Args.InterfaceLoadsShort]),
             RunSeismicAccelerationMerger = (setUp.ProjectSettings.UseSameSeismicTypeForAllPrescribedNodes || setUp.ProjectSettings.UseDifferentSeismicTypePerPrescribedNode || setUp.ProjectSettings.UseSeismicApplicationPerZLevel)
@@ -225,6 +227,9 @@ internal static class Program
             BHawCAndVtsToInterfaceContext = string.IsNullOrEmpty(combination.WindInputFile) ? null
                 : new BHawCAndVtsToInterfaceContext { FileToConvert = FileUtils.GetValidatedPathUnderRoot(projectDirectory, combination.WindInputFile) },
         };
+        // The merge steps take the run's time increment and simulation length, also where no Wajac step sets the latter.
+        loadCase.WajacContext.SeastateSimlength = loadCase.GetSimulationLength();
+        return loadCase;
     }
 
     // The inputs that Splice and Gensod take from the workspace folder (123's SpliceTask and GensodTask).

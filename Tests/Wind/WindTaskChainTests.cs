@@ -42,7 +42,7 @@ public class WindTaskChainTests : IDisposable
                     StructureFile = "Jacket_T1.FEM", SimulationLength = 20, TimeStep = 0.5, TimeIncrement = 0.5, OutputPostProcessingTimeIncrement = 0.5,
                 },
             },
-            Combination = new SesamWindExtensionSetUpWaveWindCombination { Name = "DLC1", UniqueId = "u1", OffsetTime = 10 },
+            Combination = new SesamWindExtensionSetUpWaveWindCombination { Name = "DLC1", UniqueId = "u_1", OffsetTime = 10 },
             ProjectDirectory = project,
             InitialWorkingDirectory = folder,
             WorkingDirectory = folder,
@@ -229,7 +229,7 @@ public class WindTaskChainTests : IDisposable
     }, "WASIM");
 
     // The switches and workspace handed to the start past its licence check: the project settings and the combination
-    // of LoadCase(), selected, whose chain runs in the folder DLC1-u1.
+    // of LoadCase(), selected, whose chain runs in the folder DLC1-u_1.
     private int Start(SesamWindExtensionSetUp workspace, params string[] switches) => MELVENIX.Sesam.Wind.Manager.Program.Run(switches, workspace, project);
 
     private SesamWindExtensionSetUp Workspace()
@@ -278,7 +278,7 @@ public class WindTaskChainTests : IDisposable
         File.WriteAllText(Path.Combine(project, "splice.inp"), "pile-soil model\n");
         File.WriteAllText(Path.Combine(project, "gensod.inp"), "soil data\n");
         // What the wave loads step left in the load case's folder: loads at 0 ... 2 s, load cases 1 to 5.
-        var folder = Directory.CreateDirectory(Path.Combine(project, "DLC1-u1")).FullName;
+        var folder = Directory.CreateDirectory(Path.Combine(project, "DLC1-u_1")).FullName;
         File.WriteAllLines(Path.Combine(folder, "Jacket_withWave_S1.FEM"), ["TILO    1.        0.        2.        0.       0.5        2.", "LCOM    1.        0.        2.        1.        1.        5."]);
         File.WriteAllText(Path.Combine(folder, "Jacket_withWave_L1.FEM"), "IEND\n");
 
@@ -303,7 +303,7 @@ public class WindTaskChainTests : IDisposable
 
         // The buoyancy loads (the sea state's template restored with the option the permanent loads set) solved in
         // PermanentLoads, then the dynamic run, whose results take the permanent ones in.
-        var folder = Path.Combine(project, "DLC1-u1");
+        var folder = Path.Combine(project, "DLC1-u_1");
         Assert.True(File.Exists(Path.Combine(folder, StaticLoadCaseSestraTask.PermanentLoadsFolder, "X_R1.SIN")));
         Assert.True(File.Exists(Path.Combine(folder, "Jacket_withWave_new_R1.SIN")));
         Assert.Equal(["Wajac", "Sestra", "SIN Merge"], XmlSerialization<WindResults>.Deserialize(Path.Combine(folder, "ApplicationsUsed.xml")).ApplicationsUsed.Select(a => a.Name));
@@ -322,9 +322,10 @@ public class WindTaskChainTests : IDisposable
         Assert.Equal(0, Start(workspace, "/W", "/S"));
 
         // Each card's node is the first value of its second line.
-        var lines = File.ReadAllLines(Path.Combine(project, "DLC1-u1", MELVENIX.Sesam.Wind.InputCreator.Sestra.Seismic.SeismicDataGenerator.SeismicLoadsFileName));
+        var lines = File.ReadAllLines(Path.Combine(project, "DLC1-u_1", MELVENIX.Sesam.Wind.InputCreator.Sestra.Seismic.SeismicDataGenerator.SeismicLoadsFileName));
         var nodes = lines.Where((_, i) => i > 0 && lines[i - 1].StartsWith("BNDISPL")).Select(l => double.Parse(l.Split(' ', StringSplitOptions.RemoveEmptyEntries)[0], CultureInfo.InvariantCulture));
-        Assert.Equal([1.0, 4.0], nodes.Distinct().Order());
+        // Interpolated to the run's increment of 0.5 s over its 1 s: the cards at 0.5 s and 1 s (zero ones are left out).
+        Assert.Equal([1.0, 1.0, 4.0, 4.0], nodes.Order());
     }, "WAJAC", "SESTRA");
 
     [Fact]
@@ -338,7 +339,7 @@ public class WindTaskChainTests : IDisposable
         Assert.Equal(0, Start(workspace, "/S"));
 
         // The eigenvalues in a five-character field, the Rayleigh factors of the mass and stiffness matrices in two of ten.
-        var input = File.ReadAllLines(Path.Combine(project, "DLC1-u1", "SESTRA.INP"));
+        var input = File.ReadAllLines(Path.Combine(project, "DLC1-u_1", "SESTRA.INP"));
         Assert.Contains("EIGL    12", input);
         Assert.Contains("DYMA 0.050000000.00200000", input);
     }, "SESTRA");
@@ -361,8 +362,8 @@ public class WindTaskChainTests : IDisposable
         }
 
         var input = JsonSerializer.Deserialize<ResultsAccumulationInput<LoadCaseDefinition>>(File.ReadAllText(Directory.GetFiles(project, "accumulation-input-HotSpotPlate-*.json").Single()));
-        Assert.Equal(Path.Combine(project, "DLC1-u1", "hotspotrun1F1.SIN"), input.LoadCases.Single().ResultsFilePath);
-        Assert.False(Directory.Exists(Path.Combine(project, "DLC1-u1")));
+        Assert.Equal(Path.Combine(project, "DLC1-u_1", "hotspotrun1F1.SIN"), input.LoadCases.Single().ResultsFilePath);
+        Assert.False(Directory.Exists(Path.Combine(project, "DLC1-u_1")));
         // 052's FLS licence check is in force here (only a process that is the wind manager, whose start has checked
         // the wind licence, passes it): nothing is accumulated.
         Assert.Matches("^FLS accumulation: .*(licence|SCORE_FLSACCUMULATION)", error.ToString());
