@@ -26,7 +26,7 @@ public class WorkspaceUnitsTests
     }
 
     [Fact]
-    public void ScriptsMultiplyAndRaiseQuantitiesOfDifferentKinds()
+    public void ScriptsMultiplyDivideAndRaiseQuantitiesOfDifferentKinds()
     {
         var scripting = new ScriptingService(new QuantityProvider());
 
@@ -34,13 +34,8 @@ public class WorkspaceUnitsTests
         Assert.Equal(new Area(4), scripting.Execute("4 m^2"));
         // No unit "kN*m" is registered, so the units side by side are multiplied.
         Assert.Equal(new Torque(5000), scripting.Execute("5 kN m"));
-    }
 
-    [Fact]
-    public void ScriptsMultiplyInEitherOrderAndDivideQuantitiesOfDifferentKinds()
-    {
-        var scripting = new ScriptingService(new QuantityProvider());
-
+        // Products in the other order, and the quotients that undo them.
         Assert.Equal(new Volume(10), scripting.Execute("(2.5 m) * (4 m^2)"));
         Assert.Equal(new Length(2), scripting.Execute("4 m^2 / (2 m)"));
         Assert.Equal(new Force(2000), scripting.Execute("(6 kN m) / (3 m)"));
