@@ -37,12 +37,12 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
         }
     }
 
-    /// <summary>Line segments as WPF positions, two a segment.</summary>
-    public class LineGeometryImplementor : Implementor, ILineGeometryImplementor
+    /// <summary>Positions as WPF points, kept for the visual that draws them.</summary>
+    public abstract class PositionsImplementor : Implementor
     {
         private Point3DCollection points = new Point3DCollection();
 
-        public LineGeometryImplementor(Dispatcher dispatcher)
+        protected PositionsImplementor(Dispatcher dispatcher)
             : base(dispatcher)
         {
         }
@@ -55,21 +55,21 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
         public Point3DCollection GetPoints() => points;
     }
 
-    /// <summary>Points as WPF positions.</summary>
-    public class PointGeometryImplementor : Implementor, IPointGeometryImplementor
+    /// <summary>Line segments as WPF positions, two a segment.</summary>
+    public class LineGeometryImplementor : PositionsImplementor, ILineGeometryImplementor
     {
-        private Point3DCollection points = new Point3DCollection();
+        public LineGeometryImplementor(Dispatcher dispatcher)
+            : base(dispatcher)
+        {
+        }
+    }
 
+    /// <summary>Points as WPF positions.</summary>
+    public class PointGeometryImplementor : PositionsImplementor, IPointGeometryImplementor
+    {
         public PointGeometryImplementor(Dispatcher dispatcher)
             : base(dispatcher)
         {
         }
-
-        public IList<Point3D> Positions
-        {
-            set { points = value.ToMedia3D(); }
-        }
-
-        public Point3DCollection GetPoints() => points;
     }
 }
