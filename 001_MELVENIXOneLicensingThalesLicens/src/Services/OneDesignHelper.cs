@@ -198,7 +198,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.Services {
             /// </summary>
             public static IBrush WarningBrush => new SolidColorBrush(Color.Parse(Colors.WarningColor));
             public static IBrush ErrorBrush => new SolidColorBrush(Color.Parse(Colors.ErrorColor));
-            public static IBrush AlertErrorBrush => new SolidColorBrush(Color.Parse(Colors.ErrorColor));
+            public static IBrush AlertErrorBrush => new SolidColorBrush(Color.Parse(Colors.AlertErrorColor));
             /// <summary>
             /// `OKBrush` and `LandGreenBrush` give the same colour while `OKColor` points at
             /// `LandGreenColor`. Only `OKBrush` changes if the alias is repointed.
