@@ -308,6 +308,10 @@ public class BackingStorage : IBackingStorage, IDisposable
             long idx = 1;
             ReadDoubleVector(ref idx, size, data);
             completeData.Add(SifDataFactory.Create(name, data));
+            if (!addChainedData)
+            {
+                break;
+            }
         }
         return completeData;
     }
