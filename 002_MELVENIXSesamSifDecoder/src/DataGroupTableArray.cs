@@ -253,6 +253,10 @@ public class DataGroupTableArray : IDataGroupTableArray
                     {
                         iListOfDataGroupAddresses.Add(address);
                     }
+                    else
+                    {
+                        iListOfDataGroupAddresses.Add(0);
+                    }
                 }
                 else
                 {
