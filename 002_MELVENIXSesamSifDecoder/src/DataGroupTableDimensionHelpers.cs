@@ -44,9 +44,9 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // same way before the offset is computed.
                     int[] maxOrder = (int[])SifApi.Core.CoreDefinitions.GetSifIndexSetOrder(reversed, name, maxIndexInfo, numberOfIndices);
                     int[] order = (int[])SifApi.Core.CoreDefinitions.GetSifIndexSetOrder(reversed, name, indexInfo, numberOfIndices);
-                    // This arithmetic stays in int until the final multiply by wordSize, so the
-                    // product of the maxima must fit in int.
-                    return (((order[0] - 1) * maxOrder[1] * maxOrder[2]) + maxOrder[2] * (order[1] - 1) + order[2] - 1) * wordSize;
+                    // The cast to long happens before the multiply, so the product of the maxima
+                    // does not overflow int.
+                    return (((long)(order[0] - 1) * maxOrder[1] * maxOrder[2]) + (long)maxOrder[2] * (order[1] - 1) + order[2] - 1) * wordSize;
             }
             // Any arity other than 1, 2 or 3, including 0, is rejected here with the data type
             // name in the message.
