@@ -512,8 +512,9 @@ namespace MELVENIX.Sesam.Sif.Decoder
             if (thisIndex > 0)
             {
                 int sum = 0;
-                // The sum starts at element 1, skipping the baseline at element 0. Example: list
-                // [0, 10] with thisIndex 5 appends 15, giving [0, 10, 15].
+                // The sum starts at element 1, skipping the baseline at element 0. The ceiling is
+                // already cumulative, so it is recorded as is. Example: list [0, 10] with
+                // thisIndex 15 appends 15, giving [0, 10, 15].
                 if (previousIndexIncrements.Count > 1)
                 {
                     for (int index = 1; index < previousIndexIncrements.Count; index++)
@@ -521,7 +522,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                         sum += previousIndexIncrements[index];
                     }
                 }
-                previousIndexIncrements.Add(sum + thisIndex);
+                previousIndexIncrements.Add(thisIndex);
             }
             else
             {
