@@ -19,9 +19,9 @@ public class FileNameHeader : BaseHeader, IFileNameHeader
     /// </summary>
     public FileNameHeader(long nextPositionAtSinFile, string fileName) : base(CoreDefinitions.SifHeaderFilename)
     {
-        // The name is padded with as many spaces as the remainder of length / 4.
+        // The name is padded with spaces up to the next multiple of 4.
         int modulo = fileName.Length % CoreDefinitions.Four;
-        FileNameString = fileName.PadRight(fileName.Length + modulo);
+        FileNameString = fileName.PadRight(fileName.Length + (CoreDefinitions.Four - modulo) % CoreDefinitions.Four);
         // NFIELD is 4 plus the number of whole name words, and integer division drops any partial
         // word. Example: a name of 8 characters gives NFIELD 6 and 28 bytes of written data.
         NFIELD = 4 + (FileNameString.Length/CoreDefinitions.Four);
