@@ -71,6 +71,7 @@ public sealed class GlobalConfiguration
         }
         catch (Exception e)
         {
+            _configuration ??= new SifDecoderConfiguration();
             try
             {
                 StreamWriter sw = new StreamWriter(new FileStream(_logFilename, FileMode.OpenOrCreate, FileAccess.ReadWrite));
