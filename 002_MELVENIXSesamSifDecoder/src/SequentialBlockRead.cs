@@ -261,7 +261,7 @@ public class SequentialBlockRead(Stream sinFileStream)
         }
 
         ValidateNumberOfFloats(numberOfFloatsAtLastAddress, 0, _sinFileStream.Length - lastAddress);
-        var length = lastAddress - startAddress + (long)numberOfFloatsAtLastAddress * NumberOfBytesInAFloat;
+        var length = lastAddress - startAddress + Math.Max((long)numberOfFloatsAtLastAddress, 1) * NumberOfBytesInAFloat;
         if (length > Array.MaxLength)
         {
             throw new InvalidDataException("SequentialBlockRead - Block length too large " + length.ToString(CultureInfo.InvariantCulture));
