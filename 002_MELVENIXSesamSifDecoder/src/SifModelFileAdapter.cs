@@ -23,6 +23,10 @@ namespace MELVENIX.Sesam.Sif.Decoder
         private readonly string _backingStorageFolder;
         private ISifModelReader? _sifModelReader;
         private bool _isNotClosed;
+        /// <summary>
+        /// Cards whose last block, the one that came with noMoreData, ReadAllBlock has returned.
+        /// </summary>
+        private readonly HashSet<string> _lastBlockReturned = new HashSet<string>();
 
         public SifModelFileAdapter(string userFolder, FileInfo modelFileInfo, bool processSelectedDataTypes, SifFileType modelFileType = SifFileType.SinFile)
         {
@@ -159,6 +163,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public void SetFirstTimeReadAll(string cardName)
         {
             string name = cardName.ToUpperInvariant().Trim();
+            _lastBlockReturned.Remove(name);
             if (_bucketIndexAdministration.GetTableLookUp(name, out var _))
             {
                 _modelFileAdministrator.SetFirstTimeReadAll(name);
@@ -266,19 +271,21 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public List<ISifData> ReadAllBlock(string name, long blocksize)
         {
+            string cardName = name.ToUpperInvariant().Trim();
+            // The call after a last block that held records gives the empty list that ends the
+            // caller's loop.
+            if (_lastBlockReturned.Remove(cardName)) { return new List<ISifData>(); }
             var data = ReadAll(name, blocksize, out bool noMoreData);
-            // The final block is thrown away when it arrives together with noMoreData, so callers
-            // can stop on an empty list. Records in that last block are never returned.
-            if (noMoreData) { return new List<ISifData>(); }
+            // A final block that holds records, such as the one block of a card without index, is
+            // returned with them.
+            if (noMoreData && data.Count > 0) { _lastBlockReturned.Add(cardName); }
             return data;
         }
 
         public List<double[]> ReadAllAsDoubleArrayBlock(string name, long blocksize)
         {
-            var sifdata = ReadAll(name, blocksize, out bool noMoreData);
+            var sifdata = ReadAllBlock(name, blocksize);
             var data = new List<double[]>(sifdata.Count);
-            // Same rule as ReadAllBlock: the block that reports the end of data comes back empty.
-            if (noMoreData) { return new List<double[]>(); }
             foreach (var item in sifdata)
             {
                 data.Add(item.Data);
