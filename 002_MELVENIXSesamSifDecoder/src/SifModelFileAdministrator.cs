@@ -149,7 +149,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             if (indexType == SifIndexType.Standard)
             {
                 //! Fix repeated cards -> for a few data types.
-                if (this.DataNonIndexed.Value.TryGetValue(cardName, out List<ISifData> sifInfo))
+                if (this.DataNonIndexed.Value.TryGetValue(cardName.Trim().ToUpperInvariant(), out List<ISifData> sifInfo))
                 {
                     // For a non-indexed type the result starts with the card count, followed by
                     // all card data concatenated; it replaces the indexed read.
@@ -226,9 +226,9 @@ namespace MELVENIX.Sesam.Sif.Decoder
             //
             // This works for those data types where the last index is simple. 
             //
-            if (CoreDefinitions.IsSifTdTextDataType(cardName))
+            if (CoreDefinitions.IsSifTdTextDataType(ident.PadRight(8)))
             {
-                if (TextDataIndexed.Value.TryGetValue(cardName, out SortedDictionary<long, List<ISifData>> comments))
+                if (TextDataIndexed.Value.TryGetValue(ident, out SortedDictionary<long, List<ISifData>> comments))
                 {
                     //
                     //  Create the information from the file
