@@ -18,8 +18,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
     protected readonly string UserFolder;
     /// <summary>
     /// Caches the last dimension that was written so that runs of the same card skip the dictionary
-    /// lookup. The "FDA" start value holds a null dimension, so the first card of that name would
-    /// dereference null.
+    /// lookup. The "FDA" start value holds a null dimension, so the fast path is skipped until a
+    /// dimension has been cached.
     /// </summary>
     private (string, ISifDataTypeDimension) _nameAndDimension = ("FDA", null);
     protected readonly IBucketIndexAdministrator BucketIndexAdministration;
@@ -247,7 +247,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
       // read side.
       var key = dataTypeName.Trim().ToUpperInvariant();
       // Fast path, where the same card type as the last call is simply appended to.
-      if (key == _nameAndDimension.Item1)
+      if (key == _nameAndDimension.Item1 && _nameAndDimension.Item2 != null)
       {
         _nameAndDimension.Item2.AddIndex(sifIndex, out var newArr);
         // Position records where this set was written, and the previous-set position chains sets
