@@ -511,6 +511,7 @@ public class SinModelFileAdministrator : SifModelFileAdministratorBase<ISifData,
         {
         case CoreDefinitions.SinDataIndexType.Two:
         case CoreDefinitions.SinDataIndexType.OneWhereOneEqualElementTypCoord:
+        case CoreDefinitions.SinDataIndexType.OneWhereOneEqualTwoGroups:
         case CoreDefinitions.SinDataIndexType.WithExtraDataTypRows:
             if (sifIndexType == SifIndexType.TwoIndex)
             {
@@ -793,10 +794,14 @@ public class SinModelFileAdministrator : SifModelFileAdministratorBase<ISifData,
                                     numberOfAddressesUsed, ref idx, setOfAddresses, ref sizeRead, (int)numberOfWordsToRead))
             {
                 listOfSifData = _backingStorageSin.GetDataListOfPositions(dataGroupTable, setOfAddresses, sizeRead, false);
-            }
 
-            // Sort the sif cards on their index value
-            listOfSifData.Sort((x, y) => x.Data[indexInfo[0]].CompareTo(y.Data[indexInfo[0]]));
+                // Sort the sif cards on their index value, and their addresses with them
+                var cards = listOfSifData;
+                var order = Enumerable.Range(0, cards.Count).OrderBy(i => cards[i].Data[indexInfo[0]]).ToArray();
+                var sortedAddresses = order.Select(i => setOfAddresses[i]).ToArray();
+                listOfSifData = order.Select(i => cards[i]).ToList();
+                Array.Copy(sortedAddresses, setOfAddresses, sortedAddresses.Length);
+            }
 
             // idx points into the current address block and into the sorted cards at the same
             // time; the position taken is the block slot, and the index is taken from the sorted
