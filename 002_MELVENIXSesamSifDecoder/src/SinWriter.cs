@@ -170,8 +170,9 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     result = true;
                 }
 
-                // After conversion the stream is closed, but _isNotClosed stays true.
+                // After conversion the stream is closed and marked as closed.
                 FileStream?.Close();
+                _isNotClosed = false;
             }
 
             return result;
@@ -197,11 +198,10 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
                     if (name == "HIERARCH")
                     {
-                        // Only a single HIERARCH record is converted; any other count writes
-                        // nothing for it.
-                        if (dataRead.Count == 1)
+                        // Each HIERARCH record is converted and followed by an IEND card.
+                        foreach (var data in dataRead)
                         {
-                            sifWriter.WriteCard(dataRead.First(), false);
+                            sifWriter.WriteCard(data, false);
                             sifWriter.WriteCard(
                                 SifDataFactory.Create("IEND    ", new double[] { 1, 0, 0, 0 }), false);
                         }
@@ -1056,7 +1056,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 maxLengthAndBytesList.AddRange(
                     StaticHelper.GetNcharNwordBytes(maxLength, numberOfBytes));
                 maxLengthAndBytesList.AddRange(
-                    Encoding.ASCII.GetBytes(s1.PadRight((numberOfBytes - 1) * 4)));
+                    Encoding.ASCII.GetBytes(s1.Substring(0, maxLength).PadRight((numberOfBytes - 1) * 4)));
 
                 if (textListCount > 1)
                 {
@@ -1109,7 +1109,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             foreach (var s in lines)
             {
                 listOfTextBytes.AddRange(StaticHelper.GetNcharNwordBytes(maxLength, numberOfBytes));
-                listOfTextBytes.AddRange(Encoding.ASCII.GetBytes(s.PadRight((numberOfBytes - 1) * 4)));
+                listOfTextBytes.AddRange(Encoding.ASCII.GetBytes(s.Substring(0, Math.Min(s.Length, maxLength)).PadRight((numberOfBytes - 1) * 4)));
             }
         }
 
