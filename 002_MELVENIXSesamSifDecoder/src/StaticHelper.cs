@@ -381,12 +381,14 @@ public static class StaticHelper
 			// Cards that are not basic or Td text types are skipped.
 			if (!CoreDefinitions.IsSifBasicTextDataType(card.Ident) && !CoreDefinitions.IsSifTdTextDataType(card.Ident)){continue;}
 			
+			int lineCount = card.TextList.Count();
+			int lineNumber = 0;
 			foreach (string line in card.TextList)
 			{
 				text += line;
-				// Compares by value, so a repeated line equal to the last one also gets no newline
-				// after it.
-				if (line != card.TextList.Last()){text += Environment.NewLine;}
+				lineNumber++;
+				// Compares by position, so only the last line gets no newline after it.
+				if (lineNumber < lineCount){text += Environment.NewLine;}
 			}
 
 			// Cards are separated by a blank line; if the last card is not text, the text ends
