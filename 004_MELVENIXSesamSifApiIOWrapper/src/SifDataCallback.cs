@@ -297,11 +297,12 @@ public class SifDataCallback : System.IDisposable, MELVENIX.Sesam.SifApi.Core.IS
         // and not as a wrapper.
         MELVENIX.Sesam.Marshalling.CppClassHandler<MELVENIX.Sesam.SifApi.Core.ISifData>.AddDowncasting((handle, performUpcast) =>
         {
-            if (converterFromISifDataToSifDataCallback.Invoke(handle) == 0)
+            long callbackHandle = converterFromISifDataToSifDataCallback.Invoke(handle);
+            if (callbackHandle == 0)
             {
                 return null;
             }
-            SifDataCallback callback = new SifDataCallback(new MELVENIX.Sesam.Marshalling.CppHandle(handle)) { handleISifData = handle };
+            SifDataCallback callback = new SifDataCallback(new MELVENIX.Sesam.Marshalling.CppHandle(callbackHandle)) { handleISifData = handle };
             return callback.GetISifDataImpl();;
         });
         MELVENIX.Sesam.Marshalling.CppClassHandler<SifDataCallback>.SetUpcasting((value, handle) =>
