@@ -56,7 +56,7 @@ namespace MELVENIX.Sesam.SifApi.IO.Wrapper
 			CppInterfaceHandler<ITableOfContents<int>>.AddHandleTransferToCpp((ITableOfContents<int> instance) => { var cb = instance as TableOfContentsCallback; return (cb != null) ? converterFromTableOfContentsCallbackToITableOfContentsint.Invoke(cb.handleTableOfContentsCallback) : 0; });
 			// A handle becomes a wrapper only when the native downcast yields a nonzero result;
 			// otherwise null is returned so other registered downcasts can be tried.
-			CppClassHandler<ITableOfContents<int>>.AddDowncasting((Int64 handle, bool performUpcast) => { return converterFromITableOfContentsintToTableOfContentsCallback.Invoke(handle) != 0 ? new TableOfContentsCallback(new CppHandle(handle)) { handleITableOfContentsint = handle }.GetITableOfContentsintImpl() : null; });
+			CppClassHandler<ITableOfContents<int>>.AddDowncasting((Int64 handle, bool performUpcast) => { var downcastHandle = converterFromITableOfContentsintToTableOfContentsCallback.Invoke(handle); return downcastHandle != 0 ? new TableOfContentsCallback(new CppHandle(downcastHandle)) { handleITableOfContentsint = handle }.GetITableOfContentsintImpl() : null; });
 			CppClassHandler<TableOfContentsCallback>.SetUpcasting((TableOfContentsCallback value, Int64 handle) => { value.handleITableOfContentsint = converterFromTableOfContentsCallbackToITableOfContentsint.Invoke(handle); return true; });
 
 
