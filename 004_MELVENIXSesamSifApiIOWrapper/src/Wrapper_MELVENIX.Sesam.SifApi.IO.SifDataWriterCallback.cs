@@ -343,8 +343,9 @@ namespace MELVENIX.Sesam.SifApi.IO.Wrapper
 			// downcast succeeded.
 			CppClassHandler<MELVENIX.Sesam.SifApi.Core.ISifDataWriter>.AddDowncasting((handle, performUpcast) => 
 			{
-				if (converterFromISifDataWriterToSifDataWriterCallback.Invoke(handle) != 0)
-					return new SifDataWriterCallback(new CppHandle(handle)){ handleISifDataWriter = handle }.GetISifDataWriterImpl();
+				long callbackHandle = converterFromISifDataWriterToSifDataWriterCallback.Invoke(handle);
+				if (callbackHandle != 0)
+					return new SifDataWriterCallback(new CppHandle(callbackHandle)){ handleISifDataWriter = handle }.GetISifDataWriterImpl();
 				return null;
 			});
 			
