@@ -59,11 +59,9 @@ internal abstract class BaseHotSpotAttributesProvider : IHotSpotAttributeProvide
     /// <returns>An <see cref="AttributeDefinition"/> object containing the definition of the specified attribute.</returns>
     protected virtual AttributeDefinition GetHotSpotAttributeDefinition(HotSpotAttribute attributeType)
     {
-        // Alpha is declared as a number and every other attribute as a string, although the Alpha
-        // data point is built as text that joins the value and its method.
-        return attributeType == HotSpotAttribute.Alpha
-        ? new(attributeType.GetDescription(), false, true, "number")
-        : new(attributeType.GetDescription(), false, true, "string");
+        // Every attribute is declared as a string, including Alpha, whose data point is built as
+        // text that joins the value and its method.
+        return new(attributeType.GetDescription(), false, true, "string");
     }
 
     /// <summary>
