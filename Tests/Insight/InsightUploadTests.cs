@@ -109,7 +109,7 @@ public sealed class InsightUploadTests : IDisposable
                 var id = Guid.NewGuid();
                 var container = blobs.GetBlobContainerClient(id.ToString("N"));
                 container.Create();
-                answer = new PrivateFileTokenEntity(id, container.GetBlobClient("upload").GenerateSasUri(BlobSasPermissions.All, DateTimeOffset.UtcNow.AddHours(1)).ToString());
+                answer = new PrivateFileTokenEntity(id, container.GenerateSasUri(BlobContainerSasPermissions.All, DateTimeOffset.UtcNow.AddHours(1)).ToString());
             }
             if (answer != null)
             {
@@ -184,7 +184,7 @@ public sealed class InsightUploadTests : IDisposable
         var token = await uploader.CreatePrivateContainerAsync("workspace");
         await uploader.UploadFilesToPrivateContainer([new FileToUpload(file, default(ContainerWorkspaceType))]);
 
-        var blob = blobs.GetBlobContainerClient(token.PrivateContainerId.ToString("N")).GetBlobClient("upload");
+        var blob = blobs.GetBlobContainerClient(token.PrivateContainerId.ToString("N")).GetBlobClient("model.fem");
         Assert.Equal("IDENT 1.0 1.0 3.0 0.0", (await blob.DownloadContentAsync()).Value.Content.ToString());
         Assert.Equal(new[] { $"POST /api/containers/{token.PrivateContainerId}/files/0/refresh [\"model.fem\"]", $"POST /api/models/{token.PrivateContainerId}/generate " }, calls.Skip(1));
     }

@@ -79,9 +79,9 @@ namespace MELVENIX.Sesam.Insight.Integrator.Upload
 
             foreach (var file in filesToUpload)
             {
-                // Every file is sent to the same access URL from the private token; the cloud file
-                // name is not part of the blob address.
-                var blob = new CloudBlockBlob(new Uri(privateToken.AccessUrl));
+                // Each file is sent to a blob named by its cloud file name inside the container
+                // addressed by the access URL from the private token.
+                var blob = new CloudBlobContainer(new Uri(privateToken.AccessUrl)).GetBlockBlobReference(file.CloudFileName);
                 var options = new UploadOptions();
                 // ForceOverwrite replaces any existing blob at the destination without prompting.
                 var context = new SingleTransferContext { ShouldOverwriteCallbackAsync = TransferContext.ForceOverwrite };
