@@ -45,9 +45,9 @@ public class SectionGeneral : Section
             {
                 var instancePointer = CppClassHandler<SectionGeneral>.TryDowncast(handleDowncast, performUpcast: false);
                 // Reuses an existing wrapper for this native object if one is registered, and
-                // creates one only if none is. The new wrapper is built from the base handle, and
-                // its own handle field gets that value rather than the downcast one.
-                instancePointer ??= new SectionGeneral(new CppHandle(handle));
+                // creates one only if none is. The new wrapper is built from the downcast handle,
+                // and the base handle field is then set from the base handle.
+                instancePointer ??= new SectionGeneral(new CppHandle(handleDowncast));
                 instancePointer.handleSection = handle;
                 return instancePointer;
             }
@@ -316,9 +316,9 @@ public class SectionIorH : Section
             if (handleDowncast != 0)
             {
                 var instancePointer = CppClassHandler<SectionIorH>.TryDowncast(handleDowncast, performUpcast: false);
-                // When no wrapper exists yet, one is created from the base handle, and the base
-                // handle field is then set to that same value.
-                instancePointer ??= new SectionIorH(new CppHandle(handle));
+                // When no wrapper exists yet, one is created from the downcast handle, and the
+                // base handle field is then set from the base handle.
+                instancePointer ??= new SectionIorH(new CppHandle(handleDowncast));
                 instancePointer.handleSection = handle;
                 return instancePointer;
             }
