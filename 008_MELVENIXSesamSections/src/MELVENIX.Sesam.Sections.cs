@@ -280,6 +280,7 @@ public class SectionGeneral : Section
     /// </summary>
     public override void Dispose()
     {
+        if (handleSection == 0) return;
         _destructorSectionGeneral.Invoke(handleSectionGeneral);
         base.Dispose();
     }
@@ -426,6 +427,7 @@ public class SectionIorH : Section
     public override void Dispose()
     {
         // Releases the derived native object, then hands over to the base Dispose.
+        if (handleSection == 0) return;
         _destructorSectionIorH.Invoke(handleSectionIorH);
         base.Dispose();
     }

@@ -89,11 +89,13 @@ public class Section : IDisposable {
 	}
 
 	/// <summary>
-	/// Calling this twice invokes the native destructor twice on the same handle; nothing here
-	/// guards against it.
+	/// The native destructor runs once for the handle; the handle is cleared afterwards, so later
+	/// calls do nothing.
 	/// </summary>
 	public virtual void Dispose() {
+		if (handleSection == 0) return;
 		_destructorSection.Invoke(handleSection);
+		handleSection = 0;
 	}
 }
 

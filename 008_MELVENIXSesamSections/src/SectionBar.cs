@@ -89,6 +89,7 @@ public class SectionBar : Section {
 	/// handleSection too.
 	/// </summary>
 	public override void Dispose() {
+		if (handleSection == 0) return;
 		_destructorSectionBar.Invoke(handleSectionBar);
         base.Dispose();
 	}

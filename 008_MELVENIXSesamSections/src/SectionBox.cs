@@ -124,9 +124,11 @@ public class SectionBox : Section {
 	}
 
 	/// <summary>
-	/// Both destructors run in derived-then-base order; disposing twice repeats both native calls.
+	/// Both destructors run in derived-then-base order; a second Dispose does nothing, as the base
+	/// clears handleSection.
 	/// </summary>
 	public override void Dispose() {
+		if (handleSection == 0) return;
 		_destructorSectionBox.Invoke(handleSectionBox);
         base.Dispose();
 	}

@@ -124,10 +124,11 @@ public class SectionBoxedPlateGirder : Section {
 	}
 
 	/// <summary>
-	/// The derived destructor runs before the base one, and both use handles that stay set
-	/// afterwards, so a second Dispose repeats both calls.
+	/// The derived destructor runs before the base one; the base clears handleSection, so a second
+	/// Dispose does nothing.
 	/// </summary>
 	public override void Dispose() {
+		if (handleSection == 0) return;
 		_destructorSectionBoxedPlateGirder.Invoke(handleSectionBoxedPlateGirder);
         base.Dispose();
 	}

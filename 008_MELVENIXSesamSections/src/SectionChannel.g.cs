@@ -175,6 +175,7 @@ namespace MELVENIX.Sesam.Sections
         /// </summary>
         public override void Dispose()
         {
+            if (handleSection == 0) return;
             _destructorSectionChannel.Invoke(handleSectionChannel);
             base.Dispose();
         }

@@ -103,6 +103,7 @@ namespace MELVENIX.Sesam.Sections
         /// </summary>
         public override void Dispose()
         {
+            if (handleSection == 0) return;
             _destructorSectionCone.Invoke(handleSectionCone);
             base.Dispose();
         }

@@ -190,6 +190,7 @@ namespace MELVENIX.Sesam.Sections
         /// </summary>
         public override void Dispose()
         {
+            if (handleSection == 0) return;
             _destructorSectionDoubleWebPlateGirder.Invoke(handleSectionDoubleWebPlateGirder);
             base.Dispose();
         }

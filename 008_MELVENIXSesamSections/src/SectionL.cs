@@ -168,6 +168,7 @@ namespace MELVENIX.Sesam.Sections
         /// </summary>
         public override void Dispose()
         {
+            if (handleSection == 0) return;
             _destructorSectionL.Invoke(handleSectionL);
             base.Dispose();
         }

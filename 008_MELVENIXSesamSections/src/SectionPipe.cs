@@ -106,6 +106,7 @@ namespace MELVENIX.Sesam.Sections
         /// </summary>
         public override void Dispose()
         {
+            if (handleSection == 0) return;
             _destructorSectionPipe.Invoke(handleSectionPipe);
             base.Dispose();
         }

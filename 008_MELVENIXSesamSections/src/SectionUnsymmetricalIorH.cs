@@ -201,6 +201,7 @@ namespace MELVENIX.Sesam.Sections
         /// </summary>
         public override void Dispose()
         {
+            if (handleSection == 0) return;
             _destructorSectionUnsymmetricalIorH.Invoke(handleSectionUnsymmetricalIorH);
             base.Dispose();
         }
