@@ -37,7 +37,7 @@ public class SectionBar : Section {
 				// Reuses a wrapper already known for the derived pointer so one native object maps
 				// to one managed object where possible.
 				SectionBar typed = CppClassHandler<SectionBar>.TryDowncast(converted, false);
-				if (typed == null) typed = new SectionBar( new CppHandle(handle) );
+				if (typed == null) typed = new SectionBar( new CppHandle(converted) );
 				// The base handle is the one given, not the converted pointer, keeping both views
 				// of the same object in step.
 				typed.handleSection = handle;
