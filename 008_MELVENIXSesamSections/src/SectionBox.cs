@@ -44,9 +44,9 @@ public class SectionBox : Section {
 				// Looks for an existing wrapper on the converted pointer before building a new
 				// one, so repeated lookups can return the same instance.
 				SectionBox typed = CppClassHandler<SectionBox>.TryDowncast(converted, false);
-				// Built from the base handle it was given; handleSectionBox then holds that value
-				// rather than the converted pointer.
-				if (typed == null) typed = new SectionBox( new CppHandle(handle) );
+				// Built from the converted pointer, so handleSectionBox holds the derived pointer
+				// while handleSection keeps the base handle it was given.
+				if (typed == null) typed = new SectionBox( new CppHandle(converted) );
 				typed.handleSection = handle;
 				return typed;
 			}
