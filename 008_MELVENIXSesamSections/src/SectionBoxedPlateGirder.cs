@@ -47,9 +47,9 @@ public class SectionBoxedPlateGirder : Section {
 				// TryDowncast is called with false so it does not upcast again; handleSection is
 				// assigned on the next lines instead.
 				SectionBoxedPlateGirder typed = CppClassHandler<SectionBoxedPlateGirder>.TryDowncast(converted, false);
-				// A fresh wrapper gets the base handle as its derived handle here, same pattern as
+				// A fresh wrapper gets the converted handle as its derived handle here, same pattern as
 				// the other section kinds.
-				if (typed == null) typed = new SectionBoxedPlateGirder( new CppHandle(handle) );
+				if (typed == null) typed = new SectionBoxedPlateGirder( new CppHandle(converted) );
 				typed.handleSection = handle;
 				return typed;
 			}
