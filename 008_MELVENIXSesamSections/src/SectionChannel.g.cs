@@ -45,7 +45,7 @@ namespace MELVENIX.Sesam.Sections
                 long tryDowncastHandle = converterFromSectionToSectionChannel.Invoke(handle);
                 if (tryDowncastHandle != 0)
                 {
-                    SectionChannel instance = (CppClassHandler<SectionChannel>.TryDowncast(tryDowncastHandle, false) ?? new SectionChannel(new CppHandle(handle)));
+                    SectionChannel instance = (CppClassHandler<SectionChannel>.TryDowncast(tryDowncastHandle, false) ?? new SectionChannel(new CppHandle(tryDowncastHandle)));
                     instance.handleSection = handle;
                     return instance;
                 }
