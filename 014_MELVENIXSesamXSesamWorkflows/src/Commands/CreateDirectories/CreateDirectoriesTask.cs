@@ -67,9 +67,8 @@ public class CreateDirectoriesTask : ExecutableTaskBase<CreateDirectoriesContext
             }
             catch (Exception)
             {
-                // Any failure skips only this path, so the task never reports which directories
-                // were not created.
-                continue;
+                // Any failure stops the task and is passed on to the caller.
+                throw;
             }
         }
     }
