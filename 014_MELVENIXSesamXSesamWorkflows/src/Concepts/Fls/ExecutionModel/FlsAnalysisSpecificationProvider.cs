@@ -229,17 +229,17 @@ public class FlsAnalysisSpecificationProvider
 			// #FATIGUESTART# and #FATIGUEEND# are placeholders, replaced through the parameters
 			// passed to the command.
 			template = "%\r\n% Sesam Core screening check template file\r\n% ========================================\r\n%\r\n% To run the screening check, at least one SN-curve assignment must be added by the user.\r\n% An (commented out) example command is shown in the line below:\r\n% ---------------------------------------------------------------------------------------\r\n%\r\nASSIGN SN-CURVE DEFAULT MELVENIX2010-D-SEAFC\r\n%\r\n%\r\n% Define fatigue check points locations\r\n% -------------------------------------\r\n%\r\nCREATE FATIGUE-CHECK-POINTS ELEMENT-CHECK CENTRE-SURFACE-POINTS BOTH-SIDES\r\n%\r\n%\r\nDEFINE TIME-HISTORY-FATIGUE-TIME UNIT-TIME #FATIGUESTART# #FATIGUEEND# 1\r\n%\r\n%\r\n% Run the fatigue screening check\r\n% -------------------------------\r\n%\r\nRUN FATIGUE-CHECK screeningrun1 'Screening run #1' ELEMENT-SCREENING";
-			if (!shouldCreateScreeningJnlFile && File.Exists(screeningJnlFile))
+			if (!shouldCreateScreeningJnlFile && File.Exists(flsCheckConfig.ScreeningJnlFile))
 			{
-				template = File.ReadAllText(screeningJnlFile);
+				template = File.ReadAllText(flsCheckConfig.ScreeningJnlFile);
 			}
 			break;
 		case FatigueCheckType.Hotspot:
 			inputFileName = DefaultSesamCoreHotspotJnlFileName;
 			template = "%\r\n% Sesam Core hotspot check template file\r\n% ======================================\r\n%\r\n% Define the time history settings\r\n% --------------------------------\r\n%\r\nDEFINE TIME-HISTORY-FATIGUE-TIME UNIT-TIME #FATIGUESTART# #FATIGUEEND# 1\r\n%\r\n%\r\n% Run the fatigue hotspot check\r\n% Two options to run the fatigue hotspot check are included (commented out) below:\r\n% 1. The first option uses the HOTSPOT-PLATE method (unidirectional method).\r\n% 2. The second option uses the HOTSPOT-PLATE-MULTIDIR method (multidirectional method).\r\n% Uncomment one of the lines to run the corresponding fatigue shotspot check.\r\n% ---------------------------------------------------------------------------------------\r\n%\r\nRUN FATIGUE-CHECK hotspotrun1 'Hotspot run 1' HOTSPOT-PLATE\r\nRUN FATIGUE-CHECK hotspotMultiDirrun1 'Hotspot Multidirectional run 1' HOTSPOT-PLATE-MULTIDIR";
-			if (!shouldCreateHotspotJnlFile && File.Exists(hotspotJnlFile))
+			if (!shouldCreateHotspotJnlFile && File.Exists(flsCheckConfig.HotspotJnlFile))
 			{
-				template = File.ReadAllText(hotspotJnlFile);
+				template = File.ReadAllText(flsCheckConfig.HotspotJnlFile);
 			}
 			break;
 		}
@@ -261,9 +261,8 @@ public class FlsAnalysisSpecificationProvider
 	/// <summary>
 	/// Stores the generated file name, not a full path, as the jnl path for the active check type;
 	/// GetJnlFilePath then returns this value, so it resolves against the command's working
-	/// directory. After this call, later calls to CreateJnlCreatorCommand find no file at the bare
-	/// name, unless one happens to exist relative to the process's current directory, and fall back
-	/// to the built-in template.
+	/// directory. Later calls to CreateJnlCreatorCommand still read the user's file from the check
+	/// configuration.
 	/// </summary>
 	private void OverwriteJnlFilePaths(CreateInputFileFromInlineTemplateCommand jnlCreatorCommand)
 	{
