@@ -108,7 +108,8 @@ public class AccumulatedDisplayResultsReader
         (var capacityModel, ResultCode code) = CapacityModelHelper.LoadHotspotCapacityModel(path);
 
         Dictionary<int, string> checkPointToHotspotMap =
-            capacityModel.Hotspots.ToDictionary(p => p.HotSpot.CheckPointId, p => p.Name);
+            capacityModel?.Hotspots?.ToDictionary(p => p.HotSpot.CheckPointId, p => p.Name) ??
+            new Dictionary<int, string>();
         return checkPointToHotspotMap;
     }
 
@@ -123,7 +124,7 @@ public class AccumulatedDisplayResultsReader
     }
 
     /// <summary>
-    /// Unlike the hotspot map, a null model or null element list here gives an empty map instead of
+    /// As with the hotspot map, a null model or null element list here gives an empty map instead of
     /// throwing.
     /// </summary>
     private Dictionary<int, int> GetCheckPointIdToElementMap()
