@@ -339,10 +339,10 @@ public class FlsResultsAccumulation : ExecutableConcept, IExecutableByCommand
         {
             //if no parent is yet set, then those runs are not yet in a workflow:
             var parentWorkflow = refs.First().Value.FindParent<Workflow>();
-            // Runs not yet in a workflow skip the check; the lookup assumes every other run has a
-            // parent workflow.
+            // Runs not yet in a workflow skip the check; any other run not yet in a workflow counts
+            // as being from a different workflow.
             if (parentWorkflow != null &&
-                refs.Any(p => p.Value.FindParent<Workflow>().Id != parentWorkflow.Id))
+                refs.Any(p => p.Value.FindParent<Workflow>()?.Id != parentWorkflow.Id))
             {
                 return this.CreateLocalizedValidationResult(LocalizationKeys.RunFromDifferentWorkflow);
             }
