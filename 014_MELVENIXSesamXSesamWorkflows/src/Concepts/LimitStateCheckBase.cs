@@ -190,6 +190,11 @@ public abstract class LimitStateCheckBase : ExecutableConcept, IExecutableByComm
         // takes precedence over the analysis start time.
         var loadTransfer = analysis?.WasimSolveAnalysis.Value?.Children.FirstOrDefault(c => c is LoadTransferAnalysis) as LoadTransferAnalysis;
 
+        if (analysis is null)
+        {
+            return new WorkspaceContext(pathBuilder, new DesignLoadCase { Name = string.Empty }, loadTransfer);
+        }
+
         var dlc = new DesignLoadCase
         {
             Name = string.Empty,
