@@ -194,7 +194,7 @@ public class WorkflowsWizard : WizardBase
 
         // The Wasim and load transfer steps sit between Workflow and StructuralAnalysis because
         // the structural step looks up the Wasim concept when it is created.
-        if (IncludeMorisonLoads)
+        if (IncludeMorisonLoads && AreMorisonLoadsEnabled)
         {
             CreateMorisonLoadsSteps(wizardSteps);
         }
