@@ -157,7 +157,7 @@ public class Converter
                     // The BELOAD1 and BNLOAD tables are created before any cards from the two
                     // input files are written, because Write needs an existing table for the
                     // identifier.
-                    sinWriter.CreateTab("BELOAD1 ", maxDim, 0);
+                    sinWriter.CreateTab("BELOAD1 ", maxDim, count);
 
                     long[] dimBNLOAD = tempLineLoadsSifModel.GetTabDimensions("BNLOAD  ");
                     sinWriter.CreateTab("BNLOAD  ", dimBNLOAD, tempLineLoadsSifModel.GetCount("BNLOAD  "));
