@@ -31,8 +31,11 @@ public class BilgeKeel : H4ConceptBase
         var (valueBow, unitBow) = GetValueUnit(xBow);
         var (valueStern, unitStern) = GetValueUnit(xStern);
         // Shared state on HydroModel holds one keel at a time. A second keel overwrites
-        // Xbow/Xstern and keeps adding to the same point lists.
+        // Xbow/Xstern and starts the point lists afresh.
         Translator.HydroModel.BilgeKeelToStripModelDict[conceptName] = stripModelName;
+        Translator.HydroModel.BilgeKeelXList.Clear();
+        Translator.HydroModel.BilgeKeelPoints.Clear();
+        Translator.HydroModel.BilgeKeelPointIndex = -1;
         Translator.HydroModel.BilgeKeelXbow = valueBow;
         Translator.HydroModel.BilgeKeelXstern = valueStern;
         var maxx = Math.Max(valueBow, valueStern);
