@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 
 namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept;
@@ -41,16 +42,16 @@ public class Compartment : H4ConceptBase
             builder.AppendLine($"////");
         }
 
-        Translator.HydroModel.CompartmentIndex++;
-        var compartmentModelIndex = Translator.HydroModel.CompartmentIndex;
+        var compartmentModelIndex = Translator.HydroModel.CompartmentNameToItsStructureModelDictionary.Values.Count(name => name == structureModelName);
+        Translator.HydroModel.CompartmentIndex = compartmentModelIndex;
         // Dictionary Add throws if a compartment name repeats.
         Translator.HydroModel.CompartmentNameToIndexDictionary.Add(conceptName, compartmentModelIndex);
         Translator.HydroModel.CompartmentNameToItsStructureModelDictionary.Add(conceptName, structureModelName);
         Translator.HydroModel.CompartmentNameToLoadCaseNumberDictionary.Add(conceptName, loadCaseNumber);
 
         builder.AppendLine($"{compartmentModelName}.Compartments.Add(new Compartment());");
-        // The index is a running count across all structure models. Compartments from a second
-        // structure model therefore do not start at index 0 in their own list.
+        // The index counts only the compartments of this structure model, so each model's
+        // compartments start at index 0 in their own list.
         builder.AppendLine($"{compartmentModelName}.Compartments[{compartmentModelIndex}].LoadCaseNumber = {loadCaseNumber};");
         builder.AppendLine($"{compartmentModelName}.Compartments[{compartmentModelIndex}].CompartmentName = \"{conceptName}\";");
         builder.AppendLine($"{compartmentModelName}.Compartments[{compartmentModelIndex}].IsVisible = true;");
