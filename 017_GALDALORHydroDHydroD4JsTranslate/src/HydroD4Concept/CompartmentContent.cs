@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 
 namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept;
@@ -44,9 +45,10 @@ public class CompartmentContent : H4ConceptBase
                 builder.AppendLine($"{compartmentContentsName}.Contents.Clear();"); // clear predefined contents !
             }
 
-            // The index runs across all loading conditions, not per contents object.
+            // The running count spans all loading conditions; the list index is per contents object.
             Translator.HydroModel.CompartmentContentIndex++;
-            var compartmentContentIndex = Translator.HydroModel.CompartmentContentIndex;
+            var compartmentContentIndex = Translator.HydroModel.CompartmentContentNameToHydroD5ReferenceDictionary.Values
+                .Count(reference => reference.StartsWith($"{compartmentContentsName}.Contents["));
             if(!Translator.HydroModel.CompartmentContentToContentIndexDictionary.ContainsKey(conceptName))
             {
                 Translator.HydroModel.CompartmentContentToContentIndexDictionary.Add(conceptName, compartmentContentIndex);
