@@ -18,14 +18,18 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             StringBuilder sb = new StringBuilder();
 
             var cleanLoadCondName = dataInfo.Trim();
-            const string dampingSheetName = "DampingSheets1";
+            string dampingSheetName;
 
             // Ensure we only create each DampingSheets object once
-            if (!Translator.HydroModel.LoadingConditionToDampingSheetsDict.ContainsKey(cleanLoadCondName))
+            if (Translator.HydroModel.LoadingConditionToDampingSheetsDict.ContainsKey(cleanLoadCondName))
             {
-                // The key written here is the untrimmed dataInfo, while the check above uses the
-                // trimmed name, so padded input is not seen as present on the next call.
-                Translator.HydroModel.LoadingConditionToDampingSheetsDict[dataInfo] = dampingSheetName;
+                dampingSheetName = Translator.HydroModel.LoadingConditionToDampingSheetsDict[cleanLoadCondName];
+            }
+            else
+            {
+                // Each loading condition gets its own DampingSheets container, keyed by the trimmed name.
+                dampingSheetName = "DampingSheets" + (Translator.HydroModel.LoadingConditionToDampingSheetsDict.Count + 1);
+                Translator.HydroModel.LoadingConditionToDampingSheetsDict[cleanLoadCondName] = dampingSheetName;
                 sb.AppendLine("// ***********************************************************");
                 sb.AppendLine($"{dampingSheetName} = new DampingSheets({cleanLoadCondName}, \"{dampingSheetName}\");");
             }
