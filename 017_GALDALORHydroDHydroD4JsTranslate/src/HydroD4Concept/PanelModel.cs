@@ -66,7 +66,7 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             if (Translator.Workspace.PanelModelSymmetryDictionary.ContainsKey(conceptName) && Translator.Workspace.PanelModelSymmetryDictionary[conceptName])
             {
                 // Format: Vector3d(0 metre, -26.607 metre, -155.076 metre)
-                Regex regex = new Regex("^Vector3d\\((((-?(0|([1-9]\\d*))(\\.\\d+)?)\\s\\w*)\\,((-?(0|([1-9]\\d*))(\\.\\d+)?)\\s\\w*)\\,((-?(0|([1-9]\\d*))(\\.\\d+)?)\\s\\w*))\\)");
+                Regex regex = new Regex("^Vector3d\\((((-?(0|([1-9]\\d*))(\\.\\d+)?)\\s\\w*)\\,\\s*((-?(0|([1-9]\\d*))(\\.\\d+)?)\\s\\w*)\\,\\s*((-?(0|([1-9]\\d*))(\\.\\d+)?)\\s\\w*))\\)");
                 // Only plain decimals followed by one unit word match, e.g. "Vector3d(0 metre,
                 // -26.607 metre, -155.076 metre)". Exponent forms fail to match, and then no
                 // limitation is applied.
