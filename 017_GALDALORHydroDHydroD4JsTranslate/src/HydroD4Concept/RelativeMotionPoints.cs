@@ -56,8 +56,8 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             if (!Translator.Workspace.HydroModelToBodyMotionPoints.ContainsKey(hydroModelName))
             {
                 // The index restarts only when the BodyMotionPoints concept is first created. A
-                // reused concept continues from this instance's current count, not from the number
-                // of points already in the list.
+                // reused concept continues from the number of points already translated for that
+                // HydroModel.
                 bodyMotionPointIndex = 0;
                 string constructorLine = string.Format("{1} = new BodyMotionPoints({0}, \"{1}\");", hydroModelName,
                     BodyMotionPointsConceptName);
@@ -70,6 +70,7 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
                 // than constructing a second one, and the merge limitation is reported.
                 var reconstructedBodyMotionPoints = $"{BodyMotionPointsConceptName} = Reference(\"/Workspace/HydroModels/{hydroModelName}/{BodyMotionPointsConceptName}\");";
                 sb.AppendLine(reconstructedBodyMotionPoints);
+                bodyMotionPointIndex = HydroModelToTranslatedRelativeMotionPoints.TryGetValue(hydroModelName, out var existingPoints) ? existingPoints.Count : 0;
                 AddLimitationInfo("WasimAnalysis->RelativeMotionPoints", LimitationMessageForWasimAnalysisRelativeMotionPoints);
             }
             
@@ -78,6 +79,11 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
 
         public string TranslateMethod_addPoint(string conceptName, string dataInfo, string cleanJsFilePath, string workspaceFolderPath)
         {
+            if (hydroModelName == null)
+            {
+                return string.Empty;
+            }
+
             var point = PointTranslator.Parse(dataInfo);
 
             if (!HydroModelToTranslatedRelativeMotionPoints.TryGetValue(hydroModelName, out var pointList))
