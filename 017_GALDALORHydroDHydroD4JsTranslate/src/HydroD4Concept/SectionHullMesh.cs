@@ -195,17 +195,18 @@ public class SectionHullMesh : H4ConceptBase {
         panelModelConceptCommand = string.Empty;
         if (!Translator.Workspace.HydroModelToPanelModelDictionary.TryGetValue(hydroModel, out _) && Translator.Workspace.HydroModelToSectionModelDictionary.TryGetValue(hydroModel, out string sectionModel) &&
             Translator.Workspace.SectionModelToElementModelDictionary.TryGetValue(sectionModel, out string elementModel)) {
-            // The panel model name is always "PanelModel1", so every hydro model handled here maps
-            // to that same name.
-            Translator.Workspace.HydroModelToPanelModelDictionary[hydroModel] = "PanelModel1";
-            Translator.Workspace.ElementModelToPanelModel[elementModel] = "PanelModel1";
+            // The panel models are numbered in the order their hydro models are handled here,
+            // starting with "PanelModel1".
+            string panelModelName = $"PanelModel{Translator.Workspace.HydroModelToPanelModelDictionary.Count + 1}";
+            Translator.Workspace.HydroModelToPanelModelDictionary[hydroModel] = panelModelName;
+            Translator.Workspace.ElementModelToPanelModel[elementModel] = panelModelName;
             // SymmetryXZ is written only when setXZSymmetry was seen for this section model; its
             // text is copied as given.
             bool isXzSymmetryEnabled = Translator.Workspace.SectionModelToIsXzSymmetryEnabledDictionary.TryGetValue(sectionModel, out string isXzSymmetryEnabledAsString);
-            panelModelConceptCommand = $"PanelModel1 = new PanelModel" +
-                                       $"({hydroModel}, \"PanelModel1\");{System.Environment.NewLine}" +
-                                       $"{(isXzSymmetryEnabled ? $"PanelModel1.SymmetryXZ = {isXzSymmetryEnabledAsString};{System.Environment.NewLine}" : string.Empty)}" +
-                                       $"PanelModel1.ElementModel = {elementModel};{System.Environment.NewLine}";
+            panelModelConceptCommand = $"{panelModelName} = new PanelModel" +
+                                       $"({hydroModel}, \"{panelModelName}\");{System.Environment.NewLine}" +
+                                       $"{(isXzSymmetryEnabled ? $"{panelModelName}.SymmetryXZ = {isXzSymmetryEnabledAsString};{System.Environment.NewLine}" : string.Empty)}" +
+                                       $"{panelModelName}.ElementModel = {elementModel};{System.Environment.NewLine}";
         }
     }
 }
