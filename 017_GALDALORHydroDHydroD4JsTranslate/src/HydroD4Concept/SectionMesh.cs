@@ -88,9 +88,10 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept {
             this.wasimSetupActivityName = wasimSetupActivityFromWasimAnalysis ?? parameters[0].Trim();
 
             _ = Translator.Workspace.WasimSetupActivityToHydroModelDictionary.TryGetValue(this.wasimSetupActivityName, out string hydroModel);
-            // When no hydro model was found, hydroModel is null and TryGetValue throws on a null
-            // key.
-            _ = Translator.Workspace.HydroModelToPanelModelDictionary.TryGetValue(hydroModel, out string panelModel);
+            // When no hydro model was found, hydroModel is null and the panel model lookup is
+            // skipped, leaving panelModel null.
+            string panelModel = null;
+            _ = hydroModel != null && Translator.Workspace.HydroModelToPanelModelDictionary.TryGetValue(hydroModel, out panelModel);
             Translator.Workspace.SectionMeshToPanelModel[conceptName] = panelModel;
             Translator.HydroModel.SectionHullMeshToHydroModel[conceptName] = hydroModel;
 
