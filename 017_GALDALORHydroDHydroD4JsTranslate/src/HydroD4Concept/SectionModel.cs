@@ -68,8 +68,8 @@ public class SectionModel : H4ConceptBase {
 
     private string TranslateProperty_setBaselineZPos(string conceptName, string dataInfo, string cleanJsFilePath, string workspaceFolderPath) {
         StringBuilder sb = new StringBuilder();
-        // dataInfo is copied as written, while APx and FPx go through UnitTranslator.
-        sb.AppendLine($"{this.hydroModelConceptName}.BaselineZ = {dataInfo};");
+        // dataInfo goes through UnitTranslator, as APx and FPx do.
+        sb.AppendLine($"{this.hydroModelConceptName}.BaselineZ = {UnitTranslator.Translate(dataInfo)};");
         return sb.ToString();
     }
 
