@@ -66,12 +66,11 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             var parms = GetParameters(dataInfo);
             var patchType = parms[0].Trim();
             var sectionModelPath = Translator.Workspace.SectionModelName;
-            // The counter has already been advanced by the constructor. Subtracting 1 therefore
-            // targets the most recently constructed patch, so setPatchType has to follow its own
-            // constructor before the next patch is created.
-            var numberOfCurrentPatchForThisSectionModel = Translator.Workspace.NumberOfSectionPatchesAddedToSectionModelDict[sectionModelPath];
+            // The constructor stored this patch's slot by name, so setPatchType targets the named
+            // patch even when other patches were constructed after it.
+            var numberOfCurrentPatchForThisSectionModel = Translator.Workspace.SectionPatchNumberToPatchName[conceptName];
             var script = new StringBuilder();
-            script.AppendLine($"{sectionModelPath}.PatchTypes[{numberOfCurrentPatchForThisSectionModel-1}].PatchType = PatchType.{ConvertPatchType(patchType)};");
+            script.AppendLine($"{sectionModelPath}.PatchTypes[{numberOfCurrentPatchForThisSectionModel}].PatchType = PatchType.{ConvertPatchType(patchType)};");
             return script.ToString();
         }
 
