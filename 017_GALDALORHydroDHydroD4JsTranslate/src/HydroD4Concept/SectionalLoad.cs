@@ -88,10 +88,12 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
         if (!nameToNumberDictionary.ContainsKey(crossSectionKey))
         {
           // Names are numbered per HydroModel in order of first use, for example the third
-          // distinct key gives "LoadCrossSections3".
-          var loadCrossSectionsName = "LoadCrossSections" + (nameToNumberDictionary.Count+1);
+          // distinct key gives "LoadCrossSections3". The script variable is prefixed with the
+          // HydroModel name so that it is unique across HydroModels.
+          var loadCrossSectionsDisplayName = "LoadCrossSections" + (nameToNumberDictionary.Count+1);
+          var loadCrossSectionsName = hydroModelName + "_" + loadCrossSectionsDisplayName;
           nameToNumberDictionary.Add(crossSectionKey, new LoadCrossSectionsNameNumber(loadCrossSectionsName));
-          sb.AppendLine($"{loadCrossSectionsName} = new LoadCrossSections({hydroModelName}, \"{loadCrossSectionsName}\");");
+          sb.AppendLine($"{loadCrossSectionsName} = new LoadCrossSections({hydroModelName}, \"{loadCrossSectionsDisplayName}\");");
           sb.AppendLine($"{loadCrossSectionsName}.SectionPlaneType = SectionPlaneType.{plane.Replace("GeoEnums", string.Empty).Replace("Plane", string.Empty)};");
           sb.AppendLine($"{loadCrossSectionsName}.IntegrationSide = IntegrationSide.{side.Replace("true", "Positive").Replace("false", "Negative")};");
           string zeroPointPos = "0 m";
