@@ -272,6 +272,7 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             // Must be false at the start of each concept. Otherwise a setup seen in an earlier
             // concept would suppress creation of the default setup here.
             isWasimSetupSet = false;
+            wasimSetupName = null;
           
             var translatedString = new StringBuilder();
             translatedString.AppendLine($"{conceptName} = new WasimSolveAnalysis(Analyses, \"{conceptName}\");");
