@@ -51,10 +51,11 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             isSimulationTypeForcedOscillations = parentConceptBlock.BlockLines.Any(line => line.Contains(
                 nameof(WasimAnalysisOptions.Properties.SimulationTypeForcedOscillations)));
 
-            // Instance state is reset per run. Note that isUsingLocalTransient and
-            // isLocalMotionControl are not reset here.
+            // Instance state is reset per run.
             translationStringBuilder.Clear();
             shouldTranslateWasimRun = true;
+            isUsingLocalTransient = false;
+            isLocalMotionControl = false;
 
             frequencyCount = 0;
             isDirectionSet = false;
@@ -71,6 +72,11 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             if (!shouldTranslateWasimRun)
             {
                 return string.Empty;
+            }
+
+            if (isAmplitudeSet)
+            {
+                Translator.Workspace.WasimAnalysisToIsWaveAmplitudeSetDictionary[parentSolveActivity] = true;
             }
 
             var stringBuilder = new StringBuilder();
@@ -167,7 +173,6 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             if (!isAmplitudeSet)
             {
                 isAmplitudeSet = true;
-                Translator.Workspace.WasimAnalysisToIsWaveAmplitudeSetDictionary[parentSolveActivity] = true;
                 translationStringBuilder.AppendLine($"{parentSolveActivity}.WaveAmplitude = {amplitude};");
             }
 
