@@ -68,14 +68,15 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
             StringBuilder sb = new();
             string[] parameters = GetParameters(dataInfo);
             // Any missing link in the chain analysis, setup, hydro model, loading condition yields
-            // no output; the fields set by these out parameters are then stale or null for later
-            // addPoint calls.
+            // no output; later addPoint calls of this block are then skipped.
+            skipTranslation = true;
             if (!Translator.Workspace.WasimAnalysisToWasimSetupAnalysisConceptNameDictionary.TryGetValue(parameters[0], out wasimSetup))
                 return string.Empty;
             if (!Translator.Workspace.WasimSetupActivityToHydroModelDictionary.TryGetValue(wasimSetup, out hydroModelName))
                 return string.Empty;
             if (!Translator.Workspace.WasimSetupActivityToLoadingConditionDictionary.TryGetValue(wasimSetup, out loadingCondition))
                 return string.Empty;
+            skipTranslation = false;
 
             // Check for limitation
             bool isList = DoesWasimOffbodyPointsExist() || DoesWadamOffbodyPointsExist();
