@@ -68,8 +68,8 @@ namespace MELVENIX.Sesam
                                                                                  inputFolder, processSelectedDataTypes);
                             _hotSpotNames = ReaderFlatIron.Read<Tdpvfatd>(new FileStream(fileInfo.FullName, FileMode.Open, FileAccess.Read, FileShare.Read),
                                                                           inputFolder, processSelectedDataTypes);
-                            // HotSpotNames1 is left null here, so its getter throws when the
-                            // SortedDictionary copy constructor receives null.
+                            // HotSpotNames1 is left null here, so its getter returns an empty
+                            // map.
                             break;
 
                         case CoreDefinitions.ReadMethod.FatigueService:
@@ -101,7 +101,7 @@ namespace MELVENIX.Sesam
                 /// themselves are still shared with the reader.
                 /// </summary>
                 public SortedDictionary<ISifIndex, Tdfatdam> HotSpotNames1
-                { get { return new SortedDictionary<ISifIndex, Tdfatdam>(_hotSpotNames1); } }
+                { get { return _hotSpotNames1 == null ? new SortedDictionary<ISifIndex, Tdfatdam>() : new SortedDictionary<ISifIndex, Tdfatdam>(_hotSpotNames1); } }
             }
 
             /// <summary>
