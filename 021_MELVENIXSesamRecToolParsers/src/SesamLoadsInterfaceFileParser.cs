@@ -219,8 +219,8 @@ namespace MELVENIX.Sesam.RecTool.Parsers
             {
                 if (model.TryGetNodeNumbers(elementIndex, out connectedNodes))
                 {
-                    // Throws on a duplicate key if an element has loads of both types.
-                    elementNumberInternalToNodeNumbersInternal.Add(elementIndex, connectedNodes);
+                    // An element with loads of both types is listed twice and maps to the same nodes.
+                    elementNumberInternalToNodeNumbersInternal[elementIndex] = connectedNodes;
                     foreach (var nodeNumber in connectedNodes)
                     {
                         nodesWithLoad.Add(nodeNumber);
