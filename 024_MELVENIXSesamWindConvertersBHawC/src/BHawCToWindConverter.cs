@@ -64,11 +64,9 @@ namespace MELVENIX.Sesam.Wind.Converters.BHawCToWind
                             string line = sr.ReadLine();
                             if (line != null)
                             {
-                                // A single Replace collapses one pair of spaces per pass, so runs
-                                // of three or more spaces still leave empty entries after Split.
-                                // Column positions then shift, and the channel indexes only line
-                                // up when the separators are single or double spaces.
-                                string[] splitLine = line.Trim().Replace("  ", " ").Split(' ');
+                                // Empty entries are dropped after Split, so a run of spaces of any
+                                // length counts as a single separator and column positions hold.
+                                string[] splitLine = line.Trim().Replace("  ", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                                 // Every line is parsed as data, so a header or blank line throws
                                 // here and the whole conversion returns the error message. Any
                                 // rows written before that point stay in the output file.
