@@ -176,13 +176,17 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore.Collections {
         /// </summary>
         /// <param name="item">The element to be pushed at the top of the stack.</param>
         protected void PushUniqueItem (T item) {
-            // Searches indices 0 through last for an item equal to the new one. If one is found,
+            // Searches the live items, from the top down, for an item equal to the new one. If one is found,
             // the items above it shift down one place and the new item goes on top, so a repeated
             // push moves the item to the top without increasing count. Otherwise the item is
             // pushed normally.
             var index = -1;
 
-            for (int i = 0; i <= this.last; i++) {
+            for (int i = this.last, n = 0; n < this.count; i--, n++) {
+                if (i < 0) {
+                    i = this.internalBuffer.Length - 1;
+                }
+
                 // Equals is called on the stored item, not on the argument.
                 if (this.internalBuffer [i].Equals (item)) {
                     index = i;
@@ -190,9 +194,9 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore.Collections {
                 }
             }
 
-            if (index >= 0 && index <= this.last) {
-                for (int i = index; i < this.last; i++) {
-                    this.internalBuffer [i] = this.internalBuffer [i + 1];
+            if (index >= 0) {
+                for (int i = index; i != this.last; i = (i + 1) % this.internalBuffer.Length) {
+                    this.internalBuffer [i] = this.internalBuffer [(i + 1) % this.internalBuffer.Length];
                 }
 
                 this.internalBuffer [this.last] = item;
