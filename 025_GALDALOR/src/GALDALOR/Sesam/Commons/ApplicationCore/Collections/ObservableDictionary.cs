@@ -36,6 +36,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore.Collections {
                 // The indexer adds a missing key or replaces an existing value. Add throws instead
                 // when the key already exists.
                 this.innerDictionary [k] = value;
+                this.RaiseReset ();
             }
         }
 
@@ -57,10 +58,12 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore.Collections {
 
         public void Add (TK k, TV v) {
             this.innerDictionary.Add (k, v);
+            this.RaiseReset ();
         }
 
         public void Clear () {
             this.innerDictionary.Clear ();
+            this.RaiseReset ();
         }
 
         public bool Contains (KeyValuePair<TK, TV> item) {
@@ -80,11 +83,19 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore.Collections {
         }
 
         public bool Remove (KeyValuePair<TK, TV> item) {
-            return this.innerDictionary.Remove (item);
+            var removed = this.innerDictionary.Remove (item);
+            if (removed) {
+                this.RaiseReset ();
+            }
+            return removed;
         }
 
         public bool Remove (TK k) {
-            return this.innerDictionary.Remove (k);
+            var removed = this.innerDictionary.Remove (k);
+            if (removed) {
+                this.RaiseReset ();
+            }
+            return removed;
         }
 
         public bool TryGetValue (TK k, out TV v) {
@@ -93,6 +104,11 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore.Collections {
 
         void ICollection<KeyValuePair<TK, TV>>.Add (KeyValuePair<TK, TV> item) {
             this.innerDictionary.Add (item);
+            this.RaiseReset ();
+        }
+
+        private void RaiseReset () {
+            this.OnCollectionChanged (new NotifyCollectionChangedEventArgs (NotifyCollectionChangedAction.Reset));
         }
 
         IEnumerator IEnumerable.GetEnumerator () {
