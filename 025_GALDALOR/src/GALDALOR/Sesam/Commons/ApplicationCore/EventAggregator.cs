@@ -33,9 +33,17 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
 
         public IEnumerable<SubscriptionToken> GetSubscriptions<TMessage>()
         {
-            if (eventMap.TryGetValue(typeof(TMessage), out List<Subscription> subscriptions) && subscriptions.Count > 0)
+            lockSlim.EnterReadLock();
+            try
             {
-                return GetNonEmptySubscriptions(subscriptions);
+                if (eventMap.TryGetValue(typeof(TMessage), out List<Subscription> subscriptions) && subscriptions.Count > 0)
+                {
+                    return GetNonEmptySubscriptions(subscriptions).ToArray();
+                }
+            }
+            finally
+            {
+                lockSlim.ExitReadLock();
             }
 
             return GetEmptySubscriptions();
