@@ -290,6 +290,7 @@ public class JournalService : IJournalService
             // The writer is closed so the file can be read in full, then reopened and refilled,
             // since opening a StreamWriter on a path truncates it.
             stream.Close();
+            stream = null;
             var content = File.ReadAllText(currentJournalPath);
             File.WriteAllText(mainJournalPath, content);
             stream = new StreamWriter(currentJournalPath) { AutoFlush = true };
@@ -300,6 +301,18 @@ public class JournalService : IJournalService
         catch (Exception e)
         {
             EventLogFacade.WriteException(e);
+            if (stream == null)
+            {
+                try
+                {
+                    // Reopen the current journal in append mode so later commands still reach the file.
+                    stream = new StreamWriter(currentJournalPath, true) { AutoFlush = true };
+                }
+                catch (Exception reopenException)
+                {
+                    EventLogFacade.WriteException(reopenException);
+                }
+            }
         }
     }
 
