@@ -90,6 +90,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
