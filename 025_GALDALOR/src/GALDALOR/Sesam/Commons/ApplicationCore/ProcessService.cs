@@ -212,9 +212,12 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
 
 			if (config.Arguments != null && config.Arguments.Length > 0)
 			{
-				// Arguments are joined with spaces and not quoted, so an argument that contains
-				// spaces splits into several.
-				psi.Arguments = string.Join(" ", config.Arguments);
+				// Each argument is added separately and quoted as needed, so an argument that
+				// contains spaces stays whole.
+				foreach (var argument in config.Arguments)
+				{
+					psi.ArgumentList.Add(argument);
+				}
 			}
 
 			return psi;
@@ -269,27 +272,24 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
 				process.EnableRaisingEvents = true;
 				// process.Id is read when the event fires; the process object is kept, so the id
 				// is still available after exit.
-				process.Exited += (_, _) => OnProcessExited(process.Id, config);
+				process.Exited += (_, _) => OnProcessExited(process, config);
 			}
 		}
 
-		private void OnProcessExited(int processId, ProcessConfig config)
+		private void OnProcessExited(System.Diagnostics.Process process, ProcessConfig config)
 		{
 			lock (accessLock)
 			{
-				if (processes.TryGetValue(processId, out var mp))
+				var args = new ProcessExitEventArgsImpl
 				{
-					var args = new ProcessExitEventArgsImpl
-					{
-						ExitCode = mp.Process.HasExited ? mp.Process.ExitCode : -1
-					};
-					// The callback runs while accessLock is held, on the thread that raised the
-					// event, so calling back into this service blocks other threads until it
-					// returns.
-					config.OnProcessExit?.Invoke(args);
+					ExitCode = process.HasExited ? process.ExitCode : -1
+				};
+				// The callback is invoked even when the entry was already removed. It runs while
+				// accessLock is held, on the thread that raised the event, so calling back into
+				// this service blocks other threads until it returns.
+				config.OnProcessExit?.Invoke(args);
 
-					UnregisterProcess(processId);
-				}
+				UnregisterProcess(process.Id);
 			}
 		}
 
