@@ -149,9 +149,9 @@ namespace MELVENIX.Sesam.Results.AccumulationCommands.Accumulate
             };
 
             var serializedResults = JsonSerializer.Serialize(accumulatedResults, jsonOptions);
-            // Appending means an existing file at the path gets a second JSON array added, not
-            // replaced.
-            await File.AppendAllLinesAsync(outputFilePath, [serializedResults], ct);
+            // An existing file at the path is replaced, so the output always holds a single JSON
+            // array.
+            await File.WriteAllLinesAsync(outputFilePath, [serializedResults], ct);
 
             WriteToLogAndConsole($"Accumulated results serialized to: '{outputFilePath}'", LogLevel.Information);
         }
