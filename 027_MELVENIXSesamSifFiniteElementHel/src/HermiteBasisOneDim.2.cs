@@ -48,10 +48,10 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Helper
                 // with the opposite sign to the displacements 1 and 2.
                 result[1] = nodalValuesAtNode1[1] * N1(xi) - nodalValuesAtNode1[5] * N2(xi) + nodalValuesAtNode2[1] * N3(xi) - nodalValuesAtNode2[5] * N4(xi);
                 result[2] = nodalValuesAtNode1[2] * N1(xi) - nodalValuesAtNode1[4] * N2(xi) + nodalValuesAtNode2[2] * N3(xi) - nodalValuesAtNode2[4] * N4(xi);
-                // The rotation components are scaled only by the derivatives of the rotation shape
-                // functions DN2 and DN4, not by linear interpolation.
-                result[4] = nodalValuesAtNode1[4] * DN2(xi)[0] + nodalValuesAtNode2[4] * DN4(xi)[0];
-                result[5] = nodalValuesAtNode1[5] * DN2(xi)[0] + nodalValuesAtNode2[5] * DN4(xi)[0];
+                // The rotation components are the negated derivatives of the Hermite displacement
+                // fields above, using DN1 to DN4, not linear interpolation.
+                result[4] = -(nodalValuesAtNode1[2] * DN1(xi)[0] + nodalValuesAtNode2[2] * DN3(xi)[0]) + nodalValuesAtNode1[4] * DN2(xi)[0] + nodalValuesAtNode2[4] * DN4(xi)[0];
+                result[5] = -(nodalValuesAtNode1[1] * DN1(xi)[0] + nodalValuesAtNode2[1] * DN3(xi)[0]) + nodalValuesAtNode1[5] * DN2(xi)[0] + nodalValuesAtNode2[5] * DN4(xi)[0];
                 return result;
             }
             else
