@@ -42,8 +42,8 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Helper
         }
 
         /// <summary>
-        /// Hermite interpolation at the centre. At xi = 0 the weights are N1 = N3 = 0.5 and N2 = N4
-        /// = -0.25.
+        /// Hermite interpolation at the centre. At xi = 0 the weights are N1 = N3 = 0.5, N2 = 0.25 and
+        /// N4 = -0.25.
         /// </summary>
         public double[] Interpolate(double[] displacementAtNode1, double[] displacementAtNode2)
         {

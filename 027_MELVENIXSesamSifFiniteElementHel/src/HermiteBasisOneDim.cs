@@ -88,8 +88,8 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Helper
         /// <returns>Value of second basis function at point 'x'.</returns>
         private static double N2(Point x)
         {
-            // N2 is 0 at both ends and has unit xi-slope at xi = -1. At the centre it is -0.25.
-            return 0.25 * (-1 - x.X + x.X * (x.X * x.X));
+            // N2 is 0 at both ends and has unit xi-slope at xi = -1. At the centre it is 0.25.
+            return 0.25 * (1 - x.X - x.X * x.X + x.X * (x.X * x.X));
         }
         /// <summary>
         /// Third local hermite basis function.
@@ -108,7 +108,7 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Helper
         /// <returns>Value of fourth basis function at point 'x'.</returns>
         private static double N4(Point x)
         {
-            return 0.25 * (-1 + x.X + x.X * (x.X * x.X));
+            return 0.25 * (-1 - x.X + x.X * x.X + x.X * (x.X * x.X));
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Helper
         /// <returns>Value of the derivative of the second basis function at point 'x'.</returns>
         private static double[] DN2(Point x)
         {
-            return new[] { 0.25 * (-1 + 3 * (x.X * x.X)) };// dN_2/dx_1, dN_2/dx_2, dN_2/dx_3,...
+            return new[] { 0.25 * (-1 - 2 * x.X + 3 * (x.X * x.X)) };// dN_2/dx_1, dN_2/dx_2, dN_2/dx_3,...
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Helper
         /// <returns>Value of the derivative of the fourth basis function at point 'x'.</returns>
         private static double[] DN4(Point x)
         {
-            return new[] { 0.25 * (1 + 3 * (x.X * x.X)) };// dN_4/dx_1, dN_4/dx_2, dN_4/dx_3,...
+            return new[] { 0.25 * (-1 + 2 * x.X + 3 * (x.X * x.X)) };// dN_4/dx_1, dN_4/dx_2, dN_4/dx_3,...
         }
         #endregion Hermite basis functions
     }
