@@ -107,11 +107,11 @@ public class MfileHelper
         bool useFallbackWhenNoAmddamp, SparseSymmetricMatrix sparseMassMatrix, SparseSymmetricMatrix sparseStiffnessMatrix)
     {
         var sparseDampingMatrix = calculateDamping ? GetSparseMatrix(sesamMfile, "AMDDAMP").FillFullMatrix() : new SparseSymmetricMatrix(sparseMassMatrix.FullMatrix.GetLength(0), sparseStiffnessMatrix.FullMatrix.GetLength(1));
-        // When no AMDDAMP block is found the zero matrix created here is never used; the empty
-        // matrix is returned.
+        // When no AMDDAMP block is found the zero matrix created here is returned.
         if (sparseDampingMatrix.ListOfParts.Count < 1 & useFallbackWhenNoAmddamp)
         {
             var dampingMatrix3 = new SparseSymmetricMatrix(sparseMassMatrix.FullMatrix.GetLength(0), sparseStiffnessMatrix.FullMatrix.GetLength(1));
+            sparseDampingMatrix = dampingMatrix3;
         }
 
         return sparseDampingMatrix;
@@ -123,8 +123,8 @@ public class MfileHelper
         for (var i = 0; i < k.Count; i++)
         {
             var row = i / matrixDimension.Item2;
-            // Reorders the values from row order to column order; for 2 by 3 values 0 to 5 the
-            // result is 0, 3, 1, 4, 2, 5.
+            // Reorders the values from column order to the row order the matrix parts hold; for 2
+            // by 3 values 0 to 5 the result is 0, 2, 4, 1, 3, 5.
             var newIndex = (i * matrixDimension.Item1 + row) % (k.Count);
             result.Add(k[newIndex]);
         }
