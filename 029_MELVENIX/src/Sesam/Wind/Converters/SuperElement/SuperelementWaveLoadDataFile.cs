@@ -217,9 +217,9 @@ public class SuperelementWaveLoadDataFile(MfileHelper mFileHelper)
         }
         catch (Exception e)
         {
-            // Errors are logged and not rethrown, so the file can end up with a partly written
-            // matrix.
+            // Errors are logged and rethrown, so the caller still sees the failure.
             log?.Error("Exception in:WriteVtsFlex5MatrixWithoutDescriptionLine I => " + CallStack.Remove(e));
+            throw;
         }
     }
     private void WriteVtsFlex5MatrixWithoutDescriptionLine(StreamWriter writer, double[,] fullMatrix)
@@ -241,6 +241,7 @@ public class SuperelementWaveLoadDataFile(MfileHelper mFileHelper)
         catch (Exception e)
         {
             log?.Error("Exception in:WriteVtsFlex5MatrixWithoutDescriptionLine II => " + CallStack.Remove(e));
+            throw;
         }
     }
 
