@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.IO;
 using System.Reflection;
 using System.Windows;
 
@@ -74,6 +75,11 @@ namespace OBBEBEX.Commons.CrashReporting.Wpf
         {
             // UseShellExecute opens the report with the program associated with its file type,
             // instead of starting the path as an executable.
+            if (!File.Exists(ErrorReportPath))
+            {
+                return;
+            }
+
             Process.Start(new ProcessStartInfo(ErrorReportPath) { UseShellExecute = true });
         }
     }
