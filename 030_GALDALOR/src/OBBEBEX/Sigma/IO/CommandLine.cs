@@ -94,6 +94,12 @@ public class CommandLine
             // '-Param1:value1 ecc.' "-Param2:value2 ecc." "--Param3:value3 ecc." '/Param4:"value4 ecc."' → enclosing quotes will be ignored
             // Valid values can also contain whitespace such as "value1 ecc.", these must be enclosed in double quotes
             var parts = parameterRegex.Split(arg, 3);
+            if (parts.Length > 1 && parts[0].Length > 0)
+            {
+                // An unprefixed key=value or key:value has no empty leading part, so add one.
+                var keyValue = parameterRegex.Split(arg, 2);
+                parts = new[] { string.Empty, keyValue[0], keyValue[1] };
+            }
 
             // The part count decides the role: 1 is a value for the pending key, 2 is a key, and 3
             // is a key with its value.
