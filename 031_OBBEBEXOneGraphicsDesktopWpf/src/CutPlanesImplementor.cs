@@ -37,8 +37,9 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
             {
                 // Planes are converted to WPF types; a null value is passed through as null.
                 Invoke(() => cutPlaneGroup.CuttingPlanes = value is { } ? value.Select(ConvertFromPlaneToPlane3D).ToList() : null);
-                // Setting new planes leaves planesFlipped as it was, so new normals are not
-                // flipped even in And mode.
+                // New planes arrive unflipped, so the flag is reset and UpdatePlanes flips them
+                // when in And mode.
+                planesFlipped = planesFlipped && value is null;
                 UpdatePlanes();
             }
         }
