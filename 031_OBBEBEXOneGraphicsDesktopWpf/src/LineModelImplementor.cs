@@ -84,7 +84,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
 		public override Rect3D GetBounds()
 		{
 			var visual = (LinesVisual3D)this.VisualElement;
-			if (!this.IncludeInBounds)
+			if (!this.IncludeInBounds || visual.Points == null)
 			{
 				return Rect3D.Empty;
 			}
@@ -100,7 +100,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
 			// even when the result is empty.
 			var transform = this.Model.Transform;
 			var visual = (LinesVisual3D)this.VisualElement;
-			if (!this.IncludeInBounds)
+			if (!this.IncludeInBounds || visual.Points == null)
 			{
 				return Rect3D.Empty;
 			}
