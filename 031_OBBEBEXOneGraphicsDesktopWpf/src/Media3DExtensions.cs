@@ -140,7 +140,7 @@ public static class Media3DExtensions
             return pointCollection;
         }
 
-        PointCollection pointCollection1 = new(value.Select(p => p.ToMedia3D()));
+        PointCollection pointCollection1 = new(value.Select(p => p.ToWindows()));
         pointCollection1.Freeze();
         return pointCollection1;
     }
