@@ -104,13 +104,20 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
 
         public override OBBEBEX.One.Geometry.Rect3D GetBoundsWithTransformation()
         {
-            var bounds3D = modelElement.Geometry.Bounds.ToOne();
-            var tranformation3D = Model.Transform;
             if (!IncludeInBounds)
             {
                 return OBBEBEX.One.Geometry.Rect3D.Empty;
             }
-            return Invoke(() => tranformation3D.Transform(bounds3D));
+            var tranformation3D = Model.Transform;
+            return Invoke(() =>
+            {
+                var geometry3D = modelElement.Geometry;
+                if (geometry3D == null)
+                {
+                    return OBBEBEX.One.Geometry.Rect3D.Empty;
+                }
+                return tranformation3D.Transform(geometry3D.Bounds.ToOne());
+            });
         }
 
         protected override IEnumerable<Model3D> GetVisualModels()
