@@ -56,7 +56,13 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
                 else
                 {
                     var parentImplementor = Model?.Parent?.Implementor as CompositeModelImplementor;
-                    Invoke(() => parentImplementor?.ModelVisualElement.Children.Add(VisualElement));
+                    Invoke(() =>
+                    {
+                        if (parentImplementor != null && !parentImplementor.ModelVisualElement.Children.Contains(VisualElement))
+                        {
+                            parentImplementor.ModelVisualElement.Children.Add(VisualElement);
+                        }
+                    });
                 }
             }
         }
