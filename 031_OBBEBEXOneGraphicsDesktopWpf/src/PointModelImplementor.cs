@@ -38,7 +38,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
         {
             var implementor = (PointsVisual3D)VisualElement;
 
-            if (!IncludeInBounds)
+            if (!IncludeInBounds || implementor.Points == null)
             {
                 return Rect3D.Empty;
             }
@@ -52,7 +52,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
         {
             var tranformation3D = Model.Transform;
             var implementor = (PointsVisual3D)VisualElement;
-            if (!IncludeInBounds)
+            if (!IncludeInBounds || implementor.Points == null)
             {
                 return Rect3D.Empty;
             }
