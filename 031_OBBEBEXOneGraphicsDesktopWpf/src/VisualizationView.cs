@@ -389,8 +389,6 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
             {
                 exporter.Export(this.viewport, fileStream);
             }
-
-            Viewport3DExtensions.Export(this.viewport, fileName, null);
         }
 
         /// <summary>
