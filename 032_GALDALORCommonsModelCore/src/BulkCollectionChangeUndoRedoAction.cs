@@ -71,7 +71,7 @@ namespace GALDALOR.Commons.ModelCore
                         this.Target.AddOrReplaceRange(this.OldItems, this.OldStartingIndex);
                     }
                     // The inverse swaps old and new items and their indices.
-                    return new BulkCollectionChangeUndoRedoAction(this.Target, NotifyCollectionChangedAction.Replace, this.OldItems, this.NewItems, this.NewStartingIndex, this.OldStartingIndex, this.Command, oldVariablesBindings);
+                    return new BulkCollectionChangeUndoRedoAction(this.Target, NotifyCollectionChangedAction.Replace, this.OldItems, this.NewItems, this.OldStartingIndex, this.NewStartingIndex, this.Command, oldVariablesBindings);
             }
             throw new InvalidOperationException($"Unsupported collection change action: {this.Action}");
         }
