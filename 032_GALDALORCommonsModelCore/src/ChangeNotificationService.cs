@@ -233,11 +233,14 @@ public class ChangeNotificationService : IChangeNotificationServiceControl, ICha
     private void Enqueue(params IUpdatable[] dependents)
     {
         var messages = dependents.Select(r => new ChangeNotificationMessage(r)).ToArray();
+        foreach (ChangeNotificationMessage message in messages)
+        {
+            this.pendingUpdates.Add(message.Target);
+        }
         this.changeNotificationWorker.RequestNotifications(messages);
         foreach (ChangeNotificationMessage message in messages)
         {
             this.eventAggregator.Publish(new ObjectUpdateRequested(message.Target));
-            this.pendingUpdates.Add(message.Target);
         }
     }
 
@@ -539,9 +542,9 @@ public class ChangeNotificationService : IChangeNotificationServiceControl, ICha
         }
         else
         {
-            lock (this.pendingObjectsDetached)
+            lock (pendingObjectsAttached)
             {
-                lock (pendingObjectsAttached)
+                lock (this.pendingObjectsDetached)
                 {
                     this.pendingObjectsDetached.Add(workspaceObject);
                     // Detaching cancels a pending attach of the same object.
