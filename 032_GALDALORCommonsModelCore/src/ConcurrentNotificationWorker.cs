@@ -68,7 +68,13 @@ public class ConcurrentNotificationWorker<T> : IDisposable where T : class, IMes
     public void Stop()
     {
         this.mainTaskCancellationToken.Cancel();
-        this.mainTask?.Wait();
+        try
+        {
+            this.mainTask?.Wait();
+        }
+        catch (AggregateException e) when (e.InnerExceptions.All(x => x is OperationCanceledException))
+        {
+        }
     }
 
     private async Task ProcessNotifications()
