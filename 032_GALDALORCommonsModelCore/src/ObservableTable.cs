@@ -295,9 +295,9 @@ namespace GALDALOR.Commons.ModelCore
                 }
             }
 
-            // With rows present the getter already returns the new width, so this increment only
-            // matters for an empty table.
-            this.ColumnCount++;
+            // The cached field still holds the old width here (the getter above synced it), so the
+            // field itself is incremented.
+            this.columnCount++;
             var eventArgs = new NotifyTableChangedEventArgs(
                 this.GetPropertyName(),
                 NotifyTableChangedAction.AddColumn,
@@ -349,7 +349,7 @@ namespace GALDALOR.Commons.ModelCore
                 }
             }
 
-            this.ColumnCount--;
+            this.columnCount--;
             var eventArgs = new NotifyTableChangedEventArgs(
                 this.GetPropertyName(),
                 NotifyTableChangedAction.RemoveColumn,
@@ -582,7 +582,7 @@ namespace GALDALOR.Commons.ModelCore
                 this.rowsList[i].Insert(index, (T)column[i]);
             }
 
-            this.ColumnCount++;
+            this.columnCount++;
         }
 
         private void InsertRowAt(int index, ObservableCollection<T> row)
