@@ -84,9 +84,14 @@ namespace GALDALOR.Commons.ModelCore
                     return new TableChangedUndoRedoAction<T>(this.Target, e, null, null, this.Command, variableBindings);
 
                 case NotifyTableChangedAction.AddRow:
-                    // Only the single row at RowIndex is removed, so an AddRow event is assumed to
-                    // cover exactly one row.
-                    this.Target.RemoveRow(this.TableChangedEventArgs.RowIndex);
+                    // One row is removed at RowIndex for each row in NewItem, or a single row when
+                    // NewItem is not a list.
+                    var addedRows = this.TableChangedEventArgs.NewItem as System.Collections.IList;
+                    int removeCount = addedRows != null ? addedRows.Count : 1;
+                    for (int i = 0; i < removeCount; i++)
+                    {
+                        this.Target.RemoveRow(this.TableChangedEventArgs.RowIndex);
+                    }
 
                     // The added row moves into the old-item slot of the RemoveRow redo, so undoing
                     // that redo reinserts it.
@@ -111,8 +116,8 @@ namespace GALDALOR.Commons.ModelCore
                             this.Target.InsertRow(index++, rowItems);
                         }
 
-                        // The redo AddRow records only the first index, while the RemoveRow case
-                        // above may have reinserted several rows.
+                        // The redo AddRow records the first index and, as its new item, all the
+                        // rows reinserted above.
                         NotifyTableChangedEventArgs addEventArgs = new NotifyTableChangedEventArgs(this.TableChangedEventArgs.PropertyName, NotifyTableChangedAction.AddRow, this.TableChangedEventArgs.OldItem, null, this.TableChangedEventArgs.RowIndex, -1, this.TableChangedEventArgs.Flags);
 
                         return new TableChangedUndoRedoAction<T>(this.Target, addEventArgs, null, null, this.Command, variableBindings);
@@ -152,8 +157,8 @@ namespace GALDALOR.Commons.ModelCore
                     // Only the first element of OldItem is restored, so a replacement is assumed
                     // to cover one cell.
                     this.Target.SetItem(this.TableChangedEventArgs.RowIndex, this.TableChangedEventArgs.ColumnIndex, ((System.Collections.IList)this.TableChangedEventArgs.OldItem)[0]);
-                    // The returned event keeps the same old and new values as this one, so the
-                    // same cell value is written back when it runs.
+                    // The returned event swaps the old and new values of this one, so the
+                    // replacing cell value is written back when it runs.
                     NotifyTableChangedEventArgs replaceTableChangedEventArgs = new NotifyTableChangedEventArgs(this.TableChangedEventArgs.PropertyName, NotifyTableChangedAction.ReplaceElement, this.TableChangedEventArgs.OldItem, this.TableChangedEventArgs.NewItem, this.TableChangedEventArgs.RowIndex, this.TableChangedEventArgs.ColumnIndex, this.TableChangedEventArgs.Flags);
                     return new TableChangedUndoRedoAction<T>(this.Target, replaceTableChangedEventArgs, null, null, this.Command, variableBindings);
 
