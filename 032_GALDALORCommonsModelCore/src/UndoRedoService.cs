@@ -299,7 +299,7 @@ namespace GALDALOR.Commons.ModelCore
                 // Each command is trimmed of line breaks and joined into one journal entry, so a
                 // transaction is journalled as one block.
                 char[] trimChars = Environment.NewLine.ToCharArray();
-                var command = string.Join(Environment.NewLine, action.GetCommands().Select(a => a.Trim(trimChars)));
+                var command = string.Join(Environment.NewLine, action.GetCommands().Skip(this.transactionJournaledCommands.Count).Select(a => a.Trim(trimChars)));
 
                 if (this.journalService != null)
                 {
