@@ -228,9 +228,11 @@ namespace GALDALOR.Commons.ModelCore
             // dropped even when no action was recorded.
             this.clearedItems = null;
 
-            // Parent is dereferenced without a check, so a list built with the parameterless
-            // constructor throws here on its first change.
-            this.Parent.SetRootModified();
+            // A list built with the parameterless constructor has no parent to mark as modified.
+            if (this.Parent != null)
+            {
+                this.Parent.SetRootModified();
+            }
         }
 
         /// <summary>
