@@ -113,9 +113,10 @@ public sealed class DxfEntitiesParser
     {
         foreach (var point in polyline2D.Vertices.Select(v => v.Location))
         {
-            // Here the vertex location's own Z is used as the local elevation, unlike the
-            // lightweight case, which uses the entity elevation.
-            var transformedPoint = coordinatesTransformer.TransformToWcs(point, polyline2D.Normal, extrusionDirection);
+            // As in the lightweight case, the entity elevation is used as the local Z for every
+            // vertex before mapping to world coordinates.
+            var localCoordinates = new XYZ(point.X, point.Y, polyline2D.Elevation);
+            var transformedPoint = coordinatesTransformer.TransformToWcs(localCoordinates, polyline2D.Normal, extrusionDirection);
             section.AddPoint(CreatePoint(transformedPoint));
         }
     }
