@@ -229,12 +229,12 @@ namespace MELVENIX.Sesam.Sif.Decoder
         }
 
         /// <summary>
-        /// Clear shares Dispose, so files are deleted and all state is dropped. Because Dispose
-        /// runs its body only once, later calls do nothing.
+        /// Clear runs the same cleanup as Dispose, so files are deleted and all state is dropped.
+        /// It runs every time it is called.
         /// </summary>
         public void Clear()
         {
-            Dispose();
+            Dispose(disposing: true);
         }
 
         public long Count { get; private set; }
@@ -543,7 +543,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public void Dispose()
         {
-            // Guarded so that Dispose, Close and Clear run the cleanup at most once.
+            // Guarded so that Dispose and Close run the cleanup at most once.
             if (_isNotClosed)
             {
                 _isNotClosed = false;
