@@ -17,8 +17,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             int remainder = (4 - fileName.Length % 4) % 4;
             FileNameString = fileName.PadRight(fileName.Length + remainder);
-            NFIELD = 4 + (FileNameString.Length / 4);   // Length of the block data in 4 bytes convention.
-            SizeOfWrittenData = (NFIELD + 1) * 4;       // "+ 1" is because the NFIELD itself also uses 4 bytes
+            NFIELD = 2 + (FileNameString.Length / 4);   // Length of the block data in 4 bytes convention.
+            SizeOfWrittenData = (NFIELD + 3) * 4;       // "+ 3" covers the words written ahead of the counted block data
         }
 
         public string CHARWORD { get; private set; }
