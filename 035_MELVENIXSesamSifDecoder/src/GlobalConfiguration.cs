@@ -49,6 +49,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             }
             catch (Exception exception)
             {
+                _configuration ??= new SifDecoderConfiguration();
                 try
                 {
                     StreamWriter sw = new(new FileStream(_logFilename, FileMode.OpenOrCreate, FileAccess.ReadWrite));
