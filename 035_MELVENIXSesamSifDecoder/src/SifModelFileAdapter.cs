@@ -22,6 +22,10 @@ namespace MELVENIX.Sesam.Sif.Decoder
         private readonly string _backingStorageFolder;
         private ISifModelReader _sifModelReader;
         private bool _isNotClosed;
+        /// <summary>
+        /// Cards whose last block, the one that came with noMoreData, ReadAllBlock has returned.
+        /// </summary>
+        private readonly HashSet<string> _lastBlockReturned = new HashSet<string>();
         public ISuperElementHierarchy Hierarchy { get; private set; }
 
         public SifModelFileAdapter(string userFolder, FileInfo modelFileInfo, bool processSelectedDataTypes, SifFileType modelFileType = SifFileType.InputSifFile)
@@ -140,6 +144,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
         public void SetFirstTimeReadAll(string cardName)
         {
             string cardNameUpper = cardName.ToUpperInvariant().Trim();
+            _lastBlockReturned.Remove(cardNameUpper);
             if (_bucketIndexAdministration.GetTableLookUp(cardNameUpper, out IDataTypeTableLookUp<int> _))
             {
                 _modelFileAdministrator.SetFirstTimeReadAll(cardNameUpper);
@@ -267,12 +272,21 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             List<ISifData> cardBlock;
             bool noMoreData;
+            string cardNameUpper = name.ToUpperInvariant().Trim();
 
-            cardBlock = ReadAll(name, blocksize, out noMoreData);
-            // The final block is thrown away when noMoreData is set, even if it holds records.
-            if (noMoreData)
+            // The call after a last block that held records gives the empty list that ends the
+            // caller's loop.
+            if (_lastBlockReturned.Remove(cardNameUpper))
             {
                 return new List<ISifData>();
+            }
+
+            cardBlock = ReadAll(name, blocksize, out noMoreData);
+            // A final block that holds records, such as the one block of a card without index, is
+            // returned with them.
+            if (noMoreData && cardBlock.Count > 0)
+            {
+                _lastBlockReturned.Add(cardNameUpper);
             }
 
             return cardBlock;
@@ -280,16 +294,9 @@ namespace MELVENIX.Sesam.Sif.Decoder
 
         public List<double[]> ReadAllAsDoubleArrayBlock(string name, long blocksize)
         {
-            bool noMoreData;
-            List<ISifData> cardBlock = ReadAll(name, blocksize, out noMoreData);
+            List<ISifData> cardBlock = ReadAllBlock(name, blocksize);
 
             var cardValues = new List<double[]>(cardBlock.Count);
-            // As in ReadAllBlock, the block that sets noMoreData is returned empty.
-            if (noMoreData)
-            {
-                return new List<double[]>();
-            }
-
             foreach (var card in cardBlock)
             {
                 cardValues.Add(card.Data);
