@@ -71,7 +71,7 @@ namespace OBBEBEX.Sigma.Scripting
         {
             // Assemblies are searched last to first, so a later-loaded assembly wins over an
             // earlier one. Only visible types are returned.
-            foreach(var asm in assemblyProvider.GetAssemblies().Reverse())
+            foreach(var asm in GetAssemblies().Reverse())
             {
                 var foundType = asm.GetType(typeId);
 
@@ -102,7 +102,15 @@ namespace OBBEBEX.Sigma.Scripting
         /// <param name="ns"></param>
         public void InitializeNamespaceTypeCache(string ns)
         {
-            _InitializeNamespaceCache(ns);
+            lock (cacheLock)
+            {
+                if (usedNamespaceCaches == null)
+                {
+                    usedNamespaceCaches = new Dictionary<string, ILookup<string, Type>>();
+                }
+
+                _InitializeNamespaceCache(ns);
+            }
         }
 
         /// <summary>
