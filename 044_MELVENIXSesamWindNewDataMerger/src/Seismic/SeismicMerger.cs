@@ -62,7 +62,10 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
                 System.IO.File.Copy(Configuration.LFileToUpdate, tempWindFile);
 
                 // remove previous seismic loads
-                RemoveBNDisplNodesFromFile(Configuration.InternalNodeNumbersToApplySeismicLoadsTo, tempWindFile);
+                if (!RemoveBNDisplNodesFromFile(Configuration.InternalNodeNumbersToApplySeismicLoadsTo, tempWindFile))
+                {
+                    throw new ApplicationException("Removing previous seismic loads from the L-file failed.");
+                }
 
                 DateTime startTime = DateTime.Now;
                 if (UpdateLFile(tempWindFile, accelerationCards, displacementCards))
@@ -168,7 +171,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
                     }
 
                     //If other node than applied on is BNDISPL, then copy lines.
-                    while (line.StartsWith("BNDISPL"))
+                    while (line != null && line.StartsWith("BNDISPL"))
                     {
                         List<string> bnDisplLines = new() { line };
                         // Continuation lines of a card start with a space; the first line that
@@ -196,7 +199,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
 
                         // The line that ended the card may be the IEND card; it is kept aside and
                         // not copied, so that only one IEND is written, after all retained data.
-                        if (line!.StartsWith("IEND"))
+                        if (line != null && line.StartsWith("IEND"))
                         {
                             endOfData = line;
                         }
@@ -204,7 +207,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
 
                     // The BNDISPL and IEND lines are skipped here because they were already copied
                     // or kept aside above; any other line is copied unchanged.
-                    if (!line.StartsWith("BNDISPL") && !line.StartsWith("IEND"))
+                    if (line != null && !line.StartsWith("BNDISPL") && !line.StartsWith("IEND"))
                     {
                         streamWriter.WriteLine(line);
                     }
@@ -360,7 +363,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
         }
 
         /// <summary>
-        /// Errors while writing are logged and not rethrown, so a caller sees no failure from this
+        /// Errors while writing are logged and rethrown, so a caller sees the failure from this
         /// method.
         /// </summary>
         public static void AppendBnDisplCardsToFile(string fileToAppendTo, List<BNDispl> cards, bool excludeZeroAcceleration = true)
@@ -374,8 +377,9 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
             }
             catch (Exception e)
             {
-                // UpdateLFile still appends IEND and returns true after a failure logged here.
+                // The failure is passed on to the caller after logging.
                 Log.Error(Log.Debug(e));
+                throw;
             }
             finally
             {
@@ -400,6 +404,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
             catch (Exception e)
             {
                 Log.Error(Log.Debug(e));
+                throw;
             }
         }
 
