@@ -71,7 +71,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Wind
                             // line holds 7, so the steps run 5, 12, 19 and so on. For example,
                             // Start 0, Increment 0.1 and End 2.0 gives continuation lines starting
                             // at steps 5, 12 and 19.
-                            for (var increment = 5; discretization.Time.End >= discretization.Time.Start + increment * discretization.Time.Increment; increment += 7)
+                            for (var increment = 5; discretization.Time.End + discretization.Time.Increment / 2 >= discretization.Time.Start + increment * discretization.Time.Increment; increment += 7)
                             {
                                 writer.WriteLine(GetOneTiloOpt1Line(discretization, increment));
                             }
