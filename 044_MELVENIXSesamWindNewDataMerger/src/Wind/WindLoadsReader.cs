@@ -157,6 +157,7 @@ public class WindLoadsReader
         catch (Exception e)
         {
             Log.Error("RotateRecordRoundZ: Rotation error: ", e);
+            throw;
         }
         return result;
     }
