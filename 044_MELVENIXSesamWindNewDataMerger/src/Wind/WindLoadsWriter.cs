@@ -60,9 +60,10 @@ public class WindLoadsWriter
         }
         catch (Exception e)
         {
-            // Write errors are logged and not rethrown, so a failed write can leave a partly
-            // written file with no exception for the caller.
+            // Write errors are logged and rethrown, so the caller learns that the file may be
+            // only partly written.
             Log.Error(e);
+            throw;
         }
     }
 
@@ -88,6 +89,7 @@ public class WindLoadsWriter
         catch (Exception e)
         {
             Log.Error(e);
+            throw;
         }
         finally
         {
