@@ -253,8 +253,7 @@ public class WindMerger : WindOperatorBase
             }
         }
 
-        // A result of 0 means no marine-growth load cards were moved, or MoveLoads failed and
-        // swallowed the error.
+        // A result of 0 means no marine-growth load cards were moved.
         FoundMarineGrowthWeightLoads = lastLoadCaseNumber != 0;
         // Marine-growth load cases are numbered after everything already in the output, so the
         // final number is the sum of both.
@@ -406,6 +405,7 @@ public class WindMerger : WindOperatorBase
         catch (Exception error)
         {
             Log.Error(error);
+            throw;
         }
 
         return 0.0;
@@ -552,7 +552,14 @@ public class WindMerger : WindOperatorBase
                 // exactly one original step apart on the same element. The first card has already
                 // been written, so it is removed from the output.
                 cardsForNewFile.AddRange(InterpolateAllValuesInArrays(beLoad1CardHeap.First(), beLoad1CardHeap.Last(), GetNumberOfLoadCardsInInterpolation(originalTimeStep, targetTimeStep), BeLoad1InterpolationSpots));
-                cardsForNewFile.RemoveAt(0);
+                if (cardsForNewFile.Any())
+                {
+                    cardsForNewFile.RemoveAt(0);
+                }
+                else
+                {
+                    cardsForNewFile.Add(newBeLoad1Card);
+                }
                 // After this, the heap's first entry is the new card, so the next card is compared
                 // against it.
                 beLoad1CardHeap.RemoveAt(0);
@@ -592,8 +599,8 @@ public class WindMerger : WindOperatorBase
 
     internal static List<double[]> InterpolateAllValuesInArrays(double[] cardArray1, double[] cardArray2, int numberOfInterpolations, int[] interpolationSpots)
     {
-        // A zero count returns an empty list, not the two end cards. Callers then drop the first
-        // entry, so RemoveAt(0) in the callers would throw on that empty list.
+        // A zero count returns an empty list, not the two end cards. Callers drop the first
+        // entry only when the list is not empty, and otherwise write the new card themselves.
         if (cardArray1 == null || cardArray2 == null || numberOfInterpolations == 0 || interpolationSpots == null) return new List<double[]>();
         // The list holds the first card, then the inserted cards, then the second card, so callers
         // can drop the first card because it has already been written.
@@ -764,7 +771,14 @@ public class WindMerger : WindOperatorBase
             (newBnLoadCard[0] - (previousCard[0] + numberOfStepsInBetweenCards)).IsZero())
         {
             cardsForNewFile.AddRange(InterpolateAllValuesInArrays(previousCard, newBnLoadCard, GetNumberOfLoadCardsInInterpolation(originalTimeStep, targetTimeStep), BnLoadInterpolationSpots));
-            cardsForNewFile.RemoveAt(0);
+            if (cardsForNewFile.Any())
+            {
+                cardsForNewFile.RemoveAt(0);
+            }
+            else
+            {
+                cardsForNewFile.Add(newBnLoadCard);
+            }
         }
         else
         {
