@@ -32,13 +32,13 @@ public class FrameworkCommand : ExecutableCommandBase
     /// <inheritdoc />
     public override IExecutableTask GetExecutableTask()
     {
-        // The exit code is always ignored here regardless of the base property, and only the
+        // The exit code handling follows the base property, and only the
         // exclude filter is forwarded, leaving the task's include default.
         return new SesamExecutableTask<SesamExecutableContext>
         {
             Application = "Framework",
             DefaultExecutableName = "framework.exe",
-            IgnoreApplicationExitCode = true,
+            IgnoreApplicationExitCode = IgnoreApplicationExitCode,
             ShouldMoveOutputFiles = ShouldMoveOutputFiles,
             OutputFilesToExclude = OutputFilesToExclude
         };
