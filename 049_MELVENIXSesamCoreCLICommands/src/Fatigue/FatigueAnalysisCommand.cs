@@ -92,7 +92,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
             });
 
             this.OnExecuteAsync(async (ct) => {
-                await ExecuteAsync(ct);
+                return await ExecuteAsync(ct);
             });
         }
 
