@@ -263,6 +263,11 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
 
             ElementDisplacementCompletedMessage? completionMessage = null;
 
+            var displacementCompletedNode = new ActionNode<ElementDisplacementCompletedMessage>(m =>
+            {
+                completionMessage = m;
+            });
+
             var analysisStartNode = new MELVENIX.Sesam.Core.Workflow.Network.Nodes.ActionNode<TimeSeriesCompletedMessage>(c =>
             {
                 if (c.SizeOfTemporaryStorageBytes > 0)
@@ -290,8 +295,8 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
 
             var finalizationNode = new ActionNode<AggregatedFatigueCheckResult>(c =>
             {
-                // completionMessage is never assigned in this method, so as written the cleanup
-                // call is skipped. The null-conditional keeps the node from throwing.
+                // completionMessage is assigned when the displacement provider reports completion.
+                // The null-conditional keeps the node from throwing.
                 completionMessage?.DisplacementResultSource?.CleanUpFiles();
             });
 
@@ -301,6 +306,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                 analysisStartNode,
                 resultsNode,
                 checkPointIdLookupNode,
+                displacementCompletedNode,
                 finalizationNode,
                 GetTerminationNode(),
             ];
