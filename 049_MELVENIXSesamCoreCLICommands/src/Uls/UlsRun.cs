@@ -185,7 +185,7 @@ public class UlsRun : PostProcessingRun, IProvideWorkProgressInfo
 
     private IEnumerable<IExecutionAction> ReadJnlCommands(string ulsCommandFile)
     {
-        var ulsJnlFile = ulsCommandFile;
+        var ulsJnlFile = GetFilePath(ulsCommandFile);
         var actions = new List<IExecutionAction>();
         // An empty path is not an error here: with no file, the action list stays empty and only
         // the default buckling run below is added.
@@ -195,7 +195,8 @@ public class UlsRun : PostProcessingRun, IProvideWorkProgressInfo
             {
                 throw new FileNotFoundException($"ULS command (JNL) file not found: {ulsJnlFile}. Verify the UlsCommandFile path in the input specification.", ulsJnlFile);
             }
-            actions = LoadJnlCommands(ulsJnlFile).ToList();
+            // LoadJnlCommands resolves the path itself, so it gets the path as given.
+            actions = LoadJnlCommands(ulsCommandFile).ToList();
             // Options that belong to the UlsCommandFile itself are excluded from this validation,
             // since the file is read here only for its command sequence.
             var validationResult = UlsJnlValidator.ValidateCommandSequence(actions, false);
