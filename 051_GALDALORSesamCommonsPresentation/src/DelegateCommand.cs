@@ -211,7 +211,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
             {
                 param = (T)parameter;
             }
-            else
+            else if (parameter != null)
             {
                 param = (T)Convert.ChangeType(parameter, typeof(T), CultureInfo.CurrentCulture);
             }
