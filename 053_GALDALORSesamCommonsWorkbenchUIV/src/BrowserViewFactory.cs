@@ -76,7 +76,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             var orderedExtenderTypes = new List<Type>();
             foreach (var key in extenderDictionary.Keys)
             {
-                if (key.IsAssignableFrom(conceptType))
+                if (key.IsAssignableFrom(conceptType) && !orderedExtenderTypes.Any(x => key.IsAssignableFrom(x)))
                 {
                     // A registered base of this key is dropped so only the most derived matching
                     // keys remain; keys unrelated by inheritance are all kept, in dictionary
