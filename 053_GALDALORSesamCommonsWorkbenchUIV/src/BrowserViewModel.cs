@@ -1414,6 +1414,11 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
         private void SelectAll()
         {
+            if (WorkspaceViewModel == null)
+            {
+                return;
+            }
+
             // Parents are expanded so that every newly selected node can be seen in the tree.
             foreach (var child in WorkspaceViewModel.EnumerateChildren(true))
             {
@@ -1424,6 +1429,11 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
         private void SelectComplement()
         {
+            if (WorkspaceViewModel == null)
+            {
+                return;
+            }
+
             foreach (var child in WorkspaceViewModel.EnumerateChildren(true))
             {
                 // Only nodes about to become selected have their parents expanded; nodes being
