@@ -207,7 +207,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views {
         /// the extenders and the collection handler. The node should not be used after this.
         /// </summary>
         public void Cleanup() {
-            foreach (var child in Children) {
+            foreach (var child in allChildren ?? Children) {
                 child.Cleanup();
             }
 
@@ -663,8 +663,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views {
                 CompositeConcept parent = this.Concept as CompositeConcept;
                 // For sibling drops, a copy is checked against the parent of this node rather than
                 // this node.
-                if (mode != PropertyTools.DropPosition.DropAsChild && parent != null) {
-                    parent = parent.GetParent();
+                if (mode != PropertyTools.DropPosition.DropAsChild) {
+                    parent = this.Concept.GetParent();
                 }
 
                 // Copy is offered only if the target parent accepts every dragged type within its
@@ -826,7 +826,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views {
                 // target index, because removing it shifts the target up by one.
                 case PropertyTools.DropPosition.DropAfter when isFromTheSameParent: {
                         return droppedConceptCurrentIndex > targetDropIndex
-                            ? targetDropIndex + arrayElementAdjustment
+                            ? targetDropIndex + arrayElementAdjustment + 1
                             : targetDropIndex;
                     }
                 case PropertyTools.DropPosition.DropAfter: {
