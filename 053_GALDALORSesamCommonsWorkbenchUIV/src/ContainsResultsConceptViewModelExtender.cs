@@ -63,8 +63,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                         return results.AreResultsUpToDate;
                     }
 
-                    // An executed concept that holds no results still counts as out of date.
-                    return false;
+                    // An executed concept that holds no results counts as up to date.
+                    return true;
                 }
 
                 //This has to be checked last.
