@@ -48,11 +48,24 @@ public static class MenuShortcutBehavior
         element.Loaded += Element_Loaded;
         element.Unloaded += (s, _) =>
         {
-            // Only the dictionary entry is removed here. The InputBindings already added stay on
-            // the element.
-            if (s is FrameworkElement fe && RegisteredShortcuts.ContainsKey(fe))
+            // The InputBindings already added are removed from the element together with the
+            // dictionary entry.
+            if (s is FrameworkElement fe && RegisteredShortcuts.TryGetValue(fe, out List<InputBinding> shortcuts))
             {
+                foreach (InputBinding binding in shortcuts)
+                {
+                    fe.InputBindings.Remove(binding);
+                }
+
                 RegisteredShortcuts.Remove(fe);
+            }
+        };
+        element.Loaded += (s, _) =>
+        {
+            // Restores the shortcuts removed at unload when the element is loaded again.
+            if (s is FrameworkElement fe && !RegisteredShortcuts.ContainsKey(fe) && fe.DataContext is BrowserViewModel vm)
+            {
+                RegisterShortcuts(fe, vm);
             }
         };
     }
