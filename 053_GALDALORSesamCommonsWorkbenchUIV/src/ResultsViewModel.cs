@@ -158,6 +158,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                         {
                             // Results is wrapped in a one-item array so the view always binds to a
                             // sequence.
+                            SelectedSubResultSet = null;
                             Results = new[] { selectedResultSet.Results };
                         }
                         else
@@ -340,6 +341,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                         else
                         {
                             SelectedSubResultSet = null;
+                            Results = new[] { SelectedResultSet.Results };
                         }
                     }
 
@@ -423,6 +425,11 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                     selectedItemsSource,
                     selectedSubItemsSource);
 
+                if (dataSources == null)
+                {
+                    return;
+                }
+
                 // With no group items a single table is made; otherwise one table is made for each
                 // group item, all sharing the data source name.
                 if (dataSources.GroupItems == null)
@@ -457,7 +464,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                 var instanceType = SelectedResultSet != null
                                       ? (SelectedResultSet.Results != null
                                              ? SelectedResultSet.Results.GetType()
-                                             : SelectedSubResultSet.Results.GetType())
+                                             : (SelectedSubResultSet != null
+                                                    ? SelectedSubResultSet.Results.GetType()
+                                                    : SelectedConcept.GetType()))
                                       : SelectedConcept.GetType();
 
                 var propertyList = GetProperties(resultsViewProvider, instanceType, out bool isFlipped);
