@@ -91,7 +91,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 				var t = TypeHelper.FindBiggestCommonType(this.SelectedConcepts);
 				// Multiple selection shows a count and the common type name, through the localized
 				// format.
-				return this.FormatLocalizedString(LocalizationKeys.MultiSelectionFormatString, this.SelectedConcepts.Count(), t.Name);
+				return this.FormatLocalizedString(LocalizationKeys.MultiSelectionFormatString, this.SelectedConcepts.Count(), t?.Name);
 			}
 			set
 			{
