@@ -36,6 +36,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             if (eventAggregator != null)
             {
                 eventAggregator.Subscribe<WorkspaceChangedMessage>(this.WorkspaceChanged);
+                // With the filter on, a new selection changes which items are listed.
+                eventAggregator.Subscribe<SelectionChangedMessage>(m => { if (this.ShowErrorsAndWarningsForSelectedConcepts) this.Update(); });
                 // Validation and detach messages are marshalled to the UI thread because they
                 // change the observable StatusItems.
                 eventAggregator.Subscribe<ValidationErrorsChangedMessage>(m => dispatcherService.BeginInvoke(() => this.ValidationErrorsChanged(m)));
@@ -53,7 +55,22 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
         public StatusItem SelectedItem { get; set; }
 
-        public bool ShowErrorsAndWarningsForSelectedConcepts { get; set; }
+        private bool showErrorsAndWarningsForSelectedConcepts;
+
+        public bool ShowErrorsAndWarningsForSelectedConcepts
+        {
+            get { return this.showErrorsAndWarningsForSelectedConcepts; }
+            set
+            {
+                if (this.showErrorsAndWarningsForSelectedConcepts == value)
+                {
+                    return;
+                }
+
+                this.showErrorsAndWarningsForSelectedConcepts = value;
+                this.Update();
+            }
+        }
 
         public ObservableCollection<StatusItem> StatusItems { get; private set; }
 
