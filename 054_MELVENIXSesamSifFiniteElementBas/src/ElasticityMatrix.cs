@@ -126,9 +126,9 @@ public class ElasticityMatrix
         var C = misosel.Young / (1 - Math.Pow(misosel.Poiss, 2));
         var D12 = C * misosel.Poiss;
         var D33 = C * (1 - misosel.Poiss) * 0.5;
-        // The shear term is D33 divided by 1.2 and then scaled by shearConstant. Example:
-        // D33=76923.1 gives SS=64102.6, and with the default 5/6 the result is 53418.8.
-        var SS = D33 / 1.2;
+        // The shear term is D33 scaled by shearConstant. Example:
+        // D33=76923.1 gives SS=76923.1, and with the default 5/6 the result is 64102.6.
+        var SS = D33;
         // Isotropic membrane stresses
         DeltaShearMatrix[Index(1, 1, ld)] = C;
         DeltaShearMatrix[Index(1, 2, ld)] = D12;
