@@ -12,6 +12,21 @@ public class CachedKeyValueSortedDictionary<TKey, TValue> : SortedDictionary<TKe
     #region Fields
     private TKey _cachedKey;
     private TValue _cachedValue;
+    private bool _hasCachedKey;
+    #endregion
+
+    #region Properties
+    public new TValue this[TKey key]
+    {
+        get { return base[key]; }
+        set
+        {
+            base[key] = value;
+            _cachedKey = key;
+            _cachedValue = value;
+            _hasCachedKey = true;
+        }
+    }
     #endregion
 
     #region Methods
@@ -33,7 +48,7 @@ public class CachedKeyValueSortedDictionary<TKey, TValue> : SortedDictionary<TKe
 
         // A repeat of the last key found or added is answered from the cache and skips the tree
         // search. The keys are compared with object.Equals rather than the dictionary's comparer.
-        if (Equals(_cachedKey, key))
+        if (_hasCachedKey && Equals(_cachedKey, key))
         {
             value = _cachedValue;
             return true;
@@ -45,10 +60,17 @@ public class CachedKeyValueSortedDictionary<TKey, TValue> : SortedDictionary<TKe
             // value in place.
             _cachedKey = key;
             _cachedValue = value;
+            _hasCachedKey = true;
             return true;
         }
 
         return false;
+    }
+
+    public new bool Remove(TKey key)
+    {
+        _hasCachedKey = false;
+        return base.Remove(key);
     }
 
     public new void Add(TKey key, TValue value)
@@ -60,6 +82,7 @@ public class CachedKeyValueSortedDictionary<TKey, TValue> : SortedDictionary<TKe
         //Cache when inserted.
         _cachedKey = key;
         _cachedValue = value;
+        _hasCachedKey = true;
     }
     #endregion
 
