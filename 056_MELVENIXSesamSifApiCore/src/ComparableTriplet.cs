@@ -73,7 +73,7 @@ public readonly struct ComparableTriplet<T> : IComparable<ComparableTriplet<T>>,
         if (obj is ComparableTriplet<T> other)
         {
             // This uses T's own Equals, while the operators go through Comparer<T>.Default.
-            return X.Equals(other.X) && Y.Equals(other.Y) && Z.Equals(other.Z);
+            return EqualityComparer<T>.Default.Equals(X, other.X) && EqualityComparer<T>.Default.Equals(Y, other.Y) && EqualityComparer<T>.Default.Equals(Z, other.Z);
         }
 
         return false;
