@@ -16,8 +16,8 @@ namespace MELVENIX.Sesam.SifApi.Core {
             // -1) maps to (1, 0), and vertex 3 (0, 1) maps to (0, 0), which is consistent with the
             // reference triangle corners (-1,-1), (1,-1), (0,1).
             return new Point(xiEta.Id,
-                             0.25 * (4.0 / 3.0 - 2 * xiEta.X - xiEta.Y),
-                             0.25 * (4.0 / 3.0 + 2 * xiEta.X - xiEta.Y),
+                             0.25 * (1.0 - 2 * xiEta.X - xiEta.Y),
+                             0.25 * (1.0 + 2 * xiEta.X - xiEta.Y),
                              xiEta.Z);
         }
 
@@ -120,8 +120,20 @@ namespace MELVENIX.Sesam.SifApi.Core {
 
                 // 3 dimensional membranes and solids
                 case SesamFiniteElementType.IHEX:           // quadratic solid element
-                // IHEX corners here carry Ids 1 to 8, while its midside table uses Ids up to 20.
-                // The merged order therefore interleaves by these numbers as given.
+                // IHEX corners carry their Ids in the 20-node numbering, matching its midside
+                // table. The merged order therefore interleaves by these numbers as given.
+                return new List<Point>() {
+                   new Point(1,   -1.0,   -1.0,  -1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(3,    1.0,   -1.0,  -1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(5,    1.0,    1.0,  -1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(7,   -1.0,    1.0,  -1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(13,  -1.0,   -1.0,   1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(15,   1.0,   -1.0,   1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(17,   1.0,    1.0,   1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(19,  -1.0,    1.0,   1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                };
+
+
                 case SesamFiniteElementType.LHEX:           // 8-node linear solid element
                 return new List<Point>() {
                    new Point(1,   -1.0,   -1.0,  -1.0, Point.PointType.UnitDomainCartesianCoordinates),
@@ -136,6 +148,16 @@ namespace MELVENIX.Sesam.SifApi.Core {
 
 
                 case SesamFiniteElementType.IPRI:           // quadratic solid element
+                return new List<Point>() {
+                   new Point(1,   -1.0,   -1.0,  -1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(3,    1.0,   -1.0,  -1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(5,    0.0,    1.0,  -1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(10,  -1.0,   -1.0,   1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(12,   1.0,   -1.0,   1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                   new Point(14,   0.0,    1.0,   1.0, Point.PointType.UnitDomainCartesianCoordinates),
+                };
+
+
                 case SesamFiniteElementType.TPRI:           // 6-node linear solid element
                 return new List<Point>() {
                    new Point(1,   -1.0,   -1.0,  -1.0, Point.PointType.UnitDomainCartesianCoordinates),
