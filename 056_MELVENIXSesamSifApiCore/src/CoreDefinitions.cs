@@ -701,7 +701,7 @@ public partial class CoreDefinitions
 
     public static List<Point> GetUnitDomainLowerAndUpperCentreNaturalCoordinates(SesamFiniteElementType elementType)
     {
-        // Triangles use (0.5, 0.5) in-plane and quadrilaterals use (0, 0), each with z = -1 for
+        // Triangles use (1/3, 1/3) in-plane and quadrilaterals use (0, 0), each with z = -1 for
         // the lower point and z = +1 for the upper point.
         switch (elementType)
         {
@@ -713,7 +713,7 @@ public partial class CoreDefinitions
             // Shell
             case SesamFiniteElementType.FTAS:
             case SesamFiniteElementType.THTS:
-                return [new Point(idIn: 1, xIn: 1 / (double)2, yIn: 1 / (double)2, zIn: -1), new Point(idIn: 2, xIn: 1 / (double)2, yIn: 1 / (double)2, zIn: 1)];
+                return [new Point(idIn: 1, xIn: 1 / (double)3, yIn: 1 / (double)3, zIn: -1), new Point(idIn: 2, xIn: 1 / (double)3, yIn: 1 / (double)3, zIn: 1)];
             case SesamFiniteElementType.IQQE:
             case SesamFiniteElementType.LQUA:
             // In Area
@@ -743,7 +743,7 @@ public partial class CoreDefinitions
             // Shell
             case SesamFiniteElementType.FTAS:
             case SesamFiniteElementType.THTS:
-                return new Point(idIn: 1, xIn: 1 / (double)2, yIn: 1 / (double)2, zIn: 0);
+                return new Point(idIn: 1, xIn: 1 / (double)3, yIn: 1 / (double)3, zIn: 0);
             case SesamFiniteElementType.IQQE:
             case SesamFiniteElementType.LQUA:
             // In Area
