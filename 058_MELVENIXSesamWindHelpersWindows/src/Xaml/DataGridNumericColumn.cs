@@ -29,7 +29,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.Windows.Xaml
         {
             // Marking the event handled discards the text. The pattern tests only the newly typed
             // text, not the whole cell.
-            e.Handled = !new Regex(IntegerRegEx).IsMatch(e.Text);
+            e.Handled = e.Text != "-" && !new Regex(IntegerRegEx).IsMatch(e.Text);
         }
     }
 }
