@@ -115,9 +115,8 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
       {
         return false;
       }
-      // Equality compares hash codes only, so any object whose hash code matches counts as equal,
-      // even one of another type.
-      return GetHashCode() == other.GetHashCode();
+      // Equality compares the four channels, and only another Color can be equal.
+      return other is Color c && A == c.A && R == c.R && G == c.G && B == c.B;
     }
 
     /// <summary>
