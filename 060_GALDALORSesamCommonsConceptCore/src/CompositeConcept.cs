@@ -110,7 +110,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 					// proposed, e.g. two existing with Maximum 2 gives 3 and fails.
 					var count = parent.FindAll(c => c.GetType() == childType) // same type
 						.Count() + 1;
-					if (count < minInstances || count > maxInstances)
+					if (count > maxInstances)
 					{
 						if (throwException)
 						{
