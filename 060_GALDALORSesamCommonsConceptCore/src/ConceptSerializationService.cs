@@ -9,9 +9,11 @@ namespace GALDALOR.Sesam.Commons.ConceptCore;
 public class ConceptSerializationService : SerializationServiceBase
 {
    /// <summary>
-   /// The field is replaced on every call, so nothing is cached between calls.
+   /// The field is built on first use and reused by later calls.
    /// </summary>
    private XmlSerializer xmlSerializer;
+
+   private XmlSerializer xmlCollectionSerializer;
 
    public ConceptSerializationService(IJsonSerializer jsonSerializer,
                                       IObjectFactory objectFactory)
@@ -22,9 +24,9 @@ public class ConceptSerializationService : SerializationServiceBase
    protected override XmlSerializer GetXmlSerializer()
    {
       var xmlRoot = new XmlRootAttribute("Concept");
-      // A new XmlSerializer is built on every call with overrides and extra types. The runtime
-      // does not cache serializers built this way, so each call generates a fresh serializer.
-      xmlSerializer = new XmlSerializer(typeof(Concept),
+      // The XmlSerializer is built once with overrides and extra types and then kept, since the
+      // runtime does not cache serializers built this way.
+      xmlSerializer ??= new XmlSerializer(typeof(Concept),
                                         new XmlAttributeOverrides(),
                                         KnownTypes.ToArray(),
                                         xmlRoot,
@@ -36,7 +38,7 @@ public class ConceptSerializationService : SerializationServiceBase
    {
       // A null root uses the wrapper's own XmlRoot, which is the name DetectXmlCollection looks
       // for.
-      return new XmlSerializer(typeof(ConceptCollectionWrapper<Concept>),
+      return xmlCollectionSerializer ??= new XmlSerializer(typeof(ConceptCollectionWrapper<Concept>),
                                new XmlAttributeOverrides(),
                                KnownTypes.ToArray(),
                                null,
