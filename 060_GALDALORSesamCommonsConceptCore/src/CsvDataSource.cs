@@ -68,6 +68,12 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 if (em == null)
                 {
                     var rows = new List<List<string>>();
+                    if (!File.Exists(csvFileName))
+                    {
+                        em = rows;
+                        return em;
+                    }
+
                     using (var stream = File.OpenRead(csvFileName))
                     using (var reader = new CsvReader(stream, separator))
                     {
@@ -105,9 +111,9 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             }
 
             var s = Regex.Replace(inputString, @"[^a-zA-Z0-9_]", string.Empty);
-            // A header made only of stripped characters leaves an empty string here and this index
-            // throws.
-            if (char.IsDigit(s[0]))
+            // A header made only of stripped characters leaves an empty string here, which becomes
+            // a lone underscore.
+            if (s.Length == 0 || char.IsDigit(s[0]))
             {
                 s = "_" + s;
             }
