@@ -17,6 +17,7 @@ public class Debouncer
     private readonly int throttleInterval;
     private DateTime? lastInvokeTime;
     private ulong pendingInvocations;
+    private DateTime firstPendingTime;
     private readonly Lock lockObject = new();
 
     public Debouncer(
@@ -57,6 +58,10 @@ public class Debouncer
         }
 
         // Counts triggers since the last run; zero means a later tick does nothing.
+        if (pendingInvocations == 0)
+        {
+            firstPendingTime = DateTime.Now;
+        }
         pendingInvocations++;
 
         // Without a message loop the timer would never tick, so the callback runs at once on the
@@ -77,8 +82,7 @@ public class Debouncer
         // Force execution if we've been waiting too long
         if (pendingInvocations > 1 &&
             maxDelayMs > 0 &&
-            lastInvokeTime.HasValue &&
-            (DateTime.Now - lastInvokeTime.Value).TotalMilliseconds >= maxDelayMs)
+            (DateTime.Now - firstPendingTime).TotalMilliseconds >= maxDelayMs)
         {
             ExecuteCallback();
         }
