@@ -64,9 +64,11 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 		/// </summary>
 		public void UpdatePackageDependencies(IEnumerable<string> packages)
 		{
+			var parsedPackages = packages.Select(PackageDependency.Parse).ToList();
+
 			Dependencies.Packages.Clear();
 
-			Dependencies.Packages.AddRange(packages.Select(PackageDependency.Parse));
+			Dependencies.Packages.AddRange(parsedPackages);
 		}
 
 
