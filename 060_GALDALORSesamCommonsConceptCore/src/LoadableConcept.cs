@@ -155,6 +155,10 @@ public abstract class LoadableConcept : Concept, ILoadableConcept
             var ret = LoadCore(tokenSource.Token);
             LoadingCompleted(ret);
         }
+        catch (OperationCanceledException) when (tokenSource is {IsCancellationRequested: true})
+        {
+            LoadingCanceled();
+        }
         catch (Exception e)
         {
             LoadingFaulted ( e );
