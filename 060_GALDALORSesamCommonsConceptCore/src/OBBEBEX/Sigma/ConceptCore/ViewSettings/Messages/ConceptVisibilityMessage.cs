@@ -46,7 +46,6 @@ namespace OBBEBEX.Sigma.ConceptCore.ViewSettings.Messages {
                 return;
             }
 
-            this.Concept.Merge(other.Concept);
             this.Visibility = other.Visibility;
             this.sender = other.sender;
             this.Target = other.Target;
