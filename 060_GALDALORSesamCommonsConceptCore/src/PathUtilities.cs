@@ -35,9 +35,11 @@ public static class PathUtilities
             return false;
         }
 
-        // Prefix match on uppercased text makes the test case-insensitive, but "C:\\Data2" also
-        // matches a directory of "C:\\Data".
-        return d.ToUpper(System.Globalization.CultureInfo.CurrentCulture).StartsWith(directory.ToUpper(System.Globalization.CultureInfo.CurrentCulture));
+        // Prefix match on uppercased text makes the test case-insensitive; the prefix must end at a
+        // separator, so "C:\\Data2" does not match a directory of "C:\\Data".
+        string dir = directory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).ToUpper(System.Globalization.CultureInfo.CurrentCulture);
+        string du = d.ToUpper(System.Globalization.CultureInfo.CurrentCulture);
+        return du == dir || du.StartsWith(dir + Path.DirectorySeparatorChar);
     }
 
     /// <summary>
@@ -110,7 +112,7 @@ public static class PathUtilities
         int i = 0;
         // Stops at the shortest path; an empty list ends the loop at once and answers an empty
         // string.
-        while (parts.All(s => s.Length > i))
+        while (parts.Count > 0 && parts.All(s => s.Length > i))
         {
             string first = parts.First()[i];
 
