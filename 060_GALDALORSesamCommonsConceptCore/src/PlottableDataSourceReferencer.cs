@@ -52,9 +52,8 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                         // GetSubItemsSource can dereference them.
                         if (referencer.HasSubItems)
                         {
-                            // Throws if no group item is named SubItemsSource, because the lookup
-                            // result is dereferenced directly.
-                            SubItemsSourceType = GetSubItemsSource(referencer).ItemTypeName;
+                            // Left null if no group item is named SubItemsSource.
+                            SubItemsSourceType = GetSubItemsSource(referencer)?.ItemTypeName;
                         }
                     }
                 }
