@@ -62,7 +62,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 
         /// <summary>
         /// Guards the visible hash set and the visible list edits that mirror into it. The half
-        /// visible hash set is read and written without this lock.
+        /// visible hash set is read and written under this lock as well.
         /// </summary>
         private readonly object visibleConceptsLock = new();
 
@@ -429,9 +429,8 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             {
                 return c;
             }
-            // This rule looks only at BackgroundTopColor, even when no gradient is set. Its
-            // threshold is above 0.5, whereas IsBackgroundDark uses below 0.5.
-            return new OBBEBEX.One.Graphics.Color(BackgroundTopColor.A, BackgroundTopColor.R, BackgroundTopColor.G, BackgroundTopColor.B).ToHsv().Value > 0.5 ? Colors.Black : Colors.White; 
+            // This rule follows IsBackgroundDark, which considers the gradient setting.
+            return this.GetBackgroundContrastColor();
         }
 
         /// <summary>
@@ -482,8 +481,10 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         /// <returns><c>true</c> if the concept is half-visible; otherwise, <c>false</c>.</returns>
         public bool IsConceptHalfVisible(Concept concept)
         {
-            // Reads the half visible set without taking visibleConceptsLock.
-            return concept is IRenderable && this.halfVisibleConceptHashSet.Contains(concept);
+            lock (this.visibleConceptsLock)
+            {
+                return concept is IRenderable && this.halfVisibleConceptHashSet.Contains(concept);
+            }
         }
 
         /// <summary>
@@ -494,9 +495,8 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         {
             lock (this.visibleConceptsLock)
             {
-                // Returns the live set, not a copy. The lock covers only the return, so
-                // enumerating it while the set changes can throw.
-                return this.visibleConceptHashSet;
+                // Returns a copy taken under the lock, so later changes do not affect it.
+                return this.visibleConceptHashSet.ToList();
             }
         }
 
@@ -614,9 +614,9 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 // loop cannot disturb the enumeration.
                 foreach (var concept in concepts.Where(c => c is IRenderable).ToArray())
                 {
-                    // Every item is treated as part of a selection (showSelection true), which
-                    // affects how visual container parents are shown.
-                    SetVisibility(concept, visibilityState, true, true, null, false);
+                    // showSelection is passed through, which affects how visual container parents
+                    // are shown.
+                    SetVisibility(concept, visibilityState, true, showSelection, null, false);
                 }
             });
         }
@@ -769,7 +769,10 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             {
                 if (r.HasValue)
                 {
-                    this.halfVisibleConceptHashSet.Add(r.Value);
+                    lock (this.visibleConceptsLock)
+                    {
+                        this.halfVisibleConceptHashSet.Add(r.Value);
+                    }
                 }
             }
         }
@@ -1016,7 +1019,10 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 // reference adds its null value to the set.
                 foreach (Reference<Concept> item in e.NewItems)
                 {
-                    this.halfVisibleConceptHashSet.Add(item.Value);
+                    lock (this.visibleConceptsLock)
+                    {
+                        this.halfVisibleConceptHashSet.Add(item.Value);
+                    }
                     // Half visible changes are published with ShouldRequeue set to false, while
                     // visible changes requeue.
                     this.EventAggregator.Publish(new ConceptVisibilityChangedMessage { Sender = this, Concept = item.Value, IsVisible = true, ShouldRequeue = false });
@@ -1027,7 +1033,10 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             {
                 foreach (Reference<Concept> item in e.OldItems)
                 {
-                    this.halfVisibleConceptHashSet.Remove(item.Value);
+                    lock (this.visibleConceptsLock)
+                    {
+                        this.halfVisibleConceptHashSet.Remove(item.Value);
+                    }
                     this.EventAggregator.Publish(new ConceptVisibilityChangedMessage { Sender = this, Concept = item.Value, IsVisible = false, ShouldRequeue = false });
                 }
             }

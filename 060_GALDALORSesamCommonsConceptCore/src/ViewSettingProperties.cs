@@ -119,8 +119,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         }
 
         /// <summary>
-        /// Used by both IsBackgroundDark and GetBackgroundContrastColor(Color). The latter reads it
-        /// even when there is no gradient.
+        /// Read by IsBackgroundDark when a gradient is set.
         /// </summary>
         private Color backgroundTopColor;
         
