@@ -48,7 +48,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 			// Defaults to an empty path when the preference is unset.
 			dlg.InitialDirectory = GetPreferencesService().Get<string>(PreferenceKeys.UserTemplatesFolder, string.Empty);
 			// Creates the folder so the dialog opens in a folder that exists.
-			if (!Directory.Exists(dlg.InitialDirectory))
+			if (!string.IsNullOrEmpty(dlg.InitialDirectory) && !Directory.Exists(dlg.InitialDirectory))
 			{
 				Directory.CreateDirectory(dlg.InitialDirectory);
 			}
