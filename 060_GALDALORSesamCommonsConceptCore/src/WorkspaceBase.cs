@@ -1594,7 +1594,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             unitProvider.RegisterUnit(MassMomentOfInertia.PoundInchSquared, "lb*in^2");
             unitProvider.RegisterUnit(MassMomentOfInertia.PoundFootSquared * 1e3, "kips*ft^2");
             unitProvider.RegisterUnit(MassMomentOfInertia.PoundInchSquared * 1e3, "kips*in^2");
-            unitProvider.RegisterUnit(MassMomentOfInertia.PoundFootSquared * 3.2174049e-2, "slug*ft^2");
+            unitProvider.RegisterUnit(MassMomentOfInertia.PoundFootSquared * 32.174049, "slug*ft^2");
 
             // Each scale factor is built from the library's own length and time unit values. For
             // example, "mm^2*s" uses 0.001 × 0.001 × 1, which is 1e-6 of the base unit.
