@@ -370,9 +370,8 @@ public void SaveAndRestart()
         }
         try
         {
-            // OpenWrite does not truncate, so an existing longer file keeps trailing bytes beyond
-            // what is written.
-            using (FileStream fs = File.OpenWrite(fileName))
+            // Create truncates an existing file, so no trailing bytes of a longer file remain.
+            using (FileStream fs = File.Create(fileName))
             {
                 archivingService.Archive(fs, filesList);
             }
@@ -770,8 +769,14 @@ public void SaveAndRestart()
                                                             // and command-file steps do not become undoable
                                                             // actions.
                                                             undoRedoService.BeginSuspend();
-                                                            OpenCore(workspacePath, commandInputFile);
-                                                            undoRedoService.EndSuspend();
+                                                            try
+                                                            {
+                                                                OpenCore(workspacePath, commandInputFile);
+                                                            }
+                                                            finally
+                                                            {
+                                                                undoRedoService.EndSuspend();
+                                                            }
                                                         }
 
                                                         modelTransaction.Complete();
@@ -1325,10 +1330,13 @@ public void SaveAndRestart()
 
         try
         {
-            lockPath = Path.ChangeExtension(path, ".lock");
+            var newLockPath = Path.ChangeExtension(path, ".lock");
             // FileShare.None makes a second instance fail with IOException while this handle stays
             // open. The handle lives in lockFile until Unlock.
-            lockFile = File.Open(lockPath, FileMode.Create, FileAccess.Write, FileShare.None);
+            var newLockFile = File.Open(newLockPath, FileMode.Create, FileAccess.Write, FileShare.None);
+            Unlock();
+            lockPath = newLockPath;
+            lockFile = newLockFile;
             return true;
         }
         catch (IOException)
@@ -1538,9 +1546,14 @@ public void SaveAndRestart()
             return;
         }
 
-        // Close releases the previous lock file. The lock for the new path was already taken in
-        // IsLocked, so lockFile and lockPath now refer to the new file.
+        // The previous lock file was released when the lock for the new path was taken in
+        // IsLocked. The new lock is kept aside during Close so it stays held.
+        var newLockFile = lockFile;
+        var newLockPath = lockPath;
+        lockFile = null;
         Close();
+        lockFile = newLockFile;
+        lockPath = newLockPath;
         this.TraceLine("");
         this.TraceLocalizedLine(LocalizationKeys.OpeningWorkspace, path);
  
