@@ -22,7 +22,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 		/// Matches a newline together with the horizontal whitespace on either side of it, so every
 		/// line is trimmed. Example: "a  \n   b" becomes "a\nb".
 		/// </summary>
-		private static readonly Regex TrimExpression = new Regex(@"\n[^\S\n]*|[^\S\n]*\n", RegexOptions.Compiled);
+		private static readonly Regex TrimExpression = new Regex(@"[^\S\n]*\n[^\S\n]*", RegexOptions.Compiled);
 
 		private readonly object syncRoot = new object();
 		private string? currentCulture;
@@ -184,8 +184,8 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 						throw new FileNotFoundException($"Localization file missing for {assembly}.");
 					}
 				}
-			// Load can return true without adding anything when the assembly has neither a main
-			// file nor XML resources, so this throws.
+			// Load adds an entry, empty if needed, whenever it returns true, so this throws only
+			// when no entry is present.
 			if (AssemblyDictionaries.TryGetValue(assembly, out var d))
 				return d;
 			throw new InvalidOperationException($"Localization file missing for {assembly}.");
@@ -267,6 +267,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 						// Ignore
 					}
 				}
+				AssemblyDictionaries.TryAdd(assembly, new AssemblyDictionary());
 				return true;
 			}
 			catch (Exception ex)
