@@ -370,7 +370,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands
                 case "Is8":
                     return new HotspotAuxiliaryPointImpl
                     {
-                        pointOnOutline = int.Parse(pointName.Substring(2)),
+                        pointOnOutline = pointName == "Ip" ? 0 : int.Parse(pointName.Substring(2)),
                         x = xyz.X,
                         y = xyz.Y,
                         z = xyz.Z
