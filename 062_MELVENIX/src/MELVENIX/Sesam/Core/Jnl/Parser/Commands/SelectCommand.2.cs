@@ -12,6 +12,7 @@ using TreeNode = Antlr4.Runtime.Tree.ITree;
 using TermNode = Antlr4.Runtime.Tree.ITerminalNode;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using Antlr4.Runtime.Tree;
 
 namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands
@@ -181,27 +182,27 @@ namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands
         /// </summary>
         static IElementsSelection VisitElementsContainedInPlane([NotNull] ElementsContainedInPlaneContext context) =>
             new ElementsInsidePlane((ValueTuple.Create(
-                                        float.Parse(context.NumberPair(0).children[3].GetText()),
-                                        float.Parse(context.NumberPair(0).children[5].GetText()),
-                                        float.Parse(context.NumberPair(0).children[7].GetText())),
-                                    (float.Parse(context.NumberPair(1).children[3].GetText()),
-                                        float.Parse(context.NumberPair(1).children[5].GetText()),
-                                        float.Parse(context.NumberPair(1).children[7].GetText())),
-                                    (float.Parse(context.NumberPair(2).children[3].GetText()),
-                                        float.Parse(context.NumberPair(2).children[5].GetText()),
-                                        float.Parse(context.NumberPair(2).children[7].GetText()))));
+                                        float.Parse(context.NumberPair(0).children[3].GetText(), CultureInfo.InvariantCulture),
+                                        float.Parse(context.NumberPair(0).children[5].GetText(), CultureInfo.InvariantCulture),
+                                        float.Parse(context.NumberPair(0).children[7].GetText(), CultureInfo.InvariantCulture)),
+                                    (float.Parse(context.NumberPair(1).children[3].GetText(), CultureInfo.InvariantCulture),
+                                        float.Parse(context.NumberPair(1).children[5].GetText(), CultureInfo.InvariantCulture),
+                                        float.Parse(context.NumberPair(1).children[7].GetText(), CultureInfo.InvariantCulture)),
+                                    (float.Parse(context.NumberPair(2).children[3].GetText(), CultureInfo.InvariantCulture),
+                                        float.Parse(context.NumberPair(2).children[5].GetText(), CultureInfo.InvariantCulture),
+                                        float.Parse(context.NumberPair(2).children[7].GetText(), CultureInfo.InvariantCulture))));
 
         static IElementsSelection VisitElementsContainedInVolume([NotNull] ElementsContainedInVolumeContext context) =>
             new ElementsInsideVolume((ValueTuple.Create(
-                                         float.Parse(context.NumberPair(0).children[3].GetText()),
-                                         float.Parse(context.NumberPair(0).children[5].GetText()),
-                                         float.Parse(context.NumberPair(0).children[7].GetText())),
-                                     (float.Parse(context.NumberPair(1).children[3].GetText()),
-                                         float.Parse(context.NumberPair(1).children[5].GetText()),
-                                         float.Parse(context.NumberPair(1).children[7].GetText())),
-                                     (float.Parse(context.NumberPair(2).children[3].GetText()),
-                                         float.Parse(context.NumberPair(2).children[5].GetText()),
-                                         float.Parse(context.NumberPair(2).children[7].GetText()))));
+                                         float.Parse(context.NumberPair(0).children[3].GetText(), CultureInfo.InvariantCulture),
+                                         float.Parse(context.NumberPair(0).children[5].GetText(), CultureInfo.InvariantCulture),
+                                         float.Parse(context.NumberPair(0).children[7].GetText(), CultureInfo.InvariantCulture)),
+                                     (float.Parse(context.NumberPair(1).children[3].GetText(), CultureInfo.InvariantCulture),
+                                         float.Parse(context.NumberPair(1).children[5].GetText(), CultureInfo.InvariantCulture),
+                                         float.Parse(context.NumberPair(1).children[7].GetText(), CultureInfo.InvariantCulture)),
+                                     (float.Parse(context.NumberPair(2).children[3].GetText(), CultureInfo.InvariantCulture),
+                                         float.Parse(context.NumberPair(2).children[5].GetText(), CultureInfo.InvariantCulture),
+                                         float.Parse(context.NumberPair(2).children[7].GetText(), CultureInfo.InvariantCulture))));
 
         /// <summary>
         /// The node number is expected at child position 4. Non-numeric text there throws.
@@ -268,7 +269,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands
         /// of the coordinate slots used for planes and volumes.
         /// </summary>
         internal static (float, float) ParseNumberPair(NumberPairContext numPairContext) =>
-            (float.Parse(numPairContext.children[3].GetText()),
-             float.Parse(numPairContext.children[5].GetText()));
+            (float.Parse(numPairContext.children[3].GetText(), CultureInfo.InvariantCulture),
+             float.Parse(numPairContext.children[5].GetText(), CultureInfo.InvariantCulture));
     }
 }
