@@ -36,9 +36,8 @@ public class JnlCommandHelper
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static string SerializeCommandsInJsonFormat(List<IExecutionAction> commands)
     {
-        // Wraps the list in an object with an "Actions" property, so the JSON root is an object
-        // and not an array.
-        return JsonConvert.SerializeObject(new { Actions = commands }, GetSerializerSettings());
+        // Serializes the list directly, so the JSON root is an array.
+        return JsonConvert.SerializeObject(commands, GetSerializerSettings());
     }
 
     /// <summary>
@@ -49,7 +48,7 @@ public class JnlCommandHelper
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static List<IExecutionAction> DeserializeCommandsFromJsonFormat(string commandsInJsonFormat)
     {
-        // Expects a bare JSON array, which is not the object shape that
+        // Expects a bare JSON array, which is the shape that
         // SerializeCommandsInJsonFormat writes.
         return JsonUtilities.DeserializeFromString<List<IExecutionAction>>(commandsInJsonFormat);
     }
