@@ -210,7 +210,7 @@ public class JnlCommandVisitor : JnlBaseVisitor<object>
         {
             // The start value comes first, and any values listed on file are appended after it in
             // parse order.
-            timeSeriesList = [this.Visit(timeStartContext) as string];
+            timeSeriesList = [$"{this.Visit(timeStartContext.number())}"];
             var timeSeriesOnFileContext = timeStartContext.timeSeriesOnFile();
             if (timeSeriesOnFileContext != null)
             {
