@@ -43,7 +43,7 @@ public class OpenApiVerbTests
             Assert.Contains(lines, l => l.Contains($"Now listening on: {url}"));
             // A gRPC client starts a fatigue run through the composed fatigue command; the run stops at the
             // refused licence check before its analysis network exists, so there is no progress to report,
-            // and one run is all the service takes.
+            // and once it has ended the service takes the next run.
             using var channel = GrpcChannel.ForAddress(url, new GrpcChannelOptions { HttpHandler = new GrpcWebHandler(new HttpClientHandler()) { HttpVersion = HttpVersion.Version11 } });
             var client = new FatigueService.FatigueServiceClient(channel);
             var input = new FatigueAnalysisInput { Options = new ExecutionOptions { WorkingDirectory = start.WorkingDirectory }, RunScreeningCheck = true };
@@ -51,7 +51,14 @@ public class OpenApiVerbTests
             Assert.Equal("Fatigue analysis started.", started.Message);
             Assert.True(Guid.TryParse(started.WorkId, out _));
             Assert.Equal(-1, client.GetWorkStatus(new WorkStatusRequest { WorkId = started.WorkId }).StatusCode);
-            Assert.StartsWith("A run is in progress.", client.Run(input).Message);
+            var next = client.Run(input);
+            for (var i = 0; i < 50 && next.Message.StartsWith("A run is in progress."); i++)
+            {
+                Thread.Sleep(100);
+                next = client.Run(input);
+            }
+
+            Assert.Equal("Fatigue analysis started.", next.Message);
         }
         finally
         {

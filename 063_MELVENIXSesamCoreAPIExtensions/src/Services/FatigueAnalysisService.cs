@@ -27,7 +27,7 @@ public class FatigueAnalysisService : FatigueService.FatigueServiceBase
     public override async Task<WorkStatusInfo> Run(FatigueAnalysisInput fatigueInput, ServerCallContext context)
     {
         await Task.CompletedTask;
-        if (currentFatigueTask != null)
+        if (currentFatigueTask != null && !currentFatigueTask.IsCompleted)
         {
             Console.Error.WriteLine("A run is in progress. No fatigue run may be started while another run is in progress.");
             return new WorkStatusInfo { Message = "A run is in progress. No fatigue run may be started while another run is in progress.", StatusCode = -1 };
