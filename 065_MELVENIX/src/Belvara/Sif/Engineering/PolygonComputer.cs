@@ -476,6 +476,6 @@ public class PolygonComputer
 
         bool hasBranches = branches.Count > 0;
 
-        return (isClosed, hasBranches, hasClosedLoops, branches, closedLoops);
+        return (isClosed, hasClosedLoops, hasBranches, branches, closedLoops);
     }
 }
