@@ -32,10 +32,10 @@ public static class SVDPilot
         var UtB = svd.U.TransposeThisAndMultiply(b);
         // U may be full, with more rows than s has entries; only the first s.Count components of
         // U^T b are used.
-        int colCount = s.Count;
+        int colCount = A.ColumnCount;
         var result = Vector<double>.Build.Dense(colCount);
 
-        for (int i = 0; i < colCount; i++)
+        for (int i = 0; i < s.Count; i++)
             result[i] = UtB[i] * filteredS[i];
 
         var x = svd.VT.TransposeThisAndMultiply(result);
