@@ -75,9 +75,8 @@ namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 						}
 						catch (Exception e)
 						{
-							// A failing step is recorded but not rethrown, so the chain goes on
-							// with the previous result as input.
-							Fail(executionContext, e.Message, e);
+							// A failing step is recorded and rethrown, so the chain stops here.
+							throw Fail(executionContext, e.Message, e);
 						}
 
 						input = result;
