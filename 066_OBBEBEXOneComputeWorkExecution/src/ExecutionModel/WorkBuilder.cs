@@ -29,7 +29,7 @@ namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 				return true;
 			}
 
-			if (workItem is SequentialWork)
+			if (workItem is SequentialWork || workItem is WorkUnit)
 			{
 				return true;
 			}
@@ -55,8 +55,8 @@ namespace OBBEBEX.One.Compute.WorkExecution.ExecutionModel
 				case SequentialWork sequentialWork:
 					return new SequentialWorkExecutor(sequentialWork, this);
 
-				// CanBuild does not list WorkUnit, so a WorkUnit that no chained builder accepts
-				// fails CanBuild but still builds here.
+				// CanBuild lists WorkUnit, so a WorkUnit builds here even when no chained builder
+				// accepts it.
 				case WorkUnit workUnit:
 					return new WorkUnitExecutor(workUnit, this);
 
