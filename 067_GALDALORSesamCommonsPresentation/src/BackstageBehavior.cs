@@ -16,6 +16,8 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
     {
         private readonly RibbonBehavior root;
 
+        private readonly Dictionary<ControlViewModel, object> controls = new Dictionary<ControlViewModel, object>();
+
         public BackstageBehavior(RibbonBehavior root)
         {
             this.root = root;
@@ -39,7 +41,9 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
         {
             foreach (ControlViewModel controlViewModel in controlViewModels)
             {
-                base.AssociatedObject.Items.Add(controlViewModel.CreateControl(root));
+                object control = controlViewModel.CreateControl(root);
+                controls[controlViewModel] = control;
+                base.AssociatedObject.Items.Add(control);
             }
         }
 
@@ -82,9 +86,10 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
                 // OnRemoving is called before the lookup, even when no matching item is found to
                 // remove.
                 controlViewModel.OnRemoving(root);
-                // The search uses the view model's Label, not the created control, so nothing is
-                // removed unless the items collection holds that label.
-                int index = base.AssociatedObject.Items.IndexOf(controlViewModel.Label);
+                // The search uses the control created for the view model, so nothing is removed
+                // unless the items collection still holds that control.
+                int index = controls.TryGetValue(controlViewModel, out object control) ? base.AssociatedObject.Items.IndexOf(control) : -1;
+                controls.Remove(controlViewModel);
                 if (index != -1)
                 {
                     base.AssociatedObject.Items.RemoveAt(index);
