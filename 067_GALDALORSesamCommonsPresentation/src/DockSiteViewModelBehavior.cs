@@ -154,7 +154,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
 
         private static void OnDockSiteWindowRegistered(object sender, DockingWindowEventArgs e)
         {
-            if (!(sender is DockSite))
+            if (!(sender is DockSite dockSite))
             {
                 return;
             }
@@ -170,6 +170,16 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
             if (string.IsNullOrEmpty(window.Name) && window.DataContext is IContentViewModel contentViewModel)
             {
                 window.Name = contentViewModel.GetType().Name;
+            }
+            if (!dockSite.IsLoaded)
+            {
+                IList<DockingWindow> obj = dockSite.GetValue(WindowsPendingOpenProperty) as IList<DockingWindow>;
+                if (obj == null)
+                {
+                    obj = new List<DockingWindow>();
+                    dockSite.SetValue(WindowsPendingOpenProperty, obj);
+                }
+                obj.Add(window);
             }
         }
 
