@@ -75,10 +75,25 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
                         EnsureGroupIcon(groupForGallery);
                     }
                     break;
-                // Reset, Replace and Move are ignored, so after such a change the group's items no
-                // longer mirror the view model.
+                // Reset, Replace and Move rebuild the group's items from the view model.
                 case NotifyCollectionChangedAction.Remove:
                     RemoveControls(e.OldItems!.Cast<ControlViewModel>());
+                    break;
+                case NotifyCollectionChangedAction.Reset:
+                case NotifyCollectionChangedAction.Replace:
+                case NotifyCollectionChangedAction.Move:
+                    if (AssociatedObject.DataContext is GroupViewModel groupForRebuild)
+                    {
+                        // The controls shown so far release their registrations before they are
+                        // rebuilt, so no id or shortcut is left behind or registered twice.
+                        foreach (var shown in AssociatedObject.Items.OfType<FrameworkElement>().Select(x => x.DataContext).OfType<ControlViewModel>().ToList())
+                        {
+                            shown.OnRemoving(root);
+                        }
+                        AssociatedObject.Items.Clear();
+                        AddControls(groupForRebuild.Items);
+                        EnsureGroupIcon(groupForRebuild);
+                    }
                     break;
             }
         }
@@ -90,6 +105,8 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
                 // Unsubscribing from the old collection stops its changes from reaching a group
                 // that is now bound to a different view model.
                 oldViewModel.Items.CollectionChanged -= OnCollectionChanged;
+                RemoveControls(oldViewModel.Items);
+                AssociatedObject.Items.Clear();
             }
 
             if (e.NewValue is not GroupViewModel viewModel)
