@@ -151,6 +151,9 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
                 // Backstage is read from the old view model at unsubscribe time, so replacing
                 // Backstage while it is bound leaves the handler on the earlier collection.
                 oldViewModel.Backstage.Items.CollectionChanged -= OnBackstageItemsChanged;
+                ResetTabs();
+                ResetTabPanelItems();
+                ResetContextualTabGroups();
             }
             if (e.NewValue is not RibbonViewModel viewModel)
             {
@@ -162,8 +165,8 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
             viewModel.ContextualTabGroups.CollectionChanged += OnContextualTabGroupsChanged;
             viewModel.PropertyChanged += OnViewModelPropertyChanged;
             viewModel.Backstage.Items.CollectionChanged += OnBackstageItemsChanged;
-            // The existing ribbon content is not cleared first, so binding a second view model
-            // adds to what the first one built.
+            // Tabs, tab panel items and contextual tab groups built from a previous view model are
+            // cleared above before the new ones are added.
             SetApplicationMenu(viewModel.Backstage);
             AddTabs(viewModel.Tabs);
             AddTabPanelItems(viewModel.TabPanelItems);
@@ -219,10 +222,13 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
             foreach (var item in items)
             {
                 item.OnRemoving(this);
-                var idx = AssociatedObject.TabPanelItems.IndexOf(item.Label);
-                // Looks the item up by Label. If it is not found, the index is -1 and RemoveAt
-                // throws.
-                AssociatedObject.TabPanelItems.RemoveAt(idx);
+                var control = AssociatedObject.TabPanelItems.OfType<FrameworkElement>().FirstOrDefault(x => x.DataContext == item);
+                // Looks the control up by its DataContext and skips the item if none is found.
+                if (control is null)
+                {
+                    continue;
+                }
+                AssociatedObject.TabPanelItems.Remove(control);
             }
         }
 
