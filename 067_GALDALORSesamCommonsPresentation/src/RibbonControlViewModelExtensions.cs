@@ -121,7 +121,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro {
         }
         /// <summary>
         /// DataContext is set to viewModel.DataContext, not to the view model, so the Id binding
-        /// below resolves against that object. MinWidth, ItemTemplate and the screen tips are
+        /// below names the view model as its Source. MinWidth, ItemTemplate and the screen tips are
         /// copied once and do not follow later changes.
         /// </summary>
         private static ActiproSoftware.Windows.Controls.Ribbon.Controls.ComboBox CreateControl(Ribbon.ComboBoxViewModel viewModel, RibbonBehavior ribbonBehavior) {
@@ -133,7 +133,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro {
                 ScreenTipDescription = viewModel.ScreenTipDescription
             };
 
-            result.SetBinding(ActiproSoftware.Windows.Controls.Ribbon.Controls.Primitives.ControlBase.IdProperty, new System.Windows.Data.Binding(nameof(viewModel.Id)));
+            result.SetBinding(ActiproSoftware.Windows.Controls.Ribbon.Controls.Primitives.ControlBase.IdProperty, new System.Windows.Data.Binding(nameof(viewModel.Id)) { Source = viewModel });
 
             // These attached properties hand the item source, the selection path and the converter
             // to ComboBoxBehavior, which does the item binding.
