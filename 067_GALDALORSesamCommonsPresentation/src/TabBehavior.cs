@@ -66,6 +66,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
             if (e.OldValue is TabViewModel oldTabViewModel)
             {
                 oldTabViewModel.Groups.CollectionChanged -= OnGroupsCollectionChanged;
+                RemoveGroups(oldTabViewModel.Groups);
             }
 
             // A null or non-tab DataContext leaves the tab without a subscription and adds
