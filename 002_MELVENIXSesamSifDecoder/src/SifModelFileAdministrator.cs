@@ -53,12 +53,13 @@ namespace MELVENIX.Sesam.Sif.Decoder
             {
                 if (sd.TextList != null)
                 {
+                    int lineNumber = 0;
                     foreach (string t in sd.TextList)
                     {
                         text += t;
-                        // Comparing with Last() is by value for strings, so a line equal to the
-                        // last line also gets no break after it.
-                        if (t != sd.TextList.Last())
+                        lineNumber++;
+                        // Compares by position, so only the last line gets no break after it.
+                        if (lineNumber < sd.TextList.Count)
                         {
                             text += Environment.NewLine;
                         }
