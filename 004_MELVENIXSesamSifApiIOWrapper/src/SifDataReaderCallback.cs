@@ -598,9 +598,10 @@ namespace MELVENIX.Sesam.SifApi.IO.Wrapper
             // it is recovered instead of wrapping it again.
             CppClassHandler<MELVENIX.Sesam.SifApi.Core.ISifDataReader>.AddDowncasting((long handle, bool performUpcast) =>
             {
-                if (converterFromISifDataReaderToSifDataReaderCallback.Invoke(handle) != 0)
+                long callbackHandle = converterFromISifDataReaderToSifDataReaderCallback.Invoke(handle);
+                if (callbackHandle != 0)
                 {
-                    var managed = new global::MELVENIX.Sesam.SifApi.IO.Wrapper.SifDataReaderCallback(new MELVENIX.Sesam.Marshalling.CppHandle(handle));
+                    var managed = new global::MELVENIX.Sesam.SifApi.IO.Wrapper.SifDataReaderCallback(new MELVENIX.Sesam.Marshalling.CppHandle(callbackHandle));
                     // Set before GetISifDataReaderImpl so that, if no managed target is found, the
                     // returned wrapper can still forward calls through the interface handle.
                     managed.handleISifDataReader = handle;
