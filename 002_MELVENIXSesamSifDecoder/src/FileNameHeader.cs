@@ -22,10 +22,10 @@ public class FileNameHeader : BaseHeader, IFileNameHeader
         // The name is padded with spaces up to the next multiple of 4.
         int modulo = fileName.Length % CoreDefinitions.Four;
         FileNameString = fileName.PadRight(fileName.Length + (CoreDefinitions.Four - modulo) % CoreDefinitions.Four);
-        // NFIELD is 4 plus the number of whole name words, and integer division drops any partial
-        // word. Example: a name of 8 characters gives NFIELD 6 and 28 bytes of written data.
-        NFIELD = 4 + (FileNameString.Length/CoreDefinitions.Four);
-        SizeOfWrittenData = (NFIELD + 1) * CoreDefinitions.Four;
+        // NFIELD counts itself, CHARWORD and the name words, as Create reads it. Example: a name of
+        // 8 characters gives NFIELD 4 and 28 bytes of written data.
+        NFIELD = 2 + (FileNameString.Length/CoreDefinitions.Four);
+        SizeOfWrittenData = (NFIELD + 3) * CoreDefinitions.Four;
     }
 
     public string CHARWORD { get; private set; }
