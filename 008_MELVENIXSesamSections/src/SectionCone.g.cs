@@ -36,7 +36,7 @@ namespace MELVENIX.Sesam.Sections
                 long tryDowncastHandle = converterFromSectionToSectionCone.Invoke(handle);
                 if (tryDowncastHandle != 0)
                 {
-                    SectionCone instance = (CppClassHandler<SectionCone>.TryDowncast(tryDowncastHandle, false) ?? new SectionCone(new CppHandle(handle)));
+                    SectionCone instance = (CppClassHandler<SectionCone>.TryDowncast(tryDowncastHandle, false) ?? new SectionCone(new CppHandle(tryDowncastHandle)));
                     instance.handleSection = handle;
                     return instance;
                 }

@@ -47,7 +47,7 @@ namespace MELVENIX.Sesam.Sections
                 long tryDowncastHandle = converterFromSectionToSectionDoubleWebPlateGirder.Invoke(handle);
                 if (tryDowncastHandle != 0)
                 {
-                    SectionDoubleWebPlateGirder instance = (CppClassHandler<SectionDoubleWebPlateGirder>.TryDowncast(tryDowncastHandle, false) ?? new SectionDoubleWebPlateGirder(new CppHandle(handle)));
+                    SectionDoubleWebPlateGirder instance = (CppClassHandler<SectionDoubleWebPlateGirder>.TryDowncast(tryDowncastHandle, false) ?? new SectionDoubleWebPlateGirder(new CppHandle(tryDowncastHandle)));
                     instance.handleSection = handle;
                     return instance;
                 }

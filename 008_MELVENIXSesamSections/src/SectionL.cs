@@ -50,7 +50,7 @@ namespace MELVENIX.Sesam.Sections
                     var value = CppClassHandler<SectionL>.TryDowncast(convertedHandle, false) as SectionL;
                     if (value == null)
                     {
-						value = new SectionL(new CppHandle(handle));
+						value = new SectionL(new CppHandle(convertedHandle));
                     }
                     // The wrapper's Section handle is set to the original base handle, so
                     // base-class calls keep working on the same native object.

@@ -39,7 +39,7 @@ namespace MELVENIX.Sesam.Sections
                     {
 						// Only built when no wrapper for this handle is registered yet, so one
 						// native pipe keeps a single managed wrapper.
-						value = new SectionPipe(new CppHandle(handle));
+						value = new SectionPipe(new CppHandle(convertedHandle));
                     }
                     value.handleSection = handle;
                     return value;

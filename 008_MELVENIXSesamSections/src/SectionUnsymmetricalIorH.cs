@@ -47,7 +47,7 @@ namespace MELVENIX.Sesam.Sections
                     {
 						// A new wrapper is created only when no existing one is found for the
 						// converted handle.
-						value = new SectionUnsymmetricalIorH(new CppHandle(handle));
+						value = new SectionUnsymmetricalIorH(new CppHandle(convertedHandle));
                     }
                     // The base handle is the handle passed in, not the converted one, so Section
                     // members address the base part of the native object.
