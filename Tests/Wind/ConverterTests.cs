@@ -98,7 +98,8 @@ public class BHawCToWindTests : IDisposable
             "6        Mt_y e.1n2",
             "7        Mt_z e.1n2",
         });
-        File.WriteAllLines(Path.Combine(folder, "dlc.dat"), new[] { "0.0 1 2 3 4 5 6", "0.1 1 2 3 4 5 6" });
+        // The last row is laid out in fixed-width columns: runs of spaces separate its fields.
+        File.WriteAllLines(Path.Combine(folder, "dlc.dat"), new[] { "0.0 1 2 3 4 5 6", "0.1 1 2 3 4 5 6", "0.2     1     2     3     4     5     6" });
         var wind = Path.Combine(folder, "dlc.wind");
 
         var message = new MELVENIX.Sesam.Wind.Converters.BHawCToWind.BHawCToWindConverter().Convert(Path.Combine(folder, "dlc.dat"), wind);
@@ -106,5 +107,7 @@ public class BHawCToWindTests : IDisposable
         Assert.StartsWith("Converted", message);
         var values = File.ReadAllLines(wind)[1].Split('\t').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
         Assert.Equal(new[] { 0.1, 2000, 1000, -3000, 5000, 4000, -6000 }, values.Select(v => Math.Round(v, 6)));
+        var aligned = File.ReadAllLines(wind)[2].Split('\t').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture));
+        Assert.Equal(new[] { 0.2, 2000, 1000, -3000, 5000, 4000, -6000 }, aligned.Select(v => Math.Round(v, 6)));
     }
 }
