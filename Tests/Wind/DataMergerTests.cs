@@ -71,6 +71,21 @@ public class DataMergerTests : IDisposable
         Assert.False(success);
         Assert.Contains("turbine.wind", message);
     }
+
+    [Fact]
+    public void AnOptionOneTimeCardIsRewrittenUpToItsLastTime()
+    {
+        var sFile = Path.Combine(folder, "Jacket_withWave_S1.FEM");
+        File.WriteAllLines(sFile, new[] { "TILO    1.    0.0000 1.000          0." });
+        var merged = new Discretization(new Discretization.IncrementedTime(0, 0.1, 1.2), new Discretization.IncrementedIndex(1, 1, 13));
+
+        Assert.True(DiscretizationWriter.Write(sFile, Path.Combine(folder, "merged_S1.FEM"), merged));
+
+        // Times 0 to 1.2 s: five on the card's first line, seven on the next, the last on a third.
+        var lines = File.ReadAllLines(Path.Combine(folder, "merged_S1.FEM"));
+        Assert.Equal(3, lines.Length);
+        Assert.Equal("1.20", lines.Last().Split(' ', StringSplitOptions.RemoveEmptyEntries).Last());
+    }
 }
 
 /// <summary>
