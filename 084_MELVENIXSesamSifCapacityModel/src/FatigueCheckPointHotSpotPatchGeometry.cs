@@ -77,7 +77,9 @@ public class FatigueCheckPointHotSpotPatchGeometry : IFatigueCheckPointHotSpotPa
                         CoreDefinitions.GetUnitDomainLowerAndUpperCentreNaturalCoordinates(data
                             .sesamFiniteElementType);
 
-                    var centreGlobalPoints = element.ResultPointGlobalCoordinates(centreNaturalCoordinates);
+                    // Point by point, as the centroid below: the list overload takes triangle points
+                    // as reference-triangle coordinates, and these are area coordinates.
+                    var centreGlobalPoints = centreNaturalCoordinates.ConvertAll(element.ResultPointGlobalCoordinates);
 
                     if (_fatigueExtrapolateData.SesamFatigueHotSpotActionType == SesamFatigueHotSpotType.Point)
                     {
