@@ -1,5 +1,6 @@
 using System.Reflection;
 using GALDALOR.Commons.ModelCore;
+using GALDALOR.HydroD.HydroD4JsTranslate;
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
 using GALDALOR.Sesam.WorkspaceAdapters;
@@ -63,6 +64,27 @@ public class HydroD4ScriptTests
         var translated = File.ReadAllText(Path.Combine(folder, "ws", "hydrod4_translated.js"));
         Assert.Contains("Location1.WaterDensity = ", translated);
         Assert.Contains("The specified combination of input units for Length,Force and Mass is not supported.", translated);
+    }
+
+    [Fact]
+    public void CompartmentsAndContentsAreNumberedInTheirOwnLists()
+    {
+        var folder = AnalysisProgramCommandTests.NewFolder();
+        var script = WriteScript(folder, "D4.10-01",
+            "HydroModel1 = HydroModel(HydroModelFloating);",
+            "StructureModel1 = StructureModel(HydroModel1, ElementEnumsFEMFile, \"./T1.FEM\");",
+            "StructureModel2 = StructureModel(HydroModel1, ElementEnumsFEMFile, \"./T2.FEM\");",
+            "LoadingCondition1 = LoadingCondition(HydroModel1, 2.5 m, 0 deg, 0 deg);",
+            "LoadingCondition2 = LoadingCondition(HydroModel1, 3 m, 0 deg, 0 deg);",
+            "Tank1 = Compartment(StructureModel1, 1);",
+            "Tank2 = Compartment(StructureModel2, 2);",
+            "Content1 = CompartmentContent(LoadingCondition1, Tank1);",
+            "Content2 = CompartmentContent(LoadingCondition2, Tank2);");
+
+        var translated = new Translator(script, folder).Translate().HydroD5Scripts;
+
+        Assert.Contains("CompartmentModel_StructureModel2.Compartments[0].CompartmentName = \"Tank2\";", translated);
+        Assert.Contains("Compartments1_LoadingCondition2.Contents[0].LoadCaseNumber = 2;", translated);
     }
 
     private static string WriteScript(string folder, string version, params string[] blocks)
