@@ -85,7 +85,7 @@ namespace GALDALOR.Commons.ModelCore
                             // Cells are written back one by one from OldStartingIndex.
                             this.Target.SetItem(index++, item);
                         }
-                        return new CollectionChangeUndoRedoAction(this.Target, NotifyCollectionChangedAction.Replace, this.OldItems, this.NewItems, this.NewStartingIndex, this.OldStartingIndex, this.Command, oldVariablesBindings);
+                        return new CollectionChangeUndoRedoAction(this.Target, NotifyCollectionChangedAction.Replace, this.OldItems, this.NewItems, this.OldStartingIndex, this.NewStartingIndex, this.Command, oldVariablesBindings);
                     }
                 default:
                     throw new InvalidOperationException();
