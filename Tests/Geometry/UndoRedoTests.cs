@@ -24,4 +24,22 @@ public class UndoRedoTests
         Assert.Equal(("Heave", "Pitch"), (afterUndo, plot.Title));
         Assert.True(undo.CanUndo());
     }
+
+    [Fact]
+    public void TableClearIsUndoneAndRedoneAndTheTableKeepsItsWidth()
+    {
+        var table = new ObservableTable<double>(3, 1, null, "Values");
+        table.InsertColumnAt(1);
+        NotifyTableChangedEventArgs cleared = null;
+        table.TableChanged += (_, e) => cleared = e;
+        table.Clear();
+        var scripting = new ScriptingService(new QuantityProvider());
+
+        var redo = new TableChangedUndoRedoAction<double>(table, cleared, null, null, "", null).Do(scripting);
+        var afterUndo = table.RowCount;
+        redo.Do(scripting);
+        table.AddRow();
+
+        Assert.Equal((3, 1, 2), (afterUndo, table.RowCount, table[0].Count));
+    }
 }

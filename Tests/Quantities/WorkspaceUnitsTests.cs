@@ -23,6 +23,7 @@ public class WorkspaceUnitsTests
         Assert.Equal(0.3048, Length.Parse("1 ft", units).Value, 12);
         Assert.Equal("1500 mm", new Length(1.5).ToString(null, units));
         Assert.Equal(1e6, Torque.Parse("1000 kN*m", units).Value, 6);
+        Assert.Equal(1.3558179, MassMomentOfInertia.Parse("1 slug*ft^2", units).Value, 6);
     }
 
     [Fact]
