@@ -138,7 +138,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Uls
             // used.
             if (!string.IsNullOrEmpty(ulsCommandFile))
             {
-                if (!File.Exists(ulsCommandFile))
+                if (!File.Exists(GetFilePath(ulsCommandFile)))
                     throw new FileNotFoundException(
                         $"ULS command (JNL) file not found: {ulsCommandFile}. Verify the UlsCommandFile path in the input specification.",
                         ulsCommandFile);
