@@ -3,6 +3,7 @@ using MELVENIX.Sesam.Core.Actions;
 using MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Create;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Antlr4.Runtime;
 using Antlr4.Runtime.Misc;
@@ -108,20 +109,20 @@ namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands
                     if (context.Name() is var name && name != null)
                     {
                         o.WaveSpreadingFunction(name: name.GetText(),
-                                                relativeReductionMomentNorth: float.Parse(context.RelReductionMomentNorth().GetText()));
+                                                relativeReductionMomentNorth: float.Parse(context.RelReductionMomentNorth().GetText(), CultureInfo.InvariantCulture));
                         return;
                     }
 
-                    // float.Parse throws if any of these terminals is missing or not a number in
-                    // the current culture, and the target is then never called.
+                    // float.Parse throws if any of these terminals is missing or not a number, and
+                    // the target is then never called.
                     o.WaveSpreadingFunction(
-                        alpha0: float.Parse(context.Alpha0().GetText()),
-                        s: float.Parse(context.SValue().GetText()),
-                        azimuthMin: float.Parse(context.AzimutMin().GetText()),
-                        azimuthMax: float.Parse(context.AzimutMax().GetText()),
-                        headingMin: float.Parse(context.HeadingMin().GetText()),
-                        headingMax: float.Parse(context.HeadingMax().GetText()),
-                        relativeReductionMomentNorth: float.Parse(context.RelReductionMomentNorth().GetText()));
+                        alpha0: float.Parse(context.Alpha0().GetText(), CultureInfo.InvariantCulture),
+                        s: float.Parse(context.SValue().GetText(), CultureInfo.InvariantCulture),
+                        azimuthMin: float.Parse(context.AzimutMin().GetText(), CultureInfo.InvariantCulture),
+                        azimuthMax: float.Parse(context.AzimutMax().GetText(), CultureInfo.InvariantCulture),
+                        headingMin: float.Parse(context.HeadingMin().GetText(), CultureInfo.InvariantCulture),
+                        headingMax: float.Parse(context.HeadingMax().GetText(), CultureInfo.InvariantCulture),
+                        relativeReductionMomentNorth: float.Parse(context.RelReductionMomentNorth().GetText(), CultureInfo.InvariantCulture));
                 });
         }
 
@@ -149,7 +150,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands
                             var values = new List<float>();
                             for (var n = 0; n < pair.ChildCount; n++)
                             {
-                                if (float.TryParse(pair.GetChild(n).GetText(), out var value))
+                                if (float.TryParse(pair.GetChild(n).GetText(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var value))
                                 {
                                     values.Add(value);
                                 }
@@ -458,7 +459,7 @@ namespace MELVENIX.Sesam.Core.Jnl.Parser.Commands
         /// </summary>
         static (float X, float Y, float Z) PointCoordinates(ITerminalNode x, ITerminalNode y, ITerminalNode z)
         {
-            var (first, second, third) = (float.Parse(x.GetText()), float.Parse(y.GetText()), float.Parse(z.GetText()));
+            var (first, second, third) = (float.Parse(x.GetText(), CultureInfo.InvariantCulture), float.Parse(y.GetText(), CultureInfo.InvariantCulture), float.Parse(z.GetText(), CultureInfo.InvariantCulture));
             return (X: first, Y: second, Z: third);
         }
     }
