@@ -32,6 +32,15 @@ public class WorkExecutionTests
         Assert.Equal(WorkStatus.Completed, monitor.Status);
         Assert.Equal(8, monitor.Result);
         Assert.Equal(1.0, monitor.Progress);
+
+        // A failing step (a split without a collection) stops the pipeline: the next step does not run on its input.
+        var split = new SequentialWork { WorkItems = { new Add(1) }, DataFlowOptions = SequentialWork.ExecutableWorkDataFlowOptions.SplitCollection };
+        var failing = new WorkExecutionService().SubmitWork(new SequentialWork { WorkItems = { split, new Times(2) } }, 3);
+        Assert.Null(await failing.ExecutionResult);
+        Assert.Equal(WorkStatus.Failed, failing.Status);
+
+        // A unit whose work is another unit builds through both.
+        Assert.Equal(6, await new WorkExecutionService().SubmitWork(new WorkUnit(new WorkUnit(new Times(2))), 3).ExecutionResult);
     }
 
     [Fact]
