@@ -66,6 +66,20 @@ public sealed class WorkspaceServiceTests : IDisposable
         Assert.Equal("Tension", copy.Find<Plot>("Plots/TensionPlot")?.Title);
     }
 
+    [Fact]
+    public void JournalKeepsRecordingAfterTheMainJournalCannotBeWritten()
+    {
+        var journal = new JournalService(new EventAggregator(), new JavaScriptBuilder());
+        var current = Path.Combine(_folder, "Ws_now.js");
+        // A folder in the main journal's place makes its write fail, as a locked file does.
+        journal.CreateJournal(current, Directory.CreateDirectory(Path.Combine(_folder, "Ws.js")).FullName);
+
+        journal.SyncContentToMainJournal();
+        journal.Append("Rao.Title = \"Pitch\";");
+
+        Assert.EndsWith("Rao.Title = \"Pitch\";" + Environment.NewLine, File.ReadAllText(current));
+    }
+
     internal static WorkspaceService CreateService()
     {
         var events = new EventAggregator();
