@@ -212,8 +212,7 @@ namespace MELVENIX.Sesam.Wind.Converters.SuperElement
 
         /// <summary>
         /// Only the upper triangle of the array is read and mirrored, so any values in the lower
-        /// triangle are ignored. Errors are logged and swallowed, which can leave a partial row in
-        /// the file.
+        /// triangle are ignored. Errors are logged and rethrown.
         /// </summary>
         private void WriteMatrixToFile(double[,] fullMatrix, StreamWriter writer)
         {
@@ -234,6 +233,7 @@ namespace MELVENIX.Sesam.Wind.Converters.SuperElement
             catch (Exception e)
             {
                 log?.Error("Exception in:WriteMatrixToFile => " + CallStack.Remove(e));
+                throw;
             }
         }
 
@@ -260,6 +260,7 @@ namespace MELVENIX.Sesam.Wind.Converters.SuperElement
             catch (Exception e)
             {
                 log?.Error("Exception in:WriteMatrixToFile => " + CallStack.Remove(e));
+                throw;
             }
         }
 
