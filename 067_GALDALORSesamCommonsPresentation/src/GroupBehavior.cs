@@ -86,10 +86,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
                     {
                         // The controls shown so far release their registrations before they are
                         // rebuilt, so no id or shortcut is left behind or registered twice.
-                        foreach (var shown in AssociatedObject.Items.OfType<FrameworkElement>().Select(x => x.DataContext).OfType<ControlViewModel>().ToList())
-                        {
-                            shown.OnRemoving(root);
-                        }
+                        RemoveControls(AssociatedObject.Items.OfType<FrameworkElement>().Select(x => x.DataContext).OfType<ControlViewModel>().ToList());
                         AssociatedObject.Items.Clear();
                         AddControls(groupForRebuild.Items);
                         EnsureGroupIcon(groupForRebuild);
