@@ -58,12 +58,15 @@ namespace MELVENIX.Sesam.Sif.Json
 
         /// <summary>
         /// Relative comparison: |x - y| / |x| must not exceed tolerance. When either value is zero
-        /// the pair always counts as equal. For example, x = 0 and y = 5 pass.
+        /// the pair counts as equal only if both are zero. For example, x = 0 and y = 5 fail.
         /// </summary>
         static bool Compare(double x, double y, double tolerance = 1e-15)
         {
             if (Math.Abs(x) > 0 && Math.Abs(y) > 0)
+            {
                 if (Math.Abs((x - y) / x) > tolerance) return false;
+            }
+            else if ((x == 0) != (y == 0)) return false;
 
             return true;
         }
