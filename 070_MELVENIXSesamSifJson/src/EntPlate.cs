@@ -105,7 +105,18 @@ namespace MELVENIX.Sesam.Sif.Json
             if (thisOne == null) 
                 return false;
 
-            return thisOne.Equals(other);
+            if (other == null)
+                return false;
+
+            if (thisOne.Id != other.Id) return false;
+            if (thisOne.Name != other.Name) return false;
+            if (thisOne.Type != other.Type) return false;
+            if (!CompareVector.Compare(thisOne.FiniteElements, other.FiniteElements)) return false;
+            if (!Material.AreEqual(thisOne.Material, other.Material, tolerance)) return false;
+            if (!Geometry.AreEqual(thisOne.Geometry, other.Geometry, tolerance)) return false;
+            if (Math.Abs(thisOne.PDir - other.PDir) >= tolerance) return false;
+
+            return true;
         }
     }
 }
