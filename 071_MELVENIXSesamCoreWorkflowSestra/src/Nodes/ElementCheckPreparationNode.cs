@@ -135,7 +135,7 @@ public class ElementCheckPreparationNode : AnalysisNetworkNode
         }
 
         this.DefineOutput<ElementPrincipalStressChecks>();
-        this.DefineOutput<ElementCheck>();
+        this.DefineOutput<ElementChecks>();
     }
 
     /// <summary>
