@@ -139,14 +139,19 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                 {
                     Log($"**WARNING**: The element checkpoint {elementCheck.CheckPointId} on element {externalElementId} could not be checked.");
                     Log(ex.Message, true);
+                    PublishUncheckedResult(elementCheck);
+                    continue;
                 }
                 catch (Exception ex)
                 {
                     Log($"**WARNING**: The element checkpoint {elementCheck.CheckPointId} on element {externalElementId} could not be checked.");
                     Log(ex.ToString(), true);
+                    PublishUncheckedResult(elementCheck);
+                    continue;
                 }
-                // This runs even when creating the check point element failed above, so a failed
-                // check point is still computed and published here rather than skipped.
+                // This runs only when creating the check point element succeeded above; a failed
+                // check point is published unchecked, as for an uninitialized element, and the
+                // remaining check points are still computed.
                 var result = ComputeElementFatigue(elementCheck, checks.ElementProperties,
                     checks.ElementPrincipalStress!.ElementPrincipalStresses, checks.ElementPrincipalStress.TimeStepInformation);
                 PublishAsync(result).GetAwaiter().GetResult();
@@ -509,21 +514,30 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
 
             foreach (var elementCheck in checks)
             {
-                var publishResult = new FatigueCheckPointResult
-                {
-                    PublishResults = false,
-                    RunName = RunName,
-                    RunDescription = RunDescription,
-                    RunCalculationType = RunCalculationType.ElementFatigueCheck,
-                    CheckPointId = elementCheck.CheckPointId,
-                    SesamEntityId = elementCheck.ElementId
-                };
-                PublishAsync(publishResult).GetAwaiter().GetResult();
+                PublishUncheckedResult(elementCheck);
 
                 Log($"**WARNING**: The element checkpoint {elementCheck.CheckPointId} on element {elementCheck.ElementId} could not be checked.");
                 Log($"\t\tThe most likely cause of this is that the element is of a type not supported for screening check.");
             }
             return true;
+        }
+
+        /// <summary>
+        /// Publishes the check point with PublishResults false, so the result count still reaches
+        /// the number the aggregation waits for.
+        /// </summary>
+        private void PublishUncheckedResult(ElementCheck elementCheck)
+        {
+            var publishResult = new FatigueCheckPointResult
+            {
+                PublishResults = false,
+                RunName = RunName,
+                RunDescription = RunDescription,
+                RunCalculationType = RunCalculationType.ElementFatigueCheck,
+                CheckPointId = elementCheck.CheckPointId,
+                SesamEntityId = elementCheck.ElementId
+            };
+            PublishAsync(publishResult).GetAwaiter().GetResult();
         }
         #endregion
     }
