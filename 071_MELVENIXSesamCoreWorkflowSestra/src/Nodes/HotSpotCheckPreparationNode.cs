@@ -182,6 +182,11 @@ public class HotSpotCheckPreparationNode : AnalysisNetworkNode
             // properties in this loop are skipped.
             BuildHotSpots(properties, modelInfo);
         }
+        // With no hot spot models there is nothing to build, so an empty set is assigned.
+        if (hotSpotBuilders.Length == 0)
+        {
+            HotSpots = Array.Empty<HotspotModel>();
+        }
         // Runs even when not all hot spots could be built; the hotspots dictionary is then null
         // and this call throws.
         CompleteTimeSeries();
