@@ -46,7 +46,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                     AssociatedStressRangeMethod.BothPrincipalStressDirections,
                     SesamFatigueHotSpotPlateMultiDirEquivalentStressMethod.NotActive),
             createFatigueRunData: (institution, name) =>
-                FatigueRunDataFactory.Create(institution, name, SesamCoreContext.ULS),
+                FatigueRunDataFactory.Create(institution, name, SesamCoreContext.ReferenceSesamCore),
             mapDamageResults: DamageResultMapper.GetDamageResults,
             computeTransformedResults: (hotspotResults, angle) =>
                 FatigueCheckPointHotSpot.ComputeHotSpotFinalResultsInCp(
