@@ -21,7 +21,7 @@ public abstract class SestraElementDisplacementMappingNode
     /// <summary>
     /// Volatile because Dispose spins on this flag from another thread.
     /// </summary>
-    private volatile bool sestraIsCompleted;
+    private volatile bool sestraIsCompleted = true;
     private readonly IDisplacementSourceFactory sestraFactory;
 
     private IPostProcessingPipeline pipeline;
@@ -57,6 +57,7 @@ public abstract class SestraElementDisplacementMappingNode
         Logger.WriteLine($"{DateTime.Now:T} Starting Sestra run.");
         try
         {
+            sestraIsCompleted = false;
             // The lookup message is pushed before the run, so listeners can configure result case
             // filtering before any displacements arrive.
             pipeline.Push(new ResultCaseLookupMessage());
@@ -153,7 +154,7 @@ public abstract class SestraElementDisplacementMappingNode
 
     public void Dispose()
     {
-        // Spins until Map has finished; this blocks forever if Map was never called.
+        // Spins until a running Map has finished; returns at once if no run is in progress.
         for (SpinWait spinWait = new(); !sestraIsCompleted; spinWait.SpinOnce()) { }
     }
 }
