@@ -93,9 +93,8 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                 }
             }
 
-            // Distinct compares element objects, so the same element id in two sets can be counted
-            // twice if the objects differ.
-            numberOfExpectedElements = yieldModel.ElementSets.SelectMany(e => e.Elements).Distinct().Count();
+            // Distinct compares element ids, so the same element id in two sets is counted once.
+            numberOfExpectedElements = yieldModel.ElementSets.SelectMany(e => e.Elements).Select(e => e.ElementId).Distinct().Count();
 
             yieldStressElementSerialization = new YieldStressElementSerialization(this.workingDirectory);
         }
