@@ -171,11 +171,10 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                             List<string> headerNames1 = new List<string>(){"ResId","Time"};
                             List<string> headerNames2 = new List<string>(){"ResId","Time"};
                             foreach (var result in sortedListOfResults)
+                            foreach (var pair in result.TheRelevantStress.Zip(result.CriteriaResults))
                             {
-                                // One slot is added per element result, while
-                                // WriteResultsForResultCase advances its index once per
-                                // stress/criteria pair, so this holds only when each element has a
-                                // single pair.
+                                // One slot and one column are added per stress/criteria pair,
+                                // matching the index WriteResultsForResultCase advances per pair.
                                 maxAllElements.Add(default(ElementMaxResult));
                                 headerNames1.Add($"{result.ElementNumber} ({Enum.Format(typeof(YieldStressType),result.StressType,"g")})");
                                 headerNames2.Add($"{result.ElementNumber} (u_y)");
