@@ -143,7 +143,7 @@ public  class PeakAndValleyInstanceAndCompletion
             double[] displacementWithUnitLengthConversion = (double[])displacement.Clone();
             for (int i = 0; i < 3; i++) // Do not change the 4 component.
                 displacementWithUnitLengthConversion[i] = conversionFactorLength * displacement[i];
-            nodeDisplacements.Add(nodeNumber, NodeResultFactory.CreateDisplacement(SifIndexFactory.Create((int)rdresref[1]), displacementWithUnitLengthConversion));
+            nodeDisplacements.Add(nodeNumber, NodeResultFactory.CreateDisplacement(SifIndexFactory.Create(nodeNumber), displacementWithUnitLengthConversion));
         }
 
         IFiniteElementResultCase stressTimeStep = FiniteElementResultCaseFactory.Create(rdresref);
