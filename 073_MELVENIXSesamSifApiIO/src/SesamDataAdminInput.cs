@@ -52,9 +52,16 @@ namespace MELVENIX.Sesam.SifApi.IO
         /// </summary>
         public static bool DestroyEntryPoint(int id)
         {
-            ((IDisposable) Readers[id]).Dispose();
-            Readers[id] = null;
-            return true;
+            try
+            {
+                ((IDisposable) Readers[id]).Dispose();
+                Readers[id] = null;
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public delegate int CreateModelEntryPointDelegate(int args, IntPtr errorFun);
