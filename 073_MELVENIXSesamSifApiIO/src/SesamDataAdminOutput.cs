@@ -47,9 +47,16 @@ namespace MELVENIX.Sesam.SifApi.IO
         /// </summary>
         public static bool DestroyEntryPoint(int id)
         {
-            ((IDisposable) Writers[id]).Dispose();
-            Writers[id] = null;
-            return true;
+            try
+            {
+                ((IDisposable) Writers[id]).Dispose();
+                Writers[id] = null;
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public delegate int GetTabDimensionEntryPointDelegate(GetTabDimensionArgs args, IntPtr errFun);
