@@ -79,6 +79,9 @@ namespace MELVENIX.Sesam.Core.Workflow.Network
         // completion message is posted only once even if several checks race.
         private int checkCompletionGate;
 
+        // Counts worker loops that have reached their normal exit path.
+        private int exitedWorkers;
+
         /// <summary>
         /// degreeOfParallelism must be at least 1; it fixes both the number of worker loops and the
         /// size of the per-worker status array.
@@ -693,9 +696,14 @@ namespace MELVENIX.Sesam.Core.Workflow.Network
                 await Task.Delay(this.QueuePollingPeriod);
             }
 
-            // Each worker runs this on exit, so terminationEvent and the disposal step execute
-            // once per worker; the later calls find nothing left to dispose.
+            // Each worker runs this on exit; only the last worker to exit sets terminationEvent
+            // and runs the disposal step.
             await this.CompleteAsync();
+            if (Interlocked.Increment(ref this.exitedWorkers) < this.degreeOfParallelism)
+            {
+                return;
+            }
+
             this.terminationEvent.Set();
 
             this.DisposeDisposables();
@@ -885,10 +893,11 @@ namespace MELVENIX.Sesam.Core.Workflow.Network
                 {
                     this.PostInternal(t);
                 }
+
+                return;
             }
 
-            // The output itself is posted as well; for multi-valued functions this means the whole
-            // sequence is posted after its elements.
+            // The output of a single-valued function is posted as one message.
             this.PostInternal(input);
         }
 
