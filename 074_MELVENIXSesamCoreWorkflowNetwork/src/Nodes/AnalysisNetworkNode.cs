@@ -96,12 +96,12 @@ public abstract class AnalysisNetworkNode : IAnalysisNetworkNode, INodeInterface
     /// </summary>
     protected AnalysisNetworkNode DefineAction<T>(Action<T> action, Func<T, bool>? processingCondition = null)
     {
-        // Processing conditions set with ProcessWhen are not passed here; only the
-        // processingCondition argument is.
+        // The processingCondition argument takes precedence; otherwise a condition set with
+        // ProcessWhen is read when Register runs.
         interfaces.Add(new NodeInterfaceDefinition
         {
             InputType = typeof(T),
-            Register = n => n.AddAction(action, GetPredicate<T>(), processingCondition),
+            Register = n => n.AddAction(action, GetPredicate<T>(), processingCondition ?? GetProcessCondition<T>()),
             Invoke = o => action((T)o),
         });
         return this;
@@ -142,7 +142,7 @@ public abstract class AnalysisNetworkNode : IAnalysisNetworkNode, INodeInterface
     ///</summary>
     protected AnalysisNetworkNode ProcessWhen<T>(Func<T, bool> processingCondition)
     {
-        // Stored in processConditions, which this class does not read anywhere.
+        // Stored in processConditions and passed to the orchestrator when the action is registered.
         this.processConditions[typeof(T)] = o => processingCondition((T)o);
         return this;
     }
@@ -205,6 +205,17 @@ public abstract class AnalysisNetworkNode : IAnalysisNetworkNode, INodeInterface
         if (condition != null)
         {
             // Wraps the untyped condition; the cast to T happens inside it.
+            predicate = inp => condition(inp);
+        }
+        return predicate;
+    }
+
+    private Func<T, bool>? GetProcessCondition<T>()
+    {
+        processConditions.TryGetValue(typeof(T), out var condition);
+        Func<T, bool>? predicate = null;
+        if (condition != null)
+        {
             predicate = inp => condition(inp);
         }
         return predicate;
