@@ -132,7 +132,7 @@ public class FatigueResultWriter : IFatigueResultWriter
     /// Builds a template filled with NaN placeholders. For each sector it holds 3 values, and for
     /// each angle 1 angle value plus 3 values per result point. Element 0 keeps the running count
     /// of values. For example, 1 sector with 2 angles and 3 points gives 8+3+2*(1+9) = 31. A
-    /// duplicate checkPointId throws.
+    /// duplicate checkPointId replaces the earlier definition.
     /// </summary>
     public void DefineFatigueCheckPoint(int checkPointId, List<(double, double)> sectorsFromToAngle,
         List<int> numberOfCandidateAnglesInSectors, int sesamEntityNumber, int fatigueCheckPointSide,
@@ -173,7 +173,7 @@ public class FatigueResultWriter : IFatigueResultWriter
         }
 
         // add definition
-        _checkPointDefinitions.Add(checkPointId, sectionData);
+        _checkPointDefinitions[checkPointId] = sectionData;
     }
 
     public void DefineFatigueCheckPoint(int checkPointId, string checkPointName, List<(double, double)> sectorsFromToAngle,
