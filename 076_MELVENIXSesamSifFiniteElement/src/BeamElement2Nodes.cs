@@ -190,9 +190,9 @@ public static class BeamElement2Nodes
             return res;
         }
 
-        // For x past the loaded span this branch uses delta = x - my, which is larger than dm. The
-        // trapezoid formulas are still applied over delta instead of being capped at dm.
-        if (x > my + dm)
+        // For x inside the loaded span this branch uses delta = x - my, which is at most dm. The
+        // trapezoid formulas are applied over delta.
+        if (x <= my + dm)
         {
             // Part of the port face (i.e. at least partially under the load)
             double delta = x - my; // Local x-coordinate for delta
@@ -210,7 +210,7 @@ public static class BeamElement2Nodes
             return res;
         }
 
-        // Partially under load
+        // Past the loaded span (whole load acts)
         double aq2 = dm / 2.0;
         double aqq = aq2 * (2.0 * (x - my) - dm);
         // This is the moment arm of the linear part of the trapezoid, measured from the point x.
