@@ -215,9 +215,9 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
             fc[10] = fyy * L * ((4 + 5 * kNewY) * bendingMoment1Y + (6 + 5 * kNewY) * bendingMoment1X);
             fc[11] = -fyE * L * ((4 + 5 * kNewZ) * transversalLoad1Y + (6 + 5 * kNewZ) * torque1);
 
-            // Only positive shear centre offsets trigger the shift; negative ones leave the torque
+            // Only non-zero shear centre offsets trigger the shift; zero ones leave the torque
             // rows unchanged.
-            if ((shearCenterX > 0.0) || (shearCenterY > 0.0))
+            if ((shearCenterX != 0.0) || (shearCenterY != 0.0))
             {
                 fc[3] = fc[3] - shearCenterY * fc[1] + shearCenterX * fc[2];
                 fc[9] = fc[9] - shearCenterY * fc[7] + shearCenterX * fc[8];
