@@ -217,9 +217,9 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
       else if (typeof(T) == typeof(ShapeFunctionsEltype28))
       {
         int stressPointIndex = 0;
-        for (int k = 0; k < storsaltUt.Value; k++)
+        for (int k = 0; k < storsaltUt.Key; k++)
         {
-          // For Eltype28 the loop over eta uses the through-thickness count from Value as its
+          // For Eltype28 the loop over eta uses the in-plane count from Key as its
           // bound.
           double ET = xLR2[k];
           for (int i = 0; i < storsaltUt.Key; i++)
@@ -458,7 +458,7 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
       {
         throw new InvalidOperationException(@"CurvedShellTransformation::ComputeTransformationMatrixOnIcodir123: V3 is too short compared to the reference vector -- which indicates an illegal element shape");
       }
-      _localZAxis = new double[3] { v3[0] * norm, v3[1] * norm, v3[2] * norm };
+      _localZAxis = new double[3] { v3[0] / norm, v3[1] / norm, v3[2] / norm };
       // The z axis must not be nearly parallel to the chosen global axis, because the in-plane
       // axes are built from their cross product. For example, with icodir 1 a z axis of (1, 0, 0)
       // is rejected.
@@ -476,7 +476,12 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
       }
       // This relies on _localZAxis being set just above, because the DirectionCosine methods read
       // the field rather than taking a parameter.
-      return ComputeDirectionCosineOnIcodir();
+      return Transpose3(ComputeDirectionCosineOnIcodir());
+    }
+
+    private static double[] Transpose3(double[] m)
+    {
+      return new double[9] { m[0], m[3], m[6], m[1], m[4], m[7], m[2], m[5], m[8] };
     }
 
     private double[] ComputeDirectionCosineOnIcodir()
