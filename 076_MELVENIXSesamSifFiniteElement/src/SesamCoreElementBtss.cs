@@ -452,13 +452,16 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
                 xAxis = Core.PointAlgorithms.Normalize(tangentXi1);
             }
             
-            // The orientation vector is used directly as local z and is not projected off x. Local
+            // The orientation vector gives a first local z, which is afterwards made perpendicular
+            // to x as z = x × y. Local
             // y = z × x is then normalised, so an orientation parallel to the tangent gives a zero
             // cross product.
             zAxis = Core.PointAlgorithms.Normalize(crossSectionOrientation); // Local Z axis.
             yAxis = // Local Y axis.
                 Core.PointAlgorithms.Normalize(
                     Core.PointAlgorithms.CrossProduct(zAxis, xAxis));
+            zAxis = Core.PointAlgorithms.Normalize(
+                Core.PointAlgorithms.CrossProduct(xAxis, yAxis)); // Local Z axis, orthogonal to x and y.
             // The nine entries are stored row by row: x axis, then y axis, then z axis.
             return new SifApi.Core.TransformationMatrix(point.Id,
                 new[]
