@@ -57,11 +57,11 @@ public static class SinConverterThreadStarter
                 dataReaderSettings.BladedEfFile, dataReaderSettings.ConvertUndeformedForces, structureWithResults,
                 interpolateMidPoint);
 
-            // A failed status alone does not return; a partial temporary file can still be copied
-            // to the target below.
+            // A failed status returns here, so a partial temporary file is never copied to the target.
             if (!status)
             {
                 logMessages.Add($"Error converting to {temporaryFile}.");
+                return logMessages;
             }
 
             if (!File.Exists(temporaryFile))
