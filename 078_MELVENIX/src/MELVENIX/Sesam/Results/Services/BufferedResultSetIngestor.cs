@@ -73,21 +73,26 @@ public class BufferedResultSetIngestor : IResultSetIngestor, IResultReader
     public async Task IngestResults(IEnumerable<Result> results)
     {
         PrepDataMutex.WaitOne();
-        foreach (var result in results)
+        try
         {
-            var partitionKey = partitionFunction.GetPartition(result);
-            // The check-then-set is guarded by the mutex, so two callers cannot both create a bag
-            // for one key.
-            if (!structuralBuffer.TryGetValue(partitionKey, out _))
+            foreach (var result in results)
             {
-                structuralBuffer[partitionKey] = new ConcurrentBag<Result>();
+                var partitionKey = partitionFunction.GetPartition(result);
+                // The check-then-set is guarded by the mutex, so two callers cannot both create a bag
+                // for one key.
+                if (!structuralBuffer.TryGetValue(partitionKey, out _))
+                {
+                    structuralBuffer[partitionKey] = new ConcurrentBag<Result>();
+                }
+                structuralBuffer[partitionKey].Add(result);
             }
-            structuralBuffer[partitionKey].Add(result);
+
+            IncreaseBufferCount();
         }
-
-        IncreaseBufferCount();
-
-        PrepDataMutex.ReleaseMutex();
+        finally
+        {
+            PrepDataMutex.ReleaseMutex();
+        }
 
         var tasks = new List<Task>();
 
