@@ -54,7 +54,8 @@ namespace MELVENIX.Sesam.Core.Sestra.API
                 if (TryGetByteOffset(internalNodeId, resultCase, out long byteOffset))
                 {
                     displacementFile.Seek(byteOffset, System.IO.SeekOrigin.Begin);
-                    displacementFile.Read(readBuffer, 0, readBuffer.Length);
+                    int bytesRead = displacementFile.Read(readBuffer, 0, readBuffer.Length);
+                    System.Array.Clear(readBuffer, bytesRead, readBuffer.Length - bytesRead);
                     System.Buffer.BlockCopy(readBuffer, 0, displacement, 0, 48);
                     // Only the three translations are scaled; the three rotations are returned as
                     // stored.
@@ -87,9 +88,9 @@ namespace MELVENIX.Sesam.Core.Sestra.API
                 else
                     throw new Exception("It is specified that the node has a local coordinate system, but a transformation matrix is not found.");
             // A case is recorded even when the node has no slot and nothing is written below.
-            resultCases.Add(resultCase);
             lock (streamLock)
             {
+                resultCases.Add(resultCase);
                 if (TryGetByteOffset(internalNodeId, resultCase, out long byteOffset))
                 {
                     displacementFile.Seek(byteOffset, System.IO.SeekOrigin.Begin);
