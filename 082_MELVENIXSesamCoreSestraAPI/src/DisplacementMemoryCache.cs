@@ -19,12 +19,10 @@ namespace MELVENIX.Sesam.Core.Sestra.API
 
         public IEnumerable<int> GetResultCases()
         {
-            // Yields 1..n for n stored cases rather than the stored case ids, so this matches only
-            // when cases are numbered 1..n.
-            int i = 0;
-            foreach (var resultCase in nodeToDisplacement)
+            // Yields the stored case ids in ascending order.
+            foreach (var resultCase in nodeToDisplacement.Keys.Order())
             {
-                yield return ++i;
+                yield return resultCase;
             }
         }
 
@@ -57,8 +55,13 @@ namespace MELVENIX.Sesam.Core.Sestra.API
         {
             if (!nodeToDisplacement.TryGetValue(resultCase, out var nodeIdToDisplacementMap))
                 throw new Exception("Attempted to GetDisplacement for a result case which does not exist.");
-            // Returns the stored map itself, not converted by conversionFactorLength.
-            return nodeIdToDisplacementMap;
+            // Returns a converted copy, so the stored map is left as it was.
+            var converted = new Dictionary<int, double[]>();
+            foreach (var entry in nodeIdToDisplacementMap)
+            {
+                converted[entry.Key] = GetDisplacement(entry.Key, resultCase, conversionFactorLength);
+            }
+            return converted;
         }
 
         public void StoreDisplacement(int internalNodeId, int resultCase, double[] displacements, bool localCoordinateSystem)
