@@ -79,7 +79,7 @@ namespace MELVENIX.Sesam.Core.Sestra.API
         /// </summary>
         public void CleanUpFiles()
         {
-            DisplacementCache.CleanUpFiles();
+            DisplacementCache?.CleanUpFiles();
         }
 
         // IFiniteElementModelInfo
