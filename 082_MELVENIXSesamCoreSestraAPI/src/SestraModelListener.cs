@@ -186,10 +186,9 @@ public class SestraModelListener
 
                         this.elToType[intId] = elType;
                         this.uninitializedElements.Add(intId);
-                        // Every registered element is retried here, not only the uninitialized
-                        // ones. Elements that were already completed can therefore be passed to
-                        // the completion instance again.
-                        this.TryInitialize(this.elToType.Keys.ToList());
+                        // Only the waiting elements are retried here, so elements that were
+                        // already completed are not passed to the completion instance again.
+                        this.TryInitialize(this.uninitializedElements);
 
                         return true;
                     }
@@ -474,29 +473,32 @@ public class SestraModelListener
                 throw new Exception("SestraModelListener.TryInitialize -- Element-to-node map not established.");
 
             var listOfGcoords = new List<double[]>();
+            var elementComplete = true;
             foreach (var gl in globalNodes)
             {
                 if (!this.nodeToGcoord.TryGetValue(gl, out var gcoord))
                 {
-                    // The flag is never reset inside the loop. After one element lacks
-                    // coordinates, no later element in this pass is attempted, and the pass waits
-                    // for a later card.
-                    completeInitialization = false;
+                    // An element lacking coordinates waits for a later card; later elements in
+                    // this pass are still attempted.
+                    elementComplete = false;
                     break;
                 }
 
                 listOfGcoords.Add(gcoord);
             }
 
-            if (completeInitialization)
+            if (elementComplete)
             {
                 if (Gelmnt1.Is1DElement(elType))
-                    completeInitialization = this.TryInitialize1DElement(id, elType, listOfGcoords,
+                    elementComplete = this.TryInitialize1DElement(id, elType, listOfGcoords,
                         initializedElementsNow);
                 else
-                    completeInitialization = this.TryInitialize2DElement(id, elType, listOfGcoords,
+                    elementComplete = this.TryInitialize2DElement(id, elType, listOfGcoords,
                         initializedElementsNow);
             }
+
+            if (!elementComplete)
+                completeInitialization = false;
         }
 
         foreach (var id in initializedElementsNow)
