@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
 using MELVENIX.Sesam.Core.Workflow.Network;
@@ -50,7 +51,7 @@ public class SestraStreamingDisplacementListener : SestraDisplacementListenerBas
     {
         // Completing the writer lets the consumer loop drain what is left and then exit; creating
         // the channel here also covers a run with no result cases.
-        GetChannel().Writer.Complete();
+        GetChannel().Writer.TryComplete();
 
         // Blocks until the consumer has flushed the cache and completed the instance; an exception
         // from processing is rethrown here.
@@ -127,6 +128,11 @@ public class SestraStreamingDisplacementListener : SestraDisplacementListenerBas
         InstanceCompletion.CompleteModel();
 
         _processingTask = ProcessResultCases();
+        _processingTask.ContinueWith(
+            t => GetChannel().Writer.TryComplete(t.Exception?.InnerException),
+            CancellationToken.None,
+            TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously,
+            TaskScheduler.Default);
     }
 
     private Channel<double[]> GetChannel()
