@@ -47,8 +47,8 @@ public class SimaCmdArgBuilder
 
     private static bool IsPrimitiveValueTypeOrString(object value)
     {
-        Type valueType = value.GetType();
-        return valueType.IsPrimitive || valueType.IsValueType || value is string;
+        Type? valueType = value?.GetType();
+        return valueType != null && (valueType.IsPrimitive || valueType.IsValueType || value is string);
     }
 
     private string GetTaskCommandLineArguments(string commandsJson, string? separator = null)
