@@ -97,8 +97,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
         public Bucket IncrementCount(double value)
         {
             // Calculate the bucket index directly
-            int bucketIndex = (int)(Modulo(value, TotalRange) / BucketSize);
-            // The index stays in range because Modulo returns [0, TotalRange); e.g. 185 with range
+            int bucketIndex = (int)(Modulo(value, TotalRange) / BucketSize) % BucketCount;
+            // The index is wrapped into [0, BucketCount) since rounding can reach TotalRange; e.g. 185 with range
             // 180 wraps to 5 and lands in bucket 0.
             Bucket bucket = _buckets[bucketIndex];
             bucket.Count++;
