@@ -812,7 +812,7 @@ public class FatigueCheckPointElement : FatigueCheckPoint, IFatigueCheckPointEle
     private void ComputeOrthogonalResultPoints()
     {
         // Without a weld normal line there is nothing to detect.
-        if (!IsWeldNormalLineAssigned || SesamFatigueCheckPointElementMethod is not SesamFatigueCheckPointElementMethod.BendingType1)
+        if (!IsWeldNormalLineAssigned || SesamFatigueCheckPointElementMethod is not SesamFatigueCheckPointElementMethod.MaxPrincipalStress)
             return;
 
         IElementResultPointDefinition rdPoints = _finiteElementResultSpecification!.Rdpoints;
