@@ -18,9 +18,9 @@ public class FatigueExtrapolatorResultPoints : IFatigueExtrapolator
         {
             if (0.0 < resultPoints[0] && resultPoints[0] < resultPoints[1])
             {
-                // For distances 0.5 and 1.5, _fE1 = 2/1.5 ≈ 1.333 and _fE2 ≈ -0.333. The weights
+                // For distances 0.5 and 1.5, _fE1 = 1.5/1.0 = 1.5 and _fE2 = -0.5. The weights
                 // always sum to 1.
-                _fE1 = (resultPoints[0] + resultPoints[1]) / resultPoints[1];
+                _fE1 = resultPoints[1] / (resultPoints[1] - resultPoints[0]);
                 _fE2 = 1.0 - _fE1;
             }
             else
