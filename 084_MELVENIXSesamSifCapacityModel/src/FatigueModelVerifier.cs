@@ -427,15 +427,15 @@ public class FatigueModelVerifier : IFatigueModelVerifier
             = GetCoordinates2(this.FatigueExtrapolateData.Dimensions![1].NodeNumber, this.FatigueExtrapolateData.Dimensions[2].NodeNumber, sortedListOfGcoord); // 1 and 2 => two dimension of the hot spot stress
 
         // Abscissas accumulate along the weld normal line. If node 1 lies 10 ahead of node 0 and
-        // node 2 a further 12 ahead of node 1, the fit points sit at x = 0, 10 and 22. Each
-        // ordinate is the y projection of the step that reaches that point.
+        // node 2 a further 12 ahead of node 1, the fit points sit at x = 0, 10 and 22. Ordinates
+        // accumulate the same way from the y projections of the steps.
         Point normalLine0To1Vector = GetVector(node0Coordinates, node1Coordinates);
         double cartesianCoord1 = PointAlgorithms.DotProduct(weldNormalLineDirection, normalLine0To1Vector);
         double cartesianCoordId1 = PointAlgorithms.DotProduct(normalizedYDirection, normalLine0To1Vector);
 
         Point normalLine1To2Vector = GetVector(node1Coordinates, node2Coordinates);
         double cartesianCoord2 = cartesianCoord1 + PointAlgorithms.DotProduct(weldNormalLineDirection, normalLine1To2Vector);
-        double cartesianCoordId2 = PointAlgorithms.DotProduct(normalizedYDirection, normalLine1To2Vector);
+        double cartesianCoordId2 = cartesianCoordId1 + PointAlgorithms.DotProduct(normalizedYDirection, normalLine1To2Vector);
 
         // This is a degree-2 fit through three points, the first fixed at the origin (0, 0).
         IFatigueCurveFit curveOnTheWeldNormalLine = FatigueCurveFitFactory.Create(FatigueCurveFitDataFactory.Create(new List<double> { 0, cartesianCoord1, cartesianCoord2 },
@@ -491,11 +491,11 @@ public class FatigueModelVerifier : IFatigueModelVerifier
 
         Point vectorNode1To2 = GetVector(node1Coordinates, node2Coordinates);
         double cartesianCoord2 = cartesianCoord1 + PointAlgorithms.DotProduct(weldNormalLineDirection, vectorNode1To2);
-        double cartesianCoordId2 = PointAlgorithms.DotProduct(normalizedYDirection, vectorNode1To2);
+        double cartesianCoordId2 = cartesianCoordId1 + PointAlgorithms.DotProduct(normalizedYDirection, vectorNode1To2);
 
         Point vectorNode2To3 = GetVector(node2Coordinates, node3Coordinates);
         double cartesianCoord3 = cartesianCoord2 + PointAlgorithms.DotProduct(weldNormalLineDirection, vectorNode2To3);
-        double cartesianCoordId3 = PointAlgorithms.DotProduct(normalizedYDirection, vectorNode2To3);
+        double cartesianCoordId3 = cartesianCoordId2 + PointAlgorithms.DotProduct(normalizedYDirection, vectorNode2To3);
 
         IFatigueCurveFit curveOnTheWeldNormalLine = FatigueCurveFitFactory
                                                         .Create(FatigueCurveFitDataFactory.Create( new List<double>() { 0, cartesianCoord1, cartesianCoord2, cartesianCoord3 },
