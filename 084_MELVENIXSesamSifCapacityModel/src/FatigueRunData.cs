@@ -15,8 +15,8 @@ public class FatigueRunData : MELVENIX.Sesam.SifApi.CapacityModel.IFatigueRunDat
     private bool _isThicknessCorrectionComputerAssigned;
     private MELVENIX.Sesam.SifApi.CapacityModel.IThicknessCorrectionComputer? _thicknessCorrectionComputer;
     /// <summary>
-    /// Number of factors held by the element-based computer; left unchanged by the single-thickness
-    /// overload, so its value can belong to an earlier call.
+    /// Number of factors held by the current computer; set by both overloads whenever they build
+    /// a computer.
     /// </summary>
     private int _lengthOfThicknessCorrectionData;
     private readonly SesamCoreContext _sesamCoreContext;
@@ -72,6 +72,7 @@ public class FatigueRunData : MELVENIX.Sesam.SifApi.CapacityModel.IFatigueRunDat
         // Replaces any computer from an earlier call, so only the latest hot spot thickness is
         // used.
         _thicknessCorrectionComputer = ThicknessCorrectionComputerFactory.Create(thicknessAtHotSpot, corrData, _sesamCoreContext);
+        _lengthOfThicknessCorrectionData = _thicknessCorrectionComputer.ThicknessCorrectionFactors.Length;
         _isThicknessCorrectionComputerAssigned = true;
     }
 
