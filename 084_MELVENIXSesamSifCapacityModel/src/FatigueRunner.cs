@@ -279,9 +279,9 @@ public partial class FatigueRunner<T> : IFatigueRunner<T>, IDisposable
         _diagnostic = 0;
         if (_isStandard)
         {
-            // Only the standard runner allocates this dictionary, so clearing it is limited to
+            // Only the standard runner allocates this dictionary, so resetting it is limited to
             // that case.
-            _principalStressHistory!.Clear();
+            _principalStressHistory = new SortedDictionary<int, List<double>>();
         }
 
         if (_fatigueCheckPoint != null)
@@ -314,10 +314,10 @@ public partial class FatigueRunner<T> : IFatigueRunner<T>, IDisposable
         foreach (int idx in _fatigueCheckPoint.ResultPointIndex!)
         {
             // Result point indices without a stress history are skipped, and the number cursor
-            // does not advance for them, so numbers are paired only with indices that have data.
+            // still advances for them, so numbers stay paired with their indices.
+            int iNum = _fatigueCheckPoint.ResultPointNumber[idxAcc++];
             if (_principalStressHistory.TryGetValue(idx, out var principalStressHistory))
             {
-                int iNum = _fatigueCheckPoint.ResultPointNumber[idxAcc++];
                 IRainflowCycleCount rainflowCycleCount = RainflowCycleCountFactory.Create(
                     principalStressHistory,
                     rainFlowCycleCountMethodType,
