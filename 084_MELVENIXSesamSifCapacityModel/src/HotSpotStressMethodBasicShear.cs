@@ -54,7 +54,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
 
         private static double VonMisesRange(double gamma, double sigmaNormalRange, double sigmaParallelRange, double tauParallelRange)
         {
-            // When the parallel range is below the normal range the effective range is 0. Example:
+            // When the parallel range is below the normal range only the shear term contributes. Example:
             // gamma = 1, normal 50, parallel 100, tau 20 gives sqrt(100×50 + 3×400) = sqrt(6200) ≈
             // 78.7.
             if ((sigmaParallelRange >= sigmaNormalRange))
@@ -67,7 +67,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             }
             else
             {
-                return 0.0;
+                return gamma * Math.Sqrt(Beta0 * Math.Pow(sigmaNormalRange, 2.0) +
+                                         Beta2 * Math.Pow(tauParallelRange, 2.0));
             }
         }
     }
