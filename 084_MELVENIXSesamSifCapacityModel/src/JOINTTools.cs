@@ -1081,6 +1081,10 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             int index = 0;
             if (ends[0] != nodej && ends[1] == nodej)
             {
+                index = flip ? 0 : 1;
+            }
+            else if (flip && ends[0] == nodej)
+            {
                 index = 1;
             }
             int ielno = endElements[index];
@@ -2598,9 +2602,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         var v = len[i];
                         S1 = S2;
                         S2 = S1 + v;
-                        // A half-open test: rpos = 1.0 matches no element and leaves mfoundELNO at
-                        // 0.
-                        if (rpos * totalLength >= S1 && rpos * totalLength < S2)
+                        // A half-open test, except that the last element also takes its far end
+                        // (rpos = 1.0).
+                        if (rpos * totalLength >= S1 && (rpos * totalLength < S2 || i == nfound - 1))
                         {
                             mfoundELNO = iii;
                             // Example: total length 10, rpos 0.45 and a second element covering
@@ -2619,7 +2623,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         var v = len[nfound - i - 1];
                         S1 = S2;
                         S2 = S1 + v;
-                        if (rpos * totalLength >= S1 && rpos * totalLength < S2)
+                        if (rpos * totalLength >= S1 && (rpos * totalLength < S2 || i == nfound - 1))
                         {
                             mfoundELNO = lists[nfound - i - 1];
                             rposlocal = (rpos * totalLength - S1) / v;
