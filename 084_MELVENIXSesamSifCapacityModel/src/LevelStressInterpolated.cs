@@ -112,8 +112,10 @@ public class LevelStressInterpolated : ILevelStressInterpolated
 
         // Factor is the left share of the total mean length. Example: left mean 2.0 and right mean
         // 6.0 give 0.25, so the result is the left mean plus a quarter of the difference to the
-        // right mean. Both lengths zero give NaN.
+        // right mean. Both lengths zero give NaN. A side with no contributions takes the other side's mean.
         var factor = length_l / (length_l + length_r); 
+        if (_numberOfStressContributionsL == 0) factor = 1.0;
+        else if (_numberOfStressContributionsR == 0) factor = 0.0;
 
         if (_order == 3)
         {
@@ -140,6 +142,8 @@ public class LevelStressInterpolated : ILevelStressInterpolated
         var length_r = _lengthR / n_r;
 
         var factor = length_l / (length_l + length_r);
+        if (_numberOfStressContributionsL == 0) factor = 1.0;
+        else if (_numberOfStressContributionsR == 0) factor = 0.0;
 
         if (_order == 3)
         {
