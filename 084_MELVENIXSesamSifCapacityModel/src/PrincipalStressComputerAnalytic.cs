@@ -752,9 +752,10 @@ public class PrincipalStressComputerAnalytic : IPrincipalStressComputer
         {
             // This is a pure shear stress state.  
             double value = 0.5 * Math.Sqrt(2.0);
+            double signedValue = principalStressesAndAngle[0] * stressState[2] >= 0.0 ? value : -value;
             directionVectors[0] = value;
-            directionVectors[1] = value;
-            directionVectors[2] = value;
+            directionVectors[1] = signedValue;
+            directionVectors[2] = signedValue;
             directionVectors[3] = -value;
             return;
         }
@@ -1087,10 +1088,11 @@ public class PrincipalStressComputerAnalytic : IPrincipalStressComputer
         {
             matrix = 3;
             temp = determinants.Item3;
+            temp1 = Math.Abs(temp);
         }
 
-        // temp1 is not updated for the third candidate, but it is nonzero whenever any earlier
-        // candidate was, so the test still catches the case where all minors are zero.
+        // temp1 holds the absolute value of the chosen minor, so the test catches the case where
+        // all minors are zero.
         if (temp1 <= 0.0)
         {
             throw new ApplicationException(
