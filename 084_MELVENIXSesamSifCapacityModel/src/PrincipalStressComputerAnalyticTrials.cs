@@ -52,7 +52,7 @@ public static class PrincipalStressComputerAnalyticTrials
         // three distinct real roots, and about 0 gives a repeated root.
         double D = C * C + 4.0 * B * B * B / 27.0;
 
-        if (Math.Abs(D) < 1.0e-8)
+        if (Math.Abs(D) <= 1.0e-8 * (C * C + Math.Abs(4.0 * B * B * B / 27.0)))
         {
             // D == 0 is reported if B and C both equal zero. We may also consider values
             // of D less than some specified tolerance as effectively zero since this will
