@@ -40,7 +40,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             var timeSeriesIndex = Enumerable.Range(0, timeSeries.Count).ToList();
             var peakAndValleyData = PeakAndValleyCompression.ComputePeaksAndValleys(timeSeries, timeSeriesIndex, addFirstPoint);
             PeakAndValleyInformation = peakAndValleyData.PeakAndValleyInformation;
-            Count(peakAndValleyData);
+            Do4PointCount(peakAndValleyData);
             // The constructor treats the series as complete, so the residual is converted at once
             // with the chosen strategy.
             CountFinal(residualStrategy);
@@ -351,9 +351,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             UnPairedTurningPoints.Clear();
             var peakAndValleyData = PeakAndValleyCompression.ComputePeaksAndValleys(valuesByTwo, indicesByTwo, true);
 
-            // Passing false skips the boundary merge, since the stack has just been cleared and
-            // AssessTheTransition would throw.
-            var cyclesIndices =  Count(peakAndValleyData, false);
+            // The counting runs directly, skipping the boundary merge, since the stack has just been
+            // cleared and AssessTheTransition would throw, and the residual information is already accumulated.
+            var cyclesIndices =  Do4PointCount(peakAndValleyData);
 
             return cyclesIndices;
         }
