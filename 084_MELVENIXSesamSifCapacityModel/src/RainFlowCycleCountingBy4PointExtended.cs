@@ -589,8 +589,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 // The first sample where the counted stress passes from, in the direction that
                 // moves back toward the previous point, is recorded once; later crossings do not
                 // overwrite it.
-                if ((from >= countedStress) && upDown ||
-                    (from <= countedStress) && !upDown)
+                if ((from <= countedStress) && upDown ||
+                    (from >= countedStress) && !upDown)
                 {
                     if (!lastPairB.RightUpDownCrossingWasMet)
                     {
@@ -834,7 +834,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 {
                     //----- Update right looking stresses
                     point1Amp.UpdateStresses(point1.MinStress, point1.MaxStress);
-                    point2.UpdateRightStresses(point1.RightMinStress, point1.RightMaxStress);
+                    point2.UpdateRightStresses(point2Amp.RightMinStress, point2Amp.RightMaxStress);
                 }
                 else
                 {
