@@ -49,7 +49,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             bool isNotFirstSequence = false)
         {
             int idx = 0;
-            foreach (KeyValuePair<int, List<HotSpotPrincipalStressResult>> resultPoint in hotSpotPrincipalStressResult)
+            foreach (KeyValuePair<int, List<HotSpotPrincipalStressResult>> resultPoint in new SortedDictionary<int, List<HotSpotPrincipalStressResult>>(hotSpotPrincipalStressResult))
             {
                 // Component index 0 is the first principal stress and index 1 is the second.
                 List<double> principalStress1List = GetStressValuesOnly(
