@@ -114,9 +114,9 @@ public class EffectiveStressRangeCF12 : IEffectiveStressRange
 
         foreach (var (meanStress, rangeStress) in rainflowCycleCount.Cycles)
         {
-            // Arguments are passed positionally: the cycle range goes in as the first parameter
-            // and the two associated ranges follow, then are reordered for the factory call below.
-            var stress = ComputeTheEfficientHotSpotStressBasicShear(rangeStress, tauParallelRanges[counter], sigmaNormalRanges[counter]);
+            // Arguments are passed positionally: the two associated ranges go in first and the
+            // cycle range follows as the last parameter, then are reordered for the factory call below.
+            var stress = ComputeTheEfficientHotSpotStressBasicShear(tauParallelRanges[counter], sigmaNormalRanges[counter], rangeStress);
             cycles.Add((meanStress, stress.EffectiveStressRange));
             counter++;
         }
