@@ -78,12 +78,22 @@ public class SnCurveLibrary : ISnCurveLibrary
                 }
                 foreach (var element in theCreator.SnCurveSpecificationsSorted)
                 {
-                    // Keys already present are skipped, so the first file that defines an
-                    // institution keeps all its curves; names under that institution in later
-                    // files are not merged in.
-                    if (!this.SnCurveSpecifications.TryGetValue(element.Key, out _))
+                    // Institution-name pairs already present are skipped, so the first file that
+                    // defines a pair keeps its curve; new names under an institution in later
+                    // files are merged in.
+                    if (!this.SnCurveSpecifications.TryGetValue(element.Key, out var existingCurves))
                     {
                         this.SnCurveSpecifications.Add(element.Key, element.Value);
+                    }
+                    else
+                    {
+                        foreach (var curve in element.Value)
+                        {
+                            if (!existingCurves.ContainsKey(curve.Key))
+                            {
+                                existingCurves.Add(curve.Key, curve.Value);
+                            }
+                        }
                     }
                 }
             }
