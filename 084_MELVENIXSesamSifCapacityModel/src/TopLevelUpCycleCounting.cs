@@ -127,6 +127,7 @@ public class TopLevelUpCycleCounting : IRainflowCycleCount, IRainflowCycleCounte
                     if (maximum > localPeaksAndValleys[index])
                     {
                         i3M = index;
+                        maximum = localPeaksAndValleys[index];
                     }
                 }
             }
