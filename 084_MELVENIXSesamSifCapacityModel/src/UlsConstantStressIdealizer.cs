@@ -144,8 +144,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             // The total contribution from the two side segments (left and right segments)
             double contributionFromSideSegments = xLeft[1] + xRight[1];
 
-            // Idealised internal force computed from average force idealised over cross-section thickness
-            double averageSegmentThickness = (leftSideThicknesses[0] + leftSideThicknesses[1] + rightSideThicknesses[0] + rightSideThicknesses[1]) / 4.0;
+            // Idealised internal force computed from average force idealised over cross-section thickness;
+            // a side with one segment (two positions) counts its only thickness twice
+            double averageSegmentThickness = (leftSideThicknesses[0] + leftSideThicknesses[Math.Min(1, leftSideThicknesses.Length - 1)] + rightSideThicknesses[0] + rightSideThicknesses[Math.Min(1, rightSideThicknesses.Length - 1)]) / 4.0;
 
             // First segment, the centre segment
             int numberOfStressComponentContributions = 0;
@@ -236,7 +237,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         {
                             // Only the first three entries (the plane-stress components) must
                             // match. Any difference beyond index 2 is tolerated.
-                            if (stressComponents[i] != stress.StressComponents[i] && i < 3) { throw new SesamCoreUlsCapacityModelException($"UlsConstantStressIdealizer.CheckStressStateAtSide -- Unequal stress components along the stress {sideName} line, component A = {stressComponents[i]}, component B = {stress.StressComponents}"); }
+                            if (i < 3 && stressComponents[i] != stress.StressComponents[i]) { throw new SesamCoreUlsCapacityModelException($"UlsConstantStressIdealizer.CheckStressStateAtSide -- Unequal stress components along the stress {sideName} line, component A = {stressComponents[i]}, component B = {stress.StressComponents}"); }
                         }
                     }
                 }
