@@ -208,11 +208,11 @@ public static class UlsResultPoints
             // A must be the point nearer the connection axis. Equal distances are allowed.
             if (elementInformationA.DistanceFromConnectionAxis > elementInformationB.DistanceFromConnectionAxis)                                                  
                 throw new SesamCoreUlsCapacityModelException("UlsResultPoints." + method + " -- Reversed order of container.");
-            // This only throws when A and B differ and A is also not the specified element.
-            // Different ids are therefore accepted as long as A matches Elno. Ids missing from
+            // This throws when A and B differ or A is not the specified element.
+            // Both ids must therefore match Elno. Ids missing from
             // internalExternalElementMap throw KeyNotFoundException while the message is being
             // built.
-            if (elementInformationA.ElementId                  != elementInformationB.ElementId && elementInformationA.ElementId != elementSpec.Elno) 
+            if (elementInformationA.ElementId                  != elementInformationB.ElementId || elementInformationA.ElementId != elementSpec.Elno) 
                 throw new SesamCoreUlsCapacityModelException("UlsResultPoints." + method + "-- Unequal elements in containers"
                                                               + $", in A: " + internalExternalElementMap[elementInformationA.ElementId].ToString(CultureInfo.InvariantCulture)
                                                               + $", in B: " + internalExternalElementMap[elementInformationB.ElementId].ToString(CultureInfo.InvariantCulture)
