@@ -389,8 +389,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 throw new SesamCoreUlsCapacityModelException("UlsStressExtractionLines.ComputeDissectionPoint -- Error");
             }
 
-            // The user offset is taken as an unsigned distance, so the point is always placed at
-            // increasing local x from node A, whatever the sign of the given X. Only the X part of
+            // The user offset is taken as an unsigned distance, so the point is always placed
+            // from node A toward node B in local x, whatever the sign of the given X. Only the X part of
             // the offset is read here.
             Double ratio = Math.Abs(startNodeDelta.X) / lengthMembersCoordinateSystemLineAB;
 
@@ -400,7 +400,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             Double ydelta = (localB[1] - localA[1]) * ratio;
             Double zdelta = (localB[2] - localA[2]) * ratio;
 
-            Double[] localC = [localA[0] + Math.Abs(startNodeDelta.X), localA[1] + ydelta, localA[2] + zdelta];
+            Double[] localC = [localA[0] + Math.Sign(localB[0] - localA[0]) * Math.Abs(startNodeDelta.X), localA[1] + ydelta, localA[2] + zdelta];
 
             // The point is returned to global coordinates by multiplying with the transposed
             // matrix, which undoes the global-to-local step when that matrix is a pure rotation.
@@ -576,6 +576,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     constructedLine[localLine[0]] = localConstructedLine[localLine[0]];
                 }
 
+                Double previousKey = localLine[0];
+
                 for (Int32 index = 0; index < localConstructedLine.Count - 1; index++)
                 {
                     Double offSet = localLine[index];
@@ -588,10 +590,10 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     Point last       = localOne.Last().StressLinePoint;  // These are in global coordinate system by now
                     Point secondLast = localTwo.Last().StressLinePoint;
 
-                    // The new key is the current group's key plus the distance between the last
+                    // The new key is the current group's corrected key plus the distance between the last
                     // points of this group and the next. For example, with groups at 3.0 and 5.0
                     // whose last points are 1.5 apart, the second group is stored at 4.5.
-                    Double previousOnY      = offSet;
+                    Double previousOnY      = previousKey;
                     Double lengthOffSetFrom = PointAlgorithms.Length(PointAlgorithms.GetVector(last, secondLast, Point.PointType.OffSet));
                     Double key              = previousOnY + lengthOffSetFrom;
 
@@ -601,6 +603,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     {
                         throw new SesamCoreUlsCapacityModelException("UlsStressExtractionLines.CorrectLengths A -- Key already added = " + key.ToString(CultureInfo.InvariantCulture));
                     }
+
+                    previousKey = key;
                 }
             }
             else if (localConstructedLine.Count == 1)
