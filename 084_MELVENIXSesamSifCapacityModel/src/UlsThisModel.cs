@@ -465,9 +465,9 @@ public class UlsThisModel : IUlsThisModel, IDisposable, IUlsThisModelDebugInfo
         (Dictionary<int, Dictionary<ISifIndex, UlsStressExtractionLineData>> stressExtractionLineData , string dbgInfo) =
             GetStressExtractionLineData(standardCheck, sesamCoreUlsWarning, storeDataInString);
 
-        // The warning string is replaced here, so warnings collected in the constructor before
-        // this point are lost and only the beta warning remains.
-        CheckForUlsAnalysisWarning = string.Empty;
+        // Warnings collected in the constructor before this point are kept, and the beta warning
+        // is appended to them.
+        CheckForUlsAnalysisWarning ??= string.Empty;
         
         if (sesamCoreUlsWarning.HasBetaWarning())
         {
