@@ -32,10 +32,10 @@ public class Vector3DHash
         var normalized = NormalizeVector(vector);
             
         // Map the lower hemisphere onto the upper hemisphere
-        if(normalized[2] < 0)
+        if(normalized[2] < 0 || (normalized[2] == 0 && (normalized[1] < 0 || (normalized[1] == 0 && normalized[0] < 0))))
         {
-            // Flipping a vector with z < 0 makes v and -v encode alike. Vectors with z = 0 are not
-            // flipped, so (1,0,0) and (-1,0,0) encode differently.
+            // Flipping a vector with z < 0 makes v and -v encode alike. Vectors with z = 0 are
+            // flipped by the sign of y, then x, so (1,0,0) and (-1,0,0) encode alike.
             normalized[0] = -normalized[0];
             normalized[1] = -normalized[1];
             normalized[2] = -normalized[2];
