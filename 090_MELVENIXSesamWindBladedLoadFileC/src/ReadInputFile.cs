@@ -169,7 +169,6 @@ public static class ReadInputFile
                         line = line.Remove(0, startingKeyword.Length).Trim();
                         line = line.Replace("\t", "");
                         line = line.Replace("''", " ");
-                        line = line.Replace("-", "_");
                         line = line.TrimStart(Convert.ToChar("'")).TrimEnd(Convert.ToChar("'"));
                         result.AddRange(line.Split(' ').Select(s => s.Trim()));
                         return result;
