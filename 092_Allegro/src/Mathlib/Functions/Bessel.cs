@@ -103,7 +103,8 @@ public class Bessel
             }
             else if( x == 0.0 )
             {
-                // The cache is not updated for x = 0, so the next call with x = 0 computes again.
+                // The cache is cleared for x = 0, so the next call computes again.
+                sphno = -9999;
                 if( n == 0 )
                 {
                     sphjo = 1.0;
