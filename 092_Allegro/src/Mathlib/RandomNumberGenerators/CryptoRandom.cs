@@ -23,9 +23,8 @@ public class CryptoRandom
         
         byte[] randomBytes = new byte[4];
         rng.GetBytes(randomBytes);
-        // The full int range is possible, including negatives, unlike Random.Next, which never
-        // returns a negative value.
-        return BitConverter.ToInt32(randomBytes, 0);
+        // Clears the sign bit so that, like Random.Next, the value is never negative.
+        return BitConverter.ToInt32(randomBytes, 0) & int.MaxValue;
     }
     
     public int Next(int maxValue)
