@@ -152,7 +152,7 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 			// Work units are matched to placeholder jobs by tag, which is the load-case directory
 			// name. The resulting map is keyed by work-unit id and is what event processing uses
 			// to find the job to update.
-			jobLookup = CorrelateWorkUnitsWithWindAnalysisJobs(workUnits, placeholderJobs);
+			AddToJobLookup(CorrelateWorkUnitsWithWindAnalysisJobs(workUnits, placeholderJobs));
 			if (Log.IsInfoEnabled) Log.Info($"Job created for workspace {workspaceNameTimeStamped}. Submitting job ({job.JobId}).");
 
 			// Only auth exceptions are rethrown, all others cause a retry
@@ -284,7 +284,7 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 
 			var workItemPropertiesList = (await client.GetWorkItemPropertiesAsync(jobId)).ToList();
 
-			jobLookup = CorrelateWorkUnitsWithWindAnalysisJobs(workItemPropertiesList, placeholderJobs);
+			AddToJobLookup(CorrelateWorkUnitsWithWindAnalysisJobs(workItemPropertiesList, placeholderJobs));
 
 			lock (jobMonitoringTasks)
 				jobMonitoringTasks[jobId] = MonitorJobAsync(jobId, cancellationTokenSource.Token);
@@ -427,6 +427,19 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 				{
 					return new KeyValuePair<string, WindAnalysisJob>(wu.Id, wjob);
 				}).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
+		}
+
+		private void AddToJobLookup(Dictionary<string, WindAnalysisJob> newEntries)
+		{
+			lock (jobMonitoringTasks)
+			{
+				var merged = jobLookup == null ? new Dictionary<string, WindAnalysisJob>() : new Dictionary<string, WindAnalysisJob>(jobLookup);
+				foreach (var (id, job) in newEntries)
+				{
+					merged[id] = job;
+				}
+				jobLookup = merged;
+			}
 		}
 
 		private async Task MonitorJobAsync(string jobId, CancellationToken cancellationToken)
@@ -1223,6 +1236,8 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 				await AuthenticateForCloudComputeAsync();
 
 				combination.JobStatus = "Downloading result files...";
+				var failedCombinationId = combination?.UniqueId ?? String.Empty;
+				var failuresBefore = listOfFilesThatWereNotCorrectlyDownloaded.Count(f => f.combinationId == failedCombinationId);
 				var (containerUri, blobDirectoryRef) = await GetCloudBlobDirectoryPathForThisWorkingDirectoryAsync(workItemEvent);
 				Action<long> progressCallback = progress =>
 				{
@@ -1232,7 +1247,7 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 
 				// Any file that failed or was skipped marks the work item Faulted, even if the
 				// service reported it as Completed.
-				if (listOfFilesThatWereNotCorrectlyDownloaded.Any())
+				if (listOfFilesThatWereNotCorrectlyDownloaded.Count(f => f.combinationId == failedCombinationId) > failuresBefore)
 				{
 					taskState = TaskExecutionJobState.Faulted;
 					workItemEvent.Message = "Download of files failed.";
@@ -1978,6 +1993,7 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 			string targetDirectory, SesamWindExtensionSetUpWaveWindCombination combination, Action<long> progressCallback, Func<string, bool> includeFilter = null)
 		{
 			long numberOfFilesTransferred = 0;
+			var filesNotCorrectlyDownloaded = new ConcurrentBag<(string localFileName, string combinationId)>();
             IEnumerable<FileTransferResult> downloadResults = null;
 			void OnFileTransferred(object o, DataTransferEventArgs e)
 			{
@@ -2005,14 +2021,15 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 			{
 				if (combination != null) combination.JobStatus = message;
 				Log.Error(message + " File: " + localFileName);
-				listOfFilesThatWereNotCorrectlyDownloaded.Add(new(localFileName, combination?.UniqueId ?? String.Empty));
+				(string localFileName, string combinationId) entry = new(localFileName, combination?.UniqueId ?? String.Empty);
+				filesNotCorrectlyDownloaded.Add(entry);
+				listOfFilesThatWereNotCorrectlyDownloaded.Add(entry);
 			}
 
 			if (Log.IsDebugEnabled) Log.Debug($"Downloading files from [{blobDirectoryRef}] to [{targetDirectory}]");
 
-			// The failed-file bag is replaced on every download. OnWorkItemCompletedAsync reads it
-			// right after the download, but downloads running in parallel share this one field.
-			listOfFilesThatWereNotCorrectlyDownloaded = new();
+			// Failures of this download are collected in a local bag, and are also added to the
+			// shared field tagged with the combination id, which OnWorkItemCompletedAsync reads.
 			try
 			{
 				downloadResults = await DownloadFilesInParallelAsync(
@@ -2027,7 +2044,7 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 				Log.Error($"Exception in [await {nameof(DownloadFilesInParallelAsync)}]. DLC: {combination?.UniqueId} | ", ex);
 			}
 			
-			foreach (var needingHandling in listOfFilesThatWereNotCorrectlyDownloaded)
+			foreach (var needingHandling in filesNotCorrectlyDownloaded)
 			{
 				var localFileName = needingHandling.localFileName;
 				var combinationId = needingHandling.combinationId;
@@ -2047,7 +2064,7 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 					Log.Error($"Not downloaded correctly: [{notDownloadedCorrectly.SourceFile}]. Transfer status: {notDownloadedCorrectly.TransferStatus}. Message: {notDownloadedCorrectly.Message}");
 				}
 
-				foreach (var needingHandling in listOfFilesThatWereNotCorrectlyDownloaded)
+				foreach (var needingHandling in filesNotCorrectlyDownloaded)
 				{
 					var localFileName = needingHandling.localFileName;
 					try
