@@ -232,9 +232,9 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
         {
             base.OnIsKeyboardFocusWithinChanged(e);
 
-            // Closes only when focus has left the tree and no element holds keyboard focus, so
-            // moving focus into the tree keeps the list open.
-            if (this.IsDropDownOpen && !this.treeViewSite.IsKeyboardFocusWithin && !(Keyboard.FocusedElement is DependencyObject))
+            // Closes only when focus has left the tree and this control, so moving focus into
+            // the tree keeps the list open.
+            if (this.IsDropDownOpen && !this.treeViewSite.IsKeyboardFocusWithin && !this.IsKeyboardFocusWithin)
             {
                 this.CloseDropDown();
             }
@@ -471,11 +471,21 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
             var value = e.NewValue;
 
             // Clears the visual mark on the old container when SelectedItem is changed from
-            // outside. The new value gets no container selected here.
+            // outside, then selects the container that holds the new value, if one exists.
             if (editableTreeViewComboBox.SelectedTreeViewItem != null && editableTreeViewComboBox.SelectedTreeViewItem.DataContext != value)
             {
                 editableTreeViewComboBox.SelectedTreeViewItem.IsSelectionActivated = false;
                 editableTreeViewComboBox.SelectedTreeViewItem.IsSelected = false;
+            }
+
+            if (value != null && (editableTreeViewComboBox.SelectedTreeViewItem == null || editableTreeViewComboBox.SelectedTreeViewItem.DataContext != value))
+            {
+                var container = SetSelectedContainer(editableTreeViewComboBox.treeViewSite, value);
+                if (container != null)
+                {
+                    container.IsSelected = true;
+                    container.IsSelectionActivated = false;
+                }
             }
         }
 
