@@ -52,9 +52,9 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
             if (comboTreeViewItem != null)
             {
                 comboTreeViewItem.ComboTreeView = this.ComboTreeView;
-                // Marks the container selected when it is created if its item equals this tree's
-                // SelectedItem. Item must not be null here.
-                comboTreeViewItem.IsSelected = item.Equals(this.SelectedItem);
+                // Marks the container selected when it is created if its item equals the owning
+                // control's SelectedItem. Item must not be null here.
+                comboTreeViewItem.IsSelected = this.ComboTreeView != null && item.Equals(this.ComboTreeView.SelectedItem);
             }
         }
 
