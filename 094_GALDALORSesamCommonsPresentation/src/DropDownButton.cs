@@ -335,9 +335,10 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
             {
                 this.ItemCommand.Execute(null);
             }
-            // Every selection change closes the drop-down, including the reset made by opening.
-            // That call runs while IsDropDownOpen is still being changed.
-            CloseDropDown();
+            // A real selection closes the drop-down; the reset made by opening gives a negative
+            // index and leaves it open.
+            if (this.SelectedIndex >= 0)
+                CloseDropDown();
         }
 
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
@@ -391,10 +392,9 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
         {
             if (this.IsDropDownOpen)
             {
-                // ClearValue is tried first so a local value does not hide a binding. If the value
-                // is still true afterwards, for example from a style or a binding, false is set
-                // explicitly.
-                this.ClearValue(IsDropDownOpenProperty);
+                // SetCurrentValue is tried first so a binding is kept and updated. If the value
+                // is still true afterwards, false is set explicitly.
+                this.SetCurrentValue(IsDropDownOpenProperty, BooleanBoxes.FalseBox);
                 if (IsDropDownOpen)
                     IsDropDownOpen = false;
             }
