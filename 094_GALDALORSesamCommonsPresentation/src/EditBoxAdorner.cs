@@ -172,6 +172,11 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
             treeView.KeyDown += OnTreeViewKeyDown;
             editor.TextChanged += OnTextBoxTextChanged;
             editor.GotKeyboardFocus += OnTextBoxGotKeyboardFocus;
+            if (selectedTreeViewItem != null && propertyDescriptor != null)
+            {
+                propertyDescriptor.RemoveValueChanged(selectedTreeViewItem, OnIsInEditingModeChanged);
+                propertyDescriptor.AddValueChanged(selectedTreeViewItem, OnIsInEditingModeChanged);
+            }
         }
         private void ConfigureEditor()
         {
@@ -194,6 +199,10 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
             treeView.KeyDown -= OnTreeViewKeyDown;
             editor.TextChanged -= OnTextBoxTextChanged;
             editor.GotKeyboardFocus -= OnTextBoxGotKeyboardFocus;
+            if (selectedTreeViewItem != null && propertyDescriptor != null)
+            {
+                propertyDescriptor.RemoveValueChanged(selectedTreeViewItem, OnIsInEditingModeChanged);
+            }
         }
 
         private void DisplayToolTipWhenError(BindingExpressionBase expression)
@@ -243,7 +252,7 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
                     if (content != null)
                     {
                         Binding contentBinding = BindingOperations.GetBinding(content, TextBlock.TextProperty);
-                        if (contentBinding != null)
+                        if (contentBinding != null && contentBinding.Path != null)
                         {
                             // The edit binding copies only the path of the header TextBlock's
                             // binding and uses its DataContext as source, so other settings of
