@@ -34,6 +34,7 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
 			else if (null != image.oldSource)
 			{
 				image.Source = image.oldSource;
+				image.oldSource = null;
 			}
 		}
 	}
