@@ -221,7 +221,11 @@ public partial class UserDialog : Window
         }
 
         if (editors[key] is CheckBox) {
-            // Check boxes return a nullable bool.
+            // Check boxes return a nullable bool, or its text for keys added as strings.
+            if (isString.ContainsKey(key)) {
+                return ((CheckBox)editors[key]).IsChecked?.ToString();
+            }
+
             return ((CheckBox)editors[key]).IsChecked;
         }
 
