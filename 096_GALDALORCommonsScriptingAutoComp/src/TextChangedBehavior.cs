@@ -48,14 +48,14 @@ namespace GALDALOR.Commons.Scripting.AutoCompletion.Controls
                 var textEditor = behavior.AssociatedObject;
                 if (textEditor.Document != null)
                 {
-                    // Replacing the whole text can move the caret. It is moved back only if it
-                    // ended up further forward than before.
+                    // Replacing the whole text can move the caret. It is put back where it was,
+                    // kept within the new text.
                     var caretOffset = textEditor.CaretOffset;
                     // This raises TextChanged, which writes the same value back to Text. An equal
                     // value raises no new change, so the loop stops there.
                     textEditor.Document.Text = args.NewValue?.ToString() ?? string.Empty;
-                    if (textEditor.CaretOffset > caretOffset)
-                        textEditor.CaretOffset = caretOffset;
+                    if (textEditor.CaretOffset != caretOffset)
+                        textEditor.CaretOffset = Math.Min(caretOffset, textEditor.Document.TextLength);
                 }
             }
         }
