@@ -178,7 +178,7 @@ namespace MELVENIX.ProductAnalytics
             try {
                 var response = client.SendAsync(request).Result;
                 if (response.StatusCode == HttpStatusCode.OK) {
-                    if (this.state == States.Unset || this.state == States.InitializationError) InitializeTelemetryConnection();
+                    if (this.state == States.Unset || this.state == States.InitializationError || this.client == null) InitializeTelemetryConnection();
                     else if (this.state == States.Offline) {
                         this.state = States.Ready;
                         stateMessage = "Telemetry sender ready";
