@@ -148,9 +148,9 @@ namespace MELVENIX.Sesam.Sif.Ellib.Hub
         {
             // Offset of the principal-axis third point from end 1.
             var localGunivec = GetLocalGunivec(section, x, y, z, transformation);
-            var newX = new double[x.Length];
-            var newY = new double[y.Length];
-            var newZ = new double[z.Length];
+            var newX = new double[Math.Max(x.Length, 3)];
+            var newY = new double[Math.Max(y.Length, 3)];
+            var newZ = new double[Math.Max(z.Length, 3)];
 
             // Copies are made so that the caller's arrays keep the unrotated third point.
             Array.Copy(x, newX, x.Length);
