@@ -89,12 +89,14 @@ namespace GALDALOR.Belvara.Commons.ElementModel
         {
             // element number
             _elNo = card.ELLISTA[3][n];
+            ElNo = _elNo;
 
             // geometry number
             _geoNo = card.ELLISTA[4][n];
 
             // material number
             _matNo = card.ELLISTA[5][n];
+            MatNo = _matNo;
 
             // stiffness change number
             _straNo = card.ELLISTA[26][n];
