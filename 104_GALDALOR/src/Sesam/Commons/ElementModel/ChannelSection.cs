@@ -109,7 +109,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             var webHeight = EffectiveWebHeight;
             // The sign of the z extent follows WebOrientation, so for WebOut the web extends to
             // the positive side and otherwise to the negative side.
-            var webSize = new Point(0, height, webOrientation == WebOrientation.WebOut ? webThickness : -webThickness);
+            var webSize = new Point(0, webHeight, webOrientation == WebOrientation.WebOut ? webThickness : -webThickness);
             var webMesh = new Mesh(origin, webSize, new int[] { 1, numberOfElements }, numberOfIntegrationPointsY, numberOfIntegrationPointsZ, this);
 
             // Lower flange
