@@ -28,7 +28,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             var numberOfElements = (int)options.NumberOfElements;
 
             // Example: an area of 0.04 gives a z extent of 0.2.
-            var domain = new Mesh(new Point(), new Point(0.0, 0.0, Math.Sqrt(Area)), new int[] { 1, numberOfElements });
+            var domain = new Mesh(new Point(), new Point(0.0, Math.Sqrt(Area), Math.Sqrt(Area)), new int[] { 1, numberOfElements });
 
             // Create beam section
             var beamSectionGeometry = new BeamSectionGeometry();
