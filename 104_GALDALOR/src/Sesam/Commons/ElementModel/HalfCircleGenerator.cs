@@ -95,12 +95,12 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             var sections = new List<List<Point3D>>();
 
             List<Point3D> points = new List<Point3D>();
-            // The step is the same π/(n-1) as for the outer sections, so 3n points run up to about
-            // 3π. Each triple then spans two consecutive steps.
+            // The step is π/(3n-1), so the 3n points run from 0 to π like the outer sections.
+            // Each triple then spans two consecutive steps.
             for (int i = 0; i < 3*numberOfCurves; ++i)
             {
                 var innerPoint =
-                    CalculateCirclePoint(center, nx, ny, innerRadius, (invertNormal ? Math.PI : -Math.PI) * (double) i / (double) (numberOfCurves - 1)); 
+                    CalculateCirclePoint(center, nx, ny, innerRadius, (invertNormal ? Math.PI : -Math.PI) * (double) i / (double) (3 * numberOfCurves - 1)); 
                 points.Add(innerPoint);
             }
 
