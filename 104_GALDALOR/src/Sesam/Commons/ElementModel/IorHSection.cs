@@ -151,7 +151,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             Mesh bottomFlangeMesh = new Mesh(bottomFlangeOrigin, bottomFlangeSize, new int[] { 1, numberOfElements }, numberOfIntegrationPointsBeam, numberOfIntegrationPointsBottom, this);
 
             // Web
-            Point webSize = new Point(0, height, webThickness);
+            Point webSize = new Point(0, EffectiveWebHeight, webThickness);
             // The web uses the Beam point count in both directions.
             Mesh webMesh = new Mesh(origin, webSize, new int[] { 1, numberOfElements }, numberOfIntegrationPointsBeam, numberOfIntegrationPointsBeam, this);
 
