@@ -67,9 +67,9 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             var curvatureSizeTop = new Point(0.0, CurvatureRadiusTop, this.WebThickness);
             var curvatureSizeBottom = new Point(0.0, CurvatureRadiusBottom, this.WebThickness);
             var curvatureOriginCorrectionTop = GetOriginCorrection();
-            // The bottom correction is the top correction mirrored, so both corners share one
-            // formula.
-            var curvatureOriginCorrectionBottom = curvatureOriginCorrectionTop.Mirror(1);
+            // The bottom correction uses the bottom dimensions and is mirrored to the bottom
+            // corner.
+            var curvatureOriginCorrectionBottom = GetOriginCorrectionBottom().Mirror(1);
 
             // First throws if no outline definition has this name.
             var outline = this.OutlineDefinitions.First(definition => definition.Name == "DefaultCSCQuarterCircle");
@@ -174,6 +174,19 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             // x runs to the corner: half the top flange width minus the radius and half the web
             // thickness.
             var originCorrectionX = this.TopFlangeWidth / 2 - this.CurvatureRadiusTop - webThickness2;
+
+            return new Point(originCorrectionX, originCorrectionY, 0.0);
+        }
+
+        private Point GetOriginCorrectionBottom()
+        {
+            var asfFlange = this.AreaBottom;
+            var asfWeb = this.AreaWeb;
+            var yf1 = 0.5 * this.BottomFlangeThickness;
+            var yw2 = 0.5 * this.BottomFlangeThickness + 0.5 * (this.EffectiveWebHeight);
+            var yfWeb = (asfFlange * yf1 + asfWeb * yw2) / (asfFlange + asfWeb);
+            var originCorrectionY = this.EffectiveWebHeight / 2f - yfWeb + this.CurvatureRadiusBottom;
+            var originCorrectionX = this.BottomFlangeWidth / 2 - this.CurvatureRadiusBottom - this.WebThickness / 2.0;
 
             return new Point(originCorrectionX, originCorrectionY, 0.0);
         }
