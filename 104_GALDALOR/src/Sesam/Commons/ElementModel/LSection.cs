@@ -133,17 +133,17 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 
             // Set the points
             x[0] = 0;
-            x[1] = webOrientation == WebOrientation.WebOut ? webThickness : -flangeWidth;
-            x[2] = webOrientation == WebOrientation.WebOut ? flangeWidth : -webThickness;
-            x[3] = x[2];
-            x[4] = x[1];
+            x[1] = webOrientation == WebOrientation.WebOut ? webThickness : -webThickness;
+            x[2] = x[1];
+            x[3] = webOrientation == WebOrientation.WebOut ? flangeWidth : -flangeWidth;
+            x[4] = x[3];
             x[5] = x[0];
             x[6] = x[0];
 
             y[0] = flangeThickness;
             y[1] = flangeThickness;
-            y[2] = flangeThickness;
-            y[3] = flangeThickness - height;
+            y[2] = 2.0 * flangeThickness - height;
+            y[3] = 2.0 * flangeThickness - height;
             y[4] = flangeThickness - height;
             y[5] = flangeThickness - height;
             y[6] = flangeThickness;
