@@ -53,13 +53,13 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             this.WriteLine("    *SECTION");
             // Numbers use scientific notation with ten decimals, so every value has the same
             // width.
-            this.WriteLine($"      FRAME    {section.Location:0.0000000000E+00}");
-            this.WriteLine($"      ORIENT   {section.Location:0.0000000000E+00}");
+            this.WriteLine(FormattableString.Invariant($"      FRAME    {section.Location:0.0000000000E+00}"));
+            this.WriteLine(FormattableString.Invariant($"      ORIENT   {section.Location:0.0000000000E+00}"));
             
             foreach (var point in section.Points)
             {
                 this.WriteLine(
-                    $"  {point.X:0.0000000000E+00}   {point.Y:0.0000000000E+00}  {point.Z:0.0000000000E+00}");
+                    FormattableString.Invariant($"  {point.X:0.0000000000E+00}   {point.Y:0.0000000000E+00}  {point.Z:0.0000000000E+00}"));
             }
             this.WriteLine("    *END_SECT");
         }
