@@ -38,6 +38,11 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         public string Execute(List<Point3D> inputCurve, Point3D rotationAxisStart, Point3D rotationAxisEnd,
             double rotationAngleRadians, int numberOfCurves)
         {
+            if (numberOfCurves == 1)
+            {
+                return "Number of curves must be at least 2.";
+            }
+
             var sections = new List<List<Point3D>>();
             for (var i = 0; i < numberOfCurves; ++i)
             {
