@@ -251,7 +251,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                         return res;
                     }
                 }
-                return res;
+                return (left.Count - right.Count).CompareTo(0);
             }
 
             // Throws when other is null, because its field is read without a check.
@@ -263,9 +263,9 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// </summary>
         public static bool operator ==(SectionModel left, SectionModel right)
         {
-            // Two null references are not equal under this operator, and equality here follows
+            // Two null references are equal under this operator, and equality here follows
             // CompareTo rather than Equals.
-            return !ReferenceEquals(null, left) && !ReferenceEquals(null, right) && left.CompareTo(right) == 0;
+            return ReferenceEquals(left, right) || (!ReferenceEquals(null, left) && !ReferenceEquals(null, right) && left.CompareTo(right) == 0);
         }
 
         /// <summary>
@@ -273,8 +273,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// </summary>
         public static bool operator !=(SectionModel left, SectionModel right)
         {
-            // Kept as the exact negation of ==, so a null on either side gives true.
-            return ReferenceEquals(null, left) || ReferenceEquals(null, right) || left.CompareTo(right) != 0;
+            // Kept as the exact negation of ==, so a null on exactly one side gives true.
+            return !(left == right);
         }
         #endregion comparisons
     }

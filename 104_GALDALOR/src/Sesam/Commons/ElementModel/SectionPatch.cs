@@ -175,7 +175,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// </summary>
         public static bool operator ==(SectionPatch left, SectionPatch right)
         {
-            // Unlike SectionModel, two nulls are equal here.
+            // As for SectionModel, two nulls are equal here.
             if (ReferenceEquals(null, left) && ReferenceEquals(null, right))
                 return true;
 
