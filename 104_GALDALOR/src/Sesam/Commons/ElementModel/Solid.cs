@@ -279,11 +279,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                         }
                         else
                         {
-                            var num2 = 3 - i;
-                            if (num2 == 3)
-                            {
-                                num2 = 0;
-                            }
+                            var count = face[3] == -1 ? 3 : 4;
+                            var num2 = (count - i) % count;
                             list[num2] = Nodes[face[i]];
                         }
                     }
