@@ -36,6 +36,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 
             if (boundsHint.Width <= 0 || boundsHint.Height <= 0 || boundsHint.Depth <= 0)
             {
+                this.root = null;
                 return;
             }
 
@@ -63,6 +64,11 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// </summary>
         public IEnumerable<INearestGrid3Element> QueryNearest(Point3D queryPoint)
         {
+            if (this.root == null)
+            {
+                yield break;
+            }
+
             //Set for distinct elements
             var elementIndices = new HashSet<int>();
             // Two different nodes can be at the same distance. A SortedSet drops entries that
@@ -109,8 +115,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                     // distance.
                     var distanceToClosestOctant = this.GetMinDistanceToOctant(queryPoint, closestOctantDist.Item2);
 
-                    // If the picked node lies farther out than the current one, only queued nodes
-                    // within that distance are searched, and their children are not expanded.
+                    // If the picked node lies farther out than the current one, queued nodes
+                    // within that distance are searched now; the current node is still handled below.
                     if (distanceToClosestOctant > d)
                     {
                         // Uh ha .. smallest element is not inside the octant
@@ -121,7 +127,6 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                                 elementIndices.Add(e);
                             }
                         }
-                        continue;
                     }
                 }
 
@@ -306,6 +311,14 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                     pmin.Z <= point.Z && point.Z <= pmax.Z;
             }
 
+            private static bool BoxesOverlap(Rect3D a, Rect3D b)
+            {
+                return
+                    a.Left <= b.Right && b.Left <= a.Right &&
+                    a.Bottom <= b.Top && b.Bottom <= a.Top &&
+                    a.Back <= b.Front && b.Back <= a.Front;
+            }
+
             private void FindBoxIntersections(Rect3D box, int index)
             {
                 var bitIntersections = (byte)0;
@@ -314,13 +327,10 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                 {
                     var region = this.Regions[i].bounds;
 
-                    // Only four of the eight corners are tested. A box can overlap a child without
-                    // any of these corners falling inside it, and then it is not added to that
-                    // child.
-                    if (BoxContainsPoint(region, box.FrontBottomLeft) || BoxContainsPoint(region, box.FrontTopRight) ||
-                        BoxContainsPoint(region, box.BackBottomLeft) || BoxContainsPoint(region, box.BackTopRight))
+                    // The box is added to every child whose region it overlaps.
+                    if (BoxesOverlap(region, box))
                     {
-                        // Boundaries are inclusive, so a corner that lies exactly on the pivot is
+                        // Boundaries are inclusive, so a box that touches the pivot is
                         // counted in several children.
                         bitIntersections |= BitVector[i];
                         this.Regions[i].ElementIndices.Add(index);
