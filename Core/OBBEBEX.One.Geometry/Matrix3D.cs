@@ -136,7 +136,8 @@ namespace OBBEBEX.One.Geometry
 
         public static Matrix3D Rotation(Quaternion q, Point3D center) => CreateRotation(q.Axis, center, q.Angle);
 
-        public static Matrix3D Multiply(Matrix3D a, Matrix3D b) => a * b;
+        /// <summary>The transformation a followed by b (b * a), as SuperElementModel composes placements and mirrors.</summary>
+        public static Matrix3D Multiply(Matrix3D a, Matrix3D b) => b * a;
 
         public Matrix3D Clone() => new Matrix3D(this);
 

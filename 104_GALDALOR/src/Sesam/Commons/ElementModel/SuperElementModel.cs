@@ -101,6 +101,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         public Rect3D GetBoundingBox()
         {
             Rect3D bounds = new Rect3D();
+            bool started = false;
             TraverseElements((e, m) =>
             {
                 if (e is PositionedElement p)
@@ -108,12 +109,12 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                     foreach (Point3D local in p.GetPoints())
                     {
                         Point3D point = local.Transform(m);
-                        // An all-zero Rect3D is taken as "not yet started" and replaced by the
-                        // first point. A model whose true box is a single point at the origin
-                        // keeps being reset this way.
-                        if (bounds.X == 0 && bounds.Y == 0 && bounds.Z == 0 && bounds.Height == 0 &&
-                            bounds.Width == 0 && bounds.Depth == 0)
+                        // The first point starts the box; later points are added to it.
+                        if (!started)
+                        {
                             bounds = new Rect3D(point.X, point.Y, point.Z, 0, 0, 0);
+                            started = true;
+                        }
                         else
                             bounds.Union(point);
                     }
@@ -214,8 +215,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                     {
                         Matrix3D transform = t.Clone();
                         // Scaling X by -1 mirrors across the YZ plane.
-                        transform = Matrix3D.Multiply(transform, Matrix3D.CreateScaling(new Vector3D(-1, 1, 1)));
                         transform = Matrix3D.Multiply(transform, fromPlaneXyz);
+                        transform = Matrix3D.Multiply(transform, Matrix3D.CreateScaling(new Vector3D(-1, 1, 1)));
                         transform = Matrix3D.Multiply(transform, toPlaneXyz);
 
                         newTransforms.Add(transform);
@@ -231,8 +232,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                     {
                         Matrix3D transform = t.Clone();
                         // Scaling Y by -1 mirrors across the XZ plane.
-                        transform = Matrix3D.Multiply(transform, Matrix3D.CreateScaling(new Vector3D(1, -1, 1)));
                         transform = Matrix3D.Multiply(transform, fromPlaneXyz);
+                        transform = Matrix3D.Multiply(transform, Matrix3D.CreateScaling(new Vector3D(1, -1, 1)));
                         transform = Matrix3D.Multiply(transform, toPlaneXyz);
 
                         newTransforms.Add(transform);
