@@ -860,7 +860,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
       var context = new SlicingContext(source, cuttingPlanes);
 
       foreach (Element element in source.Elements) {
-        if (element is not Plate plate) {
+        if (element is not Plate plate || plate.Material == null) {
           continue;
         }
 
