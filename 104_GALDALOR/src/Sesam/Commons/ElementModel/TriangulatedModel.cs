@@ -79,20 +79,20 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
 
           totalVolume += volume;
           t.GetVolumeCenterPoint(out Point3D volumeCenter);
-          // Centres are summed, not averaged or weighted by volume. Example: two parts centred at
-          // x=1 and x=3 give 4.
-          cx += volumeCenter.X;
-          cy += volumeCenter.Y;
-          cz += volumeCenter.Z;
-          totalArea += t.GetArea(out Point3D areaCenter);
-          cax += areaCenter.X;
-          cay += areaCenter.Y;
-          caz += areaCenter.Z;
+          // Centres are weighted by volume (and area) and averaged after the walk.
+          cx += volumeCenter.X * volume;
+          cy += volumeCenter.Y * volume;
+          cz += volumeCenter.Z * volume;
+          double plateArea = t.GetArea(out Point3D areaCenter);
+          totalArea += plateArea;
+          cax += areaCenter.X * plateArea;
+          cay += areaCenter.Y * plateArea;
+          caz += areaCenter.Z * plateArea;
         }
       });
 
-      centre = new Point3D(cx, cy, cz);
-      centreOfArea = new Point3D(cax, cay, caz);
+      centre = totalVolume != 0 ? new Point3D(cx / totalVolume, cy / totalVolume, cz / totalVolume) : new Point3D(cx, cy, cz);
+      centreOfArea = totalArea != 0 ? new Point3D(cax / totalArea, cay / totalArea, caz / totalArea) : new Point3D(cax, cay, caz);
       area = totalArea;
       return totalVolume;
     }
