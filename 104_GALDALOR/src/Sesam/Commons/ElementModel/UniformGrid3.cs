@@ -31,16 +31,15 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         {
             this.elements = elementsToIndex.ToArray();
             this.bounds = boundsHint;
-            // A zero extent gives a cell size of 0. The following width / size is then 0/0, which
-            // is NaN, and the cast to int does not give a usable count.
+            // A zero extent gives a cell size of 0. That axis then gets a single cell.
             this.cellSizeX = boundsHint.Width / gridResolution;
             this.cellSizeY = boundsHint.Height / gridResolution;
             this.cellSizeZ = boundsHint.Depth / gridResolution;
             // For a non-zero extent this equals gridResolution. For example, 10 / (10 / 10) rounds
             // up to 10, so there are gridResolution³ cells in total.
-            this.gridCountX = (int)Math.Ceiling(boundsHint.Width / this.cellSizeX);
-            this.gridCountY = (int)Math.Ceiling(boundsHint.Height / this.cellSizeY);
-            this.gridCountZ = (int)Math.Ceiling(boundsHint.Depth / this.cellSizeZ);
+            this.gridCountX = this.cellSizeX > 0 ? (int)Math.Ceiling(boundsHint.Width / this.cellSizeX) : 1;
+            this.gridCountY = this.cellSizeY > 0 ? (int)Math.Ceiling(boundsHint.Height / this.cellSizeY) : 1;
+            this.gridCountZ = this.cellSizeZ > 0 ? (int)Math.Ceiling(boundsHint.Depth / this.cellSizeZ) : 1;
 
             gridCells = new List<INearestGrid3Element>[this.gridCountX * this.gridCountY * this.gridCountZ];
 
@@ -80,7 +79,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         static int GetCellIndex(double coordinateVal, double boundsMin, double cellSize, int gridCount)
         {
             coordinateVal -= boundsMin;
-            var idx = (int)(coordinateVal / cellSize);
+            var idx = cellSize > 0 ? (int)(coordinateVal / cellSize) : 0;
             return Math.Min(idx, gridCount - 1);
         }
 
