@@ -48,9 +48,8 @@ namespace GALDALOR.Sesam.Commons
             // The point is subtracted as a position vector, so the dot product below measures the
             // point's offset along that direction.
             var unitPointNormalInInputCoordinateSystem = pointNormalTransformed - point.ToVector3D();
-            // The unnormalized translation is used here, so the result is scaled by its length as
-            // well as by the unit direction.
-            var internalOffset = unitPointNormalInInputCoordinateSystem.Dot(translationOfInputPlaneNormal);
+            // The unit normal is used here, so the result is not scaled by the translation length.
+            var internalOffset = unitPointNormalInInputCoordinateSystem.Dot(normalNormalized);
             return internalOffset;
         }
 
@@ -366,10 +365,9 @@ namespace GALDALOR.Sesam.Commons
             else
             {
                 y1 = Math.Asin(transform.X20);
-                // The X21 term scaled by 10e-8 pushes atan2 toward 0 or π, so heel here is close
-                // to only those two values.
-                y2 = Math.Atan2(10e-8 * transform.X21 / Math.Cos(y1), transform.X22 / Math.Cos(y1));
-                z2 = Math.Atan2(transform.X21 / Math.Cos(y1), transform.X22 / Math.Cos(y1));
+                // Heel is read from the X21 and X22 terms, yaw from the X10 and X00 terms.
+                y2 = Math.Atan2(transform.X21 / Math.Cos(y1), transform.X22 / Math.Cos(y1));
+                z2 = Math.Atan2(transform.X10 / Math.Cos(y1), transform.X00 / Math.Cos(y1));
             }
 
             // The two sign flips cancel, so the returned heel and trim equal y2 and y1.
@@ -390,8 +388,8 @@ namespace GALDALOR.Sesam.Commons
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static AxisAngle ToAxisAngle(this Matrix3D m)
         {
-            //the abs is unnecessary for proper transformations but a potential fix for round off errors and false input
-            var angle = Math.Acos((Math.Abs(m.X00) + Math.Abs(m.X11) + Math.Abs(m.X22) - 1) / 2);
+            //the angle follows from the trace of the rotation part
+            var angle = Math.Acos((m.X00 + m.X11 + m.X22 - 1) / 2);
 
             //the scaling makes the code more robust if thie input is not normalized
             var q1 = Math.Sqrt(Math.Pow(-m.X12 + m.X21, 2) + Math.Pow(m.X02 - m.X20, 2) + Math.Pow(-m.X01 + m.X10, 2));
