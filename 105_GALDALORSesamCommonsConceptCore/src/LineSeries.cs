@@ -703,8 +703,8 @@ public class LineSeries : Concept, IContainsResults
             return null;
         }
 
-        var itemSource = this.GetItemsSource();
-        var itemsType = this.GetActualDataSource().GetItemsType();
+        var itemSource = this.GetActualDataSource();
+        var itemsType = itemSource.GetItemsType();
         if (itemsType == null)
         {
             return null;
