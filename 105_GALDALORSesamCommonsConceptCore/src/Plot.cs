@@ -96,7 +96,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         private string OutputFolderPath
         {
             // When no output path is set, the files go to this item's own physical path.
-            get { return this.OutputPath ?? GetPhysicalPath(); }
+            get { return this.OutputPath == null ? GetPhysicalPath() : (this.FileNameBasePath == null ? this.OutputPath : Path.Combine(this.FileNameBasePath, this.OutputPath)); }
         }
 
         #region Formatting of graph
