@@ -74,10 +74,16 @@ namespace OBBEBEX.One.TaskExecution
       var capacity = ProcessorUsage.GetTotalCapacity();
       System.Timers.Timer timer = new System.Timers.Timer(1000);
       CpuUsageMonitor monitor = new CpuUsageMonitor(process);
-      process.PriorityClass = PriorityClass;
+      try
+      {
+        process.PriorityClass = PriorityClass;
+      }
+      catch (System.InvalidOperationException)
+      {
+      }
 
       
-      timer.Elapsed += (sender, e) => PostProgress(context, $"Process running, {process.HandleCount} handles open, {monitor.GetCpuUsage()} CPU used, {getMemoryUsage(process)/1048576} MB RAM used out of a total of {capacity/1048576} MB RAM.", capacity > 0 ? 100.0* getMemoryUsage(process)/capacity : 0);
+      timer.Elapsed += (sender, e) => { process.Refresh(); PostProgress(context, $"Process running, {process.HandleCount} handles open, {monitor.GetCpuUsage()} CPU used, {getMemoryUsage(process)/1048576} MB RAM used out of a total of {capacity/1048576} MB RAM.", capacity > 0 ? 100.0* getMemoryUsage(process)/capacity : 0); };
       timer.Enabled = true;
       timer.Start();
       process.WaitForExit();
