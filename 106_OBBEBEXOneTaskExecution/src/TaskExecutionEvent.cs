@@ -132,11 +132,8 @@ namespace OBBEBEX.One.TaskExecution
                     Type taskType = _GetAttachmentType();
                     if (taskType != null)
                         _attachment = taskType.FromXmlElement(_attachmentElement);
-                    else
-                    {
-                        if (_attachment is ExecutionContextBase)
-                            ((ExecutionContextBase)_attachment).TaskServiceLookup = TaskServiceLookup.UserLibrary;
-                    }
+                    if (_attachment is ExecutionContextBase)
+                        ((ExecutionContextBase)_attachment).TaskServiceLookup = TaskServiceLookup.UserLibrary;
                 }
                 catch
                 {
