@@ -246,6 +246,7 @@ public sealed class CrossSectionsBlock(int id) : Block(id)
         ParameterCrossSectionC,
         ParameterCrossSectionZ,
         ParameterCrossSectionJ,
+        ParameterCrossSectionL,
     }
 
     public sealed record CrossSection(CrossSectionType Type, Dictionary<string, float> Parameters);

@@ -12,7 +12,7 @@ internal class GlsecBeamProfileConverter : BeamProfileConverter, IBeamProfileCon
 {
     /// <inheritdoc />
     public GlsecBeamProfileConverter(float offsetY = 0.0f, float offsetZ = 0.0f)
-        : base(7, CrossSectionsBlock.CrossSectionType.ParameterCrossSectionZ, offsetY, offsetZ)
+        : base(7, CrossSectionsBlock.CrossSectionType.ParameterCrossSectionL, offsetY, offsetZ)
     {
     }
 
