@@ -156,9 +156,11 @@ internal class SectionWriter
                 case Gusyi gusyi:
                     this.AddCrossSection(new GusyiBeamProfileConverter(), gusyi);
                     break;
+                default:
+                    continue;
             }
-            // The index is assigned even when no case matched and nothing was added to the block,
-            // so an unhandled geometry type would shift every later index by one against the
+            // The index is assigned only when a case matched and a section was added to the block,
+            // so an unhandled geometry type gets no index and later indices stay in step with the
             // block. A repeated Geono overwrites its earlier entry.
             sesamGeometryTypeToVtfxCrossSectionIndexInBlockMap[section.Geono] = sectionIndex++;
         }
