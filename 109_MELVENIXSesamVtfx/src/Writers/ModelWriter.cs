@@ -162,7 +162,7 @@ internal class ModelWriter
         LegendSetup legendSetup, PartsVisibilitySetup partsVisibilitySetup, ModelSetup modelSetup, string stateLabel,
         int? modelRef = null)
     {
-        // -1 means no model was added, and the case then attaches to the first database.
+        // -1 means no model was added, and the case then attaches to modelRef, or else to the first database.
         var modelId = -1;
         if (modelSetup != null)
         {
@@ -180,7 +180,7 @@ internal class ModelWriter
         propertiesWriter.ValidateColor(partsVisibilitySetup.Color);
         propertiesWriter.ValidatePartsVisibilitySetup(partsVisibilitySetup);
 
-        var databaseId = modelId != -1 ? modelId : databaseManager.GetFirstDatabase().Id;
+        var databaseId = modelId != -1 ? modelId : modelRef ?? databaseManager.GetFirstDatabase().Id;
         var caseDefinition = databaseManager.PrepareCaseForCreation(databaseId, caseLabel, description,
             null, null, legendSetup, partsVisibilitySetup);
 
