@@ -97,9 +97,8 @@ namespace MELVENIX.Sesam.RecTool.Sif
             {
                 if (nodesCoordinatesOnIntNode.TryGetValue(intNodeNumber, out var coordinates))
                 {
-                    // Passes stored model-frame coordinates through the inverse matrix, the same
-                    // as for a caller-supplied global point.
-                    return GetCoordinateInFEMSystem(coordinates.x, coordinates.y, coordinates.z);
+                    // Stored coordinates are already in the model's own frame.
+                    return coordinates;
                 }
                 throw new Exception("Could not find node coordinates for node with internal id " + intNodeNumber);
             }
