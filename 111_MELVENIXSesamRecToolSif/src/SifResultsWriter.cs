@@ -140,6 +140,7 @@ namespace MELVENIX.Sesam.RecTool.Sif
         {
             // Because SIF uses a buffered stream, we need to flush this to disk.
             CompleteChannelAndDrain();
+            ThrowIfBackgroundFailed();
             writer.WriteSifFile(filename);
         }
 
@@ -275,6 +276,7 @@ namespace MELVENIX.Sesam.RecTool.Sif
                 // The exception is stored instead of rethrown, so producers can detect it without
                 // awaiting the task.
                 backgroundException = ex;
+                channel.Writer.TryComplete(ex);
             }
         }
     }
