@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -50,8 +51,8 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
             
             // The header row must be the first TableRow, because it is looked up below to mark it
             // as repeating.
-            table.AppendChild(CreateTableHeader(blockColumns));
             table.AppendChild(CreateTableGrid(concept, blockColumns));
+            table.AppendChild(CreateTableHeader(blockColumns));
             CreateTableRows(concept, blockColumns).ForEach(c => table.AppendChild(c));
             
             // This is never null, since the header row was appended before any data row.
@@ -73,18 +74,18 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
 
             table.AppendChild(new TableProperties(new OpenXmlElement[]
             {
+                // Width is a percentage of the page width, so the table scales with the margins.
+                new TableWidth
+                {
+                    Type = new EnumValue<TableWidthUnitValues>(TableWidthUnitValues.Pct),
+                    Width = "99%"
+                },
                 new TableBorders(new OpenXmlElement[]
                 {
                     new TopBorder { Val = new EnumValue<BorderValues>(BorderValues.DashSmallGap), Size = 1U },
                     new BottomBorder { Val = new EnumValue<BorderValues>(BorderValues.DashSmallGap), Size = 1U },
                 })
             }));
-            // Width is a percentage of the page width, so the table scales with the margins.
-            table.AppendChild(new TableWidth
-            {
-                Type = new EnumValue<TableWidthUnitValues>(TableWidthUnitValues.Pct),
-                Width = "99%"
-            });
             
             return table;
         }
@@ -97,9 +98,9 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
             {
                 cellWidth.Type = TableWidthUnitValues.Dxa;
                 // Converts 96-dpi pixels to twips (1440 per inch): 96 px gives 1440 dxa, and 100
-                // px gives 1500. Invariant culture keeps the decimal point stable; a fractional
-                // result stays fractional.
-                cellWidth.Width = ((width.Value * 1440) / 96).ToString(CultureInfo.InvariantCulture);
+                // px gives 1500. Invariant culture keeps the output stable; a fractional
+                // result is rounded to a whole twip.
+                cellWidth.Width = ((long)Math.Round((width.Value * 1440) / 96)).ToString(CultureInfo.InvariantCulture);
             }
             else
             {
