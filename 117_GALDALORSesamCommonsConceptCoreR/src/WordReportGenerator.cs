@@ -332,7 +332,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
         {
             // When the template has no style of that name, a generated heading style is added;
             // only nesting levels 1 to 3 have generated styles.
-            styleId = this.GenerateHeadingStyles(mainPart, ((CompositeConcept)root).CountAncestorsOfType(typeof(Section))).StyleId;
+            styleId = this.GenerateHeadingStyles(mainPart, ((CompositeConcept)root).CountAncestorsOfType(typeof(Section)))?.StyleId?.Value ?? string.Empty;
         }
 
         ParagraphStyleId styleIdTag =
