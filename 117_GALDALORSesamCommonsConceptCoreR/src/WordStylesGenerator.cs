@@ -197,7 +197,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
             };
             OutlineLevel outlineLevel = new OutlineLevel()
             {
-                Val = 0
+                Val = 1
             };
             styleParagraphProperties.AppendChild(keepNext);
             styleParagraphProperties.AppendChild(keepLines);
@@ -301,7 +301,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
             };
             OutlineLevel outlineLevel = new OutlineLevel()
             {
-                Val = 0
+                Val = 2
             };
             styleParagraphProperties.AppendChild(keepNext);
             styleParagraphProperties.AppendChild(keepLines);
