@@ -237,11 +237,15 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
             {
                 foreach (var column in table.Columns)
                 {
-                    // Columns whose DataField is "Splitter" get a header cell but no value cell,
-                    // so every later value cell sits one column to the left of its header.
+                    // Columns whose DataField is "Splitter" get a header cell and an empty value
+                    // cell, so later value cells stay under their headers.
                     if (!string.Equals(column.DataField, "Splitter"))
                     {
                         this.AppendValue(itemRow, i, column.PropertyName, column.Unit, column.Format);
+                    }
+                    else
+                    {
+                        itemRow.AppendChild(this.CreateCell(string.Empty));
                     }
                 }
                 itemRow = sheetData.AppendChild(new Row());
@@ -314,8 +318,16 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
             }
             if (value is Position3D)
             {
-                // The Position3D components are written as their raw Value with no unit
-                // conversion, while the headers label them [m] or with the column unit.
+                // With a unit symbol the Position3D components are converted to that unit;
+                // otherwise they are written as their raw Value, matching the [m] headers.
+                if (!string.IsNullOrEmpty(rowValueUnitSymbol))
+                {
+                    var positionUnit = (Length)UnitProvider.Default.GetUnit(rowValueUnitSymbol);
+                    rowValue.AppendChild(this.CreateCell(((Position3D)value).X.ConvertTo(positionUnit), rowValueFormat));
+                    rowValue.AppendChild(this.CreateCell(((Position3D)value).Y.ConvertTo(positionUnit), rowValueFormat));
+                    rowValue.AppendChild(this.CreateCell(((Position3D)value).Z.ConvertTo(positionUnit), rowValueFormat));
+                    return;
+                }
                 rowValue.AppendChild(this.CreateCell(((Position3D)value).X.Value, rowValueFormat));
                 rowValue.AppendChild(this.CreateCell(((Position3D)value).Y.Value, rowValueFormat));
                 rowValue.AppendChild(this.CreateCell(((Position3D)value).Z.Value, rowValueFormat));
