@@ -84,7 +84,7 @@ public class UnitResponseCommand : CommandBase
         // an empty sequence.
         runOptions.DefaultValue = RunOptions.All;
 
-        CommandOption<OutputFormat> outputFormatOptions = this.Option<OutputFormat>("-of|--output-format <FORMAT>", "specifies the output format. Allowed values are 'Sesam' (SIN/SIF) and 'Optimized' (binary .bin). Can be specified multiple times to produce both formats. Defaults to both Sesam and Optimized.", CommandOptionType.MultipleValue).Accepts(v => v.Enum<OutputFormat>());
+        CommandOption<OutputFormat> outputFormatOptions = this.Option<OutputFormat>("-of|--output-format <FORMAT>", "specifies the output format. Allowed values are 'Sesam' (SIN/SIF) and 'Optimized' (binary .bin). Can be specified multiple times to produce both formats. Defaults to both Sesam and Optimized (Sesam only with --formatted).", CommandOptionType.MultipleValue).Accepts(v => v.Enum<OutputFormat>());
 
         CommandOption logToConsoleOption = this.Option("--log-to-console", "logs output to console.", CommandOptionType.NoValue);
 
@@ -105,8 +105,7 @@ public class UnitResponseCommand : CommandBase
             }
 
             // Binary output cannot be combined with formatted output; an omitted --output-format
-            // is not checked here even though it later defaults to both formats, Optimized
-            // included.
+            // is not checked here, since with --formatted it later defaults to Sesam only.
             if (formattedOption.HasValue() && outputFormatOptions.ParsedValues.Contains(OutputFormat.Optimized))
             {
                 return new ValidationResult("Optimized binary output is not supported with formatted (SIF) output. Remove --formatted or use --output-format Sesam.");
@@ -130,10 +129,10 @@ public class UnitResponseCommand : CommandBase
                 InputValidatorHelper.AssertFileExistsInDirectory(Path.Combine(optimizedInputPath, "WADAM1.FEM"), optimizedInputPath);
 
                 // Duplicates are removed so each format is produced once; with no option both
-                // formats are requested.
+                // formats are requested, or Sesam only with --formatted.
                 OutputFormat[] outputFormats = outputFormatOptions.HasValue()
                     ? [.. outputFormatOptions.ParsedValues.Distinct()]
-                    : [OutputFormat.Sesam, OutputFormat.Optimized];
+                    : formattedOption.HasValue() ? [OutputFormat.Sesam] : [OutputFormat.Sesam, OutputFormat.Optimized];
 
                 // Paths are made absolute here, so relative arguments resolve against the current
                 // directory at launch.
