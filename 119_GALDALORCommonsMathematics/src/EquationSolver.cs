@@ -180,8 +180,13 @@ namespace GALDALOR.Commons.Mathematics
             }
             else
             {
-                // Each failure halves h and starts over with the narrowed bracket; nothing limits
-                // the depth, so a solver that never returns 0 keeps recursing.
+                // Each failure halves h and starts over with the narrowed bracket, until h is
+                // too small to change a.
+                if (a + h / 2 == a)
+                {
+                    root = double.NaN;
+                    return false;
+                }
                 return TryFindRoot(f, x0, a, b, h / 2, eps, out root);
             }
             return true;
@@ -264,6 +269,8 @@ namespace GALDALOR.Commons.Mathematics
             {
                 // The retry goes through the midpoint overload, so the original x0 is dropped and
                 // the new start is the bracket midpoint.
+                if (a + h / 2 == a)
+                    return double.NaN;
                 return FindRoot(fDf, a, b, h / 2, eps);
             }
             return x[0];
@@ -316,8 +323,8 @@ namespace GALDALOR.Commons.Mathematics
         {
             double bracketSize = b - a;
             // The start count is 1 + (b-a)/_Tolerance/50; for b-a = 1 and tolerance 1e-4 that is
-            // 201 steps. With _Tolerance at its default 0 the count is infinite.
-            double numberOfSteps = 1 + (b - a) / _Tolerance / 50.0; // Tolerances less than 1e-14 should be rare.
+            // 201 steps. With _Tolerance at its default 0 the count starts at 1.
+            double numberOfSteps = _Tolerance > 0 ? 1 + (b - a) / _Tolerance / 50.0 : 1; // Tolerances less than 1e-14 should be rare.
 
             int counter = 0;
             List<RootBracket> bracketsPrevious = null;
@@ -386,7 +393,7 @@ namespace GALDALOR.Commons.Mathematics
             double bracketSize = b - a;
             // An explicit NumberOfBracketingSteps wins; otherwise the count comes from the same
             // tolerance rule as in BracketRoots.
-            double numberOfSteps = NumberOfBracketingSteps > 0 ? NumberOfBracketingSteps : 1 + (b - a) / _Tolerance / 50.0; // Tolerances less than 1e-14 should be rare.
+            double numberOfSteps = NumberOfBracketingSteps > 0 ? NumberOfBracketingSteps : (_Tolerance > 0 ? 1 + (b - a) / _Tolerance / 50.0 : 1); // Tolerances less than 1e-14 should be rare.
 
             List<RootBracket> brackets = null;
 
