@@ -244,9 +244,9 @@ namespace GALDALOR.Commons.Mathematics
                         double dValue = -1;
                         if (_xValues.Length != 4 || _yValues.Length != 4)
                             throw new System.ArgumentException("Cubic interpolation requires exactly 4 x and 4 y values.");
-                        // i starts at -2 so that i + 2 and i + 3 index pairs (0,1) and (2,3); the
-                        // gap between points 1 and 2 is never tested.
-                        for (int i = -2; i < _xValues.Length - 2; i += 2)
+                        // i starts at -2 so that i + 2 and i + 3 index the adjacent pairs (0,1),
+                        // (1,2) and (2,3).
+                        for (int i = -2; i < _xValues.Length - 3; i++)
                         {
                             // x within 1.5e-16 of a node gives the tabulated y directly.
                             if (_xValues[i + 2] + 1.5e-16 >= x && _xValues[i + 2] - 1.5e-16 <= x)
