@@ -68,8 +68,8 @@ namespace OBBEBEX.Sigma.Scripting.Autocompletion
             _InitializeKeywordCache();
             _InitializeKnownTypesCache();
 
-            // The handler keeps this instance reachable from the app domain for as long as the
-            // subscription stays in place.
+            // The handler is static, so the subscription does not keep this instance reachable
+            // from the app domain.
             AppDomain.CurrentDomain.AssemblyLoad += _OnAssemblyLoad;
         }
         /// <summary>
@@ -195,10 +195,9 @@ namespace OBBEBEX.Sigma.Scripting.Autocompletion
                     completions.ForEach(s => ((Symbol)s).ExpressionCompletionContext = CompletionContext.BeginInvoke);
                     if(completions.Count(s=>s.Type == SymbolType.Type) > 0)
                     {
-                        // Takes the first completion, which is not necessarily the type symbol
-                        // counted above; it is relabelled a constructor and given the overloads of
-                        // the latest member.
-                        var symbol = completions.First() as Symbol;
+                        // Takes the first type completion; it is relabelled a constructor and
+                        // given the overloads of the latest member.
+                        var symbol = completions.First(s => s.Type == SymbolType.Type) as Symbol;
                         symbol.Type = SymbolType.Constructor;
                         Type type = null;
                         MemberInfo[] members = null;
@@ -261,8 +260,15 @@ namespace OBBEBEX.Sigma.Scripting.Autocompletion
                         // The object the block prefix evaluates to is remembered until a closing
                         // brace, so bare names typed inside the block complete against its
                         // members.
-                        _this = (jse as ScriptElement).Evaluate(_context, null);
-                        _AddMembersForObject(_this, completions);
+                        try
+                        {
+                            _this = (jse as ScriptElement).Evaluate(_context, null);
+                            _AddMembersForObject(_this, completions);
+                        }
+                        catch (Exception)
+                        {
+                            _this = null;
+                        }
                     }
                     break;
                 case '}':
@@ -1194,7 +1200,7 @@ namespace OBBEBEX.Sigma.Scripting.Autocompletion
             return exportedTypes;
         }
 
-        private void _OnAssemblyLoad(object sender, AssemblyLoadEventArgs eventArgs)
+        private static void _OnAssemblyLoad(object sender, AssemblyLoadEventArgs eventArgs)
         {
             // Only marks the shared type lookup as stale; it is rebuilt when the next helper is
             // constructed, not for this one.
