@@ -53,7 +53,7 @@ public class WaveComponentCosineReconstructor : IWaveResponseAccumulator, IDispo
     private readonly int[] relevantWaveDirectionIndicesSorted;
     /// <summary>
     /// Thread-static scratch arrays let several threads run summations at once without locking.
-    /// Their sizes come from whichever instance first filled them on that thread.
+    /// They are reallocated when their sizes do not match the instance using them.
     /// </summary>
     [ThreadStatic] private static Complex[][]? singleDofBuffer;
     [ThreadStatic] private static double[]? filteredComponentsBufferReal;
@@ -214,15 +214,17 @@ public class WaveComponentCosineReconstructor : IWaveResponseAccumulator, IDispo
     /// </summary>
     private void InitializeBuffers()
     {
-        if (singleDofBuffer == null)
+        if (singleDofBuffer == null || singleDofBuffer.Length != numberOfHeadings
+            || (numberOfHeadings > 0 && singleDofBuffer[0].Length != numberOfResponseFrequencies))
         {
             singleDofBuffer = ArrayExtensions.CreateArray<Complex>(this.numberOfHeadings, numberOfResponseFrequencies);
         }
-        if (waveResponseBuffer == null)
+        if (waveResponseBuffer == null || waveResponseBuffer.Length != numberOfHeadings
+            || (numberOfHeadings > 0 && waveResponseBuffer[0][0].Length != numberOfResponseFrequencies))
         {
             waveResponseBuffer = ArrayExtensions.CreateArray<Complex>(numberOfHeadings, 6, numberOfResponseFrequencies);
         }
-        if (resultsBuffer == null)
+        if (resultsBuffer == null || resultsBuffer.Length != outputTimes.Length)
         {
             resultsBuffer = new double[outputTimes.Length];
         }
