@@ -72,9 +72,9 @@ public class FrameworkTask : SesamExecutableTask<SesamWindLoadcase>
     /// <param name="context"> LC folder</param>
     protected override void PostExecute(IScope scope, object context)
     {
+        SesamWindLoadcase lc = context.GetLc();
         try
         {
-            SesamWindLoadcase lc = context.GetLc();
             Log.Info($"PostExecute FrameworkTask: {lc.WorkingDirectory}. Initial Working folder: {lc.InitialWorkingDirectory}.");
             SetJobStatus(lc);
 
@@ -96,14 +96,17 @@ public class FrameworkTask : SesamExecutableTask<SesamWindLoadcase>
             }
 
             CheckFolderForErrorsInMlgFile(lc);
-
-            // PreExecute moved WorkingDirectory into a post-processing subfolder. It is reset here
-            // so later tasks start from the load case folder.
-            lc.WorkingDirectory = lc.InitialWorkingDirectory;
         }
         catch (Exception e)
         {
             Log.Error("PostExecute ", e);
+            throw;
+        }
+        finally
+        {
+            // PreExecute moved WorkingDirectory into a post-processing subfolder. It is reset here
+            // so later tasks start from the load case folder.
+            lc.WorkingDirectory = lc.InitialWorkingDirectory;
         }
     }
 
