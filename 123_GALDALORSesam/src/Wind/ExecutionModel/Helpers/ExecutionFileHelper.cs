@@ -330,10 +330,18 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
                         var deletedAfterWait = WaitAndCheckIfFileCanBeDeleted(fileInfo.FullName);
                         if (deletedAfterWait)
                         {
-                            // This second delete is not guarded here. If it throws, the exception
-                            // leaves this method and the caller's catch records it as an error.
-                            File.Delete(filePathToDelete);
-                            Log.Debug($"{methodName}; File '{fileInfo.FullName}' deleted");
+                            // A failure of this second delete is recorded as an error, and the
+                            // walk goes on with the remaining files.
+                            try
+                            {
+                                File.Delete(filePathToDelete);
+                                Log.Debug($"{methodName}; File '{fileInfo.FullName}' deleted");
+                            }
+                            catch (Exception retryException)
+                            {
+                                Log.Debug($"Exception in {methodName} => ", retryException);
+                                hasErrors = true;
+                            }
                         }
                         else
                         {
@@ -388,15 +396,18 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
                 return false;
             }
 
-            // When all exclude entries are bare names, a match on the end of the name is taken as
-            // enough.
+            // When all exclude entries are bare names, an exact match on the name decides.
             if (!excludeFiles.Any(f => f.Contains(Path.DirectorySeparatorChar)))
             {
-                return true;
+                return excludeFiles.Contains(fileNameToCheck);
             }
 
             foreach (var fileName in excludeFiles)
             {
+                if (!fileName.Contains(Path.DirectorySeparatorChar) && fileName == fileNameToCheck)
+                {
+                    return true;
+                }
                 // Entries that start with "." are cut down to their file name before they are
                 // joined with root.
                 var fileNameInExcludeList = fileName.StartsWith(".") ? Path.GetFileName(fileName) : fileName;
