@@ -151,7 +151,7 @@ public class SeismicAccelerationMergeTask : SesamExecutableTask<SesamWindLoadcas
             lc.RunMerger &&
             lc.Model.ProjectSettings.UseDifferentSeismicTypePerPrescribedNode)
         {
-            CheckThatSeismicDataIsNotAppliedToDisplacementNodes(lc, seismicAccelerationFilePath);
+            CheckThatSeismicDataIsNotAppliedToDisplacementNodes(lc, seismicAccelerationFilePath, seismicDisplacementFilePath);
         }
 
         var loadFilePath = string.Empty;
@@ -291,7 +291,8 @@ public class SeismicAccelerationMergeTask : SesamExecutableTask<SesamWindLoadcas
     /// </summary>
     /// <param name="lc">The loadcase.</param>
     /// <param name="seismicAccFilePath">The seismic acceleration file path.</param>
-    private static void CheckThatSeismicDataIsNotAppliedToDisplacementNodes(SesamWindLoadcase lc, string? seismicAccFilePath)
+    /// <param name="seismicDisplacementFilePath">The resolved, unpacked seismic displacement file path.</param>
+    private static void CheckThatSeismicDataIsNotAppliedToDisplacementNodes(SesamWindLoadcase lc, string? seismicAccFilePath, string? seismicDisplacementFilePath)
     {
         // get the nodeids
         var windInterfaceNodeInternalNumber = lc.WindMergeData.InterfaceNodeInternalNodeNumber;
@@ -317,7 +318,6 @@ public class SeismicAccelerationMergeTask : SesamExecutableTask<SesamWindLoadcas
         }
 
         var useDifferentSeismicTypePerPrescribedNode = lc.Model.ProjectSettings.UseDifferentSeismicTypePerPrescribedNode;
-        var seismicDisplacementFilePath = lc.Combination!.SeismicDisplacementInputFile;
 
         var errors = new List<LoadsValidationError>();
         // Only the node ids are needed here; the keys of the grouped interface displacement cards
