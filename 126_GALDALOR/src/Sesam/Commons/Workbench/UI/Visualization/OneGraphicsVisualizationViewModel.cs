@@ -295,35 +295,45 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
             // One lock object is kept per concept and view-settings pair, so two renders of the
             // same concept in this view run one after another, while different concepts or view
             // settings can still render in parallel.
-            lock (ConceptLocks.GetOrAdd(conceptId, _ => new object()))
+            while (true)
             {
-                try
+                var lockObject = ConceptLocks.GetOrAdd(conceptId, _ => new object());
+                lock (lockObject)
                 {
-                    // Do not render concept if concept is spun off by not using ConceptModelManager
-                    if (GraphicsFactory == null)
-                        return;
+                    // A lock object that was removed while this thread waited is no longer the current
+                    // one for the pair, so take the current one instead.
+                    if (!ConceptLocks.TryGetValue(conceptId, out var currentLock) || !ReferenceEquals(currentLock, lockObject))
+                        continue;
 
-                    // STEP 1: Release existing context (if any)
-                    var oldContext = ReleaseExistingContext(concept);
+                    try
+                    {
+                        // Do not render concept if concept is spun off by not using ConceptModelManager
+                        if (GraphicsFactory == null)
+                            return;
 
-                    // STEP 2: Create new render context and acquire reference
-                    var newContext = PrepareNewRenderContext(concept);
+                        // STEP 1: Release existing context (if any)
+                        var oldContext = ReleaseExistingContext(concept);
 
-                    // STEP 3: Render and swap contexts on main thread
-                    RenderAndSwapContext(concept, newContext, oldContext);
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
-                finally
-                {
-                    // Always release the reference we acquired
-                    this.RenderContextManager.ReleaseContext(concept, viewSettingsId);
+                        // STEP 2: Create new render context and acquire reference
+                        var newContext = PrepareNewRenderContext(concept);
+
+                        // STEP 3: Render and swap contexts on main thread
+                        RenderAndSwapContext(concept, newContext, oldContext);
+                    }
+                    catch (Exception)
+                    {
+                        throw;
+                    }
+                    finally
+                    {
+                        // Always release the reference we acquired
+                        this.RenderContextManager.ReleaseContext(concept, viewSettingsId);
                     
-                    // Remove the lock after the rendering operation is complete
-                    ConceptLocks.TryRemove(conceptId, out _);
+                        // Remove the lock after the rendering operation is complete
+                        ConceptLocks.TryRemove(conceptId, out _);
+                    }
                 }
+                return;
             }
         }
 
