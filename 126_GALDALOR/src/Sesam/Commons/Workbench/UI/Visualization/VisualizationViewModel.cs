@@ -1430,7 +1430,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
             // Detached so that any selection changes from rebuilding the concept do not rewrite
             // selectedConcepts before the replay.
             UnsubscribeToSelectedModelsChanged();
-            RequestRefreshConcept(new ConceptVisibilityMessage(message.Concept, ViewSettings.IsConceptVisible(message.Concept) ? OBBEBEX.Sigma.ConceptCore.ViewSettings.Visibility.Visible : OBBEBEX.Sigma.ConceptCore.ViewSettings.Visibility.Hidden, ViewSettings, this, false));
+            RefreshConcept(new ConceptVisibilityMessage(message.Concept, ViewSettings.IsConceptVisible(message.Concept) ? OBBEBEX.Sigma.ConceptCore.ViewSettings.Visibility.Visible : OBBEBEX.Sigma.ConceptCore.ViewSettings.Visibility.Hidden, ViewSettings, this, false));
             SubscribeToSelectedModelsChanged();
 
             foreach (var selectedConcept in selectedConceptParts)
