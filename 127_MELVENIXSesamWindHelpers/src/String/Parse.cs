@@ -107,11 +107,17 @@ namespace MELVENIX.Sesam.Wind.Helpers.String
         {
             try
             {
-                // A missing first marker gives position -1 plus its length. A second marker that
-                // is missing or comes before the first gives a negative length, and the catch then
-                // returns empty.
-                var posA = inputString.IndexOf(firstString, StringComparison.Ordinal) + firstString.Length;
-                var posB = inputString.IndexOf(secondString, StringComparison.Ordinal);
+                // A missing first marker returns empty. The second marker is searched for only
+                // after the first; if it is missing there, the length is negative and the catch
+                // then returns empty.
+                var indexA = inputString.IndexOf(firstString, StringComparison.Ordinal);
+                if (indexA < 0)
+                {
+                    return string.Empty;
+                }
+
+                var posA = indexA + firstString.Length;
+                var posB = inputString.IndexOf(secondString, posA, StringComparison.Ordinal);
 
                 return inputString.Substring(posA, posB - posA);
             }
