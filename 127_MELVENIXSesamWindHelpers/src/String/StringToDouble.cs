@@ -35,7 +35,7 @@ public static class StringToDouble
         // Example: "1;x;2" with minimum 3 gives [1, 2, 0].
         foreach (var item in s.Split(';'))
         {
-            if (double.TryParse(item.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out var v))
+            if (double.TryParse(item.Trim().Replace(',', '.'), NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var v))
             {
                 returnValue.Add(v);
             }
