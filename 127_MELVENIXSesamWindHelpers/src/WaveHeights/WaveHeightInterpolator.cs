@@ -71,8 +71,12 @@ public static class WaveHeightInterpolator
             return listOfWaveHeights.Last();
         }
 
-        // A step before the first input time gives index 0, and the lower neighbour lookup then
-        // throws.
+        // A step before the first input time gives index 0 and holds the first height constant.
+        if (greaterThanIndex == 0)
+        {
+            return listOfWaveHeights.First();
+        }
+
         return CalculateInterpolatedWaveHeight(listOfWaveHeights, wajacTimeSteps, timeStep, greaterThanIndex);
     }
 
