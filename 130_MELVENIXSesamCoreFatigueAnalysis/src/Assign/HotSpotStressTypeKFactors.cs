@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using MELVENIX.Sesam.Core.Directives;
 
 namespace MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Assign;
@@ -106,7 +107,7 @@ public class HotSpotStressTypeKFactors : ExecutionDirective<IAssignable>, IAssig
         // No factors gives the node alone with no trailing space.
         var kFactors = string.Empty;
         if (StressConcentrationFactors != null && StressConcentrationFactors.Count > 0)
-            kFactors = " " + string.Join(" ", StressConcentrationFactors);
+            kFactors = " " + string.Join(" ", StressConcentrationFactors.ConvertAll(f => f.ToString(CultureInfo.InvariantCulture)));
         return $"{base.ToString()} {node}{kFactors}";
     }
 }
