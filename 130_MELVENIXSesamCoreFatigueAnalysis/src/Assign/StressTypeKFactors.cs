@@ -2,6 +2,8 @@ namespace MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Assign;
 
 using MELVENIX.Sesam.Core.Directives;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 
 /// <summary>
 /// Supports *ASSIGN STRESS-TYPE-K-FACTORS
@@ -116,9 +118,9 @@ public class StressTypeKFactors : ExecutionDirective<IAssignable>, IAssignable
         // A null or empty factor list adds nothing, so the line ends with the element selection.
         if (StressConcentrationFactors is not null && StressConcentrationFactors.Count > 0)
         {
-            // Factors are joined with single spaces using current-culture number formatting.
+            // Factors are joined with single spaces using invariant-culture number formatting.
             // Example: [1.2, 1, 2.5] gives " 1.2 1 2.5".
-            kFactor = " " + string.Join(" ", StressConcentrationFactors);
+            kFactor = " " + string.Join(" ", StressConcentrationFactors.Select(f => f.ToString(CultureInfo.InvariantCulture)));
         }
 
         // Example: element set "BRACE" with factors [1.2, 1.5] gives the base text followed by "
