@@ -51,7 +51,7 @@ public class WeldNormalLineToCheckpointSetDirective : ExecutionDirective<IAssign
     public override string ToString()
     {
         // Writes the private field, which is null until CheckpointSetName is set; Selection still
-        // defaults to Default. The Selection value is added as trailing text.
-        return $"ASSIGN WELD-NORMAL-LINE-TO-ELEMENT-SCREENING-CHECKPOINT-SET {checkpointSetName} {WnlName} (Selection={Selection})";
+        // defaults to Default, so a null field is written as DEFAULT.
+        return $"ASSIGN WELD-NORMAL-LINE-TO-ELEMENT-SCREENING-CHECKPOINT-SET {checkpointSetName ?? "DEFAULT"} {WnlName}";
     }
 }
