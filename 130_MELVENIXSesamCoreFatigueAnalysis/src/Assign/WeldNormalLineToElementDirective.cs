@@ -7,7 +7,7 @@ using MELVENIX.Sesam.Core.Directives;
 /// </summary>
 public class WeldNormalLineToElementDirective : ExecutionDirective<IAssignable>, IAssignable
 {
-    private string? elementName;
+    private string? elementName = "DEFAULT";
 
     /// <summary>
     /// Element selection strategy
@@ -67,6 +67,6 @@ public class WeldNormalLineToElementDirective : ExecutionDirective<IAssignable>,
     {
         // Writes the stored name, not ElementId, so an ElementId set directly without ElementName
         // does not appear in the text.
-        return $"ASSIGN WELD-NORMAL-LINE-TO-ELEMENT {elementName} {WnlName} (Selection={Selection})";
+        return $"ASSIGN WELD-NORMAL-LINE-TO-ELEMENT {elementName} {WnlName}";
     }
 }
