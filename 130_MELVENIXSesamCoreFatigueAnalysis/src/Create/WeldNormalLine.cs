@@ -122,7 +122,7 @@ namespace MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Create
 
                 // Coordinates use default double formatting here, not the Sesam number format used
                 // for Alpha.
-                sb.Append($"{Constants.SpaceAfterCommand}({X1},{Y1},{Z1})");
+                sb.Append(FormattableString.Invariant($"{Constants.SpaceAfterCommand}({X1},{Y1},{Z1})"));
 
                 // The level keyword is mandatory after the first point; an Unknown coordinate type
                 // throws.
@@ -143,7 +143,7 @@ namespace MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Create
                     if(Y2 is Double.MinValue || Z2 is Double.MinValue)
                         throw new Exception("The mandatory input for WeldNormalLineDefinitionCoordinates is a tuple '(X2,Y2,Z2)'.");
                     
-                    sb.Append($"{Constants.SpaceAfterCommand}({X2},{Y2},{Z2})");
+                    sb.Append(FormattableString.Invariant($"{Constants.SpaceAfterCommand}({X2},{Y2},{Z2})"));
                     // The second point repeats the same level keyword as the first, because both
                     // share one CoordinateType.
                     if (coordinates.CoordinateType is WeldNormalLineDefinitionCoordinates.CoordinateSelectionType.CurrentSuperElement)
