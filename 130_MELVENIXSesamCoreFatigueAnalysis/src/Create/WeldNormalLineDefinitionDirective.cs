@@ -1,3 +1,4 @@
+using System;
 using MELVENIX.Sesam.Core.Directives;
 
 namespace MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Create;
@@ -21,5 +22,5 @@ public class WeldNormalLineDefinitionDirective : ExecutionDirective<ICreatable>,
     /// <summary>
     /// Null coordinates print as empty text, leaving double spaces in the line.
     /// </summary>
-    public override string ToString() => $"{base.ToString()} {Name} COORDINATES {X1} {Y1} {Z1} {X2} {Y2} {Z2}";
+    public override string ToString() => FormattableString.Invariant($"{base.ToString()} {Name} COORDINATES {X1} {Y1} {Z1} {X2} {Y2} {Z2}");
 }
