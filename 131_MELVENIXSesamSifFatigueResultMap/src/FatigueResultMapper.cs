@@ -65,11 +65,19 @@ namespace MELVENIX.Sesam.Sif.FatigueResultMapper
                 var tdfatdam = GetFatigueDamageNameDefinitionData(SifIndexFactory.Create(id));
                 foreach (var i in FatiguePropertyIds())
                 {
-                    var fatigueDamage = FatigueDamageFactory.Create(GetFatigueDamageResultProperty(SifIndexFactory.Create(i,id)),tdfatdam);
+                    var rdfatdmg = GetFatigueDamageResultProperty(SifIndexFactory.Create(i,id));
+                    if (rdfatdmg == null)
+                    {
+                        continue;
+                    }
+                    var fatigueDamage = FatigueDamageFactory.Create(rdfatdmg,tdfatdam);
                     foreach (var item in ResultCaseIdentifiers())
                     {
                         var rvfatdam = GetElementFatigueDamageResult(SifIndexFactory.Create(item, id));
-                        fatigueDamage.SetFatigueDamage(rvfatdam);
+                        if (rvfatdam != null)
+                        {
+                            fatigueDamage.SetFatigueDamage(rvfatdam);
+                        }
                     }
                     // Keyed by element id only, so a second property id for the same element
                     // throws on Add.
