@@ -287,6 +287,8 @@ public class ElementModelRenderer : CompositeModel, ISelectionHost
             style.PartBackSideColor = style.PartFrontSideColor;
         }
 
+        var beamNodeLabelsAdded = false;
+
         foreach (var superElement in Model.SuperElementsWithStructureModel)
         {
             foreach (var hierarchyNode in superElement.HierarchyNodes)
@@ -305,9 +307,10 @@ public class ElementModelRenderer : CompositeModel, ISelectionHost
                     AddNodes(superElement, transform);
                     AddNodeLabels(hierarchyNode, superElement, transform, NodeStyle);
                 }
-                else if (ShowBeamNodeLabels)
+                else if (ShowBeamNodeLabels && !beamNodeLabelsAdded)
                 {
                     AddBeamNodeLabels(NodeStyle);
+                    beamNodeLabelsAdded = true;
                 }
 
                 if (ShowPlates)
