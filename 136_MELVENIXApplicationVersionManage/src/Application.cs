@@ -188,8 +188,8 @@ namespace MELVENIX.ApplicationVersionManager.Core
         return false;
       }
 
-      // Equality follows CompareTo, so Name is matched case-insensitively while GetHashCode hashes
-      // it case-sensitively. "App" and "APP" can be equal yet have different hashes.
+      // Equality follows CompareTo, so Name is matched case-insensitively, and GetHashCode hashes
+      // it the same way.
       return this.CompareTo(anotherApplication) == 0;
     }
 
@@ -198,7 +198,7 @@ namespace MELVENIX.ApplicationVersionManager.Core
     {
       int hash = 23;
 
-      hash = (hash * 37) + (this.Name ?? string.Empty).GetHashCode();
+      hash = (hash * 37) + (this.Name ?? string.Empty).ToUpperInvariant().GetHashCode();
       hash = (hash * 37) + (this.VersionNumber ?? string.Empty).GetHashCode();
       hash = (hash * 37) + (this.Platform ?? string.Empty).GetHashCode();
       hash = (hash * 37) + (this.ProductType ?? string.Empty).GetHashCode();
