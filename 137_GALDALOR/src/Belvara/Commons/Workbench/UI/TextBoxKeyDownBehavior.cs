@@ -36,9 +36,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
         return;
 
       int position = textbox.SelectionStart;
-      // Trim only strips selected characters from the ends of the text, not the selection span
-      // itself. The insert index is read after Trim, so it can point past a shortened text.
-      textbox.Text = textbox.Text.Trim(textbox.SelectedText.ToCharArray()).Insert(textbox.SelectionStart, newChar);
+      // Replaces the selected span with the separator, inserted at the start of the selection.
+      textbox.Text = textbox.Text.Remove(position, textbox.SelectionLength).Insert(position, newChar);
       // Puts the caret after the inserted separator; this assumes the separator is one character
       // long.
       textbox.SelectionStart = position + 1;
