@@ -75,9 +75,13 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
                         // Defensive check: an Add event may carry no NewItems.
                         if (args.NewItems != null)
                         {
+                            var index = args.NewStartingIndex;
                             foreach (ColumnDefinition column in args.NewItems)
                             {
-                                dataGrid.ColumnDefinitions.Add(column);
+                                if (index < 0)
+                                    dataGrid.ColumnDefinitions.Add(column);
+                                else
+                                    dataGrid.ColumnDefinitions.Insert(index++, column);
                             }
                         }
 
@@ -101,6 +105,14 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
                         break;
                     case NotifyCollectionChangedAction.Replace:
                         break;
+                    case NotifyCollectionChangedAction.Move
+                        when args.OldStartingIndex >= 0 && args.NewStartingIndex >= 0:
+                    {
+                        var moved = dataGrid.ColumnDefinitions[args.OldStartingIndex];
+                        dataGrid.ColumnDefinitions.RemoveAt(args.OldStartingIndex);
+                        dataGrid.ColumnDefinitions.Insert(args.NewStartingIndex, moved);
+                        break;
+                    }
                     case NotifyCollectionChangedAction.Move:
                         break;
                     default:
