@@ -72,9 +72,11 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
                     case NotifyCollectionChangedAction.Add:
                         if (args.NewItems != null)
                         {
+                            var index = args.NewStartingIndex;
                             foreach (RowDefinition row in args.NewItems)
                             {
-                                dataGrid.RowDefinitions.Add(row);
+                                if (index < 0) dataGrid.RowDefinitions.Add(row);
+                                else dataGrid.RowDefinitions.Insert(index++, row);
                             }
                         }
                         break;
@@ -93,6 +95,11 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
                     case NotifyCollectionChangedAction.Replace
                         when args.NewItems is { Count: > 0 } && args.NewItems[0] is RowDefinition rowDefinition:
                         dataGrid.RowDefinitions[args.NewStartingIndex] = rowDefinition;
+                        break;
+                    case NotifyCollectionChangedAction.Move
+                        when args.OldItems is { Count: > 0 } && args.OldItems[0] is RowDefinition movedRow:
+                        dataGrid.RowDefinitions.Remove(movedRow);
+                        dataGrid.RowDefinitions.Insert(args.NewStartingIndex, movedRow);
                         break;
                     default:
                         break;
