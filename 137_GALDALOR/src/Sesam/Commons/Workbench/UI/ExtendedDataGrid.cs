@@ -146,12 +146,12 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
 
         private (int rowIndex, int columnIndex) GetPastePositionFromSelectedCells()
         {
-            // Items that are not in Items, such as the placeholder or removed items, are ignored.
-            // If none remain, the paste point is the end of the list.
+            // Items that are not in the source list, such as the placeholder or removed items, are
+            // ignored. If none remain, the paste point is the end of the list.
             int minRowIndex = SelectedCells
                 .Select(cell => cell.Item)
                 .Distinct()
-                .Select(item => Items.IndexOf(item))
+                .Select(item => ItemsSource is IList source ? source.IndexOf(item) : Items.IndexOf(item))
                 .Where(index => index >= 0)
                 .DefaultIfEmpty(Items.Count)
                 .Min();
@@ -952,10 +952,10 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             originalHorizontalAlignment = HorizontalAlignment;
             originalVerticalAlignment = VerticalAlignment;
             originalMargin = Margin;
-            // The current rendered size is saved. Width and Height are then set to NaN so the grid
-            // stretches to fill the host.
-            originalWidth = ActualWidth;
-            originalHeight = ActualHeight;
+            // The set size is saved, which is NaN when unset. Width and Height are then set to NaN
+            // so the grid stretches to fill the host.
+            originalWidth = Width;
+            originalHeight = Height;
             originalParentChildIndex = originalParent.Children.IndexOf(this);
 
             originalParent.Children.Remove(this);
@@ -1012,8 +1012,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             HorizontalAlignment = originalHorizontalAlignment;
             VerticalAlignment = originalVerticalAlignment;
             Margin = originalMargin;
-            // A saved NaN size is kept as NaN only when the alignment was Stretch. Otherwise the
-            // grid gets the fixed size it had when focus mode was entered.
+            // A saved NaN size is restored as NaN. Otherwise the grid gets the fixed size it had
+            // when focus mode was entered.
             Width = (originalHorizontalAlignment == System.Windows.HorizontalAlignment.Stretch && 
                      double.IsNaN(originalWidth))  ? double.NaN : originalWidth;
             Height = (originalVerticalAlignment == System.Windows.VerticalAlignment.Stretch && 
@@ -1491,7 +1491,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             {
                 const double DataGridBaseHeight = 40;
                 double maxAllowedHeight = SystemParameters.WorkArea.Height / 2;
-                double desiredContentHeight = DataGridBaseHeight + (Items.Count * RowHeight);
+                double desiredContentHeight = double.IsNaN(RowHeight)
+                    ? maxAllowedHeight
+                    : DataGridBaseHeight + (Items.Count * RowHeight);
 
                 availableSize = new Size(availableSize.Width, Math.Min(desiredContentHeight, maxAllowedHeight));
             }
