@@ -46,8 +46,14 @@ public class DataGridSelectionHighlightHandler : IDataGridSelectionHighlightHand
 
         // Both the current cell and the selection cell are watched because either one can change
         // the selected row range.
+        if (valueChangedSubscriptions.Any(s => ReferenceEquals(s.source, dataGrid)))
+        {
+            return;
+        }
         SubscribeValueChanged(ConceptDataGrid.CurrentCellProperty, dataGrid);
         SubscribeValueChanged(ConceptDataGrid.SelectionCellProperty, dataGrid);
+        dataGrid.Unloaded -= OnGridUnloaded;
+        dataGrid.Unloaded += OnGridUnloaded;
     }
 
     public void Dispose()
@@ -63,8 +69,42 @@ public class DataGridSelectionHighlightHandler : IDataGridSelectionHighlightHand
             sub.pd.RemoveValueChanged(sub.source, sub.handler);
         }
         valueChangedSubscriptions.Clear();
+        foreach (var wr in trackedWorkspaceObjectGrids)
+        {
+            if (wr.TryGetTarget(out var g))
+            {
+                g.Unloaded -= OnGridUnloaded;
+                g.Loaded -= OnGridLoaded;
+            }
+        }
         trackedWorkspaceObjectGrids.Clear();
         GC.SuppressFinalize(this);
+    }
+
+    private void OnGridUnloaded(object sender, RoutedEventArgs e)
+    {
+        if (sender is not CustomDataGrid grid)
+        {
+            return;
+        }
+        grid.Unloaded -= OnGridUnloaded;
+        foreach (var sub in valueChangedSubscriptions.Where(s => ReferenceEquals(s.source, grid)))
+        {
+            sub.pd.RemoveValueChanged(sub.source, sub.handler);
+        }
+        valueChangedSubscriptions.RemoveAll(s => ReferenceEquals(s.source, grid));
+        grid.Loaded -= OnGridLoaded;
+        grid.Loaded += OnGridLoaded;
+    }
+
+    private void OnGridLoaded(object sender, RoutedEventArgs e)
+    {
+        if (sender is not CustomDataGrid grid)
+        {
+            return;
+        }
+        grid.Loaded -= OnGridLoaded;
+        SetupCellSelectionHighlighting(grid);
     }
 
     private void SubscribeValueChanged(
