@@ -96,6 +96,20 @@ public class DataGridSubscriptionManager : IDataGridSubscriptionManager
         void UnloadedHandler(object a, RoutedEventArgs c)
         {
             CleanupDataGridSubscription(weakDataGridRef);
+            if (a is LocalDataGrid grid)
+            {
+                grid.Unloaded -= UnloadedHandler;
+                grid.Loaded += ReloadedHandler;
+            }
+        }
+
+        void ReloadedHandler(object a, RoutedEventArgs c)
+        {
+            if (a is LocalDataGrid grid)
+            {
+                grid.Loaded -= ReloadedHandler;
+                SetupSubscription(grid, watchedProperties);
+            }
         }
     }
 
