@@ -246,7 +246,7 @@ public partial class LocalDataGrid : CustomDataGrid, ILocalizable
     {
         // The IsSelected property is looked up on the first item only, so all items are assumed to
         // share that type.
-        var itemsSource = ItemsSource.OfType<object>().ToList();
+        var itemsSource = (ItemsSource ?? Array.Empty<object>()).OfType<object>().ToList();
         if (!itemsSource.Any()) return Array.Empty<object>(); //No items in the list..
         try
         {
