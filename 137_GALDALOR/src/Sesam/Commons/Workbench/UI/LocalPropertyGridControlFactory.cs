@@ -50,6 +50,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
         private readonly IValueConverter oneVectorConverter = new OneVectorConverter();
         private readonly IValueConverter vectorConverter = new VectorConverter();
         private readonly List<SubscriptionToken> subscriptionTokens = new List<SubscriptionToken>();
+        private readonly System.Runtime.CompilerServices.ConditionalWeakTable<INotifyDataErrorInfo, Dictionary<string, EventHandler<DataErrorsChangedEventArgs>>> errorsChangedHandlers = new();
 
         /// <summary>
         /// Convenience constructor using the default input handler and subscription manager; a null
@@ -345,13 +346,18 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
                 var propertyName = pi.PropertyName;
                 var errorViewModel = new ErrorViewModel(notifyDataErrorInfoInstance, pi.PropertyName);
                 model = errorViewModel;
-                // The handler captures the tab, the instance and the view model, and is never
-                // removed here, so they stay reachable for as long as the instance lives.
-                notifyDataErrorInfoInstance.ErrorsChanged += (_, _) =>
+                // The handler captures the tab, the instance and the view model. A rebuild for the
+                // same instance replaces the property's earlier handler, so handlers do not pile up.
+                EventHandler<DataErrorsChangedEventArgs> onErrorsChanged = (_, _) =>
                 {
                     UpdateTabForValidationResults(tab, notifyDataErrorInfoInstance);
                     errorViewModel.UpdateErrorList(notifyDataErrorInfoInstance, propertyName);
                 };
+                var handlers = errorsChangedHandlers.GetOrCreateValue(notifyDataErrorInfoInstance);
+                if (handlers.TryGetValue(propertyName, out var previousHandler))
+                    notifyDataErrorInfoInstance.ErrorsChanged -= previousHandler;
+                handlers[propertyName] = onErrorsChanged;
+                notifyDataErrorInfoInstance.ErrorsChanged += onErrorsChanged;
             }
             else
             {
