@@ -570,7 +570,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
       // The element type is taken from the declared property type, not from the current value as
       // in data grid tables.
       Type elementType = item.Descriptor.PropertyType.GetListElementType();
-      var columns = property.TableColumns.Select(c => CreateColumnDefinition(c, elementType, GetPropertyDescriptor(elementType, c.Name)));
+      var columns = property.TableColumns.Select(c => CreateColumnDefinition(c, GetColumnPropertyType(elementType, c.Name), GetPropertyDescriptor(elementType, c.Name)));
       item.Columns.AddRange(columns);
       return item;
     }
