@@ -34,12 +34,14 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
       EditByGroupTitle
     }
 
-    private readonly QuantityConverter quantityConverter;
+    private readonly QuantityConverter quantityConverter = new QuantityConverter();
     private readonly IWorkspaceService workspaceService;
     private readonly IRenderingService renderingService;
     private readonly IChangeNotificationService changeNotificationService;
 
     private LocalColumnDefinition selectedColumn;
+
+    private bool saveFailed;
 
     public MultipleEditViewModel(ILocalizationService localizationService, IPresentationPreferences presentationPreferences, IWorkspaceService workspaceService, IRenderingService renderingService, IChangeNotificationService changeNotificationService, bool includeCancelCommand = true) : base(localizationService, presentationPreferences, includeCancelCommand)
     {
@@ -279,6 +281,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
 
     private void Save()
     {
+      this.saveFailed = false;
       try
       {
         if (this.DummyInstance == null)
@@ -330,8 +333,10 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             new RenderRequestMessage(changedElement, false).WithPreviousSelectionReserved());
         }
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        this.saveFailed = true;
+        MessageBox.Show(ex.Message);
       }
     }
 
@@ -343,10 +348,13 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
 
     private void SaveAndClose()
     {
-      // Save catches its own exceptions, so Submit runs whatever the outcome.
+      // Save catches its own exceptions, so Submit runs only when the save succeeded.
       this.Save();
 
-      this.Submit();
+      if (!this.saveFailed)
+      {
+        this.Submit();
+      }
     }
   }
 }
