@@ -71,8 +71,10 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
 		{
 			get
 			{
-				if (string.IsNullOrEmpty(Version))
+				if (string.IsNullOrEmpty(Package.Version))
 					return this.GetLocalizedString(LocalizationKeys.NotInstalled);
+				if (!string.Equals(Package.Version, Version, StringComparison.OrdinalIgnoreCase))
+					return this.GetLocalizedString(LocalizationKeys.OldVersion);
 				return this.GetLocalizedString(LocalizationKeys.LatestVersion);
 			}
 		}
