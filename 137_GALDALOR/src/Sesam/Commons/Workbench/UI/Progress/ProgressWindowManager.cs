@@ -220,6 +220,7 @@ public class ProgressWindowManager(): IDisposable, IProgress<double>
     }
 
     private readonly ManualResetEvent initializationCompleted = new(false);
+    private volatile Exception initializationFailure;
 
     private void StartProgressWindow(ProgressWindowOptions options)
     {
@@ -241,13 +242,13 @@ public class ProgressWindowManager(): IDisposable, IProgress<double>
                 // This blocks the thread in the message loop until Close calls InvokeShutdown.
                 Dispatcher.Run();
             }
-            catch (Exception)
+            catch (Exception exception)
             {
                 isRunning = false;
+                initializationFailure = exception;
                 initializationCompleted.Set();
-                // Rethrowing on a background thread without a handler ends the process. The event
+                // The failure is kept for the caller rather than rethrown on this thread. The event
                 // is already set, so the waiting caller is not left hanging.
-                throw;
             }
         });
 
@@ -269,7 +270,7 @@ public class ProgressWindowManager(): IDisposable, IProgress<double>
         // success apart from a failed initialization.
         if (isRunning == false)
         {
-            throw new InvalidOperationException("Failed to create progress window");
+            throw new InvalidOperationException("Failed to create progress window", initializationFailure);
         }
     }
 
