@@ -60,9 +60,9 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
             Array.Clear(staticResponse, 0, staticResponse.Length);
             if (nodeIndex < NumberOfNodes)
             {
-                // The stride here is 6, not nrDofs, so the lookup matches the cache only when the
-                // data source has 6 dofs per node.
-                Array.ConstrainedCopy(cachedStaticDisplacements, 6 * nodeIndex, staticResponse, 0, 6);
+                // The stride is the number of dofs per node, so the lookup matches the cache layout.
+                int nrDofs = this.dataSource.NumberOfDofsPerNode;
+                Array.ConstrainedCopy(cachedStaticDisplacements, nrDofs * nodeIndex, staticResponse, 0, nrDofs);
                 return true;
             }
 
@@ -74,7 +74,8 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
             Array.Clear(staticReaction, 0, staticReaction.Length);
             if (nodeIndex < GetNumberOfNodesWithReactionForces())
             {
-                Array.ConstrainedCopy(cachedStaticReactions, 6 * nodeIndex, staticReaction, 0, 6);
+                int nrDofs = this.dataSource.NumberOfDofsPerNode;
+                Array.ConstrainedCopy(cachedStaticReactions, nrDofs * nodeIndex, staticReaction, 0, nrDofs);
                 return true;
             }
 
