@@ -88,7 +88,10 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
             
             ArrayExtensions.EnsureArrayAtLeast(ref t_dataSourceBuffer, dataSource.NodalDataBlockSize);
             var nodeInternal = nodesWithReactionForces[nodeIndex];
-            dataSource.TryGetNodalReactionForceAllResultCases(nodeInternal, t_dataSourceBuffer!);
+            if (!dataSource.TryGetNodalReactionForceAllResultCases(nodeInternal, t_dataSourceBuffer!))
+            {
+                throw new InvalidOperationException($"Failed to get nodal reaction forces for node index {nodeIndex}.");
+            }
             for (int j = 0; j < this.motionResultCasesArray.Length; j++)
             {
                 int i = motionResultCasesArray[j];
@@ -142,7 +145,10 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
         public void FillUnitDisplacementsForNodeIndex(int nodeIndex, Complex[][] buffer)
         {
             ArrayExtensions.EnsureArrayAtLeast(ref t_dataSourceBuffer, dataSource.NodalDataBlockSize);
-            dataSource.TryGetNodalDisplacementAllResultCases(nodeIndex + 1, t_dataSourceBuffer!);
+            if (!dataSource.TryGetNodalDisplacementAllResultCases(nodeIndex + 1, t_dataSourceBuffer!))
+            {
+                throw new InvalidOperationException($"Failed to get nodal displacements for node {nodeIndex + 1}.");
+            }
             for (int j = 0; j < motionResultCasesArray.Length; j++)
             {
                 int i = motionResultCasesArray[j];
