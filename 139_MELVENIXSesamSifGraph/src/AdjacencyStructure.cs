@@ -104,12 +104,11 @@ namespace MELVENIX.Sesam.Sif.Graph
             var aMinimumDegreeNode = -1;
             foreach (int node in aList)
             {
-                // Looks up key node - 1, so the degree read is that of the preceding key, not of
-                // node itself.
-                if (_adjacencyStructureList[node - 1].Count < aMinimumDegree)
+                // Looks up key node, so the degree read is that of node itself.
+                if (_adjacencyStructureList[node].Count < aMinimumDegree)
                 {
                     aMinimumDegreeNode = node;
-                    aMinimumDegree = _adjacencyStructureList[node - 1].Count;
+                    aMinimumDegree = _adjacencyStructureList[node].Count;
                 }
             }
 
@@ -149,8 +148,8 @@ namespace MELVENIX.Sesam.Sif.Graph
 
         public int GetDegreeOfNode(int node)
         {
-            // Uses the same node - 1 offset as GetAMinimumDegreeNodeFromList.
-            return _adjacencyStructureList[node - 1].Count;
+            // Uses the same node key as GetAMinimumDegreeNodeFromList.
+            return _adjacencyStructureList[node].Count;
         }
 
         #endregion
