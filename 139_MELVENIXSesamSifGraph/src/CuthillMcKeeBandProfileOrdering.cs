@@ -63,7 +63,12 @@ namespace MELVENIX.Sesam.Sif.Graph
             {
                 // Writing from the end reverses the order, for example with 3 vertices position 1
                 // goes to slot 3.
-                theOrdering.Permutation[--i] = theOrdering.InversePermutation[k];
+                theOrdering.Permutation[theOrdering.InversePermutation[k]] = --i;
+            }
+
+            for (var k = 1; k < aFullGraph.NumberOfVertices + 1; k++)
+            {
+                theOrdering.InversePermutation[theOrdering.Permutation[k]] = k;
             }
 
             return theOrdering;
