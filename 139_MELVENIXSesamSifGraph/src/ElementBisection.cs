@@ -169,7 +169,8 @@ namespace MELVENIX.Sesam.Sif.Graph
                         // On deeper levels a node's mark is the root key of the subtree it joined,
                         // which is how its subtree list is found.
                         newKey = marker[node];
-                        RSubTrees.TryGetValue(newKey, out lRsubTree);
+                        if (!RSubTrees.TryGetValue(newKey, out lRsubTree))
+                            continue;
                     }
 
                     var neigs = G.GetListOfNeighbours(node);
@@ -225,7 +226,8 @@ namespace MELVENIX.Sesam.Sif.Graph
                     else
                     {
                         newKey = marker[node];
-                        RSubTrees.TryGetValue(newKey, out lRsubTree);
+                        if (!RSubTrees.TryGetValue(newKey, out lRsubTree))
+                            continue;
                     }
 
                     var neigs = G.GetListOfNeighbours(node);
