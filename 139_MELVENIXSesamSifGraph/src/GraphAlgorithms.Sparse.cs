@@ -625,11 +625,10 @@ public static class GraphAlgorithmsSparse {
             else {
                 flag = 1;
             }
-            // After column iNode is done, its set is merged into its parent's set. When it is not
-            // a leaf of any row and has fewer than two children, the write lands in the unused
-            // slot 0, and root[iNode] keeps pointing to itself.
+            // After column iNode is done, its set is merged into its parent's set, whether or not
+            // it is a leaf of any row.
             var aParent = anOrdering.Parent[iNode];
-            var rootPlusPleft = 0;
+            var rootPlusPleft = iNode;
             if (flag == 1 || nchild[iNode] >= 2) {
                 rootPlusPleft = iNode;
             }
@@ -676,13 +675,13 @@ public static class GraphAlgorithmsSparse {
             while (number > 0) {
                 aStack.Push(number);
                 number = aBinaryRepresentation.Permutation[number];
-            } while (number < 1) {
+            } while (number < 1 && aStack.Count > 0) {
                 number                 = aStack.Pop();
                 inversePostorder[number] = ++postcount;
                 number                 = aBinaryRepresentation.InversePermutation[number];
             }
 
-            if (aStack.Count < 1) break;
+            if (number < 1) break;
         }
 
         // Renumbers every parent link into postorder labels. A root's 0 stays 0, and the result is
@@ -708,7 +707,7 @@ public static class GraphAlgorithmsSparse {
         var aNode      = numberOfNodes;
         // Going from high to low pushes each child onto the front of its parent's child list. The
         // children of a node therefore end up in increasing order.
-        for (int inode = numberOfNodes; inode > 0; inode--) {
+        for (int inode = numberOfNodes - 1; inode > 0; inode--) {
             var anchestor = parent[inode];
             if (anchestor <= 0 || anchestor == inode) {
                 returnData.InversePermutation[aNode] = inode;
