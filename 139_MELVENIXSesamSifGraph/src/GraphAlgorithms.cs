@@ -23,14 +23,16 @@ namespace MELVENIX.Sesam.Sif.Graph
             // as the baseline.
             var aRootedLevelStructure = aFullGraph.BuildRootedLevelStructure(minimumDegreeNode);
             var stopLevel = aRootedLevelStructure.GetNumberOfLevels();
-            // Retries from a low-degree node in the farthest level; the new node is kept only if
-            // it gives fewer levels.
+            // Retries from a low-degree node in the farthest level; the new node is kept while
+            // it gives more levels.
             var minNodeFromLastRelationLevel = aFullGraph.GetAMinimumDegreeNodeFromList(aRootedLevelStructure.GetLastLevel());
             aRootedLevelStructure = aFullGraph.BuildRootedLevelStructure(minNodeFromLastRelationLevel);
-            if (aRootedLevelStructure.GetNumberOfLevels() < stopLevel)
+            while (aRootedLevelStructure.GetNumberOfLevels() > stopLevel)
             {
                 minimumDegreeNode = minNodeFromLastRelationLevel;
                 stopLevel = aRootedLevelStructure.GetNumberOfLevels();
+                minNodeFromLastRelationLevel = aFullGraph.GetAMinimumDegreeNodeFromList(aRootedLevelStructure.GetLastLevel());
+                aRootedLevelStructure = aFullGraph.BuildRootedLevelStructure(minNodeFromLastRelationLevel);
             }
             return minimumDegreeNode;
         }
@@ -50,6 +52,7 @@ namespace MELVENIX.Sesam.Sif.Graph
             while (doTheWorkLoop)
             {
                 var doTheWorkLoopIterator = true;
+                anEndNode = -1;
 
                 var lastLevelOfNodes = aRootedLevelStructure.GetLastLevel();
                 // Keeps one node per distinct degree, the first seen, and visits them by ascending
@@ -68,18 +71,18 @@ namespace MELVENIX.Sesam.Sif.Graph
                     var leastDegreeNode    = item.Value;
                     aRootedLevelStructure  = aFullGraph.BuildRootedLevelStructure(leastDegreeNode);
                     var anMaximalWidthOfLevelStr = aRootedLevelStructure.MaximalWidthOfLevelStructure;
-                    // A candidate counts only if it narrows the widest level; if it also adds
-                    // levels it becomes the new start and the search repeats from it.
-                    if (anMaximalWidthOfLevelStr < aMaximalWidthOfLevelStr)
+                    // A candidate that adds levels becomes the new start and the search repeats
+                    // from it; otherwise the one with the narrowest widest level is the end node.
+                    var anewNumberOfLevels = aRootedLevelStructure.GetNumberOfLevels();
+                    if (aNumberOfLevels < anewNumberOfLevels)
                     {
-                        var anewNumberOfLevels = aRootedLevelStructure.GetNumberOfLevels();
-                        if (aNumberOfLevels < anewNumberOfLevels)
-                        {
-                            aNumberOfLevels    = anewNumberOfLevels;
-                            aStartNode         = leastDegreeNode;
-                            doTheWorkLoopIterator = false;
-                            break;
-                        }
+                        aNumberOfLevels    = anewNumberOfLevels;
+                        aStartNode         = leastDegreeNode;
+                        doTheWorkLoopIterator = false;
+                        break;
+                    }
+                    if (anEndNode == -1 || anMaximalWidthOfLevelStr < aMaximalWidthOfLevelStr)
+                    {
                         anEndNode              = leastDegreeNode;
                         aMaximalWidthOfLevelStr = anMaximalWidthOfLevelStr;
                     }
