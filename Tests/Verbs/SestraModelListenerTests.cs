@@ -18,4 +18,17 @@ public class SestraModelListenerTests
         Assert.Equal([12], listener.GetBlockedElementsExternal());
         Assert.Equal([1, 2, 3, 4, 5], listener.GetRegisteredNodesInternalSorted());
     }
+
+    [Fact]
+    public void MemoryCacheGivesTheStoredCasesAndAWholeCaseWithScaledTranslations()
+    {
+        // The streaming listener takes a whole case from the cache in the caller's length unit and instances it with factor 1.
+        IDisplacementCache cache = new DisplacementMemoryCache(1, null!);
+        cache.StoreDisplacement(1, 5, [1, 1, 1, 1, 1, 1], false);
+        cache.StoreDisplacement(1, 2, [1, 2, 3, 4, 5, 6], false);
+
+        Assert.Equal([2, 5], cache.GetResultCases());
+        Assert.Equal([0.5, 1, 1.5, 4, 5, 6], cache.GetDisplacement(2, 0.5)[1]);
+        Assert.Equal([1, 2, 3, 4, 5, 6], cache.GetDisplacement(1, 2, 1.0));
+    }
 }
