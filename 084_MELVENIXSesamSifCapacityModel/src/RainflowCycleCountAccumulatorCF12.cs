@@ -52,8 +52,8 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
 
         /// <summary>
         /// Result points are matched to counters by enumeration order, and ConcurrentDictionary
-        /// gives no ordering guarantee. The order must therefore match the order used in earlier
-        /// calls. Unlike Accumulate, empty stress lists are not skipped here.
+        /// gives no ordering guarantee, so they are taken in ascending key order as in Accumulate.
+        /// Unlike Accumulate, empty stress lists are not skipped here.
         /// </summary>
         public void AccumulateConcurrent(
                     System.Collections.Concurrent.ConcurrentDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults,
@@ -61,7 +61,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     bool isNotFirstSequence = false)
         {
             int idx = 0;
-            foreach (System.Collections.Generic.KeyValuePair<int, List<HotSpotFinalResult>> resultPoint in hotSpotFinalResults)
+            foreach (System.Collections.Generic.KeyValuePair<int, List<HotSpotFinalResult>> resultPoint in new SortedDictionary<int, List<HotSpotFinalResult>>(hotSpotFinalResults))
             {
                 if (_isRainFlowCycleCounter3Set)
                 {

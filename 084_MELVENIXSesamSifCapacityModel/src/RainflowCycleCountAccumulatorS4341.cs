@@ -27,16 +27,15 @@ public class RainflowCycleCountAccumulatorS4341 : IRainflowCycleCountAccumulator
     }
 
     /// <summary>
-    /// Counters are matched to dictionary entries by enumeration order, not by key; the enumeration
-    /// order of a ConcurrentDictionary is not guaranteed, so the pairing depends on that order
-    /// staying the same between calls.
+    /// Counters are matched to dictionary entries by enumeration order, not by key; the entries
+    /// are taken in ascending key order, as in Accumulate, since a ConcurrentDictionary has none.
     /// </summary>
     public void AccumulateConcurrent(ConcurrentDictionary<int, List<HotSpotFinalResult>> hotSpotFinalResults, bool addFirstPoint = false, bool isNotFirstSequence = false)
     {
         int index = 0;
         // Unlike Accumulate, entries with an empty result list are not skipped here, so each one
         // still reaches PeakAndValleyCompression.
-        foreach (var hotSpotCalcInputs in hotSpotFinalResults)
+        foreach (var hotSpotCalcInputs in new SortedDictionary<int, List<HotSpotFinalResult>>(hotSpotFinalResults))
         {
             var pvd1 = PeakAndValleyCompression.Compute(RdstressCompRef.PSig1, hotSpotCalcInputs.Value, addFirstPoint);
             _rainFlowCycleCounters[index].RainFlowCycleCounter1.Count(pvd1, false);
