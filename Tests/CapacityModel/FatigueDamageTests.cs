@@ -76,6 +76,19 @@ public class FatigueDamageTests
     }
 
     [Fact]
+    public void HotSpotStressIsReadAtTheLevelsAndExtrapolatedLinearlyToTheWeldToe()
+    {
+        // A member end with elements on one side only reads that side's mean stress.
+        var level = LevelStressInterpolatedFactory.Create();
+        level.AccumulateStress([100 * MPa, 20 * MPa, 10 * MPa], 0.5, isLeft: true);
+        Assert.Equal([100 * MPa, 20 * MPa, 10 * MPa], level.Interpolate());
+
+        // Read-out points at t/2 and 3t/2 give the weights 1.5 and -0.5.
+        var toe = FatigueExtrapolatorFactory.Create([0.5, 1.5]).Extrapolate(new() { [1] = [[100 * MPa, 0, 0], [80 * MPa, 0, 0]] });
+        Assert.Equal(110 * MPa, toe[1][0], 1e-6);
+    }
+
+    [Fact]
     public void PeaksAndValleysKeepOnlyTheTurningPoints()
     {
         // Rising 0-2, falling to 1, rising to the plateau 3,3, falling to 0: the plateau is one peak.
