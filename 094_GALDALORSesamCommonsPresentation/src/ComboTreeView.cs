@@ -551,10 +551,10 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
         /// </summary>
         private void CloseDropDown()
         {
-            // Prefer to reset the IsDropDownOpen property, but if there is a local value, simply set it false
+            // SetCurrentValue keeps a binding and updates it; if the value is still true, simply set it false
             if (this.IsDropDownOpen)
             {
-                this.ClearValue(IsDropDownOpenProperty);
+                this.SetCurrentValue(IsDropDownOpenProperty, BooleanBoxes.FalseBox);
                 if (this.IsDropDownOpen)
                 {
                     this.IsDropDownOpen = false;
