@@ -57,6 +57,11 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         public string Execute(Point3D center, Vector3D nx, Vector3D ny, double radius, int numberOfCurves,
             double innerRadiusFraction = 0.75, bool invertNormal = false)
         {
+            if (numberOfCurves == 1)
+            {
+                return "Number of curves must be at least 2.";
+            }
+
             // innerRadiusFraction 0.75 on radius 4 gives an inner radius of 3.
             double innerRadius = radius * innerRadiusFraction;
             OuterSections = GenerateOuterCirclePatches(center, nx, ny, radius, innerRadius, numberOfCurves, invertNormal);
