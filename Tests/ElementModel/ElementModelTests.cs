@@ -77,6 +77,12 @@ public sealed class ElementModelTests : IDisposable
         Assert.Equal(157, mass.Mass, 6);
         var cog = mass.CalculateCenterOfGravity();
         Assert.Equal((5.5, 10.5), (Math.Round(cog.X, 6), Math.Round(cog.Y, 6)));
+
+        // Mirrored about the plane x = 2 through the top-level base origin: the placed corners (11,1,0) and (1,21,0) go to x = -7 and 3.
+        model.TopLevelSuperElement.BaseCoordinateSystem = Matrix3D.CreateTranslation(new Vector3D(2, 0, 0));
+        var mirrored = new List<Point3D>();
+        model.TraverseSuperElements(true, false, Vector3D.Zero, (n, se, m) => { if (se.TypeNumber == 2) mirrored.Add(m.Transform(new Point3D(1, 1, 0))); });
+        Assert.Equal([new(-7, 1, 0), new(11, 1, 0), new(1, 21, 0), new(3, 21, 0)], mirrored.OrderBy(p => p.Y).ThenBy(p => p.X));
     }
 
     [Fact]
