@@ -21,4 +21,16 @@ public class PlaneMeshSlicerTests
         // One chain from the deck centre round the deck edge and bilge to the keel, the points along straight runs dropped.
         Assert.Equal([new(5, 0, 1), new(5, -1, 1), new(5, -1, 0), new Point3D(5, 0, 0)], section);
     }
+
+    [Fact]
+    public void OctreeFindsTheNearestSegmentInTheOctantNextToTheQueryPoint()
+    {
+        // The query's own octant holds only a far segment; the nearest lies in the +x octant, 1.5 away, while octants 4 away are queued.
+        var far = new IntersectionSegment(new(0.1, 4.8, 4.8), new(0.2, 4.8, 4.8));
+        var near = new IntersectionSegment(new(5.5, 1, 1), new(5.6, 1, 1));
+        var octree = new SpatialOctree();
+        octree.SetElements([far, near], new Rect3D(0, 0, 0, 10, 10, 10));
+
+        Assert.Equal([near, far], octree.QueryNearest(new Point3D(4, 1, 1)));
+    }
 }
