@@ -127,7 +127,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
                 {
                     // Uses the same pixel-to-twip conversion as the cells; with no width, the grid
                     // column has no width attribute.
-                    gridColumn.Width = ((column.Width.Value * 1440) / 96).ToString(CultureInfo.InvariantCulture);
+                    gridColumn.Width = ((long)Math.Round((column.Width.Value * 1440) / 96)).ToString(CultureInfo.InvariantCulture);
                 }
                 
                 tableGrid.AppendChild(gridColumn);
