@@ -311,7 +311,7 @@ namespace GALDALOR.Commons.Mathematics
                     {
                         if (_xValues.Length != 4 || _yValues.Length != 4)
                             throw new System.ArgumentException("Cubic interpolation requires exactly 4 x and 4 y values.");
-                        for (int i = -2; i < _xValues.Length - 2; i += 2)
+                        for (int i = -2; i < _xValues.Length - 3; i++)
                         {
                             if (_xValues[i + 2] + 1.5e-16 >= x && _xValues[i + 2] - 1.5e-16 <= x)
                             {
