@@ -108,7 +108,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
                 cellWidth.Type = TableWidthUnitValues.Auto;
             }
             
-            cell.AppendChild(cellWidth);
+            cell.AppendChild(new TableCellProperties(cellWidth));
 
             // A null value becomes an empty cell, because a Text element needs a string.
             var formatedText = text != null ? text.ToString() : string.Empty;
@@ -183,7 +183,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
                         // from the data as a group.
                         if (firstRow)
                         {
-                            cell.TableCellProperties = new TableCellProperties();
+                            cell.TableCellProperties ??= new TableCellProperties();
 
                             var cellBorders = new TableCellBorders();
                             var topBorder = new TopBorder {Val = new EnumValue<BorderValues>(BorderValues.DashSmallGap), Size = 1U};
@@ -214,7 +214,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
                 borders.AppendChild(bottomBorder);
 
                 var cell = CreateTableCell(column.Width, column.GetFormattedHeader());
-                cell.TableCellProperties = new TableCellProperties();
+                cell.TableCellProperties ??= new TableCellProperties();
                 cell.TableCellProperties.AppendChild(borders);
                 
                 headerRow.AppendChild(cell);
