@@ -36,6 +36,8 @@ public class WordReportTests
         Assert.Equal(3, rows.Length);
         Assert.Equal(["Amplitude", "Frequency"], rows[0]);
         Assert.Equal(["1.2", "0.5"], rows[1]);
+        // Grid before the rows, widths inside the table's and cells' properties: a document Word opens.
+        Assert.Empty(new DocumentFormat.OpenXml.Validation.OpenXmlValidator(DocumentFormat.OpenXml.FileFormatVersions.Office2010).Validate(document));
     }
 
     [Fact]
