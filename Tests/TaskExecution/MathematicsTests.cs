@@ -22,6 +22,12 @@ public class MathematicsTests
         Assert.Equal(4.0, max.X, 6);
         Assert.Equal(16.0, max.Y, 6);
         Assert.InRange(new Interpolation(X, X.Select(x => (x - 1) * (x - 1)), InterpolationMethod.CubicSpline).FindGlobalMinimum(0, 4).X, 0.9, 1.1);
+        // Between the second and third of the four nodes, as between the others.
+        Assert.Equal(1.5, new Interpolation(X.Take(4), X.Take(4), InterpolationMethod.Cubic).GetValueAt(1.5), 12);
+        // A new solver (no tolerance set) still sweeps a finite number of steps.
+        var crossings = parabola.FindIntersections(x => 2);
+        Assert.NotEmpty(crossings);
+        Assert.All(crossings, x => Assert.Equal(4.0 / 3, x, 9));
     }
 
     [Fact]
