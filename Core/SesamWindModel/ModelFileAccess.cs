@@ -15,7 +15,7 @@ public static class ModelFileAccess
     public static List<double> GetListOfEntriesAsDouble(this string entry, int minNoOfValues)
     {
         var values = (entry ?? string.Empty).Split(';')
-            .Select(item => double.TryParse(item.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out var value) ? (double?)value : null)
+            .Select(item => double.TryParse(item.Trim().Replace(',', '.'), NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var value) ? (double?)value : null)
             .Where(value => value.HasValue)
             .Select(value => value.Value)
             .ToList();
