@@ -88,7 +88,7 @@ public class WindTaskChainTests : IDisposable
     public void CleanUpDeletesTheFilesOfItsPatternsAndKeepsTheExcludedOnes()
     {
         var loadCase = LoadCase();
-        foreach (var name in new[] { "WAJAC.LIS", "SESTRA.LIS", "Jacket_R1.SIN", "keep.LIS" })
+        foreach (var name in new[] { "WAJAC.LIS", "SESTRA.LIS", "Jacket_R1.SIN", "keep.LIS", "p.LIS" })
             File.WriteAllText(Path.Combine(loadCase.WorkingDirectory, name), "");
         loadCase.CleanUpData = new CleanUpData
         {
