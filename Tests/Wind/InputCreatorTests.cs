@@ -78,6 +78,10 @@ public class InputCreatorTests : IDisposable
         Assert.Throws<MELVENIX.Sesam.Wind.Common.WindDataException>(() => WajacInputFileChecks.CheckIrregularWaveContent(
             content, new[] { 2.5, 1.0 }, true, new[] { 6.0 }, true, new[] { 3.3 }, true, 2));
     }
+
+    [Fact]
+    public void WaveValuesWrittenWithADecimalCommaAreReadAsDecimals()
+        => Assert.Equal(new[] { 2.5, 1.75 }, MELVENIX.Sesam.Wind.Helpers.String.StringToDouble.Convert("2,5;1,75"));
 }
 
 /// <summary>
