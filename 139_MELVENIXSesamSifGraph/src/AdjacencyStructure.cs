@@ -93,9 +93,8 @@ namespace MELVENIX.Sesam.Sif.Graph
 
         public List<int> GetLastLevel()
         {
-            // Assumes keys run from 0; a level structure keyed from 1 would need Count as the last
-            // key, so this throws when no key equals Count - 1.
-            return _adjacencyStructureList[_adjacencyStructureList.Count - 1];
+            // Levels are keyed from 1, so the last level has key Count.
+            return _adjacencyStructureList[_adjacencyStructureList.Count];
         }
 
         public int GetAMinimumDegreeNodeFromList(List<int> aList)
