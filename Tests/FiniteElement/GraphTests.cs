@@ -44,4 +44,31 @@ public class GraphTests
 
         Assert.False(GraphAlgorithmsSparse.BreadthFirstSearch(1, elementNodes, nodeElements, out _));
     }
+
+    [Fact]
+    public void PseudoDiameterAndReverseCuthillMcKeeOrderingOfAPathEndingInATriangle()
+    {
+        // 2-3-4-5, then the triangle 5-1-6: the farthest level from node 2 holds nodes 1 and 6.
+        var elementNodes = Elements([2, 3], [3, 4], [4, 5], [5, 1], [5, 6], [1, 6]);
+        var graph = new AdjacencyStructure(new Adjacency(elementNodes), elementNodes, false);
+
+        GraphAlgorithms.FindAPseudoDiameterInAGraph(out var startNode, out var endNode, ref graph);
+        Assert.Equal((2, 1), (startNode, endNode));
+
+        var ordering = CuthillMcKeeBandProfileOrdering.ComputeAReverseCuthillMcKeeOrdering(ref graph);
+        Assert.All(Enumerable.Range(1, 6), k => Assert.Equal(k, ordering.Permutation[ordering.InversePermutation[k]]));
+    }
+
+    [Fact]
+    public void EliminationTreeOfADisconnectedGraphIsPostorderedWhole()
+    {
+        var elementNodes = Elements([1, 2], [3, 4]);
+        var graph = new AdjacencyStructure(new Adjacency(elementNodes), elementNodes);
+        var ordering = new Ordering(4) { Permutation = [0, 1, 2, 3, 4] };
+
+        GraphAlgorithmsSparse.ComputeTheEliminationTree(ref ordering, ref graph);
+
+        Assert.Equal([1, 2, 3, 4], ordering.Permutation.Skip(1).Order());
+        Assert.Equal([2, 0, 4, 0], ordering.Parent.Skip(1));
+    }
 }
