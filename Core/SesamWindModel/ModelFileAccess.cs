@@ -1,4 +1,4 @@
-using System.Globalization;
+using MELVENIX.Sesam.Wind.Helpers.String;
 
 namespace SesamWindModel;
 
@@ -14,17 +14,7 @@ public static class ModelFileAccess
     /// </summary>
     public static List<double> GetListOfEntriesAsDouble(this string entry, int minNoOfValues)
     {
-        var values = (entry ?? string.Empty).Split(';')
-            .Select(item => double.TryParse(item.Trim().Replace(',', '.'), NumberStyles.Any & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var value) ? (double?)value : null)
-            .Where(value => value.HasValue)
-            .Select(value => value.Value)
-            .ToList();
-        while (values.Count < minNoOfValues)
-        {
-            values.Add(1.0);
-        }
-
-        return values;
+        return StringToDouble.Convert(entry, minNoOfValues, 1.0).ToList();
     }
 
     /// <summary>

@@ -101,7 +101,7 @@ public abstract class AnalysisNetworkNode : IAnalysisNetworkNode, INodeInterface
         interfaces.Add(new NodeInterfaceDefinition
         {
             InputType = typeof(T),
-            Register = n => n.AddAction(action, GetPredicate<T>(), processingCondition ?? GetProcessCondition<T>()),
+            Register = n => n.AddAction(action, GetPredicate<T>(), processingCondition ?? GetPredicate<T>(processConditions)),
             Invoke = o => action((T)o),
         });
         return this;
@@ -194,28 +194,18 @@ public abstract class AnalysisNetworkNode : IAnalysisNetworkNode, INodeInterface
     }
 
     /// <summary>
-    /// Gets the predicate function for the specified input type T, if one is registered for this node.
+    /// Gets the predicate function for the specified input type T, if one is registered for this node
+    /// among the input conditions, or among the given conditions (the ProcessWhen ones).
     /// </summary>
     /// <typeparam name="T">The input type for which to retrieve the predicate function.</typeparam>
     /// <returns>A function that takes an instance of type T and returns a Boolean value</returns>
-    private Func<T, bool>? GetPredicate<T>()
+    private Func<T, bool>? GetPredicate<T>(Dictionary<System.Type, System.Func<object, bool>>? conditions = null)
     {
-        inputConditions.TryGetValue(typeof(T), out var condition);
+        (conditions ?? inputConditions).TryGetValue(typeof(T), out var condition);
         Func<T, bool>? predicate = null;
         if (condition != null)
         {
             // Wraps the untyped condition; the cast to T happens inside it.
-            predicate = inp => condition(inp);
-        }
-        return predicate;
-    }
-
-    private Func<T, bool>? GetProcessCondition<T>()
-    {
-        processConditions.TryGetValue(typeof(T), out var condition);
-        Func<T, bool>? predicate = null;
-        if (condition != null)
-        {
             predicate = inp => condition(inp);
         }
         return predicate;
