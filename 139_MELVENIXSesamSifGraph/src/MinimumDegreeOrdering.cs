@@ -138,7 +138,7 @@ public static class MinimumDegreeOrdering
     {
         foreach (int neighbour in aList)
         {
-            if (marker[neighbour] >= 0)
+            if (marker[neighbour] >= -1)
             {
                 int oldMarker = marker[neighbour];
                 MergeNeigboursBeforeElimination(
@@ -188,9 +188,8 @@ public static class MinimumDegreeOrdering
                 neighbourNodes.Remove(
                     aMinimumDegreeNode);
 
-                // HashSet.Equals is reference equality. This is true only when both names refer to
-                // the same set instance, not when the contents match.
-                if (aList.Equals(neighbourNodes))
+                // SetEquals compares the contents of both sets.
+                if (aList.SetEquals(neighbourNodes))
                 {
                     marker[neighbour] = -2;
                     aCliqueGraph.Remove(neighbour);
@@ -221,8 +220,8 @@ public static class MinimumDegreeOrdering
             }
         }
 
-        // A value of -1 keeps this node out of later merge attempts in the same batch, because
-        // those attempts require a marker of 0 or more.
+        // A value of -1 keeps this node out of later absorption attempts in the same batch,
+        // because absorption requires a marker of minimumDegree + 1.
         marker[neighbour] = -1;
 
         if (aCliqueGraph.TryGetValue(neighbour,
