@@ -236,7 +236,7 @@ public class MultiLevelNestedDissection
 
                     // Picks the k-th untouched vertex, counting from zero, with k taken from the
                     // random permutation.
-                    int k = perm[++start];
+                    int k = perm[++start] % nleft;
                     int i;
                     for (i = 1;
                          i <= graph.NumberOfVertices;
@@ -498,7 +498,7 @@ public class MultiLevelNestedDissection
             int higain = nodePair.Y;
 
             if (pwgts[to] + inputData.weights[higain] >
-                tpwgts[to])
+                tpwgts[to - 1])
             {
                 break;
             }
@@ -648,7 +648,7 @@ public class MultiLevelNestedDissection
             int higain = nodePair.Y;
 
             if (pwgts[to] + inputData.weights[higain] >
-                tpwgts[to])
+                tpwgts[to - 1])
             {
                 break;
             }
@@ -792,14 +792,14 @@ public class MultiLevelNestedDissection
     }
 
     /// <summary>
-    /// Appends at the current nbnd index. Compute2WayPartitionParams fills the list from index 1,
-    /// while this appends at index nbnd.
+    /// Appends at index nbnd + 1. Compute2WayPartitionParams fills the list from index 1,
+    /// and this keeps the list 1 based.
     /// </summary>
     private void BNDInsert(ref int nbnd, ref int[] bndind,
         ref int[] bndptr, int vtx)
     {
+        bndptr[vtx] = ++nbnd;
         bndind[nbnd] = vtx;
-        bndptr[vtx] = nbnd++;
     }
 
     /// <summary>
@@ -809,8 +809,8 @@ public class MultiLevelNestedDissection
         ref int[] bndptr, int vtx)
     {
         bndind[bndptr[vtx]] =
-            bndind[--nbnd]; // not the most efficient swap, but works fine
-        bndptr[bndind[nbnd]] = bndptr[vtx];
+            bndind[nbnd]; // not the most efficient swap, but works fine
+        bndptr[bndind[nbnd--]] = bndptr[vtx];
         bndptr[vtx] = -1;
     }
 
