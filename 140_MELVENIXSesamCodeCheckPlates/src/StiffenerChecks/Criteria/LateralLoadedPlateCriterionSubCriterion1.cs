@@ -83,7 +83,8 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.Criteria
                 // 0.02, s/l = 0.25 and cx = cy = 1 give about 0.5245.
                 double N = 4 * fy / gammaM * Math.Pow(Rsl, 2) * (cx + Math.Pow(Rsb, 2) * cy);
 
-                double usageFactor = point.Psd / N;
+                // A corner at or beyond yield has no lateral capacity left and governs.
+                double usageFactor = equivDeno > 0 ? point.Psd / N : double.PositiveInfinity;
 
                 // Add throws if an Id repeats; the four ids used here are distinct.
                 resultsForPoints.Add(point.Id, usageFactor);
