@@ -324,10 +324,11 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             // Recomputes the moduli for this section type, so unsupported types throw here as they
             // do in ComputeSectionModuli.
             var moduli = ComputeSectionModuli(sectionType, section);
-            // Returns (ey² + ezt²) · A, using the Y eccentricity and the top Z eccentricity only;
+            // Returns Iy + Iz + (ey² + ezt²) · A, using the Y eccentricity and the top Z eccentricity only;
             // EccentricityZb does not enter. For example, ey = 0.1, ezt = 0.2 and A = 0.01 give
-            // (0.01 + 0.04) · 0.01 = 5e-4.
-            return (Math.Pow(moduli.EngineeringSectionEccentricity.EccentricityY, 2) + 
+            // Iy + Iz + (0.01 + 0.04) · 0.01 = Iy + Iz + 5e-4.
+            return generalSection.Iy + generalSection.Iz +
+                   (Math.Pow(moduli.EngineeringSectionEccentricity.EccentricityY, 2) + 
                     Math.Pow(moduli.EngineeringSectionEccentricity.EccentricityZt, 2)) * generalSection.Area;
         }
         #endregion
