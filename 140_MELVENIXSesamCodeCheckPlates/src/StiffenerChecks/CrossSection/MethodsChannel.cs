@@ -246,7 +246,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
             if (diff < 1e-06 * val) { isSymmetricAboutZ = true; }
             // The channel is always symmetric about mid-height; the computed flag is passed as the
             // lateral symmetry.
-            var symmetry = new CommonSectionMethods.SectionSymmetry(isSymmetricAboutZ: true, isSymmetricAboutY: isSymmetricAboutZ);
+            var symmetry = new CommonSectionMethods.SectionSymmetry(isSymmetricAboutZ: isSymmetricAboutZ, isSymmetricAboutY: true);
 
             var isSlenderBarOrTSection = CommonSectionMethods.SlenderBarOrTSection.NotSlenderBarOrTSection;
             var simplifiedSectionParameterIndepenent = new SectionParametersIndependent();
