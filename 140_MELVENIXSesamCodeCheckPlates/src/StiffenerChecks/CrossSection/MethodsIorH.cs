@@ -57,14 +57,13 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 		{
 			if (spi is not null && CheckSectionIorHInput(spi))
 			{
-				// Both branches use the top and bottom thickness fields, so the second branch
-				// subtracts whatever those fields hold even though its check tested only the
-				// shared flange thickness.
+				// The second branch uses the shared flange thickness for both flanges, since its
+				// check tested only that field.
 				return spi.Height - spi.FlangeThicknessTop - spi.FlangeThicknessBottom;
 			}
 			else if (spi is not null && CheckSectionIorHInput2(spi))
 			{
-				return spi.Height - spi.FlangeThicknessTop - spi.FlangeThicknessBottom;
+				return spi.Height - spi.FlangeThickness - spi.FlangeThickness;
 			}
 
 			throw new SesamCoreUlsCapacityModelException("MethodsIorH.GetWebHeight -- Unsupported independent parameters to section type, the cross-section type = " + EntSectionTypes.IorH);
@@ -118,9 +117,9 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 #pragma warning disable MA0015 // Specify the parameter name in ArgumentException
 			if (spi is not null && spi.FlangeWidthTop > 0.0 && spi.FlangeWidthBottom > 0.0)
 			{
-				// With both flanges present the two outstands are added, e.g. 0.5 * (200 - 10) +
-				// 0.5 * (150 - 10) = 165.
-				return Math.Max(0.0, 0.5 * (spi.FlangeWidthTop - spi.WebThickness) + 0.5 * (spi.FlangeWidthBottom - spi.WebThickness));
+				// With both flanges present the larger of the two outstands is used, e.g.
+				// max(0.5 * (200 - 10), 0.5 * (150 - 10)) = 95.
+				return Math.Max(0.0, Math.Max(0.5 * (spi.FlangeWidthTop - spi.WebThickness), 0.5 * (spi.FlangeWidthBottom - spi.WebThickness)));
 			}
 			else
 			{
@@ -292,8 +291,8 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 
 			// cog
 			double totArea = (webThickness * webHeight) + (flangeWidthTop * flangeThicknessTop) + (flangeWidthBottom * flangeThicknessBottom);
-			// The lateral extreme fibre is set by the wider of the two flanges.
-			var totPlateYCog = Math.Max(flangeWidthBottom / 2.0, flangeWidthTop / 2.0);
+			// The lateral extreme fibre is set by the widest of the two flanges and the web.
+			var totPlateYCog = Math.Max(webThickness / 2.0, Math.Max(flangeWidthBottom / 2.0, flangeWidthTop / 2.0));
 			// Z centroid is measured from the bottom face as the area-weighted mean of the three
 			// plates; with no flanges and zero web area the divisor would be zero.
 			double totPlateZCog = ((flangeWidthTop * flangeThicknessTop * webCenterGlobalZ) + (webHeight * webThickness * webCenterLocalZ) + (flangeWidthBottom * flangeThicknessBottom * flangeBottomCenterLocalZ)) / totArea;
