@@ -164,10 +164,12 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.CrossSection
 
 			// cog
 			var totArea = (webHeight * webThickness) + (flangeWidth * flangeThickness) + (0.21460183660255172 * Math.Pow(filletRadius, 2));
-			// Y centroid is measured from the outer web face; the fillet area enters the divisor
-			// but not the numerators.
-			var totPlateYCog = ((webHeight * Math.Pow(webThickness, 2)) + (flangeThickness * Math.Pow(flangeWidth, 2))) / (2.0 * totArea);
-			var totPlateZCog = ((webHeight * webCenterZ * webThickness) + (flangeThickness * flangeWidth * flangeCenterZ)) / totArea;
+			// Y centroid is measured from the outer web face; the fillet sits in the inner corner
+			// and enters both the divisor and the numerators.
+			var filletArea = 0.21460183660255172 * Math.Pow(filletRadius, 2);
+			var filletMomentAboutCorner = (10.0 - (3.0 * Math.PI)) / 12.0 * Math.Pow(filletRadius, 3);
+			var totPlateYCog = ((webHeight * Math.Pow(webThickness, 2)) + (flangeThickness * Math.Pow(flangeWidth, 2)) + (2.0 * ((filletArea * webThickness) + filletMomentAboutCorner))) / (2.0 * totArea);
+			var totPlateZCog = ((webHeight * webCenterZ * webThickness) + (flangeThickness * flangeWidth * flangeCenterZ) + (filletArea * flangeThickness) + filletMomentAboutCorner) / totArea;
 
 			var distanceFromTheDesigndCornerToTheCenterlineOfTheWeb = totPlateYCog - webThickness;
 			var distanceFromTheDesignCornerToTheCenterlineOfTheFlange = flangeWidth - totPlateYCog;
