@@ -125,15 +125,15 @@ public static class MethodsUnsymmetricalIorH
     /// <returns>The maximum flange outstand of the I or H section.</returns>
     private static double GetPlateOutstandBasic(SectionParametersIndependent spi)
     {
-        // If both flanges exist, the outstand is the sum of one-side outstands from each flange.
-        // For example, a top width of 200, a bottom width of 100 and a web of 10 give 95 + 45 =
-        // 140.
+        // If both flanges exist, the outstand is the larger of the one-side outstands of the two flanges.
+        // For example, a top width of 200, a bottom width of 100 and a web of 10 give max(95, 45) =
+        // 95.
         if (spi is not null &&
             spi.FlangeWidthTop    > 0.0 &&
             spi.FlangeWidthBottom > 0.0)
         {
             // Math.Max clamps the result at zero for a flange narrower than the web.
-            return Math.Max(0.0, 0.5 * (spi.FlangeWidthTop - spi.WebThickness) + 0.5 * (spi.FlangeWidthBottom - spi.WebThickness));
+            return Math.Max(0.0, Math.Max(0.5 * (spi.FlangeWidthTop - spi.WebThickness), 0.5 * (spi.FlangeWidthBottom - spi.WebThickness)));
         }
 
         // When spi is null, the condition above fails and this line dereferences it. The public
