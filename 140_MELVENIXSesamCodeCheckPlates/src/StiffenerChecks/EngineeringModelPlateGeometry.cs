@@ -32,9 +32,9 @@ public readonly struct EngineeringModelPlateGeometry
             T2 = t2;
         }
 
-        // A quarter of each side's t·s; for example t = 10 and s = 800 on both sides give
-        // 0.25·16000 = 4000.
-        EffectiveArea = 0.25 * (T1 * Se1 + T2 * Se2);
+        // Half of each side's t·s; for example t = 10 and s = 800 on both sides give
+        // 0.5·16000 = 8000.
+        EffectiveArea = 0.5 * (T1 * Se1 + T2 * Se2);
     }
 
     public double EffectiveArea { get; }
