@@ -58,14 +58,14 @@ public class StiffenerGirderCheckGeometric : CodeCheckRule<StiffenerGirderModel>
                 resultFlangeWebStiffener = this.stiffenerGirderCriterionLongitudinalWebStiffener.Check(evaluationContext);
             }
 
-            // Description is appended to on every call.
-            this.Description += ", standalone check.";
+            // Description is set on every call.
+            this.Description = "Stiffener/Girder geometry check, Section 8.1.1, standalone check.";
 
             return new RuleCheckResult(this, new[] { resultFlange, resultWeb, resultFlangeWebStiffener });
         }
         else
         {
-             this.Description += ", as part of refined analysis.";
+             this.Description = "Stiffener/Girder geometry check, Section 8.1.1, as part of refined analysis.";
 
             return new RuleCheckResult(this, new[] { resultFlange, resultWeb});
         }        
