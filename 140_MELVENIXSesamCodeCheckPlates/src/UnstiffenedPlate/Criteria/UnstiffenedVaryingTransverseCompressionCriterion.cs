@@ -78,9 +78,9 @@ public class UnstiffenedVaryingTransverseCompressionCriterion : CriterionDefinit
                 k = l - a;
             }
             sigmaSd = deltaSigma / l * k + sigma1;
-            if (sigma1 > 0.75 * high)
+            if (sigmaSd < 0.75 * high)
             {
-                sigma1 = 0.75 * high;
+                sigmaSd = 0.75 * high;
             }
         }
 
