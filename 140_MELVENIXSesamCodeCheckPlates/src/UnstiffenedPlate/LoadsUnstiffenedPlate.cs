@@ -37,8 +37,8 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.UnstiffenedPlate
             // give 1; for example 50 and 100 give 0.5. If both are zero the result is NaN, and NaN
             // < 1.0 is false.
             _psix = System.Math.Min(SigmaX1Sd, SigmaX2Sd) / System.Math.Max(SigmaX1Sd, SigmaX2Sd);
-            // The ratios are fixed when the struct is built; later setting a stress through its
-            // property does not update them.
+            // ClassifyLoads recomputes the ratios from the current stresses, so later setting a
+            // stress through its property is taken into account.
             _psiy = System.Math.Min(SigmaY1Sd, SigmaY2Sd) / System.Math.Max(SigmaY1Sd, SigmaY2Sd);
         }
         /// <summary>
@@ -46,7 +46,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.UnstiffenedPlate
         /// </summary>
         public LoadsUnstiffenedPlate()
         {
-            // Here psi stays 0, so any test of the form "psi < 1" holds for an all-zero load.
+            // Here psi starts at 0; ClassifyLoads recomputes it from the current stresses.
             _psix = 0;
             _psiy = 0;
             SigmaX1Sd = 0.0;
@@ -110,6 +110,8 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.UnstiffenedPlate
         /// <returns>LoadTypeEnum.</returns>
         public LoadTypeEnum ClassifyLoads()
         {
+            _psix = System.Math.Min(SigmaX1Sd, SigmaX2Sd) / System.Math.Max(SigmaX1Sd, SigmaX2Sd);
+            _psiy = System.Math.Min(SigmaY1Sd, SigmaY2Sd) / System.Math.Max(SigmaY1Sd, SigmaY2Sd);
             // The names are swapped: sigmax averages the Y edge stresses and sigmaY averages the X
             // edge stresses. The tests below depend on this.
             var sigmax = (System.Math.Abs(SigmaY1Sd) + System.Math.Abs(SigmaY2Sd)) / 2.0;
