@@ -48,7 +48,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                 int key = kvP.Key;
                 if (tdfatdamCards == null || !tdfatdamCards.TryGetValue(key, out var tdfatdamValues))
                 {
-                    break; // ignore this case
+                    continue; // ignore this case
                 }
                 // Index 0 of a TDFATDAM entry holds the part name. In the newer format index 1
                 // holds the mother beam name, so joint names start one entry later.
@@ -185,10 +185,10 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                     var key = kvP.Key;
                     if (tdfatdamCards!=null && tdfatdamCards.TryGetValue(key, out var tdFatdamValues))
                     {
-                        fatDamResults.AddRange(GetResultsForAllJointsAndHotSpotsInFatDamFormat(kvP.Value, tdFatdamValues, guid, run, resultsWithCorrectPositions, beamMapping, hasFromFrameWork41OrNewer, ref safetyFactorIsInUse));
+                        fatDamResults.AddRange(GetResultsForAllJointsAndHotSpotsInFatDamFormat(kvP.Value, tdFatdamValues, guid, run, resultsWithCorrectPositions, beamMapping, hasFromFrameWork41OrNewer, ref safetyFactorIsInUse) ?? Enumerable.Empty<FatDam>());
                     }
                     else {
-                        return fatDamResults; // ignore this case                        
+                        continue; // ignore this case
                     }
                 }
             }
@@ -197,7 +197,6 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                 // ignored
             }
 
-            safetyFactorIsInUse = false;
             return fatDamResults;
         }
 
@@ -685,6 +684,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                     if (fatigueParameter == SafetyFactorParameterType && fatigueParameterValue == 1)
                     {
                         safetyFactorIsInUse = true;
+                        counter += (fatigueParameterCount - n - 1) * 2;
                         break;
                     }
                 }
