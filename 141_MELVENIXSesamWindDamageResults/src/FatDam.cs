@@ -186,13 +186,14 @@ namespace MELVENIX.Sesam.Wind.DamageResults
 					ref messages);
 
 				// Damages from the second half are appended into the first half's entries, so
-				// task1's list becomes the combined result. Hotspots only present in the second
-				// half are not added.
-				if (!MergeLists(task1.Result, task2.Result))
+				// task1's list becomes the combined result, or task2's when task1 has none. Hotspots
+				// only present in the second half are not added.
+				var firstHasResults = task1.Result != null && task1.Result.Any();
+				if (firstHasResults && !MergeLists(task1.Result, task2.Result))
 					DamageMessage.AddMessage(
 						$"Could not merge {startDlcNumber} - {splitCount} - {endDlcNumber}",
 						ref messages);
-				fatDamResults = task1.Result;
+				fatDamResults = firstHasResults ? task1.Result : task2.Result;
 			}
 			catch (Exception)
 			{
