@@ -56,10 +56,9 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                             // order.
                             taskArray.Add(Task.Run(() =>
                             {
-                                // The indexer throws KeyNotFoundException when a result's RunId
-                                // matched no combination. The catch below rethrows it, so one
-                                // unmatched result fails the whole table.
-                                var thisCombination = combinationsAndDamages[ulsResult.RunId].Item2;
+                                // A result whose RunId matched no combination is skipped.
+                                combinationsAndDamages.TryGetValue(ulsResult.RunId, out var match);
+                                var thisCombination = match?.Item2;
                                 if (thisCombination != null)
                                 {
                                     // Passing a null runs list makes GetDetailedResultsTableRow
