@@ -98,8 +98,8 @@ namespace MELVENIX.Sesam.Wind.DamageResults
             int precisionMinuend = GetDigitsAfterDecimalPoint(decMinuend);
             int precisionSubtrahend = GetDigitsAfterDecimalPoint(decSubtrahend);
             int precision = Math.Max(precisionMinuend, precisionSubtrahend);
-            double result = (double)(decMinuend - decSubtrahend);
-            return Math.Round(result, precision);
+            decimal result = Math.Round(decMinuend - decSubtrahend, precision);
+            return (double)result;
         }
 
         /// <summary>
