@@ -72,7 +72,11 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                                     utilization = 1000; // Arbitrary large number
 
                                 else if (!double.TryParse(utilizationString, NumberStyles.Float, new NumberFormatInfo(), out utilization))
+                                {
+                                    textLineAbove = textLineBelow;
+                                    textLineBelow = line;
                                     continue;
+                                }
 
                                 // The section name comes from the line after the data line, or
                                 // from the current line when that one is blank in the column.
