@@ -57,13 +57,14 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                             {
                                 string utilizationString = utilizationLineAbove.Substring(50, 8).Trim();
                                 double utilization;
+                                bool utilizationParsed = true;
                                 // Asterisks mark an overflowed value, stored as 1000 so that it
                                 // ranks worst.
                                 if (utilizationString.Contains("*******"))
                                     utilization = 1000; // Arbitrary large number
 
                                 else if (!double.TryParse(utilizationString, NumberStyles.Float, new NumberFormatInfo(), out utilization))
-                                    continue;
+                                    utilizationParsed = false;
 
 
                                 // The chord name is on the next line, or on the current one when
@@ -75,6 +76,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                                 }
 
 
+                                if (utilizationParsed)
                                 punchCheckRecords.Add(new PunchCheckRecord(
                                     utilizationLineAbove.Substring(1, 8).Trim(), 
                                     utilizationLineAbove.Substring(10, 8).Trim(),
