@@ -162,10 +162,12 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                 var secondListTask = GetUlsResultsDivideAndConquer(middle, endDlcNumber, combinations, directoriesInProjectFolder,
                     noOfFrameworkRuns, messages, model, codeCheckWithSesamCore, recursionDepth, punchCheck, progressTracker);
 
-                // Reading .Result blocks until both halves are done. Both tasks start before
+                // Awaiting waits until both halves are done. Both tasks start before
                 // either is awaited, so they still run in parallel.
-                DamageResultGenerationHelper.AddMessageIfListEmpty(firstListTask.Result, startDlcNumber, middle, ref messages);
-                DamageResultGenerationHelper.AddMessageIfListEmpty(secondListTask.Result, middle, endDlcNumber, ref messages);
+                var firstListResult = await firstListTask;
+                var secondListResult = await secondListTask;
+                DamageResultGenerationHelper.AddMessageIfListEmpty(firstListResult, startDlcNumber, middle, ref messages);
+                DamageResultGenerationHelper.AddMessageIfListEmpty(secondListResult, middle, endDlcNumber, ref messages);
 
                 if (!MergeLists(firstListTask.Result, secondListTask.Result))
                 {
@@ -211,8 +213,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
 
                 // Each index writes only its own firstList row, but foundMatch is shared, so the
                 // result is true if any parallel iteration merged a row, not all of them. Rows in
-                // secondList with no matching position are never added to firstList and are
-                // dropped.
+                // secondList with no matching position are appended to firstList afterwards.
                 Parallel.For(0, firstList.Count, index =>
                 {
                     // Fast path: when both lists hold the same positions in the same order, the
@@ -231,6 +232,9 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                         }
                     }
                 });
+                var unmatchedRows = secondList.Where(candidate => !firstList.Any(existing => IsSamePosition(existing, candidate))).ToList();
+                firstList.AddRange(unmatchedRows);
+                foundMatch |= unmatchedRows.Count > 0;
 
             }
             catch (Exception)
@@ -382,7 +386,8 @@ namespace MELVENIX.Sesam.Wind.DamageResults
             {
                 // Punch results are de-duplicated before caching, so a later read of the archive
                 // needs no second pass.
-                ulsResults = RemoveDoublettesThatMightHaveBeenIntroducedWhenUsingTheAllBracesKeywordInTheJnlFile(ulsResults, ref messages);
+                ulsResults = RemoveDoublettesThatMightHaveBeenIntroducedWhenUsingTheAllBracesKeywordInTheJnlFile(
+                    ulsResults.OrderByDescending(result => result.MaximumUlsOfRuns.UtilizationFactor).ToList(), ref messages);
                 if (ulsResults == null || !ulsResults.Any())
                 {
                     return false;
