@@ -110,9 +110,9 @@ namespace MELVENIX.Sesam.Wind.InputCreator
                 return true;
             }
 
-            // Existence is tested against the exact full paths listed in the folder, so the
-            // comparison depends on how each path string is formed.
-            List<string> filesInFolder = Directory.EnumerateFiles(projectFolderPath).ToList();
+            // Existence is tested against the normalised full paths listed in the folder,
+            // compared without regard to letter case where the file system ignores it (Windows).
+            List<string> filesInFolder = Directory.EnumerateFiles(projectFolderPath).Select(Path.GetFullPath).ToList();
 
             foreach (string userSpecifiedFile in files.UserSpecified)
             {
@@ -157,7 +157,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
                         continue;
                     }
 
-                    bool fileExists = filesInFolder.Contains(validatedFilePath);
+                    bool fileExists = filesInFolder.Contains(Path.GetFullPath(validatedFilePath), OperatingSystem.IsWindows() ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal);
 
                     // Having no extension takes precedence over not existing, so a file without an
                     // extension is reported only in WithoutExtension.
