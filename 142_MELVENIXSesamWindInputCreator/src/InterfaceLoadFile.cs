@@ -123,9 +123,10 @@ namespace MELVENIX.Sesam.Wind.InputCreator
 
                 var interfaceFileExtension = isDisplacementControlled ? ".interfaceDisp" : ".interface";
 
-                // The combinations are updated using the original names in filesToRename, which
-                // still match the stored names at this point.
-                RenameFilesInLoadCases(selectedCombinations, isDisplacementControlled, filesToRename, interfaceFileExtension, zipExtension);
+                // The combinations are updated using the original names in zipFiles and otherFiles,
+                // which still match the stored names at this point.
+                RenameFilesInLoadCases(selectedCombinations, isDisplacementControlled, zipFiles, zipExtension);
+                RenameFilesInLoadCases(selectedCombinations, isDisplacementControlled, otherFiles, interfaceFileExtension);
 
                 InputFileNameUtil.CopyAndRenameFilesOnDisk(projectFolderPath, otherFiles, interfaceFileExtension);
             }
