@@ -360,8 +360,8 @@ public class SestraInputFile
             }
 
             Log.Debug("CreateInputFile " + InputFileName);
-            // The writer methods log and swallow their own errors, so true does not prove that a
-            // file was written.
+            // The writer methods log and rethrow their errors, but return without writing when no
+            // template content is found, so true does not prove that a file was written.
             return true;
         }
         catch (Exception e)
@@ -446,6 +446,7 @@ public class SestraInputFile
         catch (Exception e)
         {
             Log.Error("WriteInputFileDynamicModelSuperposition | ", e);
+            throw;
         }
     }
 
@@ -511,6 +512,7 @@ public class SestraInputFile
         catch (Exception e)
         {
             Log.Error("WriteInputFileSuperelement | ", e);
+            throw;
         }
     }
 
@@ -541,6 +543,7 @@ public class SestraInputFile
         catch (Exception e)
         {
             Log.Error("WriteInputFileDynamicTimeIntegration | ", e);
+            throw;
         }
     }
 
@@ -573,6 +576,7 @@ public class SestraInputFile
         catch (Exception e)
         {
             Log.Error("WriteInputFileForSingleSuperelementWithTemplate | ", e);
+            throw;
         }
     }
 
@@ -625,6 +629,7 @@ public class SestraInputFile
         catch (Exception exc)
         {
             Log.Error("WriteContentToFileInWorkspaceFolder | ", exc);
+            throw;
         }
         finally
         {
