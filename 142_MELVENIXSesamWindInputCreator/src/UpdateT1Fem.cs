@@ -76,11 +76,12 @@ namespace MELVENIX.Sesam.Wind.InputCreator
         {
             try
             {
-                // The reader opened here is never disposed, so the input file stays open after
-                // this method returns.
-                SifReader reader = GetSifReader(inFile);
+                // The input stream is disposed when this block ends, so the input file is closed
+                // when this method returns.
+                using (FileStream inStream = File.OpenRead(inFile))
                 using (SifWriter writer = new SifWriter(File.Create(outFile)))
                 {
+                    SifReader reader = new SifReader(inStream);
                     ISifData sifCard = reader.ReadCard();
                     while (sifCard != null)
                     {
