@@ -76,9 +76,9 @@ namespace MELVENIX.Sesam.Wind.InputCreator
                 if (!System.IO.File.Exists(templateFile))
                     throw new FileNotFoundException("File not found: " + templateFile);
 
-                // The template is worked on through a fixed temporary name in the project
+                // The template is worked on through a unique temporary name in the project
                 // directory, which is deleted again once its content has been read.
-                string tempFile = FileUtils.GetValidatedPathUnderRoot(ProjectDirectory, "WAJAC_TEMP.INP");
+                string tempFile = FileUtils.GetValidatedPathUnderRoot(ProjectDirectory, "WAJAC_TEMP_" + Guid.NewGuid().ToString("N") + ".INP");
                 FileUtils.CopyFileAndSetNormalAttributes(templateFile, tempFile);
 
                 string content = Content(combination, spectrHs, spectrTz, spectrGamma, withOutLoadCommands, tempFile);
@@ -251,6 +251,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
             catch (Exception ex)
             {
                 Log.Error("Content Exception: ", ex);
+                FileUtils.DeleteFileIfExists(tempFile);
                 throw;
             }
             return content;
