@@ -311,7 +311,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
 				// Peak/Shape is checked after the period, so a comma is used when it will follow.
 				// This relies on the call order in CreateErrorMessageWhenThereAreTooLongValues:
 				// height, then period, then peak shape.
-				valueTypeText += (WaveTextFieldValues(firstDirection ? dlc.Gamma : dlc.Gamma2).Any(h => h.Length > maxlength) ? ", " : " and ");
+				valueTypeText += (WaveTextFieldValues(firstDirection ? dlc.Gamma : dlc.Gamma2)?.Any(h => h.Length > maxlength) == true ? ", " : " and ");
 				valueTypeText += firstDirection ? "Wave Period" : "Wave Period2";
 			}
 		}
