@@ -136,8 +136,12 @@ public class ParsingReader : StreamReader
         // empty, and field reads then return an empty string.
         if (buffer == string.Empty || bufferPos == buffer.Length)
         {
-            buffer = !EndOfStream ? ReadLine().Trim() : string.Empty;
-            bufferPos = 0;
+            do
+            {
+                buffer = !EndOfStream ? ReadLine().Trim() : string.Empty;
+                bufferPos = 0;
+            }
+            while (buffer == string.Empty && !EndOfStream);
         }
     }
 
