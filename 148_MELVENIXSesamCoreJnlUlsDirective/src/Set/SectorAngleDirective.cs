@@ -1,3 +1,4 @@
+using System.Globalization;
 using MELVENIX.Sesam.Core.Directives;
 
 namespace MELVENIX.Sesam.Core.Jnl.Uls.Directives.Set;
@@ -29,9 +30,8 @@ public class SectorAngleDirective : ExecutionDirective<ISettable>, ISettable
     /// <returns>A readable string that represents this instance.</returns>
     public override string ToString()
     {
-        // Interpolation formats with the current culture, so a fractional angle may print with a
-        // comma decimal separator on some locales.
-        return $"{base.ToString()} {AngleDegrees}";
+        // The angle is formatted with the invariant culture so the decimal separator is always a point.
+        return $"{base.ToString()} {AngleDegrees.ToString(CultureInfo.InvariantCulture)}";
     }
 }
 #endregion
