@@ -105,7 +105,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         public Date(string messageType, string messageCategory, int numberOfMessageLines) : base("DATE    ")
         {
             // Type 1, subtype 0, one record per message line, 72 bytes per record.
-            var headerSIF = new double[] { 1, 0, numberOfMessageLines, 72 };
+            var headerSIF = new double[] { 1, 0, Math.Max(numberOfMessageLines, NumberOfDefaultMessageLines), 72 };
             InitializeSif(headerSIF);
 
             GetUserIdAndSetTimeStamps(out var userId, out var date, out var dateUtc);
@@ -138,7 +138,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
 
             // Nrecs promises numberOfMessageLines records, so blank 72-character lines pad the
             // list when more than the ten default lines are requested. A smaller count still
-            // writes all ten lines, leaving Nrecs below the actual line count.
+            // writes all ten lines, and Nrecs is raised to ten to match.
             if (numberOfMessageLines > NumberOfDefaultMessageLines)
             {
                 var emptyLine = string.Empty.PadRight(72);
