@@ -8,10 +8,10 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
     public class Gtonp : SectionGeometry
     {
         /// <summary>
-        /// The record name written here is "GIORH   ", not the class name.
+        /// The record name written here is "GTONP   ", matching the class name.
         /// </summary>
         public Gtonp()
-            : base("GIORH   ")
+            : base("GTONP   ")
         {
         }
         public override Gbeamg SectionParameters
