@@ -113,10 +113,10 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
                 j++;
 
                 // An all-zero or empty vector is skipped before the difference is taken, so a
-                // missing partner is only read when maxVal is positive.
+                // missing partner only counts as a mismatch when maxVal is positive.
                 if (maxVal > 0.0)
                 {
-                    relMaxDif = GetMaxAbsoluteDiff(item1, item2) / maxVal;
+                    relMaxDif = item2 == null ? double.PositiveInfinity : GetMaxAbsoluteDiff(item1, item2) / maxVal;
                 }
                 if (relMaxDif >= 1.0e-6)
                     listBools.Add(false);
