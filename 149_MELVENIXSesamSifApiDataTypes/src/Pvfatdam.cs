@@ -620,17 +620,18 @@ public class Pvfatdam : RvValuesBase
     private string DiffPvfatdam(Pvfatdam other, bool ignoreCycles, out (bool equal, double difference) equal)
     {
         string outputValue = string.Empty;
-        // SesamEntityNumber is not compared, so entries that differ only in element number still
-        // diff as equal.
+        // SesamEntityNumber is compared as well, so entries that differ only in element number
+        // diff as unequal.
         outputValue += PvfatdamHelper.GetDifference(Nfield, other.Nfield, nameof(Nfield), out equal);
         outputValue += PvfatdamHelper.GetDifference(ResultId, other.ResultId, nameof(ResultId), out var equalTuple);
         outputValue += PvfatdamHelper.GetDifference(CheckPointId, other.CheckPointId, nameof(CheckPointId), out var equalTuple2);
+        outputValue += PvfatdamHelper.GetDifference(SesamEntityNumber, other.SesamEntityNumber, nameof(SesamEntityNumber), out var equalTuple3);
         outputValue += PvfatdamHelper.GetDifference(FatigueCheckPointSide, other.FatigueCheckPointSide, nameof(FatigueCheckPointSide), out var equalTuple4);
         outputValue += PvfatdamHelper.GetDifference(TimeSeriesLength, other.TimeSeriesLength, nameof(TimeSeriesLength), out var equalTuple5);
         outputValue += PvfatdamHelper.GetDifference(NumResPts, other.NumResPts, nameof(NumResPts), out var equalTuple6);
         outputValue += PvfatdamHelper.GetDifference(NumberOfSectors, other.NumberOfSectors, nameof(NumberOfSectors), out var equalTuple7);
         
-        equal = equal.GetUpdated(equalTuple7).GetUpdated(equalTuple6).GetUpdated(equalTuple5).GetUpdated(equalTuple4).GetUpdated(equalTuple2).GetUpdated(equalTuple);
+        equal = equal.GetUpdated(equalTuple7).GetUpdated(equalTuple6).GetUpdated(equalTuple5).GetUpdated(equalTuple4).GetUpdated(equalTuple3).GetUpdated(equalTuple2).GetUpdated(equalTuple);
 
         // Sectors are compared pairwise only when the counts match. On a count mismatch only the
         // counts are reported, and equality is decided by the NumberOfSectors diff above.
