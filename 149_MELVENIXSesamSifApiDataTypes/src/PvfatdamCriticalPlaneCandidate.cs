@@ -48,7 +48,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
             string stringBuilder = string.Empty;
             stringBuilder += PvfatdamHelper.GetDifference(Theta, other.Theta, "Theta", out equal);
             // When the counts differ, only the two counts are reported, no result is compared, and
-            // equality reflects the Theta check alone.
+            // the planes are reported as not equal.
             if (Results.Count == other.Results.Count)
             {
                 for (int i = 0; i < Results.Count; i++)
@@ -62,6 +62,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
                 stringBuilder += "Different results count: " + Environment.NewLine;
                 stringBuilder += "   This Results container count  = " + Results.Count.ToString(CultureInfo.InvariantCulture) + Environment.NewLine;
                 stringBuilder += "   Other Results container count = " + other.Results.Count.ToString(CultureInfo.InvariantCulture) + Environment.NewLine;
+                equal = (false, equal.relativeDifference);
             }
             return stringBuilder;
         }
