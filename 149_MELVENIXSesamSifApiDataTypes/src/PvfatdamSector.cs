@@ -120,11 +120,12 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
             @string += PvfatdamHelper.GetDifference(FirstCriticalPlaneCandidateAngle, other.FirstCriticalPlaneCandidateAngle, "FirstCriticalPlaneCandidateAngle", out var difference2);
             @string += PvfatdamHelper.GetDifference(LastCriticalPlaneCandidateAngle, other.LastCriticalPlaneCandidateAngle, "LastCriticalPlaneCandidateAngle", out var difference3);
             equal = PvfatdamHelper.GetUpdated(PvfatdamHelper.GetUpdated(equal, difference2), difference3);
-            // Both lists are paired by index and walked by this sector's count. That relies on the
-            // count check above having passed.
+            // Both lists are paired by index and walked by the shorter of the two actual counts.
             var criticalPlaneCandidates = CriticalPlaneCandidates;
             var criticalPlaneCandidates2 = other.CriticalPlaneCandidates;
-            for (int i = 0; i < criticalPlaneCandidates.Count; i++)
+            @string += PvfatdamHelper.GetDifference(criticalPlaneCandidates.Count, criticalPlaneCandidates2.Count, "CriticalPlaneCandidates.Count", out var difference5);
+            equal = PvfatdamHelper.GetUpdated(equal, difference5);
+            for (int i = 0; i < Math.Min(criticalPlaneCandidates.Count, criticalPlaneCandidates2.Count); i++)
             {
                 @string += criticalPlaneCandidates[i].Compare(criticalPlaneCandidates2[i], ignoreCycles, out var difference4);
                 equal = PvfatdamHelper.GetUpdated(equal, difference4);
