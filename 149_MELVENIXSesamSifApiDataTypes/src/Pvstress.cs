@@ -68,9 +68,9 @@ public class Pvstress : RvValuesBase, IComplex
         Ires = resultCase;
         CheckPointId = checkPointId;
         Icompl = 0;
-        // The count includes entries with empty arrays, but StoreStressComponentAndVector skips
-        // those. An empty entry therefore makes the loop below index past the stored lists.
-        NumResPoints = stressesAndDirections.Count;
+        // The count excludes entries with empty arrays, since StoreStressComponentAndVector skips
+        // those.
+        NumResPoints = stressesAndDirections.Count(entry => entry.Item2.Length != 0);
         NumStrCmp = 1; // Should always be 1 if only directions is present
         DirOption = 1; // Set to 1 when direction vector present
         TimeStep = time;
