@@ -1637,11 +1637,11 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
             {
                 new Point(1, -1 / 2.0, -2 / 3.0, -1 / Math.Sqrt(3)), 
                 new Point(2,  1 / 2.0, -2 / 3.0, -1 / Math.Sqrt(3)), 
-                new Point(3,  0      , -1 / 6.0, -1 / Math.Sqrt(3)),
+                new Point(3,  0      , -1 / 3.0, -1 / Math.Sqrt(3)),
                 new Point(4,  0      ,  1 / 3.0, -1 / Math.Sqrt(3)), 
                 new Point(5, -1 / 2.0, -2 / 3.0,  1 / Math.Sqrt(3)), 
                 new Point(6,  1 / 2.0, -2 / 3.0,  1 / Math.Sqrt(3)), 
-                new Point(7,  0      , -1 / 6.0,  1 / Math.Sqrt(3)),
+                new Point(7,  0      , -1 / 3.0,  1 / Math.Sqrt(3)),
                 new Point(8,  0      ,  1 / 3.0,  1 / Math.Sqrt(3))
             };
         }
