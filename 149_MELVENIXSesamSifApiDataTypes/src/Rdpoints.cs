@@ -74,7 +74,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         #endregion Properties Definition ===========================================================================
 
         /// <summary>
-        /// Runs once per instance, and the flag is set before the list is filled. Only entries with
+        /// Runs once per Initialize, and the flag is set before the list is filled. Only entries with
         /// a positive id become points. The counter i advances for every entry, so each point keeps
         /// the coordinates stored at its own slot.
         /// </summary>
@@ -297,7 +297,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
             int k = initialLength;
             // The write order here must match the slot counting above, or k would go past the end
             // of the array or leave slots unfilled.
-            for (int i = 0; i < (Noi * Noj * Nok); i++)
+            for (int i = 0; i < coordLength; i++)
             {
                 if (Ipoint[i] > 0.0)
                 {
@@ -882,6 +882,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
             Ijkdim = (int)dataArray[6];
             Nrptra = (int)dataArray[7];
             Nlay = (int)dataArray[8];
+            _isResultPointGlobalCoordinatesComputed = false;
             var coordLength = ComputeTheCoordinateLength(9, dataArray);
             // Treats a zero count as 1 so the arrays have at least one slot. For example, IJKDIM
             // 304 gives 1 * 3 * 4 = 12 slots.
