@@ -59,6 +59,10 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
                 // Extract directory and pattern
                 var directory = Path.GetDirectoryName(inputFileOrWildcard);
                 var pattern = Path.GetFileName(inputFileOrWildcard);
+                if (directory?.Length == 0)
+                {
+                    directory = Directory.GetCurrentDirectory();
+                }
 
                 // Path.GetDirectoryName returns null for a root path, so the pattern has no
                 // directory to search.
