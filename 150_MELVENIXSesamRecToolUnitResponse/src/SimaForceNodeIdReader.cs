@@ -45,7 +45,7 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseGenerator
             var resultNodeNumbers = nodeLocator.GetNodeNumbersInternal(subvertorCoordinates);
             // Logs the external ids of the matched nodes so they can be checked against the model.
             var info = $"Node ids detected on " + simaForcePath + " are " + string.Join(",", nodeLocator.GetExtIds(resultNodeNumbers));
-            logger.LogInformation(info);
+            logger?.LogInformation(info);
             return resultNodeNumbers;
         }
     }
