@@ -41,9 +41,9 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 Then = t.Tokens[4].UserObject as JavaScriptElement;
             // Condition is evaluated with null input, not the caller's input.
             result = ifCondition.Evaluate(context, result);
-            // Convert.ToBoolean treats null as false and nonzero numbers as true; a non-numeric
-            // string such as "yes" throws FormatException.
-            if (Convert.ToBoolean(result))
+            // Null is false and nonzero numbers are true; "true"/"false" strings keep their value,
+            // other strings are true when non-empty, and other objects are true.
+            if (IsTruthy(result))
             {
                 result = thenBlock.Evaluate(context, input);
             }
@@ -61,6 +61,25 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 }
             }
             return result;
+        }
+
+        private static bool IsTruthy(object value)
+        {
+            if (value == null) return false;
+            string s = value as string;
+            if (s != null)
+            {
+                bool parsed;
+                return bool.TryParse(s, out parsed) ? parsed : s.Length > 0;
+            }
+            try
+            {
+                return Convert.ToBoolean(value);
+            }
+            catch (InvalidCastException)
+            {
+                return true;
+            }
         }
 
         /// <summary>
