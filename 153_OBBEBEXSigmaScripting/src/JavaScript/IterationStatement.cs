@@ -123,8 +123,8 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                         }
                 }
                     break;
-                // In this for form every clause is optional; a missing condition converts null to
-                // false, so the loop body never runs.
+                // In this for form every clause is optional; a missing condition counts as
+                // true, so the loop runs until break.
                 case (int) JavaScriptConstants.Rule_IterationStatement_For_Lparen_Semicol_Semicol_Rparen2:
                 {
                     var initialization = t.Tokens[3].UserObject as JavaScriptElement;
@@ -137,7 +137,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                     }
                     // evaluates to a boolean value expression. if this is false this
                     // loop terminates.
-                    bool cond = Convert.ToBoolean(condition != null ? condition.Evaluate(context, input) : null);
+                    bool cond = condition != null ? Convert.ToBoolean(condition.Evaluate(context, input)) : true;
                     while (cond)
                     {
                         try
@@ -159,7 +159,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                             {
                                 incrementDecrement.Evaluate(context, input);
                             }
-                            cond = Convert.ToBoolean(condition != null ? condition.Evaluate(context, input) : null);
+                            cond = condition != null ? Convert.ToBoolean(condition.Evaluate(context, input)) : true;
                             continue;
                         }
 
@@ -168,7 +168,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                             incrementDecrement.Evaluate(context, input);
                         }
 
-                        cond = Convert.ToBoolean(condition != null ? condition.Evaluate(context, input) : null);
+                        cond = condition != null ? Convert.ToBoolean(condition.Evaluate(context, input)) : true;
                     }
                     return null;
                 }
