@@ -35,8 +35,8 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 
         public override Type ComputeType(IScope scope, Type inputType)
         {
-            // A null literal throws NullReferenceException here, since GetType is called on it.
-            return _literal.GetType();
+            // A null literal has no runtime type, so it is typed as object.
+            return _literal != null ? _literal.GetType() : typeof(object);
         }
 
         public object Literal
