@@ -164,11 +164,11 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                                         catch (ScriptException)
                                         {
                                             // make a CLRType from the arguments and try to bind it generically
-                                            var argtype_args = _arglistElement.Evaluate(context, null) as ArgumentList;
+                                            var argtype_args = _arglistElement != null ? _arglistElement.Evaluate(context, null) as ArgumentList : null;
                                             // The generic-type fallback applies only when every
                                             // argument is a CLRType; a single ordinary value, or a
                                             // null argument, skips it.
-                                            if (argtype_args.ArgumentValues.All(a => a.GetType() == typeof(CLRType)))
+                                            if (argtype_args != null && argtype_args.ArgumentValues.All(a => a != null && a.GetType() == typeof(CLRType)))
                                             {
 
                                                 var argarray_from_argtype_args = argtype_args.ArgumentValues.Select(arg => ((CLRType)arg).Type).ToArray();
@@ -307,7 +307,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                                                     {
                                                         var varName = argtype_args.ArgumentElements[i].Expression;
                                                         if (context.HasVariable(varName) &&
-                                                            !context.GetValue(varName).Equals(targetArgArray[i]))
+                                                            !object.Equals(context.GetValue(varName), targetArgArray[i]))
                                                         {
                                                             context.BindVariable(varName, targetArgArray[i]);
                                                         }
@@ -461,9 +461,9 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                                                                 {
                                                                     var varName = methodArg.Expression;
                                                                     // The value copied back comes from
-                                                                    // targetArgArray[j], not from args, which is the
+                                                                    // args[j], which is the
                                                                     // array that Invoke updates for by-ref parameters.
-                                                                    context.BindVariable(varName, targetArgArray[j]);
+                                                                    context.BindVariable(varName, args[j]);
                                                                 }
                                                             }
                                                         }
@@ -538,8 +538,8 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                                         var argArray = argList.Evaluate(context,null) as ArgumentList;
                                         // The cast gives null when ArgumentValues is not a
                                         // List<object>, and the loop below then throws. Argument
-                                        // types are taken from each value's runtime type, so a
-                                        // null argument throws there too.
+                                        // types are taken from each value's runtime type; a
+                                        // null argument is typed as object.
                                         var args = argArray.ArgumentValues as List<object>;
                                         var memberexpr = instanceExpressionToken.UserObject as MemberExpression;
 
@@ -556,7 +556,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                                         var argTypes = new List<Type>();
                                         foreach (var arg in args)
                                         {
-                                            argTypes.Add(arg.GetType());
+                                            argTypes.Add(arg != null ? arg.GetType() : typeof(object));
                                         }
 
                                         MethodInfo sme = null;
@@ -657,7 +657,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                                     var argtype_args = ntoken.Tokens[1].UserObject as JavaScriptElement;
                                     var args = _GetArgumentsFromArgListElement(context, argtype_args);
                                     //Then get the argument types to get the most approriate method overload      
-                                    var argTypes = args.Select(a => a.GetType()).ToArray();
+                                    var argTypes = args.Select(a => a != null ? a.GetType() : typeof(object)).ToArray();
 
                                     //Handle cases of member variables matching delegates as well as ordinary member methods
                                     var mi = targetType.GetMethod(methodName, argTypes);
