@@ -70,15 +70,13 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 throw new ArgumentException("Unable to reassign this in object context");
             }
 
-            // A null value has no type to match against members, so it always becomes a local
-            // binding and never reaches a property or field.
-            if (value == null)
+            // A null value has no type to match against members, so it is assigned without
+            // conversion.
+            Type valueType = null;
+            if (value != null)
             {
-                base.BindVariable(variableName, value);
-                return;
+                valueType = value.GetType();
             }
-
-            Type valueType = value.GetType();
 
             // First, check to see if the variable is already a property in the class
             var isSet = false;
@@ -92,7 +90,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                     // Conversion is tried only when the value is neither the exact type nor
                     // assignable; for example, a script double 3.0 assigned to an int property
                     // becomes 3.
-                    if (!property.PropertyType.Equals(valueType) && !property.PropertyType.GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo()))
+                    if (value != null && !property.PropertyType.Equals(valueType) && !property.PropertyType.GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo()))
                     {
                         try
                         {
@@ -132,7 +130,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                     object convertedValue;
                     // Unlike the property path, a failed field conversion is not wrapped, so the
                     // exception from Convert.ChangeType propagates as is.
-                    if (!field.FieldType.Equals(valueType) && !(field.FieldType.IsAssignableFrom(value.GetType())))
+                    if (value != null && !field.FieldType.Equals(valueType) && !(field.FieldType.IsAssignableFrom(value.GetType())))
                     {
                         convertedValue = Convert.ChangeType(value, field.FieldType);
                     }
