@@ -17,12 +17,16 @@ namespace OBBEBEX.Sigma.Scripting
             object obj;
             NonterminalToken nToken = Token as NonterminalToken;
             obj = (nToken.Tokens[1].UserObject as JavaScriptElement).Evaluate(context, input);
-            // Only double and int are negated directly; other numeric types such as long or
+            // Only double, int, long and float are negated directly; other numeric types such as
             // decimal fall through to the operator lookup.
             if (obj is Double)
                     obj = -((double) obj);
             else if (obj is int)
                     obj = -((int)obj);
+            else if (obj is long)
+                    obj = -((long)obj);
+            else if (obj is float)
+                    obj = -((float)obj);
             else
             {
                 // Try and calculate by looking for op_UnaryNegation method.
