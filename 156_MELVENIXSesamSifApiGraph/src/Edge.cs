@@ -37,6 +37,8 @@ public class Edge
             }
 
             // Directed edges keep the given order, so (5, 3) and (3, 5) are different identifiers.
+            VertexIndexOne = vertexIndexOne;
+            VertexIndexTwo = vertexIndexTwo;
             this.EdgeIdentifier = new ComparablePair<int>(vertexIndexOne, vertexIndexTwo);
         }
     }
