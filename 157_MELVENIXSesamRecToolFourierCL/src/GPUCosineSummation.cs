@@ -119,7 +119,7 @@ namespace MELVENIX.Sesam.RecTool.Fourier.CL
                 commandQueue = new ComputeCommandQueue(
                     context,
                     context.Devices[0],
-                    ComputeCommandQueueFlags.OutOfOrderExecution);
+                    ComputeCommandQueueFlags.None);
 
                 // Create buffers and copy data to GPU
                 int numberOfSpectralComponents = waveComponentAmplitudes.Count();
