@@ -94,7 +94,7 @@ namespace MELVENIX.Sesam.RecTool.Fourier.CL
             lock(lockObject)
             {
                 // move cachedDataForNode to a ComputeBuffer
-                if (cachedDataBuffer == null)
+                if (cachedDataAsFloat == null || cachedDataAsFloat.Length != cachedDataForNode.Length)
                     cachedDataAsFloat = new float[cachedDataForNode.Length];  // this should be good ....
 
                 for (int i = 0; i < cachedDataForNode.Length; i++)
@@ -102,6 +102,7 @@ namespace MELVENIX.Sesam.RecTool.Fourier.CL
 
 
                 // A new device buffer is made on every call from the current float values.
+                cachedDataBuffer?.Dispose();
                 cachedDataBuffer = new ComputeBuffer<float>(context, ComputeMemoryFlags.ReadOnly | ComputeMemoryFlags.CopyHostPointer, cachedDataAsFloat);
                 // hook it up to the kernel
 
@@ -112,11 +113,12 @@ namespace MELVENIX.Sesam.RecTool.Fourier.CL
                 // hold at least six entries.
                 var numberOfDofsPerNode = 6;
 
-                // The device buffer is sized by the first call's node count; later calls with more
-                // nodes would exceed it.
-                if (response == null)
+                // The device buffer is sized by the node count and grown when a later call has more
+                // nodes.
+                if (response == null || response.Length < physicalResponseAtNode.Count * numberOfDofsPerNode)
                 {
                     response = new float[physicalResponseAtNode.Count * numberOfDofsPerNode];
+                    physicalResponseAtNodeBuffer?.Dispose();
           
 
                     physicalResponseAtNodeBuffer = new ComputeBuffer<float>(context, ComputeMemoryFlags.ReadWrite | ComputeMemoryFlags.AllocateHostPointer, response.Length);
