@@ -113,7 +113,7 @@ namespace MELVENIX.Sesam.CodeCheck.Core
                 value = default;
                 return false;
             }
-            else if (variable.VariableType.IsAssignableFrom(v.GetType()) && variable.VariableType.IsAssignableFrom(typeof(T)))
+            else if (variable.VariableType.IsAssignableFrom(v.GetType()) && v is T)
             {
                 value = (T)v;
                 return true;
