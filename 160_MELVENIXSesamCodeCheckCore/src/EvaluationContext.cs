@@ -108,9 +108,9 @@ namespace MELVENIX.Sesam.CodeCheck.Core
                 value = default;
                 return false;
             }
-            else if (variable.VariableType.IsAssignableFrom(v.GetType()) && variable.VariableType.IsAssignableFrom(typeof(T)))
+            else if (variable.VariableType.IsAssignableFrom(v.GetType()) && variable.VariableType.IsAssignableFrom(typeof(T)) && v is T t)
             {
-                value = (T)v;
+                value = t;
                 return true;
             }
             else
