@@ -204,14 +204,14 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
         /// The usage factor component of the utilization
         /// </summary>
         [DataMember]
-        public double UsageFactor => Utilization.UsageFactor;
+        public double UsageFactor { get => Utilization.UsageFactor; private set { } }
 
         /// <summary>
         /// The identifier of the capacity model, if the utilization was provided
         /// </summary>
         /// <value>The capacity model identifier.</value>
         [DataMember]
-        public string? CapacityModelId => Utilization.CapacityModelId;
+        public string? CapacityModelId { get => Utilization.CapacityModelId; private set { } }
 
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
             get
             {
                 var criterion = Criterion;
-                IEnumerable<(VariableDefinition, double)> variables = Variables?.Select(v => (criterion.GetVariableDefinition(v.Key), v.Value)) ?? Enumerable.Empty<(VariableDefinition, double)>();
+                IEnumerable<(VariableDefinition, double)> variables = (criterion == null ? null : Variables?.Select(v => (criterion.GetVariableDefinition(v.Key), v.Value))) ?? Enumerable.Empty<(VariableDefinition, double)>();
                 if (RelevantCriterionResults != null)
                 {
                     foreach (var r in RelevantCriterionResults)
