@@ -149,6 +149,10 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
             // CriteriaResults gives Ok.
             get
             {
+                if (CriteriaResults == null)
+                {
+                    return ResultStatus.Error;
+                }
                 if (CriteriaResults.All(cr => cr.ResultStatus == ResultStatus.Ok))
                 {
                     return ResultStatus.Ok;
