@@ -86,7 +86,8 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
         /// The unique identifier of the criterion to which this utilization relates
         /// </summary>
         /// <value>The criterion identifier.</value>
-        public string? CriterionId { get; }
+        [DataMember]
+        public string? CriterionId { get; private set; }
 
 
         /// <summary>
