@@ -423,9 +423,8 @@ namespace MELVENIX.Sesam.RecTool.F2T
             Fourier.ForwardReal(doubledSignal, newSignal.Length, FourierOptions.AsymmetricScaling);
 
             double dt = (times.Last() - times.First()) / (times.Count() - 1);
-            // The record length passed is times.Last()+dt, which equals the full period N*dt only
-            // when times starts at 0.
-            double[] frequencies = FastFourierTransformer.GetFrequenciesReal(signal.Count(), times.Last() + dt);
+            // The record length passed is the full period N*dt.
+            double[] frequencies = FastFourierTransformer.GetFrequenciesReal(signal.Count(), times.Last() - times.First() + dt);
 
             for (int i = 0; i < frequencies.Length; i ++)
             {
