@@ -60,6 +60,32 @@ public class GraphTests
     }
 
     [Fact]
+    public void MinimumDegreeOrderingCountsTheFillOfTwoEliminationsThatShareANeighbour()
+    {
+        // Nodes 1 and 2 (degree 2) go in one batch and share node 3: 3-4 and 3-5 are fill.
+        var elementNodes = Elements([1, 3], [1, 4], [2, 3], [2, 5], [4, 5], [3, 4]);
+        var graph = new AdjacencyStructure(new Adjacency(elementNodes), elementNodes);
+
+        Assert.Equal(12, MinimumDegreeOrdering.ComputeAMinimumDegreeOrdering(ref graph).NumberOfEntriesInFactor);
+    }
+
+    [Theory]
+    [InlineData(10, 2, 5)]      // five separate pairs: each new component is picked from the untouched vertices
+    [InlineData(201, 201, 100)] // one path: balancing fills part 1 up to its own target
+    public void BisectionSplitsTheVerticesEvenly(int vertices, int componentLength, int partOne)
+    {
+        var elementNodes = Elements(Enumerable.Range(1, vertices - 1)
+            .Where(i => i % componentLength != 0).Select(i => new[] { i, i + 1 }).ToArray());
+        var graph = new AdjacencyStructure(new Adjacency(elementNodes), elementNodes, false);
+        var data = new MultiLevelNestedDissectionData(vertices);
+        var dissection = new MultiLevelNestedDissection();
+
+        dissection.DivideIntoTwoParts(ref graph, ref data);
+
+        Assert.Equal(partOne, dissection.Where.Skip(1).Count(part => part == 1));
+    }
+
+    [Fact]
     public void EliminationTreeOfADisconnectedGraphIsPostorderedWhole()
     {
         var elementNodes = Elements([1, 2], [3, 4]);
