@@ -38,6 +38,40 @@ public class PlateCheckTests
 
         var overloaded = new UnstiffenedPlateCheck().Check(new EvaluationContext<UnstiffenedPlateModel, LoadsUnstiffenedPlate>(Plate(0.8, 0.01), new LoadsUnstiffenedPlate(170e6, 170e6, 0, 0, 0, 0)));
         Assert.False(overloaded.IsSatisfied);
+
+        // The same stresses set through the properties are still uniform compression.
+        var setLater = new UnstiffenedPlateCheck().Check(new EvaluationContext<UnstiffenedPlateModel, LoadsUnstiffenedPlate>(Plate(0.8, 0.01), new LoadsUnstiffenedPlate { SigmaX1Sd = 100e6, SigmaX2Sd = 100e6 }));
+        Assert.Equal("RP-C201, Section 4.2", Assert.Single(setLater.CriteriaResults!).Reference);
+    }
+
+    [Fact]
+    public void UnstiffenedPlateUnderVaryingTransverseStress_TakesAtLeast075OfThePeak()
+    {
+        // Edges -100 and 100 MPa over l = 2.4, a = min(0.4, 0.6): the stress at l - a is 66.7 MPa,
+        // below 0.75 * 100, so the design stress is 75 MPa.
+        var loads = new LoadsUnstiffenedPlate(0, 0, -100e6, 100e6, 0, 0);
+        var result = new UnstiffenedPlateCheck().Check(new EvaluationContext<UnstiffenedPlateModel, LoadsUnstiffenedPlate>(Plate(0.8, 0.01), loads));
+
+        var criterion = Assert.Single(result.CriteriaResults!);
+        Assert.Equal("RP-C201, Section 4.8", criterion.Reference);
+        Assert.Equal(75e6, criterion.Value, 0);
+    }
+
+    [Fact]
+    public void LaterallyLoadedPlate_CornerBeyondYieldGoverns()
+    {
+        // Corners 3 and 4 carry 400 > fy = 355 N/mm2 and have no capacity left; corners 1 and 2
+        // alone would use 0.05 / 0.205 = 0.24.
+        var model = new StiffenerCheckModel
+        {
+            PlateGeometry = new CapacityModelPlateGeometry(800, 800, 10, 10),
+            StiffenerLength = 3200,
+            Material = new Material(2.1e5, 355, 0.3),
+        };
+        var loads = new StiffenerLoads { SigmaXSd = [400, 0], Psd = 0.05 };
+        double usage = new LateralLoadedPlateCriterionSubCriterion1().Formula(new EvaluationContext<StiffenerCheckModel, StiffenerLoads>(model, loads));
+
+        Assert.True(usage > 1);
     }
 
     [Fact]

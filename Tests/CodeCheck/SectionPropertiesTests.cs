@@ -13,7 +13,8 @@ public class SectionPropertiesTests
     public void FlatBarGeneralSectionHasTheRectangleProperties()
     {
         const double H = 0.1, B = 0.01;
-        var general = MethodsBar.ComputeGeneralSection(new SectionParametersIndependent { Height = H, Width = B });
+        var spi = new SectionParametersIndependent { Height = H, Width = B };
+        var general = MethodsBar.ComputeGeneralSection(spi);
 
         Assert.Equal(1e-3, general.Area, 12);
         Assert.Equal(8.3333e-7, general.Iy, 10); // b h^3 / 12
@@ -24,5 +25,7 @@ public class SectionPropertiesTests
         Assert.Equal(2.5e-5, general.Wpy, 12); // b h^2 / 4
         Assert.Equal(6.6667e-4, general.Sharz, 8); // Iy b / Sy
         Assert.Equal(0.0, general.Shceny);
+        // Polar moment about the toe: Iy + Iz + A (h/2)^2
+        Assert.Equal(3.34167e-6, CommonSectionMethods.ComputePolarMomentOfInertia(EntSectionTypes.Bar, spi, CommonSectionMethods.GetSectionGeneralParameters(general)), 10);
     }
 }
