@@ -95,7 +95,7 @@ namespace  MELVENIX.Sesam.Wind.Helpers.Math
 
             int resultPrecision = System.Math.Max(digits_after_decimal_point_in_minuend, digits_after_decimal_point_in_subtrahend);
 
-            return System.Math.Round((double)(minuend_decimal - subtrahend_decimal), resultPrecision, MidpointRounding.AwayFromZero);
+            return (double)System.Math.Round(minuend_decimal - subtrahend_decimal, resultPrecision, MidpointRounding.AwayFromZero);
         }
 
         public static double DoubleSubtractWithGivenPrecision(double minuend, double subtrahend, int resultPrecision)
