@@ -44,7 +44,6 @@ namespace MELVENIX.Sesam.Wind.DamageResults
             safetyFactorIsInUse = false;
             foreach (var kvP in rvfatdamCards)
             {
-                safetyFactorIsInUse = false;
                 int key = kvP.Key;
                 if (tdfatdamCards == null || !tdfatdamCards.TryGetValue(key, out var tdfatdamValues))
                 {
