@@ -1,3 +1,4 @@
+using MELVENIX.Sesam.Wind.DamageResults;
 using MELVENIX.Sesam.Wind.FrameworkLisReader;
 
 namespace Tests.Wind;
@@ -34,6 +35,54 @@ public class DamageResultsTests : IDisposable
         Assert.Equal("J1", joint.JointName);
         Assert.Equal(new[] { 0.0, 0.5 }, joint.Position.Select(p => p.RelativePositionAlongElement));
         Assert.Equal(new[] { "Brace end", "Brace middle" }, joint.Position.Select(p => p.SideDescription));
+    }
+
+    [Fact]
+    public void AFatigueCardReadsItsPositionsPastAllParameterPairs()
+    {
+        // Two parameter pairs, the safety factor first; then one position 4 with hotspot 7.
+        var card = new[] { 1, 0, 0, 0, 0, 0, 0, 1, 2, 5, 1, 3, 0, 4, 1, 0, 1, 7, 2e-5, 0 };
+        var safetyFactorIsInUse = false;
+
+        var position = Assert.Single(DamageResultsManager.GenerateFatigueDamageResult(card, 0.5,
+            new EnvironmentData(10, 0, 0, "2", "6", 1, "DLC1", "u1"), ref safetyFactorIsInUse));
+
+        Assert.True(safetyFactorIsInUse);
+        Assert.Equal(4, position.PositionNr);
+        var hotspot = Assert.Single(position.Hotspot);
+        Assert.Equal(7, hotspot.HotSpot);
+        Assert.Equal(1e-5, hotspot.DamageSum, 12);
+    }
+
+    [Fact]
+    public void ACheckRowWithAnUnreadableUtilizationLeavesTheLaterRowsAligned()
+    {
+        static string Row(string loadCase, string utilization) =>
+            $" M1       {loadCase,-8} {loadCase,-8} S1  P1       OK       {utilization,-8}".PadRight(70, 'x');
+        var filler = new string('x', 70);
+        var file = Path.Combine(folder, "check.lis");
+        File.WriteAllLines(file, new[] { Row("1", "abc"), filler, Row("2", "0.5"), filler, filler });
+
+        Assert.Equal(0.5, Assert.Single(MemberCheckFileParser.Parse(file)).UtilizationFactor);
+        Assert.Equal(0.5, Assert.Single(PunchCheckFileParser.Parse(file)).UtilizationFactor);
+    }
+
+    [Fact]
+    public void MergingUlsRowsKeepsMembersFoundOnlyInTheLaterList()
+    {
+        UlsResultsTableRow Row(string member) => new() { Member = member, Joint = "J1", AllResults = new(),
+            MaximumUlsOfRuns = new UlsResultsSingleResult { UtilizationFactor = 0.5 } };
+        var first = new List<UlsResultsTableRow> { Row("M1") };
+
+        UlsDam.MergeLists(first, new List<UlsResultsTableRow> { Row("M1"), Row("M2") });
+
+        Assert.Equal(new[] { "M1", "M2" }, first.Select(r => r.Member));
+    }
+
+    [Fact]
+    public void SubtractingValuesWithMoreThanFifteenDecimalsDoesNotThrow()
+    {
+        Assert.Equal(1e-20, MathBasics.DoubleSubtract(1e-20, 0));
     }
 }
 
