@@ -187,7 +187,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
 
 				// Damages from the second half are appended into the first half's entries, so
 				// task1's list becomes the combined result, or task2's when task1 has none. Hotspots
-				// only present in the second half are not added.
+				// only present in the second half are appended.
 				var firstHasResults = task1.Result != null && task1.Result.Any();
 				if (firstHasResults && !MergeLists(task1.Result, task2.Result))
 					DamageMessage.AddMessage(
@@ -206,8 +206,8 @@ namespace MELVENIX.Sesam.Wind.DamageResults
 
 
 		/// <summary>
-		/// Appends second-list damages onto matching first-list hotspots in place. Returns true if
-		/// at least one hotspot matched.
+		/// Appends second-list damages onto matching first-list hotspots in place, and hotspots
+		/// with no match to the list. Returns true if at least one hotspot matched or was added.
 		/// </summary>
 		internal static bool MergeLists(List<FatDam> firstList, List<FatDam> secondList)
 		{
@@ -246,6 +246,10 @@ namespace MELVENIX.Sesam.Wind.DamageResults
 						}
 					}
 				});
+				var firstListLookup = firstList.ToLookup(d => GetHotspotKey(d), d => d);
+				var unmatched = secondList.Where(d => !firstListLookup[GetHotspotKey(d)].Any(f => IsSameHotspot(f, d))).ToList();
+				firstList.AddRange(unmatched);
+				foundMatch |= unmatched.Count > 0;
 			}
 			catch (Exception)
 			{
