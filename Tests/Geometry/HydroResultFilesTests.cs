@@ -79,6 +79,11 @@ public class HydroResultFilesTests
         Assert.Equal([0, 1, 2, 3], part.QuadIndices);
         Assert.Equal([1, 4, 2], part.TriangleIndices);
 
+        // Blank and whitespace-only lines between data lines are skipped.
+        var spaced = new GeoFile();
+        spaced.Load(Text("1 1 0 0\n\n0 0\n   \n1 2 3\n"));
+        Assert.Equal(new Point3D(1, 2, 3), Assert.Single(spaced.Nodes));
+
         // SSG version 2: title; symmetry and free surface; sheets; translation, heel, trim, z rotation and
         // rotate-first; each sheet's panel rows, columns, KP, MP and its points column by column.
         var ssg = new SsgFile();

@@ -49,6 +49,21 @@ public class JnlCommandHelperTests
     }
 
     [Fact]
+    public void AFractionalSectorAngleRendersWithADecimalPointOnACommaLocale()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.EndsWith(" 22.5", new SectorAngleDirective { AngleDegrees = 22.5 }.ToString());
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void SyntaxErrorGivesLineAndPosition()
     {
         var exception = Assert.Throws<JnlParserException>(() => JnlCommandHelper.ParseCommands(

@@ -61,6 +61,29 @@ public class InputCreatorTests : IDisposable
     }
 
     [Fact]
+    public void ASestraInputFileThatCannotBeWrittenIsReportedAsFailed()
+    {
+        // A folder already holds the input file's name, so the file cannot be written.
+        Directory.CreateDirectory(Path.Combine(project, "SESTRA_STATIC.INP"));
+
+        Assert.False(new SestraInputFile(project, project, "SESTRA_STATIC.INP").CreateInputFile("Jacket_", "Jacket_withWave_new_",
+            SestraInputFile.AnalysisTypes.SingleSuperElement, false, 0.1, false, 10, 0, 0, 0, MELVENIX.Sesam.Wind.Common.SuperelementFormatType.None));
+    }
+
+    [Fact]
+    public void AZipArchiveUnderAnotherExtensionIsRenamedToZipOnDiskAndInItsCombination()
+    {
+        using (var zip = System.IO.Compression.ZipFile.Open(Path.Combine(project, "loads.dat"), System.IO.Compression.ZipArchiveMode.Create))
+            zip.CreateEntry("loads.interface");
+        var combination = new SesamWindExtensionSetUpWaveWindCombination { Selected = true, WindInputFile = "loads.dat" };
+
+        InterfaceLoadFile.CopyAndRenameFiles(project, new List<SesamWindExtensionSetUpWaveWindCombination> { combination }, false);
+
+        Assert.Equal("loads.zip", combination.WindInputFile);
+        Assert.True(File.Exists(Path.Combine(project, combination.WindInputFile)));
+    }
+
+    [Fact]
     public void AFrameworkJournalSelectingLoadCasesBeforeTheFactoredCombinationsIsRefused()
     {
         var journal = Path.Combine(project, "Framework_const.jnl");
