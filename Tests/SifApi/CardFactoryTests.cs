@@ -127,4 +127,29 @@ public class CardFactoryTests
         Assert.Equal([5, 6, 7, 8], element.EccentricityNumbers);
         Assert.Equal(gelref1, ((Card)ReferenceToElementDataFactory.Create(24, 4, gelref1)).GetLfData());
     }
+
+    [Fact]
+    public void ResultPointsKeepTheirCoordinatesThroughAnUpdate()
+    {
+        // RDPOINTS of a beam: NFIELD IRPALT IIELNO ICOREF IELTYP NRP IJKDIM NRPTRA NLAY, then IRP X Y Z
+        // per point. IJKDIM 2 has no J or K points.
+        var rdpoints = new Rdpoints([17, 1, 4, 1, 15, 2, 2, 0, 0, 1, 0, 0, 0, 2, 1, 0, 0]);
+        Assert.Equal(1.0, rdpoints.ResultPointGlobalCoordinates(2).X);
+
+        rdpoints.UpdateCoordinates(1, [3, 0, 0]);
+        rdpoints.Update();
+
+        Assert.Equal([17, 1, 4, 1, 15, 2, 2, 0, 0, 1, 0, 0, 0, 2, 3, 0, 0], rdpoints.GetLfData());
+        Assert.Equal(3.0, rdpoints.ResultPointGlobalCoordinates(2).X);
+    }
+
+    [Fact]
+    public void PrincipalStressesSkipResultPointsWithoutValues()
+    {
+        // PVSTRESS: NFIELD IRES ICHKPT ICOMPL NRESPT NSTRCMP IDIROPT TIME, then IRP and the stress per
+        // point, then the direction vectors.
+        var pvstress = new Pvstress(1, 7, 0, [(1, [100, 1, 0, 0]), (2, []), (3, [200, 0, 1, 0])]);
+
+        Assert.Equal([18, 1, 7, 0, 2, 1, 1, 0, 1, 100, 3, 200, 1, 0, 0, 0, 1, 0], pvstress.GetLfData());
+    }
 }
