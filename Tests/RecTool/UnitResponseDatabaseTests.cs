@@ -100,5 +100,7 @@ public sealed class UnitResponseDatabaseTests : IDisposable
 
         Assert.Equal(["L1.bin", "L2.bin"], Directory.GetFiles(output).Select(Path.GetFileName).Order());
         await Assert.ThrowsAsync<FileNotFoundException>(() => converter.Convert(Path.Combine(folder, "L3.SIN"), output, "MMF"));
+        await converter.Convert("*.NONE", Path.Combine(folder, "none"), "MMF"); // no directory part: the working folder
+        Assert.False(Directory.Exists(Path.Combine(folder, "none")));
     }
 }
