@@ -375,6 +375,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 case 123:
                 case 124:
                 case 125: return new IterationStatement(token);
+                case 127: return null; // an empty for clause is missing, as IterationStatement expects
                 case 128:
                 case 199: return new ReturnStatement(token);
                 case 130: return new VariableStatementElement(token, _scope);
