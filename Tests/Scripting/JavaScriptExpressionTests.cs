@@ -42,6 +42,17 @@ namespace Tests.Scripting
             Assert.Equal(5, result);
         }
 
+        [Theory]
+        [InlineData("var n = 0; if ('yes') n = 1; n", 1)]
+        [InlineData("var n = 0; for (var i = 0; ; i++) { n = i; if (i == 3) break; } n", 3)]
+        [InlineData("-Convert.ToInt64(5)", -5L)]
+        [InlineData("isNull(null)", true)]
+        [InlineData("var e = new Exception('m') => { HelpLink = 'a'; HelpLink = null; }; e.HelpLink == null", true)]
+        public void ConditionsLoopsNegationAndNullArguments(string script, object expected)
+        {
+            Assert.Equal(expected, Run(script, new JavaScriptExecutionContext().With("isNull", new Func<object, bool>(o => o == null))));
+        }
+
         [Fact]
         public void StaticClrMethodOfDoublesTakesIntegerArguments()
         {
