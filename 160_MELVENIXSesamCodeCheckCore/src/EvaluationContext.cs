@@ -98,8 +98,8 @@ namespace MELVENIX.Sesam.CodeCheck.Core
         }
 
         /// <summary>
-        /// Both the stored value and T must be assignable to the declared type, so asking for a
-        /// base type of the declared type fails even when the cast would succeed.
+        /// The stored value must fit the declared type and be a T; T may also be a base type or an
+        /// interface of the declared type.
         /// </summary>
         public bool TryGetObject<T>(VariableDefinition variable, out T value)
         {
@@ -108,7 +108,7 @@ namespace MELVENIX.Sesam.CodeCheck.Core
                 value = default;
                 return false;
             }
-            else if (variable.VariableType.IsAssignableFrom(v.GetType()) && variable.VariableType.IsAssignableFrom(typeof(T)) && v is T t)
+            else if (variable.VariableType.IsAssignableFrom(v.GetType()) && v is T t)
             {
                 value = t;
                 return true;
