@@ -262,7 +262,7 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
             get
             {
                 var criterion = Criterion;
-                IEnumerable<(VariableDefinition, double[])> vectors = VariableVectors?.Select(v => (criterion.GetVariableDefinition(v.Key), v.Value)) ?? Enumerable.Empty<(VariableDefinition, double[])>();
+                IEnumerable<(VariableDefinition, double[])> vectors = (criterion == null ? null : VariableVectors?.Select(v => (criterion.GetVariableDefinition(v.Key), v.Value))) ?? Enumerable.Empty<(VariableDefinition, double[])>();
                 if (RelevantCriterionResults != null)
                 {
                     foreach (var r in RelevantCriterionResults)
