@@ -55,5 +55,6 @@ public class CodeCheckCoreTests
         Assert.False(result.Checked);
         Assert.False(result.IsSatisfied);
         Assert.Equal("Yield", result.RuleId);
+        Assert.Equal(ResultStatus.Error, result.ResultStatus);
     }
 }
