@@ -169,7 +169,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                 DamageResultGenerationHelper.AddMessageIfListEmpty(firstListResult, startDlcNumber, middle, ref messages);
                 DamageResultGenerationHelper.AddMessageIfListEmpty(secondListResult, middle, endDlcNumber, ref messages);
 
-                if (!MergeLists(firstListTask.Result, secondListTask.Result))
+                if (!MergeLists(firstListResult, secondListResult))
                 {
                     DamageMessage.AddMessage($"Could not merge {startDlcNumber} - {middle} - {endDlcNumber}", ref messages);
                 }
@@ -177,7 +177,7 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                 // The second half is merged into the first list, which is returned. Null is
                 // returned only when an exception was caught, and the caller merges it as a
                 // missing list.
-                return firstListTask.Result;
+                return firstListResult;
             }
             catch (Exception)
             {
@@ -232,7 +232,9 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                         }
                     }
                 });
-                var unmatchedRows = secondList.Where(candidate => !firstList.Any(existing => IsSamePosition(existing, candidate))).ToList();
+                // Positions keyed as IsSamePosition compares them, so this pass stays linear.
+                var firstPositions = firstList.Select(row => (row.Member, row.Joint)).ToHashSet();
+                var unmatchedRows = secondList.Where(candidate => !firstPositions.Contains((candidate.Member, candidate.Joint))).ToList();
                 firstList.AddRange(unmatchedRows);
                 foundMatch |= unmatchedRows.Count > 0;
 
