@@ -807,13 +807,13 @@ public class SinModelFileAdministrator : SifModelFileAdministratorBase<ISifData,
             // time; the position taken is the block slot, and the index is taken from the sorted
             // card.
             var setOfAddressesSifCardIdx = setOfAddresses[idx];
-            var index3 = (int)listOfSifData[idx].Data[indexInfo[0]];
+            var firstIndex = (int)listOfSifData[idx].Data[indexInfo[0]];
             count += 1;
-            maxFirstIndex = Math.Max(index3, maxFirstIndex);
+            maxFirstIndex = Math.Max(firstIndex, maxFirstIndex);
 
             UpdateBuckets(SifIndexType.OneIndex, _sifBucketFileAdm, ref firstIndexInBucket,
                           out lastIndexInBucket, ref numberOfEntriesInCurrentBucket,
-                          setOfAddressesSifCardIdx, index3, -1, -1);
+                          setOfAddressesSifCardIdx, firstIndex, -1, -1);
 
             idx += 1;
             // The loop stops once every address returned by the last read has been used, even if
