@@ -204,8 +204,8 @@ namespace MELVENIX.Sesam.Wind.Converters.BHawCToWind
                             return;
                         }
 
-                        int index2 = index + nameToMatch.Length;
-                        if (index2 < candidate.Length && char.IsNumber(candidate[index2]))
+                        int endIndex = index + nameToMatch.Length;
+                        if (endIndex < candidate.Length && char.IsNumber(candidate[endIndex]))
                         {
                             return;
                         }
