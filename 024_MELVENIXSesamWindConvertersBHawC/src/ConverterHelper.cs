@@ -255,8 +255,7 @@ namespace MELVENIX.Sesam.Wind.Converters.BHawCToWind
             {
                 // These are the first two digits of the first six-digit window, so "10006022001"
                 // gives 10.
-                var result = Convert.ToInt32(FindFirstNLongSubStringOfOnlyDigits(6, windFile).Substring(0, 2), CultureInfo.InvariantCulture);
-                return result; 
+                return Convert.ToInt32(FindFirstNLongSubStringOfOnlyDigits(6, windFile).Substring(0, 2), CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -270,8 +269,7 @@ namespace MELVENIX.Sesam.Wind.Converters.BHawCToWind
             {
                 // Wave direction and seed share one seven-digit window: digits 0–2 are the
                 // direction and 3–6 the seed. "10006022001" gives 100 and 602 (from "0602").
-                var result = Convert.ToInt32(FindFirstNLongSubStringOfOnlyDigits(7, windFile).Substring(0, 3), CultureInfo.InvariantCulture);
-                return result;
+                return Convert.ToInt32(FindFirstNLongSubStringOfOnlyDigits(7, windFile).Substring(0, 3), CultureInfo.InvariantCulture);
 
             }
             catch (Exception) 
@@ -284,8 +282,7 @@ namespace MELVENIX.Sesam.Wind.Converters.BHawCToWind
         {
             try
             {
-                var result = Convert.ToInt32(FindFirstNLongSubStringOfOnlyDigits(7, windFile).Substring(3, 4), CultureInfo.InvariantCulture);
-                return result;
+                return Convert.ToInt32(FindFirstNLongSubStringOfOnlyDigits(7, windFile).Substring(3, 4), CultureInfo.InvariantCulture);
 
             }
             catch (Exception) 
@@ -300,8 +297,7 @@ namespace MELVENIX.Sesam.Wind.Converters.BHawCToWind
             {
                 // Yaw error and wind direction come from the second six-digit window: the first
                 // three digits are yaw, the last three direction.
-                var result = Convert.ToInt32(FindSecondNLongSubStringOfOnlyDigits(6, windFile).Substring(3, 3), CultureInfo.InvariantCulture);
-                return result; 
+                return Convert.ToInt32(FindSecondNLongSubStringOfOnlyDigits(6, windFile).Substring(3, 3), CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -313,8 +309,7 @@ namespace MELVENIX.Sesam.Wind.Converters.BHawCToWind
         {
             try
             {
-                var result = Convert.ToInt32(FindSecondNLongSubStringOfOnlyDigits(6, windFile).Substring(0, 3), CultureInfo.InvariantCulture);
-                return result;
+                return Convert.ToInt32(FindSecondNLongSubStringOfOnlyDigits(6, windFile).Substring(0, 3), CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
