@@ -58,8 +58,8 @@ namespace OBBEBEX.Sigma.ApplicationCore
             {
                 // The value is converted before it is stored so that Python sees a wrapped .NET
                 // object; a null value fails here, before the scope is touched.
-                PyObject value2 = value.ToPython();
-                scope.Set(variableName, value2);
+                PyObject pythonValue = value.ToPython();
+                scope.Set(variableName, pythonValue);
             }
         }
 
