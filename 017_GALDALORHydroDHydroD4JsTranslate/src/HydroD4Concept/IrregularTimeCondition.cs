@@ -18,20 +18,17 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
         {
             LineTranslators.Add("waterSurface().useWindSea", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
             {
-                var result = $"{conceptName}.IncludeWindSea = {dataInfo};{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.IncludeWindSea = {dataInfo};{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().windSea().mainHeading", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
             {
-                var result = $"{conceptName}.DirectionWindSea = {dataInfo};{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.DirectionWindSea = {dataInfo};{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().windSea().spectrum", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
             {
-                var result = $"{conceptName}.WaveSpectrumWindSea = {dataInfo};{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.WaveSpectrumWindSea = {dataInfo};{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().windSea().spreading", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
@@ -39,14 +36,12 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
                 // Remembered so the following waveComponentCount can be divided over this
                 // spreading's directions.
                 windSeaSpreadingSpecifiedConceptName = dataInfo;
-                var result = $"{conceptName}.SpreadingWindSea = {dataInfo};{System.Environment.NewLine}{conceptName}.UseSpreadingWindSea = true;{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.SpreadingWindSea = {dataInfo};{System.Environment.NewLine}{conceptName}.UseSpreadingWindSea = true;{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().windSea().randomSeed", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
             {
-                var result = $"{conceptName}.RandomSeedWindSea = {dataInfo};{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.RandomSeedWindSea = {dataInfo};{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().windSea().waveComponentCount", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
@@ -69,33 +64,28 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
 
             LineTranslators.Add("waterSurface().useSwell", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
             {
-                var result = $"{conceptName}.IncludeSwell = {dataInfo};{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.IncludeSwell = {dataInfo};{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().swell().mainHeading", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
             {
-                var result = $"{conceptName}.DirectionSwell = {dataInfo};{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.DirectionSwell = {dataInfo};{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().swell().spectrum", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
             {
-                var result = $"{conceptName}.WaveSpectrumSwell = {dataInfo};{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.WaveSpectrumSwell = {dataInfo};{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().swell().spreading", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
             {
                 swellSpreadingSpecifiedConceptName = dataInfo;
-                var result = $"{conceptName}.SpreadingSwell = {dataInfo};{System.Environment.NewLine}{conceptName}.UseSpreadingSwell = true;{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.SpreadingSwell = {dataInfo};{System.Environment.NewLine}{conceptName}.UseSpreadingSwell = true;{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().swell().randomSeed", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
             {
-                var result = $"{conceptName}.RandomSeedSwell = {dataInfo};{System.Environment.NewLine}";
-                return result;
+                return $"{conceptName}.RandomSeedSwell = {dataInfo};{System.Environment.NewLine}";
             });
 
             LineTranslators.Add("waterSurface().swell().waveComponentCount", (conceptName, dataInfo, cleanJsFilePath, workspaceFolderPath) =>
