@@ -299,8 +299,7 @@ public class FlsAnalysisSpecificationProvider
 	{
 		// The jnl creator is never null from CreateFlsCommand, so the three-part constructor is
 		// the one used there.
-		FlsCheckCommand result = ((jnlCreatorCommand == null) ? new FlsCheckCommand(inputFileCommand, scCommand, this, executionOptions) : new FlsCheckCommand(inputFileCommand, jnlCreatorCommand, scCommand, this, executionOptions));
-		return result;
+		return ((jnlCreatorCommand == null) ? new FlsCheckCommand(inputFileCommand, scCommand, this, executionOptions) : new FlsCheckCommand(inputFileCommand, jnlCreatorCommand, scCommand, this, executionOptions));
 	}
 
 	private string GetJnlFilePath(FatigueCheckType target)
