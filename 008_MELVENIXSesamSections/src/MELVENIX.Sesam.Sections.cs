@@ -129,7 +129,7 @@ public class SectionGeneral : Section
         // exactly, with NaN and signed zero kept. Enums go as their integer value. The argument
         // order must match the native constructor's parameter order, because nothing here checks
         // names.
-        handleSectionGeneral = _SectionGeneral1.Invoke((long)BitConverter.DoubleToInt64Bits(area), (long)BitConverter.DoubleToInt64Bits(ix), (long)BitConverter.DoubleToInt64Bits(iy), (long)BitConverter.DoubleToInt64Bits(iz), (long)BitConverter.DoubleToInt64Bits(iyz), (long)BitConverter.DoubleToInt64Bits(wxmin), (long)BitConverter.DoubleToInt64Bits(wymin), (long)BitConverter.DoubleToInt64Bits(wzmin), (long)BitConverter.DoubleToInt64Bits(shary), (long)BitConverter.DoubleToInt64Bits(sharz), (long)BitConverter.DoubleToInt64Bits(shceny), (long)BitConverter.DoubleToInt64Bits(shcenz), (long)BitConverter.DoubleToInt64Bits(sy), (long)BitConverter.DoubleToInt64Bits(sz), (long)BitConverter.DoubleToInt64Bits(wpy), (long)BitConverter.DoubleToInt64Bits(wpz), (long)fabricationMethod, (long)generalPropertiesAlgorithm);
+        handleSectionGeneral = _SectionGeneral1.Invoke(BitConverter.DoubleToInt64Bits(area), BitConverter.DoubleToInt64Bits(ix), BitConverter.DoubleToInt64Bits(iy), BitConverter.DoubleToInt64Bits(iz), BitConverter.DoubleToInt64Bits(iyz), BitConverter.DoubleToInt64Bits(wxmin), BitConverter.DoubleToInt64Bits(wymin), BitConverter.DoubleToInt64Bits(wzmin), BitConverter.DoubleToInt64Bits(shary), BitConverter.DoubleToInt64Bits(sharz), BitConverter.DoubleToInt64Bits(shceny), BitConverter.DoubleToInt64Bits(shcenz), BitConverter.DoubleToInt64Bits(sy), BitConverter.DoubleToInt64Bits(sz), BitConverter.DoubleToInt64Bits(wpy), BitConverter.DoubleToInt64Bits(wpz), (long)fabricationMethod, (long)generalPropertiesAlgorithm);
         CppClassHandler<SectionGeneral>.TryUpcast(this, handleSectionGeneral);
     }
 
@@ -141,7 +141,7 @@ public class SectionGeneral : Section
         // reinterpreted with Int64BitsToDouble, not cast, or 1.0 would come out as
         // 4607182418800017408.
         get => BitConverter.Int64BitsToDouble(_Area1.Invoke(handleSectionGeneral));
-        set => _Area0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Area0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetIx() => this.Ix;
@@ -149,7 +149,7 @@ public class SectionGeneral : Section
     public Double Ix
     {
         get => BitConverter.Int64BitsToDouble(_Ix1.Invoke(handleSectionGeneral));
-        set => _Ix0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Ix0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetIy() => this.Iy;
@@ -157,7 +157,7 @@ public class SectionGeneral : Section
     public Double Iy
     {
         get => BitConverter.Int64BitsToDouble(_Iy1.Invoke(handleSectionGeneral));
-        set => _Iy0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Iy0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetIz() => this.Iz;
@@ -165,7 +165,7 @@ public class SectionGeneral : Section
     public Double Iz
     {
         get => BitConverter.Int64BitsToDouble(_Iz1.Invoke(handleSectionGeneral));
-        set => _Iz0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Iz0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetIyz() => this.Iyz;
@@ -173,7 +173,7 @@ public class SectionGeneral : Section
     public Double Iyz
     {
         get => BitConverter.Int64BitsToDouble(_Iyz1.Invoke(handleSectionGeneral));
-        set => _Iyz0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Iyz0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetWxmin() => this.Wxmin;
@@ -181,7 +181,7 @@ public class SectionGeneral : Section
     public Double Wxmin
     {
         get => BitConverter.Int64BitsToDouble(_Wxmin1.Invoke(handleSectionGeneral));
-        set => _Wxmin0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Wxmin0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetWymin() => this.Wymin;
@@ -189,7 +189,7 @@ public class SectionGeneral : Section
     public Double Wymin
     {
         get => BitConverter.Int64BitsToDouble(_Wymin1.Invoke(handleSectionGeneral));
-        set => _Wymin0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Wymin0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetWzmin() => this.Wzmin;
@@ -197,7 +197,7 @@ public class SectionGeneral : Section
     public Double Wzmin
     {
         get => BitConverter.Int64BitsToDouble(_Wzmin1.Invoke(handleSectionGeneral));
-        set => _Wzmin0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Wzmin0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetShary() => this.Shary;
@@ -205,7 +205,7 @@ public class SectionGeneral : Section
     public Double Shary
     {
         get => BitConverter.Int64BitsToDouble(_Shary1.Invoke(handleSectionGeneral));
-        set => _Shary0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Shary0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetSharz() => this.Sharz;
@@ -213,7 +213,7 @@ public class SectionGeneral : Section
     public Double Sharz
     {
         get => BitConverter.Int64BitsToDouble(_Sharz1.Invoke(handleSectionGeneral));
-        set => _Sharz0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Sharz0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetShceny() => this.Shceny;
@@ -221,7 +221,7 @@ public class SectionGeneral : Section
     public Double Shceny
     {
         get => BitConverter.Int64BitsToDouble(_Shceny1.Invoke(handleSectionGeneral));
-        set => _Shceny0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Shceny0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetShcenz() => this.Shcenz;
@@ -229,7 +229,7 @@ public class SectionGeneral : Section
     public Double Shcenz
     {
         get => BitConverter.Int64BitsToDouble(_Shcenz1.Invoke(handleSectionGeneral));
-        set => _Shcenz0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Shcenz0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetSy() => this.Sy;
@@ -237,7 +237,7 @@ public class SectionGeneral : Section
     public Double Sy
     {
         get => BitConverter.Int64BitsToDouble(_Sy1.Invoke(handleSectionGeneral));
-        set => _Sy0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Sy0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetSz() => this.Sz;
@@ -245,7 +245,7 @@ public class SectionGeneral : Section
     public Double Sz
     {
         get => BitConverter.Int64BitsToDouble(_Sz1.Invoke(handleSectionGeneral));
-        set => _Sz0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Sz0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetWpy() => this.Wpy;
@@ -253,7 +253,7 @@ public class SectionGeneral : Section
     public Double Wpy
     {
         get => BitConverter.Int64BitsToDouble(_Wpy1.Invoke(handleSectionGeneral));
-        set => _Wpy0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Wpy0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double GetWpz() => this.Wpz;
@@ -261,7 +261,7 @@ public class SectionGeneral : Section
     public Double Wpz
     {
         get => BitConverter.Int64BitsToDouble(_Wpz1.Invoke(handleSectionGeneral));
-        set => _Wpz0.Invoke(handleSectionGeneral, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Wpz0.Invoke(handleSectionGeneral, BitConverter.DoubleToInt64Bits(value));
     }
 
     public GeneralPropertiesAlgorithm GetGeneralPropertiesAlgorithm() => this.GeneralPropertiesAlgorithm;
@@ -365,7 +365,7 @@ public class SectionIorH : Section
     /// </summary>
     public SectionIorH(Double height, Double webThickness, Double flangeWidthTop, Double flangeThicknessTop, Double flangeWidthBottom, Double flangeThicknessBottom, Double filletRadius) : base(new CppHandle(0))
     {
-        handleSectionIorH = _SectionIorH0.Invoke((long)BitConverter.DoubleToInt64Bits(height), (long)BitConverter.DoubleToInt64Bits(webThickness), (long)BitConverter.DoubleToInt64Bits(flangeWidthTop), (long)BitConverter.DoubleToInt64Bits(flangeThicknessTop), (long)BitConverter.DoubleToInt64Bits(flangeWidthBottom), (long)BitConverter.DoubleToInt64Bits(flangeThicknessBottom), (long)BitConverter.DoubleToInt64Bits(filletRadius));
+        handleSectionIorH = _SectionIorH0.Invoke(BitConverter.DoubleToInt64Bits(height), BitConverter.DoubleToInt64Bits(webThickness), BitConverter.DoubleToInt64Bits(flangeWidthTop), BitConverter.DoubleToInt64Bits(flangeThicknessTop), BitConverter.DoubleToInt64Bits(flangeWidthBottom), BitConverter.DoubleToInt64Bits(flangeThicknessBottom), BitConverter.DoubleToInt64Bits(filletRadius));
         CppClassHandler<SectionIorH>.TryUpcast(this, handleSectionIorH);
     }
 
@@ -376,7 +376,7 @@ public class SectionIorH : Section
     /// </summary>
     public SectionIorH(Double height, Double width, Double webThickness, Double flangeThickness, Double filletRadius) : base(new CppHandle(0))
     {
-        handleSectionIorH = _SectionIorH1.Invoke((long)BitConverter.DoubleToInt64Bits(height), (long)BitConverter.DoubleToInt64Bits(width), (long)BitConverter.DoubleToInt64Bits(webThickness), (long)BitConverter.DoubleToInt64Bits(flangeThickness), (long)BitConverter.DoubleToInt64Bits(filletRadius));
+        handleSectionIorH = _SectionIorH1.Invoke(BitConverter.DoubleToInt64Bits(height), BitConverter.DoubleToInt64Bits(width), BitConverter.DoubleToInt64Bits(webThickness), BitConverter.DoubleToInt64Bits(flangeThickness), BitConverter.DoubleToInt64Bits(filletRadius));
         CppClassHandler<SectionIorH>.TryUpcast(this, handleSectionIorH);
     }
 
@@ -385,43 +385,43 @@ public class SectionIorH : Section
         // As in SectionGeneral, overload 1 reads and overload 0 writes. Each value travels as the
         // raw bits of the double.
         get => BitConverter.Int64BitsToDouble(_Height1.Invoke(handleSectionIorH));
-        set => _Height0.Invoke(handleSectionIorH, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _Height0.Invoke(handleSectionIorH, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double WebThickness
     {
         get => BitConverter.Int64BitsToDouble(_WebThickness1.Invoke(handleSectionIorH));
-        set => _WebThickness0.Invoke(handleSectionIorH, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _WebThickness0.Invoke(handleSectionIorH, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double FlangeThicknessTop
     {
         get => BitConverter.Int64BitsToDouble(_FlangeThicknessTop1.Invoke(handleSectionIorH));
-        set => _FlangeThicknessTop0.Invoke(handleSectionIorH, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _FlangeThicknessTop0.Invoke(handleSectionIorH, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double FlangeThicknessBottom
     {
         get => BitConverter.Int64BitsToDouble(_FlangeThicknessBottom1.Invoke(handleSectionIorH));
-        set => _FlangeThicknessBottom0.Invoke(handleSectionIorH, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _FlangeThicknessBottom0.Invoke(handleSectionIorH, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double FlangeWidthTop
     {
         get => BitConverter.Int64BitsToDouble(_FlangeWidthTop1.Invoke(handleSectionIorH));
-        set => _FlangeWidthTop0.Invoke(handleSectionIorH, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _FlangeWidthTop0.Invoke(handleSectionIorH, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double FlangeWidthBottom
     {
         get => BitConverter.Int64BitsToDouble(_FlangeWidthBottom1.Invoke(handleSectionIorH));
-        set => _FlangeWidthBottom0.Invoke(handleSectionIorH, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _FlangeWidthBottom0.Invoke(handleSectionIorH, BitConverter.DoubleToInt64Bits(value));
     }
 
     public Double FilletRadius
     {
         get => BitConverter.Int64BitsToDouble(_FilletRadius1.Invoke(handleSectionIorH));
-        set => _FilletRadius0.Invoke(handleSectionIorH, (long)BitConverter.DoubleToInt64Bits(value));
+        set => _FilletRadius0.Invoke(handleSectionIorH, BitConverter.DoubleToInt64Bits(value));
     }
 
     public override void Dispose()
