@@ -47,7 +47,7 @@ namespace MELVENIX.Sesam.Sections
                 {
                     // An existing SectionL wrapper for this handle is reused; a new one is only
                     // built when none exists.
-                    var value = CppClassHandler<SectionL>.TryDowncast(convertedHandle, false) as SectionL;
+                    var value = CppClassHandler<SectionL>.TryDowncast(convertedHandle, false);
                     if (value == null)
                     {
 						value = new SectionL(new CppHandle(convertedHandle));
@@ -57,7 +57,7 @@ namespace MELVENIX.Sesam.Sections
                     value.handleSection = handle;
                     return value;
                 }
-                return (Section)default;
+                return default;
             });
 
             // The upcast computes the Section handle from the SectionL handle and then passes it
