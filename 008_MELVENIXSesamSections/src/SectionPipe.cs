@@ -34,7 +34,7 @@ namespace MELVENIX.Sesam.Sections
                 var convertedHandle = converterFromSectionToSectionPipe.Invoke(handle);
                 if (convertedHandle != 0)
                 {
-                    var value = CppClassHandler<SectionPipe>.TryDowncast(convertedHandle, false) as SectionPipe;
+                    var value = CppClassHandler<SectionPipe>.TryDowncast(convertedHandle, false);
                     if (value == null)
                     {
 						// Only built when no wrapper for this handle is registered yet, so one
@@ -44,7 +44,7 @@ namespace MELVENIX.Sesam.Sections
                     value.handleSection = handle;
                     return value;
                 }
-                return (Section)default;
+                return default;
             });
 
             CppClassHandler<SectionPipe>.SetUpcasting((value, handle) =>
