@@ -42,7 +42,7 @@ namespace MELVENIX.Sesam.Sections
                 var convertedHandle = converterFromSectionToSectionUnsymmetricalIorH.Invoke(handle);
                 if (convertedHandle != 0)
                 {
-                    var value = CppClassHandler<SectionUnsymmetricalIorH>.TryDowncast(convertedHandle, false) as SectionUnsymmetricalIorH;
+                    var value = CppClassHandler<SectionUnsymmetricalIorH>.TryDowncast(convertedHandle, false);
                     if (value == null)
                     {
 						// A new wrapper is created only when no existing one is found for the
@@ -54,7 +54,7 @@ namespace MELVENIX.Sesam.Sections
                     value.handleSection = handle;
                     return value;
                 }
-                return (Section)default;
+                return default;
             });
 
             CppClassHandler<SectionUnsymmetricalIorH>.SetUpcasting((value, handle) =>
