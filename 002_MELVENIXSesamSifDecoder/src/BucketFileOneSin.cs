@@ -105,7 +105,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // in_nameindex
                     // x
                     // just get all to memory as well - we need the position to read data
-                    for (int i = 0, n = (int)numberOfEntriesInBucket; i < n; i++)
+                    for (int i = 0, n = numberOfEntriesInBucket; i < n; i++)
                     {
                         // read in_indexPrimary -- 4 bytes
                         var indexX = BinaryBucketReader.ReadInt32();
@@ -119,7 +119,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // in_nameindex
                     // x y
                     // just get all to memory as well - we need the position to read data
-                    for (int i2 = 0, n2 = (int)numberOfEntriesInBucket; i2 < n2; i2++)
+                    for (int i2 = 0, n2 = numberOfEntriesInBucket; i2 < n2; i2++)
                     {
                         // read in_indexPrimary -- 4 bytes
                         var indexX = BinaryBucketReader.ReadInt32();
@@ -136,7 +136,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // in_nameindex
                     // x z z
                     // just get all to memory as well - we need the position to read data
-                    for (int i3 = 0, n3 = (int)numberOfEntriesInBucket; i3 < n3; i3++)
+                    for (int i3 = 0, n3 = numberOfEntriesInBucket; i3 < n3; i3++)
                     {
                         // read in_indexPrimary -- 4 bytes
                         var indexX = BinaryBucketReader.ReadInt32();
