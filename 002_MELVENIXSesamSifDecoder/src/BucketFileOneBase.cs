@@ -157,7 +157,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                 if (CompareBytes(dataValues, iSifIndex.GetAsBytes(), 0, iSifIndex.SizeOfIndices()))
                 {
                     // In and found the new position -- set the return value to point to this.
-                    newPosition = BitConverter.ToInt64(dataValues, (int)iSifIndex.SizeOfIndices());
+                    newPosition = BitConverter.ToInt64(dataValues, iSifIndex.SizeOfIndices());
                     break;
                 }
             }
@@ -180,7 +180,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     if (CompareBytes(bytesToFind, _currentBucketBuffer, i * (8 + iSifIndex.SizeOfIndices()), bytesToFind.Length))
                     {
                         return BitConverter.ToInt64(_currentBucketBuffer, i * (8 + iSifIndex.SizeOfIndices()) +
-                                                                          (int)iSifIndex.SizeOfIndices());
+                                                                          iSifIndex.SizeOfIndices());
                     }
                 }
 
@@ -191,7 +191,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             // We need to move to position in file where this was.
             BucketStream.Seek(startPositionAtFile - BucketStream.Position, SeekOrigin.Current);
             // The whole bucket is read in one call: entries × (8 + index size) bytes.
-            _currentBucketBuffer = BinaryBucketReader.ReadBytes(numberOfEntriesInBucket * (8 + (int)iSifIndex.SizeOfIndices()));
+            _currentBucketBuffer = BinaryBucketReader.ReadBytes(numberOfEntriesInBucket * (8 + iSifIndex.SizeOfIndices()));
             _currentCachedBucketStartPosition = startPositionAtFile;
 
             // After loading, the lookup itself is done by reading the file again through
