@@ -38,7 +38,7 @@ public class DataGroupReader : DataGroupAdmin, IDataGroupReader
             var pair =
                 GetListOfUserSpecifiedDataOrAllData(ref sinFileStream, new() { pointerTable }, userDataTypes, nspi);
 
-            superElementData.Add(supereleRef, (SortedDictionary<Ident, IDataGroupTable>)pair);
+            superElementData.Add(supereleRef, pair);
         }
 
         return superElementData;
