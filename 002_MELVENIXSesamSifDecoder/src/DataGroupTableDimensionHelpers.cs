@@ -42,8 +42,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     // For three indices the index order depends on the data type name and the
                     // reversal flag, so the maxima and the current indices are reordered in the
                     // same way before the offset is computed.
-                    int[] maxOrder = (int[])SifApi.Core.CoreDefinitions.GetSifIndexSetOrder(reversed, name, maxIndexInfo, numberOfIndices);
-                    int[] order = (int[])SifApi.Core.CoreDefinitions.GetSifIndexSetOrder(reversed, name, indexInfo, numberOfIndices);
+                    int[] maxOrder = SifApi.Core.CoreDefinitions.GetSifIndexSetOrder(reversed, name, maxIndexInfo, numberOfIndices);
+                    int[] order = SifApi.Core.CoreDefinitions.GetSifIndexSetOrder(reversed, name, indexInfo, numberOfIndices);
                     // The cast to long happens before the multiply, so the product of the maxima
                     // does not overflow int.
                     return (((long)(order[0] - 1) * maxOrder[1] * maxOrder[2]) + (long)maxOrder[2] * (order[1] - 1) + order[2] - 1) * wordSize;
