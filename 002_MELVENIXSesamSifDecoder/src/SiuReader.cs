@@ -50,7 +50,7 @@ namespace MELVENIX.Sesam.Sif.Decoder
             // reread at the start of the buffer.
             _stream.Seek(_position, SeekOrigin.Begin);
             _memoryStream.Seek(0, SeekOrigin.Begin);
-            _currentLength = (long)_stream.Read(_buffer, 0, _buffer.Length);
+            _currentLength = _stream.Read(_buffer, 0, _buffer.Length);
         }
 
         /// <summary>
