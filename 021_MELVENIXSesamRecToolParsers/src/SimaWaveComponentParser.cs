@@ -117,8 +117,8 @@ namespace MELVENIX.Sesam.RecTool.Parsers
 			{
 				waveComponentSets.Add(new WaveComponentSet()
 				{
-					HeadingDeg = waveComponentSetMap[i].Select(wc => (double)wc.directionDeg).ToArray(),
-					FrequenciesHz = waveComponentSetMap[i].Select(wc => (double)wc.frequency).ToArray(),
+					HeadingDeg = waveComponentSetMap[i].Select(wc => wc.directionDeg).ToArray(),
+					FrequenciesHz = waveComponentSetMap[i].Select(wc => wc.frequency).ToArray(),
 					Coefficients = waveComponentSetMap[i].Select(wc => new Complex(wc.real, wc.imag)).ToArray(),
 					IsHeadingConstant = true, // Reading a .sima file always results in constant wave heading in a given component, the function AssignMissingHeadingValues is just a "fix" for now
 				});
