@@ -79,7 +79,7 @@ namespace OBBEBEX.Commons.CrashReporting.Wpf
                 throw new ArgumentNullException(nameof(assembly));
 
             FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(assembly.Location);
-            return string.Format("{0} {1}\n{2}\n", (object)fileVersionInfo.ProductName.ToUpper(), (object)AssemblyExtensions.GetSesamVersionString(assembly), (object)fileVersionInfo.LegalCopyright.Replace("©", "(C)"));
+            return string.Format("{0} {1}\n{2}\n", fileVersionInfo.ProductName.ToUpper(), AssemblyExtensions.GetSesamVersionString(assembly), fileVersionInfo.LegalCopyright.Replace("©", "(C)"));
         }
 
         public static string GetSesamBuildDate(this Assembly assembly)
@@ -94,24 +94,24 @@ namespace OBBEBEX.Commons.CrashReporting.Wpf
             if (includeTime)
                 format += " HH:mm";
             var utc = assembly.GetBuildDateTime().ToUniversalTime();
-            return utc.ToString(format, (IFormatProvider)invariantCulture).ToUpper();
+            return utc.ToString(format, invariantCulture).ToUpper();
         }
 
         public static string GetSesamVersionString(this Assembly a)
         {
-            return string.Format("{0}{1}", (object)(a.IsDevelopmentVersion() ? "D" : "V"), (object)a.GetVersionString("{0}.{1}-{2:00}"));
+            return string.Format("{0}{1}", a.IsDevelopmentVersion() ? "D" : "V", a.GetVersionString("{0}.{1}-{2:00}"));
         }
 
         public static string? GetVersionString(this Assembly? a, string? formatString)
         {
             if (a is null) return null;
             Version version = a.GetName().Version;
-            return string.Format((IFormatProvider)CultureInfo.InvariantCulture, formatString, (ReadOnlySpan<object>)new object[4]
+            return string.Format(CultureInfo.InvariantCulture, formatString, (ReadOnlySpan<object>)new object[4]
             {
-        (object) version.Major,
-        (object) version.Minor,
-        (object) version.Build,
-        (object) version.Revision
+        version.Major,
+        version.Minor,
+        version.Build,
+        version.Revision
             });
         }
 
