@@ -42,7 +42,7 @@ namespace OBBEBEX.Sigma.ApplicationCore
             {
                 // Any value other than Python selects the JavaScript builder, so an unknown enum
                 // value falls back to JavaScript.
-                currentScriptBuilder = (value == ScriptingLanguage.Python) ? (IScriptBuilder)pythonScriptBuilder : javaScriptBuilder;
+                currentScriptBuilder = (value == ScriptingLanguage.Python) ? pythonScriptBuilder : javaScriptBuilder;
                 scriptingLanguage = value;
             }
         }
