@@ -15,10 +15,10 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.Pages
         private static readonly IBrush TransparentWhiteBrush = new SolidColorBrush(Color.FromArgb(0x00, 0xFF, 0xFF, 0xFF));
 
         /// <summary>
-        /// Builds the row for a login entry: a priority badge, the entry name and the buttons that
+        /// Builds the row for a licence mode entry: a priority badge, the mode name and the buttons that
         /// move the entry up or down in priority.
         /// </summary>
-        internal static Control BuildLoginEntryPriorityRow()
+        internal static Control BuildModePriorityRow()
         {
             var priorityText = new TextBlock
             {
