@@ -115,7 +115,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 
 		private async Task NavigateToAccessKeyActivationPage()
 		{
-			this.SelectedTabIndex = 0;
+			this.SelectedTabIndex = AccessKeyTabIndex;
 
 			// Build the information bar text and display it
 			string informationBarMessage = TranslationManager.Translate("ActivationWithAccessKeyInformationMessage");
@@ -126,7 +126,7 @@ namespace MELVENIX.One.Licensing.Thales.LicenseManager.ViewModels
 
 		private async Task NavigateToNetworkServerActivationPage()
 		{
-			this.SelectedTabIndex = 1;
+			this.SelectedTabIndex = NetworkServerTabIndex;
 
 			// Build the info bar text
 			string informationBarMessage = TranslationManager.Translate("ActivateUsingNetworkServer");
