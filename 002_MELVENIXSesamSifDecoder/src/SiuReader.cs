@@ -163,18 +163,18 @@ namespace MELVENIX.Sesam.Sif.Decoder
         {
             if (_baseStreamLength >= 2)
             {
-                byte[] x = ReadBytes(2);
+                byte[] firstBytes = ReadBytes(2);
                 // The file counts as SIU unless the first byte differs from the expected first
                 // byte; the position is then reset so reading restarts from offset 0.
-                bool k = !(_position == 2 && x[0] != CoreDefinitions.GetFirstByteAtSiuFile());
+                bool isSiuFile = !(_position == 2 && firstBytes[0] != CoreDefinitions.GetFirstByteAtSiuFile());
                 _position = 0;
                 _memoryStream.Seek(0, SeekOrigin.Begin);
-                if (k)
+                if (isSiuFile)
                 {
                     ReadControlAndName();
                 }
 
-                return k;
+                return isSiuFile;
             }
 
             return false;
