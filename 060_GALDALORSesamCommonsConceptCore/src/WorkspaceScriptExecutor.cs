@@ -149,10 +149,10 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 }
                 result = ex;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                this.exceptionService.Trace(ex2);
-                result = ex2;
+                this.exceptionService.Trace(ex);
+                result = ex;
             }
             return false;
         }
