@@ -561,7 +561,7 @@ public void SaveAndRestart()
                 // Reading each Reference and ReferentialList property through its getter makes it
                 // resolve against the copy's new surroundings.
                 ResolveReferences(conceptCopy);
-                var parentChangeableList = ((CompositeConcept) (object)target).Children;
+                var parentChangeableList = ((CompositeConcept)target).Children;
                 var currentIndex = parentChangeableList.IndexOf(conceptCopy);
                 if (currentIndex != index && index != -1)
                 {
