@@ -124,8 +124,7 @@ public class FatigueResultAdministratorElement(IFatigueLimitStateReader fatigueL
         // Builds a combined result from the incoming accumulated data and the data already stored
         // for the same result case. The stored damage entry is then replaced by one built from
         // this combination.
-        var fls = FatigueLimitStateResultFactory.Create(CreateAccumulatedResult(fatigueLimitStateResult.AccumulatedFlsResultData), existAccData, fatigueLimitStateResult.NodeNumbers);
-        return fls;
+        return FatigueLimitStateResultFactory.Create(CreateAccumulatedResult(fatigueLimitStateResult.AccumulatedFlsResultData), existAccData, fatigueLimitStateResult.NodeNumbers);
     }
 
     private static (bool resultCaseIdExists, int elementResultCaseIndex)FindAndMatchResultCaseId(Dictionary<int, ElementWithResults> elementResults, IFatigueLimitStateResultDefinition fatigueLimitStateResult)
@@ -273,8 +272,7 @@ public class FatigueResultAdministratorHotSpot(IFatigueLimitStateReader fatigueL
     private static IFatigueLimitStateResult GetFlsResult(IFatigueLimitStateResultDefinition fatigueLimitStateResult, string checkPointName, HotSpotWithResults hotSpot, int hotSpotResultCaseIndex)
     {
         var existAccData = hotSpot.FatigueLimitStateResults[hotSpotResultCaseIndex].AccumulatedFlsResultData.ToArray();
-        var fls = FatigueLimitStateResultFactory.Create(CreateAccumulatedResult(fatigueLimitStateResult.AccumulatedFlsResultData), existAccData, checkPointName);
-        return fls;
+        return FatigueLimitStateResultFactory.Create(CreateAccumulatedResult(fatigueLimitStateResult.AccumulatedFlsResultData), existAccData, checkPointName);
     }
 
     private static (bool resultCaseIdExists, int hotSpotResultCaseIndex) FindAndMatchResultCaseId(Dictionary<int, HotSpotWithResults> elementResults, IFatigueLimitStateResultDefinition fatigueLimitStateResult)
