@@ -23,8 +23,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
             if (CanBack())
             {
                 forwardStack.Push(newCurrent);
-                var newCurrentConcepts = backStack.Pop();
-                newCurrent = newCurrentConcepts;
+                newCurrent = backStack.Pop();
                 return newCurrent;
             }
 
