@@ -190,8 +190,7 @@ public class ElasticityMatrix
         var expandedD = morsmel.GetTheExpandedDMatrix();
         // The expanded D is rotated by A into element axes, and angle returns the rotation that
         // was used.
-        var ret = MatVecOps.MatrixMultiplyPreTransPost(nRows, A, expandedD);
-        return ret;
+        return MatVecOps.MatrixMultiplyPreTransPost(nRows, A, expandedD);
     }
 
     /// <summary>
