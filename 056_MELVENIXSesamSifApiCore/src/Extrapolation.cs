@@ -25,9 +25,7 @@ public static class Extrapolation
         DenseMatrix matSurface = DenseMatrix.OfColumnMajor(n, n, As);
         DenseMatrix matNodes = DenseMatrix.OfColumnMajor(n, n, An);
 
-        var result = matNodes.Multiply(matSurface.Inverse()).AsColumnMajorArray();
-
-        return result;
+        return matNodes.Multiply(matSurface.Inverse()).AsColumnMajorArray();
     }
 
     public static double[] NodTex()
