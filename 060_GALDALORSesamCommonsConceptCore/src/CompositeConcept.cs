@@ -258,8 +258,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 
 			// Passes the caller's throwException on, so with false every failure returns false
 			// instead of throwing.
-			var result = CanAdd(child.GetType(), throwException);
-			return result;
+			return CanAdd(child.GetType(), throwException);
 		}
 
 
