@@ -414,8 +414,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             {
                 SaveJson(input, memStream);
                 memStream.Flush();
-                var content = memStream.ToArray();
-                return content;
+                return memStream.ToArray();
             }
         }
 
