@@ -359,8 +359,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 throw new InvalidOperationException("Path traversal attempt detected");
             }
 
-            var physicalPath = System.IO.Path.Combine(workspaceDirectory, conceptPath);
-            return physicalPath;
+            return System.IO.Path.Combine(workspaceDirectory, conceptPath);
         }
 
         /// <summary>
@@ -541,8 +540,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             var refHues = maxIndex > 0
                 ? (hues[maxIndex] + hues[maxIndex - 1]) * 0.5
                 : (hues[maxIndex] + hues[^1] - 1) * 0.5;
-            var suggestedColor = colors[0].ChangeHue(refHues);
-            return suggestedColor;
+            return colors[0].ChangeHue(refHues);
         }
 
         #endregion
