@@ -160,7 +160,6 @@ public class ConceptClipboard : IConceptClipboard
 
       var format = getSerializationFormat();
 
-      var result = serializationService.DeserializeAny(stream, format)?.ToList();
-      return result;
+      return serializationService.DeserializeAny(stream, format)?.ToList();
    }
 }
