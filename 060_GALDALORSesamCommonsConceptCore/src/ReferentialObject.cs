@@ -41,8 +41,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         public override IConcept GetReference()
         {
             // Yields null when the reference is unresolved.
-            T value = this.Reference.HasValue ? this.Reference.Value : default(T);
-            return value;
+            return this.Reference.HasValue ? this.Reference.Value : default(T);
         }
 
         public override void SetReference(IConcept concept)
