@@ -349,10 +349,7 @@ public abstract class SerializationServiceBase : ISerializationService
    private MemoryStream TransformXmlTypeNames(Stream stream)
    {
       var result = ApplyTypeNameMappings(stream);
-      var outStream =
-         new MemoryStream(System.Text.Encoding.UTF8.GetBytes(result)) { Position = 0 };
-
-      return outStream;
+      return new MemoryStream(System.Text.Encoding.UTF8.GetBytes(result)) { Position = 0 };
    }
 
    private string ApplyTypeNameMappings(Stream stream)
