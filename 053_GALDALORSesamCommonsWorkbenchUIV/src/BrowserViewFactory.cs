@@ -68,8 +68,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
                 new ConceptViewModel(concept, eventAggregator) :
                 new ConceptViewModel(parent, concept, eventAggregator);
 
-            // The cast throws if the concept does not implement IUpdatable.
-            viewModel.IsUpdateRequested = changeNotificationService.IsUpdateRequested((IUpdatable) viewModel.Concept);
+            viewModel.IsUpdateRequested = changeNotificationService.IsUpdateRequested(viewModel.Concept);
 
             var conceptType = concept.GetType();
 
