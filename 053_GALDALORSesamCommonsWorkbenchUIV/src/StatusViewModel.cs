@@ -113,7 +113,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
 
             this.StatusItems.Clear();
 
-            foreach (var relationalObject in ((IRelationalObject)workspace).GetDescendants(true))
+            foreach (var relationalObject in workspace.GetDescendants(true))
             {
                 var validatableObject = (ValidatableObject)relationalObject;
 
@@ -181,7 +181,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         {
             // A detached object takes its descendants with it, so items whose source or concept is
             // any of them are removed.
-            foreach (var workspaceObject in ((IRelationalObject)message.WorkspaceObject).GetDescendants(true))
+            foreach (var workspaceObject in message.WorkspaceObject.GetDescendants(true))
             {
                 var itemsToRemove = this.StatusItems.Where(si => si.Source == workspaceObject || si.Concept == workspaceObject).ToArray();
 
