@@ -340,7 +340,7 @@ public class WizardViewModel : DialogViewModel
                                     parentStep.Execute(model, parentStep, concept);
                                     parentType = parentStep.ParentType;
                                 }
-                                concept = concept.GetParent() as Concept;
+                                concept = concept.GetParent();
                             }
 
                             // Execute again
