@@ -367,7 +367,7 @@ public static partial class SesamDataFactory
 
         /// <summary>Allocates the correctly-sized, pointer-aligned state array for a new enumerator.</summary>
         internal static nint[] AllocateInternalState()
-            => new nint[(int)ISifDataEnumerator_AllocSize() / (int)IntPtr.Size];
+            => new nint[(int)ISifDataEnumerator_AllocSize() / IntPtr.Size];
 
         public unsafe bool MoveNext()
         {
