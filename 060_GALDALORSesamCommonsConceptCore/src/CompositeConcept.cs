@@ -331,7 +331,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 		{
 			// The walk starts at this item itself, so a non-folder item returns itself, and a
 			// workspace stops the walk without being returned unless includeWorkspace is true.
-			var ancestor = (CompositeConcept)this;
+			var ancestor = this;
 			while (ancestor != null && !(ancestor is WorkspaceBase))
 			{
 				if (!IsFolder(ancestor))
