@@ -90,7 +90,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore {
         public static IEnumerable<ConceptAction> GetConceptActions(Type conceptType) {
             // Extract attribute that indicates that actions registered for secondary concepts type should be
             // excluded for the current concept type.
-            ExcludeInheritedConceptActionsAttribute? excludeAttribute = (ExcludeInheritedConceptActionsAttribute)conceptType?.GetCustomAttributes(typeof(ExcludeInheritedConceptActionsAttribute), false)
+            ExcludeInheritedConceptActionsAttribute? excludeAttribute = conceptType?.GetCustomAttributes(typeof(ExcludeInheritedConceptActionsAttribute), false)
                 ?.Cast<ExcludeInheritedConceptActionsAttribute>().FirstOrDefault();
 
             // Iteration follows dictionary order, so the order of returned actions is not defined
