@@ -41,7 +41,7 @@ public class ConceptNameGenerator : IConceptNameGenerator
         // after the type.
         if (parent.GetType() == childConceptType)
         {
-            typeName = ((IConcept)parent).Name + "_";
+            typeName = parent.Name + "_";
         }
 
         return AutoName.GetNewName(GetChildrenNames(parent), typeName);
