@@ -26,7 +26,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             });
             serializationService.RegisterConverter<Color>(c => c.ToHexString(), Color.Parse);
 
-            serializationService.RegisterConverter<Vector>(c => c.ToString((IFormatProvider) CultureInfo.InvariantCulture),
+            serializationService.RegisterConverter<Vector>(c => c.ToString(CultureInfo.InvariantCulture),
                 s => Vector.Parse(s, CultureInfo.InvariantCulture));
 
             serializationService.RegisterConverter<Vector3D>(c => c.ToString(null, CultureInfo.InvariantCulture),
