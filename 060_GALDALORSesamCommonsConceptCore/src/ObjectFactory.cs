@@ -26,7 +26,7 @@ public class ObjectFactory : IObjectFactory, IExtensionContainerProvider
     {
         var attributes = type.GetCustomAttributes(typeof(FeatureAttribute), false);
 
-        return attributes.Length == 0 || ((IEnumerable)attributes)
+        return attributes.Length == 0 || attributes
             .Cast<FeatureAttribute>()
             .Any(f => activeFeatures.Contains(f.Name));
     }
