@@ -128,7 +128,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 					// Suspend content notifications for all workspace objects in the list
 					foreach (var item in t)
 					{
-						((WorkspaceObject)item).SuspendPropertyChangedNotifications();
+						item.SuspendPropertyChangedNotifications();
 					}
 				},
 				t =>
@@ -136,7 +136,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
 					// Resume content notifications for all workspace objects in the list
 					foreach (var item in t)
 					{
-						((WorkspaceObject)item).ResumePropertyChangedNotifications();
+						item.ResumePropertyChangedNotifications();
 					}
 				});
 		}
