@@ -220,7 +220,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 }
 
                 this.visibleConcepts = new ReferentialList<Concept>(this, nameof(this.VisibleConcepts));
-                ((ObservableCollection<Reference<Concept>>)this.visibleConcepts).CollectionChanged += this.VisibleConceptsCollectionChanged;
+                this.visibleConcepts.CollectionChanged += this.VisibleConceptsCollectionChanged;
                 return this.visibleConcepts;
             }
         }
@@ -239,7 +239,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 }
 
                 this.halfVisibleConcepts = new ReferentialList<Concept>(this, nameof(this.HalfVisibleConcepts));
-                ((ObservableCollection<Reference<Concept>>)this.halfVisibleConcepts).CollectionChanged += this.HalfVisibleConceptsCollectionChanged;
+                this.halfVisibleConcepts.CollectionChanged += this.HalfVisibleConceptsCollectionChanged;
                 return this.halfVisibleConcepts;
             }
         }
@@ -690,7 +690,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                        {
                            // Everything is hidden first, so the second pass can rebuild parent
                            // states from a clean slate.
-                           foreach (var c in ((Concept)this.GetWorkspace()).FindAll<IRenderable>())
+                           foreach (var c in this.GetWorkspace().FindAll<IRenderable>())
                            {
                                this.SetVisibility((Concept)c, Visibility.Hidden);
                            }
