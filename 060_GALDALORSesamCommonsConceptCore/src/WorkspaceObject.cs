@@ -71,7 +71,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                 if (workspace != null)
                 {
                    
-                    ((IModifiableObject)workspace).IsModified = value;
+                    workspace.IsModified = value;
                 }
             }
         }
@@ -413,7 +413,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         {
             // At this point the object is already unlinked, so the service is found through the
             // old parent's ancestors, not through this object.
-            var changeNotificationService = (oldParent as IRelationalObject).GetAncestor<WorkspaceBase>()?.GetChangeNotificationService();
+            var changeNotificationService = oldParent.GetAncestor<WorkspaceBase>()?.GetChangeNotificationService();
             if (changeNotificationService != null)
                 changeNotificationService.WorkspaceObjectDetached(this);
 
