@@ -1766,7 +1766,7 @@ public void SaveAndRestart()
         {
             serializationService.Serialize(concept, stream, SerializationFormat.XML);
             stream.Seek(0, SeekOrigin.Begin);
-            return (IConcept) serializationService.Deserialize(stream, SerializationFormat.XML);
+            return serializationService.Deserialize(stream, SerializationFormat.XML);
         }
     }
 
