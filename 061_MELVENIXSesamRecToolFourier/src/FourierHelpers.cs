@@ -27,9 +27,9 @@ namespace MELVENIX.Sesam.RecTool.Fourier
         /// </summary>
         public static double DetermineFFTWeight(int index, int numberOfTimeSteps)
         {
-            if (index == 0) return (double)numberOfTimeSteps;//Zero and Nyquist receives other weight
-            if ((numberOfTimeSteps % 2 == 0) && (index == numberOfTimeSteps / 2)) return (double)numberOfTimeSteps;//Zero and Nyquist receives other weight
-            return (double)numberOfTimeSteps / 2.0;
+            if (index == 0) return numberOfTimeSteps;//Zero and Nyquist receives other weight
+            if ((numberOfTimeSteps % 2 == 0) && (index == numberOfTimeSteps / 2)) return numberOfTimeSteps;//Zero and Nyquist receives other weight
+            return numberOfTimeSteps / 2.0;
         }
         /// <summary>
         /// Relative L2 difference |a-b|/|a|; a must not be all zeros, and b needs at least as many
