@@ -16,7 +16,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         private readonly string csvFileName;
         private readonly char separator;
         private List<CsvColumn> columns;
-        private IList em;
+        private IList items;
 
         public CsvDataSource(string csvFileName, char separator = ',')
         {
@@ -65,13 +65,13 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
             {
                 // Rows are read on first access and cached; assigning Items replaces the cache and
                 // skips the file.
-                if (em == null)
+                if (items == null)
                 {
                     var rows = new List<List<string>>();
                     if (!File.Exists(csvFileName))
                     {
-                        em = rows;
-                        return em;
+                        items = rows;
+                        return items;
                     }
 
                     using (var stream = File.OpenRead(csvFileName))
@@ -90,13 +90,13 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
                             rows.Add(record.ToList());
                         }
 
-                        em = rows;
+                        items = rows;
                     }
                 }
                 
-                return em;
+                return items;
             }
-            set { em = value; }
+            set { items = value; }
         }
 
         /// <summary>
