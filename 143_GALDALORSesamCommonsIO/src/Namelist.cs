@@ -95,50 +95,50 @@ public class Namelist
     private static IEnumerable<string> Parse(string text)
     {
         var fields = new List<string>();
-        var num = 0;
+        var start = 0;
         var separator = " '!&\r\n=,".ToCharArray();
 
         // As we go through the text we build lists of tokens (numbers, strings, booleans and namelist keys)
-        while (num + 1 < text.Length)
+        while (start + 1 < text.Length)
         {
-            if (text[num] == '!' || text[num] == '&') // read to end of line and start over
+            if (text[start] == '!' || text[start] == '&') // read to end of line and start over
             {
-                var num2 = text.IndexOf('\n', num + 1);
-                if (num2 < 0)
-                    num2 = text.Length;
+                var end = text.IndexOf('\n', start + 1);
+                if (end < 0)
+                    end = text.Length;
 
-                num = num2 + 1;
+                start = end + 1;
             }
-            else if (text[num] == '\'')
+            else if (text[start] == '\'')
             {
-                var num2 = text.IndexOf('\'', num + 1);
-                if (num2 < 0)
-                    num2 = text.Length - 1;
+                var end = text.IndexOf('\'', start + 1);
+                if (end < 0)
+                    end = text.Length - 1;
 
-                if (num2 - num + 1 > 0)
+                if (end - start + 1 > 0)
                 {
                     // Collect strings without trimming
-                    var item = text.Substring(num, num2 - num + 1);
+                    var item = text.Substring(start, end - start + 1);
                     fields.Add(item);
                 }
 
-                num = num2 + 1;
+                start = end + 1;
             }
             else
             {
-                var num2 = text.IndexOfAny(separator, num);
-                if (num2 < 0)
-                    num2 = text.Length;
+                var end = text.IndexOfAny(separator, start);
+                if (end < 0)
+                    end = text.Length;
 
-                if (num2 - num > 0)
+                if (end - start > 0)
                 {
                     // Collect number, booleans and keys
-                    var item = text.Substring(num, num2 - num);
+                    var item = text.Substring(start, end - start);
                     if (item.Length > 0)
                         fields.Add(item);
                 }
 
-                num = num2 + 1;
+                start = end + 1;
             }
         }
 
@@ -151,11 +151,11 @@ public class Namelist
         {
             // Removes one space of each double space per pass until none remain, collapsing any
             // run of spaces to one.
-            var num = value.IndexOf("  ", StringComparison.OrdinalIgnoreCase);
-            if (num < 0)
+            var doubleSpace = value.IndexOf("  ", StringComparison.OrdinalIgnoreCase);
+            if (doubleSpace < 0)
                 break;
 
-            value = value.Remove(num, 1);
+            value = value.Remove(doubleSpace, 1);
         }
 
         return value;
