@@ -37,9 +37,9 @@ public class SifWriter : StreamWriter
         var isIEND = id == "IEND";
         // Four values per line, rounded up, e.g. 9 values give 3 lines with the last padded by
         // zeros. An empty array still writes one line of zeros.
-        var num = (values.Length - 1) / 4 + 1;
+        var lineCount = (values.Length - 1) / 4 + 1;
 
-        for (var j = 0; j < num; j++)
+        for (var j = 0; j < lineCount; j++)
         {
             Write(id.PadRight(8));
 
@@ -51,18 +51,18 @@ public class SifWriter : StreamWriter
             for (var i = 0; i < 4; i++)
             {
                 var index = j * 4 + i;
-                var num1 = 0.0;
+                var value = 0.0;
                 if (index < values.Length)
-                    num1 = values[index];
+                    value = values[index];
 
                 var str = string
-                    .Format(CultureInfo.InvariantCulture, "{0:0.00000000E+00}", num1)
+                    .Format(CultureInfo.InvariantCulture, "{0:0.00000000E+00}", value)
                     .Replace("-0.00000000E+00", "0.00000000E+00");
                 Write(str.PadLeft(16));
             }
 
             // The final IEND line gets no line break.
-            if (isIEND && j == num - 1)
+            if (isIEND && j == lineCount - 1)
                 break;
 
             WriteLine();
