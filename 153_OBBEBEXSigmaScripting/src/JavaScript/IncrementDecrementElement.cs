@@ -29,11 +29,11 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                         t.Tokens[0].UserObject as JavaScriptElement;
                     value = variableElement.Evaluate(context, input);
                     // Convert.ToInt32 throws OverflowException for values outside the int range.
-                    int num1 = Convert.ToInt32(value);
+                    int number = Convert.ToInt32(value);
                     // Postfix: returns the old value and assigns the new one, e.g. x = 5 gives
                     // result 5 and x becomes 6.
-                    value = num1++;
-                    variableElement.Assign(context, num1);
+                    value = number++;
+                    variableElement.Assign(context, number);
                 }
                     break;
                 case (int) JavaScriptConstants.Rule_IncrementDecrementElement1_Id_Dash:
@@ -41,9 +41,9 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                     var variableElement =
                         t.Tokens[0].UserObject as JavaScriptElement;
                     value = variableElement.Evaluate(context, input);
-                    int num1 = Convert.ToInt32(value);
-                    value = num1--;
-                    variableElement.Assign(context, num1);
+                    int number = Convert.ToInt32(value);
+                    value = number--;
+                    variableElement.Assign(context, number);
                 }
                     break;
                 case (int) JavaScriptConstants.Rule_IncrementDecrementElement_Plus_Plus_Id:
@@ -51,10 +51,10 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                     var variableElement =
                         t.Tokens[1].UserObject as JavaScriptElement;
                     value = variableElement.Evaluate(context, input);
-                    int num1 = Convert.ToInt32(value);
+                    int number = Convert.ToInt32(value);
                     // Prefix: returns the new value, e.g. x = 5 gives result 6 and x becomes 6.
-                    value = ++num1;
-                    variableElement.Assign(context, num1);
+                    value = ++number;
+                    variableElement.Assign(context, number);
 
                     break;
                 }
@@ -63,9 +63,9 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                     var variableElement =
                         t.Tokens[1].UserObject as JavaScriptElement;
                     value = variableElement.Evaluate(context, input);
-                    int num1 = Convert.ToInt32(value);
-                    value = --num1;
-                    variableElement.Assign(context, num1);
+                    int number = Convert.ToInt32(value);
+                    value = --number;
+                    variableElement.Assign(context, number);
                 }
                     break;
             }
