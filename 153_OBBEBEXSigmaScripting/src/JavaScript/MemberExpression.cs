@@ -129,11 +129,11 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
             }
             if (target is IDynamicObject d && d.HasProperty(MemberName))
                 return d.GetProperty(MemberName);
-            var type2 = target.GetType();
-            var property = type2.GetProperty(MemberName, _options);
+            var runtimeType = target.GetType();
+            var property = runtimeType.GetProperty(MemberName, _options);
             if (property != null && property.GetMethod != null && property.GetIndexParameters().Length == 0)
                 return property.GetValue(target);
-            var field = type2.GetField(MemberName, _options);
+            var field = runtimeType.GetField(MemberName, _options);
             if (field != null)
                 return field.GetValue(target);
             return new DeferredMemberInvocation(target, MemberName);
