@@ -54,15 +54,15 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         {
             get
             {
-                List<IFatigueCriticalPlane> list = new();
+                List<IFatigueCriticalPlane> candidates = new();
                 foreach (var item in _sortedListOfCriticalPlaneCandidates)
                 {
-                    List<IFatigueCriticalPlane> list2 = new();
-                    list2.AddRange(item.Value);
-                    list2.Sort();
-                    list.AddRange(list2);
+                    List<IFatigueCriticalPlane> bucket = new();
+                    bucket.AddRange(item.Value);
+                    bucket.Sort();
+                    candidates.AddRange(bucket);
                 }
-                return list;
+                return candidates;
             }
         }
 
