@@ -28,12 +28,12 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
                 {
                     return _numberOfCriticalPlanes;
                 }
-                int num = 0;
+                int count = 0;
                 foreach (var item in _sortedListOfCriticalPlaneCandidates)
                 {
-                    num += item.Value.Count;
+                    count += item.Value.Count;
                 }
-                return num;
+                return count;
             }
             set
             {
