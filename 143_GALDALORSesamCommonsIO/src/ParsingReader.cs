@@ -103,31 +103,31 @@ public class ParsingReader : StreamReader
 
     private static string GetNonWhite(string s, int startIndex)
     {
-        var num = startIndex;
-        var flag = false;
-        for (; num < s.Length; num++)
+        var position = startIndex;
+        var inQuotes = false;
+        for (; position < s.Length; position++)
         {
             // A single quote toggles quoted mode, so whitespace inside quotes does not end the
             // field.
-            if (s[num] == '\'')
-                flag = !flag;
-            if (!flag && char.IsWhiteSpace(s[num]))
+            if (s[position] == '\'')
+                inQuotes = !inQuotes;
+            if (!inQuotes && char.IsWhiteSpace(s[position]))
                 break;
         }
 
-        if (num > startIndex)
-            return s.Substring(startIndex, num - startIndex);
+        if (position > startIndex)
+            return s.Substring(startIndex, position - startIndex);
 
         return string.Empty;
     }
 
     private static int SkipWhite(string s, int startIndex)
     {
-        var num = startIndex;
-        while (num < s.Length && char.IsWhiteSpace(s[num]))
-            num++;
+        var position = startIndex;
+        while (position < s.Length && char.IsWhiteSpace(s[position]))
+            position++;
 
-        return num;
+        return position;
     }
 
     private void FillBuffer()
