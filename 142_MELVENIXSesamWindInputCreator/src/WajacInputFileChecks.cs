@@ -778,18 +778,18 @@ namespace MELVENIX.Sesam.Wind.InputCreator
 		private static void CheckAllWajacInpFiles(int noOfAdditionalWajacFiles, ICollection<int> illegalReferences, ICollection<string> missingFiles,
 			string projectFolderPath, List<int> references)
 		{
-			foreach (var ref1 in references)
+			foreach (var reference in references)
 			{
 				// Valid references run from 0 to noOfAdditionalWajacFiles inclusive, with 0 being
 				// the default file. For example, with 3 additional files, references 0 to 3 are
 				// valid and 4 is illegal.
-				if (ref1 < 0 || ref1 > noOfAdditionalWajacFiles)
+				if (reference < 0 || reference > noOfAdditionalWajacFiles)
 				{
-					illegalReferences.Add(ref1);
+					illegalReferences.Add(reference);
 				}
 				else
 				{
-					ValidateWajacInputFileReferenceAndUpdateMissingFilesList(ref1, missingFiles, projectFolderPath);
+					ValidateWajacInputFileReferenceAndUpdateMissingFilesList(reference, missingFiles, projectFolderPath);
 				}
 			}
 		}
