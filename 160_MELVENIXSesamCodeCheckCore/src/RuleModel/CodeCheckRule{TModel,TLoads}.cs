@@ -24,8 +24,8 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
                 // whole rule check.
                 if (crit.Condition(evaluationContext))
                 {
-                    var usageFactor = crit.Check(evaluationContext);
-                    results.Add(usageFactor);
+                    var result = crit.Check(evaluationContext);
+                    results.Add(result);
                 }
             }
             if (results.Any())
