@@ -363,29 +363,29 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 case 98: return new BinaryExpression(token);
                 case 100: return new UnaryOperatorElement(token, UnaryOperator.Not);
                 case 101: return new UnaryNegationElement(token);
-                case 104:
-                case 105:
-                case 106:
-                case 107: return new IncrementDecrementElement(token);
-                case 118:
-                case 119: return new IfStatement(token);
-                case 120:
-                case 121:
-                case 122:
-                case 123:
-                case 124:
-                case 125: return new IterationStatement(token);
+                case (int)JavaScriptConstants.Rule_IncrementDecrementElement1_Id_Plus:
+                case (int)JavaScriptConstants.Rule_IncrementDecrementElement1_Id_Dash:
+                case (int)JavaScriptConstants.Rule_IncrementDecrementElement_Plus_Plus_Id:
+                case (int)JavaScriptConstants.Rule_IncrementDecrementElement_Dash_Dash_Id: return new IncrementDecrementElement(token);
+                case (int)JavaScriptConstants.Rule_IfStatement_If_Lparen_Rparen_Else:
+                case (int)JavaScriptConstants.Rule_IfStatement_If_Lparen_Rparen_Else2: return new IfStatement(token);
+                case (int)JavaScriptConstants.Rule_IterationStatement_Do_While_Lparen_Rparen_Semicol:
+                case (int)JavaScriptConstants.Rule_IterationStatement_While_Lparen_Rparen:
+                case (int)JavaScriptConstants.Rule_IterationStatement_For_Lparen_Semicol_Semicol_Rparen:
+                case (int)JavaScriptConstants.Rule_IterationStatement_For_Lparen_Semicol_Semicol_Rparen2:
+                case (int)JavaScriptConstants.Rule_IterationStatement_For_Lparen_Id_In_Id_Rparen:
+                case (int)JavaScriptConstants.Rule_IterationStatement_For_Lparen_Var_Id_In_Id_Rparen: return new IterationStatement(token);
                 case 127: return null; // an empty for clause is missing, as IterationStatement expects
                 case 128:
                 case 199: return new ReturnStatement(token);
                 case 130: return new VariableStatementElement(token, _scope);
-                case 135:
-                case 136: return new VariableDeclarationElement(token, _scope);
+                case (int)JavaScriptProductionRules.JavascriptVariableDeclaration1:
+                case (int)JavaScriptProductionRules.JavascriptVariableDeclaration2: return new VariableDeclarationElement(token, _scope);
                 case 137: return new InitializerElement(token);
-                case 138:
-                case 139: return new FunctionDeclaration(token, _scope);
-                case 140:
-                case 141: return new FunctionExpression(token);
+                case (int)JavaScriptConstants.Rule_FunctionDeclaration_Function_Id_Lparen_Rparen_Lbrace_Rbrace:
+                case (int)JavaScriptConstants.Rule_FunctionDeclaration_Function_Id_Lparen_Rparen_Lbrace_Rbrace2: return new FunctionDeclaration(token, _scope);
+                case (int)JavaScriptConstants.Rule_FunctionExpression_Function_Lparen_Rparen_Lbrace_Rbrace:
+                case (int)JavaScriptConstants.Rule_FunctionExpression_Function_Lparen_Id_Rparen_Lbrace_Rbrace: return new FunctionExpression(token);
                 case 142: return new UseNamespaceStatement(token, _scope);
                 case 143:
                 case 144: return new NamespaceListElement(token, _scope);
