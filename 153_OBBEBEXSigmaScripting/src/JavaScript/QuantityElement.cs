@@ -9,13 +9,13 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 	/// </summary>
 	public class QuantityElement : JavaScriptElement
 	{
-		private object _q;
+		private object _quantity;
 		private IScope _scope;
 
 		/// <summary>
 		/// Return scriptable quantity
 		/// </summary>
-		public object Value { get { return _q; } }
+		public object Value { get { return _quantity; } }
 
 		/// <summary>
 		/// Scale amount
@@ -58,7 +58,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 					// whatever the user locale is. For example, "2.5" parses to 2.5.
 					double amount = Double.Parse((nonterminal.Tokens[0].UserObject as JavaScriptElement).ComputeLiteralValue(null), System.Globalization.CultureInfo.InvariantCulture);
 					UnitConstantElement unit = nonterminal.Tokens[1].UserObject as UnitConstantElement;
-					_q = prov.Scale(unit.Value as object, amount);
+					_quantity = prov.Scale(unit.Value, amount);
 					this.Unit = unit.Expression;
 					this.Amount = amount;
 					break;
@@ -76,9 +76,9 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 					// Prefer the available unit in users system over the multiplied unit because this might have a shorthand symbol
 					var unit1 = prov.FindUnit(this.Unit);
 					if (unit1 != null)
-						_q = prov.Scale(unit1, this.Amount);
+						_quantity = prov.Scale(unit1, this.Amount);
 					else
-						_q = prov.Multiply(q1.Value, u1.Value);
+						_quantity = prov.Multiply(q1.Value, u1.Value);
 					
 					break;
 
@@ -91,14 +91,14 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 					// Prefer the available unit in users system over the multiplied unit because this might have a shorthand symbol
 					var unit4 = prov.FindUnit(this.Unit);
 					if (unit4 != null)
-						_q = prov.Scale(unit4, this.Amount);
+						_quantity = prov.Scale(unit4, this.Amount);
 					else
 					{
-						// If the multiplication throws, the exception is swallowed and _q stays
+						// If the multiplication throws, the exception is swallowed and _quantity stays
 						// null, so Evaluate returns null for this quantity.
 						try
 						{
-							_q = prov.Multiply(q4.Value, u4.Value);
+							_quantity = prov.Multiply(q4.Value, u4.Value);
 						}
 						catch
 						{
@@ -119,9 +119,9 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 					// Prefer the available unit in users system provided unit to actual division
 					var unit3 = prov.FindUnit(this.Unit);
 					if (unit3 != null)
-						_q = prov.Scale(unit3, this.Amount);
+						_quantity = prov.Scale(unit3, this.Amount);
 					else
-						_q = prov.Divide(q2.Value, u3.Value);
+						_quantity = prov.Divide(q2.Value, u3.Value);
 					break;
 
 				#endregion
@@ -136,7 +136,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 		/// <returns></returns>
 		public override object Evaluate(IContext context, object input)
 		{
-			return _q;
+			return _quantity;
 		}
 
 	}
