@@ -10,12 +10,12 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 	/// </summary>
 	public class UnitConstantElement : JavaScriptElement
 	{
-		private object _q;
+		private object _unit;
 		private IScope _scope;
 
         public object Value
         {
-            get { return _q; }
+            get { return _unit; }
         }
 
 		public UnitConstantElement(Token token, IScope scope)
@@ -23,8 +23,8 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 		{
 			_scope = scope;
 
-			var token1 = token as NonterminalToken;
-			var unitName = (token1.Tokens[0].UserObject as JavaScriptElement).ComputeLiteralValue(null);
+			var nonterminal = token as NonterminalToken;
+			var unitName = (nonterminal.Tokens[0].UserObject as JavaScriptElement).ComputeLiteralValue(null);
 
 			var quantityProvider = scope.QuantityProvider;
 			if (quantityProvider == null)
@@ -34,12 +34,12 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 				throw new ScriptException(msg, LineNo, ColumnNo);
 			}
 
-			switch (token1.Rule.Id)
+			switch (nonterminal.Rule.Id)
 			{
 				case (int)JavaScriptProductionRules.UnitConstantExpression:
 				case (int)JavaScriptProductionRules.UnitConstantExponentExpression:
 					{
-						_q = quantityProvider.FindUnit(unitName);
+						_unit = quantityProvider.FindUnit(unitName);
 					}
 
 					break;
@@ -50,11 +50,11 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 				case (int)JavaScriptProductionRules.UnitConstant2:
 				case (int)JavaScriptProductionRules.UnitConstantExponent2Expression:
 					{
-						var pow = (int)(token1.Tokens[2].UserObject as LiteralElement).Literal;
+						var pow = (int)(nonterminal.Tokens[2].UserObject as LiteralElement).Literal;
 						var unit = quantityProvider.FindUnit(unitName);
 						if (unit != null)
 						{
-							_q = quantityProvider.Pow(unit, pow);
+							_unit = quantityProvider.Pow(unit, pow);
 						}
 					}
 
@@ -62,7 +62,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 			}
 
 			// Covers both an unknown unit name and a production rule that matched neither case.
-			if (_q == null)
+			if (_unit == null)
 			{
 				var msg = string.Format("Unit {0} not found", unitName);
 				LogUtility.Error(msg);
@@ -72,7 +72,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 
 		public override object Evaluate(IContext context, object input)
 		{
-			return _q;
+			return _unit;
 		}
 	}
 }
