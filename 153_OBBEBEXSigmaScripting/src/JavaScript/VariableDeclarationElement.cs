@@ -22,11 +22,11 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
             IsPublic = false;
 			_scope = scope;
 
-			var token1 = token as NonterminalToken;
-			_varElement = token1.Tokens[0].UserObject as JavaScriptElement;
+			var nonterminal = token as NonterminalToken;
+			_varElement = nonterminal.Tokens[0].UserObject as JavaScriptElement;
 			_varName = _varElement.Expression;
 
-			switch ((JavaScriptProductionRules)token1.Rule.Id)
+			switch ((JavaScriptProductionRules)nonterminal.Rule.Id)
 			{
 				case JavaScriptProductionRules.JavascriptVariableDeclaration1:
 				case JavaScriptProductionRules.JavascriptVariableDeclaration2:
