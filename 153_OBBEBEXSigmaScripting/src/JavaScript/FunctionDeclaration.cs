@@ -25,10 +25,10 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
             NonterminalToken t = token as NonterminalToken;
             // Token 0 wraps a nested scope token whose first child text decides visibility; only
             // the exact text "public" makes the function public.
-            var scope1 = t.Tokens[0].UserObject as JavaScriptElement;
-            var local = scope1.Token as NonterminalToken;
-            var scope2 = local.Tokens[0].UserObject as JavaScriptElement;
-            string scopeName = scope2.Expression;
+            var scopeElement = t.Tokens[0].UserObject as JavaScriptElement;
+            var scopeToken = scopeElement.Token as NonterminalToken;
+            var scopeNameElement = scopeToken.Tokens[0].UserObject as JavaScriptElement;
+            string scopeName = scopeNameElement.Expression;
             if (scopeName == "public")
                 IsPublic = true;
             else IsPublic = false;
