@@ -29,8 +29,8 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
         {
             var retVal = default(object);
             var token = this.Token as NonterminalToken;
-            var variableExpr1 = token.Tokens[1].UserObject as JavaScriptElement;
-            var value = variableExpr1.Evaluate(context, input);
+            var operand = token.Tokens[1].UserObject as JavaScriptElement;
+            var value = operand.Evaluate(context, input);
             switch (_operator)
             {
                 // Logical not accepts only a real bool, so a number or null is rejected rather
@@ -43,9 +43,9 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                     }
                     else
                     {
-                        var em1 = string.Format("Expression {0} does not evaluate to a boolean", variableExpr1.Expression);
-                        LogUtility.Error(em1);
-                        throw new Exception(em1); 
+                        var message = string.Format("Expression {0} does not evaluate to a boolean", operand.Expression);
+                        LogUtility.Error(message);
+                        throw new Exception(message); 
                     }
 
                     break;
