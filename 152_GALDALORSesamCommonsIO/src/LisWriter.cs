@@ -197,8 +197,8 @@ public class LisWriter : StreamWriter
             name = name.Insert(i, " ");
         }
 
-        string d = releaseDate.ToString("dd-MM-yyyy").ToUpper();
-        string n = DateTime.Now.ToString("dd-MM-yyyy").ToUpper();
+        string releaseDateText = releaseDate.ToString("dd-MM-yyyy").ToUpper();
+        string todayText = DateTime.Now.ToString("dd-MM-yyyy").ToUpper();
         string os = Environment.OSVersion.Version.ToString();
         string osVersionFriendly = GetOSVersionFriendlyName();
         string servicePack = Environment.OSVersion.ServicePack;
@@ -213,9 +213,9 @@ public class LisWriter : StreamWriter
             PadCenter(description, 30),
             progVersion.PadRight(24),
             osVersionFriendly.PadRight(24),
-            d.PadRight(24),
+            releaseDateText.PadRight(24),
             platform.PadRight(24),
-            n.PadRight(24),
+            todayText.PadRight(24),
             os.PadRight(24),
             userName.PadRight(24),
             servicePack.PadRight(24),
