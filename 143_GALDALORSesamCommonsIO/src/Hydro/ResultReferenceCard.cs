@@ -32,7 +32,7 @@ namespace GALDALOR.Sesam.Commons.IO.Hydro
             // Checks the declared counts against the field count in long arithmetic before
             // allocating. For example, 2 types with 3 references need 4 + 2 * 7 = 18 fields.
             if (this.numtyp < 0 || this.nresrf < 0 ||
-                4L + (long)this.numtyp * (1L + 2L * this.nresrf) > card.Length)
+                4L + this.numtyp * (1L + 2L * this.nresrf) > card.Length)
             {
                 throw new InvalidDataException($"Result reference card {this.iwres} declares {this.numtyp} reference types with {this.nresrf} references each, which does not match its {card.Length} fields.");
             }
