@@ -73,7 +73,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         public override double[] GetSifDataArray()
         {
             // Same values as the LF record without the leading field count.
-            return new []{(double)Geono, Hz, Ty, Bt, Tt, Bb, Tb, Sfy, Sfz, Nlobyt, Nlobyb, Nlobz};
+            return new []{Geono, Hz, Ty, Bt, Tt, Bb, Tb, Sfy, Sfz, Nlobyt, Nlobyb, Nlobz};
         }
     }
 }
