@@ -83,7 +83,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
 
         public override double[] GetSifDataArray()
         {
-            return new []{(double)Geono, Hz, Ty, Bt, Tt, Bb, Tb, Sfy, Sfz, Rt, Rb, Nlobyt, Nlobyb, Nlobz};
+            return new []{Geono, Hz, Ty, Bt, Tt, Bb, Tb, Sfy, Sfz, Rt, Rb, Nlobyt, Nlobyb, Nlobz};
         }
     }
 }
