@@ -69,7 +69,7 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
 
         public override double[] GetSifDataArray()
         {
-            return new []{(double)Geono, Hz, Ty, By, Tz, Sfy, Sfz, K, Nloby, Nlobz};
+            return new []{Geono, Hz, Ty, By, Tz, Sfy, Sfz, K, Nloby, Nlobz};
         }
     }
 }
