@@ -456,7 +456,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                                                             // argument is a plain variable.
                                                             if (methodArgs[j].IsOut || (!paramType.IsArray && paramType.HasElementType))
                                                             {
-                                                                var methodArg = argtype_args.ArgumentElements[j] as JavaScriptElement;
+                                                                var methodArg = argtype_args.ArgumentElements[j];
                                                                 if (methodArg.IsVariable)
                                                                 {
                                                                     var varName = methodArg.Expression;
@@ -540,7 +540,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                                         // List<object>, and the loop below then throws. Argument
                                         // types are taken from each value's runtime type; a
                                         // null argument is typed as object.
-                                        var args = argArray.ArgumentValues as List<object>;
+                                        var args = argArray.ArgumentValues;
                                         var memberexpr = instanceExpressionToken.UserObject as MemberExpression;
 
 
