@@ -214,7 +214,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 			// match wins.
 			if (scope.TypedVariableList.HasVariable(_var.VarName) == true) // Made as local variable OR 'Out' parameter
 			{
-				type = scope.TypedVariableList.TypeOfVariable(_var.VarName) as Type;
+				type = scope.TypedVariableList.TypeOfVariable(_var.VarName);
 			}
 			else if (scope.HasParameter(_var.VarName) == true)
 			{
