@@ -58,7 +58,7 @@ namespace OBBEBEX.One.Scripting.JavaScript.ExpressionParsing.JavaScriptParser.El
 
             VarTable locals = scope.TypedVariableList;
             if (locals.HasVariable(_varName))
-            { varType = locals.TypeOfVariable(_varName) as Type; }
+            { varType = locals.TypeOfVariable(_varName); }
             else if (scope.HasParameter(_varName))
             {
                 int i = scope.IndexOfParameter(_varName);
