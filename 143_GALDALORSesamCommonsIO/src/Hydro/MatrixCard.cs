@@ -32,12 +32,12 @@ namespace GALDALOR.Sesam.Commons.IO.Hydro
             result.hmat = new double[6, 6];
             // The 36 matrix values start at field 6, right after imtyp, and are stored column by
             // column like the body transform.
-            var indx2 = 6;
+            var field = 6;
             for (var j = 0; j < 6; j++)
             {
                 for (var i = 0; i < 6; i++)
                 {
-                    result.hmat[i, j] = card[indx2++];
+                    result.hmat[i, j] = card[field++];
                 }
             }
 
