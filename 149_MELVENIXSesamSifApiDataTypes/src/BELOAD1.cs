@@ -331,10 +331,10 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         public static Beload1 GetBeamInertiaLoadComplex(int loadCase, int elementNumber, double crossSectionArea, double density,
             double rgx1, double rgy1, double rgz1, double rgx2, double rgy2, double rgz2, double igx1, double igy1, double igz1, double igx2, double igy2, double igz2)
         {
-            var dum = crossSectionArea * density;
+            var massPerLength = crossSectionArea * density;
             var instance = new Beload1();
-            instance.InitializeSif(new double[] {loadCase, 1, 1, 0, elementNumber, 0, 0, 6, 0, dum * rgx1, dum * rgy1, dum * rgz1,
-                dum * rgx2, dum * rgy2, dum * rgz2, dum * igx1, dum * igy1, dum * igz1, dum * igx2, dum * igy2, dum * igz2 });
+            instance.InitializeSif(new double[] {loadCase, 1, 1, 0, elementNumber, 0, 0, 6, 0, massPerLength * rgx1, massPerLength * rgy1, massPerLength * rgz1,
+                massPerLength * rgx2, massPerLength * rgy2, massPerLength * rgz2, massPerLength * igx1, massPerLength * igy1, massPerLength * igz1, massPerLength * igx2, massPerLength * igy2, massPerLength * igz2 });
             return instance;
         }
 
@@ -345,10 +345,10 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         public static Beload1 GetBeamInertiaLoadReal(int loadCase, int elementNumber, double crossSectionArea, double density,
             double gx1, double gy1, double gz1, double gx2, double gy2, double gz2)
         {
-            var dum = crossSectionArea * density;
+            var massPerLength = crossSectionArea * density;
             var instance = new Beload1();
-            instance.InitializeSif(new double[] {loadCase, 1, 0, 0, elementNumber, 0, 0, 6, 0, dum * gx1, dum * gy1, dum * gz1,
-                dum * gx2, dum * gy2, dum * gz2 });
+            instance.InitializeSif(new double[] {loadCase, 1, 0, 0, elementNumber, 0, 0, 6, 0, massPerLength * gx1, massPerLength * gy1, massPerLength * gz1,
+                massPerLength * gx2, massPerLength * gy2, massPerLength * gz2 });
             return instance;
         }
     }
