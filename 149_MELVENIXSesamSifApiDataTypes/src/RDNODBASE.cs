@@ -28,13 +28,13 @@ public abstract class RdNodBase : Card, IByValueComparable<RdNodBase>
     /// </summary>
     public bool CompareToByValue(RdNodBase compareTo)
     {
-        var j1 = Icomp;
-        var j2 = compareTo.Icomp;
-        if (j1.Length == j2.Length)
+        var components = Icomp;
+        var otherComponents = compareTo.Icomp;
+        if (components.Length == otherComponents.Length)
         {
             for (var i = 0; i < Icomp.Length; i++)
             {
-                if (j1[i] != j2[i])
+                if (components[i] != otherComponents[i])
                 {
                     return false;
                 }
