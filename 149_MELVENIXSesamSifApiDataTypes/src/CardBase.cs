@@ -65,9 +65,9 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         public void SetData(double[] data)
         {
             //1. resize the array by one and shift contents for SetLfData
-            var dd = CoreDefinitions.ResizeAndShiftRight(data);
+            var lfData = CoreDefinitions.ResizeAndShiftRight(data);
             //2. finish the method with SetLfData
-            SetLfData(dd);
+            SetLfData(lfData);
         }
 
         public virtual void FinishDataType()
