@@ -95,14 +95,14 @@ namespace MELVENIX.Sesam.RecTool.Fourier.CL
                 if (platform == null) return false;
 
                 // Must pass the platform to have the context come from the right device - in this case the GPU
-                var pp = new ComputeContextPropertyList(platform);
+                var contextProperties = new ComputeContextPropertyList(platform);
 
 
                 // The context spans every device of the first platform, but the queue below uses
                 // only the first of them.
                 context = new ComputeContext(
                     platform.Devices,
-                    pp,
+                    contextProperties,
                     null,
                     IntPtr.Zero);
 
