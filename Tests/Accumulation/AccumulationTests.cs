@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.Accumulation;
 
-/// <summary>Floating FLS accumulation (issue 7, jobs 3 and 4): the `accumulation` verb of score behind its licence check, and the work behind it.</summary>
+/// <summary>Floating FLS accumulation: the `accumulation` verb of score behind its licence check, and the work behind it.</summary>
 public sealed class AccumulationTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("accumulation").FullName;
