@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Accumulation;
 
-/// <summary>Fatigue results stored on SIF by 075's writer and read back by its reader (issue 7, job 2).</summary>
+/// <summary>Fatigue results stored on SIF by 075's writer and read back by its reader.</summary>
 public sealed class FatigueStorageTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("fatiguestore").FullName;
