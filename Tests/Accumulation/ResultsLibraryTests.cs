@@ -4,7 +4,7 @@ using Variable1D_Float32 = calcresults::Variable1D_Float32;
 
 namespace Tests.Accumulation;
 
-/// <summary>055 (issue 7, job 5): a small results set read through the wrapper's classes, from the plain file of its results-library stand-in.</summary>
+/// <summary>055: a small results set read through the wrapper's classes, from the plain file of its results-library stand-in.</summary>
 public sealed class ResultsLibraryTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("calcresults").FullName;
