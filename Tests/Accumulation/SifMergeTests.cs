@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Accumulation;
 
-/// <summary>Merging two SIN files through 016's merger (issue 7, job 1).</summary>
+/// <summary>Merging two SIN files through 016's merger.</summary>
 public sealed class SifMergeTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("sifmerge").FullName;
