@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Accumulation;
 
-/// <summary>A small model with results exported to VTFx by 109 (issue 7, job 5), read back from the stand-in's file.</summary>
+/// <summary>A small model with results exported to VTFx by 109, read back from the stand-in's file.</summary>
 public sealed class VtfxExportTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("vtfx").FullName;
