@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.ElementModel;
 
-/// <summary>033 reads a DXF drawing into a section model of one patch (issue 10, job 4).</summary>
+/// <summary>033 reads a DXF drawing into a section model of one patch.</summary>
 public class DxfSectionTests
 {
     private static MemoryStream Dxf(params string[] pairs) =>
