@@ -7,7 +7,7 @@ using static Tests.SifText;
 
 namespace Tests.ElementModel;
 
-/// <summary>104's super element model loaded from FEM files through 152's SuperElementProvider (issue 10, job 4).</summary>
+/// <summary>104's super element model loaded from FEM files through 152's SuperElementProvider.</summary>
 public sealed class ElementModelTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("elementmodel").FullName;
