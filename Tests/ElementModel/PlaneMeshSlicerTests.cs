@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.ElementModel;
 
-/// <summary>104's plane mesh slicer: the section curves where planes cut a quad mesh (issue 10, job 4).</summary>
+/// <summary>104's plane mesh slicer: the section curves where planes cut a quad mesh.</summary>
 public class PlaneMeshSlicerTests
 {
     [Fact]
