@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.ElementModel;
 
-/// <summary>104's section model written by PlnFileWriter and loaded back through SectionModel.Load (issue 10, job 4).</summary>
+/// <summary>104's section model written by PlnFileWriter and loaded back through SectionModel.Load.</summary>
 public class SectionModelTests
 {
     [Fact]
