@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.ElementModel;
 
-/// <summary>104's super element slicer, its triangulation and FEM writer, over a model loaded through 152's SuperElementProvider (issue 10, job 4).</summary>
+/// <summary>104's super element slicer, its triangulation and FEM writer, over a model loaded through 152's SuperElementProvider.</summary>
 public sealed class SuperElementSlicerTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("slicer").FullName;
