@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Geometry;
 
-/// <summary>060's WorkspaceService over the services the application registers for it (issue 10, job 1).</summary>
+/// <summary>060's WorkspaceService over the services the application registers for it.</summary>
 [Collection("UnitProvider.Default")]
 public sealed class WorkspaceServiceTests : IDisposable
 {
@@ -116,7 +116,7 @@ public sealed class WorkspaceServiceTests : IDisposable
         return service;
     }
 
-    /// <summary>A service the jobs here do not use: every call does nothing and returns the default.</summary>
+    /// <summary>A service the tests here do not use: every call does nothing and returns the default.</summary>
     private static T None<T>() => DispatchProxy.Create<T, NoneProxy>();
 
     /// <summary>Application constants of a test product: its workspace file extension and folder names.</summary>
