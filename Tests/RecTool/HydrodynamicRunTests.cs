@@ -4,7 +4,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Tests.RecTool;
 
-/// <summary>080 (issue 7): a hydrodynamic run folder read through 055's results library (its stand-in's plain file),
+/// <summary>080: a hydrodynamic run folder read through 055's results library (its stand-in's plain file),
 /// as 133's factory creates the simulation for a run path.</summary>
 public sealed class HydrodynamicRunTests : IDisposable
 {
