@@ -7,7 +7,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Tests.RecTool;
 
-/// <summary>Response reconstruction rules: transforms, SIMA parsers, interpolation and core helpers (issue 8, jobs 4 and 5).</summary>
+/// <summary>Response reconstruction rules: transforms, SIMA parsers, interpolation and core helpers.</summary>
 public sealed class RecToolRulesTests : IDisposable
 {
     private readonly string folder = Directory.CreateTempSubdirectory("rectool").FullName;
