@@ -6,7 +6,7 @@ using Tests.Host;
 
 namespace Tests.RecTool;
 
-/// <summary>`score reconstruct displacement` (issue 8, job 3): refused by the licence check from score's start; behind it,
+/// <summary>`score reconstruct displacement`: refused by the licence check from score's start; behind it,
 /// a node's displacements superposed from the nodal unit responses and a SIMA force file.</summary>
 public sealed class ReconstructionTests : IDisposable
 {
