@@ -6,7 +6,7 @@ using Tests.Host;
 namespace Tests.RecTool;
 
 /// <summary>A unit-response SIN database turned into the memory-mapped .bin format by `score precompute convert` and read
-/// back (issue 8, job 1).</summary>
+/// back.</summary>
 public sealed class UnitResponseDatabaseTests : IDisposable
 {
     private readonly string folder = Directory.CreateTempSubdirectory("rectool-db").FullName;
