@@ -14,7 +14,7 @@ using Tests.Workflows;
 
 namespace Tests.RecTool;
 
-/// <summary>`score precompute unit-response` (issue 8, job 2): refused by the licence check from score's start; behind
+/// <summary>`score precompute unit-response`: refused by the licence check from score's start; behind
 /// it, the generator's command chains run through the stand-in analysis programs.</summary>
 [Collection("TaskProcessor")]
 public sealed class UnitResponseGeneratorTests : IDisposable
