@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.SifApi;
 
-/// <summary>Card round trips through the card factories of the data types (issue 2, job 4).</summary>
+/// <summary>Card round trips through the card factories of the data types.</summary>
 public class CardFactoryTests
 {
     public static TheoryData<string, double[]> LoadCards => new()
