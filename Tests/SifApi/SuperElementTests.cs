@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.SifApi;
 
-/// <summary>Superelement hierarchy and transformation of coordinates (issue 2, job 3).</summary>
+/// <summary>Superelement hierarchy and transformation of coordinates.</summary>
 public class SuperElementTests
 {
     // HIERARCH: NFIELD IHREF ISELTY INDSEL ISLEVL ITREF IHPREF NSUB IHSREF(NSUB)
