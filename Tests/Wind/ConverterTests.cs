@@ -6,7 +6,7 @@ using Swr = StructureWithResults.StructureWithResults;
 namespace Tests.Wind;
 
 /// <summary>
-/// Job 4 of the wind back end: a structure with its results (the XML the Bladed reader writes) turned
+/// The wind back end: a structure with its results (the XML the Bladed reader writes) turned
 /// into a SIN results file.
 /// </summary>
 public class ConverterTests : IDisposable
@@ -75,7 +75,7 @@ public class ConverterTests : IDisposable
 }
 
 /// <summary>
-/// Job 4 of the wind back end: a BHawC time series of tower-top loads turned into a wind load file in
+/// The wind back end: a BHawC time series of tower-top loads turned into a wind load file in
 /// Sesam axes and units.
 /// </summary>
 public class BHawCToWindTests : IDisposable
