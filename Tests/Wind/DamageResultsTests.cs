@@ -4,7 +4,7 @@ using MELVENIX.Sesam.Wind.FrameworkLisReader;
 namespace Tests.Wind;
 
 /// <summary>
-/// Job 5 of the wind back end: the fatigue check positions of a Framework listing read into the
+/// The wind back end: the fatigue check positions of a Framework listing read into the
 /// fatigue results model.
 /// </summary>
 public class DamageResultsTests : IDisposable
@@ -87,7 +87,7 @@ public class DamageResultsTests : IDisposable
 }
 
 /// <summary>
-/// Job 5 of the wind back end: the ULS member check results of a load case read from the HDF5 file the
+/// The wind back end: the ULS member check results of a load case read from the HDF5 file the
 /// code check writes.
 /// </summary>
 public class UlsHdf5ResultsTests : IDisposable
