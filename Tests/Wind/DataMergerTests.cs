@@ -4,7 +4,7 @@ using MELVENIX.Sesam.Wind.NewDataMerger.Wind;
 namespace Tests.Wind;
 
 /// <summary>
-/// Job 2 of the wind back end: a wind time series merged into the Sestra load file that Wajac wrote.
+/// The wind back end: a wind time series merged into the Sestra load file that Wajac wrote.
 /// </summary>
 public class DataMergerTests : IDisposable
 {
@@ -105,7 +105,7 @@ public class FileNameTests
 }
 
 /// <summary>
-/// Job 2 of the wind back end: a seismic acceleration series merged into the load file as prescribed
+/// The wind back end: a seismic acceleration series merged into the load file as prescribed
 /// support motions (BNDISPL cards).
 /// </summary>
 public class SeismicMergerTests : IDisposable
