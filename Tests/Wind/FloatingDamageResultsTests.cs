@@ -12,7 +12,7 @@ using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
 namespace Tests.Wind;
 
 /// <summary>
-/// Job 5 of the wind back end, floating structures: the workspace handed to the accumulation, the
+/// The wind back end, floating structures: the workspace handed to the accumulation, the
 /// accumulated and per-load-case damage of a hot spot as report rows and text reports, and the
 /// element screening damage packed for the results viewer.
 /// </summary>
