@@ -5,7 +5,7 @@ using SesamWindModel;
 namespace Tests.Wind;
 
 /// <summary>
-/// Job 3 of the wind back end: the input files of the analysis programs for one load case, from the
+/// The wind back end: the input files of the analysis programs for one load case, from the
 /// templates that ship with the program, and the checks that refuse a bad one.
 /// </summary>
 public class InputCreatorTests : IDisposable
