@@ -11,7 +11,7 @@ using SesamWindModel;
 namespace Tests.Wind;
 
 /// <summary>
-/// Job 4 of the wind back end: a load case's simulation project file and run results (through the results
+/// The wind back end: a load case's simulation project file and run results (through the results
 /// library's stand-in) become its SIN results file, through 145's conversion chain; one member end's loads
 /// become an interface file.
 /// </summary>
