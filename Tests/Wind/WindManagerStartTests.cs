@@ -3,7 +3,7 @@ using Tests.Host;
 namespace Tests.Wind;
 
 /// <summary>
-/// Job 1 of the wind back end: the start takes the switches of Args and a workspace, and runs nothing
+/// The wind back end: the start takes the switches of Args and a workspace, and runs nothing
 /// before the wind licence check passes.
 /// </summary>
 public class WindManagerStartTests : IDisposable
