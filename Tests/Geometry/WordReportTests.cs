@@ -90,7 +90,7 @@ public class WordReportTests
         var table = new Table(tables, "RaoTable") { Source = rao, ItemsSource = "Rows", Title = "Heave RAO" };
         table.GenerateAllColumns();
         var workspaces = DispatchProxy.Create<IWorkspaceService, CurrentWorkspace>();
-        ((CurrentWorkspace)(object)workspaces).Workspace = workspace;
+        ((CurrentWorkspace)workspaces).Workspace = workspace;
         return (workspace, workspaces, table);
     }
 
