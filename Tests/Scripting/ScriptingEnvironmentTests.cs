@@ -21,7 +21,7 @@ public class ScriptingEnvironmentTests
         var workspace = new Workspace { Name = "Ws" };
         var plot = new Plot(workspace, "Rao");
         var workspaces = DispatchProxy.Create<IWorkspaceService, WordReportTests.CurrentWorkspace>();
-        ((WordReportTests.CurrentWorkspace)(object)workspaces).Workspace = workspace;
+        ((WordReportTests.CurrentWorkspace)workspaces).Workspace = workspace;
         var scripting = new ScriptingService(new QuantityProvider());
         scripting.AddGlobalObject(new ScriptingEnvironment(null, workspaces, null, null));
 
