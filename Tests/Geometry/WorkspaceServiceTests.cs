@@ -25,7 +25,7 @@ public sealed class WorkspaceServiceTests : IDisposable
         var plot = new Plot(service.GetCurrentWorkspace() as Workspace, "Rao") { Title = "Heave" };
 
         plot.Title = "Pitch";
-        var undo = ((IWorkspace)service.GetCurrentWorkspace()).GetUndoRedoService();
+        var undo = service.GetCurrentWorkspace().GetUndoRedoService();
         undo.Undo();
         var afterUndo = plot.Title;
         undo.Redo();
