@@ -99,7 +99,7 @@ public sealed class ResultsGroup
 
     [JsonIgnore] public ResultsRun Run { get; private set; }
     [JsonIgnore] public int Dimensions => Math.Max(1, Axes.Count);
-    [JsonIgnore] public uint DataPointCount => (uint)Variables.Select(v => v.PointCount).DefaultIfEmpty(0u).Max();
+    [JsonIgnore] public uint DataPointCount => Variables.Select(v => v.PointCount).DefaultIfEmpty(0u).Max();
     [JsonIgnore] public ResultsAxis Primary => Axes.FirstOrDefault();
 
     internal void Attach(ResultsRun run)
@@ -243,7 +243,7 @@ public sealed class ResultsOutputGroup
     public List<ResultsVariable> Variables = new();
 
     public string DataFilePath => System.IO.Path.Combine(Path, ResultsFile.FileName);
-    public uint DataPointCount => (uint)Variables.Select(v => v.PointCount).DefaultIfEmpty(0u).Max();
+    public uint DataPointCount => Variables.Select(v => v.PointCount).DefaultIfEmpty(0u).Max();
 
     public ResultsVariable Variable(string name) =>
         Variables.FirstOrDefault(v => v.Name == name) ?? throw new ArgumentException($"The output group '{Name}' has no variable '{name}'.");
