@@ -247,7 +247,7 @@ namespace PropertyTools.Wpf
     {
         public DataGrid Owner { get; } = owner;
 
-        protected IList List => Owner.ItemsSource as IList;
+        protected IList List => Owner.ItemsSource;
 
         protected virtual int GetItemIndex(CellRef cell) => GetItemsSourceIndex(Owner.ItemsInRows ? cell.Row : cell.Column);
 
