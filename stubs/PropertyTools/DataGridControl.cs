@@ -136,7 +136,7 @@ namespace PropertyTools.Wpf
             CollectionView = ItemsSource == null ? null : CollectionViewSource.GetDefaultView(ItemsSource);
             if (CollectionView is ListCollectionView lcv && CustomSort != null) lcv.CustomSort = CustomSort;
             Operator = CreateOperator();
-            if (AutoGenerateColumns && ItemsInRows && ColumnDefinitions.Count == 0 && TypeHelper.GetItemType((IEnumerable)ItemsSource) is { } t && !TypeHelper.IsIListIList(ItemsSource))
+            if (AutoGenerateColumns && ItemsInRows && ColumnDefinitions.Count == 0 && TypeHelper.GetItemType(ItemsSource) is { } t && !TypeHelper.IsIListIList(ItemsSource))
             {
                 foreach (PropertyDescriptor pd in TypeDescriptor.GetProperties(t))
                 {
