@@ -17,8 +17,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             }
 
             var fileMap = new ExeConfigurationFileMap { ExeConfigFilename = configFilePath };
-            var configuration = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
-            return configuration;
+            return ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
         }
     }
 }
