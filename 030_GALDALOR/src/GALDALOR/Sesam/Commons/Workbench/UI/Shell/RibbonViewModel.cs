@@ -232,7 +232,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
         var rootDirectory = Path.GetDirectoryName(addInsFile.FilePath);
         // Each add-in file gets its own tab. All of these tabs share the name "AddInsTab", the
         // same localized label and key tip "A", so they can only be told apart by position.
-        var t = new TabViewModel("AddInsTab")
+        var tab = new TabViewModel("AddInsTab")
         {
           Label = this.GetLocalizedString(RibbonViewModel.LocalizationKeys.AddIns),
           KeyTipAccessText = "A"
@@ -240,12 +240,12 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 
         foreach (var menu in addInsFile.Menus)
         {
-          var g = new GroupViewModel(menu.Header)
+          var group = new GroupViewModel(menu.Header)
           {
             Label = menu.Header
           };
 
-          t.Groups.Add(g);
+          tab.Groups.Add(group);
           
           foreach (var item in menu.Items)
           {
@@ -276,7 +276,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
               }
 
               var keyGesture = new KeyGesture(key, modifier);
-              var b = new ButtonViewModel(item.Header)
+              var button = new ButtonViewModel(item.Header)
               {
                 Label = item.Header,
                 Command = new DelegateCommand(() => this.ExecuteAddIn(cmd), () => this.CanExecuteAddIn(cmd)),
@@ -285,7 +285,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
                 InputGestureText = keyGesture.DisplayString
               };
 
-              g.Items.Add(b);
+              group.Items.Add(button);
             }
             catch (Exception x) // ignore invalid add-in item
             {
@@ -296,9 +296,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 
         // A tab is added only if the add-in declared at least one menu. A menu whose items all
         // failed still counts, so its tab appears with an empty group.
-        if (t.Groups.Any())
+        if (tab.Groups.Any())
         {
-          this.Tabs.Add(t);
+          this.Tabs.Add(tab);
         }
       }
     }
