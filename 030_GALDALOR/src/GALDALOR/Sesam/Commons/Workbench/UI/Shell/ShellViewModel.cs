@@ -321,9 +321,9 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
 
         private ViewSetting GetActiveViewSettings()
         {
-            var x = viewManager.ActiveDocument as IViewSettingsProvider;
-            if (x != null) {
-                return x.ViewSettings;
+            var viewSettingsProvider = viewManager.ActiveDocument as IViewSettingsProvider;
+            if (viewSettingsProvider != null) {
+                return viewSettingsProvider.ViewSettings;
             }
             return null;
         }
