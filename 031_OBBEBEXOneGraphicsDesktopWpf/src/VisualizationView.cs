@@ -605,7 +605,7 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
             this.headLight.Direction = camera.LookDirection;
 
             // Update the coordinate system viewport.
-            var camera2 = new PerspectiveCamera();
+            var axisCamera = new PerspectiveCamera();
             var cameraDirection = camera.LookDirection;
             // Only the direction of the main camera is copied, not its distance or position. This
             // way the axis view keeps a fixed size while the user zooms.
@@ -614,14 +614,14 @@ namespace OBBEBEX.One.Graphics.Desktop.Wpf
             // The axis camera sits 30 units from the origin and looks back at it. For example, a
             // look direction of (0, 0, -5) becomes (0, 0, -1), then (0, 0, -30), and the position
             // becomes (0, 0, 30).
-            camera2.LookDirection = cameraDirection * 30;
-            camera2.Position = new Point3D(0, 0, 0) - camera2.LookDirection;
+            axisCamera.LookDirection = cameraDirection * 30;
+            axisCamera.Position = new Point3D(0, 0, 0) - axisCamera.LookDirection;
 
             // The up vector is shared with the main camera, so the axis view rolls together with
             // the model.
-            camera2.UpDirection = camera.UpDirection;
+            axisCamera.UpDirection = camera.UpDirection;
 
-            this.coordinateSystemViewport.Camera = camera2;
+            this.coordinateSystemViewport.Camera = axisCamera;
         }
 
         /// <summary>Updates the cut planes.</summary>
