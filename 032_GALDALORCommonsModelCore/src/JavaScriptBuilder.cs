@@ -105,14 +105,14 @@ namespace GALDALOR.Commons.ModelCore
 
                         // Counts the items appended so far, so each appended item gets its own
                         // index for the property statements that follow it.
-                        int null_count = 0;
+                        int appendedCount = 0;
                         foreach (object item in newItems)
                         {
                             string script;
                             int itemIndex;
                             if (isInsert)
                             {
-                                script = BuildMethodCallStatement(variables, parent, propertyName, "Insert", new[] { (object)currentIndex, item });
+                                script = BuildMethodCallStatement(variables, parent, propertyName, "Insert", new[] { currentIndex, item });
                                 itemIndex = currentIndex;
                                 currentIndex++;
                             }
@@ -131,8 +131,8 @@ namespace GALDALOR.Commons.ModelCore
                                 // Appended items take consecutive indices from newStartingIndex,
                                 // so newStartingIndex must be the index of the first appended
                                 // item.
-                                itemIndex = newStartingIndex + null_count;
-                                null_count++;
+                                itemIndex = newStartingIndex + appendedCount;
+                                appendedCount++;
                             }
 
                             buffer.AppendLine(script);
@@ -242,7 +242,7 @@ namespace GALDALOR.Commons.ModelCore
                         {
                            return BuildMethodCallStatement(variables, parent, propertyName, "Add", new[] { item });
                         }
-                        return BuildMethodCallStatement(variables, parent, propertyName, "Insert", new[] { (object)newStartingIndex, item });
+                        return BuildMethodCallStatement(variables, parent, propertyName, "Insert", new[] { newStartingIndex, item });
                     }
 
                 case NotifyCollectionChangedAction.Remove:
@@ -389,7 +389,7 @@ namespace GALDALOR.Commons.ModelCore
                 case NotifyCollectionChangedAction.Add:
                     // There is only one at a time.
                     var item = newItems[0];
-                    return BuildMethodCallStatement(variables, parent, propertyName, "Insert", new[] { (object)newStartingIndex, item });
+                    return BuildMethodCallStatement(variables, parent, propertyName, "Insert", new[] { newStartingIndex, item });
 
                 case NotifyCollectionChangedAction.Remove:
                     // There is only one at a time.
