@@ -125,8 +125,8 @@ namespace GALDALOR.Commons.ModelCore
                     // The index is clamped to the current count, so a stale index past the end
                     // appends instead of throwing; for example, old index 7 on a list of 5 inserts
                     // at 5.
-                    var index1 = Math.Min(this.OldStartingIndex, Target.Count);
-                    var oldIndex = index1;
+                    var restoreIndex = Math.Min(this.OldStartingIndex, Target.Count);
+                    var oldIndex = restoreIndex;
                     foreach (var item in OldItems)
                     {
                         Target.InsertItem(oldIndex++, item);
@@ -137,15 +137,15 @@ namespace GALDALOR.Commons.ModelCore
                     return new ReferentialListChangeUndoRedoAction<T>(
                         (ReferentialList<T>)this.Target, 
                         NotifyCollectionChangedAction.Add, 
-                        this.OldItems, null, index1, -1, this.Command, variableBindings);
+                        this.OldItems, null, restoreIndex, -1, this.Command, variableBindings);
                 case NotifyCollectionChangedAction.Replace:
                     // Replace is undone by writing the old items back over the same slots; the
                     // clamp keeps a stale index from starting past the end.
-                    var index2 = Math.Min(OldStartingIndex, this.Target.Count);
-                    var oldIndex2 = index2;
+                    var replaceIndex = Math.Min(OldStartingIndex, this.Target.Count);
+                    var slotIndex = replaceIndex;
                     foreach (var item in OldItems)
                     {
-                        Target.SetItem(oldIndex2++, item);
+                        Target.SetItem(slotIndex++, item);
                     }
 
                     // New and old items swap places, so running this action later writes the new
@@ -156,7 +156,7 @@ namespace GALDALOR.Commons.ModelCore
                         this.OldItems, 
                         this.NewItems, 
                         this.NewStartingIndex, 
-                        index2, 
+                        replaceIndex, 
                         this.Command, 
                         variableBindings);
 
