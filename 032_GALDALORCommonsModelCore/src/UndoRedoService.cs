@@ -384,7 +384,7 @@ namespace GALDALOR.Commons.ModelCore
                         {
                             if (this.journalService != null)
                             {
-                                this.journalService.Append((IEnumerable<string>)undoCommands);  
+                                this.journalService.Append(undoCommands);  
                             }
                         }
                     }
