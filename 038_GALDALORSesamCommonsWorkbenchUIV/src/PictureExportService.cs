@@ -72,8 +72,8 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.Wpf
       Viewport3D viewport3D = new Viewport3D {
         Camera = camera
       };
-      ((UIElement)viewport3D).Measure(new System.Windows.Size(800, 800));
-      ((UIElement)viewport3D).Arrange(new Rect(0, 0, 800, 800));
+      viewport3D.Measure(new System.Windows.Size(800, 800));
+      viewport3D.Arrange(new Rect(0, 0, 800, 800));
 
       Model3DGroup group = new Model3DGroup();
       // The directional light follows the camera's look direction, lighting the model from the
