@@ -440,7 +440,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                         jnlWorkflowBuilder.GetElementScreeningMethod(),
                         jnlWorkflowBuilder.GetSectorMethod(),
                         jnlWorkflowBuilder.GetTimeHistoryDirective(),
-                        ((PostProcessingAnalysisOptions)executionOptions!).WorkingDirectory,
+                        executionOptions!.WorkingDirectory,
                         weldNormalLineDefinitions);
                     // The observers are attached after SetProperties and before the network is
                     // defined. They are only recording instances when the JNL requested
@@ -470,7 +470,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                 {
                     foreach (var nd in screeningPostProcessingWorkflow.OfType<ElementFatigueCheckNode>())
                     {
-                        nd.WorkingDirectory = ((PostProcessingAnalysisOptions)executionOptions!).WorkingDirectory;
+                        nd.WorkingDirectory = executionOptions!.WorkingDirectory;
                         nd.PrincipalStressHistoryObserver = principalStressObserver;
                         nd.StressRangeObserver = stressRangeObserver;
                     }
@@ -534,7 +534,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                 IReadOnlyDictionary<(int Element, int Checkpoint), Workflow.Sestra.Fatigue.StressRangeEntry>? accumulatedStressRanges =
                     (stressRangeObserver as RecordingStressRangeObserver)?.GetAccumulatedStressRangeEntries();
                 var intermediateWriter = ResultWriterIntermediateFactory.Create(analysisDataOutputOptions, textFileFormat, csvSeparator);
-                intermediateWriter.Write(((PostProcessingAnalysisOptions)executionOptions!).WorkingDirectory,
+                intermediateWriter.Write(executionOptions!.WorkingDirectory,
                     elementScreeningMethod, DirectionStatisticsMethod.Miner, accumulatedStressHistories, accumulatedStressRanges);
             }
 
@@ -673,7 +673,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Fatigue
                 SelectedElements = selectedElements.ToArray(),
                 CacheDisplacementsOnDisk = executionOptions!.DisplacementOnDisk,
                 ValidElementTypes = validElementTypes,
-                SestraPath = ((PostProcessingAnalysisOptions)executionOptions).SestraPath
+                SestraPath = executionOptions.SestraPath
             };
 
             IAnalysisNetworkNode displacementProviderAndInput;
