@@ -136,7 +136,7 @@ public class UlsRun : PostProcessingRun, IProvideWorkProgressInfo
     {
         // Check license for running ULS analysis
         CheckLicense("MELVENIX-RP-C201");
-        if (((PostProcessingAnalysisOptions)executionOptions).Reconstruction)
+        if (executionOptions.Reconstruction)
         {
             CheckLicense("Reconstruction");
         }
@@ -226,7 +226,7 @@ public class UlsRun : PostProcessingRun, IProvideWorkProgressInfo
     {
         // The reconstruction node is used both for reconstruction and for reading stored results.
         // Only the remaining case starts a Sestra run.
-        bool displacementConstructionWorkflow = ((PostProcessingAnalysisOptions)executionOptions).Reconstruction || executionOptions.RunFromResultsOnDisk;
+        bool displacementConstructionWorkflow = executionOptions.Reconstruction || executionOptions.RunFromResultsOnDisk;
 
         analysis = new AnalysisNetwork(DegreeOfParallelism, ct);
 
@@ -305,7 +305,7 @@ public class UlsRun : PostProcessingRun, IProvideWorkProgressInfo
                 LoadFilePath = loadFile,
                 SelectedElements = [.. selectedElements],
                 WorkingDirectory = WorkingDirectory,
-                SestraPath = ((PostProcessingAnalysisOptions)executionOptions).SestraPath
+                SestraPath = executionOptions.SestraPath
             };
             await analysis!.PostMessageAsync(elementInput);
         }
@@ -319,7 +319,7 @@ public class UlsRun : PostProcessingRun, IProvideWorkProgressInfo
             ModelFile = femFilePath,
             CapacityModels = [.. modelLoader.GetBucklingModels(bucklingModel)],
             YieldModel = yieldModel,
-            NumberOfProcessingThreads = ((PostProcessingAnalysisOptions)executionOptions).DegreeOfParallelism,
+            NumberOfProcessingThreads = executionOptions.DegreeOfParallelism,
             NumberOfReconstructionThreads = NumberOfReconstructionThreads,
         };
         SetReconstructionProperties(reconstructionInput, ulsAnalysisSpecification);
