@@ -153,8 +153,8 @@ namespace GALDALOR.Commons.ModelCore
                             // index.
                             const string operandFormat = "{0}[{1}].{2}";
                                         string operand = string.Format(CultureInfo.InvariantCulture, operandFormat, propertyName, itemIndex, propertyInfo.Name);
-                                        string script2 = ChangeProperty(parent, operand, itemValue, variables);
-                                        buffer.AppendLine(script2);
+                                        string propertyScript = ChangeProperty(parent, operand, itemValue, variables);
+                                        buffer.AppendLine(propertyScript);
                                     }
                                 }
                             }
