@@ -54,8 +54,8 @@ public class WindLoadsWriter
                 }
 
                 streamWriter.WriteLine(writeAsBndispl
-                    ? GetBnDisplCard(outputNodeNumber, windLoad, c => Helpers.DoubleToString(c, 0.000000000001))
-                    : GetBnLoadCard(outputNodeNumber, windLoad, c => Helpers.DoubleToString(c, 0.000000000001)));
+                    ? GetBnDisplCard(outputNodeNumber, windLoad, c => Helpers.DoubleToString(c, Constants.ToleranceFilterWhenWritingToFile))
+                    : GetBnLoadCard(outputNodeNumber, windLoad, c => Helpers.DoubleToString(c, Constants.ToleranceFilterWhenWritingToFile)));
             }
         }
         catch (Exception e)
@@ -101,7 +101,7 @@ public class WindLoadsWriter
     {
         // Values at or below 1e-12 in size count as zero, the same threshold used for formatting
         // the numbers.
-        return windBnloadCard.TimeRecord.Record.Any(value => Math.Abs(value) > 0.000000000001);
+        return windBnloadCard.TimeRecord.Record.Any(value => Math.Abs(value) > Constants.ToleranceFilterWhenWritingToFile);
     }
 
     /// <summary>
