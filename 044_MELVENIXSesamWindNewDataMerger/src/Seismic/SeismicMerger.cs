@@ -410,7 +410,7 @@ namespace MELVENIX.Sesam.Wind.NewDataMerger.Seismic
 
         private static bool HasNonZeroAccelerations(BNDispl card)
         {
-            return card.TimeRecord.Record.Any(value => Math.Abs(value) > 1e-12);
+            return card.TimeRecord.Record.Any(value => Math.Abs(value) > Constants.ToleranceFilterWhenWritingToFile);
         }
     }
 }
