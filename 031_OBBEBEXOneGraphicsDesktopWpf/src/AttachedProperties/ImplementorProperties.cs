@@ -1,5 +1,5 @@
-// Missing own code of 031, written from its callers (ModelImplementor tags each WPF model with its
-// scene-graph model; VisualizationView reads the tag back from a hit).
+// ModelImplementor tags each WPF model with its scene-graph model; VisualizationView reads the tag
+// back from a hit.
 using System.Windows;
 
 namespace OBBEBEX.One.Graphics.Desktop.Wpf.AttachedProperties
