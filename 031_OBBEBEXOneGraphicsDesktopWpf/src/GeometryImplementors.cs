@@ -1,5 +1,5 @@
-// Missing own code of 031, written from its callers (MeshGeometryModelImplementor, LineModelImplementor,
-// PointModelImplementor): the WPF implementors of mesh, line and point geometries.
+// The WPF implementors of mesh, line and point geometries, used by MeshGeometryModelImplementor,
+// LineModelImplementor and PointModelImplementor.
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using Point3D = OBBEBEX.One.Geometry.Point3D;
