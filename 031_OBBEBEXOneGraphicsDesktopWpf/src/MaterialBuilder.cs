@@ -1,4 +1,4 @@
-// Missing own code of 031, written from its callers (the mesh model implementors' default materials).
+// The mesh model implementors' default materials.
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 
