@@ -1,6 +1,6 @@
-// Missing own code of 031, written from its callers (ExtrusionSetModelImplementor, PipeSetModelImplementor):
-// builds the triangles of extruded sections and of pipes. Normals are left to WPF, which computes
-// them from the triangles when none are given.
+// Builds the triangles of extruded sections and of pipes, for ExtrusionSetModelImplementor and
+// PipeSetModelImplementor. Normals are left to WPF, which computes them from the triangles when none
+// are given.
 using Point = OBBEBEX.One.Geometry.Point;
 using Point3D = OBBEBEX.One.Geometry.Point3D;
 using Vector3D = OBBEBEX.One.Geometry.Vector3D;
