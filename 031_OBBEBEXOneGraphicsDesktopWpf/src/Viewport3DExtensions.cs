@@ -1,5 +1,5 @@
-// Missing own code of 031, written from its callers (VisualizationView hit tests and exports, 038's
-// picture export): hit tests, bitmaps and picture files of a Viewport3D.
+// Hit tests, bitmaps and picture files of a Viewport3D, used by VisualizationView's hit tests and
+// exports and by the picture export.
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
