@@ -1,5 +1,5 @@
-// Missing own code of 031 (the factory 031's VisualizationView and 038's picture export create),
-// written from its implementors: it makes the WPF implementor of each scene-graph object.
+// The factory that VisualizationView and the picture export create: it makes the WPF implementor of
+// each scene-graph object.
 using System.Windows;
 using System.Windows.Threading;
 
