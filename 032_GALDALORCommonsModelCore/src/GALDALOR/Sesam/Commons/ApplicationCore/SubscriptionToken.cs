@@ -1,4 +1,4 @@
-// Missing own class of this namespace, written from its callers (IEventAggregator, EventAggregator).
+// Used by IEventAggregator and EventAggregator.
 namespace GALDALOR.Sesam.Commons.ApplicationCore;
 
 /// <summary>Identifies one subscription of an event aggregator to a message type.</summary>
