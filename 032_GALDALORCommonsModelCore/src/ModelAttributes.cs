@@ -1,5 +1,4 @@
-// Missing own classes of this namespace, written from their callers (the script builders, the
-// JavaScript export and the concepts that carry them).
+// Used by the script builders, the JavaScript export and the concepts that carry them.
 namespace GALDALOR.Commons.ModelCore
 {
     /// <summary>Whether a property is recorded in scripts and written by the script export.</summary>
