@@ -1,5 +1,4 @@
-// Missing own class of this namespace, written from its callers (ObservableTable, the table undo
-// action and the script builders).
+// Used by ObservableTable, the table undo action and the script builders.
 using System.ComponentModel;
 
 namespace GALDALOR.Commons.ModelCore
