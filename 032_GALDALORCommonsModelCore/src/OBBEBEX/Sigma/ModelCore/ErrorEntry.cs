@@ -1,5 +1,4 @@
-// Missing own class of this namespace, written from its callers (ErrorsContainer, the status and
-// property grid views).
+// Used by ErrorsContainer and the status and property grid views.
 namespace OBBEBEX.Sigma.ModelCore
 {
     /// <summary>One validation message with its severity.</summary>
