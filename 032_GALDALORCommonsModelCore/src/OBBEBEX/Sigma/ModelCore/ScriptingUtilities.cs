@@ -1,5 +1,5 @@
-// Missing own classes of this namespace, written from their callers (the undo actions, the relational
-// lists and the concepts): which objects a script refers to by variable name, and binding those names.
+// Which objects a script refers to by variable name, and binding those names; used by the undo
+// actions, the relational lists and the concepts.
 using GALDALOR.Commons.ModelCore;
 
 namespace OBBEBEX.Sigma.ModelCore
