@@ -1,5 +1,4 @@
-// Missing own class of this namespace, written from its callers (the serializers, the script type
-// names, 014's capacity model).
+// Used by the serializers, the script type names and the capacity model.
 namespace OBBEBEX.Sigma.ModelCore
 {
     /// <summary>The type whose name a class is serialized and scripted under.</summary>
