@@ -1,5 +1,5 @@
-// Missing own class of this namespace, written from its callers (ValidatableObject, UndoableObject and
-// the concepts of 060): raises PropertyChanged and stores property values.
+// Raises PropertyChanged and stores property values; used by ValidatableObject, UndoableObject and
+// the concepts.
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
