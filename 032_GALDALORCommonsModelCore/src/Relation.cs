@@ -1,5 +1,4 @@
-// Missing own classes of this namespace, written from their callers (the relational lists, the script
-// builders): how an object is held by its parent.
+// How an object is held by its parent; used by the relational lists and the script builders.
 namespace GALDALOR.Commons.ModelCore
 {
     /// <summary>How an object is held by its parent (the target).</summary>
