@@ -1,5 +1,5 @@
-// Missing own classes of this namespace, written from their callers (the composite concepts of 060,
-// the script builders): lists whose items are children of, or references held by, the list's owner.
+// Lists whose items are children of, or references held by, the list's owner; used by the composite
+// concepts and the script builders.
 using System.Collections.Specialized;
 
 namespace GALDALOR.Commons.ModelCore
