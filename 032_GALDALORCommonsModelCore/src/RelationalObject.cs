@@ -1,5 +1,5 @@
-// Missing own class of this namespace, written from its callers (ScriptableObject, the relational
-// lists, the concepts of 060): an object that knows its parent, its children and who refers to it.
+// An object that knows its parent, its children and who refers to it; used by ScriptableObject, the
+// relational lists and the concepts.
 namespace GALDALOR.Commons.ModelCore
 {
     public abstract class RelationalObject : UndoableObject, IRelationalObject, IReferencable<Guid>
