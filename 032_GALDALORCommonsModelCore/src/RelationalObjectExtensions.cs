@@ -1,5 +1,4 @@
-// Missing own class of this namespace, written from its callers (the concepts and services of 060,
-// 105, 117): walks the parent/child tree of relational objects.
+// Walks the parent/child tree of relational objects, for the concepts and services.
 namespace GALDALOR.Commons.ModelCore
 {
     public static class RelationalObjectExtensions
