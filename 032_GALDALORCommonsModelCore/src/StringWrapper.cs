@@ -1,5 +1,5 @@
-// Missing own class of this namespace, written from its callers (Reference<T>, the scripting
-// environment's DeferredReference): a path that becomes a reference when assigned.
+// A path that becomes a reference when assigned; used by Reference<T> and the scripting
+// environment's DeferredReference.
 namespace GALDALOR.Commons.ModelCore
 {
     /// <summary>A path string that converts implicitly to a deferred <see cref="Reference{T}"/>.</summary>
