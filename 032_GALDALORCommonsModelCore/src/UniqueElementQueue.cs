@@ -1,4 +1,4 @@
-// Missing own class of this namespace, written from its callers (the notification workers).
+// Used by the notification workers.
 namespace GALDALOR.Commons.ModelCore
 {
     /// <summary>A thread-safe first-in first-out queue that holds each element at most once.</summary>
