@@ -1,5 +1,4 @@
-// Missing own class of this namespace, written from its caller (025 FaultedEventArgsExtensions): a
-// failure of a task, carrying the scope it ran in.
+// A failure of a task, carrying the scope it ran in; used by FaultedEventArgsExtensions.
 using System;
 
 namespace OBBEBEX.One.TaskExecution.ExecutionModel
