@@ -39,9 +39,7 @@ public static class FiniteElementModelHelpers
     {
         // Integer division gives full blocks only, e.g. 2500 items with 1024 per block gives 2. A
         // zero maxNumberOfDataInMemory throws DivideByZeroException.
-        int iNumberOfBlocks = numberOfDataTypes / maxNumberOfDataInMemory;
-
-        return iNumberOfBlocks;
+        return numberOfDataTypes / maxNumberOfDataInMemory;
     }
 
     /*!
@@ -52,9 +50,7 @@ public static class FiniteElementModelHelpers
     {
         // Remainder after the full blocks, e.g. 2500 % 1024 = 452. Together with GetNumberOfBlocks
         // this covers every item.
-        int iNumberOfEntriesLeft = numberOfDataTypes % maxNumberOfDataInMemory;
-
-        return iNumberOfEntriesLeft;
+        return numberOfDataTypes % maxNumberOfDataInMemory;
     }
 
     public static IElementStressResultSpecification GetFiniteElementResultSpecification(int elementNumber, int resultCaseId, IFiniteElementModel finiteElementModel)
