@@ -117,11 +117,10 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     if (list.Count == 1) jptype[0] = -3;
                     ElemAtNode.TryGetValue(NODE2, out List<int> list2);
                     if (list2.Count == 1) jptype[1] = -3;
-                    var key2 = key;
 
-                    if (!ElmtJSTA.ContainsKey(key2))
+                    if (!ElmtJSTA.ContainsKey(key))
                     {
-                        ElmtJSTA.Add(new KeyValuePair<int, int[]>(key2, jptype));
+                        ElmtJSTA.Add(new KeyValuePair<int, int[]>(key, jptype));
                     }
 
                 }
@@ -909,10 +908,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     }
                 }
 
-                var key2 = ISCON;
-                if (!JointID.ContainsKey(key2))
+                if (!JointID.ContainsKey(ISCON))
                 {
-                    JointID.Add(new KeyValuePair<int, int[]>(key2, value));
+                    JointID.Add(new KeyValuePair<int, int[]>(ISCON, value));
                 }
 
             }
@@ -3201,10 +3199,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         var lists = GetElementListofConceptBeam(ISCON, SCONCEPT, SCONMESH);
                         foreach (var list in lists)
                         {
-                            var key2 = list;
-                            if (!ELMT_SCONMAP.ContainsKey(key2))
+                            if (!ELMT_SCONMAP.ContainsKey(list))
                             {
-                                ELMT_SCONMAP.Add(new KeyValuePair<int, int>(key2, ISCON));
+                                ELMT_SCONMAP.Add(new KeyValuePair<int, int>(list, ISCON));
                             }
                         }
 
@@ -3226,10 +3223,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     for (var j = 2; j <= ICount + 1; j++)
                     {
                         var ieMM = data[j];
-                        var key2 = ieMM;
-                        if (!ELMT_ChildSCONMAP.ContainsKey(key2))
+                        if (!ELMT_ChildSCONMAP.ContainsKey(ieMM))
                         {
-                            ELMT_ChildSCONMAP.Add(new KeyValuePair<int, int>(key2, key));
+                            ELMT_ChildSCONMAP.Add(new KeyValuePair<int, int>(ieMM, key));
                         }
                     }
                 }
@@ -3250,18 +3246,16 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     {
                         var lists = GetElementListofConceptBeam(ISCON, SCONCEPT, SCONMESH);
 
-                        var key2 = ISCON;
-                        if (!ISCON_ELMT_List_SCONMAP.ContainsKey(key2))
+                        if (!ISCON_ELMT_List_SCONMAP.ContainsKey(ISCON))
                         {
-                            ISCON_ELMT_List_SCONMAP.Add(new KeyValuePair<int, List<int>>(key2, lists));
+                            ISCON_ELMT_List_SCONMAP.Add(new KeyValuePair<int, List<int>>(ISCON, lists));
                         }
                     }
                     else
                     {
-                        var key2 = ISCON;
-                        if (!ChildISCON_parent.ContainsKey(key2))
+                        if (!ChildISCON_parent.ContainsKey(ISCON))
                         {
-                            ChildISCON_parent.Add(new KeyValuePair<int, int>(key2, R3));
+                            ChildISCON_parent.Add(new KeyValuePair<int, int>(ISCON, R3));
                         }
                     }
                 }
