@@ -66,15 +66,15 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     var node1 = data[3];
                     var node2 = data[4];
 
-                    if (ElmtatNode.TryGetValue(node1, out List<int> list))
+                    if (ElmtatNode.TryGetValue(node1, out List<int> elementsAtNode1))
                     {
-                        list.Add(key);
-                        ElmtatNode[node1] = list;
+                        elementsAtNode1.Add(key);
+                        ElmtatNode[node1] = elementsAtNode1;
                     }
-                    if (ElmtatNode.TryGetValue(node2, out List<int> list2))
+                    if (ElmtatNode.TryGetValue(node2, out List<int> elementsAtNode2))
                     {
-                        list2.Add(key);
-                        ElmtatNode[node2] = list2;
+                        elementsAtNode2.Add(key);
+                        ElmtatNode[node2] = elementsAtNode2;
                     }
                 }
             }
@@ -111,12 +111,12 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         jptype[0] = 0;
                         jptype[1] = 0;
                     }
-                    ElemAtNode.TryGetValue(NODE1, out List<int> list);
+                    ElemAtNode.TryGetValue(NODE1, out List<int> elementsAtNode1);
                     // An end touched by only one element is a free end (-3). This overrides the
                     // pipe/non-pipe status.
-                    if (list.Count == 1) jptype[0] = -3;
-                    ElemAtNode.TryGetValue(NODE2, out List<int> list2);
-                    if (list2.Count == 1) jptype[1] = -3;
+                    if (elementsAtNode1.Count == 1) jptype[0] = -3;
+                    ElemAtNode.TryGetValue(NODE2, out List<int> elementsAtNode2);
+                    if (elementsAtNode2.Count == 1) jptype[1] = -3;
 
                     if (!ElmtJSTA.ContainsKey(key))
                     {
@@ -1826,7 +1826,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     var csb = data[4];
                     if (ICPX == 0)
                     {
-                        var value0 = new double[] {
+                        var displacements = new double[] {
                 data[5],
                   data[6],
                   data[7],
@@ -1835,18 +1835,18 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                   data[10]};
                         if (ILC == ibeload && Inode == node)
                         {
-                            return value0;
+                            return displacements;
                         }
                     }
                     else
                     {
-                        var value0 = new double[] {
+                        var displacements = new double[] {
                 data[5],data[6],data[7],data[8],data[9],data[10],
                 data[11],data[12], data[13],data[14],data[15],data[16]
                 };
                         if (ILC == ibeload && Inode == node)
                         {
-                            return value0;
+                            return displacements;
                         }
 
                     }
@@ -3197,11 +3197,11 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     if (R3 == 0)
                     {
                         var lists = GetElementListofConceptBeam(ISCON, SCONCEPT, SCONMESH);
-                        foreach (var list in lists)
+                        foreach (var elementId in lists)
                         {
-                            if (!ELMT_SCONMAP.ContainsKey(list))
+                            if (!ELMT_SCONMAP.ContainsKey(elementId))
                             {
-                                ELMT_SCONMAP.Add(new KeyValuePair<int, int>(list, ISCON));
+                                ELMT_SCONMAP.Add(new KeyValuePair<int, int>(elementId, ISCON));
                             }
                         }
 
@@ -3268,13 +3268,13 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             {
                 // reverse array
                 int length = f.Length;
-                double[] array3 = new double[length];
+                double[] reversed = new double[length];
                 for (int i = 0; i < length; i++)
                 {
-                    array3[i] = f[length - i - 1];
+                    reversed[i] = f[length - i - 1];
                 }
 
-                return array3;
+                return reversed;
             }
 
             // Linear interpolation of the values f in the table (x, y), extrapolated linearly outside the table
@@ -3602,7 +3602,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 return BEAMG;
             }
 
-            public static void CheckSectionType(ISifDataReader model, IDictionary<int, string> dic0, IDictionary<int, double[]> dic1, IDictionary<int, string> dic2, TextWriter logFile)
+            public static void CheckSectionType(ISifDataReader model, IDictionary<int, string> SECTType, IDictionary<int, double[]> SECTSize, IDictionary<int, string> SECTName, TextWriter logFile)
             {
                 // Section types are read in a fixed order. Because only the first entry for a
                 // group is kept, an earlier type wins over a later one for the same group id.
@@ -3623,9 +3623,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         double[] data = x.Data;
                         int nData = (int)data[0];
                         int Group = (int)data[1];
-                        if (!dic0.ContainsKey(Group))
+                        if (!SECTType.ContainsKey(Group))
                         {
-                            dic0.Add(Group, "GPIPE");
+                            SECTType.Add(Group, "GPIPE");
                         }
 
                         var value = new double[nData];
@@ -3633,9 +3633,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         {
                             value[i] = data[i];
                         }
-                        if (!dic1.ContainsKey(Group))
+                        if (!SECTSize.ContainsKey(Group))
                         {
-                            dic1.Add(Group, value);
+                            SECTSize.Add(Group, value);
                         }
                     }
                 }
@@ -3656,18 +3656,18 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         double[] data = x.Data;
                         int nData = (int)data[0];
                         int Group = (int)data[1];
-                        if (!dic0.ContainsKey(Group))
+                        if (!SECTType.ContainsKey(Group))
                         {
-                            dic0.Add(Group, "GIORH");
+                            SECTType.Add(Group, "GIORH");
                         }
                         var value = new double[nData];
                         for (int i = 0; i < nData; i++)
                         {
                             value[i] = data[i];
                         }
-                        if (!dic1.ContainsKey(Group))
+                        if (!SECTSize.ContainsKey(Group))
                         {
-                            dic1.Add(Group, value);
+                            SECTSize.Add(Group, value);
                         }
                     }
                 }
@@ -3684,18 +3684,18 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         double[] data = x.Data;
                         int nData = (int)data[0];
                         int Group = (int)data[1];
-                        if (!dic0.ContainsKey(Group))
+                        if (!SECTType.ContainsKey(Group))
                         {
-                            dic0.Add(Group, "GBOX");
+                            SECTType.Add(Group, "GBOX");
                         }
                         var value = new double[nData];
                         for (int i = 0; i < nData; i++)
                         {
                             value[i] = data[i];
                         }
-                        if (!dic1.ContainsKey(Group))
+                        if (!SECTSize.ContainsKey(Group))
                         {
-                            dic1.Add(Group, value);
+                            SECTSize.Add(Group, value);
                         }
                     }
                 }
@@ -3712,18 +3712,18 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         double[] data = x.Data;
                         int nData = (int)data[0];
                         int Group = (int)data[1];
-                        if (!dic0.ContainsKey(Group))
+                        if (!SECTType.ContainsKey(Group))
                         {
-                            dic0.Add(Group, "GLSEC");
+                            SECTType.Add(Group, "GLSEC");
                         }
                         var value = new double[nData];
                         for (int i = 0; i < nData; i++)
                         {
                             value[i] = data[i];
                         }
-                        if (!dic1.ContainsKey(Group))
+                        if (!SECTSize.ContainsKey(Group))
                         {
-                            dic1.Add(Group, value);
+                            SECTSize.Add(Group, value);
                         }
                     }
                 }
@@ -3740,18 +3740,18 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         double[] data = x.Data;
                         int nData = (int)data[0];
                         int Group = (int)data[1];
-                        if (!dic0.ContainsKey(Group))
+                        if (!SECTType.ContainsKey(Group))
                         {
-                            dic0.Add(Group, "GBARM");
+                            SECTType.Add(Group, "GBARM");
                         }
                         var value = new double[nData];
                         for (int i = 0; i < nData; i++)
                         {
                             value[i] = data[i];
                         }
-                        if (!dic1.ContainsKey(Group))
+                        if (!SECTSize.ContainsKey(Group))
                         {
-                            dic1.Add(Group, value);
+                            SECTSize.Add(Group, value);
                         }
                     }
                 }
@@ -3767,18 +3767,18 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         double[] data = x.Data;
                         int nData = (int)data[0];
                         int Group = (int)data[1];
-                        if (!dic0.ContainsKey(Group))
+                        if (!SECTType.ContainsKey(Group))
                         {
-                            dic0.Add(Group, "GPGDOW");
+                            SECTType.Add(Group, "GPGDOW");
                         }
                         var value = new double[nData];
                         for (int i = 0; i < nData; i++)
                         {
                             value[i] = data[i];
                         }
-                        if (!dic1.ContainsKey(Group))
+                        if (!SECTSize.ContainsKey(Group))
                         {
-                            dic1.Add(Group, value);
+                            SECTSize.Add(Group, value);
                         }
                     }
                 }
@@ -3794,18 +3794,18 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         double[] data = x.Data;
                         int nData = (int)data[0];
                         int Group = (int)data[1];
-                        if (!dic0.ContainsKey(Group))
+                        if (!SECTType.ContainsKey(Group))
                         {
-                            dic0.Add(Group, "GPGBOX");
+                            SECTType.Add(Group, "GPGBOX");
                         }
                         var value = new double[nData];
                         for (int i = 0; i < nData; i++)
                         {
                             value[i] = data[i];
                         }
-                        if (!dic1.ContainsKey(Group))
+                        if (!SECTSize.ContainsKey(Group))
                         {
-                            dic1.Add(Group, value);
+                            SECTSize.Add(Group, value);
                         }
                     }
                 }
@@ -3823,9 +3823,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         var data = cards[0].Data;
                         int iData = (int)data[0];
                         int IGEOMSE = (int)data[1];
-                        if (!dic2.ContainsKey(IGEOMSE))
+                        if (!SECTName.ContainsKey(IGEOMSE))
                         {
-                            dic2.Add(IGEOMSE, buff);
+                            SECTName.Add(IGEOMSE, buff);
                         }
                     }
                 }
@@ -3833,7 +3833,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
 
             public static IDictionary<int, double[]> GetMiso(List<ISifData> lsMiso)
             {
-                var miso2 = new Dictionary<int, double[]>();
+                var miso = new Dictionary<int, double[]>();
                 foreach (ISifData x in lsMiso)
                 {
                     double[] data = x.Data;
@@ -3844,12 +3844,12 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     {
                         value[i] = data[i];
                     }
-                    if (!miso2.ContainsKey(ig))
+                    if (!miso.ContainsKey(ig))
                     {
-                        miso2.Add(ig, value);
+                        miso.Add(ig, value);
                     }
                 }
-                return miso2;
+                return miso;
             }
             public static int[] GetRDNODES(List<ISifData> listRDNODES, int IRDVA)
             {
@@ -3859,9 +3859,9 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     int IRDVL = (int)data[1];
                     if (IRDVA == IRDVL)
                     {
-                        int num1 = (int)data[2];
-                        int[] nodes = new int[num1];
-                        for (int i = 0; i < num1; i++)
+                        int nodeCount = (int)data[2];
+                        int[] nodes = new int[nodeCount];
+                        for (int i = 0; i < nodeCount; i++)
                         {
                             nodes[i] = (int)data[i + 3];
                         }
