@@ -573,7 +573,7 @@ public static class UlsOnAxisNodeStressExtractionLinesAndElementLevels
 	{
 		var resultingNode = 0;
 		var result = 0.0;
-		var result2 = 0.0;
+		var sideIndicator = 0.0;
 		var distance = 0.0;
 
 		foreach (var neighbour in listOfNeighbours)
@@ -623,7 +623,7 @@ public static class UlsOnAxisNodeStressExtractionLinesAndElementLevels
 				resultingNode = gcoordNeighbour.Nodeno;
 				// The side is taken from the sign of minus the local y component. A negative local
 				// y means Right, a positive one means Left, and zero means OnAxis.
-				result2 = -vPl.Y;
+				sideIndicator = -vPl.Y;
 				// Only the in-plane part of the step length counts towards the half-width
 				// distance.
 				distance = lengthOfv;
@@ -638,9 +638,9 @@ public static class UlsOnAxisNodeStressExtractionLinesAndElementLevels
 			result = 1;
 
 		var definedSide = UlsThisModelEnums.UlsAxisSide.OnAxis;
-		if (result2 > 0)
+		if (sideIndicator > 0)
 			definedSide = UlsThisModelEnums.UlsAxisSide.Right;
-		else if (result2 < 0)
+		else if (sideIndicator < 0)
 			definedSide = UlsThisModelEnums.UlsAxisSide.Left;
 
 		// The deviation from 90 degrees [0, 90 degrees] with the cos-function on [0, 1]
