@@ -335,9 +335,9 @@ namespace MELVENIX.Sesam.SifApi.IO
             {
                 var toc = Readers[id].GetToc();
 
-                foreach (var item2 in toc)
+                foreach (var tocEntry in toc)
                 {
-                    var item = item2.Value;
+                    var item = tocEntry.Value;
 
                     IntPtr cardname = SesamDataAdminCommon.InvokeFunctionC(tocFun, item.Count, item.FirstIndex,
                         item.SecndIndex, item.ThirdIndex);
