@@ -317,7 +317,7 @@ namespace OBBEBEX.Sestra.API
         {
             // Mapping is by enum value, so new protocol values fall to the default arm and return
             // null rather than throwing.
-            return (SummaryResultType)grpcType switch
+            return grpcType switch
             {
                 SummaryResultType.MassCentre => SummaryResultTypeN.MASS_CENTRE,
                 SummaryResultType.MassMatrix => SummaryResultTypeN.MASS_MATRIX,
