@@ -80,7 +80,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                 {
                     // The key alone marks an element that still lacks properties. It is removed by
                     // external id in SetElementProperties.
-                    ElementsWithoutProperties[finiteElementId] = (byte)0; // Dummy value, we just need the key to be present in the dictionary
+                    ElementsWithoutProperties[finiteElementId] = 0; // Dummy value, we just need the key to be present in the dictionary
                 }
             }
         }
@@ -244,7 +244,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             int completed = Interlocked.Increment(ref numberOfCompletedCapacityModels);
 
             // Progress counter for checks
-            progress = (double)completed / (double)capacityModels.Length;
+            progress = (double)completed / capacityModels.Length;
             ProgressLog.Log("UlsCheck Capacity model progress", new { completed, total = capacityModels.Length, percent = progress * 0.8 });
 
             // We are done with processing this capacity model instance
@@ -289,7 +289,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             {
                 // Progress is reported only after the time-series-completed message has given the
                 // total. Steps that arrive earlier update only the counter.
-                progress = (double)completedTimeSteps / (double)timeSeriesCompletedMessage.NumberOfTimeSteps;
+                progress = (double)completedTimeSteps / timeSeriesCompletedMessage.NumberOfTimeSteps;
                 ProgressLog.Log("UlsCheck Time steps progress", new { completed = completedTimeSteps, total = timeSeriesCompletedMessage.NumberOfTimeSteps, percent = progress * 0.8 });
             }
 
