@@ -244,7 +244,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             var timeStepsCompleted = Interlocked.Increment(ref numberOfCompletedTimeSteps);
             // Progress stays 0 until the time series completed message has arrived and supplied
             // the total step count.
-            progress = timeSeriesCompletedMessage == null ? (double)0 : ((double)timeStepsCompleted) / (double)timeSeriesCompletedMessage.NumberOfTimeSteps;
+            progress = timeSeriesCompletedMessage == null ? 0 : ((double)timeStepsCompleted) / timeSeriesCompletedMessage.NumberOfTimeSteps;
 
             // Completion can be reached from this path or from OnTimeSeriesCompleted, whichever
             // comes last; the flag inside ensures one message.
@@ -315,7 +315,7 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
 
                 Interlocked.Increment(ref numberOfCompletedTimeSteps);
                 Interlocked.Increment(ref numberOfProcessedTimeSteps);
-                progress = timeSeriesCompletedMessage == null ? (double)0 : ((double)numberOfCompletedTimeSteps) / (double)timeSeriesCompletedMessage.NumberOfTimeSteps;
+                progress = timeSeriesCompletedMessage == null ? 0 : ((double)numberOfCompletedTimeSteps) / timeSeriesCompletedMessage.NumberOfTimeSteps;
             }
             // The serializer is disposed only after every buffered step has been read and
             // published.
