@@ -54,7 +54,7 @@ namespace MELVENIX.Sesam.SifApi.IO
         {
             try
             {
-                ((IDisposable) Readers[id]).Dispose();
+                Readers[id].Dispose();
                 Readers[id] = null;
                 return true;
             }

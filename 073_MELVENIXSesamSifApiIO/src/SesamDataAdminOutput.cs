@@ -49,7 +49,7 @@ namespace MELVENIX.Sesam.SifApi.IO
         {
             try
             {
-                ((IDisposable) Writers[id]).Dispose();
+                Writers[id].Dispose();
                 Writers[id] = null;
                 return true;
             }
