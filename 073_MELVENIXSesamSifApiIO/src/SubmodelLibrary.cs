@@ -21,7 +21,7 @@ public class SubmodelLibrary
         // deleted recursively at the end.
         var newSesamModelFolder = Guid.NewGuid().ToString();
         System.IO.Directory.CreateDirectory(newSesamModelFolder);
-        using (var reader = SesamDataFactory.CreateReader(newSesamModelFolder, originalModelFile) as ISifDataReader)
+        using (var reader = SesamDataFactory.CreateReader(newSesamModelFolder, originalModelFile))
         {
             reader.CreateModel();
             var newSesamFileName = Guid.NewGuid().ToString() + ".SIN";
