@@ -29,7 +29,7 @@ public abstract class ReductionNode<T> : IAnalysisNetworkNode
 
             // Not awaited, so the handler returns before the result is handled and publish errors
             // are not observed here.
-            _ = ((IEventPublisher)dataFlowOrchestrator).PublishAsync(result);
+            _ = dataFlowOrchestrator.PublishAsync(result);
             return null;
         });
 
