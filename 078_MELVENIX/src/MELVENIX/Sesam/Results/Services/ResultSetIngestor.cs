@@ -53,7 +53,7 @@ public class ResultSetIngestor : IResultSetIngestor, IResultReader
     public async Task<IEnumerable<Result>> ReadResults(string partitionId)
     {
         var partition = TableHelper.GetPartition(partitionId);
-        var tableEntities = await TableHelper.ExecuteQueryAsync((IDataTableQuery<TableEntity>)partition);
+        var tableEntities = await TableHelper.ExecuteQueryAsync(partition);
         return tableEntities.Select(ResultEntityConversionHelper.ConvertToResult);
     }
 
