@@ -58,8 +58,7 @@ public class BufferedResultSetIngestor : IResultSetIngestor, IResultReader
 
     public Task<IEnumerable<Result>> ReadResults(string partitionId)
     {
-        // The cast throws if the injected ingestor does not also implement IResultReader.
-        return ((IResultReader)resultSetIngestor).ReadResults(partitionId);
+        return resultSetIngestor.ReadResults(partitionId);
     }
 
     /// <summary>
