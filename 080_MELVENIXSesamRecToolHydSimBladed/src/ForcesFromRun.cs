@@ -135,7 +135,7 @@ public class ForcesFromRun : ITimeDomainForce, IInitializableSignal
 
     public int GetNumberOfDofsPerLoadedEntity () => 6;
 
-    public int GetNumberOfLoadedEntities () => (int)allPos!.Count;
+    public int GetNumberOfLoadedEntities () => allPos!.Count;
 
     public int GetNumberOfTimeInstants ()
     {
