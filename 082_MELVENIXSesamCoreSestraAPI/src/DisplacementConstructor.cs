@@ -204,7 +204,7 @@ public class DisplacementConstructor : IDisplacementConstructor, IDisposable
 	/// </summary>
 	private int[] GetRelevantNodesFromCapacityModels(UlsReconstructionInput ulsInput)
 	{
-		var externalElementIds = ((ReconstructionInput)ulsInput).GetSelectedElementsExternal();
+		var externalElementIds = ulsInput.GetSelectedElementsExternal();
 		SortedSet<int> uniqueNodes = new();
 		foreach (var extElementId in externalElementIds)
 		{
