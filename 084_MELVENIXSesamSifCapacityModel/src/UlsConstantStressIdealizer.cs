@@ -518,7 +518,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             // Each value is the mean over the contributions times the segment's share of the total
             // length. For example, 4 contributions over a segment of 0.2 with a total of 1.0 give
             // 0.25 * 0.2 = 0.05. A count of zero would divide by zero.
-            double scale = 1.0 / ((double)numberOfStressComponentContributions) * (segmentLength / totalSegmentLength);
+            double scale = 1.0 / numberOfStressComponentContributions * (segmentLength / totalSegmentLength);
             // The result arrays are overwritten, not added to, so callers must accumulate them
             // themselves when several segments are summed.
             CapacityModelHelpers.ScaleVectorAndAssignToResult(numberOfStressComponents, scale, stressesReal, averageStressesReal);
