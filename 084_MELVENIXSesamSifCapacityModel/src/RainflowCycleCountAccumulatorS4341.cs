@@ -97,15 +97,13 @@ public class RainflowCycleCountAccumulatorS4341 : IRainflowCycleCountAccumulator
             List<IRainflowCycleCount> rainflowCycleCounts = new List<IRainflowCycleCount>();
 
             accumulatorData.RainFlowCycleCounter1.CountFinal(halfCycleStrategy);
-            // The cast assumes the counter also implements IRainflowCycleCount; if it does not,
-            // the cast throws InvalidCastException.
-            rainflowCycleCounts.Add(((IRainflowCycleCount)accumulatorData.RainFlowCycleCounter1));
+            rainflowCycleCounts.Add(accumulatorData.RainFlowCycleCounter1);
 
             accumulatorData.RainFlowCycleCounter2.CountFinal(halfCycleStrategy);
-            rainflowCycleCounts.Add(((IRainflowCycleCount)accumulatorData.RainFlowCycleCounter2));
+            rainflowCycleCounts.Add(accumulatorData.RainFlowCycleCounter2);
 
             accumulatorData.RainFlowCycleCounter3.CountFinal(halfCycleStrategy);
-            rainflowCycleCounts.Add((IRainflowCycleCount)accumulatorData.RainFlowCycleCounter3);
+            rainflowCycleCounts.Add(accumulatorData.RainFlowCycleCounter3);
 
             RainflowCycleCounts.Add(rainflowCycleCounts);
         }
