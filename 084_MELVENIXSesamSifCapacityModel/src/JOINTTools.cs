@@ -57,7 +57,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 var ELTYP = data[1];
                 // Only element type 15 takes part in the connectivity. Other element types at a
                 // node are ignored.
-                if (ELTYP == 15)
+                if (ELTYP == (int)CoreDefinitions.SesamFiniteElementType.BEAS)
                 {
 
                     var ielmt = data[0];
@@ -92,7 +92,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 var ELTYP = data[1];
                 var NODE1 = data[3];
                 var NODE2 = data[4];
-                if (ELTYP == 15)
+                if (ELTYP == (int)CoreDefinitions.SesamFiniteElementType.BEAS)
                 {
                     ElmtRef.TryGetValue(key, out int[] ElmtRefdata);
                     var SECIndex = ElmtRefdata[9];
@@ -1913,7 +1913,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     var IPOINT = (int)data[2];
                     var ITYPE = (int)data[4];
 
-                    if (ELNO == IPOINT && ITYPE == 15)
+                    if (ELNO == IPOINT && ITYPE == (int)CoreDefinitions.SesamFiniteElementType.BEAS)
                     {
                         var NPOINT = (int)data[5];
                         var MPOINT = (int)data[6];
@@ -2101,7 +2101,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     var externalId = (int)data[2];
                     var Etype = (int)data[3];
 
-                    if (Etype != 15)
+                    if (Etype != (int)CoreDefinitions.SesamFiniteElementType.BEAS)
                     {
                         logFile.WriteLine("Element Type - " + Etype.ToString() + " not supported.");
                         continue;
@@ -2130,7 +2130,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     double[] data = x.Data;
                     int ID = (int)data[2];
                     int Etype = (int)data[3];
-                    if (Etype != 15)
+                    if (Etype != (int)CoreDefinitions.SesamFiniteElementType.BEAS)
                     {
                         logFile.WriteLine("Element Type - " + Etype.ToString() + " not supported.");
                         continue;
