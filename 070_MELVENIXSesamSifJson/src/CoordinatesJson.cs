@@ -87,8 +87,7 @@ namespace MELVENIX.Sesam.Sif.Json
             // compared with their own Equals.
             if (aVec.Count != bVec.Count) return false;
 
-            bool seekv = System.Linq.Enumerable.SequenceEqual(aVec, bVec);
-            return seekv;
+            return System.Linq.Enumerable.SequenceEqual(aVec, bVec);
         }
     }
 }
