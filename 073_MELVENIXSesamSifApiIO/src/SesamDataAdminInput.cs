@@ -136,8 +136,7 @@ namespace MELVENIX.Sesam.SifApi.IO
             try
             {
                 var cardname = Marshal.PtrToStringAnsi(args.cardName);
-                var ret = Readers[args.id].GetCount(cardname);
-                return ret;
+                return Readers[args.id].GetCount(cardname);
             }
             catch (Exception ex)
             {
