@@ -323,8 +323,7 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
       XST[4] *= XSA;
       XST[5] *= XSA;
       // 9-element version of stress transformation matrix
-      double[] res = new double[9] { XST[0], XST[3], XST[6], XST[1], XST[4], XST[7], XST[2], XST[5], XST[8] };
-      return res;
+      return new double[9] { XST[0], XST[3], XST[6], XST[1], XST[4], XST[7], XST[2], XST[5], XST[8] };
     }
 
     /// <summary>
