@@ -55,11 +55,11 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
             }
             // The list is cleared before the loop, so a second Loaded event finds nothing and
             // opens no window twice.
-            IList<DockingWindow> obj = dockSite.GetValue(WindowsPendingOpenProperty) as IList<DockingWindow>;
+            IList<DockingWindow> pendingWindows = dockSite.GetValue(WindowsPendingOpenProperty) as IList<DockingWindow>;
             dockSite.ClearValue(WindowsPendingOpenProperty);
-            if (obj != null && obj.Count != 0)
+            if (pendingWindows != null && pendingWindows.Count != 0)
             {
-                foreach (DockingWindow item in obj)
+                foreach (DockingWindow item in pendingWindows)
                 {
                     // Windows already open are skipped, so only closed ones are opened.
                     if (!item.IsOpen)
@@ -173,13 +173,13 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
             }
             if (!dockSite.IsLoaded)
             {
-                IList<DockingWindow> obj = dockSite.GetValue(WindowsPendingOpenProperty) as IList<DockingWindow>;
-                if (obj == null)
+                IList<DockingWindow> pendingWindows = dockSite.GetValue(WindowsPendingOpenProperty) as IList<DockingWindow>;
+                if (pendingWindows == null)
                 {
-                    obj = new List<DockingWindow>();
-                    dockSite.SetValue(WindowsPendingOpenProperty, obj);
+                    pendingWindows = new List<DockingWindow>();
+                    dockSite.SetValue(WindowsPendingOpenProperty, pendingWindows);
                 }
-                obj.Add(window);
+                pendingWindows.Add(window);
             }
         }
 
@@ -194,22 +194,22 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
             {
                 return;
             }
-            IList<DockingWindow> obj = dockSite.GetValue(WindowsPendingOpenProperty) as IList<DockingWindow>;
-            if (obj != null)
+            IList<DockingWindow> pendingWindows = dockSite.GetValue(WindowsPendingOpenProperty) as IList<DockingWindow>;
+            if (pendingWindows != null)
             {
                 // Removing an unregistered window keeps Loaded from opening a window the site no
                 // longer holds.
-                int num = obj.IndexOf(window);
-                if (num != -1)
+                int index = pendingWindows.IndexOf(window);
+                if (index != -1)
                 {
-                    obj.RemoveAt(num);
+                    pendingWindows.RemoveAt(index);
                 }
             }
         }
 
         private static void OnIsManagedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!(d is DockSite obj))
+            if (!(d is DockSite dockSite))
             {
                 return;
             }
@@ -217,23 +217,23 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
             // subscribes the handlers twice.
             if ((bool)e.NewValue)
             {
-                obj.Loaded += OnDockSiteLoaded;
-                obj.WindowsClosing += OnDockSiteWindowClosing;
-                obj.WindowsClosed += OnDockSiteWindowClosed;
-                obj.WindowRegistered += OnDockSiteWindowRegistered;
-                obj.WindowUnregistered += OnDockSiteWindowUnregistered;
-                obj.WindowActivated += OnDockSiteWindowActivated;
-                obj.PrimaryDocumentChanged += OnDockSiteLastActiveDocumentChanged;
+                dockSite.Loaded += OnDockSiteLoaded;
+                dockSite.WindowsClosing += OnDockSiteWindowClosing;
+                dockSite.WindowsClosed += OnDockSiteWindowClosed;
+                dockSite.WindowRegistered += OnDockSiteWindowRegistered;
+                dockSite.WindowUnregistered += OnDockSiteWindowUnregistered;
+                dockSite.WindowActivated += OnDockSiteWindowActivated;
+                dockSite.PrimaryDocumentChanged += OnDockSiteLastActiveDocumentChanged;
             }
             else
             {
-                obj.Loaded -= OnDockSiteLoaded;
-                obj.WindowsClosed -= OnDockSiteWindowClosed;
-                obj.WindowsClosing -= OnDockSiteWindowClosing;
-                obj.WindowRegistered -= OnDockSiteWindowRegistered;
-                obj.WindowUnregistered -= OnDockSiteWindowUnregistered;
-                obj.WindowActivated -= OnDockSiteWindowActivated;
-                obj.PrimaryDocumentChanged -= OnDockSiteLastActiveDocumentChanged;
+                dockSite.Loaded -= OnDockSiteLoaded;
+                dockSite.WindowsClosed -= OnDockSiteWindowClosed;
+                dockSite.WindowsClosing -= OnDockSiteWindowClosing;
+                dockSite.WindowRegistered -= OnDockSiteWindowRegistered;
+                dockSite.WindowUnregistered -= OnDockSiteWindowUnregistered;
+                dockSite.WindowActivated -= OnDockSiteWindowActivated;
+                dockSite.PrimaryDocumentChanged -= OnDockSiteLastActiveDocumentChanged;
             }
         }
     }
