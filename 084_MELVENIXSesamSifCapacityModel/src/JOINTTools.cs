@@ -39,7 +39,6 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
             IDictionary<int, List<int>> ElmtatNode = new Dictionary<int, List<int>>();
             foreach (KeyValuePair<int, int> entryNode in NodeMap)
             {
-                _ = entryNode.Key;
                 int datakey = entryNode.Value;
                 var element_value = new List<int>();
 
