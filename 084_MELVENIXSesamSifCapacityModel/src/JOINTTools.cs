@@ -3389,22 +3389,22 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     int numNode = 0;
                     switch (etype)
                     {
-                        case 15:
+                        case (int)CoreDefinitions.SesamFiniteElementType.BEAS:
                             numNode = 2;
                             break;
-                        case 10:
+                        case (int)CoreDefinitions.SesamFiniteElementType.TESS:
                             numNode = 2;
                             break;
-                        case 11:
+                        case (int)CoreDefinitions.SesamFiniteElementType.GMAS:
                             numNode = 1;
                             break;
-                        case 18:
+                        case (int)CoreDefinitions.SesamFiniteElementType.GSPR:
                             numNode = 1;
                             break;
-                        case 24:
+                        case (int)CoreDefinitions.SesamFiniteElementType.FQUS:
                             numNode = 4;
                             break;
-                        case 40:
+                        case (int)CoreDefinitions.SesamFiniteElementType.GLSH:
                             numNode = 2;
                             break;
                         default:
