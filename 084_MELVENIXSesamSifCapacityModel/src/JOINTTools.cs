@@ -2108,7 +2108,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                     // read beam line loads of this elements for current LC
                     var lLOADS = GetLLOADSofElmt(listBELOAD1, externalId, IRES);
 
-                    var iii = lLOADS.Count;
+                    var loadCount = lLOADS.Count;
 
                     var key = externalId;
                     if (!BELineLoads.ContainsKey(key))
@@ -2595,7 +2595,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 {
                     for (var i = 0; i < nfound; i++)
                     {
-                        var iii = lists[i];
+                        var elementNumber = lists[i];
                         var v = len[i];
                         S1 = S2;
                         S2 = S1 + v;
@@ -2603,7 +2603,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         // (rpos = 1.0).
                         if (rpos * totalLength >= S1 && (rpos * totalLength < S2 || i == nfound - 1))
                         {
-                            mfoundELNO = iii;
+                            mfoundELNO = elementNumber;
                             // Example: total length 10, rpos 0.45 and a second element covering
                             // [3, 8] give a local position (4.5 - 3)/5 = 0.3.
                             rposlocal = ((rpos * totalLength) - S1) / v;
@@ -2616,7 +2616,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 {
                     for (var i = 0; i < nfound; i++)
                     {
-                        var iii = lists[nfound - i - 1];
+                        var elementNumber = lists[nfound - i - 1];
                         var v = len[nfound - i - 1];
                         S1 = S2;
                         S2 = S1 + v;
