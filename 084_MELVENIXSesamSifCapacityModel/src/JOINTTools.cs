@@ -2097,7 +2097,7 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                 {
                     double[] data = x.Data;
 
-                    var externalId = (int)data[2];
+                    var internalId = (int)data[2];
                     var Etype = (int)data[3];
 
                     if (Etype != (int)CoreDefinitions.SesamFiniteElementType.BEAS)
@@ -2106,11 +2106,11 @@ namespace MELVENIX.Sesam.Sif.CapacityModel
                         continue;
                     }
                     // read beam line loads of this elements for current LC
-                    var lLOADS = GetLLOADSofElmt(listBELOAD1, externalId, IRES);
+                    var lLOADS = GetLLOADSofElmt(listBELOAD1, internalId, IRES);
 
                     var loadCount = lLOADS.Count;
 
-                    var key = externalId;
+                    var key = internalId;
                     if (!BELineLoads.ContainsKey(key))
                     {
                         BELineLoads.Add(new KeyValuePair<int, List<double[]>>(key, lLOADS));
