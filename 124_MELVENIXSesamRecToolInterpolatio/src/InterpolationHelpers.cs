@@ -227,8 +227,7 @@ namespace MELVENIX.Sesam.RecTool.Interpolation
                 waveDirections,
                 null,
                 360.0);
-            var indices = interpolationPeriodic.GetIndices(headings);
-            return indices;
+            return interpolationPeriodic.GetIndices(headings);
         }
 
         public static void FillValueArray(Complex[] input, Complex[] output, InterpolationSmoothingConfiguration interpolationSmoothing)
