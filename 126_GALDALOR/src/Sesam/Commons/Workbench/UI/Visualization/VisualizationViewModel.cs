@@ -1184,8 +1184,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
     {
         var tag = GetTag<WorkspaceObject>(model);
         if (tag == null) return null;
-        var result = tag.GetAncestor<Concept>();
-        return result;
+        return tag.GetAncestor<Concept>();
     }
 
     private void HandleRefreshException(ConceptVisibilityMessage message, Exception e)
