@@ -52,8 +52,7 @@ public static class OutputForConsole
         var progressBarSplitted1 = progressBar.Substring(0, 23 - percentage.Length);
         var progressBarSplitted2 = progressBar.Substring(23, 17);
         var progressBarWithPercentage = progressBarSplitted1 + percentage + progressBarSplitted2;
-        var returnValue = "[" + progressBarWithPercentage + "]";
-        return returnValue;
+        return "[" + progressBarWithPercentage + "]";
     }
 
     /// <summary>
