@@ -238,8 +238,7 @@ public partial class LocalDataGrid : CustomDataGrid, ILocalizable
         {
             return base.CreateOperator();
         }
-        var result = new LocalListListOperator(this);
-        return result;
+        return new LocalListListOperator(this);
     }
 
     private IEnumerable<object> GetSelectedItems()
