@@ -151,8 +151,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
         {
           if (this.DecimalPlaces < MinDecimalPlaces || this.decimalPlaces > MaxDecimalPLaces)
           {
-            var message = this.FormatLocalizedString<NumberFormatViewModel>(LocalizationKeys.InvalidDecimalPlaces, MinDecimalPlaces.ToString(), MaxDecimalPLaces.ToString());
-            return message;
+            return this.FormatLocalizedString<NumberFormatViewModel>(LocalizationKeys.InvalidDecimalPlaces, MinDecimalPlaces.ToString(), MaxDecimalPLaces.ToString());
           }
         }
 
