@@ -92,8 +92,7 @@ namespace MELVENIX.Sesam.Sif.Graph
         private AdjacencyStructure BuildTheFullGraph(ref Adjacency ElementNodeConnectivity)
         {
             var NodeElementConnectivity = new Adjacency(ElementNodeConnectivity, false, false);
-            var theFullGraph = new AdjacencyStructure(NodeElementConnectivity, ElementNodeConnectivity);
-            return theFullGraph;
+            return new AdjacencyStructure(NodeElementConnectivity, ElementNodeConnectivity);
         }
 
         private void ConstructAnInitialRSetPartition(ref AdjacencyStructure G, 
