@@ -23,8 +23,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.GirderChecks.Criteria
             // The shear force is divided by the design shear capacity A·fy/(γM·√3). The limit is
             // 0.5, so for example VSd equal to 40% of the capacity passes.
             var val = c.Loads.VSd / (c.Model.GirderNetShearArea * c.Model.Material.fy / (c.Model.Material.GammaM * Math.Sqrt(3)));
-            var result = new CriterionResult(this, new Utilization(val, 0.5));
-            return result;
+            return new CriterionResult(this, new Utilization(val, 0.5));
         }
     }
 
