@@ -35,8 +35,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.LaterallyLoadedPlate.Criteria
     /// </summary>
     public override CriterionResult Check(EvaluationContext<LaterallyLoadedPlateModel, LaterallyLoadedPlateLoadPoint> evaluationContext)
     {
-      CriterionResult criterionResult = new CriterionResult(this, utilization);
-      return criterionResult;
+      return new CriterionResult(this, utilization);
     }
 
     public static double Formula(LaterallyLoadedPlateModel laterallyLoadedPlateModel, LaterallyLoadedPlateLoadPoint laterallyLoadedPlateLoadAtCorner)
