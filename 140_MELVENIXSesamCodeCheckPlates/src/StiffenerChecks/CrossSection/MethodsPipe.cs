@@ -24,8 +24,7 @@ public static class MethodsPipe
         {
             // Both the diameter and the thickness are known to be positive here, but nothing
             // checks that the thickness is below half the outer diameter.
-            var generalSection = new SectionPipe(spi.OuterDiameter, spi.Thickness).GetGeneralSection();
-            return generalSection;
+            return new SectionPipe(spi.OuterDiameter, spi.Thickness).GetGeneralSection();
         }
 
         throw new SesamCoreUlsCapacityModelException("MethodsPipe.ComputeGeneralSection -- Unsupported independent parameters to section type, " +
@@ -45,8 +44,7 @@ public static class MethodsPipe
         {
             // This shares its input check with ComputeGeneralSection, so both methods accept or
             // reject the same parameter sets.
-            var r = ComputeSectionModuliSectionPipe(spi.OuterDiameter, spi.Thickness);
-            return r;
+            return ComputeSectionModuliSectionPipe(spi.OuterDiameter, spi.Thickness);
         }
         
         throw new SesamCoreUlsCapacityModelException("MethodsPipe.ComputeSectionModuli -- Unsupported independent parameters to section type, " +
