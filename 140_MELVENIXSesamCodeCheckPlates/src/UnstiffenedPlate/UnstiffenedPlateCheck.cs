@@ -39,8 +39,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.UnstiffenedPlate
         /// <returns>LoadTypeEnum.</returns>
         public static LoadTypeEnum LoadType(EvaluationContext<UnstiffenedPlateModel, LoadsUnstiffenedPlate> c)
         {
-            LoadTypeEnum loadType = c.Loads.ClassifyLoads();
-            return loadType;
+            return c.Loads.ClassifyLoads();
         }
 
         /// <summary>
