@@ -36,9 +36,9 @@ public class FatigueDamage:IFatigueDamage
             // BeamPosition; keep this pairing if either side changes.
             fatigueDamagePosition.BeamPosition = memberPosition;
             fatigueDamagePosition.ScfCalculationRule = scfCalculationRule;
-            foreach (IHotSpotEntry item2 in positionEntry.HotSpots)
+            foreach (IHotSpotEntry hotSpotEntry in positionEntry.HotSpots)
             {
-                fatigueDamagePosition.ListDamageHotSpots.Add(item2.Ihotspot, FatigueDamageHotSpotFactory.Create(item2.Ihotspot));
+                fatigueDamagePosition.ListDamageHotSpots.Add(hotSpotEntry.Ihotspot, FatigueDamageHotSpotFactory.Create(hotSpotEntry.Ihotspot));
             }
             // A repeated position number throws here.
             _listOfFatigueDamagePosition.Add(positionEntry.Ipos, fatigueDamagePosition);
