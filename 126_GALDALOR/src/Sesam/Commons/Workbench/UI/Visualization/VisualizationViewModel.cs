@@ -673,7 +673,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
 
         this.ViewSettings.BackgroundColor = (Color)this.ViewSettings.BackgroundColor == Colors.Black
                                                 ? Colors.White
-                                                : (Color)Colors.Black;
+                                                : Colors.Black;
         this.ViewSettings.ViewTitleColor = Colors.Automatic;
     }
 
@@ -1317,7 +1317,7 @@ public abstract partial class VisualizationViewModel : DocumentViewModel, IViewS
             SetWorkspaceSelection(this.selectedConcepts);
         }
 
-        var selectedModels = ((SelectionManager)SelectionManager).GetSelectedModels();
+        var selectedModels = SelectionManager.GetSelectedModels();
         var selectedWorkspaceObjects = selectedModels
             .Select(GetTag<WorkspaceObject>)
             .Where(x => x is not null);
