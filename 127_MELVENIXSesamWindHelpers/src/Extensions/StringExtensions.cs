@@ -132,7 +132,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.Extensions
                 return null;
 
             // For example "case_12" gives 12, while "case_" or "case_x" give null.
-            return int.TryParse(str.Substring(index + 1), out var number) ? number : (int?)null;
+            return int.TryParse(str.Substring(index + 1), out var number) ? number : null;
         }
 
         /// <summary>
