@@ -77,7 +77,7 @@ namespace MELVENIX.One.Compute.Platform.Client.Exceptions
             // stored in ErrorInfo, and to 0 when there is none. A Forbidden exception always keeps
             // 403, whatever ErrorInfo holds.
             HttpErrorCode = httpStatusCode == default(HttpStatusCode)
-                            ? (int?)ErrorInfo?.StatusCode ?? 0
+                            ? ErrorInfo?.StatusCode ?? 0
                             : (int)httpStatusCode;
         }
 
