@@ -35,7 +35,7 @@ namespace MELVENIX.ApplicationVersionManager.Core.Log
         {
             // The message-only overloads pass a null exception. Calling them with a null message
             // therefore throws ArgumentNullException from LoggingEvent instead of logging.
-            Error(message, (Exception)null);
+            Error(message, null);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace MELVENIX.ApplicationVersionManager.Core.Log
         /// <param name="message">the message object to log</param>
         public void Fatal(string message)
         {
-            Fatal(message, (Exception)null);
+            Fatal(message, null);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace MELVENIX.ApplicationVersionManager.Core.Log
         /// <param name="message">the message object to log</param>
         public void Info(string message)
         {
-            Info(message, (System.Exception)null);
+            Info(message, null);
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace MELVENIX.ApplicationVersionManager.Core.Log
         /// <param name="message">the message object to log</param>
         public void Warn(string message)
         {
-            Warn(message, (System.Exception)null);
+            Warn(message, null);
         }
         #endregion
     }
