@@ -30,7 +30,7 @@ namespace MELVENIX.ApplicationVersionManager.Core.Log
         }
 
         public LoggingEvent(Level level, object message)
-            : this(level, message, (Exception)null)
+            : this(level, message, null)
         {
         }
 
