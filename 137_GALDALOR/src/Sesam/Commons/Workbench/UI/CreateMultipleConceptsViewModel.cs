@@ -25,7 +25,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             : base(localizationService, presentationPreferences)
         {
             // No telemetry logger is supplied, and the explicit cast picks the parameter type.
-            this.PropertyControlFactory = new LocalPropertyGridControlFactory(localizationService, dialogService, workspaceService, eventAggregator, messageBoxService, null as ITelemetryLogger);
+            this.PropertyControlFactory = new LocalPropertyGridControlFactory(localizationService, dialogService, workspaceService, eventAggregator, messageBoxService, null);
             this.PropertyItemFactory = new LocalPropertyGridOperator(localizationService, workspaceService);
             Width = 820;
             Height = 450;

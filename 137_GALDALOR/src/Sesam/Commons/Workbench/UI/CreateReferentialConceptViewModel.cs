@@ -28,7 +28,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             : base(localizationService, presentationPreferences)
         {
             this.workspaceService = workspaceService;
-            this.PropertyControlFactory = new LocalPropertyGridControlFactory(localizationService, dialogService, workspaceService, eventAggregator, messageBoxService, null as ITelemetryLogger);
+            this.PropertyControlFactory = new LocalPropertyGridControlFactory(localizationService, dialogService, workspaceService, eventAggregator, messageBoxService, null);
             this.PropertyItemFactory = new LocalPropertyGridOperator(localizationService, workspaceService);
             Width = 480;
             Height = 320;

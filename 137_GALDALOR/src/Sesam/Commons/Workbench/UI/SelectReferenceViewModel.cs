@@ -28,7 +28,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             SizeToContent = System.Windows.SizeToContent.Height;
 
             PropertyItemFactory = new LocalPropertyGridOperator(localizationService, workspaceService, PropertyViewType.PropertiesView);
-            PropertyControlFactory = new LocalPropertyGridControlFactory(localizationService, dialogService, workspaceService, eventAggregator,messageBoxService,(ITelemetryLogger)null);
+            PropertyControlFactory = new LocalPropertyGridControlFactory(localizationService, dialogService, workspaceService, eventAggregator,messageBoxService,null);
         }
 
         public LocalPropertyGridControlFactory PropertyControlFactory { get; private set; }

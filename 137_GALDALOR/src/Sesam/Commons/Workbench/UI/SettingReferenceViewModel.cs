@@ -39,7 +39,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
                 workspaceService,
                 eventAggregator,
                 messageBoxService,
-                (ITelemetryLogger)null);
+                null);
         }
 
         public IReferencer Model { get; private set; }
