@@ -2106,7 +2106,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             if (!alreadySelected)
             {
                 SelectedCells.Clear();
-                foreach (object item in (IEnumerable)Items)
+                foreach (object item in Items)
                 {
                     var cellInfo = new DataGridCellInfo(item, column);
                     if (cellInfo.IsValid)
@@ -2158,7 +2158,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             int maxColumn = Math.Max(startColumnIndex, endColumnIndex);
 
             // Select all rows in the column range
-            foreach (object item in (IEnumerable)Items)
+            foreach (object item in Items)
             {
                 for (int colIndex = minColumn; colIndex <= maxColumn; colIndex++)
                 {
