@@ -100,7 +100,7 @@ public partial class LocalDataGrid : CustomDataGrid, ILocalizable
         // warning.
         const int maxRecommended = 100;
 
-        var pasteData = (object[,])GetClipboardData();
+        var pasteData = GetClipboardData();
         int numPasteDataItems = (pasteData?.Length) ?? 0;
 
         // Without a message box service, large pastes proceed without asking.
