@@ -65,7 +65,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
 			IApplicationPreferences applicationPreferences, IWorkspaceService workspaceService, IDialogService dialogService)
 			: base( localizationService, presentationPreferences, true, true )
 		{
-		    Title = ((ILocalizable)this).GetLocalizedString(LocalizationKeys.Title);
+		    Title = this.GetLocalizedString(LocalizationKeys.Title);
 			Icon = IconProvider.GetConceptIcon( GetType() );
 			Width = 1000;
 			Height = 600;
