@@ -411,13 +411,13 @@ public class OptionsModel : PreferenceModel
         // as 1.5; the factor is clamped to 0.5..4.0, matching the [Range(50, 400)] on the
         // property.
         double num = this.ShellWindowScale * 0.01;
-        if (num < 0.5)
+        if (num < PresentationConstants.MinimumShellWindowScale)
         {
-            num = 0.5;
+            num = PresentationConstants.MinimumShellWindowScale;
         }
-        if (num > 4.0)
+        if (num > PresentationConstants.MaximumShellWindowScale)
         {
-            num = 4.0;
+            num = PresentationConstants.MaximumShellWindowScale;
         }
         base.Set(PreferenceKeys.ShellWindowScale, num);
         base.Set(PreferenceKeys.BrowserIndentation, this.BrowserIndentation);
@@ -454,7 +454,7 @@ public class OptionsModel : PreferenceModel
         this.StartupAction = base.Get(PreferenceKeys.StartupAction, StartupAction.NoAction);
         // The stored value is a factor and the page shows a percentage, so a stored 1.25 becomes
         // 125; with nothing stored it defaults to 100.
-        this.ShellWindowScale = base.Get(PreferenceKeys.ShellWindowScale, 1.0) * 100.0;
+        this.ShellWindowScale = base.Get(PreferenceKeys.ShellWindowScale, PreferenceDefaults.ShellWindowScale) * 100.0;
         this.ShowOutputViewWhenUpdated = base.Get(PreferenceKeys.ShowOutputViewWhenUpdated, PreferenceDefaults.ShowOutputViewWhenUpdated);
         this.CsvCultureLocal = base.Get(PreferenceKeys.CsvCultureLocal, Culture.Invariant);
         this.ClipboardSerializationFormat = base.Get(PreferenceKeys.ClipboardSerializationFormat, SerializationFormat.XML);
@@ -467,11 +467,11 @@ public class OptionsModel : PreferenceModel
         string defaultValue = this.visualizationService.GetDefault()?.Id ?? string.Empty;
         this.Default3DView = base.Get(PreferenceKeys.Default3DView, defaultValue);
         this.NumberOfLocalExecutionThreads = base.Get(PreferenceKeys.NumberOfLocalExecutionThreads, PreferenceDefaults.NumberOfLocalExecutionThreads);
-        this.BrowserIndentation = base.Get(PreferenceKeys.BrowserIndentation, 16.0);
-        this.ConceptMenuMaximumAddConceptItems = base.Get(PreferenceKeys.ConceptMenuMaximumAddConceptItems, 6);
-        this.ShowScientificNotationGreaterThanOrEqualTo = base.Get(PreferenceKeys.ShowScientificNotationGreaterThanOrEqualTo, 1E+05);
-        this.ShowScientificNotationLessThan = base.Get(PreferenceKeys.ShowScientificNotationLessThan, 0.1);
-        this.NumberOfDigits = base.Get(PreferenceKeys.NumberOfDigits, 5);
+        this.BrowserIndentation = base.Get(PreferenceKeys.BrowserIndentation, PreferenceDefaults.BrowserIndentation);
+        this.ConceptMenuMaximumAddConceptItems = base.Get(PreferenceKeys.ConceptMenuMaximumAddConceptItems, PreferenceDefaults.ConceptMenuMaximumAddConceptItems);
+        this.ShowScientificNotationGreaterThanOrEqualTo = base.Get(PreferenceKeys.ShowScientificNotationGreaterThanOrEqualTo, PreferenceDefaults.ShowScientificNotationGreaterThanOrEqualTo);
+        this.ShowScientificNotationLessThan = base.Get(PreferenceKeys.ShowScientificNotationLessThan, PreferenceDefaults.ShowScientificNotationLessThan);
+        this.NumberOfDigits = base.Get(PreferenceKeys.NumberOfDigits, PreferenceDefaults.NumberOfDigits);
     }
 
     private void ResetDefaultFolders()
