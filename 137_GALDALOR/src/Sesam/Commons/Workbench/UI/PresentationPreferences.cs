@@ -19,11 +19,11 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
         readonly IPreferencesService preferencesService;
         readonly IApplicationConstants applicationConstants;
 
-        public string OutputViewFontFamily { get => preferencesService.Get(PreferenceKeys.OutputViewFontFamily, "Courier New"); }
-        public double OutputViewFontSize { get => preferencesService.Get(PreferenceKeys.OutputViewFontSize, 12.0); }
+        public string OutputViewFontFamily { get => preferencesService.Get(PreferenceKeys.OutputViewFontFamily, PreferenceDefaults.OutputViewFontFamily); }
+        public double OutputViewFontSize { get => preferencesService.Get(PreferenceKeys.OutputViewFontSize, PreferenceDefaults.OutputViewFontSize); }
         public double ShellWindowScale
         {
-            get => preferencesService.Get(PreferenceKeys.ShellWindowScale, 1.0);
+            get => preferencesService.Get(PreferenceKeys.ShellWindowScale, PreferenceDefaults.ShellWindowScale);
             // Setting the scale stores it straight away, with no separate save step.
             set => preferencesService.Set(PreferenceKeys.ShellWindowScale, value);
         }
