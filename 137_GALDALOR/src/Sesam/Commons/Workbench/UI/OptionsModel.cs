@@ -410,16 +410,16 @@ public class OptionsModel : PreferenceModel
         // The page edits the scale as a percentage while the store keeps a factor, so 150 is saved
         // as 1.5; the factor is clamped to 0.5..4.0, matching the [Range(50, 400)] on the
         // property.
-        double num = this.ShellWindowScale * 0.01;
-        if (num < PresentationConstants.MinimumShellWindowScale)
+        double scale = this.ShellWindowScale * 0.01;
+        if (scale < PresentationConstants.MinimumShellWindowScale)
         {
-            num = PresentationConstants.MinimumShellWindowScale;
+            scale = PresentationConstants.MinimumShellWindowScale;
         }
-        if (num > PresentationConstants.MaximumShellWindowScale)
+        if (scale > PresentationConstants.MaximumShellWindowScale)
         {
-            num = PresentationConstants.MaximumShellWindowScale;
+            scale = PresentationConstants.MaximumShellWindowScale;
         }
-        base.Set(PreferenceKeys.ShellWindowScale, num);
+        base.Set(PreferenceKeys.ShellWindowScale, scale);
         base.Set(PreferenceKeys.BrowserIndentation, this.BrowserIndentation);
         base.Set(PreferenceKeys.ShowOutputViewWhenUpdated, this.ShowOutputViewWhenUpdated);
         base.Set(PreferenceKeys.CsvCultureLocal, this.CsvCultureLocal);
