@@ -175,12 +175,12 @@ namespace MELVENIX.Sesam.Sif.FatigueResultMapper
         private void GetUpdateContainer<T>(string name, SortedDictionary<ISifIndex, T> sortedList) where T : Card, new()
         {
             var resultType = GetResultType<T>();
-            var valueLongs = _model.GetCount(name);
-            if (valueLongs > 0)
+            var recordCount = _model.GetCount(name);
+            if (recordCount > 0)
             {
-                bool hasMoreData;
-                var foo = _model.ReadAll(name, valueLongs, out hasMoreData);
-                foreach (var item in foo)
+                bool noMoreData;
+                var records = _model.ReadAll(name, recordCount, out noMoreData);
+                foreach (var item in records)
                 {
                     T value = new();
                     value.Initialize(item.Data);
@@ -238,11 +238,11 @@ namespace MELVENIX.Sesam.Sif.FatigueResultMapper
         /// </summary>
         private void GetUpdateTextDataContainer(string name, SortedDictionary<ISifIndex, ISifData> sortedList)
         {
-            var valueLongs = _model.GetCount(name);
-            if (valueLongs > 0)
+            var recordCount = _model.GetCount(name);
+            if (recordCount > 0)
             {
-                var foo = _model.ReadAll(name, valueLongs, out var _);
-                foreach (var item in foo)
+                var records = _model.ReadAll(name, recordCount, out var _);
+                foreach (var item in records)
                 {
                     sortedList.Add(GetSifIndex(item), item);
                 }
@@ -254,11 +254,11 @@ namespace MELVENIX.Sesam.Sif.FatigueResultMapper
         /// </summary>
         private void GetUpdateTdTextDataContainer<T>(string name, SortedDictionary<ISifIndex, T> sortedList) where T : Textref, new()
         {
-            var valueLongs = _model.GetCount(name);
-            if (valueLongs > 0)
+            var recordCount = _model.GetCount(name);
+            if (recordCount > 0)
             {
-                var foo = _model.ReadAll(name, valueLongs, out var _);
-                foreach (var item in foo)
+                var records = _model.ReadAll(name, recordCount, out var _);
+                foreach (var item in records)
                 {
                     T value = new T();
                     value.Initialize(item.Data, item.TextList);
