@@ -8,17 +8,17 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization
     /// </summary>
     public class WaitCursorScope : IDisposable
     {
-        private readonly VisualizationViewModel v;
+        private readonly VisualizationViewModel viewModel;
 
-        public WaitCursorScope(VisualizationViewModel v)
+        public WaitCursorScope(VisualizationViewModel viewModel)
         {
-            this.v = v;
-            v.Cursor = System.Windows.Input.Cursors.Wait;
+            this.viewModel = viewModel;
+            viewModel.Cursor = System.Windows.Input.Cursors.Wait;
         }
 
         public void Dispose()
         {
-            v.Cursor = null;
+            viewModel.Cursor = null;
         }
     }
 }
