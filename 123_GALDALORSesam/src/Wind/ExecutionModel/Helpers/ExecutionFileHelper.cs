@@ -1414,8 +1414,8 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
                 var turbineWeight = gravity * turbineMass;
                 // The bending moment is split by the angle windDirection minus yawError. For
                 // example, with a moment of 1000 at 90° the result is -1000 and 0.
-                var moment = -bendingMoment * Math.Sin(Transformation.DegreesToRadians(windDirection - yawError));
-                var moment1 = bendingMoment * Math.Cos(Transformation.DegreesToRadians(windDirection - yawError));
+                var momentX = -bendingMoment * Math.Sin(Transformation.DegreesToRadians(windDirection - yawError));
+                var momentY = bendingMoment * Math.Cos(Transformation.DegreesToRadians(windDirection - yawError));
                 // Gravity takes load case last+1 and the turbine load takes last+2. The TDLOAD
                 // names below use the same numbers.
                 var loadCase = ConvertDoubleToString.ToFitInSinFormat(lastLoadCaseNumber + 2);
@@ -1427,9 +1427,9 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
                 streamWriter.WriteLine($"         {node}  6.00000000E+00 {zero} {zero}");
 
                 var downwardForce = ConvertDoubleToString.ToFitInSinFormat(turbineWeight);
-                var windVelocit = ConvertDoubleToString.ToFitInSinFormat(moment);
-                var windVelocityPerp = ConvertDoubleToString.ToFitInSinFormat(moment1);
-                streamWriter.WriteLine($"         {downwardForce} {windVelocit} {windVelocityPerp} {zero}");
+                var momentXText = ConvertDoubleToString.ToFitInSinFormat(momentX);
+                var momentYText = ConvertDoubleToString.ToFitInSinFormat(momentY);
+                streamWriter.WriteLine($"         {downwardForce} {momentXText} {momentYText} {zero}");
                 streamWriter.Flush();
                 // The writer must be closed before IEND is appended, because that append opens the
                 // same file again.
