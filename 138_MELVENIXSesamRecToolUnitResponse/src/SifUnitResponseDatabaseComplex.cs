@@ -69,15 +69,15 @@ namespace MELVENIX.Sesam.RecTool.UnitResponseDatabase
         public void FillUnitDisplacementsForNodeIndex(int nodeIndex, Complex[][] buffer)
         {
             var displacementsForAllFreq = cachedDisplacementOnHeadingIndex.First();
-            int idx = nodeIndex * 6;
-            Array.Copy(displacementsForAllFreq, idx, buffer, 0, 6);
+            int idx = nodeIndex * numberOfDofs;
+            Array.Copy(displacementsForAllFreq, idx, buffer, 0, numberOfDofs);
         }
 
         public void FillUnitReactionsForNodeIndex(int nodeIndex, Complex[][] buffer)
         {
             var reactionsForAllFreq = cachedReactionsOnHeadingIndex.First();
-            int idx = nodeIndex * 6;
-            Array.Copy(reactionsForAllFreq, idx, buffer, 0, 6);
+            int idx = nodeIndex * numberOfDofs;
+            Array.Copy(reactionsForAllFreq, idx, buffer, 0, numberOfDofs);
         }
 
         public void PrintResponseCurve(string resultFileName, int dof)
