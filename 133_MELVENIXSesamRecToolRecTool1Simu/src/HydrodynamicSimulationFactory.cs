@@ -8,11 +8,7 @@ namespace MELVENIX.Sesam.RecTool.RecTool1.SimulationReaders
             // an empty path, falls through to the SIMA reader.
             if (!string.IsNullOrEmpty(inputFiles.BladedRunPath))
             {
-#if HYDSIM_BLADED
                 return new HydSim.Bladed.BladedHydrodynamicSimulation(input, inputFiles, logger);
-#else
-                throw new NotSupportedException("Bladed runs are read by part 080 (through 055's results library), which is not in this build.");
-#endif
             }
 
             // Unlike the Bladed reader, SIMA needs Initialize before it is returned.
