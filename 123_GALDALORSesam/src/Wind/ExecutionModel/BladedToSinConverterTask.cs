@@ -9,8 +9,8 @@ using OBBEBEX.One.TaskExecution.ExecutionModel;
 namespace GALDALOR.Sesam.Wind.ExecutionModel
 {
     /// <summary>
-    /// Converts a load case's simulation project and results to a SIN file (077's SinConverterThreadStarter
-    /// over 159's BladedDataReader): the run named in the combination's output folder and name, with its
+    /// Converts a load case's simulation project and results to a SIN file (SinConverterThreadStarter
+    /// over BladedDataReader): the run named in the combination's output folder and name, with its
     /// project file beside it, becomes the load case's results file &lt;prefix&gt;R&lt;n&gt;.SIN in its folder.
     /// </summary>
     public class BladedToSinConverterTask : SesamExecutableTask<SesamWindLoadcase>
