@@ -18,7 +18,7 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
         /// <summary>
         /// The full path of <paramref name="path"/> taken relative to <paramref name="root"/>; a path that
         /// leads out of the root folder is refused. A file name the workspace leaves unset (null, as an
-        /// empty one) gives the root itself (141's accumulation input resolves the screening model of
+        /// empty one) gives the root itself (the damage results' accumulation input resolves the screening model of
         /// every report type, which only the screening report needs).
         /// </summary>
         public static string GetValidatedPathUnderRoot(this string root, string path, bool forceLongPath = false)
