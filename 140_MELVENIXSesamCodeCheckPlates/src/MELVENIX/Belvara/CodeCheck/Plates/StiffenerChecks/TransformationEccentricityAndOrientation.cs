@@ -49,7 +49,7 @@ public readonly struct CapacityModelPlateGeometry
     {
         NotDefined = -1,
         Average = 0,
-        // the option the ULS workflow (071) passes: spacings and thicknesses as given, the thickness reduced elsewhere
+        // the option the ULS workflow passes: spacings and thicknesses as given, the thickness reduced elsewhere
         OverwriteReduceThicknessArea = 1
     }
     /// <summary>
