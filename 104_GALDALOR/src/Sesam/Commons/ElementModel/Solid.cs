@@ -177,35 +177,35 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                 return null;
             }
             // Center points come back in the same order as GetFaces(llc), one per face.
-            var array = new Point3D[GetFaces(llc).Count];
-            var num = 0;
+            var centerPoints = new Point3D[GetFaces(llc).Count];
+            var faceIndex = 0;
             foreach (var face in GetFaces(llc))
             {
-                double num2 = 0.0;
-                double num3 = 0.0;
-                double num4 = 0.0;
+                double x = 0.0;
+                double y = 0.0;
+                double z = 0.0;
                 var count = 0;
-                foreach (var num5 in face)
+                foreach (var node in face)
                 {
                     // Negative entries are -1 padding, not nodes, so they are left out of the
                     // average; a face of four real nodes divides by 4, not by its slot count.
-                    if (num5 < 0)
+                    if (node < 0)
                     {
                         continue;
                     }
                     // Node numbers in faces are one-based, hence the minus one when indexing
                     // coordinates.
-                    num2 += data.NodeCoordinates[num5 - 1].X;
-                    num3 += data.NodeCoordinates[num5 - 1].Y;
-                    num4 += data.NodeCoordinates[num5 - 1].Z;
+                    x += data.NodeCoordinates[node - 1].X;
+                    y += data.NodeCoordinates[node - 1].Y;
+                    z += data.NodeCoordinates[node - 1].Z;
                     count++;
                 }
-                num2 /= (double)count;
-                num3 /= (double)count;
-                num4 /= (double)count;
-                array[num++] = new Point3D(num2, num3, num4);
+                x /= (double)count;
+                y /= (double)count;
+                z /= (double)count;
+                centerPoints[faceIndex++] = new Point3D(x, y, z);
             }
-            return array;
+            return centerPoints;
         }
 
         /// <summary>
@@ -214,23 +214,23 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// </summary>
         public override Int32[] GetTriangles(Int32 llc)
         {
-            var list = new List<int>();
-            foreach (var num in GetFaces(llc))
+            var triangles = new List<int>();
+            foreach (var face in GetFaces(llc))
             {
-                if (num.Length >= 3)
+                if (face.Length >= 3)
                 {
-                    list.Add(num[0]);
-                    list.Add(num[1]);
-                    list.Add(num[2]);
-                    if (num.Length == 4 && num[3] != -1)
+                    triangles.Add(face[0]);
+                    triangles.Add(face[1]);
+                    triangles.Add(face[2]);
+                    if (face.Length == 4 && face[3] != -1)
                     {
-                        list.Add(num[2]);
-                        list.Add(num[3]);
-                        list.Add(num[0]);
+                        triangles.Add(face[2]);
+                        triangles.Add(face[3]);
+                        triangles.Add(face[0]);
                     }
                 }
             }
-            return list.ToArray();
+            return triangles.ToArray();
         }
 
         public IList<Int32[]> GetFaces(Int32 llc)
@@ -258,12 +258,12 @@ namespace GALDALOR.Sesam.Commons.ElementModel
             }
             foreach (var item in data.LoadData.GetForLoadCase(llc))
             {
-                var num = FindIndex(TopologyClass, data.LoadData.FaceMap[item.Face]);
-                foreach (var face in UsedFaces[num])
+                var usedFacesIndex = FindIndex(TopologyClass, data.LoadData.FaceMap[item.Face]);
+                foreach (var face in UsedFaces[usedFacesIndex])
                 {
                     // Every face is returned as four slots, with -1 left in slots past the face's
                     // last node.
-                    var list = Enumerable.Repeat(-1, 4).ToArray();
+                    var faceNodes = Enumerable.Repeat(-1, 4).ToArray();
                     for (var i = 0; i < 4; i++)
                     {
                         if (face[i] == -1)
@@ -273,18 +273,18 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                         // When MeshOrder is false the node order is reversed while keeping the
                         // first node in place: slots 0,1,2,3 go to 0,2,1 for triangles and 0,3,2,1
                         // for quads, flipping the face normal.
-                        if (UsedFaces[num].MeshOrder)
+                        if (UsedFaces[usedFacesIndex].MeshOrder)
                         {
-                            list[i] = Nodes[face[i]];
+                            faceNodes[i] = Nodes[face[i]];
                         }
                         else
                         {
                             var count = face[3] == -1 ? 3 : 4;
-                            var num2 = (count - i) % count;
-                            list[num2] = Nodes[face[i]];
+                            var slot = (count - i) % count;
+                            faceNodes[slot] = Nodes[face[i]];
                         }
                     }
-                    faces.Add(list);
+                    faces.Add(faceNodes);
                 }
             }
         }
