@@ -65,23 +65,23 @@ public partial class StatusControl : UserControl
         // Progress is a percentage mapped onto degrees; for example, 25 gives a 90° wedge and a
         // 270° remainder. A full 360° is held just below 360 because a wedge of exactly 360° has
         // identical start and end points.
-        var num1 = Progress * 0.01 * 360.0;
-        if (num1 >= 360.0) {
-            num1 = 359.999;
+        var progressAngle = Progress * 0.01 * 360.0;
+        if (progressAngle >= 360.0) {
+            progressAngle = 359.999;
         }
 
         // At Progress 0 the remainder would be a full 360°, so it gets the same clamp.
-        var num2 = 360.0 - num1;
-        if (num2 >= 360.0) {
-            num2 = 359.999;
+        var remainderAngle = 360.0 - progressAngle;
+        if (remainderAngle >= 360.0) {
+            remainderAngle = 359.999;
         }
 
         Piece1.RotationAngle = 0.0;
-        Piece1.WedgeAngle = num1;
+        Piece1.WedgeAngle = progressAngle;
         // The grey remainder starts where the filled wedge ends, so together the two pieces close
         // the circle.
         Piece2.RotationAngle = Piece1.WedgeAngle;
-        Piece2.WedgeAngle = num2;
+        Piece2.WedgeAngle = remainderAngle;
         Piece2.Fill = Brushes.LightGray;
         Piece1.StrokeThickness = Piece2.StrokeThickness = 0.0;
     }
