@@ -112,8 +112,8 @@ public class Picture : Concept, IInputOutputFileProvider
         {
             // Stored relative to the workspace path. When the picture is detached, that base path
             // is null.
-            var value2 = GetRelativePath(value, FileNameBasePath);
-            SetValue(ref fileName, value2);
+            var relativePath = GetRelativePath(value, FileNameBasePath);
+            SetValue(ref fileName, relativePath);
         }
     }
 
