@@ -50,8 +50,8 @@ public partial class StatusControl : UserControl
         // Both pieces share the centre of the control. The radius fits the smaller dimension, and
         // the inner radius of 30% turns the pie into a ring; for example, a 100×60 control gives
         // radius 30 and inner radius 9.
-        var num = control.ActualWidth / 2.0;
-        Piece1.CentreX = Piece2.CentreX = num;
+        var centreX = control.ActualWidth / 2.0;
+        Piece1.CentreX = Piece2.CentreX = centreX;
         var actualHeight = control.ActualHeight;
         Piece1.CentreY = Piece2.CentreY = actualHeight / 2.0;
         Piece1.Radius = Piece2.Radius = Math.Min(Piece1.CentreX, Piece1.CentreY);
