@@ -124,8 +124,8 @@ public class TextBoxExtn : TextBox
                     var uiElement = e.OriginalSource as UIElement;
                     if (uiElement != null) {
                         // Shift+Enter moves focus backwards, mirroring Shift+Tab.
-                        var flag = (Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift;
-                        uiElement.MoveFocus(new TraversalRequest(flag
+                        var shiftPressed = (Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift;
+                        uiElement.MoveFocus(new TraversalRequest(shiftPressed
                             ? FocusNavigationDirection.Previous
                             : FocusNavigationDirection.Next));
                     }
