@@ -2097,11 +2097,11 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 				var errorFileName = Path.Combine(targetDirectory, "ErrorsDuringDownloadOfFilesLog.txt");
 				// Each failed file adds one time-stamped line to a text file in the target
 				// directory. Errors while writing are only logged.
-				var text = new List<string>
+				var lines = new List<string>
 				{
 					$"{DateTime.Now.Hour:00}:{DateTime.Now.Minute:00}:{DateTime.Now.Second:00}:{DateTime.Now.Millisecond} | {errorText}"
 				};
-				File.AppendAllLines(errorFileName, text);
+				File.AppendAllLines(errorFileName, lines);
 			}
 			catch (Exception exception)
 			{
