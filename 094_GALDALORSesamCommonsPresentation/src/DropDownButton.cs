@@ -13,18 +13,18 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
             DropDownButton.DefaultStyleKeyProperty.OverrideMetadata(typeof(DropDownButton), new FrameworkPropertyMetadata(typeof(DropDownButton)));
             // Defaults to a third of the primary screen height, so a 1080-pixel screen gives a
             // 360-pixel drop-down limit.
-            DropDownButton.MaxDropDownHeightProperty = DependencyProperty.Register("MaxDropDownHeight", typeof(double), typeof(DropDownButton), new FrameworkPropertyMetadata((object)(SystemParameters.PrimaryScreenHeight / 3.0d)));
+            DropDownButton.MaxDropDownHeightProperty = DependencyProperty.Register("MaxDropDownHeight", typeof(double), typeof(DropDownButton), new FrameworkPropertyMetadata(SystemParameters.PrimaryScreenHeight / 3.0d));
             // Opening is coerced, so a request to open can still leave the value false until the
             // control is loaded and has an ItemsSource.
             DropDownButton.IsDropDownOpenProperty = DependencyProperty.Register("IsDropDownOpen", typeof(bool), typeof(DropDownButton), new FrameworkPropertyMetadata(BooleanBoxes.FalseBox, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, new PropertyChangedCallback(OnIsDropDownOpenChanged), new CoerceValueCallback(CoerceIsDropDownOpen)));
-            DropDownButton.CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(DropDownButton), (PropertyMetadata)new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnCommandChanged)));
-            DropDownButton.CommandParameterProperty = DependencyProperty.Register("CommandParameter", typeof(object), typeof(DropDownButton), (PropertyMetadata)new FrameworkPropertyMetadata(null));
-            DropDownButton.CommandTargetProperty = DependencyProperty.Register("CommandTarget", typeof(IInputElement), typeof(DropDownButton), (PropertyMetadata)new FrameworkPropertyMetadata(null));
+            DropDownButton.CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(DropDownButton), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnCommandChanged)));
+            DropDownButton.CommandParameterProperty = DependencyProperty.Register("CommandParameter", typeof(object), typeof(DropDownButton), new FrameworkPropertyMetadata(null));
+            DropDownButton.CommandTargetProperty = DependencyProperty.Register("CommandTarget", typeof(IInputElement), typeof(DropDownButton), new FrameworkPropertyMetadata(null));
             DropDownButton.ContentProperty = ContentControl.ContentProperty.AddOwner(typeof(DropDownButton));
             DropDownButton.ContentStringFormatProperty = ContentControl.ContentStringFormatProperty.AddOwner(typeof(DropDownButton));
             DropDownButton.ContentTemplateProperty = ContentControl.ContentTemplateProperty.AddOwner(typeof(DropDownButton));
             DropDownButton.ContentTemplateSelectorProperty = ContentControl.ContentTemplateSelectorProperty.AddOwner(typeof(DropDownButton));
-            DropDownButton.ItemCommandProperty = DependencyProperty.Register("ItemCommand", typeof(ICommand), typeof(DropDownButton), (PropertyMetadata)new FrameworkPropertyMetadata(null));
+            DropDownButton.ItemCommandProperty = DependencyProperty.Register("ItemCommand", typeof(ICommand), typeof(DropDownButton), new FrameworkPropertyMetadata(null));
             // Changing the format only invalidates the footer content; the footer text is not
             // reformatted until an item is hovered again.
             DropDownButton.DropDownFooterFormatProperty = DependencyProperty.Register("DropDownFooterFormat", typeof(string), typeof(DropDownButton), new FrameworkPropertyMetadata("{0}", new PropertyChangedCallback((s, e) =>
