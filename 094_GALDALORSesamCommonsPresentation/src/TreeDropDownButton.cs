@@ -15,23 +15,23 @@ public class TreeDropDownButton : ComboTreeView, ICommandSource
 {
     public static readonly DependencyProperty CommandParameterProperty =
         DependencyProperty.Register("CommandParameter", typeof(object), typeof(TreeDropDownButton),
-            new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+            new FrameworkPropertyMetadata(null));
 
     public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command",
         typeof(ICommand), typeof(TreeDropDownButton),
-        new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+        new FrameworkPropertyMetadata(null));
 
     public static readonly DependencyProperty CommandTargetProperty =
         DependencyProperty.Register("CommandTarget", typeof(IInputElement), typeof(TreeDropDownButton),
-            new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+            new FrameworkPropertyMetadata(null));
 
     public static readonly DependencyProperty DropDownHeaderProperty =
         DependencyProperty.Register("DropDownHeader", typeof(object), typeof(TreeDropDownButton),
-            new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+            new FrameworkPropertyMetadata(null));
 
     public static readonly DependencyProperty DropDownHeaderTemplateProperty =
         DependencyProperty.Register("DropDownHeaderTemplate", typeof(DataTemplate), typeof(TreeDropDownButton),
-            new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+            new FrameworkPropertyMetadata(null));
 
     static TreeDropDownButton()
     {
