@@ -87,7 +87,7 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
                 "SelectableItems",
                 typeof(IList),
                 typeof(ComboTreeView),
-                new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+                new FrameworkPropertyMetadata(null));
 
             // Register static handler.
             EventManager.RegisterClassHandler(typeof(ComboTreeView), Mouse.MouseDownEvent, new MouseButtonEventHandler(OnMouseButtonDown), true);
