@@ -9,7 +9,7 @@ namespace GALDALOR.Sesam.Commons.Presentation.Controls
 	{
 		static IconImage()
 		{
-			IsEnabledProperty.OverrideMetadata(typeof(IconImage), new FrameworkPropertyMetadata((bool)true,
+			IsEnabledProperty.OverrideMetadata(typeof(IconImage), new FrameworkPropertyMetadata(true,
 				OnIsEnabledChanged));
 		}
 
