@@ -103,7 +103,7 @@ namespace OBBEBEX.One.TaskExecution
         // If not in the queue, add it
         if (!_pendingJobQueue.MessageIsPending(job.JobId))
         {
-          _pendingJobQueue.AddMessage((int) job.Priority, job.JobId, job);
+          _pendingJobQueue.AddMessage(job.Priority, job.JobId, job);
           _jobTable[job.JobId] = job;
         }
       }
@@ -121,7 +121,7 @@ namespace OBBEBEX.One.TaskExecution
         // If not pending, put it back in queue
         if (!JobQueueHandler._pendingJobQueue.MessageIsPending(job.JobId))
         {
-          JobQueueHandler._pendingJobQueue.AddMessage((int)job.Priority, job.JobId, job);
+          JobQueueHandler._pendingJobQueue.AddMessage(job.Priority, job.JobId, job);
           JobQueueHandler._jobTable[job.JobId] = job;
         }
         // Remove it from the suspended queue
