@@ -92,8 +92,7 @@ namespace OBBEBEX.One.TaskExecution
 
     private double getMemoryUsage(Process p)
     {
-      double privateBytesmb = (double)p.PrivateMemorySize64;
-      return privateBytesmb;
+      return p.PrivateMemorySize64;
     }
 
 
