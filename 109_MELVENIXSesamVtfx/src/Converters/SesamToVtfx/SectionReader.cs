@@ -114,7 +114,7 @@ internal class SectionReader(ISifDataReader modelReader, ILogger logger = null, 
                            // makes FirstOrDefault return null and the loop moves on to the next
                            // card name.
                            if (Activator.CreateInstance(type) is not SectionGeometry instance) return null;
-                           ((Card)instance).Initialize(s.Data);
+                           instance.Initialize(s.Data);
                            return instance;
                        })
                        .FirstOrDefault();
