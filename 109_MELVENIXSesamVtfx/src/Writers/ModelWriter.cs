@@ -239,7 +239,7 @@ internal class ModelWriter
 
         var listOfGcoords = sifData.GetGcoords().ToList();
         // Three floats per node. For example, 4 nodes need capacity for 12 coordinates.
-        var coordinates = new FloatArr((int)(listOfGcoords.Count * 3));
+        var coordinates = new FloatArr(listOfGcoords.Count * 3);
         var nodesId = new IntArr(listOfGcoords.Count);
 
         foreach (var gcoord in listOfGcoords)
