@@ -110,7 +110,7 @@ internal class ResultsBlockCreator
                                     select value);
 
         var intArr = new IntArr(from p in displacements
-                                select (int)p.NodeIndex);
+                                select p.NodeIndex);
 
         resultValues.setResultValues(floatArr, intArr);
 
