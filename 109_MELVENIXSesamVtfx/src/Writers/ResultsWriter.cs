@@ -290,7 +290,7 @@ internal class ResultsWriter
 
         // The "All" block uses the node order of the first state, so every state must list the
         // same nodes in the same order.
-        var foundNodeIndexes = scalarsOnNodes.First().Value.Select(p => (int)p.NodeIndex);
+        var foundNodeIndexes = scalarsOnNodes.First().Value.Select(p => p.NodeIndex);
 
         string[] scalarComponents = ["X", "Y", "Z", "Rx", "Ry", "Rz"];
         var scalarsPerNodeForAll = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<float>>();
@@ -304,7 +304,7 @@ internal class ResultsWriter
                 var displacements = scalarsOnNodes[state];
                 // Component index 0 to 5 follows the order of scalarComponents.
                 var displacementsPerNode = displacements.Select(p => (float)p.GetValueByIndex(componentIndex)).ToList();
-                var nodeIndex = displacements.Select(p => (int)p.NodeIndex);
+                var nodeIndex = displacements.Select(p => p.NodeIndex);
                 var results = blockCreator.CreateScalarBlockValues(database.Id, nodeId, displacementsPerNode, nodeIndex, resultBlock, state);
                 // Value blocks are written before their result block for each component.
                 if (!database.writeBlock(results))
