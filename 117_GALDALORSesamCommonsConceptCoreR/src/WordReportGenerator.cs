@@ -289,7 +289,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
         {
             Text text = new Text() { Content = ((Picture)root).Caption };
             contents.AddRange(this.CreateContent(text));
-            contents.Add((OpenXmlElement)this.CreateContent(mainPart, (Picture)root));
+            contents.Add(this.CreateContent(mainPart, (Picture)root));
         }
         else if (root is Text)
         {
@@ -319,7 +319,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
         string sectionHeadingStyleName = root.GetHeadingStyle();
         // A heading style named by the section is looked up by its display name, and the paragraph
         // refers to it through the matching style id.
-        StyleName styleNameElement = ((StylesPart)mainPart.StyleDefinitionsPart).Styles.Descendants<StyleName>().FirstOrDefault(s => (string)s.Val == sectionHeadingStyleName);
+        StyleName styleNameElement = mainPart.StyleDefinitionsPart.Styles.Descendants<StyleName>().FirstOrDefault(s => (string)s.Val == sectionHeadingStyleName);
         var styleId = string.Empty;
         if (styleNameElement != null)
         {
@@ -332,7 +332,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
         {
             // When the template has no style of that name, a generated heading style is added;
             // only nesting levels 1 to 3 have generated styles.
-            styleId = this.GenerateHeadingStyles(mainPart, ((CompositeConcept)root).CountAncestorsOfType(typeof(Section)))?.StyleId?.Value ?? string.Empty;
+            styleId = this.GenerateHeadingStyles(mainPart, root.CountAncestorsOfType(typeof(Section)))?.StyleId?.Value ?? string.Empty;
         }
 
         ParagraphStyleId styleIdTag =
@@ -569,7 +569,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
 
     private string GetOutputFilePath(Report report, string extension, Section section = null)
     {
-        var path = ((Concept)report).GetPhysicalPath();
+        var path = report.GetPhysicalPath();
         var fileName = this.GetReportFileName(report, extension, section);
         var outputfile = Path.Combine(path, fileName);
         // The output directory is created if missing, so File.Copy has a target folder.
@@ -581,15 +581,15 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
     {
         if (section != null)
         {
-            var fileName = ((Concept)section).Name + extension;
+            var fileName = section.Name + extension;
             // Ancestors up to the report are prefixed with underscores; report R, parent A and
             // section B give R_A_B.docx.
-            for (CompositeConcept parent = ((Concept)section).GetParent(); parent != null && !(parent is Report); parent = ((Concept)parent).GetParent())
+            for (CompositeConcept parent = section.GetParent(); parent != null && !(parent is Report); parent = parent.GetParent())
             {
-                fileName = ((Concept)parent).Name + "_" + fileName;
+                fileName = parent.Name + "_" + fileName;
             }
 
-            return ((Concept)report).Name + "_" + fileName;
+            return report.Name + "_" + fileName;
         }
         else if (report.OutputFileName != null && !string.IsNullOrEmpty(report.OutputFileName.Trim()))
         {
@@ -598,7 +598,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
         }
         else
         {
-            return ((Concept)report).Name + extension;
+            return report.Name + extension;
         }
     }
 
@@ -625,7 +625,7 @@ public class WordReportGenerator : ILocalizable, IReportGenerator
 
         if (style != null)
         {
-            ((StylesPart)mainPart.StyleDefinitionsPart).Styles.AppendChild(style);
+            mainPart.StyleDefinitionsPart.Styles.AppendChild(style);
         }
 
         return style;
