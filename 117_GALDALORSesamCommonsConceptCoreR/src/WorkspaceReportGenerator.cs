@@ -189,9 +189,9 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
         private void GenerateTableConceptSheetData(SheetData sheetData, Table table)
         {
             var dataSource = table.GetActualDataSource();
-            // The header row is built from the first item. A table with no items, or items that
-            // are not an IList, produces an empty sheet with no header either.
-            var items = table.GetActualItems() as IList;
+            // The header row is built from the first item. A table with no items produces an empty
+            // sheet with no header either.
+            var items = table.GetActualItems();
             if (items == null || items.Count == 0)
             {
                 return;
@@ -200,7 +200,7 @@ namespace GALDALOR.Sesam.Commons.ConceptCore.ReportGenerator
             Row headerRow = sheetData.AppendChild(new Row());
             foreach (var column in table.Columns)
             {
-                var header = column.Header as string;
+                var header = column.Header;
                 var value = WordReportGenerator.GetPropertyValue(item, column.PropertyName);
                 // The header layout depends on the first item's value type. Items whose values
                 // have a different type produce data cells that no longer line up with the header
