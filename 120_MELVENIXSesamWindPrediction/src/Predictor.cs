@@ -113,7 +113,7 @@ public static class Predictor
             var results = session.Run(inputs);
 
             // Extract predictions
-            var predictions = ((DisposableNamedOnnxValue)results.First()).AsEnumerable<float>().ToArray();
+            var predictions = results.First().AsEnumerable<float>().ToArray();
 
             var labelNames = new List<string>
             {
