@@ -262,7 +262,7 @@ namespace OBBEBEX.Sigma.Scripting.Autocompletion
                         // members.
                         try
                         {
-                            _this = (jse as ScriptElement).Evaluate(_context, null);
+                            _this = jse.Evaluate(_context, null);
                             _AddMembersForObject(_this, completions);
                         }
                         catch (Exception)
