@@ -337,7 +337,7 @@ public class WaveComponentCosineReconstructor : IWaveResponseAccumulator, IDispo
 
             // Each time step gives one real value, formed by combining the complex products with
             // the time-step sine and cosine factors.
-            results[it] = CosineSummation.Evaluate((ReadOnlySpan<double>)filteredReal, (ReadOnlySpan<double>)filteredImag, localSin, localCos, safeCount);
+            results[it] = CosineSummation.Evaluate(filteredReal, filteredImag, localSin, localCos, safeCount);
         }
     }
 
