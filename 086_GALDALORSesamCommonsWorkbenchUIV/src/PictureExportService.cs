@@ -169,7 +169,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Visualization.C3DC
                 TextZ = "Z",
                 Title = viewSettings.InputCoordinateSystemLabel,
             };
-            model.Add((Model)coordinateSystemModel);
+            model.Add(coordinateSystemModel);
         }
 
         private static void AddGrid(ViewSetting viewSettings, IGraphicsFactory graphicsFactory, CompositeModel model, Color color)
