@@ -512,9 +512,9 @@ namespace MELVENIX.Sesam.RecTool.MMF.Converter
 
                 // Every node must have all six degrees of freedom, since records always store
                 // exactly six components.
-                const int _123456 = 123456;
-                int numberOfDofs = new Gnode(dataList_gnodes[0].Data, false).Odof;
-                if (numberOfDofs != _123456)
+                const int allSixDofs = 123456;
+                int odof = new Gnode(dataList_gnodes[0].Data, false).Odof;
+                if (odof != allSixDofs)
                 {
                     throw new Exception("Only 6 dof nodes are supported.");
                 }
