@@ -2144,16 +2144,16 @@ namespace MELVENIX.Sesam.Wind.StructureCompute
 
 			if (excludeFilesInput != null)
 			{
-				foreach (var excludeFilesInput1 in excludeFilesInput)
+				foreach (var excludeFilesEntry in excludeFilesInput)
 				{
 					var files = new List<string>();
-					foreach (var inputLine in excludeFilesInput1.Value)
+					foreach (var inputLine in excludeFilesEntry.Value)
 					{
 						// Exclude entries are stored lower-case, so they are compared
 						// case-insensitively only if the matcher lowercases file names too.
 						files.Add(inputLine.ToLower());
 					}
-					excludeFiles.Add(excludeFilesInput1.Key, files);
+					excludeFiles.Add(excludeFilesEntry.Key, files);
 				}
 			}
 		}
