@@ -139,7 +139,7 @@ public class Bessel
 
     private void besseljy( double nu, double x )
     {
-        double pim = 3.14159265358979323846264338327950288E0;
+        double pim = Math.PI;
 
         if( ( x <= 0.0 ) || ( nu < 0.0 ) )
         {
