@@ -2,7 +2,7 @@
 // (and the vectors and 2-D variables written for 080) call, done in managed code over ResultsStore.cs
 // instead of a native DLL. Pointers are GCHandles (NativeHandle); a failure is handed back the SWIG way,
 // as a pending exception that the wrapper rethrows after the call. WrapVariableDeleteOnDispose, which
-// builds 055's typed Variable wrappers, sits beside 055 (055_gh/src/Variable2D.cs).
+// builds 055's typed Variable wrappers, sits beside 055 (CalcResults/Variable2D.cs).
 using System.Runtime.InteropServices;
 using CalcResultsNative;
 using static CalcResultsNative.NativeHandle;
