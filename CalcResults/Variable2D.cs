@@ -1,6 +1,6 @@
-// Part of the SWIG-generated half of this wrapper that the tree lacks, written from its callers (Run, Group,
-// 080's motions and forces): the two-dimensional variables beside the Variable1D_* of
-// GH_Interface_TypeWrapped.cs, and the P/Invoke helper that wraps a variable by its type.
+// The two-dimensional variables of this SWIG wrapper, beside the Variable1D_* of
+// GH_Interface_TypeWrapped.cs, and the P/Invoke helper that wraps a variable by its type; used by Run,
+// Group and the Bladed run readers MotionsFromRun and ForcesFromRun.
 using System;
 using System.Runtime.InteropServices;
 using gh.CalcResults;
