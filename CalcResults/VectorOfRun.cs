@@ -1,6 +1,5 @@
-// Part of the SWIG-generated half of this wrapper that the tree lacks, written from its callers (ResultsApi,
-// Run, Group, Variable, 080's run parser): the vectors of this wrapper's own classes. Each item is read
-// from the results library as a fresh pointer that its wrapper owns.
+// The vectors of this SWIG wrapper's own classes; used by ResultsApi, Run, Group, Variable and
+// BladedRunParser. Each item is read from the results library as a fresh pointer that its wrapper owns.
 using System;
 using System.Collections;
 using System.Collections.Generic;
