@@ -1,7 +1,7 @@
 namespace GALDALOR.Commons.Mathematics
 {
     /// <summary>
-    /// A dense matrix of doubles (missing own class; 104's MassMatrix converts to and from it).
+    /// A dense matrix of doubles; MassMatrix converts to and from it.
     /// </summary>
     public class Matrix
     {
