@@ -1,5 +1,4 @@
-// Missing own type of this namespace, written from its callers (IMessageBoxService and the views
-// that show messages): the icon of a message box.
+// The icon of a message box; used by IMessageBoxService and the views that show messages.
 namespace GALDALOR.Sesam.Commons.ApplicationCore
 {
     public enum MessageBoxIcon
