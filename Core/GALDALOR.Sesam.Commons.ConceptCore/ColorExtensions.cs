@@ -1,5 +1,5 @@
-// Missing own class of this namespace, written from its callers (Concept's contrast colour): the
-// hue operations of the graphics colour, for the concept colour.
+// The hue operations of the graphics colour, for the concept colour; used by Concept's contrast
+// colour.
 using GisColor = OBBEBEX.One.Graphics.Color;
 
 namespace GALDALOR.Sesam.Commons.ConceptCore
