@@ -1,4 +1,5 @@
-// Missing own types of this namespace, written from their callers in this part.
+// The concept core's interfaces of referencable concepts, activity containers and visualization
+// settings, and the type converter of data-source references; used by the concepts of this namespace.
 using System.ComponentModel;
 using GALDALOR.Commons.ModelCore;
 
