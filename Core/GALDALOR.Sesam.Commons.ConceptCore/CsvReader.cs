@@ -1,5 +1,4 @@
-// Missing own class of this namespace, written from its caller (CsvDataSource): reads a CSV stream,
-// the header line first.
+// Reads a CSV stream, the header line first; used by CsvDataSource.
 using System.IO;
 using System.Text;
 
