@@ -6,7 +6,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 {
     /// <summary>
     /// Builds the nearest-element index over a set of elements, and the distance and bounds queries the indexes ask of an
-    /// element (missing own class, written from PlaneMeshSlicer, SpatialOctree and UniformGrid3).
+    /// element; used by PlaneMeshSlicer, SpatialOctree and UniformGrid3.
     /// </summary>
     public static class NearestGrid3
     {
