@@ -6,7 +6,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 {
     /// <summary>
     /// The units of a model's values, one of each kind in the order length, force, temperature, time, mass and angle,
-    /// each with the size of one model unit in it (missing own class, written from its callers).
+    /// each with the size of one model unit in it.
     /// </summary>
     public class OrderedModelSize : List<(double Value, Unit Unit)>
     {
