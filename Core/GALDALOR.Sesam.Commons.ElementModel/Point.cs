@@ -1,6 +1,6 @@
 namespace GALDALOR.Sesam.Commons.ElementModel
 {
-    /// <summary>A point of a beam section's outline (Y and Z in the section plane; missing own class, written from its callers).</summary>
+    /// <summary>A point of a beam section's outline (Y and Z in the section plane).</summary>
     public class Point
     {
         public Point()
