@@ -1,8 +1,8 @@
 namespace GALDALOR.Sesam.Commons.ElementModel
 {
     /// <summary>
-    /// The setup halves of the partial section classes of PipeSection.cs (missing own code, written from their
-    /// callers): each stores the dimensions that its property setters pass in.
+    /// The setup halves of the partial section classes of PipeSection.cs: each stores the dimensions that its
+    /// property setters pass in.
     /// </summary>
     public partial class PipeSection
     {
