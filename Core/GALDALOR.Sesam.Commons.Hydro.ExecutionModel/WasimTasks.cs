@@ -1,6 +1,6 @@
-// Missing own code of namespaces GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts and .Tasks (no part
-// holds them), written from their callers (083's Wasim*SpecificCommand): the context each Wasim step runs
-// with, and the task that runs that step's program (a stand-in under stubs/AnalysisPrograms here).
+// The context each Wasim step runs with, and the task that runs that step's program (a stand-in under
+// stubs/AnalysisPrograms here), in namespaces GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts and
+// .Tasks; used by the Wasim*SpecificCommand classes.
 using GALDALOR.Sesam.Commons.ExecutionModel;
 using GALDALOR.Sesam.Commons.Hydro.ExecutionModel.Contexts;
 
