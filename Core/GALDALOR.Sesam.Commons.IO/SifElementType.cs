@@ -1,6 +1,6 @@
 namespace GALDALOR.Sesam.Commons.IO;
 
-/// <summary>The kinds of data that a group of cards of an interface file holds (missing own type, written from its callers).</summary>
+/// <summary>The kinds of data that a group of cards of an interface file holds.</summary>
 public enum SifElementType
 {
     NODE,
