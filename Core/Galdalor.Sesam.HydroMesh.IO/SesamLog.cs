@@ -1,5 +1,4 @@
-// Missing own code of namespace Galdalor.Sesam.HydroMesh.IO (no part holds it), written from its caller
-// (087 HydroMesh.Program): the program's message log, opened at the start and closed at the end.
+// The program's message log, opened at the start and closed at the end; used by HydroMesh's Program.
 using System.Reflection;
 
 namespace Galdalor.Sesam.HydroMesh.IO
