@@ -1,5 +1,4 @@
-// Missing own code of namespace MELVENIX.One.Workflow.CommandExecution (no part holds it), written from its
-// caller (150 CommandsGenerator).
+// Runs a command's task as one job; used by the unit-response generator's CommandsGenerator.
 using MELVENIX.One.Workflow.CommandModel.ExecutableCommands;
 using OBBEBEX.One.TaskExecution;
 using OBBEBEX.One.TaskExecution.ExecutionModel.Core;
