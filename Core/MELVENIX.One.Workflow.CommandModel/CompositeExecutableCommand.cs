@@ -1,5 +1,5 @@
-// Missing own code of namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands (no part holds
-// it), written from its callers (060 composite activities, 014 precompute, 150 load builders).
+// A command that runs the tasks of several commands as one; used by CompositeActivity, the SesamX
+// workflows' precompute and the unit-response generator's load command builders.
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 
 namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands
