@@ -1,5 +1,4 @@
-// Missing own code of namespace MELVENIX.One.Workflow.CommandModel.Tasks (no part holds it), written from its
-// callers (083 SimaCmdArgBuilder, 014 PythonScript).
+// A file a task reads; used by SimaCmdArgBuilder and PythonScript.
 namespace MELVENIX.One.Workflow.CommandModel.Tasks
 {
     /// <summary>
