@@ -1,5 +1,5 @@
-// Missing own code of namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands (no part holds
-// it), written from its callers (025 TaskExecutionService, 060 activities and executable concepts).
+// The interface of the commands; used by TaskExecutionService and the activities and executable
+// concepts of the concept core.
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 
 namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands
