@@ -1,6 +1,6 @@
-// Missing own code of namespaces MELVENIX.One.Workflow.CommandModel.ParameterModel and .Attributes
-// (no part holds them), written from their callers (060 activities, 014 and 083 commands): named
-// parameters that an executable command exposes and receives.
+// Named parameters that an executable command exposes and receives, in namespaces
+// MELVENIX.One.Workflow.CommandModel.ParameterModel and .Attributes; used by the activities of the
+// concept core and the SesamX workflow and Wasim commands.
 namespace MELVENIX.One.Workflow.CommandModel.ParameterModel
 {
     /// <summary>A parameter an object accepts: its display name and value type.</summary>
