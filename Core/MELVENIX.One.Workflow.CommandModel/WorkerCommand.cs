@@ -1,5 +1,5 @@
-// Missing own code of namespace MELVENIX.One.Workflow.CommandModel.ExecutableCommands (no part holds
-// it), written from its subclasses (060 ExecutableConceptCommand, 014, 026, 045 and 083 commands).
+// The base of the commands; its subclasses are ExecutableConceptCommand, ExecutableCommandBase and the
+// SesamX workflow, results accumulation, Sesam and Hydro commands.
 using MELVENIX.One.Workflow.CommandModel.ParameterModel;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
 
