@@ -1,5 +1,5 @@
-// Missing own code of namespace MELVENIX.Sesam.SifApi.ResultInterpreter (no part holds it): the interfaces
-// that 020's readers, results and SRL model classes implement, written from those classes and their callers (052).
+// The interfaces that the result interpreter's readers, results and SRL model classes implement; used by
+// the floating results reading (FatigueResults).
 using MELVENIX.Sesam.SifApi.Core;
 using MELVENIX.Sesam.SifApi.DataTypes;
 using static MELVENIX.Sesam.SifApi.Core.CoreDefinitions;
