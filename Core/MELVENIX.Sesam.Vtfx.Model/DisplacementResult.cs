@@ -1,4 +1,4 @@
-// Missing own code of namespace MELVENIX.Sesam.Vtfx.Model (no part holds it), written from 109's results writers.
+// A node's displacements for the VTFx results writers (ResultsWriter, ResultsBlockCreator, DisplacementReader).
 namespace MELVENIX.Sesam.Vtfx.Model;
 
 /// <summary>
