@@ -1,4 +1,4 @@
-// Missing own code of namespace MELVENIX.Sesam.Vtfx.Types.Vtfx.Elements.LineElements (no part holds it), written from 109's beam profile converters.
+// A beam cross-section for the VTFx files, made by the beam profile converters (the G*BeamProfileConverter classes).
 using Ceetron.CeetronEnvision;
 
 namespace MELVENIX.Sesam.Vtfx.Types.Vtfx.Elements.LineElements;
