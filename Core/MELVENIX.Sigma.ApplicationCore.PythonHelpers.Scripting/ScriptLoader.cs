@@ -1,6 +1,4 @@
-// Missing own code of namespace MELVENIX.Sigma.ApplicationCore.PythonHelpers.Scripting (no part holds
-// it), written from its caller (025 PythonScriptingService): reads the Python helper scripts that
-// are embedded in this assembly.
+// Reads the Python helper scripts that are embedded in this assembly; used by PythonScriptingService.
 using System.Reflection;
 
 namespace MELVENIX.Sigma.ApplicationCore.PythonHelpers.Scripting
