@@ -1,5 +1,5 @@
-// Missing own code of namespace OBBEBEX.One.Geometry (no part holds it), written from its callers
-// (031 VisualizationView and the 126 gesture handlers): positions and rectangles on a view's surface.
+// Positions and rectangles on a view's surface; used by VisualizationView and the visualization's
+// gesture handlers.
 namespace OBBEBEX.One.Geometry
 {
     /// <summary>A position on the view's surface, in pixels from its top left.</summary>
