@@ -1,5 +1,5 @@
-// Missing own code of namespace OBBEBEX.One.Geometry (no part holds it), written from its callers
-// (126 measurement: a screen ray meets the plane facing the camera).
+// Where a ray meets a plane; used by the visualization's measurement (a screen ray meets the plane facing
+// the camera).
 namespace OBBEBEX.One.Geometry
 {
     public static class Ray3DExtensions
