@@ -1,5 +1,4 @@
-// Missing own code of namespace OBBEBEX.One.Geometry (no part holds it), written from its callers:
-// the smaller shapes (rotation, coordinate system, line, polygon, ray, box).
+// The smaller shapes (rotation, coordinate system, line, polygon, ray, box).
 namespace OBBEBEX.One.Geometry
 {
     /// <summary>A rotation by an angle (radians) about an axis.</summary>
