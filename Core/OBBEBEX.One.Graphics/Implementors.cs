@@ -1,6 +1,6 @@
-// Missing own code of namespace OBBEBEX.One.Graphics (no part holds it), written from the renderer
-// that implements it (031, the WPF back end): the implementor interfaces through which a scene model
-// hands its state to a renderer, and the factory hook that makes them. A renderer's graphics factory
+// Stand-in for the 3D scene graph (a renderer, not rebuilt): the implementor interfaces through which a
+// scene model hands its state to a renderer, and the factory hook that makes them; the WPF back end
+// (OBBEBEX.One.Graphics.Desktop.Wpf) implements them. A renderer's graphics factory
 // creates one implementor per model, camera, material, cut-plane set and geometry; a factory that
 // creates none (the C3DC stand-in, tests) leaves the models as plain data.
 using System.IO;
