@@ -1,6 +1,5 @@
-// Missing own code of namespace OBBEBEX.One.Graphics (no part holds it), written from its callers:
-// the scene graph that concepts render into. The renderer itself is not part of this tree; these
-// types only carry what the concepts create.
+// Stand-in for the scene graph that concepts render into. The renderer itself is not part of this
+// tree; these types only carry what the concepts create.
 namespace OBBEBEX.One.Graphics
 {
     /// <summary>A node of a 3D scene.</summary>
