@@ -1,6 +1,6 @@
-// Missing own code of namespace OBBEBEX.One.Graphics (no part holds it), written from its callers
-// (126 measurement and selection handlers): the scene tree that a view renders, and the annotation
-// models drawn over it. The renderer is not part of this tree; a view hands these models to it.
+// Stand-in for the scene tree that a view renders, and the annotation models drawn over it; used by the
+// visualization's measurement and selection handlers. The renderer is not part of this tree; a view
+// hands these models to it.
 using OBBEBEX.One.Geometry;
 
 namespace OBBEBEX.One.Graphics
