@@ -1,7 +1,6 @@
-// Missing own code of namespace OBBEBEX.One.Graphics (no part holds it), written from its callers
-// (126 VisualizationViewModel and its gesture and selection handlers): the camera, the gesture and
-// selection managers of a 3D view. A plain stand-in: the renderer that moves the camera, hit-tests
-// and draws is not part of this tree; these types only carry what the view models set and read.
+// Stand-in for the camera, the gesture and selection managers of a 3D view; used by
+// VisualizationViewModel and its gesture and selection handlers. The renderer that moves the camera,
+// hit-tests and draws is not part of this tree; these types only carry what the view models set and read.
 using OBBEBEX.One.Geometry;
 using OBBEBEX.One.Graphics.GestureManager;
 
