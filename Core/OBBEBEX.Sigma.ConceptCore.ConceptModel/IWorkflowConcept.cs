@@ -1,5 +1,5 @@
-// Missing own type of this namespace, written from its callers (the workflow path, 014's Workflow,
-// 053's view extenders): marks the concept that a workflow's paths start below.
+// Marks the concept that a workflow's paths start below; used by the workflow path, the SesamX
+// workflows' Workflow and the workbench views' concept view model extenders.
 namespace OBBEBEX.Sigma.ConceptCore.ConceptModel
 {
     public interface IWorkflowConcept
