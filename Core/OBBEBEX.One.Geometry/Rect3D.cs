@@ -1,4 +1,3 @@
-// Missing own code of namespace OBBEBEX.One.Geometry (no part holds it), written from its callers.
 namespace OBBEBEX.One.Geometry
 {
     /// <summary>The sizes of a box along X (width), Y (height) and Z (depth).</summary>
