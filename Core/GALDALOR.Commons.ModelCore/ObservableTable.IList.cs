@@ -1,5 +1,5 @@
-// Missing part of the partial class ObservableTable<T>, written from the interfaces it declares: the
-// list members that ObservableTable.cs does not hold, each going through the table's own row methods.
+// The list members of ObservableTable<T> that ObservableTable.cs does not hold, for the interfaces it
+// declares, each going through the table's own row methods.
 using System.Collections.ObjectModel;
 
 namespace GALDALOR.Commons.ModelCore
