@@ -1,7 +1,7 @@
 // Stand-in for the OneCompute client library's interactive sign-in (MSAL against the cloud
-// tenant, with token refresh), a sign-in service that is not rebuilt. Written from the calls of
-// 093's WindComputeClient: it gives the platform address, and answers "not signed in" unless the
-// caller has set an access token itself.
+// tenant, with token refresh), a sign-in service that is not rebuilt; used by WindComputeClient: it
+// gives the platform address, and answers "not signed in" unless the caller has set an access token
+// itself.
 using System;
 using System.Security.Authentication;
 using System.Threading.Tasks;
