@@ -1,5 +1,5 @@
-// Missing project file of 031, written from its files that carry no using lines of their own: the
-// namespaces and the WPF type names they rely on. (Media* names the WPF types beside the One ones.)
+// The namespaces and the WPF type names that the files of this project without using lines of their
+// own rely on. (Media* names the WPF types beside the One ones.)
 global using OBBEBEX.One.Geometry;
 global using System.Windows.Data;
 global using System.Windows.Input;
