@@ -2,6 +2,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
 {
     using System;
     using System.IO;
+    using System.Linq;
     using System.Xml.Serialization;
 
     using Newtonsoft.Json;
@@ -15,7 +16,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
 
         public JsonSerializer()
         {
-            this.jsonSerializer = new Newtonsoft.Json.JsonSerializer { Formatting = Formatting.Indented, TypeNameHandling = TypeNameHandling.Auto, DefaultValueHandling = DefaultValueHandling.Include };
+            this.jsonSerializer = new Newtonsoft.Json.JsonSerializer { Formatting = Formatting.Indented, TypeNameHandling = TypeNameHandling.Auto, DefaultValueHandling = DefaultValueHandling.Include, SerializationBinder = new ProjectTypesBinder() };
 
             this.extendedJsonSerializer = new Newtonsoft.Json.JsonSerializer
                                               {
@@ -91,6 +92,33 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
             catch (Exception)
             {
                 throw;
+            }
+        }
+
+        /// <summary>
+        /// Binds the type names in the JSON that is read only to the project's own types, enums, the
+        /// System value types, strings, arrays and the framework's collections of these, so that a file
+        /// cannot make the reader create any other type.
+        /// </summary>
+        private sealed class ProjectTypesBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                return IsAllowed(type) ? type : throw new JsonSerializationException($"Type '{typeName}' is not allowed in the JSON.");
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsAllowed(type.GetElementType());
+                }
+
+                var ownOrData = type == typeof(string) || type.IsEnum || (type.IsValueType && type.Namespace == "System")
+                                || type.Namespace is "System.Collections" or "System.Collections.Generic" or "System.Collections.ObjectModel"
+                                || (type.Namespace ?? string.Empty).Split('.')[0] is "GALDALOR" or "MELVENIX" or "OBBEBEX";
+                return ownOrData && type.GetGenericArguments().All(IsAllowed);
             }
         }
     }

@@ -23,4 +23,18 @@ public class WorkspaceSerializationTests
         Assert.Equal(("Rao", "Heave", "Period"), (reopenedPlot.Name, reopenedPlot.Title, reopenedPlot.XAxisTitle));
         Assert.Same(reopened, reopenedPlot.GetParent());
     }
+
+    [Fact]
+    public void JsonReadsBackTheProjectsTypesAndCollectionsButNoOtherTypeNamedInIt()
+    {
+        var json = new JsonSerializer();
+        var saved = json.SerializeToString(new List<object> { new Dependencies(), new List<double> { 1.5 } });
+        var foreign = json.SerializeToString(new List<object> { new System.Text.StringBuilder("Rao") });
+
+        var read = json.DeserializeFromString<List<object>>(saved);
+
+        Assert.IsType<Dependencies>(read[0]);
+        Assert.Equal([1.5], Assert.IsType<List<double>>(read[1]));
+        Assert.Throws<Newtonsoft.Json.JsonSerializationException>(() => json.DeserializeFromString<List<object>>(foreign));
+    }
 }
