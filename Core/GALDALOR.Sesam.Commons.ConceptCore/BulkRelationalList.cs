@@ -258,13 +258,13 @@ namespace GALDALOR.Sesam.Commons.ConceptCore
         // updates are skipped, leaving the bulk method to raise one notice.
         inBulkMode = true;
         operation();
-        // If the operation throws, Complete is skipped and inBulkMode stays true, so later single
-        // changes on this list raise no events.
+        // If the operation throws, Complete is skipped; inBulkMode is still reset below, so later
+        // single changes on this list raise their events again.
         transaction?.Complete();
-        inBulkMode = false;
       }
       finally
       {
+        inBulkMode = false;
         transaction?.Dispose();
       }
     }

@@ -42,4 +42,18 @@ public class UndoRedoTests
 
         Assert.Equal((3, 1, 2), (afterUndo, table.RowCount, table[0].Count));
     }
+
+    [Fact]
+    public void BulkListStillReportsSingleChangesAfterABulkAddFailed()
+    {
+        var workspace = new Workspace();
+        var list = new BulkRelationalList<Plot>(workspace, "Plots");
+        var changes = 0;
+        list.CollectionChanged += (_, _) => changes++;
+
+        Assert.Throws<InvalidCastException>(() => list.AddRange(new object[] { "Rao" }));
+        list.Add(new Plot(workspace, "Rao"));
+
+        Assert.Equal(1, changes);
+    }
 }
