@@ -27,12 +27,12 @@ public class ValidationMethodAttribute(string methodName) : LocalizedValidationA
 		}
 
 		// A method with two parameters gets the member name and then the value. Otherwise it gets
-		// only the value, even though Resolve requires the first parameter to be a string.
+		// only the member name, the string that Resolve requires as the first parameter.
 		if (cached.ParameterCount == 2)
 		{
 			return (cached.Method.Invoke(validationContext.ObjectInstance, [validationContext.MemberName, value]) as ValidationResult)!;
 		}
-		return (cached.Method.Invoke(validationContext.ObjectInstance, [value]) as ValidationResult)!;
+		return (cached.Method.Invoke(validationContext.ObjectInstance, [validationContext.MemberName]) as ValidationResult)!;
 	}
 
 	private ResolvedMethod Resolve(ValidationContext validationContext)

@@ -19,4 +19,23 @@ public class WorkspaceObjectTests
 
         Assert.Equal([rao, motion, null], references.Select(r => r.Value));
     }
+
+    [Fact]
+    public void ValidationMethodWithOneStringParameterGetsTheNameOfTheValidatedNumber()
+    {
+        var results = new List<System.ComponentModel.DataAnnotations.ValidationResult>();
+
+        var valid = System.ComponentModel.DataAnnotations.Validator.TryValidateProperty(3, new(new Counted()) { MemberName = nameof(Counted.Count) }, results);
+
+        Assert.False(valid);
+        Assert.Equal("Count is checked", Assert.Single(results).ErrorMessage);
+    }
+
+    public class Counted
+    {
+        [ValidationMethod(nameof(ValidateCount))]
+        public int Count { get; set; }
+
+        private System.ComponentModel.DataAnnotations.ValidationResult ValidateCount(string propertyName) => new(propertyName + " is checked");
+    }
 }
