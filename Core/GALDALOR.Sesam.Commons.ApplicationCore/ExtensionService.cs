@@ -56,8 +56,8 @@ public abstract class ExtensionService : IExtensionService
         var companyName = applicationConstants.CompanyFolderName;
 
         var version = assemblyPath.GetName().Version;
-        // Search order is: application folder, its Extensions subtree, the user or preference
-        // extensions folder subtree, then ExtensionFolders.
+        // Search order is: application folder, its Extensions subtree, the preference or user
+        // extensions folder subtrees, then ExtensionFolders.
         yield return applicationFolder;
         if (Directory.Exists(applicationExtensionFolder))
         {
@@ -68,26 +68,29 @@ public abstract class ExtensionService : IExtensionService
         }
 
         var localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-        string extensionsFolder;
-        // A preference folder is used only if it exists; otherwise the per-version folder under
-        // local app data is used and created when missing.
-        if (!string.IsNullOrEmpty(applicationPreferences?.ExtensionsFolder) && Directory.Exists(applicationPreferences.ExtensionsFolder))
+        string[] extensionsFolders;
+        // The preference holds one or more folders, separated as in a PATH; those that exist are
+        // used. If none does, the per-version folder under local app data is used and created when
+        // missing.
+        var preferenceFolders = (applicationPreferences?.ExtensionsFolder ?? string.Empty).Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries).Where(Directory.Exists).ToArray();
+        if (preferenceFolders.Length > 0)
         {
-            extensionsFolder = applicationPreferences.ExtensionsFolder;
+            extensionsFolders = preferenceFolders;
         }
         else
         {
             // Only major and minor form the folder name, so version 3.2.5 uses "3.2" and builds of
             // one minor version share extensions.
             var productVersion = $"{version?.Major ?? 0}.{version?.Minor ?? 0}";
-            extensionsFolder = Path.Combine(localAppData, companyName, productName, productVersion, ExtensionsFolderName);
+            var extensionsFolder = Path.Combine(localAppData, companyName, productName, productVersion, ExtensionsFolderName);
             if (!Directory.Exists(extensionsFolder))
             {
                 Directory.CreateDirectory(extensionsFolder);
             }
+            extensionsFolders = [extensionsFolder];
         }
 
-        foreach (var folder in ExtensionService.GetDirectoriesIn(extensionsFolder))
+        foreach (var folder in extensionsFolders.SelectMany(ExtensionService.GetDirectoriesIn))
         {
             yield return folder;
         }

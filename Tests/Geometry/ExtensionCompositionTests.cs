@@ -25,6 +25,35 @@ public class ExtensionCompositionTests
         Assert.Contains(typeof(ReportGeneratorExtension), types);
     }
 
+    [Fact]
+    public void EveryExistingFolderOfTheExtensionsFolderPreferenceIsSearched()
+    {
+        var first = Directory.CreateTempSubdirectory().FullName;
+        var second = Directory.CreateTempSubdirectory().FullName;
+        var preferences = DispatchProxy.Create<IApplicationPreferences, Preferences>();
+        ((Preferences)(object)preferences).ExtensionsFolder = first + Path.PathSeparator + second;
+
+        var folders = new FolderListing(DispatchProxy.Create<IApplicationConstants, Constants>(), preferences).Folders().ToList();
+
+        Assert.Contains(first, folders);
+        Assert.Contains(second, folders);
+    }
+
+    private class FolderListing(IApplicationConstants constants, IApplicationPreferences preferences) : ExtensionService(constants, preferences)
+    {
+        public IEnumerable<string> Folders() => GetFolders();
+        public override void Compose() { }
+        public override IEnumerable<T> Get<T>() => [];
+    }
+
+    /// <summary>Application preferences of a test product: the extensions folder only.</summary>
+    public class Preferences : DispatchProxy
+    {
+        public string ExtensionsFolder { get; set; }
+
+        protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.Name == "get_ExtensionsFolder" ? ExtensionsFolder : null;
+    }
+
     /// <summary>Application constants of a test product: folder names only.</summary>
     public class Constants : DispatchProxy
     {
