@@ -45,7 +45,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
         /// Aborts Running Activities.
         /// </summary>
         /// <param name="taskExecutionService">Reference to the task execution service.</param>
-        public static async void AbortRunningActivitiesAsync(this ITaskExecutionService taskExecutionService)
+        public static async Task AbortRunningActivitiesAsync(this ITaskExecutionService taskExecutionService)
         {
             // The filter runs when Task.WhenAll enumerates the query, so the running activities
             // are picked at that moment.

@@ -40,4 +40,27 @@ public class TaskExecutionServiceTests : IDisposable
         Assert.Equal("no model", fault.Exception.GetBaseException().Message);
         Assert.Equal((ActivityStatus.Faulted, "no model"), (activity.Status, activity.Message));
     }
+
+    [Fact]
+    public async Task AbortOfTheRunningActivitiesCanBeAwaitedAndPassesOnAFailedAbort()
+    {
+        var service = System.Reflection.DispatchProxy.Create<ITaskExecutionService, RunningActivities>();
+
+        Task abort = service.AbortRunningActivitiesAsync();
+
+        Assert.Equal("no connection", (await Assert.ThrowsAsync<InvalidOperationException>(() => abort)).Message);
+    }
+
+    /// <summary>A task execution service with one executing activity whose abort fails.</summary>
+    public class RunningActivities : System.Reflection.DispatchProxy
+    {
+        protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args) =>
+            targetMethod.Name == "GetActivities" ? new[] { Create<IActivity, FailingAbort>() } : null;
+    }
+
+    public class FailingAbort : System.Reflection.DispatchProxy
+    {
+        protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args) =>
+            targetMethod.Name == "get_Status" ? ActivityStatus.Executing : throw new InvalidOperationException("no connection");
+    }
 }
