@@ -1360,14 +1360,14 @@ namespace GALDALOR.HydroD.HydroD4JsTranslate.HydroD4Concept
         }
         
         /// <summary>
-        /// "true" maps to Copy and "false" to Move. Any other value maps to Copy.
+        /// "true" maps to Move and "false" to Copy. Any other value maps to Copy.
         /// </summary>
         public string TranslateProperty_moveResultFiles(string conceptName, string dataInfo, string cleanJsFilePath, string workspaceFolderPath)
         {
             var copyResults = dataInfo switch
             {
-                "true" => OutputFileOperationType.Copy,
-                "false" => OutputFileOperationType.Move,
+                "true" => OutputFileOperationType.Move,
+                "false" => OutputFileOperationType.Copy,
                 _ => OutputFileOperationType.Copy
             };
 

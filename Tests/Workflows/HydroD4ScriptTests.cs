@@ -87,6 +87,20 @@ public class HydroD4ScriptTests
         Assert.Contains("Compartments1_LoadingCondition2.Contents[0].LoadCaseNumber = 2;", translated);
     }
 
+    [Theory]
+    [InlineData("true", "Move")]
+    [InlineData("false", "Copy")]
+    public void AWasimActivityMovesOrCopiesItsResultFilesAsItSays(string moveResultFiles, string operation)
+    {
+        var folder = AnalysisProgramCommandTests.NewFolder();
+        var script = WriteScript(folder, "D4.10-01",
+            $"WasimActivity1 = WasimAnalysis(Analyses);\nWasimActivity1.setSetupActivity(WasimSetupActivity1);\nWasimActivity1.moveResultFiles({moveResultFiles});");
+
+        var translated = new Translator(script, folder).Translate().HydroD5Scripts;
+
+        Assert.Contains($"WasimActivity1.OutputFileOperationType = OutputFileOperationType.{operation};", translated);
+    }
+
     private static string WriteScript(string folder, string version, params string[] blocks)
     {
         var path = Path.Combine(folder, "hydrod4.js");
