@@ -112,9 +112,9 @@ namespace GALDALOR.Sesam.Commons.Quantities
             return new LengthSquaredTime(x.Value + y.Value);
         }
 
-        public static LengthSquaredTime Multiply(LengthSquaredTime x, LengthSquaredTime y)
+        public static LengthSquaredTime Multiply(Length x, Time y)
         {
-            return new LengthSquaredTime(x.Value * y.Value);
+            return new LengthSquaredTime(Math.Pow(x.Value, 2) * y.Value);
         }
 
         public static LengthSquaredTime operator /(LengthSquaredTime x, double y)

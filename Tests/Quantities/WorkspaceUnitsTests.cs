@@ -1,5 +1,6 @@
 using GALDALOR.Sesam.Commons.ApplicationCore;
 using GALDALOR.Sesam.Commons.ConceptCore;
+using GALDALOR.Sesam.Commons.Quantities;
 using QuantityTypes;
 using Xunit;
 
@@ -44,6 +45,14 @@ public class WorkspaceUnitsTests
         Assert.Equal(new Area(5), scripting.Execute("(10 m^3) / (2 m)"));
         Assert.Equal(new Length(2.5), scripting.Execute("(10 m^3) / (4 m^2)"));
         Assert.Equal(1152.0, (double)scripting.Execute("(96 dpi) * (1 ft)"), 9);
+    }
+
+    [Fact]
+    public void ProductQuantitiesAreMadeFromTheirFactors()
+    {
+        var units = new Workspace().GetUnitProvider();
+
+        Assert.Equal(LengthSquaredTime.Parse("18 m^2*s", units), LengthSquaredTime.Multiply(new Length(3), new Time(2)));
     }
 
     [Fact]
