@@ -107,7 +107,7 @@ namespace GALDALOR.Sesam.Commons.Quantities
             return new MassLength(x.Value + y.Value);
         }
 		
-        public static MassLength Multiply(Length x, Angle y)
+        public static MassLength Multiply(Mass x, Length y)
         {
             return new MassLength(x.Value * y.Value);
         }

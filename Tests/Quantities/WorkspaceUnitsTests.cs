@@ -52,6 +52,7 @@ public class WorkspaceUnitsTests
     {
         var units = new Workspace().GetUnitProvider();
 
+        Assert.Equal(MassLength.Parse("6 kg*m", units), MassLength.Multiply(new Mass(2), new Length(3)));
         Assert.Equal(LengthSquaredTime.Parse("18 m^2*s", units), LengthSquaredTime.Multiply(new Length(3), new Time(2)));
     }
 
