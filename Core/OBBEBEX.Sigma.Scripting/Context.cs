@@ -331,9 +331,9 @@ namespace OBBEBEX.Sigma.Scripting
                 BeforeVariableAssign(variableName, oldValue, value);
             }
 
-            // Removing first keeps Add from throwing on an existing name. This also removes the
-            // variable's declaration, so a rebind loses its declared type.
-            UnbindVariable(variableName);
+            // Removing first keeps Add from throwing on an existing name. The variable's
+            // declaration is kept, so a rebind keeps its declared type.
+            _variables.Remove(variableName);
 
             _variables.Add(variableName, value);
 
@@ -344,7 +344,7 @@ namespace OBBEBEX.Sigma.Scripting
         }
 
         /// <summary>
-        /// Returns false and changes nothing when the name is not bound. Unlike BindVariable, it
+        /// Returns false and changes nothing when the name is not bound. Like BindVariable, it
         /// keeps the declaration.
         /// </summary>
         public virtual bool SetValueIfDefined(string varName, Object value)

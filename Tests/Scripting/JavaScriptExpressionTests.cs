@@ -54,6 +54,18 @@ namespace Tests.Scripting
         }
 
         [Fact]
+        public void AssigningADeclaredVariableKeepsItsDeclaredType()
+        {
+            var context = new JavaScriptExecutionContext();
+            context.DeclareVariable("d", "Double");
+
+            Run("d = 2.5;", context);
+
+            Assert.Equal(2.5, context.GetValue("d"));
+            Assert.Equal("Double", context.VariableDeclarations["d"].VarTypeName);
+        }
+
+        [Fact]
         public void StaticClrMethodOfDoublesTakesIntegerArguments()
         {
             Assert.Equal(5.0, Run("Math.Sqrt(25)"));
