@@ -36,7 +36,8 @@ public class GenericSesamCommand : SesamWorkerCommand<SesamExecutableContext>
         {
             DefaultExecutableName = this.DefaultExecutableName,
             Application = this.Application,
-            SkipApplicationFind = !string.IsNullOrEmpty(ExecutableFolder)
+            SkipApplicationFind = !string.IsNullOrEmpty(ExecutableFolder),
+            ExecutableFolder = ExecutableFolder
         };
     }
 }

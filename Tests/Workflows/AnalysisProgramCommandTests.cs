@@ -131,6 +131,22 @@ public class AnalysisProgramCommandTests
     }
 
     [Fact]
+    public void GenericSesamCommandRunsTheProgramInItsExecutableFolder()
+    {
+        var folder = NewFolder();
+        File.WriteAllText(Path.Combine(folder, "wasim_setup.inp"), "");
+        var command = new MELVENIX.Sesam.Commons.SesamCommands.GenericSesamCommand
+        {
+            WorkingDirectory = folder, ExecutableFolder = Path.Combine(StandIns, "bin"), Application = "Wasim",
+            DefaultExecutableName = "wasim_setup.exe", Arguments = "/input=wasim_setup",
+        };
+
+        command.GetExecutableTask().Execute(null, command.GetTaskInput());
+
+        Assert.True(File.Exists(Path.Combine(folder, "wasim_setup.lis")));
+    }
+
+    [Fact]
     public void SesamCoreCommandRunsTheScoreHostOfThisProject()
     {
         var bin = new DirectoryInfo(AppContext.BaseDirectory);
