@@ -263,10 +263,8 @@ namespace MELVENIX.Sesam.Sif.Decoder
             if (WriteLogInformation)
             {
                 _writer.WriteLine("END-ToC");
+                // The writer stays open for the next round; Dispose closes it.
                 _writer.Flush();
-                // The writer is closed here, so a later logged AddToLookUp or CreateBuckets call
-                // on this instance would write to a closed writer.
-                _writer.Close();
             }
         }
 
