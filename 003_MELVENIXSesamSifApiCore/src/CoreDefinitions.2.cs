@@ -7,7 +7,7 @@ namespace MELVENIX.Sesam.SifApi.Core
         /// <summary>
         /// Returns the fixed merge rank for a record type name. Callers can sort records by this
         /// value so that combined result files always list record types in the same order. Known
-        /// ranks run from 1 to 244, and any name not listed gets -1. In an ascending sort, -1 comes
+        /// ranks run from 1 to 245, and any name not listed gets -1. In an ascending sort, -1 comes
         /// before every known rank, so callers that sort this way will place unknown records first.
         /// </summary>
         public static int GetSifDataTypeMergeOrder(string name) =>
@@ -87,6 +87,7 @@ namespace MELVENIX.Sesam.SifApi.Core
                 NAMEGPGBOX => 43,
                 NAMEGPGDOW => 44,
                 NAMEGPIPE => 45,
+                NAMEGSEPSPEC => 243,
                 NAMEGSETMEMB => 113,
                 NAMEGSLAYER => 47,
                 NAMEGSLPLATE => 46,
@@ -99,7 +100,7 @@ namespace MELVENIX.Sesam.SifApi.Core
                 NAMEHSUPSTAT => 116,
                 NAMEHSUPTRAN => 117,
                 NAMEIDENT => 2,
-                NAMEIEND => 244,
+                NAMEIEND => 245,
                 NAMEMAXDMP => 7,
                 NAMEMAXSPR => 8,
                 NAMEMCNT => 9,
@@ -213,7 +214,7 @@ namespace MELVENIX.Sesam.SifApi.Core
                 NAMETDSETNAM => 114,
                 NAMETDSNCURV => 183,
                 NAMETDSUPNAM => 119,
-                NAMETEXT => 243,
+                NAMETEXT => 244,
                 NAMETSCATTER => 226,
                 NAMETSLAYER => 54,
                 NAMETSOILPRF => 185,

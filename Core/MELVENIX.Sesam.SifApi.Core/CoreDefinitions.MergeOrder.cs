@@ -99,6 +99,7 @@ namespace MELVENIX.Sesam.SifApi.Core {
                 case NAMEGPGBOX:    return 43;
                 case NAMEGPGDOW:    return 44;
                 case NAMEGPIPE:     return 45;
+                case NAMEGSEPSPEC:  return 246;
                 case NAMEGSETMEMB:  return 114;
                 case NAMEGSLAYER:   return 47;
                 case NAMEGSLPLATE:  return 46;
@@ -113,9 +114,9 @@ namespace MELVENIX.Sesam.SifApi.Core {
                 case NAMEHSUPSTAT:  return 117;
                 case NAMEHSUPTRAN:  return 118;
                 case NAMEIDENT:     return 2;
-                // IEND gets 247 and TEXT gets 246, the largest literal places here. Both therefore
+                // IEND gets 248 and TEXT gets 247, the largest literal places here. Both therefore
                 // come after every other record that has a literal place, with IEND last.
-                case NAMEIEND:      return 247;
+                case NAMEIEND:      return 248;
                 case NAMEMAXDMP:    return 7;
                 case NAMEMAXSPR:    return 8;
                 case NAMEMCNT:      return 9;
@@ -230,7 +231,7 @@ namespace MELVENIX.Sesam.SifApi.Core {
                 case NAMETDSETNAM:  return 115;
                 case NAMETDSNCURV:  return 184;
                 case NAMETDSUPNAM:  return 120;
-                case NAMETEXT:      return 246;
+                case NAMETEXT:      return 247;
                 case NAMETSCATTER:  return 229;
                 case NAMETSLAYER:   return 55;
                 case NAMETSOILPRF:  return 186;

@@ -74,6 +74,14 @@ public sealed class SifMergeTests : IDisposable
     }
 
     [Fact]
+    public void ModelRecordTypesMergeAfterTheHeaderAndBeforeTheEnd()
+    {
+        // GSEPSPEC, a model record of layered shells, takes a place of its own like every other one.
+        var place = CoreDefinitions.GetSifDataTypeMergeOrder("GSEPSPEC");
+        Assert.InRange(place, CoreDefinitions.GetSifDataTypeMergeOrder("DATE") + 1, CoreDefinitions.GetSifDataTypeMergeOrder("IEND") - 1);
+    }
+
+    [Fact]
     public void MissingInputFileIsReportedOnItsSide()
     {
         var merger = MergerFactory.Create(_folder, WriteRun("a.SIN", 10), new FileInfo(Path.Combine(_folder, "none.SIN")), new FileInfo(Path.Combine(_folder, "merged.SIN")));
