@@ -358,14 +358,14 @@ public partial class CoreDefinitions
     /// <returns></returns>
     private static List<Point> UnitDomainQuadCartesian()
     {
-        // The corners are in row order rather than going round the boundary: (-1,-1), (1,-1), then
-        // (-1,1), (1,1). A caller that needs a polygon outline has to reorder them.
+        // The corners go counter-clockwise round the boundary from (-1,-1), in the order of the
+        // corner nodes: (-1,-1), (1,-1), (1,1), (-1,1).
         return new List<Point>
         {
             new(-1, -1, 0),
             new(1, -1, 0),
-            new(-1, 1, 0),
             new(1, 1, 0),
+            new(-1, 1, 0),
         };
     }
     

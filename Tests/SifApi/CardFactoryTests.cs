@@ -129,6 +129,17 @@ public class CardFactoryTests
     }
 
     [Fact]
+    public void CornerCheckPointsOfQuadrilateralShellsFollowTheCornerNodes()
+    {
+        // Corner check point n sits at corner node n, counter-clockwise round the element.
+        foreach (var type in new[] { CoreDefinitions.SesamFiniteElementType.FQUS, CoreDefinitions.SesamFiniteElementType.SCQS })
+        {
+            var corners = FatigueCheckPointElementCheckPoints.GetCheckPoints(type, CoreDefinitions.SesamFatigueElementCheck.CORNER).stressResultPointLayers[0].ResultPoints;
+            Assert.Equal(CoreDefinitions.GetNodalPointUnitDomainCornerNodeCoordinates(type).Select(p => (p.X, p.Y)), corners.Select(p => (p.X, p.Y)));
+        }
+    }
+
+    [Fact]
     public void ResultPointsKeepTheirCoordinatesThroughAnUpdate()
     {
         // RDPOINTS of a beam: NFIELD IRPALT IIELNO ICOREF IELTYP NRP IJKDIM NRPTRA NLAY, then IRP X Y Z
