@@ -560,7 +560,7 @@ namespace MELVENIX.Sesam.Sif.Engineering
                 }
                 else if (Math.Abs(inertiaU - inertiaV) > tolerance)
                 {
-                    if (inertiaU > inertiaV)
+                    if (inertiaU < inertiaV)
                     {
                         cosine = 0.0;
                         sine = 1.0;

@@ -30,6 +30,22 @@ public class EngineeringTests
         Assert.Equal(0.0, shearCentre.Y, 6);
     }
 
+    // A channel is symmetric about its z axis, so its product of inertia is zero: a tall one has its largest moment
+    // about the z axis, one with wide flanges about the y axis. Both ways of finding the axes must pick that axis first.
+    [Theory]
+    [InlineData(0.1, 0.2, 0.0, 1.0)]
+    [InlineData(0.3, 0.1, 1.0, 0.0)]
+    public void BothWaysPickTheAxisOfTheLargestMomentFirstForASymmetricSection(double b, double h, double y, double z)
+    {
+        foreach (var stable in new[] { true, false })
+        {
+            Assert.True(Channel(b, h, 0.01).ComputeAreaCenterAndPrincipalAxesFullTensor(out _, out _, out var axis1, out _, out _,
+                numericallyStable: stable));
+            Assert.Equal(y, Math.Abs(axis1.Y), 9);
+            Assert.Equal(z, Math.Abs(axis1.Z), 9);
+        }
+    }
+
     [Fact]
     public void AnEmptyCrossSectionIsRejected()
     {
