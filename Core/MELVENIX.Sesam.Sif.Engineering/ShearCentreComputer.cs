@@ -520,18 +520,18 @@ namespace MELVENIX.Sesam.Sif.Engineering
                     if (otherNode == null)
                         continue;  // This shouldn't happen, but be defensive
 
+                    // Skip zero-length edges
+                    double edgeLength = edge.GetLength();
+                    // This check comes before the distance call, which throws for an edge whose
+                    // ends coincide.
+                    if (edgeLength < tolerance)
+                        continue;
+
                     // Calculate the orthogonal distance from reference point to this edge
                     double orthogonalDistance = ComputeOrthogonalDistanceToLine(
                         referencePoint,
                         edge.Node1.Point,
                         edge.Node2.Point);
-
-                    // Skip zero-length edges
-                    double edgeLength = edge.GetLength();
-                    // This check comes after the distance call, so a zero-length edge whose ends
-                    // coincide makes ComputeOrthogonalDistanceToLine throw before it is skipped.
-                    if (edgeLength < tolerance)
-                        continue;
 
                     // Compute unsigned omega update
                     double omegaUpdate = orthogonalDistance * edgeLength;

@@ -30,6 +30,21 @@ public class EngineeringTests
         Assert.Equal(0.0, shearCentre.Y, 6);
     }
 
+    [Fact]
+    public void AZeroLengthEdgeOfAnOpenSectionIsSkipped()
+    {
+        const double b = 0.1, h = 0.2, t = 0.01;
+        // The channel's last point given twice: its last edge has coinciding ends.
+        var channel = PolygonGraph.FromSimplePolygon(
+            [new Point(0, h / 2, b), new Point(0, h / 2, 0), new Point(0, -h / 2, 0), new Point(0, -h / 2, b), new Point(0, -h / 2, b)],
+            [Thickness(t), Thickness(t), Thickness(t), Thickness(t)]);
+
+        Assert.True(ShearCentreComputer.ComputeShearCenterUnified(channel, out var shearCentre, out _, out _, out _, out _, out _));
+
+        Assert.Equal(-3 * b * b / (6 * b + h), shearCentre.Z, 3);
+        Assert.Equal(0.0, shearCentre.Y, 6);
+    }
+
     // A channel is symmetric about its z axis, so its product of inertia is zero: a tall one has its largest moment
     // about the z axis, one with wide flanges about the y axis. Both ways of finding the axes must pick that axis first.
     [Theory]
