@@ -187,7 +187,7 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Uls
             // CompleteAsync stops further input; the await that follows blocks until termination
             // or the seven-day limit.
             await analysis.CompleteAsync();
-            await analysis.AwaitNetworkCompletionAsync(TimeSpan.FromDays(7));
+            var completion = await analysis.AwaitNetworkCompletionAsync(TimeSpan.FromDays(7)) as object[];
             analysis.Close();
             timer.Stop();
             Logger.WriteLine($"Post processing duration (sec):\t{timer.Elapsed.TotalSeconds:F0}");
@@ -196,6 +196,10 @@ namespace MELVENIX.Sesam.Core.CLI.Commands.Uls
             // MB.
             Logger.WriteLine($"Peak physical memory used: {Process.GetCurrentProcess().PeakWorkingSet64 / 1000000} MB");
             Logger.WriteLine($"Peak paged memory used: {Process.GetCurrentProcess().PeakPagedMemorySize64 / 1000000} MB");
+            // The chain node's completion message tells whether every run succeeded; a failed run
+            // fails the check with the chain's list of failures.
+            if (completion?.OfType<MemberCheckAllRunsCompletedMessage>().FirstOrDefault() is { Success: false } failed)
+                throw new Exception(failed.Message);
         }
 
     }
