@@ -48,12 +48,12 @@ namespace MELVENIX.SesamX.SesamWorkflows.Concepts
         }
 
         /// <summary>
-        /// Returns the "Open Folder" link text only for terminal states (succeeded, failed,
+        /// Returns the "Open Folder" link text only for terminal states (completed, faulted,
         /// canceled), so a run that is pending or running shows an empty link.
         /// </summary>
         public static string GetResultsHyperlinkText(TaskProgressEventType state)
         {
-            return state is TaskProgressEventType.Succeeded or TaskProgressEventType.Failed or TaskProgressEventType.Canceled ? OpenResultsText : string.Empty;
+            return state is TaskProgressEventType.TaskCompleted or TaskProgressEventType.TaskFaulted or TaskProgressEventType.TaskCanceled ? OpenResultsText : string.Empty;
         }
 
         /// <summary>
