@@ -170,12 +170,12 @@ public class CustomAnalysis : ExecutableConcept, IExecutableByCommand
     /// <returns>The command.</returns>
     public IExecutableCommand GetCommand()
     {
-        // Parameters are read from the properties field, which nothing shown here ever assigns, so
-        // an empty dictionary is passed. Results is held in a separate field.
+        // Parameters are read from the custom properties the user added to the Results list, the
+        // only list of custom properties on this analysis.
         var command = new CustomAnalysisCommand
         {
             ScriptingService = this.CreateAndSetupScriptingService(),
-            Parameters = this.properties?.ToDictionary(p => p.Name, p => p.Value) ?? new Dictionary<string, object>(),
+            Parameters = this.Results.ToDictionary(p => p.Name, p => p.Value),
             Script = this.InlineScript,
             Workspace = this.GetWorkspace(),
             ExecutionFailedMessage = this.GetLocalizedString(LocalizationKeys.ExecutionFaultedMessage)
