@@ -175,13 +175,22 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Shell
             var telemetryPreferenceClient = containerAdapter.Resolve<ITelemetryPreferenceClient>();
             var preferencesService = containerAdapter.Resolve<IPreferencesService>();
 
-            var userPreference = await telemetryPreferenceClient.GetTelemetryPreferenceAsync();
-            // When no preference comes back, the stored telemetry preference and timestamp are
-            // left as they were.
-            if (userPreference == null) return;
+            // Being async void, a failed request is caught and traced here, as no caller can
+            // observe it; the stored telemetry preference and timestamp are then left as they were.
+            try
+            {
+                var userPreference = await telemetryPreferenceClient.GetTelemetryPreferenceAsync();
+                // When no preference comes back, the stored telemetry preference and timestamp are
+                // left as they were.
+                if (userPreference == null) return;
 
-            preferencesService.Set(PreferenceKeys.DataCollectionPreference, userPreference.TelemetryPreference.ToString());
-            preferencesService.Set(PreferenceKeys.DataCollectionPreferenceTimestamp, userPreference.Timestamp.ToString());
+                preferencesService.Set(PreferenceKeys.DataCollectionPreference, userPreference.TelemetryPreference.ToString());
+                preferencesService.Set(PreferenceKeys.DataCollectionPreferenceTimestamp, userPreference.Timestamp.ToString());
+            }
+            catch (Exception ex)
+            {
+                containerAdapter.Resolve<IExceptionService>().Trace(ex);
+            }
         }
 
         internal static void ConfigureViewManager(this IContainerAdapter containerAdapter)
