@@ -10,7 +10,7 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
 {
     /// <summary>
     /// Base for dialogs with optional OK and Cancel commands. The result stays Cancelled unless
-    /// Submit runs, so closing the window any other way reads as cancelled.
+    /// Submit closes the dialog, so closing the window any other way reads as cancelled.
     /// </summary>
     public abstract class DialogViewModel : ViewModelBase
     {
@@ -105,18 +105,24 @@ namespace GALDALOR.Sesam.Commons.PresentationCore
 
         public virtual void Submit()
         {
-            // If CanClose refuses, the window stays open and the result stays Accepted until
-            // Cancel resets it.
+            // If CanClose refuses, the window stays open and the result goes back to Cancel, so
+            // closing the window any other way reads as cancelled.
             dialogResult = DialogResult.OK;
-            TryClose();
+            if (!TryClose())
+            {
+                dialogResult = DialogResult.Cancel;
+            }
         }
 
-        public void TryClose()
+        public bool TryClose()
         {
             if (CanClose())
             {
                 Close();
+                return true;
             }
+
+            return false;
         }
 
         /// <summary>
