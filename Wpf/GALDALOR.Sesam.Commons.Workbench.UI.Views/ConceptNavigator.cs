@@ -18,6 +18,11 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         /// </summary>
         private T newCurrent;
 
+        /// <summary>
+        /// The entry shown now, or null before the first navigation and after a reset.
+        /// </summary>
+        public T Current => newCurrent;
+
         public T Back()
         {
             if (CanBack())
@@ -65,13 +70,14 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         }
 
         /// <summary>
-        /// newCurrent is not cleared, so the next Back after a reset pushes that stale value onto
-        /// the forward stack.
+        /// The current entry is cleared too, so the next navigation does not push a stale value
+        /// onto the back stack.
         /// </summary>
         public void Reset()
         {
             backStack.Clear();
             forwardStack.Clear();
+            newCurrent = null;
         }
     }
 }

@@ -75,6 +75,10 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         {
             base.OnSelectionChanged(msg);
 
+            // Each new selection is recorded after the one shown before it, so Back and Forward
+            // can return to earlier selections.
+            conceptNavigator.Navigate(conceptNavigator.Current, SelectedConcepts.ToList());
+
             // The first SelectedTab in the selection sets the tab; later ones are ignored.
             if (msg.SelectedItems.Any(c => c is SelectedTab))
             {
