@@ -76,6 +76,10 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI.Views
         {
             base.OnSelectionChanged(msg);
 
+            // Each new selection is recorded after the one shown before it, so Back and Forward
+            // can return to earlier selections.
+            conceptNavigator.Navigate(conceptNavigator.Current, SelectedConcepts.ToList());
+
             // A SelectedTab in the selection sets the active tab; only the first one counts.
             if (msg.SelectedItems.Any(c => c is SelectedTab))
             {
