@@ -97,8 +97,8 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
 
         /// <summary>
         /// Binds the type names in the JSON that is read only to the project's own types, enums, the
-        /// System value types, strings, arrays and the framework's collections of these, so that a file
-        /// cannot make the reader create any other type.
+        /// System value types, strings, objects, arrays and the framework's collections of these, so
+        /// that a file cannot make the reader create any other type.
         /// </summary>
         private sealed class ProjectTypesBinder : DefaultSerializationBinder
         {
@@ -115,7 +115,7 @@ namespace GALDALOR.Sesam.Commons.ApplicationCore
                     return IsAllowed(type.GetElementType());
                 }
 
-                var ownOrData = type == typeof(string) || type.IsEnum || (type.IsValueType && type.Namespace == "System")
+                var ownOrData = type == typeof(string) || type == typeof(object) || type.IsEnum || (type.IsValueType && type.Namespace == "System")
                                 || type.Namespace is "System.Collections" or "System.Collections.Generic" or "System.Collections.ObjectModel"
                                 || (type.Namespace ?? string.Empty).Split('.')[0] is "GALDALOR" or "MELVENIX" or "OBBEBEX";
                 return ownOrData && type.GetGenericArguments().All(IsAllowed);
