@@ -22,22 +22,20 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.GirderChecks
 
     /// <summary>
     /// The girder side takes precedence; the plate side is evaluated only when CheckGirderSide is
-    /// false. If the chosen criterion is not satisfied, or neither flag is set, the default result
-    /// is returned.
+    /// false. The chosen criterion's result is returned whether or not it is satisfied; if neither
+    /// flag is set, the default result is returned.
     /// </summary>
     public override RuleCheckResult Check(EvaluationContext<GirderResistanceParameterModel, GirderLoads> evaluationContext)
     {
       if (evaluationContext.Model.CheckGirderSide)
       {
         CriterionResult r = this.girderBeamColumnSimplySupportedCheckCriterionGirderSide.Check(evaluationContext);
-        if (r.IsSatisfied)
-          return new RuleCheckResult(this, new[] { r });
+        return new RuleCheckResult(this, new[] { r });
       }
       else if (evaluationContext.Model.CheckPlateSide)
       {
         CriterionResult r = this.girderBeamColumnSimplySupportedCheckCriterionPlateSide.Check(evaluationContext);
-        if (r.IsSatisfied)
-          return new RuleCheckResult(this, new[] { r });
+        return new RuleCheckResult(this, new[] { r });
       }
       return default(RuleCheckResult);
     }

@@ -1,5 +1,6 @@
 using MELVENIX.Sesam.CodeCheck.Core;
 using MELVENIX.Sesam.CodeCheck.Plates;
+using MELVENIX.Sesam.CodeCheck.Plates.GirderChecks;
 using MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks;
 using MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks.Criteria;
 using MELVENIX.Sesam.CodeCheck.Plates.StiffenerGirderLocalBuckling;
@@ -134,5 +135,25 @@ public class PlateCheckTests
         Assert.Equal(flangeHolds, flange.IsSatisfied);
         Assert.Equal(flangeHolds, result.IsSatisfied);
         Assert.True(result.CriteriaResults[1].IsSatisfied); // web: 300 ≤ 42·10·ε = 341.7
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void GirderBeamColumnCheckThatFails_ReportsItsFailingCriterionForEitherSide(bool girderSide)
+    {
+        // N/NkRd = 100/50 = 2 alone exceeds the limit on either side; no pressure, no shear.
+        var model = new GirderResistanceParameterModel
+        {
+            CheckGirderSide = girderSide, CheckPlateSide = !girderSide, CapacityModelId = "G1",
+            NkGRd = 50, NkpRd = 50, NRd = 1000, MGRd = 1, MG2Rd = 1, MpRd = 1,
+        };
+        var loads = new GirderLoads { NySd = 100, NE = 1000, qSdAction = DesignLateralPressure.Zero };
+        var result = new GirderBeamColumnSimplySupportedCheck().Check(new EvaluationContext<GirderResistanceParameterModel, GirderLoads>(model, loads));
+
+        Assert.True(result.Checked);
+        Assert.False(result.IsSatisfied);
+        Assert.Equal("GirderBeamColumnSimplySupportedCheck", result.RuleId);
+        Assert.True(Assert.Single(result.CriteriaResults!).UsageFactor >= 2);
     }
 }
