@@ -358,7 +358,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks
                     hw,
                     tf,
                     tw,
-                    Sif.Json.EntSectionTypes.Bar,
+                    crossSection,
                     outstandingFlange,
                     distanceFromStiffenerToeToTheShearCentre,
                     CommonMethods.IorHSectionType.NotAnIorHSection

@@ -156,4 +156,15 @@ public class PlateCheckTests
         Assert.Equal("GirderBeamColumnSimplySupportedCheck", result.RuleId);
         Assert.True(Assert.Single(result.CriteriaResults!).UsageFactor >= 2);
     }
+
+    [Fact]
+    public void OldIndependentCrossSectionParameters_KeepTheSectionTypeTheyWereComputedFor()
+    {
+        // An L profile 200 x 10 web with a 100 x 15 flange on 10 mm plates.
+        var general = new MELVENIX.Sesam.SifApi.DataTypes.SectionGeneralProperties { Area = 3500, Ix = 1e5, Iz = 1e7, Sharz = 2000 };
+        var parameters = CrossSectionCalculations.IndependentCrossSectionPropertiesCalculationsOld(10, 10, 300, 300,
+            MELVENIX.Sesam.Sif.Json.EntSectionTypes.L, 200, 10, 15, 100, 45, general, 90);
+
+        Assert.Equal(MELVENIX.Sesam.Sif.Json.EntSectionTypes.L, parameters.CrossSectionType);
+    }
 }
