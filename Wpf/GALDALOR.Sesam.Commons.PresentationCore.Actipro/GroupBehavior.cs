@@ -187,9 +187,10 @@ namespace GALDALOR.Sesam.Commons.PresentationCore.Actipro
             foreach (ControlViewModel controlViewModel in controlViewModels)
             {
                 controlViewModel.OnRemoving(root);
-                // Looks the control up by the view model's Label, so removal finds nothing unless
-                // a Label object is itself an item. An index of -1 is skipped silently.
-                var index = AssociatedObject.Items.IndexOf(controlViewModel.Label);
+                // Looks the control up by its DataContext, which CreateControl sets to the view
+                // model (a combo box takes its source's instead, so it is not found). An index of
+                // -1 is skipped silently.
+                var index = AssociatedObject.Items.IndexOf(AssociatedObject.Items.OfType<FrameworkElement>().FirstOrDefault(x => x.DataContext == controlViewModel));
                 if (index >= 0)
                 {
                     AssociatedObject.Items.RemoveAt(index);
