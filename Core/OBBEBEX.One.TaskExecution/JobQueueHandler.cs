@@ -171,9 +171,9 @@ namespace OBBEBEX.One.TaskExecution
         else if (!_executingJobs.ContainsKey(jobId))
           return; // May have been cancelled or aborted
 
-        _jobTable.Remove(jobId);
-        TaskExecutionJob job;
-        _executingJobs.TryGetValue(jobId, out job);
+        _jobTable.Remove(jobId, out TaskExecutionJob job); // a pending job is held in the job table
+        if (job == null)
+          _executingJobs.TryGetValue(jobId, out job);
         if (job != null)
         {
           job.FinalizedTime = DateTime.Now;
@@ -208,9 +208,9 @@ namespace OBBEBEX.One.TaskExecution
         else if (!_executingJobs.ContainsKey(jobId))
           return; // May have been cancelled or aborted
 
-        _jobTable.Remove(jobId);
-        TaskExecutionJob job;
-        _executingJobs.TryGetValue(jobId, out job);
+        _jobTable.Remove(jobId, out TaskExecutionJob job); // a pending job is held in the job table
+        if (job == null)
+          _executingJobs.TryGetValue(jobId, out job);
         if (job != null)
         {
           _abortedJobs.Add(job);
@@ -238,9 +238,9 @@ namespace OBBEBEX.One.TaskExecution
         else if (!_executingJobs.ContainsKey(jobId))
           return; // May have been cancelled or aborted
 
-        _jobTable.Remove(jobId);
-        TaskExecutionJob job;
-        _executingJobs.TryGetValue(jobId, out job);
+        _jobTable.Remove(jobId, out TaskExecutionJob job); // a pending job is held in the job table
+        if (job == null)
+          _executingJobs.TryGetValue(jobId, out job);
         if (job != null)
         {
           _faultedJobs.Add(job);

@@ -97,6 +97,20 @@ public class TaskProcessorTests : IDisposable
     }
 
     [Fact]
+    public void AJobAbortedWhileStillQueuedIsListedAmongTheAbortedJobs()
+    {
+        TaskProcessor.TerminateAsync(false).Wait();
+        var job = new TaskExecutionJob(new ExecuteActionTask<string>(s => { }), "x", TaskExecutionJob.DefaultPriority, false);
+        client.QueueJob(job, false);
+
+        client.Abort(job.JobId);
+
+        Assert.Equal(TaskExecutionJobState.Aborted, job.State);
+        Assert.Contains(client.GetAbortedJobs(), j => j.JobId == job.JobId);
+        Assert.DoesNotContain(client.GetPendingJobs(), j => j.JobId == job.JobId);
+    }
+
+    [Fact]
     public void AFailingJobIsFaultedAndItsWaitThrows()
     {
         var job = new TaskExecutionJob(new ExecuteActionTask<string>(s => throw new InvalidOperationException("bad " + s)), "input", TaskExecutionJob.DefaultPriority, false);
