@@ -60,11 +60,11 @@ namespace OBBEBEX.One.TaskExecution
             ProcessingRequirements => _capabilityRequirements;
 
         /// <summary>
-        /// Prepares this object before it is serialized.
+        /// Prepares this object before it is deserialized.
         /// </summary>
         /// <param name="streamingContext">The streaming context.</param>
-        [OnSerializing]
-        private void OnSerializing(StreamingContext streamingContext)
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext streamingContext)
         {
             // First, wipe existing state 
             _capabilityRequirements?.Clear();

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Runtime.Serialization;
 using Allegro.TaskExecution.Executors;
 using OBBEBEX.One.TaskExecution;
 using OBBEBEX.One.TaskExecution.ExecutionModel;
@@ -108,6 +109,18 @@ public class TaskProcessorTests : IDisposable
         Assert.Equal(TaskExecutionJobState.Aborted, job.State);
         Assert.Contains(client.GetAbortedJobs(), j => j.JobId == job.JobId);
         Assert.DoesNotContain(client.GetPendingJobs(), j => j.JobId == job.JobId);
+    }
+
+    [Fact]
+    public void AJobsProcessingProfileKeepsItsCapabilityRequirementWhenItIsSerialized()
+    {
+        var requirement = new NamedCapabilityRequirement { RequiredCapabilityName = "solver" };
+        var job = new TaskExecutionJob(new ExecuteActionTask<string>(s => { }) { RequiredCapability = requirement }, "x", TaskExecutionJob.DefaultPriority, false);
+        job.Start();
+
+        new DataContractSerializer(typeof(JobProcessingProfile)).WriteObject(Stream.Null, job.ProcessingProfile);
+
+        Assert.Equal(new[] { requirement }, job.ProcessingProfile.ProcessingRequirements);
     }
 
     [Fact]
