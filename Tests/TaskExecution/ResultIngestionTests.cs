@@ -51,4 +51,17 @@ public sealed class ResultIngestionTests : IDisposable
         var replaced = await ingestor.MemberResultReader.ReadResults("M0");
         Assert.Equal(results.Where(r => r.EntityId.StartsWith("M0")).Sum(r => r.Value) * 2, replaced.Sum(r => r.Value), 9);
     }
+
+    [Fact]
+    public void ResultsMadeFromAnotherResultOrItsScaledCopyLeaveThatResultsMetadataUnchanged()
+    {
+        var result = new Result(Guid.NewGuid(), "M0-J1", 2) { MetaData = { ["Unit"] = "Pa" } };
+
+        var accumulated = new AccumulatedResult(result.Scaled(2), "LC1", "Storm");
+        var onJoint = new ResultOnJoint(result, "J1");
+
+        Assert.Equal(new[] { "Unit" }, result.MetaData.Keys);
+        Assert.Equal(("LC1", "Storm", 4.0, "Pa"), (accumulated.OrigLcId, accumulated.OrigLcName, accumulated.Value, accumulated.MetaData["Unit"]));
+        Assert.Equal("J1", onJoint.Joint);
+    }
 }
