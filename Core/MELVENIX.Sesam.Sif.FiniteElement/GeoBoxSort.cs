@@ -81,10 +81,9 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
         }
 
         /// <summary>
-        /// Same bucketing as the list overload, but the result is discarded, so calling this has no
-        /// effect beyond the work done.
+        /// Same bucketing as the list overload, keyed by the dictionary's node numbers.
         /// </summary>
-        public static void ComputeTheGeometricSearchBox(IGeometricExtremes geometricExtremes, SortedDictionary<int, Point> listOfNodes)
+        public static SortedDictionary<ISifIndex, List<int>> ComputeTheGeometricSearchBox(IGeometricExtremes geometricExtremes, SortedDictionary<int, Point> listOfNodes)
         {
             double numberOfBoxDim = 3;
             double dimX = GetCellDimension(geometricExtremes.DiffX, numberOfBoxDim);
@@ -101,6 +100,7 @@ namespace MELVENIX.Sesam.Sif.FiniteElement
                 AddCoordinate(p.Key, p.Value.Z, geometricExtremes.MinZ, dimZ, z);
                 AddTriplet(p, geometricExtremes, boxOfNodes, dimX, dimY, dimZ);
             }
+            return boxOfNodes;
         }
 
         /// <summary>
