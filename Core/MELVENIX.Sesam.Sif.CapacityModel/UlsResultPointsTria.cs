@@ -190,13 +190,13 @@ public static Point ComputeAllThreeAreaUnitDomainCoordinates(int resultPointId,
         kUnitDomainCoordinate = 0;
         if (node1IsFirstAtLine)
         {
-          iUnitDomainCoordinate = unitDomainCoordinate;
-          jUnitDomainCoordinate = 1 - unitDomainCoordinate;
+          iUnitDomainCoordinate = 1 - unitDomainCoordinate;
+          jUnitDomainCoordinate = unitDomainCoordinate;
         }
         else
         {
-          iUnitDomainCoordinate = 1 - unitDomainCoordinate;
-          jUnitDomainCoordinate = unitDomainCoordinate;
+          iUnitDomainCoordinate = unitDomainCoordinate;
+          jUnitDomainCoordinate = 1 - unitDomainCoordinate;
         }
         return new Point(resultPointId, iUnitDomainCoordinate, jUnitDomainCoordinate, kUnitDomainCoordinate, Point.PointType.AreaUnit);
       default: throw new SesamCoreUlsCapacityModelException("UlsResultPointsTria.ComputeAllThreeAreaUnitDomainCoordinates -- " +
@@ -241,13 +241,13 @@ public static Point ComputeAllThreeAreaUnitDomainCoordinates(int resultPointId,
         kUnitDomainCoordinate = 0;
         if (node1IsFirstAtLine)
         {
-          iUnitDomainCoordinate = unitDomainCoordinate;
-          jUnitDomainCoordinate = 1 - unitDomainCoordinate;
+          iUnitDomainCoordinate = 1 - unitDomainCoordinate;
+          jUnitDomainCoordinate = unitDomainCoordinate;
         }
         else
         {
-          iUnitDomainCoordinate = 1 - unitDomainCoordinate;
-          jUnitDomainCoordinate = unitDomainCoordinate;
+          iUnitDomainCoordinate = unitDomainCoordinate;
+          jUnitDomainCoordinate = 1 - unitDomainCoordinate;
         }
         return new Point(resultPointId, iUnitDomainCoordinate, jUnitDomainCoordinate, kUnitDomainCoordinate, Point.PointType.AreaUnit);
       default: throw new SesamCoreUlsCapacityModelException("UlsResultPointsTria.ComputeAllThreeAreaUnitDomainCoordinates -- " +
