@@ -55,15 +55,16 @@ public static class UlsThisModelStatic
             // reported.
             var uniqueElementIdentifiers = new List<int>();
 
-            foreach (var entityIdentifier in connection.Entities)
+            for (var i = 0; i < connection.Entities.Count; i++)
             {
                 // The type of each entity is looked up by its position in Entities, since Entities
                 // and EntityTypes are parallel lists.
-                if (connection.EntityTypes[connection.Entities.IndexOf(entityIdentifier)] == EntEntityType.Plate)
+                var entityIdentifier = connection.Entities[i];
+                if (connection.EntityTypes[i] == EntEntityType.Plate)
                 {
                     CheckThatFiniteElementsAreUniqueInConnection(connection.Id, entityIdentifier, topologyStatus, uniqueElementIdentifiers, sortedListOfPlates);
                 }
-                else if (connection.EntityTypes[connection.Entities.IndexOf(entityIdentifier)] == EntEntityType.Stiffener)
+                else if (connection.EntityTypes[i] == EntEntityType.Stiffener)
                 {
                     CheckThatFiniteElementsAreUniqueInConnection(connection.Id, entityIdentifier, topologyStatus, uniqueElementIdentifiers, sortedListOfStiffenerGirders);
                 }
