@@ -75,20 +75,21 @@ public static List<Point> GetStandardLineResultPointsTriangle(UlsElementAtPoint 
   if (Gelmnt1.IsElementFirstOrder(elementInformation.ElementType))
   {
     // Both orders give the same positions. Line1 lies opposite node 1 (first weight 0), Line2
-    // opposite node 2 and Line3 opposite node 3.
+    // opposite node 2 and Line3 opposite node 3; the element specification names them Across1 to
+    // Across3.
     switch (elementInformation.ElementLine)
     {
-      case ElementLine.Line1:
+      case ElementLine.Line1 or ElementLine.Across1:
         point1a = new Point(1, 0, 1.0, 0.0, Point.PointType.AreaUnit);
         point1c = new Point(2, 0, 0.5, 0.5, Point.PointType.AreaUnit);
         point1b = new Point(3, 0, 0.0, 1.0, Point.PointType.AreaUnit);
         break;
-      case ElementLine.Line2:
+      case ElementLine.Line2 or ElementLine.Across2:
         point1a = new Point(1, 0, 0.0, 1.0, Point.PointType.AreaUnit);
         point1c = new Point(2, 0.5, 0, 0.5, Point.PointType.AreaUnit);
         point1b = new Point(3, 1.0, 0.0, 0.0, Point.PointType.AreaUnit);
         break;
-      case ElementLine.Line3:
+      case ElementLine.Line3 or ElementLine.Across3:
         point1a = new Point(1, 1.0, 0.0, 0.0, Point.PointType.AreaUnit);
         point1c = new Point(2, 0.5, 0.5, 0.0, Point.PointType.AreaUnit);
         point1b = new Point(3, 0.0, 1.0, 0.0, Point.PointType.AreaUnit);
@@ -103,17 +104,17 @@ public static List<Point> GetStandardLineResultPointsTriangle(UlsElementAtPoint 
   {
     switch (elementInformation.ElementLine)
     {
-      case ElementLine.Line1:
+      case ElementLine.Line1 or ElementLine.Across1:
         point1a = new Point(1, 0, 1.0, 0.0, Point.PointType.AreaUnit);
         point1c = new Point(2, 0, 0.5, 0.5, Point.PointType.AreaUnit);
         point1b = new Point(3, 0, 0.0, 1.0, Point.PointType.AreaUnit);
         break;
-      case ElementLine.Line2:
+      case ElementLine.Line2 or ElementLine.Across2:
         point1a = new Point(1, 0, 0.0, 1.0, Point.PointType.AreaUnit);
         point1c = new Point(2, 0.5, 0, 0.5, Point.PointType.AreaUnit);
         point1b = new Point(3, 1.0, 0.0, 0.0, Point.PointType.AreaUnit);
         break;
-      case ElementLine.Line3:
+      case ElementLine.Line3 or ElementLine.Across3:
         point1a = new Point(1, 1.0, 0.0, 0.0, Point.PointType.AreaUnit);
         point1c = new Point(2, 0.5, 0.5, 0.0, Point.PointType.AreaUnit);
         point1b = new Point(3, 0.0, 1.0, 0.0, Point.PointType.AreaUnit);
@@ -160,7 +161,7 @@ public static Point ComputeAllThreeAreaUnitDomainCoordinates(int resultPointId,
     {
       // The weight of the node opposite the line is 0; node1IsFirstAtLine chooses which end u = 0
       // starts from.
-      case ElementLine.Line1:
+      case ElementLine.Line1 or ElementLine.Across1:
         iUnitDomainCoordinate = 0;
         if (node1IsFirstAtLine)
         {
@@ -173,7 +174,7 @@ public static Point ComputeAllThreeAreaUnitDomainCoordinates(int resultPointId,
           kUnitDomainCoordinate = 1 - unitDomainCoordinate;
         }
         return new Point(resultPointId, iUnitDomainCoordinate, jUnitDomainCoordinate, kUnitDomainCoordinate, Point.PointType.AreaUnit);
-      case ElementLine.Line2:
+      case ElementLine.Line2 or ElementLine.Across2:
         jUnitDomainCoordinate = 0;
         if (node1IsFirstAtLine)
         {
@@ -186,7 +187,7 @@ public static Point ComputeAllThreeAreaUnitDomainCoordinates(int resultPointId,
           kUnitDomainCoordinate = unitDomainCoordinate;
         }
         return new Point(resultPointId, iUnitDomainCoordinate, jUnitDomainCoordinate, kUnitDomainCoordinate, Point.PointType.AreaUnit);
-      case ElementLine.Line3:
+      case ElementLine.Line3 or ElementLine.Across3:
         kUnitDomainCoordinate = 0;
         if (node1IsFirstAtLine)
         {
@@ -211,7 +212,7 @@ public static Point ComputeAllThreeAreaUnitDomainCoordinates(int resultPointId,
     // not depend on mid-side nodes.
     switch (elementInformation.ElementLine)
     {
-      case ElementLine.Line1:
+      case ElementLine.Line1 or ElementLine.Across1:
         iUnitDomainCoordinate = 0;
         if (node1IsFirstAtLine)
         {
@@ -224,7 +225,7 @@ public static Point ComputeAllThreeAreaUnitDomainCoordinates(int resultPointId,
           kUnitDomainCoordinate = 1 - unitDomainCoordinate;
         }
         return new Point(resultPointId, iUnitDomainCoordinate, jUnitDomainCoordinate, kUnitDomainCoordinate, Point.PointType.AreaUnit);
-      case ElementLine.Line2:
+      case ElementLine.Line2 or ElementLine.Across2:
         jUnitDomainCoordinate = 0;
         if (node1IsFirstAtLine)
         {
@@ -237,7 +238,7 @@ public static Point ComputeAllThreeAreaUnitDomainCoordinates(int resultPointId,
           kUnitDomainCoordinate = unitDomainCoordinate;
         }
         return new Point(resultPointId, iUnitDomainCoordinate, jUnitDomainCoordinate, kUnitDomainCoordinate, Point.PointType.AreaUnit);
-      case ElementLine.Line3:
+      case ElementLine.Line3 or ElementLine.Across3:
         kUnitDomainCoordinate = 0;
         if (node1IsFirstAtLine)
         {
