@@ -701,7 +701,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
     [MethodImpl(MethodImplOptions.NoInlining)]
     private static void ClassifyAndAppend(List<(TriangularMesh3D SubMesh, bool[] Sides)> result,
       TriangularMesh3D mesh, bool[] sides, Plane plane) {
-      Point3D[] points = mesh.Nodes;
+      var points = new List<Point3D>(mesh.Nodes);
       int[] indices = mesh.VertexIndices;
       var positiveIndices = new List<int>();
       var negativeIndices = new List<int>();
@@ -725,20 +725,56 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
           negativeIndices.Add(indices[i + 2]);
         }
         else {
-          // Truly intersecting triangle — straddles the plane.
-          Trace.TraceWarning("Skipping element that is intersected by the plane.");
+          // Truly intersecting triangle — straddles the plane, so it is cut along it.
+          SplitTriangle(points, indices[i], indices[i + 1], indices[i + 2], plane, positiveIndices, negativeIndices);
         }
       }
 
       if (positiveIndices.Count > 0) {
-        // Both sub-meshes keep the full point array and refer to it only through their index
-        // lists.
-        result.Add((new TriangularMesh3D(points, [.. positiveIndices]), AppendSide(sides, true)));
+        // Both sub-meshes keep the full point array, with the cut points added at its end, and
+        // refer to it only through their index lists.
+        result.Add((new TriangularMesh3D([.. points], [.. positiveIndices]), AppendSide(sides, true)));
       }
 
       if (negativeIndices.Count > 0) {
-        result.Add((new TriangularMesh3D(points, [.. negativeIndices]), AppendSide(sides, false)));
+        result.Add((new TriangularMesh3D([.. points], [.. negativeIndices]), AppendSide(sides, false)));
       }
+    }
+
+    /// <summary>
+    /// Cuts a triangle that straddles a plane: the vertex alone on its side keeps one triangle, the
+    /// other two vertices the quadrilateral left over, as two triangles, all in the triangle's own
+    /// winding. The two cut points are added to <paramref name="points"/>. Vertices on the plane
+    /// count as positive.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static void SplitTriangle(List<Point3D> points, int a, int b, int c, Plane plane,
+      List<int> positiveIndices, List<int> negativeIndices) {
+      int[] vertices = [a, b, c];
+      bool[] positive = vertices.Select(v => plane.GetSignedDistanceToPoint(points[v]) >= 0).ToArray();
+      int lone = positive[0] == positive[1] ? 2 : positive[0] == positive[2] ? 1 : 0;
+      int v0 = vertices[lone], v1 = vertices[(lone + 1) % 3], v2 = vertices[(lone + 2) % 3];
+      int cut1 = AddCutPoint(points, v0, v1, plane);
+      int cut2 = AddCutPoint(points, v0, v2, plane);
+
+      (List<int> loneSide, List<int> otherSide) = positive[lone]
+        ? (positiveIndices, negativeIndices)
+        : (negativeIndices, positiveIndices);
+      loneSide.AddRange([v0, cut1, cut2]);
+      otherSide.AddRange([cut1, v1, v2, cut1, v2, cut2]);
+    }
+
+    /// <summary>
+    /// Adds the point where the edge between two vertices on opposite sides meets the plane, and
+    /// returns its index. The point is no node of the plate, so its thickness is read at the node
+    /// its index wraps to: the plate's one thickness, as the loader gives every plate.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static int AddCutPoint(List<Point3D> points, int from, int to, Plane plane) {
+      double dFrom = plane.GetSignedDistanceToPoint(points[from]);
+      double dTo = plane.GetSignedDistanceToPoint(points[to]);
+      points.Add(points[from] + ((points[to] - points[from]) * (dFrom / (dFrom - dTo))));
+      return points.Count - 1;
     }
 
     /// <summary>

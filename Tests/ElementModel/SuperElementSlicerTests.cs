@@ -73,6 +73,17 @@ public sealed class SuperElementSlicerTests : IDisposable
     }
 
     [Fact]
+    public void StripSlicedThroughTheMiddleOfAQuadCutsItsTrianglesSoNoAreaIsLost()
+    {
+        List<SuperElement> parts = SuperElementSlicer.Slice(LoadStrip(), [new Plane(new Point3D(0.5, 0, 0), new Vector3D(1, 0, 0))]);
+
+        // In front: the other quad whole and the cut quad's part of x 0.5..1; behind, the rest of the cut quad.
+        Assert.Equal([1.5, 0.5], parts.Select(p => Math.Round(p.Triangulate(1).Triangulations.Values.Sum(m => m.GetArea()), 9)));
+        Assert.All(parts[0].NodePositions, p => Assert.InRange(p.X, 0.5, 2));
+        Assert.All(parts[1].NodePositions, p => Assert.InRange(p.X, 0, 0.5));
+    }
+
+    [Fact]
     public void IntersectionIsThePartInFrontOfEveryPlaneAndPlanesMissingTheModelAreRefused()
     {
         SuperElement strip = LoadStrip();
