@@ -234,6 +234,9 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
                 {
                     Log($"Error checking panel {capacityModelDisplacementTimeHistory.CapacityModel.Name}:", true);
                     Log(ex.Message, true);
+                    // The step's result was published before the throw, so it counts as processed,
+                    // as in ProcessDisplacementTimeStep and in the output node's count.
+                    Interlocked.Increment(ref numberOfProcessedTimeSteps);
                 }
 
                 Interlocked.Increment(ref numberOfCompletedTimeSteps);
@@ -383,13 +386,14 @@ namespace MELVENIX.Sesam.Core.Workflow.Sestra.Nodes
             // one at a time per call.
             PublishAsync(message).GetAwaiter().GetResult();
 
+            // Bookkeeping, before the rethrow: a published step counts for its model even when a
+            // connection failed, so the models' counts stay equal.
+            numberOfTimestepsOnProcessedCapacityModels.AddOrUpdate(cm.Id, 0, (_, current) => current + 1);
+
             if (exceptionFlagged)
             {
                 throw new SesamCoreUlsCapacityModelException("BucklingCheckNode.ProcessCapacityModelForTimeStep - Errors in processing.");
             }
-
-            // Bookkeeping
-            numberOfTimestepsOnProcessedCapacityModels.AddOrUpdate(cm.Id, 0, (_, current) => current + 1);
 
             return true;
         }
