@@ -187,8 +187,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
 
         /// <summary>
         /// The line after each header is replaced by the new prefix with one leading space. Files
-        /// that are not splice files still go through the swap, which needs an intermediate file to
-        /// exist.
+        /// that are not splice files are left as they are.
         /// </summary>
         public static void ReplacePrefixInSpliceInputFile(string completeFileName, string newPrefix)
         {
@@ -223,9 +222,9 @@ namespace MELVENIX.Sesam.Wind.InputCreator
                     objWriter.Flush();
                     objWriter.Close();
                     objReader.Close();
-                }
 
-                ReplaceFirstFileWithSecondFile(completeFileName, GetIntermediateFileName(completeFileName));
+                    ReplaceFirstFileWithSecondFile(completeFileName, GetIntermediateFileName(completeFileName));
+                }
             }
             catch (Exception exception)
             {

@@ -103,6 +103,17 @@ public class InputCreatorTests : IDisposable
     }
 
     [Fact]
+    public void ReplacingThePrefixInAFileThatIsNoSpliceInputFileLeavesTheFileAsItWas()
+    {
+        var file = Path.Combine(project, "Sestra.inp");
+        File.WriteAllLines(file, new[] { " NAME AND FORMAT OF MATRIX INTERFACE FILE", " Jacket_" });
+
+        SpliceInputFile.ReplacePrefixInSpliceInputFile(file, "Jacket_new_");
+
+        Assert.Equal(new[] { " NAME AND FORMAT OF MATRIX INTERFACE FILE", " Jacket_" }, File.ReadAllLines(file));
+    }
+
+    [Fact]
     public void WaveValuesWrittenWithADecimalCommaAreReadAsDecimals()
         => Assert.Equal(new[] { 2.5, 1.75 }, MELVENIX.Sesam.Wind.Helpers.String.StringToDouble.Convert("2,5;1,75"));
 }
