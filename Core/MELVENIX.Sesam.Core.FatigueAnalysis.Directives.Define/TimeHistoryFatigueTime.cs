@@ -1,3 +1,4 @@
+using System.Globalization;
 using MELVENIX.Sesam.Core.Directives;
 
 namespace MELVENIX.Sesam.Core.FatigueAnalysis.Directives.Define;
@@ -38,8 +39,9 @@ public class TimeHistoryFatigueTime : ExecutionDirective<IDefinable>, IDefinable
             _ => string.Empty
         };
 
-        // Only the selection keyword is written; times, interval and exposure years are not
-        // included, and the text ends with a space.
-        return base.ToString() + " " + selection + " ";
+        // Written as the journal gives it: USER-TIME takes its exposure years, then come the start
+        // and end times and the step interval.
+        var years = Selection == TimeHistoryFatigueTimeSelection.UserTime ? " " + ExposureInYears.ToString(CultureInfo.InvariantCulture) : string.Empty;
+        return FormattableString.Invariant($"{base.ToString()} {selection}{years} {TimeStart} {TimeEnd} {TimeStepInterval}");
     }
 }

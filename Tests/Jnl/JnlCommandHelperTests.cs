@@ -64,6 +64,14 @@ public class JnlCommandHelperTests
     }
 
     [Fact]
+    public void ATimeHistoryFatigueTimeRendersItsYearsTimeWindowAndStepIntervalAsTheJournalGivesThem()
+    {
+        const string statement = "DEFINE TIME-HISTORY-FATIGUE-TIME USER-TIME 25 10 20.5 2";
+
+        Assert.Equal(statement, Assert.Single(JnlCommandHelper.ParseCommands(statement)).ToString());
+    }
+
+    [Fact]
     public void SyntaxErrorGivesLineAndPosition()
     {
         var exception = Assert.Throws<JnlParserException>(() => JnlCommandHelper.ParseCommands(
