@@ -6,10 +6,10 @@ namespace MELVENIX.Sesam.Wind.Helpers.File
     public static class PrecomputeFiles
     {
         /// <summary>
-        /// The second and third tuple items are filled from the unit nodal and unit line paths
-        /// respectively, the reverse of their element names.
+        /// The hydro nodes and hydro lines items are filled from the unit nodal and unit line paths
+        /// respectively.
         /// </summary>
-        public static (string validationMessage, string DiFile, string SynthHydroLinesFile, string SynthHydroNodesFile, string TxFile, string TyFile, string TzFile, (string RxFile, string RyFile, string RzFile, string ResponseDatabaseFile, string ssgFile)) GetPrecomputedUnitResponseFilesAndMessages(SesamWindExtensionSetUp model, string projectPath, string validationMessage)
+        public static (string validationMessage, string DiFile, string SynthHydroNodesFile, string SynthHydroLinesFile, string TxFile, string TyFile, string TzFile, (string RxFile, string RyFile, string RzFile, string ResponseDatabaseFile, string ssgFile)) GetPrecomputedUnitResponseFilesAndMessages(SesamWindExtensionSetUp model, string projectPath, string validationMessage)
         {
             var precomputeFilesPath = model.ProjectSettings?.ResponseReconstruction?.PrecomputeSubFolderPath;
             if (precomputeFilesPath is null)

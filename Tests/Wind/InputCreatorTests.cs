@@ -114,6 +114,25 @@ public class InputCreatorTests : IDisposable
     }
 
     [Fact]
+    public void ThePrecomputedHydroNodesAndHydroLinesFilesAreTheUnitNodalAndUnitLineFiles()
+    {
+        var precompute = Directory.CreateDirectory(Path.Combine(project, "precompute")).FullName;
+        foreach (var name in new[] { "DiR1", "RaTxR1", "RaTyR1", "RaTzR1", "RaRxR1", "RaRyR1", "RaRzR1", "UnitLineR1", "UnitNodalR1" })
+            File.WriteAllText(Path.Combine(precompute, $"Jacket_{name}.SIN"), "");
+        File.WriteAllText(Path.Combine(precompute, "ResponseDatabase.json"), "{}");
+        var model = new SesamWindExtensionSetUp
+        {
+            ProjectSettings = new SesamWindExtensionSetUpProjectSettings { StructureFile = "Jacket_T1.FEM", ResponseReconstruction = new() { PrecomputeSubFolderPath = "precompute" } },
+            General = new SesamWindExtensionSetUpGeneral { ShallRunResponseReconstruction = true },
+        };
+
+        var files = MELVENIX.Sesam.Wind.Helpers.File.PrecomputeFiles.GetPrecomputedUnitResponseFilesAndMessages(model, project, string.Empty);
+
+        Assert.Equal("", files.validationMessage);
+        Assert.Equal(("Jacket_UnitNodalR1.SIN", "Jacket_UnitLineR1.SIN"), (Path.GetFileName(files.SynthHydroNodesFile), Path.GetFileName(files.SynthHydroLinesFile)));
+    }
+
+    [Fact]
     public void WaveValuesWrittenWithADecimalCommaAreReadAsDecimals()
         => Assert.Equal(new[] { 2.5, 1.75 }, MELVENIX.Sesam.Wind.Helpers.String.StringToDouble.Convert("2,5;1,75"));
 }
