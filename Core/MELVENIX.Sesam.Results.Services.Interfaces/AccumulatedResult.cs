@@ -18,13 +18,11 @@ namespace MELVENIX.Sesam.Results.Services.Interfaces
     }
 
     /// <summary>
-    /// Copies the base result, with a metadata dictionary of its own so that the base result is left
-    /// unchanged, then records the load case fields under their property names.
+    /// Copies the base result, then records the load case fields under their property names.
     /// </summary>
     public AccumulatedResult(Result baseResultRecord, string origLcId, string origLcName)
             : base(baseResultRecord)
     {
-      MetaData = new System.Collections.Generic.Dictionary<string, object>(MetaData);
       SyncMetadata(nameof(OrigLcId), origLcId);
       SyncMetadata(nameof(OrigLcName), origLcName);
     }

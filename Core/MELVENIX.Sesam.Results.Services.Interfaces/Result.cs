@@ -12,6 +12,19 @@ namespace MELVENIX.Sesam.Results.Services.Interfaces
   {
     public System.Collections.Generic.Dictionary<string, object> MetaData { get; init; } = new System.Collections.Generic.Dictionary<string, object>();
 
+    /// <summary>
+    /// Copies a result, for <c>with</c> (as in Scaled) and for the results made from another one,
+    /// giving the copy a metadata dictionary of its own, so that filling it leaves the original as
+    /// it was.
+    /// </summary>
+    protected Result(Result original)
+    {
+      ResultSetId = original.ResultSetId;
+      EntityId = original.EntityId;
+      Value = original.Value;
+      MetaData = new System.Collections.Generic.Dictionary<string, object>(original.MetaData);
+    }
+
     public Result Scaled(double factor)
           => this with
           {

@@ -15,7 +15,6 @@ namespace MELVENIX.Sesam.Results.Services.Interfaces
     public ResultOnJoint(Result baseResultRecord, string joint)
             : base(baseResultRecord)
     {
-      MetaData = new System.Collections.Generic.Dictionary<string, object>(MetaData); // leaves the base result's metadata unchanged
       SyncMetadata(nameof(Joint), joint);
     }
 
