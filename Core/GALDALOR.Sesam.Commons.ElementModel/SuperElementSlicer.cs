@@ -730,14 +730,15 @@ namespace GALDALOR.Sesam.Commons.ElementModel {
         }
       }
 
+      // Both sub-meshes keep the full point array, with the cut points added at its end, and refer
+      // to it only through their index lists.
+      Point3D[] nodes = [.. points];
       if (positiveIndices.Count > 0) {
-        // Both sub-meshes keep the full point array, with the cut points added at its end, and
-        // refer to it only through their index lists.
-        result.Add((new TriangularMesh3D([.. points], [.. positiveIndices]), AppendSide(sides, true)));
+        result.Add((new TriangularMesh3D(nodes, [.. positiveIndices]), AppendSide(sides, true)));
       }
 
       if (negativeIndices.Count > 0) {
-        result.Add((new TriangularMesh3D([.. points], [.. negativeIndices]), AppendSide(sides, false)));
+        result.Add((new TriangularMesh3D(nodes, [.. negativeIndices]), AppendSide(sides, false)));
       }
     }
 
