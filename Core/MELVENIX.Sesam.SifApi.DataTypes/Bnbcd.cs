@@ -30,8 +30,8 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
         }
 
         /// <summary>
-        /// This copies Nodeno and the codes into a new array but not the IsRetained, IsFixed and
-        /// HasBoundaryConditions flags, which stay false.
+        /// This copies Nodeno, the codes into a new array, and the IsRetained, IsFixed and
+        /// HasBoundaryConditions flags read from them.
         /// </summary>
         public Bnbcd(Bnbcd bnbcd) : base("BNBCD   ")
         {
@@ -42,6 +42,9 @@ namespace MELVENIX.Sesam.SifApi.DataTypes
             {
                 Fix[i] = bnbcd.Fix[i];
             }
+            IsRetained = bnbcd.IsRetained;
+            IsFixed = bnbcd.IsFixed;
+            HasBoundaryConditions = bnbcd.HasBoundaryConditions;
         }
 
         public BoundaryConditionCodes[] Fix { get; private set; }
