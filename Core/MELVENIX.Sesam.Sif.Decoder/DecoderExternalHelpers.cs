@@ -926,15 +926,29 @@ namespace MELVENIX.Sesam.Sif.Decoder
                     throw new System.ApplicationException("DecoderExternalHelpers.GetSortedListOfSifGelth - Ambiguous Gelth in the data.");
                 }
             }
-            // Only the record with the lowest geometry number is used. Every node gets that same
-            // thickness record, whatever the thicknesses of the other records.
+            // Each node gets the thickness record of the first element, in element order, that
+            // holds it: the element's one record, or the node's own where the element gives one
+            // per node. Elements whose geometry number names no thickness record, such as beams,
+            // are passed over, and a node on none of the others keeps the lowest-numbered record.
             if (gelthSorted.Count > 0)
             {
                 var gelthData = gelthSorted.First().Value;
+                var nodeGeono = new Dictionary<int, int>();
+                foreach (var element in GetElementSpec(sifDataReader))
+                {
+                    var gelmnt1 = new Gelmnt1(element.Data, false);
+                    var gelref1 = new Gelref1(gelmnt1.Eltyp, gelmnt1.NumberOfNodes, sifDataReader.ReadData(CoreDefinitions.NAMEGELREF1, new long[] { gelmnt1.Elno, -1, -1 }).First().Data, false);
+                    for (int i = 0; i < gelmnt1.Nodin.Length; i++)
+                    {
+                        var geono = gelref1.GeonoOpt < 0 ? gelref1.Geono[i] : gelref1.GeonoOpt;
+                        if (gelthSorted.ContainsKey(geono))
+                            nodeGeono.TryAdd(gelmnt1.Nodin[i], geono);
+                    }
+                }
                 var sortedCopy = new SortedDictionary<int, ISifData>();
                 foreach (var node in nodes)
                 {
-                    sortedCopy.Add(node.Key, gelthData);
+                    sortedCopy.Add(node.Key, nodeGeono.TryGetValue(node.Key, out var geono) ? gelthSorted[geono] : gelthData);
                 }
                 return sortedCopy;
             }
