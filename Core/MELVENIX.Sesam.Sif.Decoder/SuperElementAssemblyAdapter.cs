@@ -102,16 +102,13 @@ namespace MELVENIX.Sesam.Sif.Decoder
             var reader = GetReaderByType(node.SuperElementType);
 
             // Coordinates come from the shared per-type reader, so they are the same for every
-            // instance of that type; only the inverse transform differs per IHREF.
+            // instance of that type; only the composed transform differs per IHREF.
             var gcoords = SuperElementTransform.ReadCoordinates(reader);
 
-            // Compute the inverse of T_i to go from global back to cell-local coordinates.
-            var inverseT = SuperElementTransform.InvertAffineColumnMajor4x4(node.ComposedTransformation.T);
-
-            // Applying the inverse of the composed transform maps global coordinates back into
-            // this instance's local frame; for a pure translation of (10, 0, 0), a global X of 12
-            // becomes a local X of 2.
-            return SuperElementTransform.TransformAllNodes(gcoords, inverseT);
+            // Applying the composed transform places this instance's local coordinates in the
+            // top frame; for a pure translation of (10, 0, 0), a local X of 2 becomes a global X
+            // of 12.
+            return SuperElementTransform.TransformAllNodes(gcoords, node.ComposedTransformation.T);
         }
 
         /// <inheritdoc />

@@ -113,6 +113,38 @@ public class SuperElementTests
     }
 
     [Fact]
+    public void TransformedNodesOfAnInstanceArePlacedInTheTopFrame()
+    {
+        var folder = Directory.CreateTempSubdirectory("superelements").FullName;
+        try
+        {
+            // Top (IHREF 1) holds superelement 2 of type 5 moved 10 along x and turned 90 degrees about z.
+            var top = WriteSifText(folder, "T100.FEM",
+                ("IDENT", [1, 100, 3, 0]),
+                ("HIERARCH", [9, 1, 100, 1, 2, 0, 0, 1, 2]), ("HIERARCH", [8, 2, 5, 1, 1, 1, 1, 0]),
+                ("HSUPTRAN", [18, 1, 0, 1, 0, 0, -1, 0, 0, 0, 0, 0, 1, 0, 10, 0, 0, 1]),
+                ("IEND", [0, 0, 0, 0]));
+            var part = WriteSifText(folder, "T5.FEM",
+                ("IDENT", [1, 5, 3, 0]), ("GNODE", [7, 1, 6, 123456]), ("GCOORD", [1, 1, 0, 0]), ("IEND", [0, 0, 0, 0]));
+            var topReader = (SifModelFileAdapter)SifDataReaderFactory.Create(folder, top, false);
+            Assert.Equal(0, topReader.CreateModel());
+            var files = new ResolvedFileSet(new Dictionary<int, FileInfo> { [100] = new(top), [5] = new(part) }, new Dictionary<int, string>(), 100);
+            using var assembly = new SuperElementAssemblyAdapter(folder, topReader, files, files);
+
+            // Its node 1 at (1, 0, 0) is at (10, 1, 0) in the top.
+            var (nodeno, x, y, z) = Assert.Single(assembly.GetTransformedNodes(2));
+            Assert.Equal(1, nodeno);
+            Assert.Equal(10, x, 6);
+            Assert.Equal(1, y, 6);
+            Assert.Equal(0, z, 6);
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void InconsistentHierarchiesAreRejected()
     {
         // No card has IHPREF 0, so there is no top.
