@@ -66,6 +66,12 @@ namespace Tests.Scripting
         }
 
         [Fact]
+        public void MinusTimesAndDivideAssignmentsComputeWithTheVariable()
+        {
+            Assert.Equal(7.5, Run("var a = 10; a -= 4; a *= 5; a /= 4; a"));
+        }
+
+        [Fact]
         public void StaticClrMethodOfDoublesTakesIntegerArguments()
         {
             Assert.Equal(5.0, Run("Math.Sqrt(25)"));
