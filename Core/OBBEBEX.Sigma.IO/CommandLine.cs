@@ -93,7 +93,11 @@ public class CommandLine
             // -Param1:value1 Param2 /Param3=value3 -Param4:value4
             // '-Param1:value1 ecc.' "-Param2:value2 ecc." "--Param3:value3 ecc." '/Param4:"value4 ecc."' → enclosing quotes will be ignored
             // Valid values can also contain whitespace such as "value1 ecc.", these must be enclosed in double quotes
-            var parts = parameterRegex.Split(arg, 3);
+            // While a key waits for its value, an argument with no leading "-" or "/", or a negative
+            // number, is that value whole, even with a ":" or "=" in it, such as a drive path or a URL.
+            var parts = currArgName != null && (!arg.StartsWith('-') && !arg.StartsWith('/') || double.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+                ? new[] { arg }
+                : parameterRegex.Split(arg, 3);
             if (parts.Length > 1 && parts[0].Length > 0)
             {
                 // An unprefixed key=value or key:value has no empty leading part, so add one.

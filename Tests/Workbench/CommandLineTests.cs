@@ -32,6 +32,18 @@ namespace Tests.Workbench
         }
 
         [Fact]
+        public void SeparateValueKeepsItsColonEqualsSignOrLeadingDash()
+        {
+            var reader = new CommandLine(new[] { "/template", "C:\\a.tpl", "/url", "http://host/a=b", "/x", "-5", "/exit" });
+
+            Assert.Equal("C:\\a.tpl", reader["template"]);
+            Assert.Equal("http://host/a=b", reader["url"]);
+            Assert.Equal(-5, reader.GetValue("x", 0));
+            Assert.True(reader.GetValue("exit", false));
+            Assert.Equal(4, reader.Parameters.Count);
+        }
+
+        [Fact]
         public void TypedReadsRefuseTextTheyCannotRead()
         {
             var reader = new CommandLine(new[] { "/exit=yes", "/mode=WEDNESDAY", "/day=never", "/x=1.5" });
