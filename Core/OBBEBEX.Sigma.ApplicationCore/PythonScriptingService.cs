@@ -18,9 +18,9 @@ using GALDALOR.Sesam.Commons.ApplicationCore;
 namespace OBBEBEX.Sigma.ApplicationCore
 {
     // Converts statements like PSPM.None to getattr(PSPM, "None").
-    // The regex pattern will match any statement like X.None where X is a sequence
-    // of word characters. The matching is ignored if the word is directly
-    // preceded by a single or double quote.
+    // The regex pattern will match any statement like X.None where X is a dotted
+    // path of words, such as A.B.PSPM. String literals and comments are matched
+    // first and kept as they are.
     public static partial class PythonScriptingServiceExtensions
     {
         /// <summary>
@@ -32,6 +32,8 @@ namespace OBBEBEX.Sigma.ApplicationCore
             return DotnetEnumRegex().Replace(code,
                                              match =>
                                              {
+                                                 if (!match.Groups[1].Success)
+                                                     return match.Value;
                                                  string enumName = match.Groups[1].Value;
 
                                                  return $"getattr({enumName}, \"None\")";
@@ -39,10 +41,10 @@ namespace OBBEBEX.Sigma.ApplicationCore
         }
 
         /// <summary>
-        /// The lookbehind checks only the single character before the word. Text inside a string
-        /// literal such as "a X.None" is still rewritten, because a space comes before X.
+        /// A string literal or a comment is matched as a whole before any X.None inside it, so
+        /// text such as "a X.None" is left as it is; only group 1 (the enum path) is rewritten.
         /// </summary>
-        [GeneratedRegex(@"(?<![""'])\b(\w+)\.None\b")]
+        [GeneratedRegex(@"""(?:\\.|[^""\\])*""|'(?:\\.|[^'\\])*'|#.*|\b(\w+(?:\.\w+)*)\.None\b")]
         private static partial Regex DotnetEnumRegex();
     }
 

@@ -17,4 +17,10 @@ public class PythonScriptingServiceTests
 
         Assert.Equal(3.02, ((Length)python.GetValue("length")).Value, 12);
     }
+
+    [Fact]
+    public void EnumNoneIsReachedThroughItsWholePathAndStringsAreLeftAlone()
+    {
+        Assert.Equal("x = getattr(A.B.PSPM, \"None\"); print('a X.None')", "x = A.B.PSPM.None; print('a X.None')".ReplaceDotNetEnumNone());
+    }
 }
