@@ -115,12 +115,17 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
 						if (valuelist == null)
 							valuelist = new List<object> { v };
 
-						// Array type has IList
+						// Array type has IList; being of fixed size, it takes the values by
+						// index from its start, where other lists add them.
 						if (target is IList)
 						{
 							var list = target as IList;
+							int index = 0;
 							foreach (var item in valuelist)
-								list.Add(item);
+								if (list.IsFixedSize)
+									list[index++] = item;
+								else
+									list.Add(item);
 						}
 						else
 						{
