@@ -212,25 +212,29 @@ namespace MELVENIX.ApplicationVersionManager.Core
             // line takes a reader lock while this thread holds the writer lock, which
             // ReaderWriterLock allows for the same thread.
             AppVersionService.readerWriterLock.AcquireWriterLock(AppVersionService.readerWriterLockTimeOut);
-
-            var latestAsDefaultTypeSetting = AppVersionServiceLocator.Default.LatestAsDefaultTypeSetting;
-
-            // Passing true rescans the registry and merges the result into the document, keeping
-            // the user's default flags, before the latest version is picked.
-            AppVersionServiceLocator.Default.Initialize(true);
-
-            // The latest install matching the LatestAsDefault product type becomes the default. It
-            // uses the lock-free internal variant because the writer lock is already held.
-            var result = GetLatestApplicationInternal(appName, latestAsDefaultTypeSetting);
-
-            if (result != null)
+            try
             {
-                result.IsDefault = true;
+                var latestAsDefaultTypeSetting = AppVersionServiceLocator.Default.LatestAsDefaultTypeSetting;
+
+                // Passing true rescans the registry and merges the result into the document, keeping
+                // the user's default flags, before the latest version is picked.
+                AppVersionServiceLocator.Default.Initialize(true);
+
+                // The latest install matching the LatestAsDefault product type becomes the default. It
+                // uses the lock-free internal variant because the writer lock is already held.
+                var result = GetLatestApplicationInternal(appName, latestAsDefaultTypeSetting);
+
+                if (result != null)
+                {
+                    result.IsDefault = true;
+                }
+
+                return result;
             }
-            AppVersionService.readerWriterLock.ReleaseWriterLock();
-
-
-            return result;
+            finally
+            {
+                AppVersionService.readerWriterLock.ReleaseWriterLock();
+            }
         }
 
         /// <summary>
