@@ -31,6 +31,10 @@ namespace MELVENIX.ApplicationVersionManager.Core
 
         private GlobalConfig _config;
         private readonly IDataContext _dataContext;
+        /// <summary>
+        /// Why the settings file could not be read at the last load, or null once it was read.
+        /// </summary>
+        private Exception _settingsReadError;
 
         public const string LatestAsDefaultTypeDV = "DV";
         public const string ProductTypeV = "V";
@@ -150,6 +154,13 @@ namespace MELVENIX.ApplicationVersionManager.Core
                 {
                     // Defaults are recomputed before serializing, so the saved file always
                     // reflects the current LatestAsDefault rule.
+                    // A settings file that could not be read is not overwritten with what was
+                    // loaded before it (or with nothing).
+                    if (_settingsReadError != null)
+                    {
+                        throw new InvalidOperationException("The settings file could not be read, so it is not overwritten: " + _settingsReadError.Message, _settingsReadError);
+                    }
+
                     SetLatestAsDefault();
 
                     _dataContext.Serialize(_config, _document);
@@ -173,7 +184,8 @@ namespace MELVENIX.ApplicationVersionManager.Core
 
         /// <summary>
         /// Expects the caller to hold the writer lock, except in the constructor. All failures are
-        /// logged and swallowed, so the document may keep its previous contents.
+        /// logged and swallowed, so the document may keep its previous contents; a settings file
+        /// that could not be read makes Save refuse until a later load reads it.
         /// </summary>
         internal void Initialize(bool alwaysUpdateFromRegistry = false)
         {
@@ -219,11 +231,16 @@ namespace MELVENIX.ApplicationVersionManager.Core
                     // searchers and writers hold a reference to this instance.
                     _document.DeleteAllApplications();
                     _document.RegisterApplications(document.FindAllApplications());
+                    _settingsReadError = null;
                 }
             }
             catch (Exception e)
             {
                 AppVersionLogger.LogError(e.Message);
+                if (!alwaysUpdateFromRegistry)
+                {
+                    _settingsReadError = e;
+                }
             }
         }
 

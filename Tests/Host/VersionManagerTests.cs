@@ -34,6 +34,19 @@ public class VersionManagerTests
     }
 
     [Fact]
+    public void SaveLeavesASettingsFileThatCouldNotBeReadAsItWas()
+    {
+        var file = Path.Combine(NewFolder(), "ApplicationVersions.xml");
+        const string halfWritten = "<GALDALOR><Global><Version>3.0</Version></Global><Applications><Application Name=\"Sestra\"><Version VersionNumber=\"11.2-00\"";
+        File.WriteAllText(file, halfWritten);
+        var service = new AppVersionService(new XmlDataContext(file));
+        service.AppVersionWriter.RegisterApplication(new Application { Name = "Wadam", VersionNumber = "9.4-00" });
+
+        Assert.Throws<InvalidOperationException>(service.Save);
+        Assert.Equal(halfWritten, File.ReadAllText(file));
+    }
+
+    [Fact]
     public void AzureBatchStartRegistersPackagesAndSestraStartCallsTheEngineWithPrepost()
     {
         var folder = NewFolder();
