@@ -15,9 +15,9 @@ namespace MELVENIX.Sesam.Core.Workflow.Network
 
         public double GetCompletedWorkFraction()
         {
-            // This is the ratio of completed to remaining work, not a fraction of the total: 30
-            // completed with 10 remaining gives 3.0. With nothing remaining it returns 0.
-            return this.RemainingWork != 0 ? (double)this.CompletedWork / this.RemainingWork : 0;
+            // The completed share of all work: 30 completed with 10 remaining gives 0.75, and with
+            // nothing remaining it is 1. With no work at all it returns 0.
+            return this.CompletedWork + this.RemainingWork != 0 ? (double)this.CompletedWork / (this.CompletedWork + this.RemainingWork) : 0;
         }
     }
 }

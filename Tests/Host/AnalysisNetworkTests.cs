@@ -29,6 +29,13 @@ public class AnalysisNetworkTests
     }
 
     [Fact]
+    public void TheCompletedWorkFractionIsTheShareOfAllWorkDone()
+    {
+        Assert.Equal(0.75, new ExecutionEventArgs { CompletedWork = 30, RemainingWork = 10 }.GetCompletedWorkFraction());
+        Assert.Equal(1, new ExecutionEventArgs { CompletedWork = 40 }.GetCompletedWorkFraction());
+    }
+
+    [Fact]
     public async Task AFailingNodeFailsTheNetworkAndItsCompletionThrows()
     {
         using var network = new AnalysisNetwork();
