@@ -32,11 +32,12 @@ internal class PrepLineLoadsCommand(SharedContext context, ElementsReader elemen
             LineLoadsContext ctx = sharedContext.LineLoadsContext;
             try
             {
-                // The writer is disposed right after the beam ids are read, so it is open only
-                // while ids are collected.
-                using (new SifUnitLoadWriterFactory(ctx).InitSifUnitLoadWriter())
+                // The unit line loads of the beams are written before the writer is disposed into
+                // the .FEM load file.
+                using (SIFUnitLoadWriter unitLoadWriter = new SifUnitLoadWriterFactory(ctx).InitSifUnitLoadWriter())
                 {
                     int[] beamIds = elementsReader.GetOrderedBeamIdsByCrossSectionTypes();
+                    unitLoadWriter.WriteUnitLineLoads(beamIds);
                     // Later steps rely on this ordering by cross-section type to match responses
                     // to elements.
                     sharedContext.ResponseDatabase.InternalElementNumbers = beamIds;

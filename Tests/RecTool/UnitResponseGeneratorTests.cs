@@ -109,4 +109,26 @@ public sealed class UnitResponseGeneratorTests : IDisposable
         unitResponses.FillUnitDisplacementsForNodeIndex(1, block);
         Assert.Equal(new double[36], block);
     }
+
+    [Fact]
+    public async Task TheLineLoadStepWritesSixUnitLineLoadsForEachBeamOfTheCrossSection()
+    {
+        var input = WriteInput();
+        WriteCards(Path.Combine(input, "T1.FEM"), ("IDENT", [1, 1, 1]), ("GNODE", [11, 1, 6, 123456]), ("GNODE", [12, 2, 6, 123456]),
+            ("GCOORD", [1, 0, 0, 0]), ("GCOORD", [2, 10, 0, 0]), ("GELMNT1", [1, 1, 15, 0, 1, 2]), ("GELREF1", [1, 1, 0, 0, 0, 0, 0, 0, 7, 0, 0, 0]));
+        var execution = Folder("exe");
+        AnalysisProgramCommandTests.Register(AnalysisProgramCommandTests.StandIns, "Sestra");
+        var analysis = new AnalysisWorkspace(NullLogger.Instance, Path.Combine(input, "T1.FEM"), input, execution, Folder("out"), new MELVENIX.Sesam.RecTool.UnitResponseGenerator.Host("score", "1.0", new DateTime(2026, 1, 2)));
+        var shared = new SharedContext(new ResponseDatabase());
+        var line = new LineLoadsCommandBuilder(new CommandBuilder()).GetLineLoadsExecutableCommand(analysis, [7], shared);
+
+        using (var runner = new CommandRunner(1, new UnitResponseGeneratorLogger(NullLogger.Instance)))
+            await runner.ExecuteAsync("line", line, null, CancellationToken.None);
+
+        using var loads = new SifReader(File.OpenRead(Path.Combine(execution, "L1.FEM")));
+        var beload = loads.ReadAllCards().Where(c => c.Ident.Trim() == "BELOAD1").ToArray();
+        Assert.Equal(6, beload.Length); // one unit load case a degree of freedom of beam 1
+        Assert.All(beload, c => Assert.Equal(1, c.Data[4]));
+        Assert.Equal([1], shared.ResponseDatabase.InternalElementNumbers);
+    }
 }
