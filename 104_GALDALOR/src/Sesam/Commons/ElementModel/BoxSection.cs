@@ -293,11 +293,11 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// <inheritdoc />
         public override double GetOutlineArea()
         {
-            // A factor of one leaves the sum unchanged; for width 2, height 3, top flange 0.1 and
+            // A factor of one leaves the sum unchanged; for width 2, height 3, flanges 0.1 and
             // wall 0.05 the result is 0.4 + 0.3 = 0.7.
             double gamma = 1.0;
-            // Bottom flange thickness is not used, so only the top flange enters the result.
-            return (2 * TopFlangeThickness * Width + 2 * Height * WallThickness) * gamma;
+            // Each flange spans the full width with its own thickness.
+            return ((TopFlangeThickness + BottomFlangeThickness) * Width + 2 * Height * WallThickness) * gamma;
         }
         #endregion Methods
 
