@@ -250,9 +250,8 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks
             {
                 case Sif.Json.EntSectionTypes.IorH: // Compute as T-section
                 case Sif.Json.EntSectionTypes.HP:
-                    // A zero thickness also passes this test, so a section without a bottom flange
-                    // still goes through this branch with tf = 0.
-                    if (section.FlangeThicknessBottom >= 0)
+                    // A section without a bottom flange (zero thickness) takes its top flange.
+                    if (section.FlangeThicknessBottom > 0)
                     {
                         return IndependentCrossSectionPropertiesCalculationsOld(t1, t2, s1, s2, Sif.Json.EntSectionTypes.IorH,
                             section.Height - section.FlangeThicknessTop - section.FlangeThicknessBottom, section.WebThickness,

@@ -167,4 +167,20 @@ public class PlateCheckTests
 
         Assert.Equal(MELVENIX.Sesam.Sif.Json.EntSectionTypes.L, parameters.CrossSectionType);
     }
+
+    [Fact]
+    public void TSectionWithOnlyATopFlange_IsComputedWithThatFlange()
+    {
+        // A 300 mm T with a 100 x 15 top flange and no bottom flange (thickness and width 0).
+        var section = new MELVENIX.Sesam.Sif.Json.SectionParametersIndependent
+        {
+            Height = 300, WebThickness = 10, FlangeThicknessTop = 15, FlangeWidthTop = 100, FlangeThicknessBottom = 0, FlangeWidthBottom = 0,
+        };
+        var general = new MELVENIX.Sesam.SifApi.DataTypes.SectionGeneralProperties { Area = 4350, Ix = 1e5, Iz = 1e7, Sharz = 2000 };
+        var parameters = CrossSectionCalculations.IndependentCrossSectionPropertiesCalculationsFromJsonRepresentationOld(section, general,
+            MELVENIX.Sesam.Sif.Json.EntSectionTypes.IorH, 10, 10, 300, 300);
+
+        Assert.Equal(15, parameters.FlangeThickness);
+        Assert.Equal(100, parameters.FlangeWidth);
+    }
 }
