@@ -128,11 +128,12 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.UnstiffenedPlate.Criteria
                 // weighted sum of the two ratios from the preceding steps.
                 var peltyImpactFactorPx = 4 * fy / gammaM * System.Math.Pow(thicknessOverWidthRatio, 2) *
                     (preRatioX + System.Math.Pow(plateWidthOverHeightRatio, 2) * preRatioY);
-                var resultYield = stress.Psd / peltyImpactFactorPx;
+                // A point at or beyond yield has no lateral capacity left and governs.
+                var resultYield = preverRatioX > 0 ? stress.Psd / peltyImpactFactorPx : double.PositiveInfinity;
                 results.Add(stress.Id, resultYield);
             }
 
-            // If Stresses is empty, Max throws. A NaN at any point can also distort the maximum.
+            // If Stresses is empty, Max throws.
             return results.Values.Max();
         }
     }

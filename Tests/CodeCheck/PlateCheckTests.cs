@@ -76,6 +76,16 @@ public class PlateCheckTests
     }
 
     [Fact]
+    public void LaterallyLoadedPlateField_PointBeyondYieldFailsTheYieldCheck()
+    {
+        // Point 1 at 400 MPa is beyond fy = 355 MPa and has no capacity left; point 2 alone would pass.
+        var stresses = new List<PointPlateStress> { new(1, 400e6, 0, 0, 0.05e6), new(2, 100e6, 0, 0, 0.05e6) };
+        var result = new UnstiffenedPlateYieldCheck().Check(new EvaluationContext<UnstiffenedPlateModel, LoadUnstiffenedPlateYield>(Plate(0.8, 0.01), new LoadUnstiffenedPlateYield([], stresses)));
+
+        Assert.False(result.IsSatisfied);
+    }
+
+    [Fact]
     public void StockyPlateField_HasNoBucklingCriterion()
     {
         // b/t 30 is below 42ε = 34.2 for fy 355 MPa: the plate cannot buckle before it yields.
