@@ -61,12 +61,12 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
         }
 
         /// <summary>
-        /// When no name is given, the key is "T", which matches the parameterless TryGetObject in
-        /// the evaluation contexts.
+        /// When no name is given, the key is the type's name, which matches the parameterless
+        /// TryGetObject in the evaluation contexts.
         /// </summary>
         protected VariableDefinition DefineObject<T>(string name = null, string description = null)
         {
-            string objName = name ?? "T";
+            string objName = name ?? typeof(T).Name;
             var value = new VariableDefinition(objName, description, typeof(T));
             variables[objName] = value;
             return value;

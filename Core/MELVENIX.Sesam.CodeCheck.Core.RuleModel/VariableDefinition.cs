@@ -15,12 +15,12 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
         }
 
         /// <summary>
-        /// Without a name, the variable is called "T", so two such variables collide in the result
-        /// dictionaries.
+        /// Without a name, the variable is called after its type, as the parameterless TryGetObject
+        /// of the evaluation contexts looks it up.
         /// </summary>
         public static VariableDefinition DefineTypedVariable<T>(string? variableName = null, string? description = null)
         {
-            return new VariableDefinition(variableName ?? "T", description ?? string.Empty, typeof(T));
+            return new VariableDefinition(variableName ?? typeof(T).Name, description ?? string.Empty, typeof(T));
         }
 
 

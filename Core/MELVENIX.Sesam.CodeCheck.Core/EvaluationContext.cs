@@ -149,11 +149,12 @@ namespace MELVENIX.Sesam.CodeCheck.Core
         }
 
         /// <summary>
-        /// "T" is the default name that DefineObject gives to an object when it is given no name.
+        /// The type's name is the default name that DefineObject gives to an object when it is
+        /// given no name.
         /// </summary>
         public bool TryGetObject<T>(out T value)
         {
-            return TryGetObject("T", out value);
+            return TryGetObject(typeof(T).Name, out value);
         }
     }
 }

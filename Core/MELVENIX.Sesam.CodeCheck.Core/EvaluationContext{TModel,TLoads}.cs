@@ -168,7 +168,7 @@ namespace MELVENIX.Sesam.CodeCheck.Core
 
         public bool TryGetObject<T>(out T value)
         {
-            return TryGetObject("T", out value);
+            return TryGetObject(typeof(T).Name, out value);
         }
 
         /// <summary>

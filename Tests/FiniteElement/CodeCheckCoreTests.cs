@@ -57,4 +57,15 @@ public class CodeCheckCoreTests
         Assert.Equal("Yield", result.RuleId);
         Assert.Equal(ResultStatus.Error, result.ResultStatus);
     }
+
+    [Fact]
+    public void ObjectsRecordedWithoutANameAreFoundByTheirType()
+    {
+        var context = new EvaluationContext<YieldModel, YieldLoads>(Steel, new YieldLoads());
+        context.RecordVariableValue(VariableDefinition.DefineTypedVariable<string>(), "plate 7");
+        context.RecordVariableValue(VariableDefinition.DefineTypedVariable<double[]>(), new[] { 1.0 });
+
+        Assert.True(context.TryGetObject<string>(out var name));
+        Assert.Equal("plate 7", name);
+    }
 }
