@@ -83,9 +83,9 @@ namespace MELVENIX.Sesam.Wind.DamageResults
                         continue;
                     }
 
-                    // TDFATDAM joint entries are counted from 1, while the position array is
+                    // TDFATDAM joint entries start at startIndex, while the position array is
                     // zero-based.
-                    var jointResult = allHotspotsUpdatedInSchema[i - 1];
+                    var jointResult = allHotspotsUpdatedInSchema[i - startIndex];
                     var posNr = jointResult.PositionNr;
                     var sideDescriptionFromResult = jointResult.SideDescription;
                     var (sideDescription, relPosAlongElement, correctJointName2, posNrWithHotspots) =

@@ -55,6 +55,23 @@ public class DamageResultsTests : IDisposable
     }
 
     [Fact]
+    public void ANewerFormatResultFilePairsEachJointWithItsOwnPosition()
+    {
+        // Part P1 on mother beam MB1 with the joints J1 and J2; the card holds position 1 (damage 2e-5) and 2 (4e-5).
+        File.WriteAllText(Path.Combine(folder, "R1.SIF"), SifText.Card("IDENT", 1, 1, 3, 0) +
+            SifText.Card("RVFATDAM", 22, 1, 1, 0, 0, 0, 0, 2, 0, 1, 1, 0, 1, 7, 2e-5, 0, 2, 1, 0, 1, 7, 4e-5, 0) +
+            SifText.Card("TDFATDAM", 4, 1, 104, 0) + "        P1\n        MB1\n        J1~a\n        J2~b\n" +
+            SifText.Card("RDFATDMG", 1, 1) + SifText.Card("IEND", 0, 0, 0, 0));
+        var results = new SesamWindFatigueResults.SesamWindFatigueResults();
+
+        DamageResultsManager.ReadResults(folder, "R1.SIF", 1, new EnvironmentData(10, 0, 0, "2", "6", 1, "DLC1", "u1"),
+            new SesamWindFatigueResults.SesamWindFatigueResults(), out _, ref results);
+
+        var joints = Assert.Single(results.Beam).Joint;
+        Assert.Equal(new[] { ("J1", 1), ("J2", 2) }, joints.Select(j => (j.JointName, Assert.Single(j.Position).PositionNr)));
+    }
+
+    [Fact]
     public void ACheckRowWithAnUnreadableUtilizationLeavesTheLaterRowsAligned()
     {
         static string Row(string loadCase, string utilization) =>
