@@ -36,6 +36,8 @@ public static class SifDataReaderFactory
         InputFileExists(modelFileInfo: modelFileInfo);
         var topLevelAdapter = new SifModelFileAdapter(userFolder: userFolder, modelFileInfo: modelFileInfo,
             processSelectedDataTypes: false, modelFileType: StaticHelper.GetSifFileTypeTop(modelFileInfo));
+        // Loading the top-level file builds its hierarchy.
+        topLevelAdapter.CreateModel();
         if (topLevelAdapter.Hierarchy == null)
             return new PlainModelAssembly(topLevelAdapter);
 

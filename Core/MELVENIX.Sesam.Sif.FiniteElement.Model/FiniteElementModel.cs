@@ -1143,7 +1143,7 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Model
                 long resultCount = resultReader.GetCount("RDRESREF");
                 return Math.Max(currentMaxResultCaseCount, resultCount);
             }
-            catch (Exception ex) when (ex is IOException || ex is InvalidOperationException)
+            catch (Exception ex) when (ex is IOException || ex is InvalidOperationException || ex is KeyNotFoundException)
             {
                 Trace.TraceWarning("No result file for IHREF={0}: {1}", ihref, ex.Message);
                 return currentMaxResultCaseCount;
