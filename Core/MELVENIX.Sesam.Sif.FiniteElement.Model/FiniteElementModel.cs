@@ -785,11 +785,12 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Model
         /// </summary>
         private void ApplySuperElementRdpointsTransform(Rdpoints rdpoints, int ihref)
         {
-            // The rotation applied to RDPOINTS is taken from the same stored inverse matrix used
+            // The rotation applied to RDPOINTS is taken from the inverse of the stored matrix used
             // for node coordinates. Without an entry for this IHREF the points stay in the
             // sub-model frame.
-            if (!_localToGlobalTransforms.TryGetValue(ihref, out var seRotationCM))
+            if (!_localToGlobalTransforms.TryGetValue(ihref, out var localToGlobal))
                 return;
+            var seRotationCM = SuperElementTransform.InvertAffineColumnMajor4x4(localToGlobal);
 
             // The 3x3 rotation block of the column-major (4x4) transformation, row by row.
             double[] seR = new[]
@@ -1085,11 +1086,10 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Model
                     continue;
                 }
 
-                // The stored transform is the inverse of the composed hierarchy transformation,
+                // The stored transform is the composed hierarchy transformation (local to top),
                 // and every later point, vector and RDPOINTS rotation for this IHREF reads it from
                 // here, so it must be set before any element of the sub-model is fetched.
-                _localToGlobalTransforms[seNode.Ihref] =
-                    SuperElementTransform.InvertAffineColumnMajor4x4(seNode.ComposedTransformation.T);
+                _localToGlobalTransforms[seNode.Ihref] = seNode.ComposedTransformation.T;
 
                 // Global ids are handed out in hierarchy order across leaves, so a leaf with 3
                 // elements after one with 5 gets global ids 6 to 8 mapped to local ids 1 to 3.
