@@ -113,8 +113,8 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.UnstiffenedPlate.Criteria
 
                 // Lambda-ALx
                 var preverRatioX = 1 - System.Math.Pow(preOverLoadRatio / fy, 2);
-                // When the stresses approach yield, the term under the square root turns negative
-                // and the result becomes NaN.
+                // Beyond yield the term under the square root can turn negative; such a point is
+                // given an infinite usage below.
                 var preRatioX = preverRatioX /
                     System.Math.Sqrt(1 - 0.75 * System.Math.Pow(stress.SigmaX / fy, 2) - 3 * System.Math.Pow(stress.Tau / fy, 2));
 
