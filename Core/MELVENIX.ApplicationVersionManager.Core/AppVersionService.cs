@@ -152,8 +152,6 @@ namespace MELVENIX.ApplicationVersionManager.Core
                 readerWriterLock.AcquireWriterLock(readerWriterLockTimeOut);
                 try
                 {
-                    // Defaults are recomputed before serializing, so the saved file always
-                    // reflects the current LatestAsDefault rule.
                     // A settings file that could not be read is not overwritten with what was
                     // loaded before it (or with nothing).
                     if (_settingsReadError != null)
@@ -161,6 +159,8 @@ namespace MELVENIX.ApplicationVersionManager.Core
                         throw new InvalidOperationException("The settings file could not be read, so it is not overwritten: " + _settingsReadError.Message, _settingsReadError);
                     }
 
+                    // Defaults are recomputed before serializing, so the saved file always
+                    // reflects the current LatestAsDefault rule.
                     SetLatestAsDefault();
 
                     _dataContext.Serialize(_config, _document);
