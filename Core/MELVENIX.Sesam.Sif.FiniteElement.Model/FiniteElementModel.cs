@@ -785,19 +785,18 @@ namespace MELVENIX.Sesam.Sif.FiniteElement.Model
         /// </summary>
         private void ApplySuperElementRdpointsTransform(Rdpoints rdpoints, int ihref)
         {
-            // The rotation applied to RDPOINTS is taken from the inverse of the stored matrix used
-            // for node coordinates. Without an entry for this IHREF the points stay in the
-            // sub-model frame.
-            if (!_localToGlobalTransforms.TryGetValue(ihref, out var localToGlobal))
+            // The rotation applied to RDPOINTS is the inverse (the transpose) of the rotation of
+            // the stored matrix used for node coordinates. Without an entry for this IHREF the
+            // points stay in the sub-model frame.
+            if (!_localToGlobalTransforms.TryGetValue(ihref, out var seRotationCM))
                 return;
-            var seRotationCM = SuperElementTransform.InvertAffineColumnMajor4x4(localToGlobal);
 
-            // The 3x3 rotation block of the column-major (4x4) transformation, row by row.
+            // The transposed 3x3 rotation block of the column-major (4x4) transformation, row by row.
             double[] seR = new[]
             {
-                seRotationCM[0], seRotationCM[4], seRotationCM[8],   // row 0
-                seRotationCM[1], seRotationCM[5], seRotationCM[9],   // row 1
-                seRotationCM[2], seRotationCM[6], seRotationCM[10],  // row 2
+                seRotationCM[0], seRotationCM[1], seRotationCM[2],   // row 0
+                seRotationCM[4], seRotationCM[5], seRotationCM[6],   // row 1
+                seRotationCM[8], seRotationCM[9], seRotationCM[10],  // row 2
             };
 
             // An identity rotation leaves the points unchanged, so nothing is rewritten.
