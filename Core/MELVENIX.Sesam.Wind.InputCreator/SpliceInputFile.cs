@@ -50,7 +50,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
 
         /// <summary>
         /// Writes the updated file to an intermediate file and then swaps it over the original.
-        /// Errors are only logged, so the swap still runs after a failed write.
+        /// A failed read or write is thrown on, so the original is then not swapped.
         /// </summary>
         public static void UpdateNumberOfLoadVectorsSpliceInp(string fromFile, int numberOfLoadCases)
         {
@@ -99,6 +99,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
             catch (Exception exception)
             {
                 Log.Error(exception);
+                throw;
             }
             finally
             {

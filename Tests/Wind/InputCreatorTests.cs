@@ -114,6 +114,18 @@ public class InputCreatorTests : IDisposable
     }
 
     [Fact]
+    public void ASpliceInputFileWhoseLoadVectorsCannotBeRewrittenIsKeptAndTheFailureThrown()
+    {
+        var file = Path.Combine(project, "splice.inp");
+        File.WriteAllLines(file, new[] { "         1 NUMVEC    NUMBER OF LOAD VECTORS TO BE ANALYZED" });
+        // A folder already holds the intermediate file's name, so the updated file cannot be written.
+        Directory.CreateDirectory(SpliceInputFile.GetIntermediateFileName(file));
+
+        Assert.Throws<UnauthorizedAccessException>(() => SpliceInputFile.UpdateNumberOfLoadVectorsSpliceInp(file, 3));
+        Assert.Equal(new[] { "         1 NUMVEC    NUMBER OF LOAD VECTORS TO BE ANALYZED" }, File.ReadAllLines(file));
+    }
+
+    [Fact]
     public void ThePrecomputedHydroNodesAndHydroLinesFilesAreTheUnitNodalAndUnitLineFiles()
     {
         var precompute = Directory.CreateDirectory(Path.Combine(project, "precompute")).FullName;
