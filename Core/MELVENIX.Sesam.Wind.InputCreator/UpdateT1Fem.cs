@@ -96,6 +96,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
             catch (Exception ex)
             {
                 Log.Error("Exception in:RemoveAllBSellCards => ", ex);
+                throw;
             }
         }
 
@@ -135,6 +136,7 @@ namespace MELVENIX.Sesam.Wind.InputCreator
             catch(Exception ex)
             {
                 Log.Error($"Exception in:{MethodBase.GetCurrentMethod()?.Name} => {Log.Debug(ex)}, fromIndex: {fromIndex}, toIndex: {toIndex}");
+                throw;
             }
         }
     }

@@ -126,6 +126,10 @@ public class InputCreatorTests : IDisposable
     }
 
     [Fact]
+    public void RemovingTheBsellCardsOfAMissingFemFileThrows()
+        => Assert.Throws<FileNotFoundException>(() => UpdateT1Fem.RemoveAllBSellCards(Path.Combine(project, "Jacket_T1.FEM"), Path.Combine(project, "out.FEM")));
+
+    [Fact]
     public void ThePrecomputedHydroNodesAndHydroLinesFilesAreTheUnitNodalAndUnitLineFiles()
     {
         var precompute = Directory.CreateDirectory(Path.Combine(project, "precompute")).FullName;
