@@ -780,10 +780,11 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
                 // from that copy back into the original name, so the unmodified file is kept next
                 // to it.
                 var newDestinationFile = sourceFile + "_orig";
-                // The result of this copy is not checked. If it fails, AddBnbcdAndBndofCards reads
-                // a missing "_orig" file, throws, and the method returns an empty string.
+                // The result of this copy is not checked. If it fails, AddBnbcdAndBndofCards cannot
+                // read the missing "_orig" file and returns false, so the method returns an empty
+                // string.
                 CopyAndSetNormalAttributes(sourceFile, lc.WorkingDirectory, newDestinationFile);
-                ModelFile.AddBnbcdAndBndofCards(
+                if (!ModelFile.AddBnbcdAndBndofCards(
                     newDestinationFile,
                     lc.WindMergeData.InterfaceNodeInternalNodeNumber,
                     gravity,
@@ -792,7 +793,11 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
                     lc.UpdateBnbcdForSuperElement,
                     !lc.RunBHawCEigenvalueLoadCase,
                     addBntrcos,
-                    out idsOfUpdatedBnbcd);
+                    out idsOfUpdatedBnbcd))
+                {
+                    return string.Empty;
+                }
+
                 // The copy may carry a read-only flag from the source, so the flag is cleared
                 // before later steps write to the file again.
                 SetFileAttributeToNormal(sourceFile);
@@ -807,7 +812,7 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
             }
         }
 
-        public static void AddBntrcosForSuperelement(SesamWindLoadcase lc, List<int> idsOfUpdatedBnbcd)
+        public static bool AddBntrcosForSuperelement(SesamWindLoadcase lc, List<int> idsOfUpdatedBnbcd)
         {
             if (Log.IsDebugEnabled)
             {
@@ -816,7 +821,7 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
             try
             {
                 var fileName = Path.GetFileName(lc.StructureFilePath);
-                ModelFile.AddBntrcosCards(
+                return ModelFile.AddBntrcosCards(
                     FileUtils.GetValidatedPathUnderRoot(lc.WorkingDirectory, fileName),
                     lc.WindMergeData.InterfaceNodeInternalNodeNumber,
                     lc.ConvertFormat,
@@ -824,9 +829,9 @@ namespace GALDALOR.Sesam.Wind.ExecutionModel.Helpers
             }
             catch (Exception exception)
             {
-                // Failures are only logged, so the caller cannot tell whether the cards were
-                // added.
+                // False tells the caller the cards were not added, as AddBntrcosCards does.
                 Log.Error("Exception in:AddBntrcosForSuperelement => ", exception);
+                return false;
             }
         }
 

@@ -85,6 +85,15 @@ public class WindTaskChainTests : IDisposable
     }
 
     [Fact]
+    public void AStructureFileMissingFromTheLoadCaseFolderIsReportedAsNotModifiedForTheSuperelement()
+    {
+        var loadCase = LoadCase();
+
+        Assert.Equal("", GALDALOR.Sesam.Wind.ExecutionModel.Helpers.ExecutionFileHelper.ModifyForSuperelement(loadCase, 9.81, true, out _));
+        Assert.False(GALDALOR.Sesam.Wind.ExecutionModel.Helpers.ExecutionFileHelper.AddBntrcosForSuperelement(loadCase, null));
+    }
+
+    [Fact]
     public void CleanUpDeletesTheFilesOfItsPatternsAndKeepsTheExcludedOnes()
     {
         var loadCase = LoadCase();
