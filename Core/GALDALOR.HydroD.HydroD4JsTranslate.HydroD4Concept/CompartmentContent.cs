@@ -71,12 +71,13 @@ public class CompartmentContent : H4ConceptBase
         var kidTag = GetParameters(dataInfo)[0].Trim();
         translation.AppendLine($"// {conceptName}.setKidTag({kidTag});");
         var compartmentModelName = Translator.HydroModel.CompartmentContentNameToCompartmentNameDictionary[conceptName];
-        // UpdateCompartments is emitted once, when the content index reaches the compartment count
-        // minus one. That works out to the last content only when each compartment has exactly one
-        // content and the index starts at -1.
-        if(Translator.HydroModel.CompartmentContentIndex == Translator.HydroModel.CompartmentNameToLoadCaseNumberDictionary.Count - 1)
+        var structureModelName = Translator.HydroModel.CompartmentNameToItsStructureModelDictionary[compartmentModelName];
+        // UpdateCompartments is emitted once per compartment model, after the last content block
+        // of the script whose compartment belongs to that model.
+        var lastContentOfModel = Translator.ConceptBlocks.FindLast(cb => cb.ConceptType == ConceptType
+            && Translator.HydroModel.CompartmentNameToItsStructureModelDictionary.GetValueOrDefault(GetParameters(new Constructor(cb.BlockLines[0]).ConstructorParameters)[1].Trim()) == structureModelName);
+        if(lastContentOfModel?.ConceptName == conceptName)
         {
-            var structureModelName = Translator.HydroModel.CompartmentNameToItsStructureModelDictionary[compartmentModelName];
             var modelName = StructureModel.GetCompartmentModelName(structureModelName);
         	translation.AppendLine($"// ***********************************************************");
 	        translation.AppendLine($"// Update Compartments");

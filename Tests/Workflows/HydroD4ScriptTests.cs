@@ -87,6 +87,25 @@ public class HydroD4ScriptTests
         Assert.Contains("Compartments1_LoadingCondition2.Contents[0].LoadCaseNumber = 2;", translated);
     }
 
+    [Fact]
+    public void EachCompartmentModelIsUpdatedAfterItsLastContent()
+    {
+        var folder = AnalysisProgramCommandTests.NewFolder();
+        var script = WriteScript(folder, "D4.10-01",
+            "HydroModel1 = HydroModel(HydroModelFloating);",
+            "StructureModel1 = StructureModel(HydroModel1, ElementEnumsFEMFile, \"./T1.FEM\");",
+            "StructureModel2 = StructureModel(HydroModel1, ElementEnumsFEMFile, \"./T2.FEM\");",
+            "LoadingCondition1 = LoadingCondition(HydroModel1, 2.5 m, 0 deg, 0 deg);",
+            "Tank1 = Compartment(StructureModel1, 1);",
+            "Tank2 = Compartment(StructureModel2, 2);",
+            "Content1 = CompartmentContent(LoadingCondition1, Tank1);\nContent1.setKidTag(1);",
+            "Content2 = CompartmentContent(LoadingCondition1, Tank2);\nContent2.setKidTag(2);");
+
+        var translated = new Translator(script, folder).Translate().HydroD5Scripts;
+
+        Assert.Contains("CompartmentModel_StructureModel1.UpdateCompartments();", translated);
+    }
+
     [Theory]
     [InlineData("true", "Move")]
     [InlineData("false", "Copy")]
