@@ -403,12 +403,25 @@ namespace OBBEBEX.Sigma.ApplicationCore
 
             scriptingContext.UnbindAllVariables();
 
-            // Clearing the scope also removes star-imported names and helper definitions, so
-            // namespaces and Setup are re-run to restore them.
+            // Clearing the scope also removes clr, star-imported names, imported types and helper
+            // definitions, so clr, namespaces, types and Setup are re-run to restore them.
+            if (!externallyInitialized)
+            {
+                using (Py.GIL())
+                {
+                    globalScope.Import("clr");
+                }
+            }
+
             foreach (var ns in namespaces)
             {
                 var command = $"from {ns} import *";
                 Execute(command);
+            }
+
+            foreach (var type in globalTypes.Concat(knownTypes))
+            {
+                Execute($"from {type.Namespace} import {type.Name}");
             }
 
             Setup();
