@@ -27,7 +27,7 @@ namespace MELVENIX.ProductAnalytics
 
         readonly string functionKey;
         readonly string functionBaseUrl;
-        readonly string user;
+        string user;
 
         /// <summary>
         /// Shared by every instance and used only for the connection string request; a 5 second
@@ -229,11 +229,12 @@ namespace MELVENIX.ProductAnalytics
         }
 
         /// <summary>
-        /// Has no state check: client is null unless initialization succeeded, and a null usr
-        /// throws when it is not marked as encrypted.
+        /// Client is null unless initialization succeeded; the name is then kept for the client a
+        /// later initialization creates. A null usr throws when it is not marked as encrypted.
         /// </summary>
         public void SetUsername(string usr, bool isEncrypted = false) {
-            client.Context.User.AccountId = isEncrypted ? usr : EncodeString(usr, 10);
+            user = isEncrypted ? usr : EncodeString(usr, 10);
+            if (client != null) client.Context.User.AccountId = user;
         }
 
         // Sets the userspecific parameters to True

@@ -1,3 +1,4 @@
+using MELVENIX.ProductAnalytics;
 using MELVENIX.Sesam.Telemetry.Logger;
 using Xunit;
 
@@ -35,5 +36,15 @@ public class EventLoggerTests
         {
             Directory.Delete(directory, true);
         }
+    }
+
+    [Fact]
+    public void AUsernameCanBeSetWhileTheGatewayIsUnreachable()
+    {
+        var sender = new TelemetrySender("key", baseUrl: "http://127.0.0.1:1/api");
+
+        sender.SetUsername("alice");
+
+        Assert.Equal(TelemetrySender.States.Offline, sender.GetState().State);
     }
 }
