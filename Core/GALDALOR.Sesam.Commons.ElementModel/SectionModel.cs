@@ -161,13 +161,13 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// <returns>An cloned copy of the original.</returns>
         public object Clone()
         {
-            // Name and scalar values are copied, but the patch objects themselves are shared with
-            // the original, so changes to a patch show in both models.
+            // Name and scalar values are copied, and each patch is cloned, so changes to a patch of
+            // one model do not show in the other.
             SectionModel res = new SectionModel(Name, ApX, FpX, IsSymmetric);
 
             foreach (SectionPatch patch in SectionPatches)
             {
-                res.AddSectionPatch(patch);
+                res.AddSectionPatch((SectionPatch)patch.Clone());
             }
             return res;
         }

@@ -114,13 +114,12 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         /// <returns>An cloned copy of the original.</returns>
         public object Clone()
         {
-            // Name and orientation are copied, while the Section objects are shared with the
-            // original.
+            // Name and orientation are copied, and each Section is cloned with its points.
             SectionPatch res = new SectionPatch(name, orientation);
 
             foreach (Section section in Sections)
             {
-                res.AddSection(section);
+                res.AddSection((Section)section.Clone());
             }
 
             return res;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.ElementModel;
 
-/// <summary>104's section model written by PlnFileWriter and loaded back through SectionModel.Load.</summary>
+/// <summary>104's section model written by PlnFileWriter and loaded back through SectionModel.Load, and cloned.</summary>
 public class SectionModelTests
 {
     [Fact]
@@ -33,6 +33,19 @@ public class SectionModelTests
         Assert.Equal([new Point3D(10, 0, -8), new Point3D(10, 6.123, 0)], read.SectionPatches[0].Sections[0].Points);
         var box = read.SectionPatches[0].GetBoundingBox();
         Assert.Equal((10, 0, -8, 0, 6.123, 8), (box.X, box.Y, box.Z, box.Width, box.Height, Math.Round(box.Depth, 9)));
+    }
+
+    [Fact]
+    public void ClonedModelKeepsItsOwnSections()
+    {
+        var model = new SectionModel("Hull", 0, 0);
+        var patch = new SectionPatch("Side");
+        patch.AddSection(new Section("Frame 10"));
+        model.AddSectionPatch(patch);
+
+        ((SectionModel)model.Clone()).SectionPatches[0].Sections[0].AddPoint(new Point3D(10, 0, -8));
+
+        Assert.Empty(patch.Sections[0].Points);
     }
 
     [Theory]
