@@ -7,11 +7,11 @@ namespace GALDALOR.Sesam.Commons.ElementModel
     public class TwoNodedMassElement : MassElement
     {
         /// <summary>
-        /// The plane is dropped, so the full mass is returned whether or not a cut plane is given.
+        /// Passes the plane on to the base class, as the other elements do, so a cut plane is applied.
         /// </summary>
         public override MassMatrix GetMassMatrix(SuperElement parent, Plane? crossSection, Double? inputDensity = null)
         {
-            return base.GetMassMatrix(parent, null, inputDensity);
+            return base.GetMassMatrix(parent, crossSection, inputDensity);
         }
 
         /// <summary>
