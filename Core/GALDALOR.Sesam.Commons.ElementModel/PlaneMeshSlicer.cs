@@ -528,7 +528,7 @@ namespace GALDALOR.Sesam.Commons.ElementModel
 
             FindCut(planeXz, result);
             // This rotates the closed loop so it starts at the point nearest y=0, and repeats that
-            // start point before the wrapped part.
+            // start point at the end to close it.
             if (result.Exists(p => p.Y > 0.1) || result.Exists(p => p.Y < -0.1))
             {
                 int bestIndex = 0;
@@ -549,13 +549,13 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                     tmp.Add(result[i]);
                 }
 
-                if (result.Count > 0)
-                    tmp.Add(tmp[0]);
-
                 for (int i = 0; i < bestIndex; ++i)
                 {
                     tmp.Add(result[i]);
                 }
+
+                if (result.Count > 0)
+                    tmp.Add(tmp[0]);
 
                 result.Clear();
                 result.AddRange(tmp);

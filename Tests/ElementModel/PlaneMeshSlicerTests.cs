@@ -23,6 +23,18 @@ public class PlaneMeshSlicerTests
     }
 
     [Fact]
+    public void SternCutIsClosedAtItsPointNearestTheCentrePlane()
+    {
+        // Bow and side quads of a half hull; the deck-edge chain does not start at the bow.
+        Point3D[] points = [new(1, 0, 0), new(3, -1, 0), new(11, -1, 0), new(1, 0, 1), new(3, -1, 1), new(11, -1, 1)];
+        var slicer = new PlaneMeshSlicer();
+        slicer.Execute(new TriangularMesh3D(points, [], [[0, 1, 4, 3], [1, 2, 5, 4]]), [new Plane(new Point3D(5, 0, 0), new Vector3D(1, 0, 0))], addBowSternCuts: true);
+
+        var stern = slicer.Sections[^1];
+        Assert.Equal((new Point3D(1, 0, 1), new Point3D(1, 0, 1)), (stern[0], stern[^1]));
+    }
+
+    [Fact]
     public void OctreeFindsTheNearestSegmentInTheOctantNextToTheQueryPoint()
     {
         // The query's own octant holds only a far segment; the nearest lies in the +x octant, 1.5 away, while octants 4 away are queued.
