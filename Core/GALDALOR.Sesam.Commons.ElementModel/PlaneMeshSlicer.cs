@@ -569,7 +569,8 @@ namespace GALDALOR.Sesam.Commons.ElementModel
         {
 
             // When an end lies more than 0.1 off the centre plane, it is moved along the line
-            // through both ends to y=0. Equal x at both ends divides by zero.
+            // through both ends to y=0; ends at one x (a transverse cut) keep that x. Ends at one y
+            // never reach y=0 along that line, so they stay.
             if (cut.Count > 2)
             {
                 var idx2 = cut.Count - 1;
@@ -582,33 +583,33 @@ namespace GALDALOR.Sesam.Commons.ElementModel
                     {
                         if (p0.Y < p2.Y)
                         {
-                            // With a slope and intercept, y=0 is met at x=-b/a. Ends at (0,1) and
-                            // (2,3) give a=1, b=1 and x=-1.
-                            double a = (p0.Y - p2.Y)/(p0.X - p2.X);
-                            double b = p0.Y - p0.X*a;
-                            cut[0] = new Point3D(-b/a, 0, p0.Z);
+                            // With a = dx/dy, y=0 is met at x=b. Ends at (0,1) and (2,3) give a=1
+                            // and b=-1.
+                            double a = (p0.X - p2.X)/(p0.Y - p2.Y);
+                            double b = p0.X - p0.Y*a;
+                            cut[0] = new Point3D(b, 0, p0.Z);
                         }
-                        else
+                        else if (p2.Y < p0.Y)
                         {
-                            double a = (p0.Y - p2.Y) / (p0.X - p2.X);
-                            double b = p2.Y - p2.X * a;
-                            cut[idx2] = new Point3D(-b / a, 0, p2.Z);
+                            double a = (p0.X - p2.X) / (p0.Y - p2.Y);
+                            double b = p2.X - p2.Y * a;
+                            cut[idx2] = new Point3D(b, 0, p2.Z);
                         }
                     }
                     else
                     {
-                        double a = (p0.Y - p2.Y) / (p0.X - p2.X);
-                        double b = p0.Y - p0.X * a;
-                        cut[0] = new Point3D(-b / a, 0, p0.Z);
+                        double a = (p0.X - p2.X) / (p0.Y - p2.Y);
+                        double b = p0.X - p0.Y * a;
+                        cut[0] = new Point3D(b, 0, p0.Z);
                     }
                 }
                 else
                 {
                     if (p2.Y > 0.1)
                     {
-                        double a = (p0.Y - p2.Y) / (p0.X - p2.X);
-                        double b = p2.Y - p2.X * a;
-                        cut[idx2] = new Point3D(-b / a, 0, p2.Z);
+                        double a = (p0.X - p2.X) / (p0.Y - p2.Y);
+                        double b = p2.X - p2.Y * a;
+                        cut[idx2] = new Point3D(b, 0, p2.Z);
                     }
                 }
             }

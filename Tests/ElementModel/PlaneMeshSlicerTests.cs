@@ -23,6 +23,17 @@ public class PlaneMeshSlicerTests
     }
 
     [Fact]
+    public void TransverseCutEndingOffTheCentrePlaneIsExtendedToItAtTheSameHeight()
+    {
+        // Bottom and side of a starboard box whose bottom stops 0.5 off the centre plane.
+        Point3D[] points = [new(0, 0.5, 0), new(10, 0.5, 0), new(10, 1, 0), new(0, 1, 0), new(10, 1, 1), new(0, 1, 1)];
+        var slicer = new PlaneMeshSlicer();
+        slicer.Execute(new TriangularMesh3D(points, [], [[0, 1, 2, 3], [3, 2, 4, 5]]), [new Plane(new Point3D(5, 0, 0), new Vector3D(1, 0, 0))]);
+
+        Assert.Equal([new(5, 1, 1), new(5, 1, 0), new Point3D(5, 0, 0)], Assert.Single(slicer.Sections));
+    }
+
+    [Fact]
     public void SternCutIsClosedAtItsPointNearestTheCentrePlane()
     {
         // Bow and side quads of a half hull; the deck-edge chain does not start at the bow.
