@@ -315,13 +315,13 @@ namespace GALDALOR.Commons.Mathematics
                         {
                             if (_xValues[i + 2] + 1.5e-16 >= x && _xValues[i + 2] - 1.5e-16 <= x)
                             {
-                                // In the Cubic case this returns the node's y value and the cubic
-                                // value, not a slope.
-                                return _yValues[i + 2];
+                                // Each cubic is flat at its ends, so the slope at a node is 0.
+                                return 0;
                             }
                             if (x >= _xValues[i + 2] && x <= _xValues[i + 3])
                             {
-                                return _spline.Cubic(x, _xValues[i + 2], _yValues[i + 2], _xValues[i + 3], _yValues[i + 3]);
+                                double h = _xValues[i + 3] - _xValues[i + 2], t = (x - _xValues[i + 2]) / h;
+                                return 6 * t * (1 - t) * (_yValues[i + 3] - _yValues[i + 2]) / h;
                             }
                         } // for
                         return double.NaN;

@@ -31,6 +31,13 @@ public class MathematicsTests
     }
 
     [Fact]
+    public void FourPointCubicsGiveTheirSlopes()
+    {
+        var cubic = new Interpolation(X.Take(4), X.Take(4).Select(x => x * x), InterpolationMethod.Cubic);
+        Assert.Equal(1.5, cubic.GetDerivative(0.5), 12);
+    }
+
+    [Fact]
     public void EquationSolverFindsRootsAndSolvesSystems()
     {
         var solver = new EquationSolver { NumberOfBracketingSteps = 10 };
