@@ -125,11 +125,12 @@ public class Spline
     }
 
     /// <summary>
-    /// As CubicIntegrate, with the half weight the bicubic spline interpolation gives each pair.
+    /// Integral of the flat-ended cubics over the point pairs (0,1) and (2,3), as the bicubic
+    /// spline interpolation gives them.
     /// </summary>
     public double BicubicSplineIntegrate( double x0, double x1 )
     {
-        return PairIntegrate( x0, x1, 0.5 );
+        return PairIntegrate( x0, x1, 1.0 );
     }
 
     private double PairIntegrate( double x0, double x1, double weight )

@@ -269,11 +269,10 @@ namespace GALDALOR.Commons.Mathematics
                             throw new System.ArgumentException("Bicubic spline interpolation requires exactly 4 x and 4 y values.");
                         for (int i = 0; i < _xValues.Length; i += 2)
                         {
-                            // The loop stops at the first pair whose half value is not zero, so a
-                            // real zero from the first pair falls through to the second pair.
-                            dValue = 0.5 * _spline.Cubic(x, _xValues[i + 0], _yValues[i + 0], _xValues[i + 1], _yValues[i + 1]);
-                            if (dValue != 0)
-                                return dValue;
+                            // The cubic of the pair (0,1) or (2,3) whose interval holds x; -1 comes
+                            // back for x between or outside the pairs.
+                            if (x >= _xValues[i + 0] && x <= _xValues[i + 1])
+                                return _spline.Cubic(x, _xValues[i + 0], _yValues[i + 0], _xValues[i + 1], _yValues[i + 1]);
                         } // for
                         return dValue;
                     }
@@ -333,9 +332,10 @@ namespace GALDALOR.Commons.Mathematics
                         double y = double.NaN;
                         for (int i = 0; i < _xValues.Length; i += 2)
                         {
-                            y = 0.5 * _spline.Cubic(x, _xValues[i + 0], _yValues[i + 0], _xValues[i + 1], _yValues[i + 1]);
-                            if (y != 0)
-                                return y;
+                            // The slope of the pair's cubic whose interval holds x; NaN elsewhere.
+                            double h = _xValues[i + 1] - _xValues[i + 0], t = (x - _xValues[i + 0]) / h;
+                            if (t >= 0 && t <= 1)
+                                return 6 * t * (1 - t) * (_yValues[i + 1] - _yValues[i + 0]) / h;
                         } // for
                         return y;
                     }

@@ -31,10 +31,14 @@ public class MathematicsTests
     }
 
     [Fact]
-    public void FourPointCubicsGiveTheirSlopes()
+    public void FourPointCubicsFollowTheCubicOfTheIntervalHoldingX()
     {
         var cubic = new Interpolation(X.Take(4), X.Take(4).Select(x => x * x), InterpolationMethod.Cubic);
         Assert.Equal(1.5, cubic.GetDerivative(0.5), 12);
+        var bicubic = new Interpolation(X.Take(4), X.Take(4).Select(x => x * x), InterpolationMethod.BicubicSpline);
+        Assert.Equal(6.5, bicubic.GetValueAt(2.5), 12);
+        Assert.Equal(7.5, bicubic.GetDerivative(2.5), 12);
+        Assert.Equal(7.0, bicubic.Integrate(0, 3), 12);
     }
 
     [Fact]
