@@ -385,10 +385,6 @@ namespace GALDALOR.Commons.Mathematics
                     }
                 case InterpolationMethod.CubicSpline:
                     {
-                        // CubicSpline integration also needs exactly 4 points, though GetValueAt
-                        // takes any number.
-                        if (_xValues.Length != 4 || _yValues.Length != 4)
-                            throw new System.ArgumentException("Cubic interpolation requires exactly 4 x and 4 y values.");
                         dRetVal = _spline.CubicSplineIntegrate(x0, x1);
                         break;
                     }

@@ -15,6 +15,7 @@ public class MathematicsTests
 
         Assert.Equal(6.0, line.GetValueAt(2.5), 12);
         Assert.Equal(2.0, line.GetDerivative(0.3), 12);
+        Assert.Equal(20.0, line.Integrate(0, 4), 12);
         Assert.Equal(6.5, parabola.GetValueAt(2.5), 12);
         Assert.Equal(5.0, parabola.GetDerivative(2.5), 12);
         Assert.Equal(22.0, parabola.Integrate(0, 4), 12);
