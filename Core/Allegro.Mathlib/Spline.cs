@@ -117,11 +117,11 @@ public class Spline
     }
 
     /// <summary>
-    /// Integral of the flat-ended cubics over the point pairs (0,1) and (2,3).
+    /// Integral of the flat-ended cubics between adjacent points, (0,1), (1,2) and (2,3).
     /// </summary>
     public double CubicIntegrate( double x0, double x1 )
     {
-        return PairIntegrate( x0, x1, 1.0 );
+        return PairIntegrate( x0, x1, 1.0, 1 );
     }
 
     /// <summary>
@@ -130,13 +130,13 @@ public class Spline
     /// </summary>
     public double BicubicSplineIntegrate( double x0, double x1 )
     {
-        return PairIntegrate( x0, x1, 1.0 );
+        return PairIntegrate( x0, x1, 1.0, 2 );
     }
 
-    private double PairIntegrate( double x0, double x1, double weight )
+    private double PairIntegrate( double x0, double x1, double weight, int step )
     {
         double sum = 0;
-        for( int i = 0; i + 1 < _x.Length; i += 2 )
+        for( int i = 0; i + 1 < _x.Length; i += step )
         {
             double a = Math.Max( x0, _x[i] ), b = Math.Min( x1, _x[i + 1] );
             if( b <= a )

@@ -36,6 +36,7 @@ public class MathematicsTests
     {
         var cubic = new Interpolation(X.Take(4), X.Take(4).Select(x => x * x), InterpolationMethod.Cubic);
         Assert.Equal(1.5, cubic.GetDerivative(0.5), 12);
+        Assert.Equal(9.5, cubic.Integrate(0, 3), 12);
         var bicubic = new Interpolation(X.Take(4), X.Take(4).Select(x => x * x), InterpolationMethod.BicubicSpline);
         Assert.Equal(6.5, bicubic.GetValueAt(2.5), 12);
         Assert.Equal(7.5, bicubic.GetDerivative(2.5), 12);
