@@ -391,7 +391,7 @@ public static class GraphAlgorithmsSparse {
         while (queue.Count > 0) {
             var          u = queue.Peek(); // vertex in the queue that starts off BFS
             SifApi.Graph.Vertex? vertex;
-            if (!nodeElementConnectivity.TryGetValue(u, out vertex)) continue; // skip - no elements connected to node
+            if (!nodeElementConnectivity.TryGetValue(u, out vertex)) { queue.Dequeue(); continue; } // skip - no elements connected to node
             var newLevel = parentTable[u] + 1;
             if (!levels.TryGetValue(newLevel, out var newLevelNodes))  {
                 newLevelNodes = new List<int>();

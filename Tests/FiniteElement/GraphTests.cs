@@ -46,6 +46,15 @@ public class GraphTests
     }
 
     [Fact]
+    public void BreadthFirstSearchFromANodeOfNoElementEnds()
+    {
+        var elementNodes = Elements([1, 2]);
+        var nodeElements = new Adjacency(elementNodes);
+
+        Assert.True(Task.Run(() => GraphAlgorithmsSparse.BreadthFirstSearch(9, elementNodes, nodeElements, out _)).Wait(TimeSpan.FromSeconds(10)));
+    }
+
+    [Fact]
     public void PseudoDiameterAndReverseCuthillMcKeeOrderingOfAPathEndingInATriangle()
     {
         // 2-3-4-5, then the triangle 5-1-6: the farthest level from node 2 holds nodes 1 and 6.
