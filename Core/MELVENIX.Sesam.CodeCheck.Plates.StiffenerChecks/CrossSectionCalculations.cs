@@ -304,7 +304,7 @@ namespace MELVENIX.Sesam.CodeCheck.Plates.StiffenerChecks
             }
             double plateAreaEffective = (numberOfWebs * hw * tw); // the web or stiffener area
             double stiffenerAreaEffective = (b * tf); // the stiffener flange area
-            double crossSectionAreaEffective = UtilityStiffenerFormulas.PlateAndStiffenerCrossSectionalArea(s1, s2, t1, t2, plateAreaEffective, stiffenerAreaEffective);
+            double crossSectionAreaEffective = UtilityStiffenerFormulas.PlateAndStiffenerCrossSectionalArea(s1, s2, t1, t2, plateAreaEffective, generalSection.Area - plateAreaEffective);
             // The shear area value Sharz is passed through as a distance to the shear centre, and
             // its output position differs from the one used by the newer method.
             double distanceFromStiffenerToeToTheShearCentre = generalSection.Sharz; 

@@ -179,6 +179,18 @@ public class PlateCheckTests
     }
 
     [Fact]
+    public void OldIndependentCrossSectionParameters_CombineThePlatesWithTheFlangeAreaTheyReturn()
+    {
+        // A general area of 4000 leaves 2000 beside the 200 x 10 web as flange, not the 100 x 15 = 1500 that b and tf give.
+        var general = new MELVENIX.Sesam.SifApi.DataTypes.SectionGeneralProperties { Area = 4000, Ix = 1e5, Iz = 1e7, Sharz = 2000 };
+        var parameters = CrossSectionCalculations.IndependentCrossSectionPropertiesCalculationsOld(10, 10, 300, 300,
+            MELVENIX.Sesam.Sif.Json.EntSectionTypes.L, 200, 10, 15, 100, 45, general, 90);
+
+        Assert.Equal(2000, parameters.AreaFlange);
+        Assert.Equal(3000 + 4000, parameters.AreaCombinedCrossSection);
+    }
+
+    [Fact]
     public void TSectionWithOnlyATopFlange_IsComputedWithThatFlange()
     {
         // A 300 mm T with a 100 x 15 top flange and no bottom flange (thickness and width 0).
