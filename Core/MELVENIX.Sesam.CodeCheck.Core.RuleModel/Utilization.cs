@@ -80,7 +80,7 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
         /// True if this instance is being checked and has a value. False if no value is relevant or the utilization not yet checked
         /// </summary>
         /// <value><c>true</c> if has value; otherwise, <c>false</c>.</value>
-        public bool HasValue => !double.IsNaN(UsageFactor);
+        public bool HasValue => Checked && !double.IsNaN(UsageFactor);
 
         /// <summary>
         /// The unique identifier of the criterion to which this utilization relates
@@ -120,7 +120,7 @@ namespace MELVENIX.Sesam.CodeCheck.Core.RuleModel
         /// True if the utilization value/capacity is less than or equal to 1. False if no value is relevant or the utilization not yet checked
         /// </summary>
         /// <returns><c>true</c>, if satisfied was ised, <c>false</c> otherwise.</returns>
-        public bool IsSatisfied() => UsageFactor <= 1.0;
+        public bool IsSatisfied() => Checked && UsageFactor <= 1.0;
 
     }
 }

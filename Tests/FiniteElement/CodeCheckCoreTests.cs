@@ -59,6 +59,15 @@ public class CodeCheckCoreTests
     }
 
     [Fact]
+    public void AUtilizationNeverSetIsNeitherValuedNorSatisfied()
+    {
+        var neverSet = default(Utilization);
+
+        Assert.False(neverSet.HasValue);
+        Assert.False(neverSet.IsSatisfied());
+    }
+
+    [Fact]
     public void ObjectsRecordedWithoutANameAreFoundByTheirType()
     {
         var context = new EvaluationContext<YieldModel, YieldLoads>(Steel, new YieldLoads());
