@@ -66,7 +66,7 @@ namespace MELVENIX.Sesam.Sif.FatigueResultMapper
                 foreach (var i in FatiguePropertyIds())
                 {
                     var rdfatdmg = GetFatigueDamageResultProperty(SifIndexFactory.Create(i,id));
-                    if (rdfatdmg == null)
+                    if (rdfatdmg == null || tdfatdam == null)
                     {
                         continue;
                     }

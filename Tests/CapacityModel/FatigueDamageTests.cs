@@ -1,4 +1,5 @@
 using MELVENIX.Sesam.Sif.CapacityModel;
+using MELVENIX.Sesam.Sif.FatigueResultMapper;
 using MELVENIX.Sesam.SifApi.CapacityModel;
 using MELVENIX.Sesam.SifApi.Core;
 
@@ -34,6 +35,23 @@ public class FatigueDamageTests
 
         // Both ranges lie above the knee (31.6 MPa): N = 10^12 / S^3 with S in MPa.
         Assert.Equal((Math.Pow(60, 3) + Math.Pow(200, 3)) / Math.Pow(10, 12), damage, 12);
+    }
+
+    [Fact]
+    public void MappedFatigueDamageLeavesOutAnElementWithoutItsTextRecord()
+    {
+        // Elements 1 and 2 with no positions; only element 1 has its TDFATDAM name card.
+        var folder = Directory.CreateTempSubdirectory("fatigue-damage-").FullName;
+        File.WriteAllText(Path.Combine(folder, "R1.SIF"), SifText.Card("IDENT", 1, 1, 3, 0) +
+            SifText.Card("RVFATDAM", 9, 1, 1, 0, 0, 0, 0, 0, 0) + SifText.Card("RVFATDAM", 9, 1, 2, 0, 0, 0, 0, 0, 0) +
+            SifText.Card("RDFATDMG", 4, 1, 1, 0) + SifText.Card("RDFATDMG", 4, 1, 2, 0) +
+            SifText.Card("TDFATDAM", 4, 1, 104, 0) + "        P1\n        MB1\n" + SifText.Card("IEND", 0, 0, 0, 0));
+        var mapper = FatigueResultMapperFactory.Create();
+        mapper.CreateModel(Path.Combine(folder, "R1.SIF"), folder);
+        var damage = mapper.GetListOfFatigueDamage();
+        mapper.Close();
+
+        Assert.Equal("P1", Assert.Single(damage).Value.ElementMemberName);
     }
 
     [Fact]
