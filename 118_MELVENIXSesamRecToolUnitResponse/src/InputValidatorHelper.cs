@@ -19,7 +19,8 @@ internal static class InputValidatorHelper
         this RunOptions[]? runOptions,
         int[]? nodes,
         int[]? crossSectionTypes,
-        string? simaForcePath)
+        string? simaForcePath,
+        string? bladedPosPath)
     {
         if (runOptions is null)
         {
@@ -31,16 +32,16 @@ internal static class InputValidatorHelper
             yield break;
         }
 
-        // Any one of nodes, cross-section types or a non-blank SIMA force path is enough to
-        // satisfy the rule.
+        // Any one of nodes, cross-section types or a non-blank SIMA force or Bladed position path
+        // is enough to satisfy the rule.
         if (nodes is null || !nodes.Any())
         {
             if (crossSectionTypes is null || !crossSectionTypes.Any())
             {
-                if (string.IsNullOrWhiteSpace(simaForcePath))
+                if (string.IsNullOrWhiteSpace(simaForcePath) && string.IsNullOrWhiteSpace(bladedPosPath))
                 {
                     yield return new ValidationResult(
-                        "Neither -n nor -c nor --nodes-sima-force were specified for UnitNodalResponse");
+                        "Neither -n nor -c nor --nodes-sima-force nor --nodes-bladed-pos were specified for UnitNodalResponse");
                 }
             }
         }

@@ -63,7 +63,7 @@ public sealed class UnitResponseGeneratorOptions : IValidatableObject
 
     /// <summary>
     /// Runs after the attribute checks and adds the rule that links run options to node,
-    /// cross-section or SIMA force targets.
+    /// cross-section, SIMA force or Bladed position targets.
     /// </summary>
     public IEnumerable<ValidationResult> Validate(ValidationContext validationContext)
     {
@@ -71,6 +71,7 @@ public sealed class UnitResponseGeneratorOptions : IValidatableObject
             RunOptions,
             Nodes,
             CrossSectionTypes,
-            SimaForcePath);
+            SimaForcePath,
+            BladedPosPath);
     }
 }

@@ -96,7 +96,8 @@ public class UnitResponseCommand : CommandBase
                   [.. runOptions.ParsedValues],
                   [.. nodes.ParsedValues],
                   [.. crossSections.ParsedValues],
-                  simaForceFile.ParsedValue
+                  simaForceFile.ParsedValue,
+                  bladedPosFile.ParsedValue
               );
 
             if (unitResponseValidationResults.Any())

@@ -21,9 +21,9 @@ public static class InputValidatorHelper
 
     /// <summary>
     /// Only has an effect when UnitNodalResponse is requested; then at least one node,
-    /// cross-section type or non-blank force path must be given.
+    /// cross-section type, non-blank force path or non-blank Bladed position path must be given.
     /// </summary>
-    public static IEnumerable<ValidationResult> ValidateUnitNodalResponse(this RunOptions[] runOptions, int[] nodes, int[] crossSectionTypes, string simaForcePath)
+    public static IEnumerable<ValidationResult> ValidateUnitNodalResponse(this RunOptions[] runOptions, int[] nodes, int[] crossSectionTypes, string simaForcePath, string bladedPosPath)
     {
         if (runOptions == null)
         {
@@ -37,9 +37,10 @@ public static class InputValidatorHelper
 
         if ((nodes == null || !nodes.Any())
             && (crossSectionTypes == null || !crossSectionTypes.Any())
-            && string.IsNullOrWhiteSpace(simaForcePath))
+            && string.IsNullOrWhiteSpace(simaForcePath)
+            && string.IsNullOrWhiteSpace(bladedPosPath))
         {
-            yield return new ValidationResult("Neither -n nor -c nor --nodes-sima-force were specified for UnitNodalResponse");
+            yield return new ValidationResult("Neither -n nor -c nor --nodes-sima-force nor --nodes-bladed-pos were specified for UnitNodalResponse");
         }
     }
 }

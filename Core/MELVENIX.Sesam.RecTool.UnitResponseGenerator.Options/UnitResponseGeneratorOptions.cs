@@ -57,7 +57,7 @@ public sealed class UnitResponseGeneratorOptions : IValidatableObject
     /// </summary>
     public IEnumerable<ValidationResult> Validate(ValidationContext validationContext)
     {
-        return InputValidatorHelper.ValidateUnitNodalResponse(RunOptions!, Nodes!, CrossSectionTypes!, SimaForcePath!);
+        return InputValidatorHelper.ValidateUnitNodalResponse(RunOptions!, Nodes!, CrossSectionTypes!, SimaForcePath!, BladedPosPath!);
     }
 
     [EnumDataTypeArray(typeof(OutputFormat))]

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using System.Text.Json;
 using MELVENIX.One.Workflow.CommandExecution;
 using MELVENIX.Sesam.RecTool.Sif;
@@ -54,6 +55,17 @@ public sealed class UnitResponseGeneratorTests : IDisposable
 
         Assert.Equal(-200 & 0xFF, exitCode);
         Assert.Contains("Licence check failed for feature 'SCORE_PRECOMPUTE'", File.ReadAllText(Path.Combine(output, "SCORE.MLG"))); // the log goes to the output folder
+    }
+
+    [Fact]
+    public void ABladedPositionFileAloneNamesTheNodesOfUnitNodalResponses()
+    {
+        var input = WriteInput();
+        var options = new UnitResponseGeneratorOptions { FemPath = Path.Combine(input, "T1.FEM"), InputPath = input, OutputPath = Folder("out"), ExecutePath = Folder("exe"),
+            BladedPosPath = Path.Combine(input, "tower.pos"), RunOptions = [RunOptions.UnitNodalResponse] };
+
+        var failures = new List<ValidationResult>(); // validated as unit-response-json validates its input
+        Assert.True(Validator.TryValidateObject(options, new ValidationContext(options), failures, true), failures.FirstOrDefault()?.ErrorMessage);
     }
 
     [Fact]
