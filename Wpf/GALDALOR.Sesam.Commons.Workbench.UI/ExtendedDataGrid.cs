@@ -779,6 +779,7 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             CellEditEnding += OnCellEditEnding;
             MouseMove += OnMouseMove;
             MouseLeftButtonUp += OnMouseLeftButtonUp;
+            Loaded += OnLoaded;
             Unloaded += OnUnloaded;
 
             // These handlers are registered with handledEventsToo, so they still run after the
@@ -824,9 +825,24 @@ namespace GALDALOR.Sesam.Commons.Workbench.UI
             }
         }
 
+        // The collection is left on unload, so a source that outlives the grid does not keep it
+        // alive, and joined again on load; removing first keeps the first load from joining twice.
+        private void OnLoaded(object? sender, RoutedEventArgs e)
+        {
+            if (ItemsSource is System.Collections.Specialized.INotifyCollectionChanged collection)
+            {
+                collection.CollectionChanged -= OnItemsSourceCollectionChanged;
+                collection.CollectionChanged += OnItemsSourceCollectionChanged;
+            }
+        }
+
         private void OnUnloaded(object? sender, RoutedEventArgs e)
         {
             highlightDebouncer?.Cancel();
+            if (ItemsSource is System.Collections.Specialized.INotifyCollectionChanged collection)
+            {
+                collection.CollectionChanged -= OnItemsSourceCollectionChanged;
+            }
         }
 
         private void OnBeginningEdit(object? sender, DataGridBeginningEditEventArgs e)
