@@ -43,7 +43,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
             var right = GetSubElement(2).Evaluate(context, input);
             try
             {
-                return _Compute(left, right);
+                return Compute(_operator, left, right);
             }
             catch (Exception e) when (!(e is ScriptException))
             {
@@ -53,11 +53,15 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
             }
         }
 
-        private object _Compute(object left, object right)
+        /// <summary>
+        /// "left op right" by the rules of this expression; AssignmentElement's "-=", "*=" and "/="
+        /// compute by it too.
+        /// </summary>
+        internal static object Compute(BinaryOperator op, object left, object right)
         {
             bool numbers = _IsNumeric(left) && _IsNumeric(right);
             bool ints = left is int && right is int;
-            switch (_operator)
+            switch (op)
             {
                 case BinaryOperator.And:
                 case BinaryOperator.Or:
@@ -67,12 +71,12 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 case BinaryOperator.NEq:
                     return numbers ? Convert.ToDouble(left) != Convert.ToDouble(right) : !Equals(left, right);
             }
-            if (_operator == BinaryOperator.Plus && (left is string || right is string))
+            if (op == BinaryOperator.Plus && (left is string || right is string))
                 return Convert.ToString(left, System.Globalization.CultureInfo.InvariantCulture) + Convert.ToString(right, System.Globalization.CultureInfo.InvariantCulture);
             if (numbers)
             {
                 double l = Convert.ToDouble(left), r = Convert.ToDouble(right);
-                switch (_operator)
+                switch (op)
                 {
                     case BinaryOperator.Plus: return ints ? (object)((int)left + (int)right) : l + r;
                     case BinaryOperator.Minus: return ints ? (object)((int)left - (int)right) : l - r;
@@ -86,7 +90,7 @@ namespace OBBEBEX.Sigma.Scripting.JavaScript
                 }
             }
             dynamic a = left, b = right;
-            switch (_operator)
+            switch (op)
             {
                 case BinaryOperator.Plus: return a + b;
                 case BinaryOperator.Minus: return a - b;

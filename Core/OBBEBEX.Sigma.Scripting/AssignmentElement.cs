@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using OBBEBEX.Sigma.Scripting.JavaScript;
 using static OBBEBEX.Sigma.Scripting.JavaScript.MemberExpression;
 using OBBEBEX.Sigma.Scripting.Core;
 
@@ -117,17 +118,10 @@ namespace OBBEBEX.Sigma.Scripting
             }
             else if (_assignmentType != AssignmentType.Equals)
             {
-                // "-=", "*=" and "/=" compute as "-", "*" and "/" do: int while both sides are int
-                // (but division gives a double), other numbers as double, other values (such as
-                // quantities) by their own operators.
-                var current = variable.Evaluate(context, null);
-                dynamic a = current, b = obj;
-                if (_IsNumeric(current) && _IsNumeric(obj) && !(current is int && obj is int && _assignmentType != AssignmentType.Divide_Equals))
-                {
-                    a = Convert.ToDouble(current);
-                    b = Convert.ToDouble(obj);
-                }
-                obj = _assignmentType == AssignmentType.Minus_Equals ? a - b : _assignmentType == AssignmentType.Multiply_Equals ? a * b : a / b;
+                // "-=", "*=" and "/=" compute as "-", "*" and "/" do.
+                var op = _assignmentType == AssignmentType.Minus_Equals ? BinaryOperator.Minus
+                    : _assignmentType == AssignmentType.Multiply_Equals ? BinaryOperator.Times : BinaryOperator.Division;
+                obj = BinaryExpression.Compute(op, variable.Evaluate(context, null), obj);
             }
             // Assignment happens for every operator, including "+=" when either side was null, in
             // which case the plain right-hand value is stored.
