@@ -121,7 +121,7 @@ public class Spline
     /// </summary>
     public double CubicIntegrate( double x0, double x1 )
     {
-        return PairIntegrate( x0, x1, 1.0, 1 );
+        return PairIntegrate( x0, x1, 1 );
     }
 
     /// <summary>
@@ -130,10 +130,10 @@ public class Spline
     /// </summary>
     public double BicubicSplineIntegrate( double x0, double x1 )
     {
-        return PairIntegrate( x0, x1, 1.0, 2 );
+        return PairIntegrate( x0, x1, 2 );
     }
 
-    private double PairIntegrate( double x0, double x1, double weight, int step )
+    private double PairIntegrate( double x0, double x1, int step )
     {
         double sum = 0;
         for( int i = 0; i + 1 < _x.Length; i += step )
@@ -144,7 +144,7 @@ public class Spline
             double fa = Cubic( a, _x[i], _y[i], _x[i + 1], _y[i + 1] );
             double fm = Cubic( 0.5 * ( a + b ), _x[i], _y[i], _x[i + 1], _y[i + 1] );
             double fb = Cubic( b, _x[i], _y[i], _x[i + 1], _y[i + 1] );
-            sum += weight * ( b - a ) / 6.0 * ( fa + 4 * fm + fb );
+            sum += ( b - a ) / 6.0 * ( fa + 4 * fm + fb );
         }
         return sum;
     }
